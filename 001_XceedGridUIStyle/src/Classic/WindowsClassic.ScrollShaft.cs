@@ -1,0 +1,77 @@
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using Xceed.Grid;
+using Xceed.Utils.Drawing;
+
+namespace Xceed.Grid.UIStyle.Classic
+{
+   /// <summary>
+   /// The shaft fills with its own DefaultBackColor and ignores the backColor argument, so only
+   /// overriding that property changes its color.
+   /// </summary>
+   internal abstract class ScrollShaft : WindowsClassicPaintable
+   {
+      public override Color DefaultBackColor
+      {
+         get
+         {
+            // Lightens the system control color by a factor of 0.6 to give the pale shaft tone of
+            // the classic look.
+            return XceedColor.Light(SystemColors.Control, 0.6);
+         }
+      }
+
+      public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, double opacity )
+      {
+         // GetNearestColor snaps the color to one the device can show, so low color displays get a
+         // solid fill instead of a dither.
+         graphics.FillRectangle( new SolidBrush( graphics.GetNearestColor( this.DefaultBackColor ) ), rectangle );
+      }
+
+      public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, double opacity )
+      {
+         graphics.FillRectangle( new SolidBrush( graphics.GetNearestColor( this.DefaultBackColor ) ), rectangle );
+      }
+
+      internal class ScrollShaftIdle : ScrollShaft
+      {
+         public ScrollShaftIdle()
+         {
+         }
+      }
+      /// <summary>
+      /// While pressed the shaft turns solid black.
+      /// </summary>
+      internal class ScrollShaftDown : ScrollShaft
+      {
+         public override Color DefaultBackColor
+         {
+            get
+            {
+               return Color.Black;
+            }
+         }
+
+         public ScrollShaftDown()
+         {
+         }
+      }
+
+      /// <summary>
+      /// Disabled and hot states keep the idle shaft color.
+      /// </summary>
+      internal class ScrollShaftDisabled : ScrollShaft
+      {
+         internal ScrollShaftDisabled()
+         {
+         }
+      }
+
+      internal class ScrollShaftOver : ScrollShaft
+      {
+         internal ScrollShaftOver()
+         {
+         }
+      }
+   }
+}

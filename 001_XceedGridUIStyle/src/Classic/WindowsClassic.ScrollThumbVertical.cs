@@ -1,0 +1,57 @@
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using Xceed.Grid;
+using Xceed.Utils.Drawing;
+
+namespace Xceed.Grid.UIStyle.Classic
+{
+   /// <summary>
+   /// All four vertical thumb states share this look; only the backColor passed in can make one
+   /// state differ from another.
+   /// </summary>
+   internal abstract class ScrollThumbVertical : WindowsClassicPaintable
+   {
+      public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, double opacity )
+      {
+         // The fill is drawn first so the raised border painted next sits on top of it.
+         DrawTool.DrawSolidColor( graphics, rectangle, backColor, opacity );
+         // The border colors come from the system palette rather than the arguments, so they
+         // follow the user's Windows scheme.
+         DrawTool.DrawThreeDimensionalBorder( graphics, rectangle, SystemColors.Control, SystemColors.ControlDarkDark
+                                            , SystemColors.ControlLightLight, SystemColors.ControlDark, opacity );
+      }
+
+      public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, double opacity )
+      {
+         DrawTool.DrawSolidColor( graphics, rectangle, backColor, opacity );
+         DrawTool.DrawThreeDimensionalBorder( graphics, rectangle, SystemColors.Control, SystemColors.ControlDarkDark
+                                              , SystemColors.ControlLightLight, SystemColors.ControlDark, opacity );
+      }
+
+      internal class ScrollThumbVerticalIdle : ScrollThumbVertical
+      {
+         public ScrollThumbVerticalIdle()
+         {
+         }
+      }
+      internal class ScrollThumbVerticalDown : ScrollThumbVertical
+      {
+         public ScrollThumbVerticalDown()
+         {
+         }
+      }
+
+      internal class ScrollThumbVerticalDisabled : ScrollThumbVertical
+      {
+         public ScrollThumbVerticalDisabled()
+         {
+         }
+      }
+      internal class ScrollThumbVerticalOver : ScrollThumbVertical
+      {
+         public ScrollThumbVerticalOver()
+         {
+         }
+      }
+   }
+}

@@ -1,0 +1,50 @@
+namespace Xceed.Grid.UIStyle.WindowsXP
+{
+    using System.Resources;
+
+    using Xceed.Grid.UIStyle.Skins;
+
+    /// <summary>
+    /// Base for the scroll right button skins; each nested subclass loads one state's image.
+    /// </summary>
+    internal abstract class ScrollRightButton : WindowsXPPaintable
+    {
+        protected ScrollRightButton()
+        {
+        }
+
+        internal class ScrollRightButtonIdle : ScrollRightButton
+        {
+            public ScrollRightButtonIdle(ResourceManager resourceManager)
+            {
+                // The idle state uses the bare resource name; the other states append Down,
+                // Disabled or Over.
+                Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollRightButton");
+            }
+        }
+
+        internal class ScrollRightButtonDown : ScrollRightButton
+        {
+            public ScrollRightButtonDown(ResourceManager resourceManager)
+            {
+                Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollRightButtonDown");
+            }
+        }
+
+        internal class ScrollRightButtonDisabled : ScrollRightButton
+        {
+            public ScrollRightButtonDisabled(ResourceManager resourceManager)
+            {
+                Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollRightButtonDisabled");
+            }
+        }
+
+        internal class ScrollRightButtonOver : ScrollRightButton, IPaintable
+        {
+            public ScrollRightButtonOver(ResourceManager resourceManager)
+            {
+                Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollRightButtonOver");
+            }
+        }
+    }
+}

@@ -1,0 +1,49 @@
+namespace Xceed.Grid.UIStyle.WindowsXP
+{
+    using System.Resources;
+
+    using Xceed.Grid.UIStyle.Skins;
+
+    /// <summary>
+    /// Base for the vertical scroll thumb skins; the vertical images are separate resources and are
+    /// not rotated copies.
+    /// </summary>
+    internal abstract class ScrollThumbVertical : WindowsXPPaintable
+    {
+        protected ScrollThumbVertical() { }
+
+        internal class ScrollThumbVerticalIdle : ScrollThumbVertical
+        {
+            public ScrollThumbVerticalIdle(ResourceManager resourceManager)
+            {
+                // The idle state uses the bare resource name; the other states append Down,
+                // Disabled or Over.
+                Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollThumbVertical");
+            }
+        }
+
+        internal class ScrollThumbVerticalDown : ScrollThumbVertical
+        {
+            public ScrollThumbVerticalDown(ResourceManager resourceManager)
+            {
+                Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollThumbVerticalDown");
+            }
+        }
+
+        internal class ScrollThumbVerticalDisabled : ScrollThumbVertical
+        {
+            public ScrollThumbVerticalDisabled(ResourceManager resourceManager)
+            {
+                Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollThumbVerticalDisabled");
+            }
+        }
+
+        internal class ScrollThumbVerticalOver : ScrollThumbVertical, IPaintable
+        {
+            public ScrollThumbVerticalOver(ResourceManager resourceManager)
+            {
+                Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollThumbVerticalOver");
+            }
+        }
+    }
+}

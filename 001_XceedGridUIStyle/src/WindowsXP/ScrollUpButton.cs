@@ -1,0 +1,50 @@
+namespace Xceed.Grid.UIStyle.WindowsXP
+{
+    using System.Resources;
+
+    using Xceed.Grid.UIStyle.Skins;
+
+    /// <summary>
+    /// Base for the scroll up button skins; each nested subclass loads one state's image.
+    /// </summary>
+    internal abstract class ScrollUpButton : WindowsXPPaintable
+    {
+        protected ScrollUpButton()
+        {
+        }
+
+        internal class ScrollUpButtonIdle : ScrollUpButton
+        {
+            public ScrollUpButtonIdle(ResourceManager resourceManager)
+            {
+                // The idle state uses the bare resource name; the other states append Down,
+                // Disabled or Over.
+                Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollUpButton");
+            }
+        }
+
+        internal class ScrollUpButtonDown : ScrollUpButton
+        {
+            public ScrollUpButtonDown(ResourceManager resourceManager)
+            {
+                Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollUpButtonDown");
+            }
+        }
+
+        internal class ScrollUpButtonDisabled : ScrollUpButton
+        {
+            public ScrollUpButtonDisabled(ResourceManager resourceManager)
+            {
+                Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollUpButtonDisabled");
+            }
+        }
+
+        internal class ScrollUpButtonOver : ScrollUpButton, IPaintable
+        {
+            public ScrollUpButtonOver(ResourceManager resourceManager)
+            {
+                Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollUpButtonOver");
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Xceed.Ftp
+{
+  /// <summary>
+  /// Standard event pattern: sender raised the event, and e carries its data.
+  /// </summary>
+  public delegate void ParsingListingLineEventHandler( object sender, ParsingListingLineEventArgs e );
+}

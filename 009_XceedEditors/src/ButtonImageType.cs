@@ -1,0 +1,58 @@
+namespace Xceed.Editors
+{
+  /// <summary>
+  /// Values follow declaration order from User = 0; inserting a member renumbers every later one.
+  /// </summary>
+  public enum ButtonImageType
+  {
+    User,
+    HorizontalChevron,
+    VerticalChevron,
+    Close,
+    Collapse,
+    HelpContents,
+    Copy,
+    Current,
+    Cut,
+    Delete,
+    DiagonalPin,
+    Exclamation,
+    Edit,
+    Error,
+    Expand,
+    File,
+    Find,
+    FindInFiles,
+    FullScreen,
+    Help,
+    HorizontalPin,
+    HelpIndex,
+    Insertion,
+    Maximize,
+    Minimize,
+    Minus,
+    NewFile,
+    Check,
+    OpenFile,
+    Paste,
+    Preview,
+    Play,
+    Plus,
+    Print,
+    Redo,
+    Restore,
+    Save,
+    SaveAll,
+    ScrollRight,
+    ScrollLeft,
+    ScrollUp,
+    ScrollDown,
+    Search,
+    SpinRight,
+    SpinLeft,
+    SpinUp,
+    SpinDown,
+    Undo,
+    VerticalPin
+  };
+}

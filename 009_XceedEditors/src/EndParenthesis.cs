@@ -1,0 +1,32 @@
+using System;
+
+namespace Xceed.Editors
+{
+	/// <summary>
+	/// Never stored; the builder consumes it straight away to close the matching BeginParenthesis.
+	/// </summary>
+	internal class EndParenthesis : Decoration
+	{
+		// Constructors.
+		public EndParenthesis()
+		{
+		}
+		
+		public EndParenthesis( EndParenthesis template )
+			: base ( template )
+		{
+		}
+		
+		// Cloning.
+		public override object Clone()
+		{
+			return new EndParenthesis( this );
+		}
+		
+		// String ~ Formatting.
+		public override string ToString( IFormatProvider provider )
+		{
+			return ")";
+		}
+	}
+}

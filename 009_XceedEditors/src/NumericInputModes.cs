@@ -1,0 +1,11 @@
+namespace Xceed.Editors
+{
+  public enum NumericInputModes
+  {
+    /// <summary>
+    /// Starts at 1, so default(NumericInputModes) is 0 and matches no member.
+    /// </summary>
+    FreeText = 1,
+    InLineCalculator = 2
+  };
+}

@@ -1,0 +1,25 @@
+namespace Xceed.Editors
+{
+	/// <summary>
+	/// Adds the Symbol string used when operators are printed.
+	/// </summary>
+	internal abstract class Operator : Expression
+	{
+		// Constructors.
+		public Operator()
+		{
+		}
+		
+		public Operator( Operator template )
+			: base ( template )
+		{
+		}
+		
+		// Public ~ Common.
+		public abstract string
+							Symbol
+		{
+			get;
+		}
+	}
+}

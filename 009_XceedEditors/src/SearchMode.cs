@@ -1,0 +1,14 @@
+namespace Xceed.Editors
+{
+  /// <summary>
+	/// An enumeration used to specify basic search behaviors used when searching for items in the ListBox by typing.
+	/// </summary>
+	public enum SearchMode
+	{
+		/// <summary>
+		/// FirstChar is zero, so it is the default rather than None.
+		/// </summary>
+		FirstChar,
+		None,
+	}
+}

@@ -1,0 +1,7 @@
+namespace Xceed.Compression
+{
+  internal class ManagedDeflateCompressorCache
+  {
+    public ManagedDeflateCompressorCache() { }
+  }
+}

@@ -1,0 +1,9 @@
+namespace Xceed.Workbooks.NET
+{
+  public enum EditType
+  {
+    None,
+    Absolute,
+    OneCell
+  }
+}

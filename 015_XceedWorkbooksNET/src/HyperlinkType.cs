@@ -1,0 +1,10 @@
+namespace Xceed.Workbooks.NET
+{
+  public enum HyperlinkType
+  {
+    Email,
+    Internal,
+    ExternalFile,
+    WebSite
+  }
+}

@@ -1,0 +1,4 @@
+namespace Xceed.Workbooks.NET
+{
+  internal delegate void OldNewValuesPropertyChangedEventHandlerCustom(object sender, OldNewValuesPropertyChangedEventArgs e);
+}

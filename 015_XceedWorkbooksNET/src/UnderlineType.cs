@@ -1,0 +1,10 @@
+namespace Xceed.Workbooks.NET
+{
+  public enum UnderlineType
+  {
+    Single,
+    Double,
+    SingleAccounting,
+    DoubleAccounting
+  }
+}

@@ -1,0 +1,9 @@
+namespace Xceed.Workbooks.NET
+{
+  public enum Units
+  {
+    Inch,
+    Mm,
+    Cm
+  }
+}

@@ -1,0 +1,14 @@
+namespace Xceed.UI
+{
+  /// <summary>
+  /// None (0) is the default value.
+  /// </summary>
+  public enum GripLocation
+  {
+    None = 0,
+    TopLeft = 1,
+    TopRight = 2,
+    BottomLeft = 3,
+    BottomRight = 4,
+  }
+}

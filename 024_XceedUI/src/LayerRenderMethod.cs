@@ -1,0 +1,17 @@
+using System;
+using Xceed.Utils.Drawing;
+using Xceed.UI.Skins.Renderers;
+
+namespace Xceed.UI
+{
+  [Flags]
+  internal enum LayerRenderMethod
+  {
+    Glyph = 2,
+    Background = 4,
+    /// <summary>
+    /// GlyphAndBackground equals Glyph|Background, which is 6.
+    /// </summary>
+    GlyphAndBackground = 6,
+  }
+}

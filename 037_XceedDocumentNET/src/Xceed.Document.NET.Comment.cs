@@ -1,0 +1,723 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Security;
+using System.Xml;
+using System.Xml.Linq;
+
+namespace Xceed.Document.NET;
+
+public class Comment : Container
+{
+    private Person m_person;
+
+    private string m_text;
+
+    private DateTime m_date;
+
+    private bool m_resolved;
+
+    internal string DurableId
+    {
+        [CompilerGenerated]
+        get;
+        [CompilerGenerated]
+        set;
+    }
+
+    internal string ParaId
+    {
+        [CompilerGenerated]
+        get;
+        [CompilerGenerated]
+        private set;
+    }
+
+    internal string Rsid
+    {
+        [CompilerGenerated]
+        get;
+        [CompilerGenerated]
+        private set;
+    } = null;
+
+    internal List<Comment> Replies
+    {
+        [CompilerGenerated]
+        get;
+        [CompilerGenerated]
+        private set;
+    } = new List<Comment>();
+
+    internal List<Reaction> m_reactions
+    {
+        [CompilerGenerated]
+        get;
+        [CompilerGenerated]
+        private set;
+    } = new List<Reaction>();
+
+    internal Paragraph ParentParagraph
+    {
+        [CompilerGenerated]
+        get;
+        [CompilerGenerated]
+        set;
+    }
+
+    internal Paragraph EndingParagraph
+    {
+        [CompilerGenerated]
+        get;
+        [CompilerGenerated]
+        set;
+    } = null;
+
+    internal string ParentParaId
+    {
+        [CompilerGenerated]
+        get;
+        [CompilerGenerated]
+        set;
+    } = null;
+
+    public bool Resolved
+    {
+        get
+        {
+            return m_resolved;
+        }
+        set
+        {
+            if (value != m_resolved)
+            {
+                m_resolved = value;
+                if (m_resolved)
+                {
+                    Resolve();
+                }
+                else
+                {
+                    Unresolve();
+                }
+            }
+        }
+    }
+
+    public int Id
+    {
+        [CompilerGenerated]
+        get;
+        [CompilerGenerated]
+        internal set;
+    }
+
+    public Person Person
+    {
+        get
+        {
+            return m_person;
+        }
+        set
+        {
+            // A comment with no XML yet is written out in full by the document, so only the field
+            // needs updating first.
+            XElement xml = Xml;
+            if (xml == null)
+            {
+                m_person = value;
+                base.Document.WriteComment(this);
+                return;
+            }
+            XAttribute xAttribute = xml.Attribute(Document.w + "author");
+            // A null or authorless person drops the author and initials attributes and removes the
+            // old person from the people part.
+            if (value == null || string.IsNullOrEmpty(value.Author))
+            {
+                base.Document.GetPeople().DeletePerson(m_person);
+                XAttribute xAttribute2 = Xml.Attribute(Document.w + "initials");
+                xAttribute2?.Remove();
+                xAttribute?.Remove();
+            }
+            else
+            {
+                // Initials are written only alongside a new author attribute; replacing an
+                // existing author leaves the old initials in place.
+                if (xAttribute == null)
+                {
+                    xml.Add(new XAttribute(Document.w + "author", value.Author));
+                    xml.Add(new XAttribute(Document.w + "initials", GetInitials(value.Author)));
+                }
+                else
+                {
+                    xAttribute.Value = value.Author;
+                }
+
+                base.Document.GetPeople().AddPerson(value);
+            }
+
+            m_person = value;
+        }
+    }
+
+    public string Text
+    {
+        get
+        {
+            return m_text;
+        }
+        set
+        {
+            m_text = value;
+            XElement xml = Xml;
+            if (xml == null)
+            {
+                base.Document.WriteComment(this);
+                return;
+            }
+
+            XElement xElement = xml.Descendants(Document.w + "t")?.FirstOrDefault();
+            if (xElement == null)
+            {
+                xml.Element(Document.w + "p")?.Add(new XElement(Document.w + "r", new XElement(Document.w + "t", value)));
+            }
+            else
+            {
+                xElement.Value = value;
+            }
+        }
+    }
+
+    public DateTime Date
+    {
+        get
+        {
+            return m_date;
+        }
+        set
+        {
+            m_date = value;
+            XElement xml = Xml;
+            if (xml == null)
+            {
+                base.Document.WriteComment(this);
+                return;
+            }
+
+            if (xml.Attribute(Document.w + "date") != null)
+            {
+                // The format appends a literal Z but the value is not converted, so a local time
+                // is written as if it were UTC.
+                xml.SetAttributeValue(Document.w + "date", m_date.ToString("yyyy-MM-ddTHH:mm:ssZ"));
+            }
+            else
+            {
+                xml.Add(new XAttribute(Document.w + "date", m_date.ToString("yyyy-MM-ddTHH:mm:ssZ")));
+            }
+
+            CommentsExtensible commentsExtensible = base.Document.GetCommentsExtensible();
+            if (commentsExtensible == null)
+            {
+                return;
+            }
+
+            XElement xml3 = commentsExtensible.Xml;
+            if (xml3 != null)
+            {
+                // The extension entry is found by DurableId, so its dateUtc is only kept in step
+                // when the comment has one.
+                XElement xElement = xml3.Elements(Document.w16cex + "commentExtensible")?.FirstOrDefault((XElement c) => c.Attribute(Document.w16cex + "durableId")?.Value == DurableId);
+                if (xElement != null)
+                {
+                    XAttribute xAttribute = xElement.Attribute(Document.w16cex + "dateUtc");
+                    if (xAttribute != null)
+                    {
+                        xAttribute.SetValue(m_date.ToString("yyyy-MM-ddTHH:mm:ssZ"));
+                        return;
+                    }
+
+                    xElement.Add(new XAttribute(Document.w16cex + "dateUtc", m_date.ToString("yyyy-MM-ddTHH:mm:ssZ")));
+                }
+            }
+        }
+    }
+
+    public List<Reaction> Reactions => m_reactions.ToList();
+
+    internal Comment(Document document, Paragraph paragraph, XElement xml)
+        : base(document, xml)
+    {
+        Licenser.VerifyLicense();
+        if (document == null || paragraph == null || xml == null)
+        {
+            throw new ArgumentNullException("document or paragraph or xml cannot be null.");
+        }
+
+        XAttribute xAttribute = xml?.Attribute(Document.w + "id");
+        if (xAttribute != null && int.TryParse(xAttribute.Value, out var result))
+        {
+            Id = result;
+        }
+
+        base.Xml = xml;
+        ParaId = xml.Element(Document.w + "p")?.Attribute(Document.w14 + "paraId")?.Value;
+        ParentParagraph = paragraph;
+        Rsid = xml.Element(Document.w + "p")?.Attribute(Document.w + "rsidR")?.Value;
+        if (base.Document.GetCommentsIds() != null && base.Document.GetCommentsIds().Xml != null)
+        {
+            DurableId = base.Document.GetCommentsIds()?.Xml?.Elements()?.FirstOrDefault((XElement c) => c.Attribute(Document.w16cid + "paraId")?.Value == ParaId)?.Attribute(Document.w16cid + "durableId")?.Value;
+        }
+
+        string value = xml.Attribute(Document.w + "author")?.Value;
+        string text = null;
+        if (base.Document.GetPeople() != null)
+        {
+            string text2 = base.Document.GetPeople().Xml?.Elements(Document.w15 + "person")?.FirstOrDefault((XElement p) => p.Attribute(Document.w15 + "author")?.Value == value)?.Element(Document.w15 + "presenceInfo")?.Attribute(Document.w15 + "userId")?.Value;
+            // Only the second non-empty ':'-separated piece of the matching person's userId is
+            // kept, e.g. "x:y" gives "y"; a single piece gives no second value.
+            string[] array = ((text2 != null) ? text2.Split(new char[1] { ':' })?.Where((string v) => v.Length > 0).ToArray() : null);
+            if (array != null && array.Length > 1)
+            {
+                text = array[1];
+            }
+        }
+
+        if (base.Document.GetCommentsExtended() != null)
+        {
+            // This lambda reads the paraId attribute without a null check, so a commentEx entry
+            // lacking paraId throws here.
+            XElement xElement = base.Document.GetCommentsExtended()?.Xml?.Elements(Document.w15 + "commentEx")?.FirstOrDefault((XElement c) => c.Attribute(Document.w15 + "paraId").Value == ParaId);
+            if (xElement != null)
+            {
+                // Resolved is set through the field and not the property, so loading never writes
+                // back to the extended part.
+                m_resolved = xElement.Attribute(Document.w15 + "done")?.Value == "1";
+                ParentParaId = xElement.Attribute(Document.w15 + "paraIdParent")?.Value;
+            }
+        }
+
+        if (base.Document.GetCommentsExtensible() != null)
+        {
+            XElement xElement2 = base.Document.GetCommentsExtensible().Xml.Elements(Document.w16cex + "commentExtensible").FirstOrDefault((XElement c) => c.Attribute(Document.w16cex + "durableId")?.Value == DurableId);
+            if (xElement2 != null)
+            {
+                foreach (XElement item in xElement2.Descendants(Document.cr + "reaction"))
+                {
+                    IEnumerable<XElement> enumerable = item.Elements(Document.cr + "reactionInfo");
+                    // A missing or non-numeric reactionType falls back to 1, the same type Like
+                    // writes.
+                    if (!int.TryParse(item.Attribute("reactionType")?.Value, out var result2))
+                    {
+                        result2 = 1;
+                    }
+
+                    foreach (XElement item2 in enumerable)
+                    {
+                        string text3 = item2.Element(Document.cr + "user")?.Attribute("userId")?.Value;
+                        // The user id is split on ':' with empty pieces dropped, so "a:b:c" yields
+                        // the email from piece 1 and the Id from piece 2; fewer pieces leave those
+                        // null.
+                        string[] array2 = ((text3 != null) ? text3.Split(new char[1] { ':' })?.Where((string s) => s.Length > 0).ToArray() : null);
+                        // An unreadable reaction date is replaced by the load time, so it can
+                        // differ on each load.
+                        if (!DateTime.TryParse(item2.Attribute("dateUtc")?.Value, out var result3))
+                        {
+                            result3 = DateTime.UtcNow;
+                        }
+
+                        Reaction item3 = new Reaction
+                        {
+                            Parent = this,
+                            ReactionType = result2,
+                            DateUtc = result3,
+                            Person = new Person
+                            {
+                                Author = item2.Element(Document.cr + "user")?.Attribute("userName")?.Value,
+                                Email = ((array2 != null && array2.Length > 1) ? array2[1] : null),
+                                Id = ((array2 != null && array2.Length > 2) ? array2[2] : null),
+                                UserId = text3,
+                                ProviderId = item2.Element(Document.cr + "user")?.Attribute("userProvider")?.Value
+                            }
+                        };
+                        m_reactions.Add(item3);
+                    }
+                }
+            }
+        }
+
+        m_person = new Person(value, text);
+        // Only the first text node is taken, so a comment spread over several runs loads with just
+        // its first piece of text.
+        m_text = xml.Descendants(Document.w + "t")?.FirstOrDefault()?.Value ?? string.Empty;
+        // The date attribute is dereferenced directly, so a comment element without w:date throws;
+        // an unparsable date leaves m_date at its default.
+        if (DateTime.TryParse(xml.Attribute(Document.w + "date").Value, out var result4))
+        {
+            m_date = result4;
+        }
+    }
+
+    internal Comment(Document document, string text, string author, DateTime date)
+        : base(document, null)
+    {
+        Licenser.VerifyLicense();
+        Id = document.GetNextCommentId();
+        // ParaId links this comment to its entries in the extended and ids parts, so it must be
+        // set before the XML is built.
+        ParaId = CommentsHelperFunctions.GenerateValidHexParaOrDurableId();
+        Rsid = MicrosoftWordRsidGenerator.CreateRsidR().ToString();
+        m_date = date;
+        XDocument settings = document._settings;
+        if (settings != null)
+        {
+            // The new Rsid is recorded in the settings rsids list once; an existing matching entry
+            // is not repeated.
+            XElement xElement = settings.Root.Element(XName.Get("rsids", Document.w.NamespaceName));
+            if (xElement == null)
+            {
+                xElement = new XElement(new XElement(XName.Get("rsids", Document.w.NamespaceName)));
+                settings.Add(xElement);
+            }
+
+            if (!xElement.Elements(XName.Get("rsid", Document.w.NamespaceName)).Any((XElement e) => (string)e.Attribute(XName.Get("val", Document.w.NamespaceName)) == Rsid))
+            {
+                xElement.Add(new XElement(XName.Get("rsid", Document.w.NamespaceName), new XAttribute(XName.Get("val", Document.w.NamespaceName), Rsid)));
+            }
+        }
+
+        m_person = new Person(author, null);
+        m_text = text;
+        // Author, initials and text pass through SecurityElement.Escape so markup characters
+        // cannot break the parsed XML; Id, ParaId and Rsid go in unescaped.
+        base.Xml = XElement.Parse("<w:comment w:id=\"" + Id + "\" w:author=\"" + SecurityElement.Escape(m_person.Author) + "\" w:date=\"" + Date.ToString("yyyy-MM-ddTHH:mm:ssZ") + "\" w:initials=\"" + SecurityElement.Escape(GetInitials(m_person.Author)) + "\" \r\n                                             xmlns:w=\"http://schemas.openxmlformats.org/wordprocessingml/2006/main\" \r\n                                             xmlns:w14=\"http://schemas.microsoft.com/office/word/2010/wordml\">\r\n                                    <w:p w14:paraId=\"" + ParaId + "\" w14:textId=\"77777777\" w:rsidR=\"" + Rsid + "\" w:rsidRDefault=\"" + MicrosoftWordRsidGenerator.CreateRsidR().ToString() + "\" w:rsidP=\"" + Rsid + "\">\r\n                                      <w:pPr>\r\n                                        <w:pStyle w:val=\"CommentText\"/>\r\n                                      </w:pPr>\r\n                                      <w:r>\r\n                                        <w:rPr>\r\n                                          <w:rStyle w:val=\"CommentReference\"/>\r\n                                        </w:rPr>\r\n                                        <w:annotationRef/>\r\n                                      </w:r>\r\n                                      <w:r>\r\n                                        <w:t>" + SecurityElement.Escape(m_text) + "</w:t>\r\n                                      </w:r>\r\n                                    </w:p>\r\n                                  </w:comment>");
+    }
+
+    public Comment AddReply(string text, string author, DateTime date)
+    {
+        if (string.IsNullOrEmpty(text))
+        {
+            throw new ArgumentNullException("text", "Comment text cannot be null or empty.");
+        }
+
+        if (string.IsNullOrEmpty(author))
+        {
+            throw new ArgumentNullException("author", "Comment author cannot be null or empty.");
+        }
+
+        if (ParentParagraph == null)
+        {
+            throw new InvalidOperationException("Cannot insert a reply because the parent comment is not attached to a paragraph or has not been inserted yet.");
+        }
+
+        // The document creates the reply with this comment's ParaId as its parent before its
+        // markers and part entries are added.
+        Comment comment = base.Document.AddComment(text, author, date, ParaId);
+        AddReplyCommentToContainerParagraph(ParentParagraph, comment);
+        base.Document?.GetCommentsIds()?.AddCommentElement(comment);
+        base.Document?.GetCommentsExtensible()?.AddCommentElement(comment);
+        base.Document?.GetPeople()?.AddPerson(comment.m_person);
+        Replies.Add(comment);
+        return comment;
+    }
+
+    public Comment AddReply(Comment replyComment)
+    {
+        if (replyComment == null)
+        {
+            throw new ArgumentNullException("replyComment");
+        }
+
+        if (string.IsNullOrEmpty(replyComment.Text))
+        {
+            throw new ArgumentNullException("Text", "Comment text cannot be null or empty.");
+        }
+
+        if (replyComment == null)
+        {
+            throw new ArgumentNullException("replyComment");
+        }
+
+        if (replyComment.Person == null)
+        {
+            throw new ArgumentNullException("Person");
+        }
+
+        if (string.IsNullOrEmpty(replyComment.Person.Author))
+        {
+            throw new ArgumentNullException("Author", "Comment author cannot be null or empty.");
+        }
+
+        if (ParentParagraph == null)
+        {
+            throw new InvalidOperationException("Cannot insert a reply because the parent comment is not attached to a paragraph or has not been inserted yet.");
+        }
+
+        // The parent link is set before UpdateReplyCommentReferences so the extended part and the
+        // field agree.
+        replyComment.ParentParaId = ParaId;
+        AddReplyCommentToContainerParagraph(ParentParagraph, replyComment);
+        UpdateReplyCommentReferences(this, replyComment);
+        base.Document?.GetCommentsIds()?.AddCommentElement(replyComment);
+        base.Document?.GetCommentsExtensible()?.AddCommentElement(replyComment);
+        base.Document?.GetPeople()?.AddPerson(replyComment.m_person);
+        Replies.Add(replyComment);
+        return replyComment;
+    }
+
+    public void Like(string author = null)
+    {
+        Like(new Person(author, null));
+    }
+
+    public void Like(Person person)
+    {
+        React(new Reaction
+        {
+            Parent = this,
+            ReactionType = 1,
+            DateUtc = DateTime.UtcNow,
+            Person = person
+        });
+    }
+
+    public void RemoveAllReactions()
+    {
+        // A copy is iterated because Reaction.Delete may change m_reactions while it runs.
+        foreach (Reaction item in m_reactions.ToList())
+        {
+            item.Delete();
+        }
+
+        m_reactions.Clear();
+    }
+
+    public void Delete()
+    {
+        Comments commentsInternal = base.Document.GetCommentsInternal();
+        if (commentsInternal != null)
+        {
+            commentsInternal.Xml.Elements(Document.w + "comment").Where((XElement e) => e.Attribute(Document.w + "id")?.Value == Id.ToString())
+                .Remove();
+        }
+
+        CommentsExtended commentsExtended = base.Document.GetCommentsExtended();
+        if (commentsExtended != null)
+        {
+            commentsExtended.Xml.Elements(Document.w15 + "commentEx").Where((XElement e) => e.Attribute(Document.w15 + "paraId")?.Value == ParaId)
+                .Remove();
+        }
+
+        CommentsIds commentsIds = base.Document.GetCommentsIds();
+        if (commentsIds != null)
+        {
+            commentsIds.Xml.Elements(Document.w16cid + "commentId").Where((XElement e) => e.Attribute(Document.w16cid + "paraId")?.Value == ParaId)
+                .Remove();
+        }
+
+        CommentsExtensible commentsExtensible = base.Document.GetCommentsExtensible();
+        if (commentsExtensible != null)
+        {
+            commentsExtensible.Xml.Elements(Document.w16cex + "commentExtensible").Where((XElement e) => e.Attribute(Document.w16cex + "durableId")?.Value == DurableId)
+                .Remove();
+        }
+
+        List<Comment> comments = base.Document.Comments;
+        // The person entry is removed only when no listed comment shares the author; the count is
+        // taken before this comment leaves the list.
+        if (comments.FirstOrDefault((Comment c) => c.Person.Author == Person.Author) == null)
+        {
+            base.Document.GetPeople().Xml.Elements(Document.w15 + "person").Where((XElement e) => e.Attribute(Document.w15 + "author").Value == Person.Author)
+                .Remove();
+        }
+
+        foreach (Paragraph paragraph in base.Document.Paragraphs)
+        {
+            // Where never returns null, so every paragraph is scanned for markers carrying this
+            // Id.
+            if (paragraph.Comments.Where((Comment c) => c.ParaId == ParaId) != null)
+            {
+                paragraph.Xml.Elements(Document.w + "commentRangeStart").Where((XElement e) => e.Attribute(Document.w + "id")?.Value == Id.ToString())
+                    .Remove();
+                paragraph.Xml.Elements(Document.w + "commentRangeEnd").Where((XElement e) => e.Attribute(Document.w + "id")?.Value == Id.ToString())
+                    .Remove();
+                // The whole run holding the reference is removed, not just the reference element.
+                paragraph.Xml.Descendants(Document.w + "commentReference").Where((XElement e) => e.Attribute(Document.w + "id")?.Value == Id.ToString())
+                    .Select((XElement r) => r.Parent)
+                    .Remove();
+            }
+        }
+
+        // The shared comment parts are dropped only when the document lists no comments at all.
+        if (comments.Count == 0)
+        {
+            base.Document.DeleteCommentPackages();
+        }
+    }
+
+    public void SetCommentEndTo(Paragraph endParagraph)
+    {
+        if (endParagraph == null)
+        {
+            throw new ArgumentNullException("Insert comment To end paragrah received null value ");
+        }
+
+        EndingParagraph = endParagraph;
+        endParagraph.Comments.Add(this);
+        // The range end is placed after the paragraph element itself, while the reference run goes
+        // inside at its end.
+        endParagraph.Xml.AddAfterSelf(new XElement(XName.Get("commentRangeEnd", Document.w.NamespaceName), new XAttribute(XName.Get("id", Document.w.NamespaceName), Id)));
+        endParagraph.Xml.Add(new XElement(XName.Get("r", Document.w.NamespaceName), new XAttribute(Document.w + "rsidR", Rsid), new XElement(XName.Get("rPr", Document.w.NamespaceName), new XElement(XName.Get("rStyle", Document.w.NamespaceName), new XAttribute(Document.w + "val", "CommentReference"))), new XElement(XName.Get("commentReference", Document.w.NamespaceName), new XAttribute(XName.Get("id", Document.w.NamespaceName), Id))));
+    }
+
+    public void SetCommentEndTo(Paragraph endParagraph, int index)
+    {
+        if (endParagraph == null)
+        {
+            throw new ArgumentNullException("Insert comment To end paragrah received null value ");
+        }
+
+        EndingParagraph = endParagraph;
+        Action<XElement> splitRun = delegate(XElement xElement)
+        {
+            xElement.AddBeforeSelf(new XElement(Document.w + "commentRangeEnd", new XAttribute(Document.w + "id", Id)), CreateCommentReferenceRun());
+        };
+        // The range end and reference run are placed before the run found at the character index.
+        endParagraph.SplitRuns(index, 3, splitRun, null);
+    }
+
+    public void Resolve()
+    {
+        base.Document.GetCommentsExtended().Resolve(this, 1);
+    }
+
+    public void Unresolve()
+    {
+        base.Document.GetCommentsExtended().Resolve(this, 0);
+    }
+
+    internal void AddRsid(XElement commentXml, string rsid = null)
+    {
+        // Rsid attributes are added only when the paragraph has none; when Rsid is already set the
+        // given rsid is used as passed, even if null.
+        if (commentXml != null && string.IsNullOrEmpty(commentXml.Attribute(Document.w + "rsidR")?.Value))
+        {
+            if (string.IsNullOrEmpty(Rsid))
+            {
+                Rsid = MicrosoftWordRsidGenerator.CreateRsidR().ToString();
+                rsid = Rsid;
+            }
+
+            commentXml.Add(new XAttribute(Document.w + "rsidR", rsid));
+            commentXml.Add(new XAttribute(Document.w + "rsidRDefault", rsid));
+            commentXml.Add(new XAttribute(Document.w + "rsidP", rsid));
+        }
+    }
+
+    internal XElement CreateCommentReferenceRun()
+    {
+        return new XElement(Document.w + "r", new XElement(Document.w + "rPr", new XElement(Document.w + "rStyle", new XAttribute(Document.w + "val", "CommentReference"))), new XElement(Document.w + "commentReference", new XAttribute(Document.w + "id", Id)));
+    }
+
+    private string GetInitials(string author)
+    {
+        char[] separator = new char[3] { '\\', ' ', '.' };
+        string[] array = author.Split(separator, StringSplitOptions.RemoveEmptyEntries);
+        // One uppercase letter per word, cut to at most three, e.g. "John Q. Public" gives "JQP";
+        // an author made only of separators gives an empty string.
+        return string.Concat(array.Select((string p) => char.ToUpperInvariant(p[0]))).Substring(0, Math.Min(3, array.Length));
+    }
+
+    private void AddReplyCommentToContainerParagraph(Paragraph parentParagraph, Comment replyComment)
+    {
+        if (parentParagraph == null || replyComment == null)
+        {
+            return;
+        }
+
+        int num = replyComment.Id;
+        XElement xElement = new XElement(XName.Get("commentRangeStart", Document.w.NamespaceName), new XAttribute(XName.Get("id", Document.w.NamespaceName), num));
+        XElement xElement2 = new XElement(XName.Get("commentRangeEnd", Document.w.NamespaceName), new XAttribute(XName.Get("id", Document.w.NamespaceName), num));
+        XElement content = new XElement(XName.Get("commentReference", Document.w.NamespaceName), new XAttribute(XName.Get("id", Document.w.NamespaceName), num));
+        XElement xElement3 = new XElement(XName.Get("rPr", Document.w.NamespaceName));
+        xElement3.Add(new XElement(XName.Get("rStyle", Document.w.NamespaceName), new XAttribute(XName.Get("val", Document.w.NamespaceName), "CommentReference")));
+        XElement xElement4 = new XElement(XName.Get("r", Document.w.NamespaceName));
+        xElement4.Add(new XAttribute(XName.Get("rsidR", Document.w.NamespaceName), replyComment.Rsid));
+        xElement4.Add(xElement3);
+        xElement4.Add(content);
+        // The reply's range start goes after the last range start already in the paragraph, and
+        // nothing is inserted if there is none.
+        XElement xElement5 = parentParagraph.Xml.Elements(XName.Get("commentRangeStart", Document.w.NamespaceName))?.LastOrDefault();
+        if (xElement5 != null)
+        {
+            xElement5.AddAfterSelf(xElement);
+        }
+
+        if (parentParagraph.Xml.Elements(XName.Get("commentRangeEnd", Document.w.NamespaceName)).LastOrDefault() != null)
+        {
+            XElement xElement6 = parentParagraph.Xml.Descendants(XName.Get("commentReference", Document.w.NamespaceName))?.LastOrDefault();
+            if (xElement6 != null)
+            {
+                XElement parent = xElement6.Parent;
+                if (parent != null)
+                {
+                    // Both inserts go right after the same run, so the range end lands before the
+                    // reference run.
+                    parent.AddAfterSelf(xElement4);
+                    parent.AddAfterSelf(xElement2);
+                    // ParentParagraph is set only on this path, not when the markers are appended
+                    // at the paragraph end.
+                    replyComment.ParentParagraph = parentParagraph;
+                }
+            }
+            else
+            {
+                parentParagraph.Xml.Add(xElement2);
+                parentParagraph.Xml.Add(xElement4);
+            }
+        }
+        else
+        {
+            parentParagraph.Xml.Add(xElement2);
+            parentParagraph.Xml.Add(xElement4);
+        }
+    }
+
+    private void UpdateReplyCommentReferences(Comment parentComment, Comment replyComment)
+    {
+        CommentsExtended commentsExtended = base.Document.GetCommentsExtended();
+        if (commentsExtended == null || commentsExtended.Xml == null)
+        {
+            return;
+        }
+
+        XElement xml = commentsExtended.Xml;
+        XElement xElement = xml?.Elements(XName.Get("commentEx", Document.w15.NamespaceName))?.FirstOrDefault((XElement e) => (string)e.Attribute(XName.Get("paraId", Document.w15.NamespaceName)) == replyComment.ParaId);
+        if (xElement != null)
+        {
+            XAttribute xAttribute = xElement.Attribute(XName.Get("paraIdParent", Document.w15.NamespaceName));
+            if (xAttribute == null)
+            {
+                xElement.Add(new XAttribute(XName.Get("paraIdParent", Document.w15.NamespaceName), parentComment.ParaId));
+            }
+            else
+            {
+                xAttribute.Value = parentComment.ParaId;
+            }
+        }
+    }
+
+    internal void React(Reaction reaction)
+    {
+        // A duplicate is rejected only when the people part reports the person already existed and
+        // that UserId already reacted.
+        if (base.Document?.GetPeople()?.AddPerson(reaction.Person) == false && Reactions.Any((Reaction r) => r.Person.UserId == reaction.Person.UserId))
+        {
+            throw new DuplicateNameException("A Person with the same UserId already reacted to this comment. Only one reaction per comment per person");
+        }
+
+        m_reactions?.Add(reaction);
+        base.Document?.GetCommentsExtensible()?.AddReactionsToCommentElement(this);
+    }
+}

@@ -1,0 +1,12 @@
+namespace Xceed.Reporting.Paper
+{
+  /// <summary>
+  /// Has no members, so an instance carries no state.
+  /// </summary>
+  internal class Trace
+  {
+    public Trace()
+    {
+    }
+  }
+}

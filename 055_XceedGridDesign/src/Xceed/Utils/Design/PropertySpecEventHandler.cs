@@ -1,0 +1,7 @@
+namespace Xceed.Utils.Design
+{
+  /// <summary>
+  /// Handler for events that carry a PropertySpecEventArgs.
+  /// </summary>
+  internal delegate void PropertySpecEventHandler( object sender, PropertySpecEventArgs e );
+}

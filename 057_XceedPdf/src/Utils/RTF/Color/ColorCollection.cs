@@ -1,0 +1,307 @@
+using System;
+
+namespace Xceed.Pdf.Utils.RTF.Color
+{
+    /// <summary>
+    /// Growable array of rich-text colours in insertion order; only the first Size slots are live.
+    /// </summary>
+    internal class ColorCollection
+    {
+        private Color[] _buffer;
+
+        private int _size;
+        private int _capacity;
+        private int _growCapacity;
+
+
+        internal ColorCollection()
+            : this(10)
+        {
+        }
+
+        internal ColorCollection(int capacity)
+        {
+            // A capacity of zero makes doubling in Grow add nothing, so the Add loops need a
+            // nonzero capacity or a GrowCapacity.
+            _capacity = capacity;
+            _growCapacity = 0;
+
+            _buffer = new Color[capacity];
+            _size = 0;
+        }
+
+
+        #region Properties
+
+        /// <summary>
+        /// Exposes the backing array itself, including spare slots past Size.
+        /// </summary>
+        internal Color[] Buffer
+        {
+            get
+            {
+                return (_buffer);
+            }
+        }
+
+        internal int Size
+        {
+            get
+            {
+                return (_size);
+            }
+        }
+
+        /// <summary>
+        /// Zero means double on each grow; any other value is a fixed step.
+        /// </summary>
+        internal int GrowCapacity
+        {
+            get
+            {
+                return (_growCapacity);
+            }
+
+            set
+            {
+                _growCapacity = value;
+            }
+        }
+
+        internal Color this[int index]
+        {
+            get
+            {
+                return (_buffer[index]);
+            }
+
+            set
+            {
+                _buffer[index] = value;
+            }
+        }
+
+        // Private Methods
+
+        private void Grow()
+        {
+            // From the default 10 this gives 20, then 40.
+            if (_growCapacity == 0)
+            {
+                _capacity += _capacity;
+            }
+            else
+            {
+                _capacity += _growCapacity;
+            }
+
+            Color[] buffer = new Color[_capacity];
+
+            for (int i = 0; i < _size; i++)
+            {
+                buffer[i] = _buffer[i];
+            }
+
+            _buffer = buffer;
+        }
+
+        /// <summary>
+        /// Moves items from the end backwards to open shift slots at index; the buffer must already
+        /// hold Size plus shift.
+        /// </summary>
+        private void ShiftRight(int index, int shift)
+        {
+            int i = 0;
+
+            while (_size - i > index)
+            {
+                i++;
+
+                _buffer[_size + shift - i] = _buffer[_size - i];
+                _buffer[_size - i] = null;
+            }
+
+            _size += shift;
+        }
+
+        /// <summary>
+        /// Closes a gap of shift slots ending at index. Removing index 1 from four items copies
+        /// slots 2 and 3 into 1 and 2, giving Size 3.
+        /// </summary>
+        private void ShiftLeft(int index, int shift)
+        {
+            int di = index - shift;
+            int si = index;
+
+            int i = di;
+            int adjustSize = 0;
+
+            while (i < _size)
+            {
+                // Positions outside the live range are skipped, so a window running past the end
+                // copies nothing there.
+                if (di >= 0 && di < _size && si >= 0 && si < _size)
+                {
+                    _buffer[di] = _buffer[si];
+
+                    adjustSize++;
+                }
+                di++;
+                si++;
+
+                i++;
+            }
+
+            // A negative destination start would otherwise give a negative size, which the next
+            // check clamps to zero.
+            _size = index - shift + adjustSize;
+
+            if (_size < 0)
+            {
+                _size = 0;
+            }
+        }
+        #endregion
+
+        #region Add(...)
+
+        internal int Add(Color value)
+        {
+            if (_size >= _capacity)
+            {
+                Grow();
+            }
+
+            _buffer[_size] = value;
+            _size++;
+
+            return (_size - 1);
+        }
+
+        internal void Add(Color[] buffer)
+        {
+            Add(buffer, 0, buffer.Length);
+        }
+
+        internal void Add(Color[] buffer, int size)
+        {
+            Add(buffer, 0, size);
+        }
+
+        /// <summary>
+        /// Copies at most size items from offset, clipped to the end of the source.
+        /// </summary>
+        internal void Add(Color[] buffer, int offset, int size)
+        {
+            int start = offset;
+            int end = buffer.Length;
+
+            if (end > offset + size)
+            {
+                end = offset + size;
+            }
+
+            while (_size + end - start > _capacity)
+            {
+                Grow();
+            }
+
+            for (; start < end; start++)
+            {
+                _buffer[_size] = buffer[start];
+                _size++;
+            }
+        }
+        #endregion
+
+        #region Insert(...)
+
+        internal void Insert(Color value, int index)
+        {
+            // An index at or past Size appends instead.
+            if (index >= _size)
+            {
+                Add(value);
+                return;
+            }
+
+            if (_size >= _capacity)
+            {
+                Grow();
+            }
+
+            ShiftRight(index, 1);
+
+            _buffer[index] = value;
+        }
+
+        internal void Insert(Color[] buffer, int index)
+        {
+            Insert(buffer, 0, buffer.Length, index);
+        }
+
+        internal void Insert(Color[] buffer, int size, int index)
+        {
+            Insert(buffer, 0, size, index);
+        }
+
+        /// <summary>
+        /// Inserts the clipped range before the item at index; the gap matches the clipped count.
+        /// </summary>
+        internal void Insert(Color[] buffer, int offset, int size, int index)
+        {
+            if (index >= _size)
+            {
+                Add(buffer, offset, size);
+                return;
+            }
+
+            int start = offset;
+            int end = buffer.Length;
+
+            if (end > offset + size)
+            {
+                end = offset + size;
+            }
+
+            while (_size + end - start > _capacity)
+            {
+                Grow();
+            }
+
+            ShiftRight(index, end - start);
+
+            for (; start < end; start++)
+            {
+                _buffer[index] = buffer[start];
+                index++;
+            }
+        }
+        #endregion
+
+        #region Remove(...)
+        internal void Remove(int index)
+        {
+            ShiftLeft(index + 1, 1);
+        }
+
+        internal void Remove(int index, int count)
+        {
+            ShiftLeft(index + count, count);
+        }
+
+        /// <summary>
+        /// Clears references and resets Size; capacity is kept.
+        /// </summary>
+        internal void Clear()
+        {
+            for (int i = 0; i < _size; i++)
+            {
+                _buffer[i] = null;
+            }
+
+            _size = 0;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,62 @@
+using System;
+using System.Security.Cryptography;
+using Xceed.SSH.Core;
+using Xceed.Utils.Numerics;
+
+namespace Xceed.SSH.Protocols
+{
+  public class DiffieHellmanGroup14SHA1KeyExchange : ISSHKeyExchangeAlgorithm
+  {
+    public static readonly int[] Group14PrimeNumber = new int[]
+    {
+      -1,-1,-921707870,560513588,-993631605,-2133058351,688016904,-1972908940,34324134,991140642,
+      1363806329,-1909193507,-275441229,-851819749,808127085,-228649929,1340159341,1834074693,-460999306,1650360006,
+      -196328727,-1506284181,201284790,-200886291,-298292229,1518968741,-1365302255,2085298150,1227384401,-320578755,
+      -1040155464,-1587298555,-1730525130,475386778,1763065768,-47919265,-2090509021,-593252970,476246870,545608379,
+      -1630197497,1888917101,1728853326,1253873668,-244028408,-904388228,848322118,775343675,-476154068,403604995,
+      -1691909214,-335043953,-1245356560,1867272905,-567555082,-1789389032,966084988,-359306523,366093848,-1728445168,
+      359829082,-1968395672,-1, -1
+    };
+    public static readonly int[] SecondOakleyGroupGeneratorNumber = new int[] { 2 };
+
+    ~DiffieHellmanGroup14SHA1KeyExchange()
+    {
+      Dispose( false );
+    }
+
+    public void Dispose()
+    {
+      Dispose( true );
+      GC.SuppressFinalize( this );
+    }
+
+    protected virtual void Dispose( bool explicitDispose )
+    {
+    }
+
+    public void PerformKeyExchange( ISSHTransportLayerProtocol transportLayerProtocol,
+      SSHPacketIOManager packetIOManager,
+      KeyExchangeInitializationPayload clientKeyExchangeInitialization,
+      KeyExchangeInitializationPayload serverKeyExchangeInitialization,
+      ISSHPublicKeyAlgorithm publicKeyAlgorithm,
+      out byte[] sharedSecret,
+      out byte[] exchangeHash,
+      out byte[] exchangeHashSignature )
+    {
+      // Generate client public key
+      DiffieHellmanKeyExchange diffieHellmanExchange;
+      System.Security.Cryptography.RandomNumberGenerator randomNumberGenerator = transportLayerProtocol.ConnectionManager.UtilityManager.RandomNumberGenerator;
+
+      diffieHellmanExchange = new DiffieHellmanKeyExchange( Group14PrimeNumber, SecondOakleyGroupGeneratorNumber, null, randomNumberGenerator );
+
+      // Start exchanging keys and hashes
+      diffieHellmanExchange.PerformKeyExchange( transportLayerProtocol, packetIOManager, clientKeyExchangeInitialization, serverKeyExchangeInitialization,
+                                                publicKeyAlgorithm, out sharedSecret, out exchangeHash, out exchangeHashSignature );
+    }
+
+    public override string ToString()
+    {
+      return "diffie-hellman-group14-sha1";
+    }
+  }
+}

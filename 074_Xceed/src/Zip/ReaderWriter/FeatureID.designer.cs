@@ -1,0 +1,8 @@
+namespace Xceed.Zip.ReaderWriter
+{
+	internal enum FeatureID
+	{
+		NoFeatureSpecified = 0
+	}
+
+}

@@ -1,0 +1,13 @@
+internal class _XceedVersionInfo
+{
+  public const string BaseVersion = "6.8";
+  public const string Version = "6.8.20078.14200";
+
+
+  /// <summary>
+  /// Version pairs are stored as major then minor bytes.
+  /// </summary>
+  public static readonly byte[] DMSMinVersion = { 6, 8 };
+  public static readonly byte[] UploadMinVersion = { 3, 1 };
+  public static readonly byte[] UploadLatestVersion = { 3, 1 };
+};

@@ -1,0 +1,21 @@
+using System;
+
+namespace Xceed.Grid.Samples
+{
+	public class MainEntry
+	{
+		[MTAThread]
+		[LoaderOptimization( LoaderOptimization.SingleDomain )]
+		static void Main()
+		{
+			// The license key is set before any grid is created.
+			Licenser.LicenseKey = "YOUR-LICENSE-KEY";
+
+			DemoStarter.StartDemo();
+		}
+
+		public MainEntry()
+		{
+		}
+	}
+}

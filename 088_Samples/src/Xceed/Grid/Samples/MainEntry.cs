@@ -1,0 +1,24 @@
+using System;
+using System.Windows.Forms;
+
+using Xceed.UI.Licensing;
+using Xceed.Grid;
+
+namespace Xceed.Grid.Samples
+{
+	public class MainEntry
+	{
+
+		[MTAThread]
+		[LoaderOptimization( LoaderOptimization.SingleDomain )]
+
+
+		static void Main( )
+		{
+			// The license key is set before any grid is created.
+			Licenser.LicenseKey = ("YOUR-LICENSE-KEY");
+
+			DemoStarter.StartDemo();
+		}
+	}
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Windows.Forms;
+using Xceed.Grid;
+
+namespace Xceed.Grid.Samples
+{
+   public class MainEntry
+   {
+      [MTAThread]
+      [LoaderOptimizationAttribute( LoaderOptimization.SingleDomain )]
+      static void Main()
+      {
+         // Assigned before StartDemo, which builds the grid control.
+         Licenser.LicenseKey = "<LICENSE_KEY>";
+         DemoStarter.StartDemo();
+      }
+   }
+}

@@ -1,0 +1,258 @@
+using System;
+
+namespace Xceed.Pdf.Utils.Resources
+{
+	/// <summary>
+	/// Growable array of colour values. Because Color is a value type, emptied slots are set to
+	/// Transparent rather than null.
+	/// </summary>
+	internal class ColorCollection
+	{
+		internal ColorCollection()
+			: this( 10 )
+		{
+		}
+
+		/// <summary>
+		/// Capacity must be above zero, because Grow doubles it when GrowCapacity is zero.
+		/// </summary>
+		internal ColorCollection( int capacity )
+		{
+			_capacity	= capacity;
+			_growCapacity	= 0;
+			_buffer		= new Xceed.Drawing.Color[ capacity ];
+			_size		= 0;
+		}
+
+		internal Xceed.Drawing.Color[] Buffer
+		{
+			get
+			{
+				return _buffer;
+			}
+		}
+
+		internal int Size
+		{
+			get
+			{
+				return _size;
+			}
+		}
+
+		internal int GrowCapacity
+		{
+			get
+			{
+				return _growCapacity;
+			}
+			set
+			{
+				_growCapacity = value;
+			}
+		}
+
+		internal Xceed.Drawing.Color this[ int index ]
+		{
+			get
+			{
+				// Any index outside 0 to Size - 1 falls back to slot 0. On an empty collection
+				// that slot holds the type's default value.
+				if( index < 0 || index >= _size )
+					return _buffer[ 0 ];
+
+				return _buffer[ index ];
+			}
+			set
+			{
+				_buffer[ index ] = (Xceed.Drawing.Color)value;
+			}
+		}
+
+		/// <summary>
+		/// Doubles when GrowCapacity is zero, otherwise adds GrowCapacity. Only live entries are
+		/// copied.
+		/// </summary>
+		private	void	Grow()
+		{
+			if( _growCapacity == 0 )
+				_capacity += _capacity;
+			else
+				_capacity += _growCapacity;
+			Xceed.Drawing.Color[] tempBuffer = new Xceed.Drawing.Color[ _capacity ];
+			for( int i = 0; i < _size; i++ )
+				tempBuffer[ i ] = _buffer[ i ];
+			_buffer = tempBuffer;
+		}
+
+		/// <summary>
+		/// Copies backwards from the end. Vacated slots become Transparent, and the caller must
+		/// have room for _size + shift.
+		/// </summary>
+		private	void	ShiftRight( int index, int shift )
+		{
+			int i = 0;
+			while( ( _size - i ) > index )
+			{
+				i++;
+				_buffer[ _size + shift - i ] = _buffer[ _size - i ];
+				_buffer[ _size - i ] = Xceed.Drawing.Color.Transparent;
+			}
+			_size += shift;
+		}
+
+		/// <summary>
+		/// Removes the shift entries below index. Example: Size 5, Remove(1) gives ShiftLeft(2, 1)
+		/// and Size 4.
+		/// </summary>
+		private	void	ShiftLeft( int index, int shift )
+		{
+			int i = index - shift;
+			int j = index;
+			int k = i;
+			int l = 0;
+
+			while( k < _size )
+			{
+				if( ( i >= 0 ) && ( i < _size ) &&
+					( j >= 0 ) && ( j < _size ) )
+				{
+					_buffer[ i ] = _buffer[ j ];
+					l++;
+				}
+				i++;
+				j++;
+				k++;
+			}
+
+			_size = index - shift + l;
+			if( _size < 0 )
+				_size = 0;
+		}
+
+		// Add to end of ColorCollection.
+		internal	int	Add( Xceed.Drawing.Color value )
+		{
+			if( _size >= _capacity )
+				Grow();
+			_buffer[ _size ] = (Xceed.Drawing.Color)value;
+			_size++;
+			return _size - 1;
+		}
+
+		// Add buffer to end of ColorCollection.
+		// This merges the two buffers.
+		internal	void	Add( Xceed.Drawing.Color[] buffer )
+		{
+			Add( buffer, 0, buffer.Length );
+		}
+
+		// Add buffer to end of ColorCollection.
+		// This merges the two buffers.
+		internal	void	Add( Xceed.Drawing.Color[] buffer, int size )
+		{
+			Add( buffer, 0, size );
+		}
+		
+		// Add buffer to end of ColorCollection.
+		// This merges the two buffers.
+		internal	void	Add( Xceed.Drawing.Color[] buffer, int offset, int size )
+		{
+			// The copied range runs to offset + size, clipped to buffer.Length.
+			int i = offset;
+			int m = buffer.Length;
+			if( m > ( offset + size ) )
+				m = offset + size;
+			while( ( _size + m - i ) > _capacity )
+				Grow();
+			while( i < m )
+			{
+				_buffer[ _size ] = (Xceed.Drawing.Color)buffer[ i ];
+				_size++;
+				i++;
+			}
+		}
+
+
+		// Insert into ColorCollection at index.
+		internal	void	Insert( Xceed.Drawing.Color value, int index )
+		{
+			if( index >= _size )
+			{
+				Add( value );
+				return;
+			}
+			// Grows first, because ShiftRight writes one slot past the current size.
+			if( _size >= _capacity )
+				Grow();
+			ShiftRight( index, 1 );
+			_buffer[ index ] = (Xceed.Drawing.Color)value;
+		}
+
+		// Inset buffer into ColorCollection (merge)
+		// at index.
+		internal	void	Insert( Xceed.Drawing.Color[] buffer, int index )
+		{
+			Insert( buffer, 0, buffer.Length, index );
+		}
+
+		// Inset buffer into ColorCollection (merge)
+		// at index.
+		internal	void	Insert( Xceed.Drawing.Color[] buffer, int size, int index )
+		{
+			Insert( buffer, 0, size, index );
+		}
+
+		// Inset buffer into ColorCollection (merge)
+		// at index.
+		internal	void	Insert( Xceed.Drawing.Color[] buffer, int offset, int size, int index )
+		{
+			// An index at or past the end appends the run.
+			if( index >= _size )
+			{
+				Add( buffer, offset, size );
+				return;
+			}
+			int i = offset;
+			int m = buffer.Length;
+			if( m > ( offset + size ) )
+				m = offset + size;
+			// Grows until the whole clipped run fits.
+			while( ( _size + m - i ) > _capacity )
+				Grow();
+			ShiftRight( index, m - i );
+			while( i < m )
+			{
+				_buffer[ index ] = (Xceed.Drawing.Color)buffer[ i ];
+				index++;
+				i++;
+			}
+		}
+
+		// Remove the element at the specified index.
+		internal	void	Remove( int index )
+		{
+			ShiftLeft( index + 1, 1 );
+		}
+
+		// Remove count elements at the specified index.
+		internal	void	Remove( int index, int count )
+		{
+			ShiftLeft( index + count, count );
+		}
+
+		// Clear the ColorCollection.
+		internal	void	Clear()
+		{
+			// Resets live slots to Transparent, since value-type slots cannot be null.
+			for( int i = 0; i < _size; i++ )
+				_buffer[ i ] = Xceed.Drawing.Color.Transparent;
+			_size = 0;
+		}
+
+		private	Xceed.Drawing.Color[]		_buffer;
+		private	int			_size;
+		private	int			_capacity;
+		private	int			_growCapacity;
+	}
+}

@@ -1,0 +1,37 @@
+using Xceed.Pdf.Utils;
+
+namespace Xceed.Pdf.Atoms
+{
+  /// <summary>
+  /// Object pointing at a page; Page starts null.
+  /// </summary>
+  public class Destination : Atom
+  {
+    internal Destination()
+    {
+      _page = null;
+    }
+
+    #region Public Properties
+
+    public Page Page
+    {
+      get
+      {
+        return _page;
+      }
+      set
+      {
+        _page = value;
+      }
+    }
+
+    #endregion
+
+    #region Internal Members
+
+    protected Page _page;
+
+    #endregion
+  }
+}

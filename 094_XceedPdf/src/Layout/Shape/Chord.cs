@@ -1,0 +1,146 @@
+using Xceed.Drawing;
+using Xceed.Pdf.Utils;
+
+namespace Xceed.Pdf.Layout.Shape
+{
+    /// <summary>
+    /// Chord: the ellipse segment cut off by the line joining the arc ends, inside the box at (X,
+    /// Y). Coordinates are relative to the site origin.
+    /// </summary>
+    public class Chord : Element
+    {
+        private float _x;
+        private float _y;
+        private float _width;
+        private float _height;
+        private float _startAngle;
+        private float _endAngle;
+
+        internal Chord()
+        : this( 0, 0, 0, 0, 0, 0 )
+        {
+        }
+
+        internal Chord( float x, float y, float width, float height, float startAngle, float endAngle )
+        {
+            _x = x;
+            _y = y;
+            _width = width;
+            _height = height;
+            _startAngle = startAngle;
+            _endAngle = endAngle;
+        }
+
+        internal float X
+        {
+            get
+            {
+                return _x;
+            }
+            set
+            {
+                _x = value;
+            }
+        }
+
+        internal float Y
+        {
+            get
+            {
+                return _y;
+            }
+            set
+            {
+                _y = value;
+            }
+        }
+
+        internal float Width
+        {
+            get
+            {
+                return _width;
+            }
+            set
+            {
+                _width = value;
+            }
+        }
+
+        internal float Height
+        {
+            get
+            {
+                return _height;
+            }
+            set
+            {
+                _height = value;
+            }
+        }
+
+        internal float StartAngle
+        {
+            get
+            {
+                return _startAngle;
+            }
+            set
+            {
+                _startAngle = value;
+            }
+        }
+
+        internal float EndAngle
+        {
+            get
+            {
+                return _endAngle;
+            }
+            set
+            {
+                _endAngle = value;
+            }
+        }
+
+        internal override Location Location
+        {
+            get
+            {
+                return ( new Location( _x, _y, _width, _height, _rotationAngle, _rotationBase ) );
+            }
+        }
+
+        public override void Draw( Graphics graphics )
+        {
+            PointF point = _site.SiteToView( 0, 0 );
+            float siteX = point.X;
+            float siteY = point.Y;
+
+            // When filled, a transparent pen hides the outline unless stroke is also set.
+            if( _fill == true )
+            {
+                if( _stroke == true )
+                {
+                    graphics.Pen = _style.Pen;
+                }
+                else
+                {
+                    graphics.Pen = new Pen( Color.Transparent );
+                }
+
+                graphics.Brush = _style.Brush;
+                // Fill and outline are done in one call, so the stroke-only branch below is
+                // skipped.
+                graphics.FillChord( _x + siteX, _y + siteY, _width, _height, _startAngle, _endAngle );
+            }
+
+            // With neither fill nor stroke set, nothing is drawn.
+            if( _fill == false && _stroke == true )
+            {
+                graphics.Pen = _style.Pen;
+                graphics.DrawChord( _x + siteX, _y + siteY, _width, _height, _startAngle, _endAngle );
+            }
+        }
+    }
+}

@@ -1,0 +1,255 @@
+namespace Xceed.Pdf.Layout.Table
+{
+  /// <summary>
+  /// Growable array of cells. Buffer exposes the backing array, so only the first Size slots hold
+  /// cells.
+  /// </summary>
+  public class CellCollection
+  {
+    private Cell[] _buffer;
+    private int _size;
+    private int _capacity;
+    private int _growCapacity;
+
+    internal CellCollection() : this( 10 )
+    {
+    }
+
+    internal CellCollection( int capacity )
+    {
+      _capacity = capacity;
+      _growCapacity = 0;
+      _buffer = new Cell[ capacity ];
+      _size = 0;
+    }
+
+
+
+    #region Public Properties
+
+    public Cell[] Buffer
+    {
+      get
+      {
+        return _buffer;
+      }
+    }
+
+    public int Size
+    {
+      get
+      {
+        return _size;
+      }
+    }
+
+    internal int GrowCapacity
+    {
+      get
+      {
+        return _growCapacity;
+      }
+      set
+      {
+        _growCapacity = value;
+      }
+    }
+
+    public Cell this[ int index ]
+    {
+      get
+      {
+        return _buffer[ index ];
+      }
+
+      set
+      {
+        _buffer[ index ] = value;
+      }
+    }
+
+    #endregion
+
+    #region Private Methods
+
+    private void Grow()
+    {
+      // With GrowCapacity at zero the capacity doubles (10 becomes 20). Otherwise it grows by that
+      // fixed step.
+      if( _growCapacity == 0 )
+        _capacity += _capacity;
+      else
+        _capacity += _growCapacity;
+
+      Cell[] newBuffer = new Cell[ _capacity ];
+      for( int i = 0; i < _size; i++ )
+      {
+        newBuffer[ i ] = _buffer[ i ];
+      }
+
+      _buffer = newBuffer;
+    }
+
+    private void ShiftRight( int index, int shift )
+    {
+      int i = 0;
+      // Moves cells from the last one down to index, so each cell is copied before its slot is
+      // overwritten. Vacated slots are nulled.
+      while( _size - i > index )
+      {
+        i++;
+        _buffer[ _size + shift - i ] = _buffer[ _size - i ];
+        _buffer[ _size - i ] = null;
+      }
+
+      _size += shift;
+    }
+
+    private void ShiftLeft( int index, int shift )
+    {
+      // Copies the cells from index onward down by shift slots, and the number of copies sets the
+      // new size. Example: with size 4, Remove(0) calls ShiftLeft(1, 1); cells 1..3 move to 0..2
+      // and the size becomes 0 + 3 = 3.
+      int i = index - shift;
+      int j = index;
+      int k = i;
+      int l = 0;
+      for( ; k < _size; k++ )
+      {
+        if( i >= 0 && i < _size && j >= 0 && j < _size )
+        {
+          _buffer[ i ] = _buffer[ j ];
+          l++;
+        }
+
+        i++;
+        j++;
+      }
+
+      _size = index - shift + l;
+      // Keeps the size from going negative when shift is larger than index.
+      if( _size < 0 )
+        _size = 0;
+    }
+
+    #endregion
+
+    #region Internal Methods
+
+    internal int Add( Cell value )
+    {
+      if( _size >= _capacity )
+        Grow();
+
+      _buffer[ _size ] = value;
+      _size++;
+
+      // Returns the slot the cell was stored in.
+      return ( _size - 1 );
+    }
+
+    internal void Add( Cell[] buffer )
+    {
+      Add( buffer, 0, buffer.Length );
+    }
+
+    internal void Add( Cell[] buffer, int size )
+    {
+      Add( buffer, 0, size );
+    }
+
+    internal void Add( Cell[] buffer, int offset, int size )
+    {
+      int i = offset;
+      int j = buffer.Length;
+      // The end is capped at the source length, so an oversized count copies only the cells that
+      // exist.
+      if( j > offset + size )
+        j = offset + size;
+
+      // Grows repeatedly until all new cells fit.
+      while( _size + j - i > _capacity )
+        Grow();
+
+      for( ; i < j; i++ )
+      {
+        _buffer[ _size ] = buffer[ i ];
+        _size++;
+      }
+    }
+
+    internal void Insert( Cell value, int index )
+    {
+      // An index at or past the end appends instead of shifting.
+      if( index >= _size )
+      {
+        Add( value );
+        return;
+      }
+
+      if( _size >= _capacity )
+        Grow();
+
+      ShiftRight( index, 1 );
+      _buffer[ index ] = value;
+    }
+
+    internal void Insert( Cell[] buffer, int index )
+    {
+      Insert( buffer, 0, buffer.Length, index );
+    }
+
+    internal void Insert( Cell[] buffer, int size, int index )
+    {
+      Insert( buffer, 0, size, index );
+    }
+
+    internal void Insert( Cell[] buffer, int offset, int size, int index )
+    {
+      if( index >= _size )
+      {
+        Add( buffer, offset, size );
+        return;
+      }
+
+      int i = offset;
+      int j = buffer.Length;
+      if( j > offset + size )
+        j = offset + size;
+
+      while( _size + j - i > _capacity )
+        Grow();
+
+      ShiftRight( index, j );
+
+      for( ; i < j; i++ )
+      {
+        _buffer[ index ] = buffer[ i ];
+        index++;
+      }
+    }
+
+    internal void Remove( int index )
+    {
+      ShiftLeft( index + 1, 1 );
+    }
+
+    internal void Remove( int index, int count )
+    {
+      ShiftLeft( index + count, count );
+    }
+
+    internal void Clear()
+    {
+      for( int i = 0; i < _size; i++ )
+      {
+        // Nulls the used slots so the buffer keeps no references to cleared cells.
+        _buffer[ i ] = null;
+      }
+
+      _size = 0;
+    }
+
+    #endregion
+  }
+}

@@ -1,0 +1,280 @@
+namespace Xceed.Pdf.Utils.Collections
+{
+  /// <summary>
+  /// Resizable list of bytes with the same growth, shift and insert rules as the object list.
+  /// </summary>
+  public class ByteArray
+  {
+    private System.Byte[] _buffer;
+    private System.Int32 _size;
+    private System.Int32 _capacity;
+    /// <summary>
+    /// Zero means doubling on growth; a positive value is added to capacity instead.
+    /// </summary>
+    private System.Int32 _growCapacity;
+
+    internal ByteArray() :
+      this(10)
+    {
+    }
+
+    internal ByteArray( int capacity)
+    {
+      _capacity = capacity;
+      _growCapacity = 0;
+      _buffer = new System.Byte[capacity];
+      _size = 0;
+    }
+
+    internal System.Byte[] Buffer
+    {
+      get
+      {
+        return _buffer;
+      }
+    }
+
+    internal System.Int32 Size
+    {
+      get
+      {
+        return _size;
+      }
+    }
+
+    internal System.Int32 GrowCapacity
+    {
+      get
+      {
+        return _growCapacity;
+      }
+
+      set
+      {
+        _growCapacity = value;
+      }
+    }
+
+    internal System.Byte this[ int index ]
+    {
+      get
+      {
+        return _buffer[index];
+      }
+
+      set
+      {
+        _buffer[index] = value;
+      }
+    }
+
+    private void Grow()
+    {
+      if (_growCapacity == 0)
+      {
+        _capacity += _capacity;
+      }
+      else
+      {
+        _capacity += _growCapacity;
+      }
+      System.Byte[] array = new System.Byte[_capacity];
+      for (System.Int32 i = 0; i < _size; i++)
+      {
+        array[i] = _buffer[i];
+      }
+      _buffer = array;
+    }
+
+    /// <summary>
+    /// Moves bytes back to front to make room at index and zeroes the vacated slots; capacity must
+    /// already be large enough.
+    /// </summary>
+    private void ShiftRight(int index, int shift)
+    {
+      System.Int32 num = 0;
+      while (_size - num > index)
+      {
+        num++;
+        _buffer[_size + shift - num] = _buffer[_size - num];
+        _buffer[_size - num] = 0;
+      }
+      _size += shift;
+    }
+
+    /// <summary>
+    /// Closes a gap of shift bytes ending before index; removing past the end can shrink the size
+    /// to index - shift, clamped at zero.
+    /// </summary>
+    private void ShiftLeft( int index, int shift)
+    {
+      System.Int32 num = index - shift;
+      System.Int32 num2 = index;
+      System.Int32 num3 = num;
+      System.Int32 num4 = 0;
+      while (num3 < _size)
+      {
+        if (num >= 0 && num < _size && num2 >= 0 && num2 < _size)
+        {
+          _buffer[num] = _buffer[num2];
+          num4++;
+        }
+        num++;
+        num2++;
+        num3++;
+      }
+      _size = index - shift + num4;
+      if (_size < 0)
+      {
+        _size = 0;
+      }
+    }
+
+    internal System.Int32 Add( byte value)
+    {
+      if (_size >= _capacity)
+      {
+        Grow();
+      }
+      _buffer[_size] = value;
+      _size++;
+      return this._size - 1;
+    }
+
+    internal void Add( byte[] buffer)
+    {
+      Add(buffer, 0, buffer.Length);
+    }
+
+    internal void Add( byte[] buffer, int size)
+    {
+      Add(buffer, 0, size);
+    }
+
+    internal void Add (byte[] buffer, int offset, int size)
+    {
+      System.Int32 num = offset;
+      System.Int32 num2 = buffer.Length;
+      if (num2 > offset + size)
+      {
+        num2 = offset + size;
+      }
+      while (_size + num2 - num > _capacity)
+      {
+        Grow();
+      }
+      while (num < num2)
+      {
+        _buffer[_size] = buffer[num];
+        _size++;
+        num++;
+      }
+    }
+
+    /// <summary>
+    /// An index at or past the end appends instead of inserting.
+    /// </summary>
+    internal void Insert( byte value, int index)
+    {
+      if (index >= _size)
+      {
+        Add(value);
+      }
+      else
+      {
+        if (_size >= _capacity)
+        {
+          Grow();
+        }
+        ShiftRight(index, 1);
+        _buffer[index] = value;
+      }
+    }
+
+    internal void Insert(byte[] buffer, int index)
+    {
+      Insert(buffer, 0, buffer.Length, index);
+    }
+
+    internal void Insert( byte[] buffer, int size, int index)
+    {
+      Insert(buffer, 0, size, index);
+    }
+
+    internal void Insert( byte[] buffer, int offset, int size, int index)
+    {
+      if (index >= _size)
+      {
+        Add(buffer, offset, size);
+      }
+      else
+      {
+        System.Int32 num = offset;
+        System.Int32 num2 = buffer.Length;
+        if (num2 > offset + size)
+        {
+          num2 = offset + size;
+        }
+        // Capacity is grown before shifting because ShiftRight writes past the current size.
+        while (_size + num2 - num > _capacity)
+        {
+          Grow();
+        }
+        ShiftRight(index, num2 - num);
+        while (num < num2)
+        {
+          _buffer[index] = buffer[num];
+          index++;
+          num++;
+        }
+      }
+    }
+
+    internal void Remove(int index)
+    {
+      ShiftLeft(index + 1, 1);
+    }
+
+    internal void Remove( int index, int count)
+    {
+      ShiftLeft(index + count, count);
+    }
+
+    /// <summary>
+    /// Only resets the length; old bytes remain in the buffer.
+    /// </summary>
+    internal void Clear()
+    {
+      _size = 0;
+    }
+
+    /// <summary>
+    /// Sorts ascending by repeated adjacent swaps until a pass makes no swap.
+    /// </summary>
+    internal void Sort()
+    {
+      if (_size >= 2)
+      {
+        System.Boolean flag = false;
+        while (!flag)
+        {
+          flag = true;
+          System.Int32 i = 0;
+          System.Int32 num = _size - 1;
+          while (i < num)
+          {
+            System.Byte value = _buffer[i];
+            System.Byte value2 = _buffer[i + 1];
+            if (value > value2)
+            {
+              _buffer[i] = value2;
+              _buffer[i + 1] = value;
+              flag = false;
+            }
+            i++;
+          }
+        }
+      }
+    }
+  }
+}

@@ -1,0 +1,12 @@
+namespace Xceed.Workbooks.NET
+{
+#if !PUBLIC_XCEEDWORKBOOKS_DLL
+	public
+#endif
+  enum DataValidationErrorStyle
+  {
+    Stop,
+    Warning,
+    Information
+  }
+}

@@ -1,0 +1,17 @@
+namespace Xceed.Workbooks.NET
+{
+#if !PUBLIC_XCEEDWORKBOOKS_DLL
+	public
+#endif
+  enum HorizontalAlignment
+  {
+    General,
+    Left,
+    Center,
+    Right,
+    Fill,
+    CenterAcrossSelection,
+    Justify,
+    Distributed
+  }
+}

@@ -1,0 +1,18 @@
+namespace Xceed.Utils.Licensing
+{
+	internal enum LicenseInformationType
+	{
+		/// <summary>
+		/// Values are explicit, so reordering members leaves them unchanged.
+		/// </summary>
+		NoNotification = 0,
+		TrialWelcome = 1,
+		FirstTrial = 2,
+		Trial = 3,
+		TrialExpired = 4,
+		RegisteredOlderVersion = 5,
+		FeatureRequireUpgrade = 6,
+		AdvancedFeature = 7
+	}
+
+}
