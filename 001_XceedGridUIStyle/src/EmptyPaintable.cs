@@ -1,7 +1,7 @@
 using System.Drawing;
 using Xceed.Utils.Drawing;
 
-namespace Xceed.Grid.UIStyle
+namespace Xceed.UI
 {
 	/// <summary>
 	/// Null-object IPaintable: styling code can hold this instead of null and call it without
@@ -37,7 +37,7 @@ namespace Xceed.Grid.UIStyle
 		{
 		}
 
-		public void Paint( System.Drawing.Graphics graphics, System.Drawing.Rectangle rectangle, System.Drawing.Color foreColor, System.Drawing.Color backColor, System.Drawing.Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, Xceed.Utils.Drawing.ImageStyle backGroundImageStyle, double opacity )
+		public void Paint( System.Drawing.Graphics graphics, System.Drawing.Rectangle rectangle, System.Drawing.Color foreColor, System.Drawing.Color backColor, System.Drawing.Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, bool enabled, double opacity )
 		{
 		}
 

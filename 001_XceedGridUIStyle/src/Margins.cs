@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 
-namespace Xceed.Grid.UIStyle
+namespace Xceed.UI
 {
   /// <summary>
   /// A value type holding four margins. The setters reject negative values, but the constructor and

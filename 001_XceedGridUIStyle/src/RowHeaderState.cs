@@ -1,4 +1,4 @@
-namespace Xceed.Grid.UIStyle
+namespace Xceed.UI
 {
 	public class RowHeaderState
 	{

@@ -2,14 +2,14 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace Xceed.Grid.UIStyle
+namespace Xceed.UI
 {
   /// <summary>
   /// Base for a visual theme. Each control has a small holder of per-state paintables. A holder is
   /// created and filled through the matching abstract Init overload only when it is first read. The
   /// Select methods then map a control state to one of its fields, and the Paint methods draw it.
   /// </summary>
-  public abstract class Theme
+  public abstract partial class Theme
   {
     public abstract string Name { get; }
 
@@ -1295,7 +1295,7 @@ namespace Xceed.Grid.UIStyle
         );
 
       rowHeaderBorderPaintable.Paint( graphics, rectangle, foreColor, backColor,
-        backGroundImage, backGroundImageAlignment, backGroundImageStyle, opacity );
+        backGroundImage, backGroundImageAlignment, backGroundImageStyle, true, opacity );
 
       // The null check covers selection states that have no glyph image.
       if( !glyphRectangle.IsEmpty && rowHeaderSelectionGlyphPaintable != null )
@@ -1590,9 +1590,12 @@ namespace Xceed.Grid.UIStyle
 
     #region column header painters
 
-    public static Margins ColumnHeaderMargins()
+    public static Margins ColumnHeaderMargins
     {
-      return new Margins( 1, 1, 1, 1 );
+      get
+      {
+        return new Margins( 1, 1, 1, 1 );
+      }
     }
 
     /// <summary>
@@ -1609,7 +1612,7 @@ namespace Xceed.Grid.UIStyle
       out Rectangle glyphRectangle
       )
     {
-      textClientRectangle = Theme.ColumnHeaderMargins().RemoveFrom( rectangle );
+      textClientRectangle = Theme.ColumnHeaderMargins.RemoveFrom( rectangle );
       glyphRectangle = Rectangle.Empty;
 
       switch( state.Sorting )
@@ -1790,7 +1793,7 @@ namespace Xceed.Grid.UIStyle
         out columnHeaderBorderPaintable
         );
 
-      columnHeaderBorderPaintable.Paint( graphics, rectangle, foreColor, backColor, backGroundImage, backGroundImageAlignment, backGroundImageStyle, opacity );
+      columnHeaderBorderPaintable.Paint( graphics, rectangle, foreColor, backColor, backGroundImage, backGroundImageAlignment, backGroundImageStyle, true, opacity );
 
       if( !glyphRectangle.IsEmpty && columnHeaderSortingGlyphPaintable != null )
         columnHeaderSortingGlyphPaintable.Paint( graphics, glyphRectangle, foreColor, backColor, opacity );
@@ -1835,7 +1838,7 @@ namespace Xceed.Grid.UIStyle
       double opacity
       )
     {
-      this.ColumnHeaderBackground.Idle.Paint( graphics, rectangle, foreColor, backColor, backgroundImage, backgroundImageAlignment, backgroundImageStyle, opacity );
+      this.ColumnHeaderBackground.Idle.Paint( graphics, rectangle, foreColor, backColor, backgroundImage, backgroundImageAlignment, backgroundImageStyle, true, opacity );
     }
 
     #endregion
@@ -2281,7 +2284,7 @@ namespace Xceed.Grid.UIStyle
         }
 
         // thumb
-        if( (int)state != (int)Xceed.Grid.UIStyle.ScrollBarState.Disabled && rectangle.Height - ( 2 * upButtonRectangle.Height ) > 8 )
+        if( (int)state != (int)Xceed.UI.ScrollBarState.Disabled && rectangle.Height - ( 2 * upButtonRectangle.Height ) > 8 )
         {
           thumbRectangle.X = rectangle.X;
           thumbRectangle.Y = runningY;
@@ -2546,7 +2549,7 @@ namespace Xceed.Grid.UIStyle
         }
 
         // thumb
-        if( (int)state != (int)Xceed.Grid.UIStyle.ScrollBarState.Disabled && rectangle.Width - ( 2 * leftButtonRectangle.Width ) > 8 )
+        if( (int)state != (int)Xceed.UI.ScrollBarState.Disabled && rectangle.Width - ( 2 * leftButtonRectangle.Width ) > 8 )
         {
           thumbRectangle.X = runningX;
           thumbRectangle.Y = rectangle.Y;
@@ -2653,7 +2656,7 @@ namespace Xceed.Grid.UIStyle
         }
 
         // thumb
-        if( (int)state != (int)Xceed.Grid.UIStyle.ScrollBarState.Disabled && rectangle.Width - ( 2 * leftButtonRectangle.Width ) > 8 )
+        if( (int)state != (int)Xceed.UI.ScrollBarState.Disabled && rectangle.Width - ( 2 * leftButtonRectangle.Width ) > 8 )
         {
           thumbRectangle.X = runningX;
           thumbRectangle.Y = rectangle.Y;

@@ -1,5 +1,5 @@
 using System.Drawing;
-namespace Xceed.Grid.UIStyle
+namespace Xceed.UI
 {
   /// <summary>
   /// Base for drawable elements; the short Paint overloads forward to the full one using the
@@ -10,7 +10,7 @@ namespace Xceed.Grid.UIStyle
     #region Public Methods
 
     public abstract void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, double opacity );
-    public abstract void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, double opacity );
+    public abstract void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, bool enabled, double opacity );
 
     #endregion //Public Methods
 

@@ -10,5 +10,10 @@ namespace Xceed.UI
     TopRight = 2,
     BottomLeft = 3,
     BottomRight = 4,
+    /// <summary>
+    /// The bottom corner at the end of the reading direction: BottomRight left to right,
+    /// BottomLeft right to left.
+    /// </summary>
+    Near = 5,
   }
 }

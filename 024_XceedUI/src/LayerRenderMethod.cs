@@ -1,6 +1,5 @@
 using System;
 using Xceed.Utils.Drawing;
-using Xceed.UI.Skins.Renderers;
 
 namespace Xceed.UI
 {

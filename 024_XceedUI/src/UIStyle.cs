@@ -11,5 +11,13 @@ namespace Xceed.UI
     WindowsClassic = 1,
     WindowsXP = 2,
     ResourceAssembly = 3,
+    /// <summary>
+    /// No theme of this assembly draws this look: controls set to it use the System theme.
+    /// </summary>
+    Optimax = 4,
+    /// <summary>
+    /// What a control answers when neither it nor a parent sets a style: the System theme.
+    /// </summary>
+    Default = 5,
   }
 }

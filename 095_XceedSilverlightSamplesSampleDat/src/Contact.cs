@@ -68,7 +68,7 @@ namespace Xceed.Silverlight.Samples.SampleData
         if( this.m_employeeID != value )
         {
           this.m_employeeID = value;
-          RaisePropertyChanged( "EmployeeID" );
+          RaisePropertyChanged( "ContactID" );
         }
       }
     }

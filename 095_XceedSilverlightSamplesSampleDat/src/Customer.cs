@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using Xceed.Silverlight.Compatibility;
 
 namespace Xceed.Silverlight.Samples.SampleData
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Media.Imaging;
+using Xceed.Silverlight.Compatibility;
 
 namespace Xceed.Silverlight.Samples.SampleData
 {

@@ -3,7 +3,7 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using Microsoft.Win32;
 
-namespace Xceed.Grid.UIStyle.Adaptive
+namespace Xceed.UI.Adaptive
 {
   /// <summary>
   /// Base for themes that hand every element group to an inner theme chosen from the user's
@@ -29,16 +29,35 @@ namespace Xceed.Grid.UIStyle.Adaptive
     }
     #endregion
 
-    protected Theme ActiveTheme
+    public Theme ActiveTheme
     {
       get
       {
         return m_activeTheme;
       }
-      set
+      protected set
       {
         m_activeTheme = value;
       }
+    }
+
+    /// <summary>
+    /// True where the parts are drawn by the system's visual styles (Windows Vista and later with
+    /// visual styles on); false elsewhere, Mono included.
+    /// </summary>
+    public bool IsVisualRendered
+    {
+      get
+      {
+        return ( Environment.OSVersion.Platform == PlatformID.Win32NT )
+          && ( Environment.OSVersion.Version.Major >= 6 )
+          && ( System.Windows.Forms.VisualStyles.VisualStyleRenderer.IsSupported );
+      }
+    }
+
+    public override bool GetIsThemeVisualRenderOnVista()
+    {
+      return this.IsVisualRendered;
     }
 
 
@@ -242,15 +261,15 @@ namespace Xceed.Grid.UIStyle.Adaptive
     #region Methods
 
     /// <summary>
-    /// A null argument means the initial setup and always resets; otherwise only a VisualStyle
-    /// change does, so font or color changes keep the current elements. Overrides must set
-    /// ActiveTheme before calling this.
+    /// A null argument means the initial setup and always readjusts; otherwise only a VisualStyle
+    /// change does, so font or color changes keep the current elements. AdjustToSystemColors
+    /// (overridden by the derived themes) chooses ActiveTheme and resets.
     /// </summary>
     internal virtual void AdjustToUserPreferences( UserPreferenceChangedEventArgs e )
     {
       if( e == null || e.Category == UserPreferenceCategory.VisualStyle )
       {
-        base.Reset();
+        this.AdjustToSystemColors();
       }
     }
     #endregion

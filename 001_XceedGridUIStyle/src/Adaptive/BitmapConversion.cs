@@ -5,7 +5,7 @@ using System.IO;
 using System.Globalization;
 
 
-namespace Xceed.Grid.UIStyle.Adaptive
+namespace Xceed.UI.Adaptive
 {
 	/// <summary>
 	/// Convert a bitmap to a 32 bit per pixels with alpha channel and convert a

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 
-namespace Xceed.Grid.UIStyle.Adaptive
+namespace Xceed.UI.Adaptive
 {
 	public sealed class SystemInfo
 	{

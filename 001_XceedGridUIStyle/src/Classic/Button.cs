@@ -1,7 +1,7 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
-namespace Xceed.Grid.UIStyle.Classic
+namespace Xceed.UI.Classic
 {
   /// <summary>
   /// Classic button drawn by ControlPaint; the color, image and opacity arguments are ignored, and
@@ -15,7 +15,7 @@ namespace Xceed.Grid.UIStyle.Classic
       ControlPaint.DrawButton( graphics, rectangle, ButtonState.Normal );
     }
 
-    public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, double opacity )
+    public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, bool enabled, double opacity )
     {
       ControlPaint.DrawButton( graphics, rectangle, ButtonState.Normal );
     }
@@ -43,7 +43,7 @@ namespace Xceed.Grid.UIStyle.Classic
         ControlPaint.DrawButton( graphics, rectangle, ButtonState.Pushed );
       }
 
-      public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, double opacity )
+      public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, bool enabled, double opacity )
       {
         ControlPaint.DrawButton( graphics, rectangle, ButtonState.Pushed );
       }
@@ -59,7 +59,7 @@ namespace Xceed.Grid.UIStyle.Classic
         ControlPaint.DrawButton( graphics, rectangle, ButtonState.Inactive );
       }
 
-      public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, double opacity )
+      public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, bool enabled, double opacity )
       {
         ControlPaint.DrawButton( graphics, rectangle, ButtonState.Inactive );
       }

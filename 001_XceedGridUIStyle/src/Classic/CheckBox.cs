@@ -4,7 +4,7 @@ using System.Drawing.Imaging;
 using System.Windows.Forms;
 using Xceed.Utils.Drawing;
 
-namespace Xceed.Grid.UIStyle.Classic
+namespace Xceed.UI.Classic
 {
 	/// <summary>
 	/// Base for the classic theme's check box painters. Each nested subclass overrides only the
@@ -317,7 +317,7 @@ namespace Xceed.Grid.UIStyle.Classic
 			Color backColor,
 			Image backGroundImage,
 			System.Drawing.ContentAlignment backGroundImageAlignment,
-			ImageStyle backGroundImageStyle,
+			ImageStyle backGroundImageStyle, bool enabled,
 			double opacity
 		)
 		{
@@ -704,11 +704,11 @@ namespace Xceed.Grid.UIStyle.Classic
 				System.Drawing.Color backColor,
 				System.Drawing.Image backGroundImage,
 				System.Drawing.ContentAlignment backGroundImageAlignment,
-				ImageStyle backGroundImageStyle,
+				ImageStyle backGroundImageStyle, bool enabled,
 				double opacity
 			)
 			{
-				base.Paint( graphics, rectangle, foreColor, backColor, backGroundImage, backGroundImageAlignment, backGroundImageStyle, opacity );
+				base.Paint( graphics, rectangle, foreColor, backColor, backGroundImage, backGroundImageAlignment, backGroundImageStyle, enabled, opacity );
 			}
 
 			public override void Paint(System.Drawing.Graphics graphics, System.Drawing.Rectangle rectangle, System.Drawing.Color foreColor, System.Drawing.Color backColor, double opacity)

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 
 #endregion Using directives
 
-namespace Xceed.Grid.UIStyle.Classic
+namespace Xceed.UI.Classic
 {
   /// <summary>
   /// Classic Windows theme: each Init fills a state set with the painter to use for each control
@@ -110,13 +110,13 @@ namespace Xceed.Grid.UIStyle.Classic
 
     internal override void Init( ColumnHeaderBackgroundStates states )
     {
-      states.Idle = new Xceed.Grid.UIStyle.Classic.ColumnHeaderBorderBackground.ColumnHeaderBorderBackgroundIdle();
+      states.Idle = new Xceed.UI.Classic.ColumnHeaderBorderBackground.ColumnHeaderBorderBackgroundIdle();
     }
 
     internal override void Init( ColumnHeaderSortingGlyphStates states )
     {
-      states.Ascending = new Xceed.Grid.UIStyle.Classic.ColumnHeaderSortingGlyph.ColumnHeaderSortingGlyphIdleAscending();
-      states.Descending = new Xceed.Grid.UIStyle.Classic.ColumnHeaderSortingGlyph.ColumnHeaderSortingGlyphIdleDescending();
+      states.Ascending = new Xceed.UI.Classic.ColumnHeaderSortingGlyph.ColumnHeaderSortingGlyphIdleAscending();
+      states.Descending = new Xceed.UI.Classic.ColumnHeaderSortingGlyph.ColumnHeaderSortingGlyphIdleDescending();
     }
 
     internal override void Init( ComboBoxButtonStates states )

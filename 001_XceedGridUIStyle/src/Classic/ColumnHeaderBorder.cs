@@ -5,7 +5,7 @@ using Xceed.Utils.Drawing;
 
 #endregion Using directives
 
-namespace Xceed.Grid.UIStyle.Classic
+namespace Xceed.UI.Classic
 {
   /// <summary>
   /// Base painter for classic column-header borders. Unless a nested state overrides Paint, it
@@ -75,7 +75,7 @@ namespace Xceed.Grid.UIStyle.Classic
       Color backColor,
       Image backGroundImage,
       ContentAlignment backGroundImageAlignment,
-      ImageStyle backGroundImageStyle,
+      ImageStyle backGroundImageStyle, bool enabled,
       double opacity )
     {
       ColumnHeaderBorderIdle.PaintStatic(
@@ -311,7 +311,7 @@ namespace Xceed.Grid.UIStyle.Classic
         Color backColor,
         System.Drawing.Image backGroundImage,
         System.Drawing.ContentAlignment backGroundImageAlignment,
-        ImageStyle backGroundImageStyle,
+        ImageStyle backGroundImageStyle, bool enabled,
         double opacity )
       {
         PaintStatic(
@@ -420,7 +420,7 @@ namespace Xceed.Grid.UIStyle.Classic
         Color backColor,
         Image backGroundImage,
         ContentAlignment backGroundImageAlignment,
-        ImageStyle backGroundImageStyle,
+        ImageStyle backGroundImageStyle, bool enabled,
         double opacity )
       {
         PaintStatic(
@@ -596,7 +596,7 @@ namespace Xceed.Grid.UIStyle.Classic
         Color backColor,
         Image backGroundImage,
         ContentAlignment backGroundImageAlignment,
-        ImageStyle backGroundImageStyle,
+        ImageStyle backGroundImageStyle, bool enabled,
         double opacity )
       {
         PaintStatic(
@@ -782,7 +782,7 @@ namespace Xceed.Grid.UIStyle.Classic
         Color backColor,
         System.Drawing.Image backGroundImage,
         System.Drawing.ContentAlignment backGroundImageAlignment,
-        ImageStyle backGroundImageStyle,
+        ImageStyle backGroundImageStyle, bool enabled,
         double opacity )
       {
         PaintStatic(

@@ -2,7 +2,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Xceed.Utils.Drawing;
 
-namespace Xceed.Grid.UIStyle.Classic
+namespace Xceed.UI.Classic
 {
 	/// <summary>
 	/// Base for classic column header backgrounds: a solid fill in the back color, then a raised
@@ -41,9 +41,9 @@ namespace Xceed.Grid.UIStyle.Classic
 			ColumnHeaderBorderBackground.PaintStatic( graphics, rectangle, foreColor, backColor, opacity );
 		}
 
-		public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, double opacity )
+		public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, bool enabled, double opacity )
 		{
-			ColumnHeaderBorderBackground.PaintStatic( graphics, rectangle, foreColor, backColor, backGroundImage, backGroundImageAlignment, backGroundImageStyle, opacity );
+			ColumnHeaderBorderBackground.PaintStatic( graphics, rectangle, foreColor, backColor, backGroundImage, backGroundImageAlignment, backGroundImageStyle, enabled, opacity );
 		}
 
 		public static void PaintBorders( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, double opacity )
@@ -78,7 +78,7 @@ namespace Xceed.Grid.UIStyle.Classic
 			ColumnHeaderBorderBackground.PaintBorders( graphics, rectangle, foreColor, backColor, opacity );
 		}
 
-		public static void PaintStatic( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, double opacity )
+		public static void PaintStatic( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, bool enabled, double opacity )
 		{
 			// Draw background.
 			DrawTool.DrawSolidColor( graphics, rectangle, backColor, opacity );

@@ -2,7 +2,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Xceed.Utils.Drawing;
 
-namespace Xceed.Grid.UIStyle.Classic
+namespace Xceed.UI.Classic
 {
 	/// <summary>
 	/// Base for classic sort arrows. Without a sort direction it paints the ascending arrow, and
@@ -46,7 +46,7 @@ namespace Xceed.Grid.UIStyle.Classic
 			ColumnHeaderSortingGlyph.ColumnHeaderSortingGlyphIdleAscending.PaintStatic( graphics, rectangle, foreColor, backColor, opacity );
 		}
 
-		public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, double opacity )
+		public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, bool enabled, double opacity )
 		{
 		}
 

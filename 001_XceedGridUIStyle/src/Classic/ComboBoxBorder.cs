@@ -1,7 +1,7 @@
 using System.Drawing;
 using Xceed.Utils.Drawing;
 
-namespace Xceed.Grid.UIStyle.Classic
+namespace Xceed.UI.Classic
 {
 	/// <summary>
 	/// Drop-down box frame: a two-pixel sunken 3D border with the inside filled in the back color.
@@ -25,7 +25,7 @@ namespace Xceed.Grid.UIStyle.Classic
 				DrawTool.DrawSolidColor( graphics, rectangle, backColor );
 			}
 
-			public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, double opacity )
+			public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, bool enabled, double opacity )
 			{
 				DrawTool.DrawThreeDimensionalBorder( graphics, rectangle, SystemColors.ControlDark, SystemColors.ControlLightLight, SystemColors.ControlDarkDark, SystemColors.Control, opacity );
 
@@ -48,7 +48,7 @@ namespace Xceed.Grid.UIStyle.Classic
 				DrawTool.DrawSolidColor( graphics, rectangle, backColor );
 			}
 
-			public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, double opacity )
+			public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, bool enabled, double opacity )
 			{
 				DrawTool.DrawThreeDimensionalBorder( graphics, rectangle, SystemColors.ControlDark, SystemColors.ControlLightLight, SystemColors.ControlDarkDark, SystemColors.Control, opacity );
 

@@ -1,7 +1,7 @@
 using System.Drawing;
 using Xceed.Utils.Drawing;
 
-namespace Xceed.Grid.UIStyle.Classic
+namespace Xceed.UI.Classic
 {
 	/// <summary>
 	/// Drop-down button: a raised 3D border around a face with a small arrow pointing down. Every
@@ -56,7 +56,7 @@ namespace Xceed.Grid.UIStyle.Classic
 			/// <summary>
 			/// This overload draws the image in place of both the face and the arrow.
 			/// </summary>
-			public override void Paint( System.Drawing.Graphics graphics, System.Drawing.Rectangle rectangle, System.Drawing.Color foreColor, System.Drawing.Color backColor, System.Drawing.Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, double opacity )
+			public override void Paint( System.Drawing.Graphics graphics, System.Drawing.Rectangle rectangle, System.Drawing.Color foreColor, System.Drawing.Color backColor, System.Drawing.Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, bool enabled, double opacity )
 			{
 				DrawTool.DrawThreeDimensionalBorder( graphics, rectangle, SystemColors.Control, SystemColors.ControlDarkDark, SystemColors.ControlLightLight, SystemColors.ControlDark, opacity );
 
@@ -100,7 +100,7 @@ namespace Xceed.Grid.UIStyle.Classic
 				graphics.FillPolygon( new SolidBrush( SystemColors.ControlText ), new Point[] { leftPoint, rightPoint, bottomPoint } );
 			}
 
-			public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, double opacity )
+			public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, bool enabled, double opacity )
 			{
 				DrawTool.DrawThreeDimensionalBorder( graphics, rectangle, SystemColors.Control, SystemColors.ControlDarkDark, SystemColors.ControlLightLight, SystemColors.ControlDark, opacity );
 
@@ -144,7 +144,7 @@ namespace Xceed.Grid.UIStyle.Classic
 				graphics.FillPolygon( new SolidBrush( SystemColors.ControlText ), new Point[] { leftPoint, rightPoint, bottomPoint } );
 			}
 
-			public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, double opacity )
+			public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, bool enabled, double opacity )
 			{
 				DrawTool.DrawThreeDimensionalBorder( graphics, rectangle, SystemColors.Control, SystemColors.ControlDarkDark, SystemColors.ControlLightLight, SystemColors.ControlDark, opacity );
 
@@ -188,7 +188,7 @@ namespace Xceed.Grid.UIStyle.Classic
 				graphics.FillPolygon( new SolidBrush( SystemColors.ControlText ), new Point[] { leftPoint, rightPoint, bottomPoint } );
 			}
 
-			public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, double opacity )
+			public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, bool enabled, double opacity )
 			{
 				DrawTool.DrawThreeDimensionalBorder( graphics, rectangle, SystemColors.Control, SystemColors.ControlDarkDark, SystemColors.ControlLightLight, SystemColors.ControlDark, opacity );
 

@@ -2,7 +2,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Xceed.Utils.Drawing;
 
-namespace Xceed.Grid.UIStyle.Classic
+namespace Xceed.UI.Classic
 {
   /// <summary>
   /// Base for the group expand and collapse buttons. Each nested class is one state; every state
@@ -52,7 +52,7 @@ namespace Xceed.Grid.UIStyle.Classic
         Color backColor,
         Image backGroundImage,
         ContentAlignment backGroundImageAlignment,
-        ImageStyle backGroundImageStyle,
+        ImageStyle backGroundImageStyle, bool enabled,
         double opacity )
       {
         ControlPaint.DrawButton(
@@ -118,7 +118,7 @@ namespace Xceed.Grid.UIStyle.Classic
         Color backColor,
         Image backGroundImage,
         ContentAlignment backGroundImageAlignment,
-        ImageStyle backGroundImageStyle,
+        ImageStyle backGroundImageStyle, bool enabled,
         double opacity )
       {
         ControlPaint.DrawButton(
@@ -180,7 +180,7 @@ namespace Xceed.Grid.UIStyle.Classic
         Color backColor,
         Image backGroundImage,
         ContentAlignment backGroundImageAlignment,
-        ImageStyle backGroundImageStyle,
+        ImageStyle backGroundImageStyle, bool enabled,
         double opacity )
       {
         ControlPaint.DrawButton(
@@ -242,7 +242,7 @@ namespace Xceed.Grid.UIStyle.Classic
         Color backColor,
         Image backGroundImage,
         ContentAlignment backGroundImageAlignment,
-        ImageStyle backGroundImageStyle,
+        ImageStyle backGroundImageStyle, bool enabled,
         double opacity )
       {
         ControlPaint.DrawButton(

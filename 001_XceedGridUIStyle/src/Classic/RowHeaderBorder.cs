@@ -2,7 +2,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Xceed.Utils.Drawing;
 
-namespace Xceed.Grid.UIStyle.Classic
+namespace Xceed.UI.Classic
 {
   /// <summary>
   /// Base for the row header cell border. The base Paint draws the Idle look, so any state without
@@ -146,7 +146,7 @@ namespace Xceed.Grid.UIStyle.Classic
         Color backColor,
         Image backGroundImage,
         ContentAlignment backGroundImageAlignment,
-        ImageStyle backGroundImageStyle,
+        ImageStyle backGroundImageStyle, bool enabled,
         double opacity )
       {
         RowHeaderBorder.RowHeaderBorderDown.PaintStatic(
@@ -250,7 +250,7 @@ namespace Xceed.Grid.UIStyle.Classic
         Color backColor,
         Image backGroundImage,
         ContentAlignment backGroundImageAlignment,
-        ImageStyle backGroundImageStyle,
+        ImageStyle backGroundImageStyle, bool enabled,
         double opacity )
       {
         RowHeaderBorder.RowHeaderBorderLastAlone.PaintStatic(
@@ -371,7 +371,7 @@ namespace Xceed.Grid.UIStyle.Classic
         Color backColor,
         Image backGroundImage,
         ContentAlignment backGroundImageAlignment,
-        ImageStyle backGroundImageStyle,
+        ImageStyle backGroundImageStyle, bool enabled,
         double opacity )
       {
         RowHeaderBorder.RowHeaderBorderLastAlone.PaintStatic(
@@ -486,7 +486,7 @@ namespace Xceed.Grid.UIStyle.Classic
       Color backColor,
       Image backGroundImage,
       ContentAlignment backGroundImageAlignment,
-      ImageStyle backGroundImageStyle,
+      ImageStyle backGroundImageStyle, bool enabled,
       double opacity )
     {
       RowHeaderBorder.RowHeaderBorderIdle.PaintStatic(

@@ -2,7 +2,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Xceed.Utils.Drawing;
 
-namespace Xceed.Grid.UIStyle.Classic
+namespace Xceed.UI.Classic
 {
   /// <summary>
   /// Same as the Idle row header border except that no bottom edge is drawn, so the area under it
@@ -106,7 +106,7 @@ namespace Xceed.Grid.UIStyle.Classic
       Color backColor,
       Image backGroundImage,
       ContentAlignment backGroundImageAlignment,
-      ImageStyle backGroundImageStyle,
+      ImageStyle backGroundImageStyle, bool enabled,
       double opacity )
     {
       RowHeaderBorderBackground.RowHeaderBorderBackgroundIdle.PaintStatic(

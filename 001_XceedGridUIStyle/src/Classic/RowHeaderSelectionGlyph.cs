@@ -1,6 +1,6 @@
 using System.Drawing;
 
-namespace Xceed.Grid.UIStyle.Classic
+namespace Xceed.UI.Classic
 {
   /// <summary>
   /// Every selection glyph state paints nothing in this style: both base Paint overloads are empty,
@@ -41,7 +41,7 @@ namespace Xceed.Grid.UIStyle.Classic
       Color backColor,
       Image backGroundImage,
       ContentAlignment backGroundImageAlignment,
-      ImageStyle backGroundImageStyle,
+      ImageStyle backGroundImageStyle, bool enabled,
       double opacity )
     {
     }

@@ -2,7 +2,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Xceed.Utils.Drawing;
 
-namespace Xceed.Grid.UIStyle.Classic
+namespace Xceed.UI.Classic
 {
   /// <summary>
   /// The scroll down arrow button. Colors and background image are ignored in every state;
@@ -38,7 +38,7 @@ namespace Xceed.Grid.UIStyle.Classic
         Color backColor,
         Image backGroundImage,
         ContentAlignment backGroundImageAlignment,
-        ImageStyle backGroundImageStyle,
+        ImageStyle backGroundImageStyle, bool enabled,
         double opacity )
       {
         ControlPaint.DrawScrollButton(
@@ -73,7 +73,7 @@ namespace Xceed.Grid.UIStyle.Classic
         Color backColor,
         Image backGroundImage,
         ContentAlignment backGroundImageAlignment,
-        ImageStyle backGroundImageStyle,
+        ImageStyle backGroundImageStyle, bool enabled,
         double opacity )
       {
         ControlPaint.DrawScrollButton(
@@ -110,7 +110,7 @@ namespace Xceed.Grid.UIStyle.Classic
       Color backColor,
       Image backGroundImage,
       ContentAlignment backGroundImageAlignment,
-      ImageStyle backGroundImageStyle,
+      ImageStyle backGroundImageStyle, bool enabled,
       double opacity )
     {
       ControlPaint.DrawScrollButton(

@@ -1,9 +1,8 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using Xceed.Grid;
 using Xceed.Utils.Drawing;
 
-namespace Xceed.Grid.UIStyle.Classic
+namespace Xceed.UI.Classic
 {
    /// <summary>
    /// Every gripper state paints nothing, so the classic look shows no gripper on a horizontal
@@ -21,7 +20,7 @@ namespace Xceed.Grid.UIStyle.Classic
       /// <summary>
       /// Also empty, so a background image passed in is never drawn.
       /// </summary>
-      public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, double opacity )
+      public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, bool enabled, double opacity )
       {
       }
 

@@ -1,10 +1,9 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using Xceed.Grid;
 using Xceed.Utils.Drawing;
 using System.Windows.Forms;
 
-namespace Xceed.Grid.UIStyle.Classic
+namespace Xceed.UI.Classic
 {
    /// <summary>
    /// Draws the right arrow with the system scroll button renderer; the colors, opacity and
@@ -20,7 +19,7 @@ namespace Xceed.Grid.UIStyle.Classic
          ControlPaint.DrawScrollButton( graphics, rectangle, ScrollButton.Right, ButtonState.Normal );
       }
 
-      public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, double opacity )
+      public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, bool enabled, double opacity )
       {
          ControlPaint.DrawScrollButton( graphics, rectangle, ScrollButton.Right, ButtonState.Normal );
       }
@@ -42,7 +41,7 @@ namespace Xceed.Grid.UIStyle.Classic
             ControlPaint.DrawScrollButton( graphics, rectangle, ScrollButton.Right, ButtonState.Flat | ButtonState.Pushed );
          }
 
-         public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, double opacity )
+         public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, bool enabled, double opacity )
          {
             ControlPaint.DrawScrollButton( graphics, rectangle, ScrollButton.Right, ButtonState.Flat | ButtonState.Pushed );
          }
@@ -61,7 +60,7 @@ namespace Xceed.Grid.UIStyle.Classic
             ControlPaint.DrawScrollButton( graphics, rectangle, ScrollButton.Right, ButtonState.Inactive );
          }
 
-         public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, double opacity )
+         public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, bool enabled, double opacity )
          {
             ControlPaint.DrawScrollButton( graphics, rectangle, ScrollButton.Right, ButtonState.Inactive );
          }

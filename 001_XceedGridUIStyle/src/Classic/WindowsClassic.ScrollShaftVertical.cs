@@ -1,9 +1,8 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using Xceed.Grid;
 using Xceed.Utils.Drawing;
 
-namespace Xceed.Grid.UIStyle.Classic
+namespace Xceed.UI.Classic
 {
    /// <summary>
    /// The vertical shaft fills with its own DefaultBackColor and ignores the backColor argument, so
@@ -25,12 +24,12 @@ namespace Xceed.Grid.UIStyle.Classic
       {
          // GetNearestColor snaps the color to one the device can show, so low color displays get a
          // solid fill instead of a dither.
-         graphics.FillRectangle( new SolidBrush( graphics.GetNearestColor( this.DefaultBackColor ) ), rectangle );
+         graphics.FillRectangle( new SolidBrush( DrawTool.GetNearestColor( graphics, this.DefaultBackColor ) ), rectangle );
       }
 
-      public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, double opacity )
+      public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, bool enabled, double opacity )
       {
-         graphics.FillRectangle( new SolidBrush( graphics.GetNearestColor( this.DefaultBackColor ) ), rectangle );
+         graphics.FillRectangle( new SolidBrush( DrawTool.GetNearestColor( graphics, this.DefaultBackColor ) ), rectangle );
       }
 
       internal class ScrollShaftVerticalIdle : ScrollShaftVertical

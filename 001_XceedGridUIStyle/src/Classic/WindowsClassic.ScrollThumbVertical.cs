@@ -1,9 +1,8 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using Xceed.Grid;
 using Xceed.Utils.Drawing;
 
-namespace Xceed.Grid.UIStyle.Classic
+namespace Xceed.UI.Classic
 {
    /// <summary>
    /// All four vertical thumb states share this look; only the backColor passed in can make one
@@ -21,7 +20,7 @@ namespace Xceed.Grid.UIStyle.Classic
                                             , SystemColors.ControlLightLight, SystemColors.ControlDark, opacity );
       }
 
-      public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, double opacity )
+      public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, bool enabled, double opacity )
       {
          DrawTool.DrawSolidColor( graphics, rectangle, backColor, opacity );
          DrawTool.DrawThreeDimensionalBorder( graphics, rectangle, SystemColors.Control, SystemColors.ControlDarkDark

@@ -1,9 +1,8 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using Xceed.Grid;
 using Xceed.Utils.Drawing;
 
-namespace Xceed.Grid.UIStyle.Classic
+namespace Xceed.UI.Classic
 {
    /// <summary>
    /// Only an idle state exists; the base class draws nothing itself.
@@ -25,7 +24,7 @@ namespace Xceed.Grid.UIStyle.Classic
             DrawTool.DrawSolidColor( graphics, rectangle, backColor );
          }
 
-         public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, double opacity )
+         public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, bool enabled, double opacity )
          {
             DrawTool.DrawThreeDimensionalBorder( graphics, rectangle, SystemColors.ControlDark, SystemColors.ControlLightLight, SystemColors.ControlDarkDark, SystemColors.Control, opacity );
 

@@ -1,10 +1,9 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using Xceed.Grid;
 using Xceed.Utils.Drawing;
 using System.Windows.Forms;
 
-namespace Xceed.Grid.UIStyle.Classic
+namespace Xceed.UI.Classic
 {
    /// <summary>
    /// Glyph colors default to the system control colors and follow the user's Windows scheme.
@@ -54,7 +53,7 @@ namespace Xceed.Grid.UIStyle.Classic
             }
          }
 
-         public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, double opacity )
+         public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, bool enabled, double opacity )
          {
             using( Pen pen = new Pen( foreColor, 1 ) )
             {
@@ -105,7 +104,7 @@ namespace Xceed.Grid.UIStyle.Classic
             }
          }
 
-         public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, double opacity )
+         public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, bool enabled, double opacity )
          {
             using( Pen pen = new Pen( foreColor, 1 ) )
             {

@@ -1,5 +1,5 @@
 using System.Drawing;
-namespace Xceed.Grid.UIStyle.Classic
+namespace Xceed.UI.Classic
 {
   /// <summary>
   /// Classic elements draw with the system control colors, so they follow changes to the system

@@ -2,7 +2,7 @@ using System.Drawing;
 
 using Xceed.Utils.Drawing;
 
-namespace Xceed.Grid.UIStyle.Skins
+namespace Xceed.UI.Skins
 {
   /// <summary>
   /// Nine-slice skin: corners keep their size, edges stretch along one axis and the centre

@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using Xceed.Utils.Drawing;
 
-namespace Xceed.Grid.UIStyle.Skins
+namespace Xceed.UI.Skins
 {
   /// <summary>
   /// Like the glyph skin, but the centred glyph is clipped to the painted rectangle.

@@ -3,7 +3,7 @@ using System.Drawing.Imaging;
 
 using Xceed.Utils.Drawing;
 
-namespace Xceed.Grid.UIStyle.Skins
+namespace Xceed.UI.Skins
 {
   // An image that is stretched over 9 cells. The 4 corners are kept without changes,
   // the 4 edges are stretched horizontally or vertically, and the center cell is

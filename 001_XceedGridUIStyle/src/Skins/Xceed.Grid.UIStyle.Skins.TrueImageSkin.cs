@@ -3,7 +3,7 @@ using System.Drawing.Imaging;
 
 using Xceed.Utils.Drawing;
 
-namespace Xceed.Grid.UIStyle.Skins
+namespace Xceed.UI.Skins
 {
   // Image that is painted at a specific alignment
   internal class TrueImageSkin : BitmapSkin

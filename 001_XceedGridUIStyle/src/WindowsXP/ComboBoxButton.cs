@@ -1,8 +1,8 @@
-namespace Xceed.Grid.UIStyle.WindowsXP
+namespace Xceed.UI.WindowsXP
 {
     using System.Resources;
 
-    using Xceed.Grid.UIStyle.Skins;
+    using Xceed.UI.Skins;
 
     /// <summary>
     /// Base for the combo box button skins; each nested subclass loads one state's image, so adding
@@ -14,7 +14,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ComboBoxButtonIdle : ComboBoxButton
         {
-            public ComboBoxButtonIdle(ResourceManager resourceManager)
+            public ComboBoxButtonIdle(ResourceSet resourceManager)
             {
                 // The idle state uses the bare resource name; the other states append Down,
                 // Disabled or Over to it.
@@ -24,7 +24,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ComboBoxButtonDown : ComboBoxButton
         {
-            public ComboBoxButtonDown(ResourceManager resourceManager)
+            public ComboBoxButtonDown(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ComboBoxButtonDown");
             }
@@ -32,7 +32,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ComboBoxButtonDisabled : ComboBoxButton
         {
-            public ComboBoxButtonDisabled(ResourceManager resourceManager)
+            public ComboBoxButtonDisabled(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ComboBoxButtonDisabled");
             }
@@ -44,7 +44,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
         /// </summary>
         internal class ComboBoxButtonOver : ComboBoxButton, IPaintable
         {
-            public ComboBoxButtonOver(ResourceManager resourceManager)
+            public ComboBoxButtonOver(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ComboBoxButtonOver");
             }

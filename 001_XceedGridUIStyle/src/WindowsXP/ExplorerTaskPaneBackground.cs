@@ -1,8 +1,8 @@
-namespace Xceed.Grid.UIStyle.WindowsXP
+namespace Xceed.UI.WindowsXP
 {
     using System.Resources;
 
-    using Xceed.Grid.UIStyle.Skins;
+    using Xceed.UI.Skins;
 
     /// <summary>
     /// Base for the task pane background skin, which has only an idle state.
@@ -15,7 +15,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ExplorerTaskPaneBackgroundIdle : ExplorerTaskPaneBackground
         {
-            public ExplorerTaskPaneBackgroundIdle( ResourceManager resourceManager )
+            public ExplorerTaskPaneBackgroundIdle( ResourceSet resourceManager )
             {
                 // The resource name must match the embedded image exactly.
                 Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "ExplorerTaskPaneBackground" );

@@ -1,8 +1,8 @@
-namespace Xceed.Grid.UIStyle.WindowsXP
+namespace Xceed.UI.WindowsXP
 {
     using System.Resources;
 
-    using Xceed.Grid.UIStyle.Skins;
+    using Xceed.UI.Skins;
 
     /// <summary>
     /// Base for the group box skin; only the idle state exists.
@@ -15,7 +15,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class GroupBoxIdle : GroupBox
         {
-            public GroupBoxIdle( ResourceManager resourceManager )
+            public GroupBoxIdle( ResourceSet resourceManager )
             {
                 Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "GroupBox" );
             }

@@ -1,8 +1,8 @@
-namespace Xceed.Grid.UIStyle.WindowsXP
+namespace Xceed.UI.WindowsXP
 {
     using System.Resources;
 
-    using Xceed.Grid.UIStyle.Skins;
+    using Xceed.UI.Skins;
 
     /// <summary>
     /// Base for the normal group expand and collapse glyph skins, with idle and hover images for
@@ -16,7 +16,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class NormalGroupCollapseIdle : NormalGroup
         {
-            public NormalGroupCollapseIdle( ResourceManager resourceManager )
+            public NormalGroupCollapseIdle( ResourceSet resourceManager )
             {
                 // Collapse and Expand are separate images, so each direction needs its own idle
                 // and Over pair.
@@ -25,21 +25,21 @@ namespace Xceed.Grid.UIStyle.WindowsXP
         }
         internal class NormalGroupCollapseOver : NormalGroup
         {
-            public NormalGroupCollapseOver( ResourceManager resourceManager )
+            public NormalGroupCollapseOver( ResourceSet resourceManager )
             {
                 Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "NormalGroupCollapseOver" );
             }
         }
         internal class NormalGroupExpandIdle : NormalGroup
         {
-            public NormalGroupExpandIdle( ResourceManager resourceManager )
+            public NormalGroupExpandIdle( ResourceSet resourceManager )
             {
                 Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "NormalGroupExpand" );
             }
         }
         internal class NormalGroupExpandOver : NormalGroup
         {
-            public NormalGroupExpandOver( ResourceManager resourceManager )
+            public NormalGroupExpandOver( ResourceSet resourceManager )
             {
                 Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "NormalGroupExpandOver" );
             }

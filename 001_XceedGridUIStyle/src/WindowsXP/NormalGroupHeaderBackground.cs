@@ -1,8 +1,8 @@
-namespace Xceed.Grid.UIStyle.WindowsXP
+namespace Xceed.UI.WindowsXP
 {
     using System.Resources;
 
-    using Xceed.Grid.UIStyle.Skins;
+    using Xceed.UI.Skins;
 
     /// <summary>
     /// Base for the normal group header background skin, which has only an idle state.
@@ -15,7 +15,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class NormalGroupHeaderBackgroundIdle : NormalGroupHeaderBackground
         {
-            public NormalGroupHeaderBackgroundIdle( ResourceManager resourceManager )
+            public NormalGroupHeaderBackgroundIdle( ResourceSet resourceManager )
             {
                 Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "NormalGroupHeaderBackground" );
             }

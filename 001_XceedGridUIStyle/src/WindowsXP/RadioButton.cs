@@ -1,8 +1,8 @@
-namespace Xceed.Grid.UIStyle.WindowsXP
+namespace Xceed.UI.WindowsXP
 {
     using System.Resources;
 
-    using Xceed.Grid.UIStyle.Skins;
+    using Xceed.UI.Skins;
 
     /// <summary>
     /// Base for the radio button skins: four unchecked and four checked states, each loading its
@@ -16,7 +16,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class RadioButtonIdle : RadioButton
         {
-            public RadioButtonIdle( ResourceManager resourceManager )
+            public RadioButtonIdle( ResourceSet resourceManager )
             {
                 // Unchecked resource names start with RadioButton, and checked ones with
                 // RadioButtonChecked.
@@ -26,7 +26,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class RadioButtonDown : RadioButton
         {
-            public RadioButtonDown( ResourceManager resourceManager )
+            public RadioButtonDown( ResourceSet resourceManager )
             {
                 Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "RadioButtonDown" );
             }
@@ -34,7 +34,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class RadioButtonOver : RadioButton
         {
-            public RadioButtonOver( ResourceManager resourceManager )
+            public RadioButtonOver( ResourceSet resourceManager )
             {
                 Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "RadioButtonOver" );
             }
@@ -42,7 +42,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class RadioButtonDisabled : RadioButton
         {
-            public RadioButtonDisabled( ResourceManager resourceManager )
+            public RadioButtonDisabled( ResourceSet resourceManager )
             {
                 Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "RadioButtonDisabled" );
             }
@@ -54,7 +54,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
         /// </summary>
         internal class RadioButtonCheckedDisabled : RadioButton
         {
-            public RadioButtonCheckedDisabled( ResourceManager resourceManager )
+            public RadioButtonCheckedDisabled( ResourceSet resourceManager )
             {
                 Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "RadioButtonCheckedDisabled" );
             }
@@ -62,7 +62,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class RadioButtonChecked : RadioButton
         {
-            public RadioButtonChecked( ResourceManager resourceManager )
+            public RadioButtonChecked( ResourceSet resourceManager )
             {
                 Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "RadioButtonChecked" );
             }
@@ -70,7 +70,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class RadioButtonCheckedDown : RadioButton
         {
-            public RadioButtonCheckedDown( ResourceManager resourceManager )
+            public RadioButtonCheckedDown( ResourceSet resourceManager )
             {
                 Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "RadioButtonCheckedDown" );
             }
@@ -78,7 +78,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class RadioButtonCheckedOver : RadioButton
         {
-            public RadioButtonCheckedOver( ResourceManager resourceManager )
+            public RadioButtonCheckedOver( ResourceSet resourceManager )
             {
                 Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "RadioButtonCheckedOver" );
             }

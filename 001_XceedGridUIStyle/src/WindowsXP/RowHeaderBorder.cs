@@ -1,9 +1,9 @@
-namespace Xceed.Grid.UIStyle.WindowsXP
+namespace Xceed.UI.WindowsXP
 {
     using System.Drawing;
     using System.Resources;
 
-    using Xceed.Grid.UIStyle.Skins;
+    using Xceed.UI.Skins;
 
     /// <summary>
     /// Row header border skins built from the shortcut bar header item images, turned to suit a
@@ -17,7 +17,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class RowHeaderBorderIdle : RowHeaderBorder
         {
-            public RowHeaderBorderIdle( ResourceManager resourceManager )
+            public RowHeaderBorderIdle( ResourceSet resourceManager )
             {
                 Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "ShortcutBarHeaderItem" );
                 // Rotating 90 degrees and flipping on X turns the horizontal header image into a
@@ -31,7 +31,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
         /// </summary>
         internal class RowHeaderBorderDisabled : RowHeaderBorderIdle
         {
-            public RowHeaderBorderDisabled( ResourceManager resourceManager )
+            public RowHeaderBorderDisabled( ResourceSet resourceManager )
                 : base( resourceManager )
             {
             }
@@ -39,7 +39,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class RowHeaderBorderOver : RowHeaderBorder
         {
-            public RowHeaderBorderOver( ResourceManager resourceManager )
+            public RowHeaderBorderOver( ResourceSet resourceManager )
             {
                 Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "ShortcutBarHeaderItemOver" );
                 Skin.RotateFlip( RotateFlipType.Rotate90FlipX );
@@ -48,7 +48,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class RowHeaderBorderDown : RowHeaderBorder
         {
-            public RowHeaderBorderDown( ResourceManager resourceManager )
+            public RowHeaderBorderDown( ResourceSet resourceManager )
             {
                 Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "ShortcutBarHeaderItemDown" );
                 Skin.RotateFlip( RotateFlipType.Rotate90FlipX );
@@ -60,7 +60,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
         /// </summary>
         internal class RowHeaderBorderFirst : RowHeaderBorderIdle
         {
-            public RowHeaderBorderFirst( ResourceManager resourceManager )
+            public RowHeaderBorderFirst( ResourceSet resourceManager )
                 : base( resourceManager )
             {
             }
@@ -68,7 +68,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class RowHeaderBorderLast : RowHeaderBorderIdle
         {
-            public RowHeaderBorderLast( ResourceManager resourceManager )
+            public RowHeaderBorderLast( ResourceSet resourceManager )
                 : base( resourceManager )
             {
             }
@@ -76,7 +76,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class RowHeaderBorderAlone : RowHeaderBorderIdle
         {
-            public RowHeaderBorderAlone( ResourceManager resourceManager )
+            public RowHeaderBorderAlone( ResourceSet resourceManager )
                 : base( resourceManager )
             {
             }
@@ -88,7 +88,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
         /// </summary>
         internal class RowHeaderBorderLastAlone : RowHeaderBorder
         {
-            public RowHeaderBorderLastAlone( ResourceManager resourceManager )
+            public RowHeaderBorderLastAlone( ResourceSet resourceManager )
             {
                 Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "ShortcutBarHeaderItem" );
                 // The turn must come before the edge swap, so the swap acts on the vertical image.

@@ -1,9 +1,9 @@
-namespace Xceed.Grid.UIStyle.WindowsXP
+namespace Xceed.UI.WindowsXP
 {
     using System.Drawing;
     using System.Resources;
 
-    using Xceed.Grid.UIStyle.Skins;
+    using Xceed.UI.Skins;
 
     /// <summary>
     /// Row header background skin, built from the shortcut bar header background and turned like
@@ -17,7 +17,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class RowHeaderBorderBackgroundIdle : RowHeaderBorderBackground
         {
-            public RowHeaderBorderBackgroundIdle( ResourceManager resourceManager )
+            public RowHeaderBorderBackgroundIdle( ResourceSet resourceManager )
             {
                 Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "ShortcutBarHeaderBackground" );
                 Skin.RotateFlip( RotateFlipType.Rotate90FlipX );

@@ -1,8 +1,8 @@
-namespace Xceed.Grid.UIStyle.WindowsXP
+namespace Xceed.UI.WindowsXP
 {
     using System.Resources;
 
-    using Xceed.Grid.UIStyle.Skins;
+    using Xceed.UI.Skins;
 
     /// <summary>
     /// Row header selection glyphs; every state uses an EmptySkin, so this style draws no glyph.
@@ -19,7 +19,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
             /// The resource manager is accepted so that all skin constructors share one signature,
             /// but it is not used.
             /// </summary>
-            public RowHeaderSelectionGlyphIdle(ResourceManager resourceManager)
+            public RowHeaderSelectionGlyphIdle(ResourceSet resourceManager)
             {
                 Skin = new EmptySkin();
             }
@@ -27,7 +27,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class RowHeaderSelectionGlyphCurrent : RowHeaderSelectionGlyph
         {
-            public RowHeaderSelectionGlyphCurrent(ResourceManager resourceManager)
+            public RowHeaderSelectionGlyphCurrent(ResourceSet resourceManager)
             {
                 Skin = new EmptySkin();
             }
@@ -35,7 +35,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class RowHeaderSelectionGlyphEdit : RowHeaderSelectionGlyph
         {
-            public RowHeaderSelectionGlyphEdit(ResourceManager resourceManager)
+            public RowHeaderSelectionGlyphEdit(ResourceSet resourceManager)
             {
                 Skin = new EmptySkin();
             }
@@ -43,7 +43,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class RowHeaderSelectionGlyphInsert : RowHeaderSelectionGlyph
         {
-            public RowHeaderSelectionGlyphInsert(ResourceManager resourceManager)
+            public RowHeaderSelectionGlyphInsert(ResourceSet resourceManager)
             {
                 Skin = new EmptySkin();
             }

@@ -1,8 +1,8 @@
-namespace Xceed.Grid.UIStyle.WindowsXP
+namespace Xceed.UI.WindowsXP
 {
     using System.Resources;
 
-    using Xceed.Grid.UIStyle.Skins;
+    using Xceed.UI.Skins;
 
     /// <summary>
     /// Base for the scroll bar size box skin, which has only an idle state.
@@ -15,7 +15,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollBarSizeBoxIdle : ScrollBarSizeBox
         {
-            public ScrollBarSizeBoxIdle( ResourceManager resourceManager )
+            public ScrollBarSizeBoxIdle( ResourceSet resourceManager )
             {
                 Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "ScrollBarSizeBox" );
             }

@@ -1,8 +1,8 @@
-namespace Xceed.Grid.UIStyle.WindowsXP
+namespace Xceed.UI.WindowsXP
 {
     using System.Resources;
 
-    using Xceed.Grid.UIStyle.Skins;
+    using Xceed.UI.Skins;
 
     /// <summary>
     /// Base for the scroll down button skins; each nested subclass loads one state's image.
@@ -13,7 +13,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollDownButtonIdle : ScrollDownButton
         {
-            public ScrollDownButtonIdle(ResourceManager resourceManager)
+            public ScrollDownButtonIdle(ResourceSet resourceManager)
             {
                 // The idle state uses the bare name; the other states add Down, Disabled or Over.
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollDownButton");
@@ -22,7 +22,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollDownButtonDown : ScrollDownButton
         {
-            public ScrollDownButtonDown(ResourceManager resourceManager)
+            public ScrollDownButtonDown(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollDownButtonDown");
             }
@@ -30,7 +30,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollDownButtonDisabled : ScrollDownButton
         {
-            public ScrollDownButtonDisabled(ResourceManager resourceManager)
+            public ScrollDownButtonDisabled(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollDownButtonDisabled");
             }
@@ -38,7 +38,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollDownButtonOver : ScrollDownButton, IPaintable
         {
-            public ScrollDownButtonOver(ResourceManager resourceManager)
+            public ScrollDownButtonOver(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollDownButtonOver");
             }

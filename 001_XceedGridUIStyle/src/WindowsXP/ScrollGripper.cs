@@ -1,8 +1,8 @@
-namespace Xceed.Grid.UIStyle.WindowsXP
+namespace Xceed.UI.WindowsXP
 {
     using System.Resources;
 
-    using Xceed.Grid.UIStyle.Skins;
+    using Xceed.UI.Skins;
 
     /// <summary>
     /// Base for the horizontal scroll gripper skins, one subclass for each state.
@@ -15,7 +15,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollGripperIdle : ScrollGripper
         {
-            public ScrollGripperIdle(ResourceManager resourceManager)
+            public ScrollGripperIdle(ResourceSet resourceManager)
             {
                 // Resource names follow the ScrollGripper plus state pattern; the idle state has
                 // no suffix.
@@ -25,7 +25,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollGripperDown : ScrollGripper
         {
-            public ScrollGripperDown(ResourceManager resourceManager)
+            public ScrollGripperDown(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollGripperDown");
             }
@@ -33,7 +33,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollGripperDisabled : ScrollGripper
         {
-            public ScrollGripperDisabled(ResourceManager resourceManager)
+            public ScrollGripperDisabled(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollGripperDisabled");
             }
@@ -41,7 +41,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollGripperOver : ScrollGripper
         {
-            public ScrollGripperOver(ResourceManager resourceManager)
+            public ScrollGripperOver(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollGripperOver");
             }

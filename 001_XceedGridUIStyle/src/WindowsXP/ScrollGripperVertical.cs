@@ -1,8 +1,8 @@
-namespace Xceed.Grid.UIStyle.WindowsXP
+namespace Xceed.UI.WindowsXP
 {
     using System.Resources;
 
-    using Xceed.Grid.UIStyle.Skins;
+    using Xceed.UI.Skins;
 
     /// <summary>
     /// Base for the vertical scroll gripper skins, which are kept separate from the horizontal ones
@@ -14,7 +14,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollGripperVerticalIdle : ScrollGripperVertical
         {
-            public ScrollGripperVerticalIdle(ResourceManager resourceManager)
+            public ScrollGripperVerticalIdle(ResourceSet resourceManager)
             {
                 // The idle state uses the bare resource name; the other states append Down,
                 // Disabled or Over.
@@ -24,7 +24,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollGripperVerticalDown : ScrollGripperVertical
         {
-            public ScrollGripperVerticalDown(ResourceManager resourceManager)
+            public ScrollGripperVerticalDown(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollGripperVerticalDown");
             }
@@ -32,7 +32,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollGripperVerticalDisabled : ScrollGripperVertical
         {
-            public ScrollGripperVerticalDisabled(ResourceManager resourceManager)
+            public ScrollGripperVerticalDisabled(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollGripperVerticalDisabled");
             }
@@ -40,7 +40,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollGripperVerticalOver : ScrollGripperVertical
         {
-            public ScrollGripperVerticalOver(ResourceManager resourceManager)
+            public ScrollGripperVerticalOver(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollGripperVerticalOver");
             }

@@ -1,8 +1,8 @@
-namespace Xceed.Grid.UIStyle.WindowsXP
+namespace Xceed.UI.WindowsXP
 {
     using System.Resources;
 
-    using Xceed.Grid.UIStyle.Skins;
+    using Xceed.UI.Skins;
 
     /// <summary>
     /// Base for the scroll left button skins; each nested subclass loads one state's image.
@@ -15,7 +15,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollLeftButtonIdle : ScrollLeftButton
         {
-            public ScrollLeftButtonIdle(ResourceManager resourceManager)
+            public ScrollLeftButtonIdle(ResourceSet resourceManager)
             {
                 // The idle state uses the bare resource name; the other states append Down,
                 // Disabled or Over.
@@ -25,7 +25,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollLeftButtonDown : ScrollLeftButton
         {
-            public ScrollLeftButtonDown(ResourceManager resourceManager)
+            public ScrollLeftButtonDown(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollLeftButtonDown");
             }
@@ -33,7 +33,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollLeftButtonDisabled : ScrollLeftButton
         {
-            public ScrollLeftButtonDisabled(ResourceManager resourceManager)
+            public ScrollLeftButtonDisabled(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollLeftButtonDisabled");
             }
@@ -41,7 +41,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollLeftButtonOver : ScrollLeftButton, IPaintable
         {
-            public ScrollLeftButtonOver(ResourceManager resourceManager)
+            public ScrollLeftButtonOver(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollLeftButtonOver");
             }

@@ -1,8 +1,8 @@
-namespace Xceed.Grid.UIStyle.WindowsXP
+namespace Xceed.UI.WindowsXP
 {
     using System.Resources;
 
-    using Xceed.Grid.UIStyle.Skins;
+    using Xceed.UI.Skins;
 
     /// <summary>
     /// Base for the scroll right button skins; each nested subclass loads one state's image.
@@ -15,7 +15,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollRightButtonIdle : ScrollRightButton
         {
-            public ScrollRightButtonIdle(ResourceManager resourceManager)
+            public ScrollRightButtonIdle(ResourceSet resourceManager)
             {
                 // The idle state uses the bare resource name; the other states append Down,
                 // Disabled or Over.
@@ -25,7 +25,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollRightButtonDown : ScrollRightButton
         {
-            public ScrollRightButtonDown(ResourceManager resourceManager)
+            public ScrollRightButtonDown(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollRightButtonDown");
             }
@@ -33,7 +33,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollRightButtonDisabled : ScrollRightButton
         {
-            public ScrollRightButtonDisabled(ResourceManager resourceManager)
+            public ScrollRightButtonDisabled(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollRightButtonDisabled");
             }
@@ -41,7 +41,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollRightButtonOver : ScrollRightButton, IPaintable
         {
-            public ScrollRightButtonOver(ResourceManager resourceManager)
+            public ScrollRightButtonOver(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollRightButtonOver");
             }

@@ -1,8 +1,8 @@
-namespace Xceed.Grid.UIStyle.WindowsXP
+namespace Xceed.UI.WindowsXP
 {
     using System.Resources;
 
-    using Xceed.Grid.UIStyle.Skins;
+    using Xceed.UI.Skins;
 
     /// <summary>
     /// Base for the horizontal scroll shaft skins, one subclass for each state.
@@ -15,7 +15,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollShaftIdle : ScrollShaft
         {
-            public ScrollShaftIdle(ResourceManager resourceManager)
+            public ScrollShaftIdle(ResourceSet resourceManager)
             {
                 // The idle state uses the bare resource name; the other states append Down,
                 // Disabled or Over.
@@ -25,7 +25,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollShaftDown : ScrollShaft
         {
-            public ScrollShaftDown(ResourceManager resourceManager)
+            public ScrollShaftDown(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollShaftDown");
             }
@@ -33,7 +33,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollShaftDisabled : ScrollShaft
         {
-            public ScrollShaftDisabled(ResourceManager resourceManager)
+            public ScrollShaftDisabled(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollShaftDisabled");
             }
@@ -41,7 +41,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollShaftOver : ScrollShaft
         {
-            public ScrollShaftOver(ResourceManager resourceManager)
+            public ScrollShaftOver(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollShaftOver");
             }

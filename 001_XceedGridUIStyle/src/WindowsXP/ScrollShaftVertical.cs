@@ -1,8 +1,8 @@
-namespace Xceed.Grid.UIStyle.WindowsXP
+namespace Xceed.UI.WindowsXP
 {
     using System.Resources;
 
-    using Xceed.Grid.UIStyle.Skins;
+    using Xceed.UI.Skins;
 
     /// <summary>
     /// Base for the vertical scroll shaft skins; the vertical images are separate resources and are
@@ -14,7 +14,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollShaftVerticalIdle : ScrollShaftVertical
         {
-            public ScrollShaftVerticalIdle(ResourceManager resourceManager)
+            public ScrollShaftVerticalIdle(ResourceSet resourceManager)
             {
                 // The idle state uses the bare resource name; the other states append Down,
                 // Disabled or Over.
@@ -24,7 +24,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollShaftVerticalDown : ScrollShaftVertical
         {
-            public ScrollShaftVerticalDown(ResourceManager resourceManager)
+            public ScrollShaftVerticalDown(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollShaftVerticalDown");
             }
@@ -32,7 +32,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollShaftVerticalDisabled : ScrollShaftVertical
         {
-            public ScrollShaftVerticalDisabled(ResourceManager resourceManager)
+            public ScrollShaftVerticalDisabled(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollShaftVerticalDisabled");
             }
@@ -40,7 +40,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollShaftVerticalOver : ScrollShaftVertical, IPaintable
         {
-            public ScrollShaftVerticalOver(ResourceManager resourceManager)
+            public ScrollShaftVerticalOver(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollShaftVerticalOver");
             }

@@ -1,8 +1,8 @@
-namespace Xceed.Grid.UIStyle.WindowsXP
+namespace Xceed.UI.WindowsXP
 {
     using System.Resources;
 
-    using Xceed.Grid.UIStyle.Skins;
+    using Xceed.UI.Skins;
 
     /// <summary>
     /// Base for the horizontal scroll thumb skins, one subclass for each state.
@@ -15,7 +15,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollThumbIdle : ScrollThumb
         {
-            public ScrollThumbIdle(ResourceManager resourceManager)
+            public ScrollThumbIdle(ResourceSet resourceManager)
             {
                 // The idle state uses the bare resource name; the other states append Down,
                 // Disabled or Over.
@@ -25,7 +25,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollThumbDown : ScrollThumb
         {
-            public ScrollThumbDown(ResourceManager resourceManager)
+            public ScrollThumbDown(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollThumbDown");
             }
@@ -33,7 +33,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollThumbDisabled : ScrollThumb
         {
-            public ScrollThumbDisabled(ResourceManager resourceManager)
+            public ScrollThumbDisabled(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollThumbDisabled");
             }
@@ -41,7 +41,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollThumbOver : ScrollThumb, IPaintable
         {
-            public ScrollThumbOver(ResourceManager resourceManager)
+            public ScrollThumbOver(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollThumbOver");
             }

@@ -1,8 +1,8 @@
-namespace Xceed.Grid.UIStyle.WindowsXP
+namespace Xceed.UI.WindowsXP
 {
     using System.Resources;
 
-    using Xceed.Grid.UIStyle.Skins;
+    using Xceed.UI.Skins;
 
     /// <summary>
     /// Base for the vertical scroll thumb skins; the vertical images are separate resources and are
@@ -14,7 +14,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollThumbVerticalIdle : ScrollThumbVertical
         {
-            public ScrollThumbVerticalIdle(ResourceManager resourceManager)
+            public ScrollThumbVerticalIdle(ResourceSet resourceManager)
             {
                 // The idle state uses the bare resource name; the other states append Down,
                 // Disabled or Over.
@@ -24,7 +24,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollThumbVerticalDown : ScrollThumbVertical
         {
-            public ScrollThumbVerticalDown(ResourceManager resourceManager)
+            public ScrollThumbVerticalDown(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollThumbVerticalDown");
             }
@@ -32,7 +32,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollThumbVerticalDisabled : ScrollThumbVertical
         {
-            public ScrollThumbVerticalDisabled(ResourceManager resourceManager)
+            public ScrollThumbVerticalDisabled(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollThumbVerticalDisabled");
             }
@@ -40,7 +40,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollThumbVerticalOver : ScrollThumbVertical, IPaintable
         {
-            public ScrollThumbVerticalOver(ResourceManager resourceManager)
+            public ScrollThumbVerticalOver(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollThumbVerticalOver");
             }

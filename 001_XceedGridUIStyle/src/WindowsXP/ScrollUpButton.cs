@@ -1,8 +1,8 @@
-namespace Xceed.Grid.UIStyle.WindowsXP
+namespace Xceed.UI.WindowsXP
 {
     using System.Resources;
 
-    using Xceed.Grid.UIStyle.Skins;
+    using Xceed.UI.Skins;
 
     /// <summary>
     /// Base for the scroll up button skins; each nested subclass loads one state's image.
@@ -15,7 +15,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollUpButtonIdle : ScrollUpButton
         {
-            public ScrollUpButtonIdle(ResourceManager resourceManager)
+            public ScrollUpButtonIdle(ResourceSet resourceManager)
             {
                 // The idle state uses the bare resource name; the other states append Down,
                 // Disabled or Over.
@@ -25,7 +25,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollUpButtonDown : ScrollUpButton
         {
-            public ScrollUpButtonDown(ResourceManager resourceManager)
+            public ScrollUpButtonDown(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollUpButtonDown");
             }
@@ -33,7 +33,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollUpButtonDisabled : ScrollUpButton
         {
-            public ScrollUpButtonDisabled(ResourceManager resourceManager)
+            public ScrollUpButtonDisabled(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollUpButtonDisabled");
             }
@@ -41,7 +41,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class ScrollUpButtonOver : ScrollUpButton, IPaintable
         {
-            public ScrollUpButtonOver(ResourceManager resourceManager)
+            public ScrollUpButtonOver(ResourceSet resourceManager)
             {
                 Skin = ImageSkinBuilder.BuildFromResource(resourceManager, "ScrollUpButtonOver");
             }

@@ -1,8 +1,8 @@
-namespace Xceed.Grid.UIStyle.WindowsXP
+namespace Xceed.UI.WindowsXP
 {
     using System.Resources;
 
-    using Xceed.Grid.UIStyle.Skins;
+    using Xceed.UI.Skins;
 
     /// <summary>
     /// Base for the special group expand and collapse glyph skins, with idle and hover images for
@@ -16,7 +16,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class SpecialGroupCollapseIdle : SpecialGroup
         {
-            public SpecialGroupCollapseIdle( ResourceManager resourceManager )
+            public SpecialGroupCollapseIdle( ResourceSet resourceManager )
             {
                 // Collapse and Expand are separate images, each with an Over variant for hover.
                 Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "SpecialGroupCollapse" );
@@ -25,7 +25,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class SpecialGroupCollapseOver : SpecialGroup
         {
-            public SpecialGroupCollapseOver( ResourceManager resourceManager )
+            public SpecialGroupCollapseOver( ResourceSet resourceManager )
             {
                 Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "SpecialGroupCollapseOver" );
             }
@@ -33,7 +33,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class SpecialGroupExpandIdle : SpecialGroup
         {
-            public SpecialGroupExpandIdle( ResourceManager resourceManager )
+            public SpecialGroupExpandIdle( ResourceSet resourceManager )
             {
                 Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "SpecialGroupExpand" );
             }
@@ -41,7 +41,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class SpecialGroupExpandOver : SpecialGroup
         {
-            public SpecialGroupExpandOver( ResourceManager resourceManager )
+            public SpecialGroupExpandOver( ResourceSet resourceManager )
             {
                 Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "SpecialGroupExpandOver" );
             }

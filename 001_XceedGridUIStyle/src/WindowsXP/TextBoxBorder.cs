@@ -1,8 +1,8 @@
-namespace Xceed.Grid.UIStyle.WindowsXP
+namespace Xceed.UI.WindowsXP
 {
     using System.Resources;
 
-    using Xceed.Grid.UIStyle.Skins;
+    using Xceed.UI.Skins;
 
     /// <summary>
     /// Base for the text box border skin; only the idle state exists.
@@ -15,7 +15,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class TextBoxBorderIdle : TextBoxBorder
         {
-            public TextBoxBorderIdle( ResourceManager resourceManager )
+            public TextBoxBorderIdle( ResourceSet resourceManager )
             {
                 Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "TextBoxBorder" );
             }

@@ -1,8 +1,8 @@
-namespace Xceed.Grid.UIStyle.WindowsXP
+namespace Xceed.UI.WindowsXP
 {
     using System.Resources;
 
-    using Xceed.Grid.UIStyle.Skins;
+    using Xceed.UI.Skins;
 
     /// <summary>
     /// Base for the tree expand and collapse glyph skins; only idle states exist, with no hover
@@ -16,7 +16,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class TreeCollapseIdle : Tree
         {
-            public TreeCollapseIdle( ResourceManager resourceManager )
+            public TreeCollapseIdle( ResourceSet resourceManager )
             {
                 // Collapse and Expand load separate images, so the two glyphs are drawn
                 // independently.
@@ -26,7 +26,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
         internal class TreeExpandIdle : Tree
         {
-            public TreeExpandIdle( ResourceManager resourceManager )
+            public TreeExpandIdle( ResourceSet resourceManager )
             {
                 Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "TreeExpand" );
             }

@@ -1,9 +1,9 @@
 using System.Drawing;
 using System.Resources;
 using Xceed.Utils.Drawing;
-using Xceed.Grid.UIStyle.Skins;
+using Xceed.UI.Skins;
 
-namespace Xceed.Grid.UIStyle.WindowsXP
+namespace Xceed.UI.WindowsXP
 {
   internal abstract class Button : WindowsXPPaintable
   {
@@ -23,7 +23,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
     /// </summary>
     internal class ButtonIdle : Button
     {
-      public ButtonIdle( ResourceManager resourceManager )
+      public ButtonIdle( ResourceSet resourceManager )
       {
         this.Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "Button" );
       }
@@ -35,7 +35,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
     internal class ButtonDown : Button
     {
-      public ButtonDown( ResourceManager resourceManager )
+      public ButtonDown( ResourceSet resourceManager )
       {
         this.Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "ButtonDown" );
       }
@@ -47,7 +47,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
     internal class ButtonDisabled : Button
     {
-      public ButtonDisabled( ResourceManager resourceManager )
+      public ButtonDisabled( ResourceSet resourceManager )
       {
         this.Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "ButtonDisabled" );
       }
@@ -59,7 +59,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
     internal class ButtonOver : Button, IPaintable
     {
-      public ButtonOver( ResourceManager resourceManager )
+      public ButtonOver( ResourceSet resourceManager )
       {
         this.Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "ButtonOver" );
       }
@@ -82,7 +82,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
     internal class CheckBoxIdle : CheckBox
     {
-      public CheckBoxIdle( ResourceManager resourceManager )
+      public CheckBoxIdle( ResourceSet resourceManager )
       {
         this.Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "CheckBox" );
       }
@@ -94,7 +94,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
     internal class CheckBoxOver : CheckBox
     {
-      public CheckBoxOver( ResourceManager resourceManager )
+      public CheckBoxOver( ResourceSet resourceManager )
       {
         this.Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "CheckBoxOver" );
       }
@@ -106,7 +106,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
     internal class CheckBoxDown : CheckBox
     {
-      public CheckBoxDown( ResourceManager resourceManager )
+      public CheckBoxDown( ResourceSet resourceManager )
       {
         this.Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "CheckBoxDown" );
       }
@@ -118,7 +118,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
     internal class CheckBoxDisabled : CheckBox
     {
-      public CheckBoxDisabled( ResourceManager resourceManager )
+      public CheckBoxDisabled( ResourceSet resourceManager )
       {
         this.Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "CheckBoxDisabled" );
       }
@@ -130,7 +130,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
     internal class CheckBoxCheckedDisabled : CheckBox
     {
-      public CheckBoxCheckedDisabled( ResourceManager resourceManager )
+      public CheckBoxCheckedDisabled( ResourceSet resourceManager )
       {
         this.Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "CheckBoxCheckedDisabled" );
       }
@@ -142,7 +142,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
     internal class CheckBoxChecked : CheckBox
     {
-      public CheckBoxChecked( ResourceManager resourceManager )
+      public CheckBoxChecked( ResourceSet resourceManager )
       {
         this.Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "CheckBoxChecked" );
       }
@@ -154,7 +154,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
     internal class CheckBoxCheckedDown : CheckBox
     {
-      public CheckBoxCheckedDown( ResourceManager resourceManager )
+      public CheckBoxCheckedDown( ResourceSet resourceManager )
       {
         this.Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "CheckBoxCheckedDown" );
       }
@@ -166,7 +166,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
     internal class CheckBoxCheckedOver : CheckBox
     {
-      public CheckBoxCheckedOver( ResourceManager resourceManager )
+      public CheckBoxCheckedOver( ResourceSet resourceManager )
       {
         this.Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "CheckBoxCheckedOver" );
       }
@@ -178,7 +178,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
     internal class CheckBoxMixed : CheckBox
     {
-      public CheckBoxMixed( ResourceManager resourceManager )
+      public CheckBoxMixed( ResourceSet resourceManager )
       {
         this.Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "CheckBoxMixed" );
       }
@@ -190,7 +190,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
     internal class CheckBoxMixedDown : CheckBox
     {
-      public CheckBoxMixedDown( ResourceManager resourceManager )
+      public CheckBoxMixedDown( ResourceSet resourceManager )
       {
         this.Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "CheckBoxMixedDown" );
       }
@@ -202,7 +202,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
     internal class CheckBoxMixedOver : CheckBox
     {
-      public CheckBoxMixedOver( ResourceManager resourceManager )
+      public CheckBoxMixedOver( ResourceSet resourceManager )
       {
         this.Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "CheckBoxMixedOver" );
       }
@@ -214,7 +214,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
     internal class CheckBoxMixedDisabled : CheckBox
     {
-      public CheckBoxMixedDisabled( ResourceManager resourceManager )
+      public CheckBoxMixedDisabled( ResourceSet resourceManager )
       {
         this.Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "CheckBoxMixedDisabled" );
       }
@@ -240,7 +240,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
     /// </summary>
     internal class ColumnHeaderBorderIdle : ColumnHeaderBorder
     {
-      public ColumnHeaderBorderIdle( ResourceManager resourceManager )
+      public ColumnHeaderBorderIdle( ResourceSet resourceManager )
       {
         this.Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "ShortcutBarHeaderItem" );
       }
@@ -255,7 +255,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
     /// </summary>
     internal class ColumnHeaderBorderDisabled : ColumnHeaderBorder.ColumnHeaderBorderIdle
     {
-      public ColumnHeaderBorderDisabled( ResourceManager resourceManager )
+      public ColumnHeaderBorderDisabled( ResourceSet resourceManager )
         : base( resourceManager )
       {
       }
@@ -267,7 +267,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
     internal class ColumnHeaderBorderOver : ColumnHeaderBorder
     {
-      public ColumnHeaderBorderOver( ResourceManager resourceManager )
+      public ColumnHeaderBorderOver( ResourceSet resourceManager )
       {
         this.Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "ShortcutBarHeaderItemOver" );
       }
@@ -279,7 +279,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
     internal class ColumnHeaderBorderDown : ColumnHeaderBorder
     {
-      public ColumnHeaderBorderDown( ResourceManager resourceManager )
+      public ColumnHeaderBorderDown( ResourceSet resourceManager )
       {
         this.Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "ShortcutBarHeaderItemDown" );
       }
@@ -291,7 +291,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
     internal class ColumnHeaderBorderFirst : ColumnHeaderBorder.ColumnHeaderBorderIdle
     {
-      public ColumnHeaderBorderFirst( ResourceManager resourceManager )
+      public ColumnHeaderBorderFirst( ResourceSet resourceManager )
         : base( resourceManager )
       {
       }
@@ -303,7 +303,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
     internal class ColumnHeaderBorderLast : ColumnHeaderBorder.ColumnHeaderBorderIdle
     {
-      public ColumnHeaderBorderLast( ResourceManager resourceManager )
+      public ColumnHeaderBorderLast( ResourceSet resourceManager )
         : base( resourceManager )
       {
       }
@@ -315,7 +315,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
     internal class ColumnHeaderBorderAlone : ColumnHeaderBorder.ColumnHeaderBorderIdle
     {
-      public ColumnHeaderBorderAlone( ResourceManager resourceManager )
+      public ColumnHeaderBorderAlone( ResourceSet resourceManager )
         : base( resourceManager )
       {
       }
@@ -331,7 +331,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
     /// </summary>
     internal class ColumnHeaderBorderLastAlone : ColumnHeaderBorder.ColumnHeaderBorderIdle
     {
-      public ColumnHeaderBorderLastAlone( ResourceManager resourceManager )
+      public ColumnHeaderBorderLastAlone( ResourceSet resourceManager )
         : base( resourceManager )
       {
         this.Skin.RotateFlip( System.Drawing.RotateFlipType.RotateNoneFlipY );
@@ -358,7 +358,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
     /// </summary>
     internal class ColumnHeaderBorderBackgroundIdle : ColumnHeaderBorder
     {
-      public ColumnHeaderBorderBackgroundIdle( ResourceManager resourceManager )
+      public ColumnHeaderBorderBackgroundIdle( ResourceSet resourceManager )
       {
         this.Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "ShortcutBarHeaderBackground" );
       }
@@ -419,7 +419,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
     /// <summary>
     /// Background image painting does nothing for glyphs.
     /// </summary>
-    public virtual void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, Xceed.Grid.UIStyle.ImageStyle backGroundImageStyle, double opacity )
+    public virtual void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, System.Drawing.ContentAlignment backGroundImageAlignment, Xceed.UI.ImageStyle backGroundImageStyle, bool enabled, double opacity )
     {
     }
 
@@ -559,7 +559,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
     internal class ComboBoxBorderIdle : ComboBoxBorder
     {
-      public ComboBoxBorderIdle( ResourceManager resourceManager )
+      public ComboBoxBorderIdle( ResourceSet resourceManager )
       {
         this.Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "ComboBoxBorder" );
       }
@@ -571,7 +571,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
 
     internal class ComboBoxBorderDisabled : ComboBoxBorder
     {
-      public ComboBoxBorderDisabled( ResourceManager resourceManager )
+      public ComboBoxBorderDisabled( ResourceSet resourceManager )
       {
         this.Skin = ImageSkinBuilder.BuildFromResource( resourceManager, "ComboBoxBorderDisabled" );
       }

@@ -1,9 +1,9 @@
 using System.Drawing;
 using System.Windows.Forms;
 using Xceed.Utils.Drawing;
-using Xceed.Grid.UIStyle.Skins;
+using Xceed.UI.Skins;
 
-namespace Xceed.Grid.UIStyle.WindowsXP
+namespace Xceed.UI.WindowsXP
 {
   /// <summary>
   /// Base class for theme elements drawn by a Skin. The Skin must be set before Paint, because it
@@ -27,7 +27,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
       }
     }
 
-    public virtual Xceed.Grid.UIStyle.Skins.Skin Skin
+    public virtual Xceed.UI.Skins.Skin Skin
     {
       get
       {
@@ -47,12 +47,12 @@ namespace Xceed.Grid.UIStyle.WindowsXP
       WindowsXPPaintable.PaintStatic( graphics, rectangle, this.Skin, opacity );
     }
 
-    public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, double opacity )
+    public override void Paint( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, bool enabled, double opacity )
     {
       WindowsXPPaintable.PaintStatic( graphics, rectangle, foreColor, backColor, backGroundImage, backGroundImageAlignment, backGroundImageStyle, this.Skin, opacity );
     }
 
-    public static void PaintStatic( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, Xceed.Grid.UIStyle.Skins.Skin skin, double opacity )
+    public static void PaintStatic( Graphics graphics, Rectangle rectangle, Color foreColor, Color backColor, Image backGroundImage, ContentAlignment backGroundImageAlignment, ImageStyle backGroundImageStyle, Xceed.UI.Skins.Skin skin, double opacity )
     {
       Rectangle contentRectangle = rectangle;
       // The background image goes 2 pixels inside each edge so the skin's border stays visible.
@@ -64,11 +64,11 @@ namespace Xceed.Grid.UIStyle.WindowsXP
       DrawTool.DrawImage( graphics, contentRectangle, backGroundImage, backGroundImageAlignment, ( Xceed.Utils.Drawing.ImageStyle )backGroundImageStyle, true, opacity );
     }
 
-    public static void PaintStatic( Graphics graphics, Rectangle rectangle, Xceed.Grid.UIStyle.Skins.Skin skin, double opacity )
+    public static void PaintStatic( Graphics graphics, Rectangle rectangle, Xceed.UI.Skins.Skin skin, double opacity )
     {
       skin.Paint( graphics, rectangle, opacity );
     }
 
-    private Xceed.Grid.UIStyle.Skins.Skin m_skin;
+    private Xceed.UI.Skins.Skin m_skin;
   }
 }

@@ -4,44 +4,43 @@ using System.Reflection;
 using System.Drawing;
 using System.Resources;
 using System.Windows.Forms;
-using Xceed.Grid;
-using Xceed.Grid.UIStyle.WindowsXP;
-using Xceed.Grid.UIStyle.WindowsXP.Tree;
-using Xceed.Grid.UIStyle.WindowsXP.Button;
-using Xceed.Grid.UIStyle.WindowsXP.RadioButton;
-using Xceed.Grid.UIStyle.WindowsXP.RowHeaderSelectionGlyph;
-using Xceed.Grid.UIStyle.WindowsXP.ColumnHeaderSortingGlyph;
-using Xceed.Grid.UIStyle.WindowsXP.ScrollRightButton;
-using Xceed.Grid.UIStyle.WindowsXP.ScrollLeftButton;
-using Xceed.Grid.UIStyle.WindowsXP.ScrollThumb;
-using Xceed.Grid.UIStyle.WindowsXP.ScrollThumbVertical;
-using Xceed.Grid.UIStyle.WindowsXP.ScrollGripper;
-using Xceed.Grid.UIStyle.WindowsXP.ScrollGripperVertical;
-using Xceed.Grid.UIStyle.WindowsXP.ScrollShaft;
-using Xceed.Grid.UIStyle.WindowsXP.ScrollShaftVertical;
-using Xceed.Grid.UIStyle.WindowsXP.ScrollUpButton;
-using Xceed.Grid.UIStyle.WindowsXP.ScrollDownButton;
-using Xceed.Grid.UIStyle.WindowsXP.ComboBoxButton;
-using Xceed.Grid.UIStyle.WindowsXP.ComboBoxBorder;
-using Xceed.Grid.UIStyle.WindowsXP.ScrollBarSizeBox;
-using Xceed.Grid.UIStyle.WindowsXP.ExplorerTaskPaneBackground;
-using Xceed.Grid.UIStyle.WindowsXP.NormalGroup;
-using Xceed.Grid.UIStyle.WindowsXP.SpecialGroup;
-using Xceed.Grid.UIStyle.WindowsXP.RowHeaderBorder;
-using Xceed.Grid.UIStyle.WindowsXP.RowHeaderBorderBackground;
-using Xceed.Grid.UIStyle.WindowsXP.ColumnHeaderBorder;
-using Xceed.Grid.UIStyle.WindowsXP.TextBoxBorder;
-using Xceed.Grid.UIStyle.WindowsXP.ColumnHeaderBorderBackground;
-using Xceed.Grid.UIStyle.WindowsXP.GroupBox;
+using Xceed.UI.WindowsXP;
+using static Xceed.UI.WindowsXP.Tree;
+using static Xceed.UI.WindowsXP.Button;
+using static Xceed.UI.WindowsXP.RadioButton;
+using static Xceed.UI.WindowsXP.RowHeaderSelectionGlyph;
+using static Xceed.UI.WindowsXP.ColumnHeaderSortingGlyph;
+using static Xceed.UI.WindowsXP.ScrollRightButton;
+using static Xceed.UI.WindowsXP.ScrollLeftButton;
+using static Xceed.UI.WindowsXP.ScrollThumb;
+using static Xceed.UI.WindowsXP.ScrollThumbVertical;
+using static Xceed.UI.WindowsXP.ScrollGripper;
+using static Xceed.UI.WindowsXP.ScrollGripperVertical;
+using static Xceed.UI.WindowsXP.ScrollShaft;
+using static Xceed.UI.WindowsXP.ScrollShaftVertical;
+using static Xceed.UI.WindowsXP.ScrollUpButton;
+using static Xceed.UI.WindowsXP.ScrollDownButton;
+using static Xceed.UI.WindowsXP.ComboBoxButton;
+using static Xceed.UI.WindowsXP.ComboBoxBorder;
+using static Xceed.UI.WindowsXP.ScrollBarSizeBox;
+using static Xceed.UI.WindowsXP.ExplorerTaskPaneBackground;
+using static Xceed.UI.WindowsXP.NormalGroup;
+using static Xceed.UI.WindowsXP.SpecialGroup;
+using static Xceed.UI.WindowsXP.RowHeaderBorder;
+using static Xceed.UI.WindowsXP.RowHeaderBorderBackground;
+using static Xceed.UI.WindowsXP.ColumnHeaderBorder;
+using static Xceed.UI.WindowsXP.TextBoxBorder;
+using static Xceed.UI.WindowsXP.ColumnHeaderBorderBackground;
+using static Xceed.UI.WindowsXP.GroupBox;
 
-namespace Xceed.Grid.UIStyle.WindowsXP
+namespace Xceed.UI.WindowsXP
 {
   /// <summary>
   /// Supplies the WindowsXP image states to the grid. Every state object is built from the single
   /// resource manager chosen at construction, so all images of one theme come from the same
   /// resource set.
   /// </summary>
-  public class WindowsXPTheme : Theme
+  public partial class WindowsXPTheme : Theme
   {
     public WindowsXPTheme()
     {
@@ -60,8 +59,8 @@ namespace Xceed.Grid.UIStyle.WindowsXP
     }
 
     /// <summary>
-    /// The path is split into a base name and a directory for a file-based resource manager. No
-    /// resource is read here, so a bad path only fails later when an image is looked up.
+    /// Reads the skins from a .resources file; the file is opened here, so a bad path fails at
+    /// once.
     /// </summary>
     public WindowsXPTheme( string name, string ressourceFileName )
     {
@@ -70,12 +69,45 @@ namespace Xceed.Grid.UIStyle.WindowsXP
       this.LoadRessourceManagerFromFile( ressourceFileName );
     }
 
+    /// <summary>
+    /// Takes a resource set already loaded (the system's visual style saved to resourcesFileName).
+    /// </summary>
+    public WindowsXPTheme( string name, ResourceSet resourceSet, string resourcesFileName )
+    {
+      if( resourceSet == null )
+        throw new ArgumentNullException( "resourceSet" );
+
+      m_name = name;
+      m_resourceManager = resourceSet;
+      m_resourcesFileName = resourcesFileName;
+    }
+
     public override string Name
     {
       get
       {
         return m_name;
       }
+    }
+
+    /// <summary>
+    /// The .resources file the skins were read from; empty when they came from an assembly.
+    /// </summary>
+    public string ResourcesFileName
+    {
+      get
+      {
+        return m_resourcesFileName;
+      }
+    }
+
+    /// <summary>
+    /// Reads the resource set that holds the system's current visual style, saved under the name
+    /// SystemTheme.GetResourcesFileName() gives. Throws when that file does not exist.
+    /// </summary>
+    internal static ResourceSet GetResourceSetFromSystem()
+    {
+      return new ResourceSet( Adaptive.SystemTheme.GetResourcesFileName() );
     }
 
     internal override void Init( Theme.ButtonStates states )
@@ -360,7 +392,8 @@ namespace Xceed.Grid.UIStyle.WindowsXP
       // The name without extension becomes the base name of the resource set. For example,
       // "C:\\Skins\\Blue.resources" gives base name "Blue" in directory "C:\\Skins". Passing null
       // as the resource set type selects the default type.
-      m_resourceManager = ResourceManager.CreateFileBasedResourceManager( Path.GetFileNameWithoutExtension( fileName ), Path.GetDirectoryName( fileName ), null );
+      m_resourceManager = new ResourceSet( fileName );
+      m_resourcesFileName = fileName;
     }
 
     /// <summary>
@@ -381,7 +414,7 @@ namespace Xceed.Grid.UIStyle.WindowsXP
         {
           ressourceName = str.Substring( 0, str.Length - ".resources".Length );
 
-          m_resourceManager = new ResourceManager( ressourceName, assembly );
+          m_resourceManager = new ResourceManager( ressourceName, assembly ).GetResourceSet( System.Globalization.CultureInfo.InvariantCulture, true, true );
 
           // Finding this key is taken as proof that the set is a UIStyle set. The first match
           // wins, so the order of the manifest names decides between candidates.
@@ -399,7 +432,8 @@ namespace Xceed.Grid.UIStyle.WindowsXP
         throw new InvalidOperationException( "An attempt to set a ResourceAssembly failed because it is not a UIStyle assembly." );
     }
 
-    private ResourceManager m_resourceManager;
+    private ResourceSet m_resourceManager;
+    private string m_resourcesFileName = string.Empty;
     private string m_name = "WindowsXP";
   }
 }

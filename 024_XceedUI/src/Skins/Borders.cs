@@ -1,7 +1,5 @@
 using System;
 using Xceed.UI;
-using Xceed.UI.Skins.WindowsClassic;
-using Xceed.UI.Skins.WindowsXP;
 
 namespace Xceed.UI.Skins
 {

@@ -2,7 +2,6 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 
 using Xceed.UI.Skins;
-using Xceed.UI.Skins.Runtime;
 using Xceed.Utils.Drawing;
 
 

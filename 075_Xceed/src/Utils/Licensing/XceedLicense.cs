@@ -31,7 +31,8 @@ namespace Xceed.Utils.Licensing
     XceedProThemesForWPF,
     XceedDataGridProWPFNET,
     XceedDataGridFreeWPFNET,
-    Xceed3DViewsWPFNET
+    Xceed3DViewsWPFNET,
+    XceedPdfNET
   }
 
   /// <summary>
@@ -74,6 +75,14 @@ namespace Xceed.Utils.Licensing
     public bool IsTrial
     {
       get { return m_isTrial; }
+    }
+
+    /// <summary>
+    /// True for a licence whose key was read from the registry rather than set in code.
+    /// </summary>
+    public bool IsFromRegistry
+    {
+      get { return m_isFromRegistry; }
     }
 
     public int DaysLeft
@@ -160,6 +169,7 @@ namespace Xceed.Utils.Licensing
     private LicenseProduct m_product; // = XceedZipNET
     private VersionNumber m_version = new VersionNumber( 0, 0 );
     private bool m_isTrial; // = false
+    private bool m_isFromRegistry; // = false
     private bool m_isSiteLicense; // = false
     private int m_nbLicenses; // = 0
 

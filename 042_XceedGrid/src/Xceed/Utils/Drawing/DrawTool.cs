@@ -18,6 +18,20 @@ namespace Xceed.Utils.Drawing
     }
 
     /// <summary>
+    /// Graphics.GetNearestColor, except under Mono, whose GetNearestColor ignores its argument and
+    /// answers transparent black: there the color is kept as is.
+    /// </summary>
+    internal static Color GetNearestColor( Graphics graphics, Color color )
+    {
+      if( DrawTool.IsMonoRuntime )
+        return color;
+
+      return graphics.GetNearestColor( color );
+    }
+
+    private static readonly bool IsMonoRuntime = ( Type.GetType( "Mono.Runtime" ) != null );
+
+    /// <summary>
     /// Draws a one-pixel frame just inside the rectangle. Bottom and right run the full length, so
     /// the bottom-left and top-right corners take rightBottomColor. For (10,20,5,4) the bottom row
     /// is (10..14,23) and the right column is (14,20..23), both 5 and 4 pixels long.
@@ -49,16 +63,16 @@ namespace Xceed.Utils.Drawing
         new Rectangle(
           topLeft.X, topLeft.Y,
           topLeft.X - bottomRight.X, topLeft.Y - bottomRight.Y ),
-        Color.FromArgb( ( int )( leftTopColor.A * opacity ), graphics.GetNearestColor( leftTopColor ) ),
-        Color.FromArgb( ( int )( rightBottomColor.A * opacity ), graphics.GetNearestColor( rightBottomColor ) ) );
+        Color.FromArgb( ( int )( leftTopColor.A * opacity ), DrawTool.GetNearestColor( graphics, leftTopColor ) ),
+        Color.FromArgb( ( int )( rightBottomColor.A * opacity ), DrawTool.GetNearestColor( graphics, rightBottomColor ) ) );
     }
 
     public static void DrawSolidBorder( Graphics graphics, Rectangle rectangle, Color leftTopColor, Color rightBottomColor, double opacity )
     {
       // Opacity scales only alpha: A = 200 with opacity 0.5 gives 100. The RGB comes from the
       // device's nearest colour.
-      leftTopColor = Color.FromArgb( ( int )( leftTopColor.A * opacity ), graphics.GetNearestColor( leftTopColor ) );
-      rightBottomColor = Color.FromArgb( ( int )( rightBottomColor.A * opacity ), graphics.GetNearestColor( rightBottomColor ) );
+      leftTopColor = Color.FromArgb( ( int )( leftTopColor.A * opacity ), DrawTool.GetNearestColor( graphics, leftTopColor ) );
+      rightBottomColor = Color.FromArgb( ( int )( rightBottomColor.A * opacity ), DrawTool.GetNearestColor( graphics, rightBottomColor ) );
 
       DrawSolidBorder( graphics, rectangle, leftTopColor, rightBottomColor );
     }
@@ -233,10 +247,10 @@ namespace Xceed.Utils.Drawing
         new Rectangle(
           topLeft.X, topLeft.Y,
           topLeft.X - bottomRight.X, topLeft.Y - bottomRight.Y ),
-        Color.FromArgb( ( int )( leftTopColor.A * opacity ), graphics.GetNearestColor( leftTopColor ) ),
-        Color.FromArgb( ( int )( rightBottomColor.A * opacity ), graphics.GetNearestColor( rightBottomColor ) ),
-        Color.FromArgb( ( int )( insideLeftTopColor.A * opacity ), graphics.GetNearestColor( insideLeftTopColor ) ),
-        Color.FromArgb( ( int )( insideRightBottomColor.A * opacity ), graphics.GetNearestColor( insideRightBottomColor ) ), opacity );
+        Color.FromArgb( ( int )( leftTopColor.A * opacity ), DrawTool.GetNearestColor( graphics, leftTopColor ) ),
+        Color.FromArgb( ( int )( rightBottomColor.A * opacity ), DrawTool.GetNearestColor( graphics, rightBottomColor ) ),
+        Color.FromArgb( ( int )( insideLeftTopColor.A * opacity ), DrawTool.GetNearestColor( graphics, insideLeftTopColor ) ),
+        Color.FromArgb( ( int )( insideRightBottomColor.A * opacity ), DrawTool.GetNearestColor( graphics, insideRightBottomColor ) ), opacity );
     }
 
     /// <summary>
@@ -270,7 +284,7 @@ namespace Xceed.Utils.Drawing
 
     public static void DrawSolidColorBox( Graphics graphics, Rectangle rectangle, Color color, double opacity )
     {
-      color = Color.FromArgb( ( int )( color.A * opacity ), graphics.GetNearestColor( color ) );
+      color = Color.FromArgb( ( int )( color.A * opacity ), DrawTool.GetNearestColor( graphics, color ) );
 
       if( ( color != Color.Empty ) && ( color != Color.Transparent ) )
       {
@@ -309,7 +323,7 @@ namespace Xceed.Utils.Drawing
 
     public static void DrawSolidColorLines( Graphics graphics, Point point1, Point point2, Color color, double opacity )
     {
-      color = Color.FromArgb( ( int )( color.A * opacity ), graphics.GetNearestColor( color ) );
+      color = Color.FromArgb( ( int )( color.A * opacity ), DrawTool.GetNearestColor( graphics, color ) );
 
       if( ( color != Color.Empty ) && ( color != Color.Transparent ) )
       {
@@ -343,7 +357,7 @@ namespace Xceed.Utils.Drawing
 
     public static void DrawSolidColorLines( Graphics graphics, Point[] points, Color color, double opacity )
     {
-      color = Color.FromArgb( ( int )( color.A * opacity ), graphics.GetNearestColor( color ) );
+      color = Color.FromArgb( ( int )( color.A * opacity ), DrawTool.GetNearestColor( graphics, color ) );
 
       if( ( color != Color.Empty ) && ( color != Color.Transparent ) )
       {
@@ -375,7 +389,7 @@ namespace Xceed.Utils.Drawing
       {
         // Alpha is scaled only after the checks, so a colour that becomes fully transparent is
         // still filled (invisibly).
-        color = Color.FromArgb( ( int )( color.A * opacity ), graphics.GetNearestColor( color ) );
+        color = Color.FromArgb( ( int )( color.A * opacity ), DrawTool.GetNearestColor( graphics, color ) );
 
         using( SolidBrush solidBrush = new SolidBrush( color ) )
         {
@@ -388,7 +402,7 @@ namespace Xceed.Utils.Drawing
     {
       if( ( rectangle.Width > 0 && rectangle.Height > 0 ) && ( color != Color.Empty ) && ( color != Color.Transparent ) )
       {
-        color = Color.FromArgb( ( int )( color.A * opacity ), graphics.GetNearestColor( color ) );
+        color = Color.FromArgb( ( int )( color.A * opacity ), DrawTool.GetNearestColor( graphics, color ) );
 
         using( SolidBrush solidBrush = new SolidBrush( color ) )
         {
