@@ -5,7 +5,6 @@ using System.Text;
 using System.Xml;
 
 using Xceed.FileSystem;
-using Xceed.Storage;
 
 namespace Xceed.Synchronization
 {
@@ -640,6 +639,10 @@ namespace Xceed.Synchronization
             actions, reasons,
             dataEqualToMaster,
             out proceed, out retry );
+
+          // An Analysis handler that chose another master has the analysis redone with it.
+          if( retry )
+            masterItemIndex = session.AnalysisArgs.MasterFileIndex;
         }
         while( cancel == false && retry == true );
       
@@ -1747,6 +1750,10 @@ namespace Xceed.Synchronization
 
             c_problems = conflict_event_args.Cancel;
           }
+
+          // The data was compared with the master chosen before; another master is compared again.
+          if( ( newIndex >= 0 ) && ( newIndex != masterItemIndex ) )
+            CompareFileData( session, options, newIndex, files, dataEqualToMaster );
 
           masterItemIndex = newIndex;
         }

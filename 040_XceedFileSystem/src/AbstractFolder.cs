@@ -241,9 +241,9 @@ namespace Xceed.FileSystem
             throw new ArgumentException( "The relative name is empty or contains only whitespace.", "relativeName" );
 
           int index;
-          if( ( index = relativeName.IndexOfAny( FileSystemItem.InvalidChars ) ) != -1 )
+          if( ( index = relativeName.IndexOfAny( this.InvalidChars ) ) != -1 )
           {
-            Exception ex = new InvalidCharacterInPathException( relativeName, index, FileSystemItem.InvalidChars, this );
+            Exception ex = new InvalidCharacterInPathException( relativeName, index, this.InvalidChars, this );
             ThrowException.ThrowArgumentException( "The relative name contains invalid characters.", "relativeName", ex );
           }
 
@@ -323,9 +323,9 @@ namespace Xceed.FileSystem
             throw new ArgumentException( "The relative name is empty or contains only whitespace.", "relativeName" );
 
           int index;
-          if( ( index = relativeName.IndexOfAny( FileSystemItem.InvalidChars ) ) != -1 )
+          if( ( index = relativeName.IndexOfAny( this.InvalidChars ) ) != -1 )
           {
-            Exception ex = new InvalidCharacterInPathException( relativeName, index, FileSystemItem.InvalidChars, this );
+            Exception ex = new InvalidCharacterInPathException( relativeName, index, this.InvalidChars, this );
             ThrowException.ThrowArgumentException( "The relative name contains invalid characters.", "relativeName", ex );
           }
 
@@ -517,7 +517,7 @@ namespace Xceed.FileSystem
 
         // The list is built before the batch begins; a forward build queues each folder before its
         // content so destination folders exist before their files.
-        BuildList( session, destinationFolder, true, recursive, includeFolders, filtersInternal );
+        BuildList( session, destinationFolder, true, recursive, true, includeFolders, filtersInternal );
 
         using( new AutoBatchUpdate( destinationFolder.BatchUpdateable, events, userData ) )
         {
@@ -577,7 +577,7 @@ namespace Xceed.FileSystem
 
         // Moves build the list in reverse, files before their folder, so a source folder is
         // handled only after its content has been moved.
-        BuildList( session, destinationFolder, false, recursive, includeFolders, filtersInternal );
+        BuildList( session, destinationFolder, false, recursive, true, includeFolders, filtersInternal );
 
         // Both the source and the destination are batched, since a move removes items from one and
         // adds them to the other.
@@ -866,7 +866,7 @@ namespace Xceed.FileSystem
     /// forward true lists this folder first, then its files, then subfolders; false gives the
     /// reverse order for moves.
     /// </summary>
-    internal protected override void BuildList( FileSystemEventsSession session, FileSystemItem destination, bool forward, bool recursive, bool includeFolders, Filter[] filters )
+    internal protected override void BuildList( FileSystemEventsSession session, FileSystemItem destination, bool forward, bool recursive, bool includeSelf, bool includeFolders, Filter[] filters )
     {
       FileSystemEvents events = session.Events;
       object userData = session.UserData;
@@ -876,7 +876,7 @@ namespace Xceed.FileSystem
 
       if( forward )
       {
-        if( includeFolders && Filter.IsItemMatchingAll( this, filters ) )
+        if( includeSelf && includeFolders && Filter.IsItemMatchingAll( this, filters ) )
           session.OnNewItemToProcess( this, destination );
 
         foreach( FileSystemItem item in items )
@@ -891,10 +891,10 @@ namespace Xceed.FileSystem
               AbstractFile destinationFile = destinationFolder.GetFile( events, userData, name );
 
               if( destinationFile != null )
-                item.BuildList( session, destinationFile, false, false, false, filters );
+                item.BuildList( session, destinationFile, false, false, true, false, filters );
             }
             else
-              item.BuildList( session, null, false, false, false, filters );
+              item.BuildList( session, null, false, false, true, false, filters );
           }
         }
 
@@ -912,10 +912,10 @@ namespace Xceed.FileSystem
                   AbstractFolder destinationFolder2 = destinationFolder.GetFolder( events, userData, name );
 
                   if( destinationFolder2 != null )
-                    item.BuildList( session, destinationFolder2, true, true, includeFolders, filters );
+                    item.BuildList( session, destinationFolder2, true, true, true, includeFolders, filters );
                 }
                 else
-                  item.BuildList( session, null, true, true, includeFolders, filters );
+                  item.BuildList( session, null, true, true, true, includeFolders, filters );
               }
             }
 
@@ -949,10 +949,10 @@ namespace Xceed.FileSystem
                 AbstractFolder destinationFolder2 = destinationFolder.GetFolder( events, userData, name );
 
                 if( destinationFolder2 != null )
-                  item.BuildList( session, destinationFolder2, false, true, includeFolders, filters );
+                  item.BuildList( session, destinationFolder2, false, true, true, includeFolders, filters );
               }
               else
-                item.BuildList( session, null, false, true, includeFolders, filters );
+                item.BuildList( session, null, false, true, true, includeFolders, filters );
             }
             else if( includeFolders && Filter.IsItemMatchingAll( item, filters ) )
             {
@@ -980,14 +980,14 @@ namespace Xceed.FileSystem
               AbstractFile destinationFile = destinationFolder.GetFile( events, userData, name );
 
               if( destinationFile != null )
-                item.BuildList( session, destinationFile, false, false, false, filters );
+                item.BuildList( session, destinationFile, false, false, true, false, filters );
             }
             else
-              item.BuildList( session, null, false, false, false, filters );
+              item.BuildList( session, null, false, false, true, false, filters );
           }
         }
 
-        if( includeFolders && Filter.IsItemMatchingAll( this, filters ) )
+        if( includeSelf && includeFolders && Filter.IsItemMatchingAll( this, filters ) )
           session.OnNewItemToProcess( this, destination );
       }
     }

@@ -15,6 +15,8 @@ namespace Xceed.FileSystem
     private IBatchUpdateable m_batchUpdateable;
     private FileSystemEvents m_events;
     private object m_userData;
+    private object m_options;
+    private bool m_withOptions;
 
     #region Public Members
 
@@ -43,6 +45,22 @@ namespace Xceed.FileSystem
         m_batchUpdateable.BeginUpdate( events, userData );
     }
 
+    public AutoBatchUpdate( object batchUpdateable, FileSystemEvents events, object userData, object options )
+    {
+      if( events == null )
+        throw new ArgumentNullException( "events" );
+
+      m_batchUpdateable = batchUpdateable as IBatchUpdateable;
+      m_events = events;
+      m_userData = userData;
+      m_options = options;
+      m_withOptions = true;
+
+      //If m_batchUpdateable is still null, the target does not support IBatchUpdateable: we do nothing
+      if( m_batchUpdateable != null )
+        m_batchUpdateable.BeginUpdate( events, userData, options );
+    }
+
     #endregion Constructors
 
     #region IDisposable Members
@@ -56,8 +74,10 @@ namespace Xceed.FileSystem
         // began the batch.
         if( m_events == null )
           m_batchUpdateable.EndUpdate();
-        else
+        else if( !m_withOptions )
           m_batchUpdateable.EndUpdate( m_events, m_userData );
+        else
+          m_batchUpdateable.EndUpdate( m_events, m_userData, m_options );
       }
     }
 

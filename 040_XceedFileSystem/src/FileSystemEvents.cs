@@ -58,7 +58,12 @@ namespace Xceed.FileSystem
 
     public virtual FileSystemEventsSession CreateSession( object sender, object userData )
     {
-      return new FileSystemEventsSession( this, sender, userData );
+      return this.CreateSession( sender, userData, null );
+    }
+
+    public virtual FileSystemEventsSession CreateSession( object sender, object userData, object options )
+    {
+      return new FileSystemEventsSession( this, sender, userData, options );
     }
 
     /// <summary>

@@ -34,6 +34,7 @@ namespace Xceed.FileSystem
     protected FileSystemEvents m_events;
     protected object m_sender;
     protected object m_userData;
+    protected object m_options;
 
     protected Queue<ItemPair> m_itemPairQueue = new Queue<ItemPair>();
     #endregion
@@ -57,10 +58,16 @@ namespace Xceed.FileSystem
     }
 
     protected internal FileSystemEventsSession( FileSystemEvents events, object sender, object userData )
+      : this( events, sender, userData, null )
+    {
+    }
+
+    protected internal FileSystemEventsSession( FileSystemEvents events, object sender, object userData, object options )
     {
       m_events = events;
       m_sender = sender;
       m_userData = userData;
+      m_options = options;
       m_currentFileBytes = new ProgressionInfo();
       m_allFilesBytes = new ProgressionInfo();
       m_allItems = new ProgressionInfo();
@@ -92,6 +99,14 @@ namespace Xceed.FileSystem
       get
       {
         return m_userData;
+      }
+    }
+
+    public object Options
+    {
+      get
+      {
+        return m_options;
       }
     }
 

@@ -230,7 +230,7 @@ public class IsolatedFile : AbstractFile
       {
         // The full name is used as a search pattern, and any hit counts as existing. Missing
         // folders and store errors are reported as not existing.
-        return ( IsolatedFolder.m_domainStore.GetFileNames( this.FullName ).Length > 0 );
+        return ( IsolatedFolder.m_domainStore.GetFileNames( IsolatedStorePath.Of( this.FullName ) ).Length > 0 );
       }
       // This occurs when the parent folder does not exists.
       catch( DirectoryNotFoundException )
@@ -266,7 +266,7 @@ public class IsolatedFile : AbstractFile
 
       // CreateNew fails if the file appeared after the Exists check above, rather than truncating
       // it.
-      using( System.IO.Stream iso = new IsolatedStorageFileStream( this.FullName, FileMode.CreateNew, domainStore ) )
+      using( System.IO.Stream iso = new IsolatedStorageFileStream( IsolatedStorePath.Of( this.FullName ), FileMode.CreateNew, domainStore ) )
       {
       }
 
@@ -295,7 +295,7 @@ public class IsolatedFile : AbstractFile
     {
       IsolatedStorageFile domainStore = IsolatedFolder.m_domainStore;
 
-      return new IsolatedStorageFileStream( this.FullName, FileMode.Open, FileAccess.Read, share, domainStore );
+      return new IsolatedStorageFileStream( IsolatedStorePath.Of( this.FullName ), FileMode.Open, FileAccess.Read, share, domainStore );
     }
     catch( IsolatedStorageException ex )
     {
@@ -314,9 +314,9 @@ public class IsolatedFile : AbstractFile
 
       // overwrite=false opens in Append mode, so writes go after the existing content.
       if( overwrite )
-        return new IsolatedStorageFileStream( this.FullName, FileMode.Create, FileAccess.Write, share, domainStore );
+        return new IsolatedStorageFileStream( IsolatedStorePath.Of( this.FullName ), FileMode.Create, FileAccess.Write, share, domainStore );
       else
-        return new IsolatedStorageFileStream( this.FullName, FileMode.Append, FileAccess.Write, share, domainStore );
+        return new IsolatedStorageFileStream( IsolatedStorePath.Of( this.FullName ), FileMode.Append, FileAccess.Write, share, domainStore );
     }
     catch( IsolatedStorageException ex )
     {
@@ -347,7 +347,7 @@ public class IsolatedFile : AbstractFile
 
     try
     {
-      IsolatedFolder.m_domainStore.DeleteFile( this.FullName );
+      IsolatedFolder.m_domainStore.DeleteFile( IsolatedStorePath.Of( this.FullName ) );
       m_size = 0;
     }
     catch( IsolatedStorageException ex )
@@ -363,7 +363,7 @@ public class IsolatedFile : AbstractFile
       IsolatedStorageFile domain = IsolatedFolder.m_domainStore;
       // Opening a stream is how the length is read here. Any failure, not only a missing file,
       // leaves the size at -1.
-      using( IsolatedStorageFileStream fileStream = new IsolatedStorageFileStream( this.FullName, FileMode.Open, domain ) )
+      using( IsolatedStorageFileStream fileStream = new IsolatedStorageFileStream( IsolatedStorePath.Of( this.FullName ), FileMode.Open, domain ) )
       {
         m_size = fileStream.Length;
       }

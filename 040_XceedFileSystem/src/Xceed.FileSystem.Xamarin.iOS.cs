@@ -85,9 +85,9 @@ namespace Xceed.FileSystem
                 // The trailing "*" turns the full name into a search pattern for direct children
                 // of this folder. The results are bare names, so each one is joined back onto
                 // FullName.
-                string[] fileNames = storage.GetFileNames(this.FullName + "*");
+                string[] fileNames = storage.GetFileNames(IsolatedStorePath.Of(this.FullName) + "*");
                 string[] subFolders =
-                  storage.GetDirectoryNames(this.FullName + "*");
+                  storage.GetDirectoryNames(IsolatedStorePath.Of(this.FullName) + "*");
 
                 // Subfolders fill the first slots and files follow, so callers see all folders
                 // before all files.
@@ -325,7 +325,7 @@ namespace Xceed.FileSystem
                       Xceed.Utils.Paths.Path.DirectorySeparatorChar);
                     // The path without its trailing separator is used as a pattern. A non-empty
                     // match means the directory is present.
-                    return m_domainStore.GetDirectoryNames(thisPath).Length != 0;
+                    return m_domainStore.GetDirectoryNames(IsolatedStorePath.Of(thisPath)).Length != 0;
                 }
                 catch (System.IO.DirectoryNotFoundException)
                 {
@@ -369,7 +369,7 @@ namespace Xceed.FileSystem
                                                           DirectorySeparatorChar);
 
                 // The trailing separator is removed before the call to CreateDirectory.
-                m_domainStore.CreateDirectory(thisPath);
+                m_domainStore.CreateDirectory(IsolatedStorePath.Of(thisPath));
             }
             catch (System.IO.IsolatedStorage.IsolatedStorageException ex)
             {
@@ -422,7 +422,7 @@ namespace Xceed.FileSystem
             {
                 // DeleteDirectory is given the path without its trailing separator.
                 string thisPath = this.FullName.TrimEnd(Xceed.Utils.Paths.Path.DirectorySeparatorChar);
-                m_domainStore.DeleteDirectory(thisPath);
+                m_domainStore.DeleteDirectory(IsolatedStorePath.Of(thisPath));
             }
             catch (System.IO.IsolatedStorage.IsolatedStorageException ex)
             {

@@ -18,7 +18,7 @@ namespace Xceed.FileSystem
       if( userData != null )
         throw new FileSystemInternalException( "An EmptyFileSystemEvents cannot be matched with user data." );
 
-      return new FileSystemEventsSession( this, sender, options );
+      return new FileSystemEventsSession( this, sender, null, options );
     }
 
     /// <summary>

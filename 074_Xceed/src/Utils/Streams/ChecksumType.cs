@@ -6,6 +6,7 @@ namespace Xceed.Utils.Streams
     /// Adler32 is zero and so the default value of this type.
     /// </summary>
     Adler32,
-    CRC32
+    CRC32,
+    CRC16
   }
 }

@@ -45,7 +45,7 @@ namespace Xceed.Utils.Streams
                 // ClosingStream fires only on an explicit Dispose or Close, never from the
                 // finalizer.
                 if( disposing && ( this.ClosingStream != null ) )
-                    this.ClosingStream( this, new EventArgs() );
+                    this.ClosingStream( this, new NotifyStreamArgs( null ) );
 
                 // The inner stream is only dropped, not closed, so its owner must still close it.
                 m_innerStream = null;
