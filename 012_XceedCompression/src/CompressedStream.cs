@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using Xceed.Compression.Formats;
 using Xceed.Utils.Exceptions;
 using Xceed.Compression.LZMA;
 using Xceed.Compression.PPMd;

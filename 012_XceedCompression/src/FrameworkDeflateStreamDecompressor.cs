@@ -182,7 +182,8 @@ namespace Xceed.Compression
 
 					if( decompressedLength > 0 )
 					{
-						decompressedBuffer = m_outputStream.GetBuffer();
+						// A copy: the worker thread writes into the stream's own buffer once it is emptied.
+						decompressedBuffer = m_outputStream.ToArray();
 
 						// Output longer than Int32.MaxValue is capped at that value and Position
 						// is moved to it; the stream is not emptied in this branch.

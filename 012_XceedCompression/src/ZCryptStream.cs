@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.IO;
 using Xceed.Utils.Exceptions;
-using Xceed.Compression.Formats;
 
 namespace Xceed.Compression
 {

@@ -413,7 +413,7 @@ namespace Xceed.Compression.Formats
 
       // The checksum layer computes a CRC32 of the decompressed bytes, which ReadFooter compares
       // against the stored value.
-      m_checksumStream = new ChecksumStream( m_compressedStream, ChecksumType.CRC32 );
+      m_checksumStream = new ChecksumStream( m_compressedStream, ( Xceed.Utils.Streams.ChecksumType )ChecksumType.CRC32 );
 
       return m_checksumStream;
     }
@@ -555,7 +555,7 @@ namespace Xceed.Compression.Formats
         ( CompressionLevel )( ( int )m_level + 128 ), m_enforceFormatIntegrity );
       encodingStream.Transient = true;
 
-      return new ChecksumStream( encodingStream, ChecksumType.CRC32 );
+      return new ChecksumStream( encodingStream, ( Xceed.Utils.Streams.ChecksumType )ChecksumType.CRC32 );
     }
 
     /// <summary>

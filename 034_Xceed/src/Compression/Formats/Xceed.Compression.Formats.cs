@@ -7,7 +7,6 @@ using Xceed.Compression.Formats;
 using Xceed.Compression.LZMA;
 using Xceed.Compression.PPMd;
 using Xceed.Utils.Exceptions;
-using Xceed.Utils.Security;
 using Xceed.Utils.Streams;
 
 namespace Xceed.Compression.Formats
@@ -159,7 +158,7 @@ namespace Xceed.Compression.Formats
             byte[] lzmaHeaderData = { };
 
             // We specify -1 for the uncompressed size because we'll use the end of stream marker to notified the decompressor that we're at the end of the stream
-            Compressor compressor = CompressorFactory.CreateLzmaCompressor( -1, m_options, LZMAHeaderType.HeaderNotContiguous );
+            Compressor compressor = CompressorFactory.CreateLzmaCompressor( m_options, LZMAHeaderType.HeaderNotContiguous );
             IManagedLzmaCompressor managedLzmaCompressor = compressor as IManagedLzmaCompressor;
 
             // Get the LZMA header from the compressor by triggering its initialization with an empty buffer
@@ -371,9 +370,9 @@ namespace Xceed.Compression.Formats
                 // WinZip 12.1 doesn't write the max. model order like the documentation state
                 const bool WinZip12_1Mode = true;
 
-                if( ManagedPPMdDecompressor.ReadPPMdZipHeader( stream, ref m_allocatorSize, ref m_modelOrder, ref m_method, WinZip12_1Mode ) )
+                if( ManagedPPMdDecompressor.ReadPPMdZipHeader( stream, out m_allocatorSize, out m_modelOrder, out m_method ) )
                 {
-                    decompressor = new ManagedPPMdDecompressor( m_allocatorSize, m_modelOrder, m_method, WinZip12_1Mode );
+                    decompressor = new ManagedPPMdDecompressor( m_allocatorSize, m_modelOrder, m_method );
                 }
                 else
                     throw new IOException( "Not enough data in the stream for the PPMd decoder properties." );
@@ -848,7 +847,7 @@ namespace Xceed.Compression.Formats
             if( m_activeEncryptionMethod == StreamingEncryptionMethod.Aes )
 				return outStream;
 			
-			return new ChecksumStream(outStream, ChecksumType.Adler32, USER_SEED, m_initialAdler32 );            
+			return new ChecksumStream(outStream, ( Xceed.Utils.Streams.ChecksumType )ChecksumType.Adler32, USER_SEED, m_initialAdler32 );            
         }
 
         protected override Stream WriteHeader( Stream stream )
@@ -945,7 +944,7 @@ namespace Xceed.Compression.Formats
             if( ( !string.IsNullOrEmpty( m_encryptionPassword ) ) && ( m_encryptionMethod == StreamingEncryptionMethod.Aes ) )
                 return outStream;
             else
-                return new ChecksumStream( outStream, ChecksumType.Adler32, USER_SEED, m_initialAdler32 );
+                return new ChecksumStream( outStream, ( Xceed.Utils.Streams.ChecksumType )ChecksumType.Adler32, USER_SEED, m_initialAdler32 );
         }
 
         protected override void ReadFooter( Stream stream )

@@ -2,6 +2,7 @@ namespace Xceed.Compression.Formats
 {
   using System.IO;
   using Xceed.Utils.Exceptions;
+  using Xceed.Utils.Streams;
 
   /// <summary>
   /// The stream starts with a 3-byte header for sizes under 126, or a 9-byte header otherwise. Each
@@ -246,7 +247,7 @@ namespace Xceed.Compression.Formats
         m_compressedData = new MemoryStream();
         CompressedStream compressedStream = new CompressedStream( m_compressedData, m_method, m_level );
         compressedStream.Transient = true;
-        m_checksumStream = new ChecksumStream( compressedStream, ChecksumType.CRC32, 0, 0 );
+        m_checksumStream = new ChecksumStream( compressedStream, ( Xceed.Utils.Streams.ChecksumType )ChecksumType.CRC32, 0, 0 );
       }
 
       m_checksumStream.Write( buffer, offset, count );
@@ -347,7 +348,7 @@ namespace Xceed.Compression.Formats
       m_expectedUncompressedSize = uncompressedSize;
 
       int calculatedChecksum = (int)checksum;
-      return new ChecksumStream( actualStream, checksumType, calculatedChecksum, 0 );
+      return new ChecksumStream( actualStream, ( Xceed.Utils.Streams.ChecksumType )checksumType, calculatedChecksum, 0 );
     }
 
     protected override Stream WriteHeader( Stream stream )
