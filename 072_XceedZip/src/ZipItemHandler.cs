@@ -90,9 +90,9 @@ namespace Xceed.Zip
       m_isRootFolder = ( fullName.Length == 1 );
       if( fullName.EndsWith( Xceed.Utils.Paths.Path.DirectorySeparatorString ) )
       {
-        // Only names ending with the separator are folders; an explicit false default makes them
+        // Only names ending with the separator are folders; a NotPersisted default makes them
         // non-persistent.
-        m_folderPersistent = ( zipHandler.DefaultFolderPersistence != false );
+        m_folderPersistent = ( zipHandler.DefaultFolderPersistence != FolderPersistence.NotPersisted );
       }
     }
 
@@ -260,7 +260,7 @@ namespace Xceed.Zip
                 FileSystemOperationOptionStack.GetOptionObjectFromTypes(
                 optionStack,
                 null,
-                new Type[] { typeof( DeflateImplementation ), typeof( CompressionOptions ) } );
+                new Type[] { typeof( DeflateImplementation ), typeof( DecompressionOptions ) } );
 
               if( deflateImplementationOptionObject != null )
               {
@@ -512,15 +512,12 @@ namespace Xceed.Zip
               // The level used is the header's level, not the level from the option override that
               // applies to the other methods.
               compressor = CompressorFactory.CreateLzmaCompressor( m_header.CompressionLevel, LZMAHeaderType.Zip );
-              compressedStream = new CompressedStream( outStream, compressor );
               break;
 
             default:
               throw new ZipException( string.Format( "Unknown CompressionMethod value ({0})", method ), m_zipHandler.LastZipFile );
           }
 
-          // The LZMA case has already built its compressed stream, so it is wrapped a second time
-          // here around the same compressor.
           if( compressor != null )
           {
             compressedStream = new CompressedStream( outStream, compressor );
@@ -676,6 +673,7 @@ namespace Xceed.Zip
         m_header.LastModifiedDateTime = value;
         if( IsFolder )
           FolderPersistent = true;
+        RequiresUpdate();
       }
     }
 
@@ -828,6 +826,10 @@ namespace Xceed.Zip
         if( compressionLevel != null )
           return compressionLevel.Value;
 
+        // An item already in the archive keeps the level it was written with.
+        if( this.Exists && this.Persistent )
+          return this.CompressionLevel;
+
         return m_zipHandler.DefaultCompressionLevel;
       }
     }
@@ -886,6 +888,10 @@ namespace Xceed.Zip
 
         if( compressionMethod != null )
           return compressionMethod.Value;
+
+        // An item already in the archive keeps the method it was written with.
+        if( this.Exists && this.Persistent )
+          return this.CompressionMethod;
 
         return m_zipHandler.DefaultCompressionMethod;
       }
@@ -1477,7 +1483,7 @@ namespace Xceed.Zip
       {
         // The CRC is chained by passing the previous value back in, so it must start at zero for
         // each new write; OpenWriteUpdateItemHeader resets it before writing begins.
-        header.Crc32 = ChecksumStream.CalculateCrc32( args.Buffer, args.Offset, args.Count, header.Crc32 );
+        header.Crc32 = unchecked( ( uint )ChecksumStream.CalculateCrc32( args.Buffer, args.Offset, args.Count, ( int )header.Crc32 ) );
       }
 
       // Counts the bytes handed to the write stream, which is why OpenWrite and

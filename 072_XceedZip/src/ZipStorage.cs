@@ -270,6 +270,8 @@ namespace Xceed.Zip
         }
       }
 
+      item.State = StorageItemState.UpToDate;
+
       return readStream;
     }
 
@@ -490,6 +492,10 @@ namespace Xceed.Zip
     public override void Update( FileSystemEventsSession session )
     {
       ZipEventsSession zipSession = session as ZipEventsSession;
+
+      // A commit writes without opening the storage file first (OnOpeningWriteStorageFile), so the
+      // name format of the parts it places is taken here.
+      m_splitNameFormat = this.ZipHandler.SplitNameFormat;
 
       if( zipSession != null )
       {
@@ -757,6 +763,8 @@ namespace Xceed.Zip
         {
           location.HeaderSize = 4;
           totalSize -= 4;
+          // The sizes are guesses: the local header is read before the data (OnPreparingReadStream).
+          itemHeader.State = StorageItemState.NeedInitialization;
         }
         location.DataSize = totalSize;
 

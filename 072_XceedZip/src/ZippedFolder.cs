@@ -279,7 +279,7 @@ namespace Xceed.Zip
         {
           using( ZipItemHandlerToken token = this.m_zipHandler.GetItemToken( this.m_fullName ) )
           {
-            return token.ItemHandler.LanguageEncoding ? TextEncoding.UTF8 : TextEncoding.Standard;
+            return token.ItemHandler.LanguageEncoding ? TextEncoding.Unicode : TextEncoding.Standard;
           }
         }
         catch( Exception exception )
@@ -301,7 +301,7 @@ namespace Xceed.Zip
         {
           using( ZipItemHandlerToken token = this.m_zipHandler.GetItemToken( this.m_fullName ) )
           {
-            return token.ItemHandler.UnicodeOnNonASCIIOnly ? UnicodeUsagePolicy.UseUnicodeWhenConvertionIsNonLossy : UnicodeUsagePolicy.NeverUseUnicode;
+            return token.ItemHandler.UnicodeOnNonASCIIOnly ? UnicodeUsagePolicy.NonASCIIOnly : UnicodeUsagePolicy.Always;
           }
         }
         catch( Exception exception )
@@ -323,7 +323,7 @@ namespace Xceed.Zip
         {
           using( ZipItemHandlerToken token = this.m_zipHandler.GetItemToken( this.m_fullName ) )
           {
-            return token.ItemHandler.FolderPersistent ? FolderPersistence.Persistent : FolderPersistence.Recyclable;
+            return token.ItemHandler.FolderPersistent ? FolderPersistence.Persisted : FolderPersistence.NotPersisted;
           }
         }
         catch( Exception exception )
@@ -341,7 +341,7 @@ namespace Xceed.Zip
         {
           using( ZipItemHandlerToken token = this.m_zipHandler.GetItemToken( this.m_fullName ) )
           {
-            token.ItemHandler.FolderPersistent = ( value == FolderPersistence.Persistent );
+            token.ItemHandler.FolderPersistent = ( value == FolderPersistence.Persisted );
           }
         }
         catch( Exception exception )

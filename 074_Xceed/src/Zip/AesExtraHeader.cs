@@ -3,7 +3,6 @@ using System.IO;
 using Xceed.Compression;
 using Xceed.FileSystem;
 using Xceed.Utils.Exceptions;
-using Xceed.Utils.Math;
 
 namespace Xceed.Zip
 {

@@ -458,6 +458,21 @@ namespace Xceed.Zip
       }
     }
 
+    /// <summary>
+    /// Disk on which the item's data (and descriptor) ended.
+    /// </summary>
+    public uint LocalFooterDisk
+    {
+      get
+      {
+        return m_localFooterDisk;
+      }
+      set
+      {
+        m_localFooterDisk = value;
+      }
+    }
+
     public long LocalHeaderOffset
     {
       get
@@ -2011,6 +2026,7 @@ namespace Xceed.Zip
     private string m_fileComment = String.Empty;
     private ushort? m_originalLastModFileTime;
     private ExtraHeaderList m_extraHeaders;
+    private uint m_localFooterDisk;
 
     private EncryptionMethod m_encryptionMethod = Zip.EncryptionMethod.Compatible;
     private int m_encryptionStrength = 256;

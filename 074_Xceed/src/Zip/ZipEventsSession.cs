@@ -25,8 +25,8 @@ namespace Xceed.Zip
     protected ProgressionInfo m_zipAllFilesBytes;
     protected ProgressionInfo m_zipAllItems;
 
-    internal protected ZipEventsSession( ZipEvents events, object sender, object userData )
-      : base( events, sender, userData )
+    internal protected ZipEventsSession( ZipEvents events, object sender, object userData, object options )
+      : base( events, sender, userData, options )
     {
       m_zipEvents = events;
 

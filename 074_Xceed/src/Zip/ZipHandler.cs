@@ -1,7 +1,5 @@
 using Xceed.Compression;
 using Xceed.FileSystem;
-using Xceed.FileSystem.Events.Compression;
-using Xceed.FileSystem.Events.Stream;
 using Xceed.FileSystem.Threading;
 using Xceed.Utils.Collections;
 using Xceed.Utils.IO;
@@ -633,6 +631,22 @@ namespace Xceed.Zip
 			}
 		}
 
+		public FileSystemOperationOptionStack DefaultOperationOptionStack
+		{
+			get
+			{
+				return m_defaultOperationOptionStack;
+			}
+		}
+
+		internal EndHeader EndHeader
+		{
+			get
+			{
+				return m_endHeader;
+			}
+		}
+
 		public DisposableResourceManager DisposableResourceManager
 		{
 			get
@@ -785,6 +799,37 @@ namespace Xceed.Zip
 			m_endHeader = new EndHeader( m_endHeader );
 
 			return ( stream );
+		}
+
+		/// <summary>
+		/// A split archive written directly ends on a part named after its disk; the last part
+		/// takes the name of the zip file, as a commit does (ZipCommitFile).
+		/// </summary>
+		public void OnSplitSpannedWritingFilesCompleted( AbstractFile lastFile )
+		{
+			if( ( lastFile == null ) || lastFile.IsSameAs( this.MainFile ) )
+				return;
+
+			try
+			{
+				if( ( this.SplitNameFormat == SplitNameFormat.PkZip ) || ( this.SplitNameFormat == SplitNameFormat.WinZip ) )
+				{
+					lastFile.MoveTo( this.MainFile, true );
+				}
+				else
+				{
+					ZipHandler.UpdateZipHandlerKey( this, this.MainFile, lastFile );
+					this.MainFile = lastFile;
+				}
+			}
+			catch( FileSystemIOException ex )
+			{
+				throw new ZipIOException( this.MainFile, ex );
+			}
+			catch( IOException ex )
+			{
+				throw new ZipIOException( this.MainFile, ex );
+			}
 		}
 
 		public void OnStorageUpdated( FileSystemEventsSession session )
@@ -1171,6 +1216,9 @@ namespace Xceed.Zip
 		{
 			base.BeginUpdate( session );
 
+			// The options of a batch apply to every operation inside it.
+			m_defaultOperationOptionStack.Push( ( session != null ) ? session.Options : null );
+
 			if( m_multiThreadManager != null )
 				m_multiThreadManager.AddReference();
 		}
@@ -1179,6 +1227,9 @@ namespace Xceed.Zip
 		{
 			if( m_multiThreadManager != null )
 				m_multiThreadManager.ReleaseReference();
+
+			if( m_defaultOperationOptionStack.Count > 0 )
+				m_defaultOperationOptionStack.Pop();
 
 			base.EndUpdate( session );
 		}
@@ -1352,7 +1403,7 @@ namespace Xceed.Zip
 							// The Zip64 end header can lie on an earlier part than the end header,
 							// so the stream switches disk before seeking.
 							if( m_endHeader.DiskNumber != m_endHeader.Zip64EndHeaderDiskNumber )
-								spannedStream.ChangeDisk( m_endHeader.Zip64EndHeaderDiskNumber, DiskRequiredReason.Reading );
+								spannedStream.ChangeDisk( m_endHeader.Zip64EndHeaderDiskNumber, Xceed.Utils.Storage.DiskRequiredReason.Reading );
 
 							// Seek to the zip64 ending header.
 							stream.Seek( m_endHeader.Zip64EndHeaderOffset, SeekOrigin.Begin );
@@ -1859,7 +1910,7 @@ namespace Xceed.Zip
 					{
 						for( uint currentDiskNumber = 0; currentDiskNumber < firstCommitDiskNumber; currentDiskNumber++ )
 						{
-							storage.ChangeDisk( session, currentDiskNumber, DiskRequiredReason.Renaming );
+							storage.ChangeDisk( session, currentDiskNumber, Xceed.Utils.Storage.DiskRequiredReason.Renaming );
 							AbstractFile currentFile = storage.StorageFile;
 
 							AbstractFile newFile = this.Handler.GetSplitFile( currentFile, this.LastDiskNumber, currentDiskNumber, this.Handler.SplitNameFormat );
@@ -1892,7 +1943,7 @@ namespace Xceed.Zip
 						{
 							try
 							{
-								storage.ChangeDisk( session, currentDiskNumber, DiskRequiredReason.Deleting );
+								storage.ChangeDisk( session, currentDiskNumber, Xceed.Utils.Storage.DiskRequiredReason.Deleting );
 								AbstractFile currentFile = storage.StorageFile;
 								currentFile.Delete();
 							}
@@ -2062,6 +2113,8 @@ namespace Xceed.Zip
 		private bool m_skipChecksumOnStoredFiles;
 
 		private CentralDirectoryHeaderOrder m_centralDirectoryHeaderOrder;
+
+		private FileSystemOperationOptionStack m_defaultOperationOptionStack = new FileSystemOperationOptionStack();
 
 		#endregion Fields
 

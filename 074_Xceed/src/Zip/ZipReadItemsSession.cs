@@ -1,5 +1,4 @@
 using System.IO;
-using Xceed.Utils.Diagnostics;
 using Xceed.Utils.Storage;
 
 namespace Xceed.Zip

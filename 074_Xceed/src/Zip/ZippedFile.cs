@@ -578,8 +578,8 @@ namespace Xceed.Zip
         {
           using( ZipItemHandlerToken lockedZipItemHandler = m_zipHandler.GetItemToken( m_fullName ) )
           {
-            // A set language-encoding flag reports Unicode; otherwise ANSI.
-            return lockedZipItemHandler.ItemHandler.LanguageEncoding ? TextEncoding.Unicode : TextEncoding.ANSI;
+            // A set language-encoding flag reports Unicode; otherwise Standard.
+            return lockedZipItemHandler.ItemHandler.LanguageEncoding ? TextEncoding.Unicode : TextEncoding.Standard;
           }
         }
         catch( Exception ex )
@@ -601,9 +601,9 @@ namespace Xceed.Zip
         {
           using( ZipItemHandlerToken lockedZipItemHandler = m_zipHandler.GetItemToken( m_fullName ) )
           {
-            // Unicode used only for non-ASCII names corresponds to the Default policy; otherwise
+            // Unicode used only for non-ASCII names corresponds to the NonASCIIOnly policy; otherwise
             // Always.
-            return lockedZipItemHandler.ItemHandler.UnicodeOnNonASCIIOnly ? UnicodeUsagePolicy.Default : UnicodeUsagePolicy.Always;
+            return lockedZipItemHandler.ItemHandler.UnicodeOnNonASCIIOnly ? UnicodeUsagePolicy.NonASCIIOnly : UnicodeUsagePolicy.Always;
           }
         }
         catch( Exception ex )
@@ -1490,7 +1490,7 @@ namespace Xceed.Zip
       }
     }
 
-    protected override void DoGetMetadata( FileSystemEventsSession session, FileSystemItem targetItem,
+    protected override void DoGetMetadata( FileSystemItem targetItem,
     ref DateTime? creationDateTime, ref DateTime? lastWriteDateTime, ref DateTime? lastAccessDateTime, ref FileAttributes? attributes, ref object extraMetadata )
     {
       //There is no need for a ZipItemHandlerToken here since we work with the shared reference.

@@ -11,5 +11,6 @@ namespace Xceed.Utils.Storage
 			NeedRepack = 0x00000003,
 			Discarded = 0x0000004,
 			Unassigned = 0x00000008,
+			NeedInitialization = 0x00000010,
 	}
 }

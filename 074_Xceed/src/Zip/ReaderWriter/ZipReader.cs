@@ -647,7 +647,7 @@ namespace Xceed.Zip.ReaderWriter
 
       ZipEndHeader zipEndHeader = new ZipEndHeader();
 
-      ReaderWriterItemInfo currentItemInfo = new ReaderWriterItemInfo( null );
+      ReaderWriterItemInfo currentItemInfo = new ReaderWriterItemInfo( ( ExtraHeaderList )null );
 
       while( m_zipReaderState != ZipReaderState.IDLE )
       {

@@ -671,7 +671,7 @@ namespace Xceed.Utils.Storage
         if( storage == null )
           storage = this.Handler.FindStorageForUpdate( item );
 
-        storage.RequiresUpdate( session, item, allowAdd );
+        storage.RequiresUpdate( item, allowAdd );
       }
       else
       {
@@ -680,7 +680,7 @@ namespace Xceed.Utils.Storage
         if( storage != null )
         {
           item.State = StorageItemState.Discarded;
-          storage.RequiresUpdate( session, item, true );
+          storage.RequiresUpdate( item, true );
         }
       }
 
@@ -704,9 +704,15 @@ namespace Xceed.Utils.Storage
     private void NotifyStream_ClosingWriteStream( object sender, NotifyStreamArgs args )
     {
       NotifyStreamWriteContext context = (NotifyStreamWriteContext)args.UserData;
+      NotifyStream notifyStream = sender as NotifyStream;
 
       try
       {
+        // The item's layers (compression, encryption) must be flushed into the storage stream
+        // before it is closed; NotifyStream raises ClosingStream before closing its inner stream.
+        if( ( notifyStream != null ) && !notifyStream.Transient )
+          notifyStream.InnerStream.Close();
+
         // The storage stream is disposed after OnClosingWriteStream, even if that hook throws. The
         // writer flag is always cleared so the item can be opened for writing again.
         using( context.StorageStream )

@@ -1498,6 +1498,7 @@ namespace Xceed.Utils.Storage
           else
           {
             bool needSource = ( ( itemState & StorageItemState.NeedUpdate ) != 0 ) ||
+                             ( itemState == StorageItemState.NeedInitialization ) ||
                              ( ( itemState == StorageItemState.UpToDate ) && needsUpdate );
 
             // The source is opened lazily, only when a run must be copied or an entry's data must

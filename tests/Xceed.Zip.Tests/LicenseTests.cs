@@ -1,0 +1,19 @@
+using System;
+using System.ComponentModel;
+using Xunit;
+
+namespace Xceed.Zip.Tests
+{
+  public class LicenseTests
+  {
+    /// <summary>
+    /// Job 15: the licence base accepts no key.
+    /// </summary>
+    [Fact]
+    public void LicenseKeyIsRefused()
+    {
+      Assert.Throws<LicenseException>( () => Licenser.LicenseKey = "ZIN72-ABCDE-FGHIJ-KLMN" );
+      Assert.Throws<ArgumentNullException>( () => Licenser.LicenseKey = null );
+    }
+  }
+}
