@@ -15,6 +15,7 @@ namespace Xceed.Pdf
 	[System.FlagsAttribute()]
 	public enum DocumentOption
 	{
+		None			= 0x0000,
 		EmbedBasicFonts	= 0x0001,
 		SubsetFonts		= 0x0002,
 		Compress		= 0x0004,
@@ -79,6 +80,7 @@ namespace Xceed.Pdf
 	[System.FlagsAttribute()]
 	public enum StreamProcset
 	{
+		None	= 0x0000,
 		PDF		= 0x0001,
 		Text	= 0x0002,
 		ImageB	= 0x0004,

@@ -1400,6 +1400,9 @@ namespace Xceed.Pdf
         output.Write("/Encrypt ");
         new Reference(_encrypt).Write(output);
         output.Write((byte)10);
+        // The keys are made with an empty first file identifier, which the trailer must state.
+        output.Write("/ID [ <> <> ]");
+        output.Write((byte)10);
       }
       output.Write(">>");
       output.Write((byte)10);

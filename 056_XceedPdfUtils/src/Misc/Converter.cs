@@ -241,6 +241,8 @@ namespace Xceed.Pdf.Utils.Misc
 			// The float is scaled to an integer by 10^precision and the point is then reinserted;
 			// a whole value is printed with no decimals. For example, 1.5 with precision 2 gives
 			// 150, which becomes "1.50".
+			if( value < 0 )
+				return "-" + ToString( -value, precision );
 			if( value == (int) value )
 				precision = 0;
 			else
@@ -385,7 +387,7 @@ namespace Xceed.Pdf.Utils.Misc
 			return ( points / 72 ) * 96;
 		}
 
-		public static unsafe Bitmap ToBlackAndWhite( Image image, int level )
+		public static unsafe Bitmap ToBlackAndWhite( System.Drawing.Image image, int level )
 		{
 			if( image == null )
 				return null;
@@ -436,7 +438,7 @@ namespace Xceed.Pdf.Utils.Misc
 			return bm;
 		}
 
-		public static unsafe Bitmap ToGrey( Image image )
+		public static unsafe Bitmap ToGrey( System.Drawing.Image image )
 		{
 			if( image == null )
 				return null;

@@ -5,6 +5,8 @@ using Xceed.Pdf.Utils;
 
 namespace Xceed.Pdf.Layout
 {
+	using Font = Xceed.Drawing.Font;
+
 	/// <summary>
 	/// Text appearance for characters. Flow substitutes Text.DefaultStyle when it is given a null
 	/// style.

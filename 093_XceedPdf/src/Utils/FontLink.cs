@@ -568,7 +568,7 @@ namespace Xceed.Pdf.Utils {
         this._stream.Write("/");
         this._stream.Write(image.ResourceName());
         this._stream.Write(" Do");
-        this._stream.Write((byte)PdfDocument.LF);
+        this._stream.Write((byte)Xceed.Pdf.Atoms.StreamHelper.LF);
         // Marking the operator non-empty is what lets FlushWrite copy this buffer out.
         this._empty = false;
       }

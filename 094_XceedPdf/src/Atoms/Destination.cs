@@ -28,6 +28,16 @@ namespace Xceed.Pdf.Atoms
 
     #endregion
 
+    /// <summary>
+    /// Written as [ page /Fit ]: the whole page in the window.
+    /// </summary>
+    internal override void Write( IOutputStream stream )
+    {
+      stream.Write( "[ " );
+      new Reference( _page ).Write( stream );
+      stream.Write( " /Fit ]" );
+    }
+
     #region Internal Members
 
     protected Page _page;

@@ -455,5 +455,8 @@ namespace Xceed.Pdf.Atoms
     }
 
     #endregion Internal Classes
+
+    private EntryCollection _content;
+    private int _wrapBound;
   }
 }

@@ -34,7 +34,7 @@ namespace Xceed.Pdf.Utils
 
 
 		// Methods 
-		internal override void Compress( Image image, IOutputStream stream )
+		internal override void Compress( Xceed.Drawing.Image image, IOutputStream stream )
 		{
 			// A null image writes nothing to the stream.
 			if ( image == null )
@@ -42,7 +42,7 @@ namespace Xceed.Pdf.Utils
 
 			// MemoryStream.Length is used rather than the buffer length, since GetBuffer returns
 			// the whole backing array, which can be longer than the written data.
-			MemoryStream mstream = Image.CompressJPEG( image, _quality );
+			MemoryStream mstream = Xceed.Drawing.Image.CompressJPEG( image, _quality );
 			stream.WriteUnchecked( mstream.GetBuffer(), ( int ) mstream.Length );
 		}
 

@@ -12,7 +12,7 @@ namespace Xceed.Pdf.Utils
     /// </summary>
     internal class OutputStream2 : IOutputStream
     {
-        private Stream _stream;
+        private System.IO.Stream _stream;
         private Encryptor _encryptor;
         private StreamFormat _format;
         private bool _unicode;
@@ -22,7 +22,7 @@ namespace Xceed.Pdf.Utils
         {
         }
 
-        public OutputStream2(Stream stream)
+        public OutputStream2(System.IO.Stream stream)
         {
             _stream = stream;
             _encryptor = null;
@@ -30,7 +30,7 @@ namespace Xceed.Pdf.Utils
             _unicode = false;
         }
 
-        public Stream Stream {
+        public System.IO.Stream Stream {
             get {
                 return _stream;
             }

@@ -320,6 +320,9 @@ namespace Xceed.Pdf.Utils
                             // delimiters or non-printable cannot break the literal string.
                             _stream.Write("\\" + Converter.ToOctal(code));
                         } else {
+                            if (code == '(' || code == ')' || code == '\\') {
+                                _stream.Write('\\');
+                            }
                             _stream.Write((char)(code));
                         }
                     }

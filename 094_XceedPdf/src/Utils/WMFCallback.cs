@@ -27,12 +27,12 @@ namespace Xceed.Pdf.Utils
             }
         }
 
-        public void SelectPen(Pen pen)
+        public void SelectPen(Xceed.Drawing.Pen pen)
         {
             _graphics.Pen = pen;
         }
 
-        public void SelectBrush(Brush brush)
+        public void SelectBrush(Xceed.Drawing.Brush brush)
         {
             _graphics.Brush = brush;
         }

@@ -3,6 +3,8 @@ using Xceed.Drawing;
 
 namespace Xceed.Pdf.Utils.Resources
 {
+  using Font = Xceed.Drawing.Font;
+
   internal class FontLink
   {
     private string    _name;

@@ -5,6 +5,8 @@ using Xceed.Pdf.Utils;
 
 namespace Xceed.Pdf.Layout.Shape
 {
+    using Font = Xceed.Drawing.Font;
+
     /// <summary>
     /// Single-line text placed at (X, Y) relative to the site. Its Location has zero size.
     /// </summary>

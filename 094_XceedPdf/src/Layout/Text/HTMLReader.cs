@@ -10,6 +10,8 @@ using Xceed.Pdf.Utils.Resources;
 
 namespace Xceed.Pdf.Layout.Text
 {
+	using Font = Xceed.Drawing.Font;
+
 	/// <summary>
 	/// Turns simple markup into styled atoms. Tags that are not recognised are skipped while their
 	/// text is still kept. Fonts, brushes and styles are cached, so equal settings share one

@@ -6,10 +6,14 @@ using Xceed.Pdf.Layout.Shape;
 using Xceed.Pdf.Layout.Text.Atoms;
 using Xceed.Pdf.Layout.Text.Blocks;
 using Xceed.Pdf.Utils;
-using Image = Xceed.Drawing.Image;
 
 namespace Xceed.Pdf.Layout.Text
 {
+    using Image = Xceed.Drawing.Image;
+    using Font = Xceed.Drawing.Font;
+    using Line = Xceed.Pdf.Layout.Text.Blocks.Line;
+    using ImageCollection = Xceed.Pdf.Layout.Text.Blocks.ImageCollection;
+
     /// <summary>
     /// Text block that turns atoms (characters, images, shapes) into units, composes them into
     /// lines in Measure, and draws those lines in Draw. Measure must run before Draw, since Draw

@@ -7,6 +7,10 @@ using Xceed.Pdf.Utils ;
 
 namespace Xceed.Pdf.Layout.Text
 {
+  using Font = Xceed.Drawing.Font;
+  using Line = Xceed.Pdf.Layout.Text.Blocks.Line;
+  using ImageCollection = Xceed.Pdf.Layout.Text.Blocks.ImageCollection;
+
   internal class Utils
   {
     /// <summary>

@@ -1,7 +1,7 @@
 using System.IO;
 
 using Xceed.Pdf.Utils.Collections;
-using Xceed.Pdf.Utils.Misc.Defs;
+using static Xceed.Pdf.Utils.Misc.Defs;
 
 namespace Xceed.Pdf.Utils.IO
 {

@@ -1,6 +1,6 @@
 using System.IO;
 
-using Xceed.Pdf.Utils.Misc.Defs;
+using static Xceed.Pdf.Utils.Misc.Defs;
 
 namespace Xceed.Pdf.Utils.IO
 {

@@ -113,7 +113,7 @@ namespace Xceed.Pdf.Utils.WMF
         _style |= FontStyle.Underline;
 
       if( stream.ReadByte() > 0 )
-        _style |= FontStyle.StrikeOut;
+        _style |= FontStyle.Strikeout;
 
       _charset = stream.ReadByte();
 

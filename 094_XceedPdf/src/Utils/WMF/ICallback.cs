@@ -8,9 +8,9 @@ namespace Xceed.Pdf.Utils.WMF
 	/// </summary>
 	internal interface ICallback
 	{
-		void SelectPen( Pen pen );
-		void SelectBrush( Brush brush );
-		void SelectFont( Font font );
+		void SelectPen( Xceed.Drawing.Pen pen );
+		void SelectBrush( Xceed.Drawing.Brush brush );
+		void SelectFont( Xceed.Drawing.Font font );
 		
 		/// <summary>
 		/// SaveState and RestoreState form a pair around changes to the drawing state.
@@ -46,7 +46,7 @@ namespace Xceed.Pdf.Utils.WMF
 		void DrawLine( float x1, float y1, float x2, float y2 );
 		void DrawLines( PointF[] points );
 
-		void DrawImage( Image image, float x, float y, float width, float height );
+		void DrawImage( Xceed.Drawing.Image image, float x, float y, float width, float height );
 			
 		void FillArc( float x, float y, float w, float h, float startAngle, float endAngle );
 		void FillChord( float x, float y, float w, float h, float startAngle, float endAngle );

@@ -3,6 +3,8 @@ using Xceed.Pdf.Utils;
 
 namespace Xceed.Pdf.Layout.Text.Atoms
 {
+  using Image = Xceed.Drawing.Image;
+
   /// <summary>
   /// Atom that places an image inline with its size, position, vertical alignment and the
   /// compressor used for it.

@@ -19,7 +19,7 @@ namespace Xceed.Pdf.Utils.Compression.CCITT
     /// <summary>
     /// Returns the bit position, relative to the row starting at byte offset, of the first pixel at
     /// or after bitOffset whose color differs from the pixel at bitOffset, capped at maxOffset;
-    /// byte indexes are clamped to the last byte of the buffer.
+    /// the start byte is clamped to the last byte of the buffer and the scan ends at its end.
     /// </summary>
     private int Next( int offset, int bitOffset, int maxOffset)
     {
@@ -30,9 +30,9 @@ namespace Xceed.Pdf.Utils.Compression.CCITT
       {
         num = length - 1;
       }
-      if (num2 >= length)
+      if (num2 > length)
       {
-        num2 = length - 1;
+        num2 = length;
       }
       int num3 = 0;
       bool flag = false;

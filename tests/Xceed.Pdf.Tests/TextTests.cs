@@ -1,0 +1,68 @@
+using System;
+using System.Globalization;
+using System.Text.RegularExpressions;
+
+using Xceed.Drawing;
+using Xunit;
+
+namespace Xceed.Pdf.Tests
+{
+  /// <summary>
+  /// Job 5: text in a standard font (not embedded) and in embedded TrueType fonts (DejaVu, Debian
+  /// fonts-dejavu-core), with characters beyond ASCII; widths as measured by the Graphics.
+  /// </summary>
+  public class TextTests
+  {
+    [Fact]
+    public void StandardAndEmbeddedTrueTypeFonts()
+    {
+      Document document = PdfTestHelper.NewDocument();
+
+      document.Options = DocumentOption.AddUnicodeMap;
+
+      Graphics g = document.Pages.Add().Graphics;
+      Xceed.Drawing.Font dejaVu = new Xceed.Drawing.Font( "DejaVu Sans", 20 );
+
+      g.Font = new Xceed.Drawing.Font( "Arial", 14 );
+      g.DrawString( 50, 50, "Standard Arial" );
+      g.Font = dejaVu;
+      g.DrawString( 50, 100, "Embedded DejaVu: café 10 € Ωμέγα" );
+      g.Font = new Xceed.Drawing.Font( "DejaVu Sans", 14, FontStyle.Bold );
+      g.Brush = new SolidBrush( Color.Parse( 0, 0, 200 ) );
+      g.DrawString( 50, 150, "Bold blue" );
+
+      g.Font = dejaVu;
+      g.Brush = new SolidBrush( Color.Black );
+      float width = g.StringWidth( "Measured" );
+      g.DrawString( 50, 200, "Measured" );
+
+      string file = PdfTestHelper.TempFile( "text.pdf" );
+
+      document.Generate( file );
+      PdfTestHelper.Check( file );
+
+      string text = PdfTestHelper.Text( file );
+
+      Assert.Contains( "Standard Arial", text );
+      Assert.Contains( "Embedded DejaVu: café 10 € Ωμέγα", text );
+      Assert.Contains( "Bold blue", text );
+
+      string fonts = PdfTestHelper.Tool( "pdffonts", "\"" + file + "\"" );
+
+      Assert.Matches( @"\n\S+\s+TrueType\s+\S+\s+no\s+no\s+yes", fonts );
+      Assert.Matches( @"DejaVuSans\s+TrueType\s+\S+\s+yes\s+no\s+yes", fonts );
+      Assert.Matches( @"DejaVuSans-Bold\s+TrueType\s+\S+\s+yes\s+no\s+yes", fonts );
+
+      // The word's box found by pdftotext has the width Graphics measured.
+      string boxes = PdfTestHelper.Tool( "pdftotext", "-bbox \"" + file + "\" -" );
+      Match word = Regex.Match( boxes, "<word xMin=\"([0-9.]+)\" yMin=\"([0-9.]+)\" xMax=\"([0-9.]+)\" yMax=\"[0-9.]+\">Measured</word>" );
+
+      Assert.True( word.Success, boxes );
+      float xMin = float.Parse( word.Groups[ 1 ].Value, CultureInfo.InvariantCulture );
+      float xMax = float.Parse( word.Groups[ 3 ].Value, CultureInfo.InvariantCulture );
+
+      Assert.Equal( 50.0f, xMin, 1 );
+      Assert.Equal( width, xMax - xMin, 0 );
+    }
+  }
+}
