@@ -28,17 +28,8 @@ namespace Xceed.Pdf
       }
     }
 
-    internal static void Unlock()
-    {
-      // Once unlocked, the check is skipped for the life of the process.
-      m_fullyUnlock = true;
-    }
-
     internal static void VerifyLicense()
     {
-      if( m_fullyUnlock )
-        return;
-
       if( _license == null )
       {
         // With no key set, the empty key is checked, so the check happens on first use.
@@ -46,51 +37,8 @@ namespace Xceed.Pdf
       }
     }
 
-    internal static void VerifyLicense( FeatureID featureId )
-    {
-      if( m_fullyUnlock )
-        return;
-
-      VerifyLicense();
-    }
-
-    internal static void VerifyLicenseDesignMode()
-    {
-      if( _license == null )
-      {
-        try
-        {
-          VerifyLicense();
-        }
-        catch
-        {
-          // Design-time use is never altered by the check.
-        }
-      }
-    }
-
-    internal static void VerifyLicenseDesignMode( FeatureID featureID )
-    {
-      try
-      {
-        VerifyLicense( featureID );
-      }
-      catch
-      {
-      }
-    }
-
-    internal static XceedLicense License
-    {
-      get
-      {
-        return _license;
-      }
-    }
-
     private static string _licenseKey = string.Empty;
     private static XceedLicense _license;
-    private static bool m_fullyUnlock;
   }
 
   /// <summary>

@@ -7,15 +7,22 @@ using Xunit;
 namespace Xceed.Pdf.Tests
 {
   /// <summary>
-  /// Temp folder, the licence unlock (through the library's internal Licenser.Unlock) and the
-  /// Debian checkers qpdf and pdftotext.
+  /// Temp folder, the licence (a PdfLicense made through its private constructor and set as the
+  /// Licenser's licence by reflection, from test code only) and the Debian checkers qpdf and pdftotext.
   /// </summary>
   internal static class PdfTestHelper
   {
     internal static Document NewDocument()
     {
-      Licenser.Unlock();
+      BeginBehindLicenceCheck();
       return new Document();
+    }
+
+    internal static void BeginBehindLicenceCheck()
+    {
+      var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+      Type licenseType = typeof( Licenser ).Assembly.GetType( "Xceed.Pdf.PdfLicense", true );
+      typeof( Licenser ).GetField( "_license", flags ).SetValue( null, Activator.CreateInstance( licenseType, true ) );
     }
 
     internal static string TempFile( string name )
