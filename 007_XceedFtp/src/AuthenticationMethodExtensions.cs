@@ -8,7 +8,7 @@ namespace Xceed.Ftp
     /// The cast keeps the numeric value as it is, so each AuthenticationMethod flag must hold the
     /// same value as the SslProtocols flag it names.
     /// </summary>
-    public static SslProtocols ToSslProtocols( AuthenticationMethod authenticationMethod )
+    public static SslProtocols ToSslProtocols( this AuthenticationMethod authenticationMethod )
     {
         return (SslProtocols)authenticationMethod;
     }
@@ -17,7 +17,7 @@ namespace Xceed.Ftp
     /// Only the five listed protocols are carried over; any other SslProtocols bit is dropped, and
     /// input with none of them gives None.
     /// </summary>
-    public static AuthenticationMethod ToAuthenticationMethod( SslProtocols sslProtocol ) {
+    public static AuthenticationMethod ToAuthenticationMethod( this SslProtocols sslProtocol ) {
       AuthenticationMethod result = AuthenticationMethod.None;
       if( ( sslProtocol & SslProtocols.Ssl2 ) == SslProtocols.Ssl2 ) {
         result |= AuthenticationMethod.Ssl2;

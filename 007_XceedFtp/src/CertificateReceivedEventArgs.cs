@@ -16,8 +16,8 @@ namespace Xceed.Ftp
 		/// </summary>
 		private Certificate m_certificate = null;
 		private VerificationFlags m_flags = VerificationFlags.None;
-		private VerificationStatus m_status = VerificationStatus.None;
-		private VerificationAction m_action = VerificationAction.Ignore;
+		private VerificationStatus m_status = VerificationStatus.ValidCertificate;
+		private VerificationAction m_action = VerificationAction.Reject;
 
 		#endregion Private Members
 

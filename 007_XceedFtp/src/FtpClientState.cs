@@ -39,7 +39,7 @@ namespace Xceed.Ftp
     FxpSendingFile = (int)FtpClientAction.FxpSendingFile + 3,
     FxpReceivingFile = (int)FtpClientAction.FxpReceivingFile + 3,
     SetMachineListingFacts = (int)FtpClientAction.SetMachineListingFacts + 3,
-    SettingSecuredClientNegotiation = (int)FtpClientAction.ChangingProtectedBufferSize + 3,
+    SettingSecuredClientNegotiation = (int)FtpClientAction.SetSecuredClientNegotiation + 3,
 
   }
 }

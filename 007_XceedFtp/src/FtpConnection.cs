@@ -431,7 +431,7 @@ namespace Xceed.Ftp
           client.Login( m_userName, m_password );
         }
 
-        if( m_transferMode != TransferMode.Default )
+        if( m_transferMode != TransferMode.Stream )
         {
           client.ChangeTransferMode( m_transferMode );
         }

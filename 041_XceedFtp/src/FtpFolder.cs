@@ -478,7 +478,7 @@ namespace Xceed.Ftp
               if( itemType == FtpItemType.Folder )
                 client.ChangeCurrentFolder( m_workingFolder );
             }
-            else if( itemType == FtpItemType.Other )
+            else if( itemType == FtpItemType.Unknown )
             {
               continue;
             }

@@ -764,7 +764,7 @@ namespace Xceed.Ftp.Engine
         this.Engine.Tracing.WriteLine( "< " + receivedString );
         reply.AddLine( receivedString );
 
-        if( reply.Type != FtpReplyType.Intermediate )
+        if( reply.Type != FtpReplyType.Incomplete )
           break;
       }
 
@@ -777,7 +777,7 @@ namespace Xceed.Ftp.Engine
       }
 
       // If the reply is not an intermediate reply, the event is sent.
-      if( reply.Type != FtpReplyType.Intermediate )
+      if( reply.Type != FtpReplyType.Incomplete )
       {
         OnReplyReceived( reply );
       }
@@ -814,7 +814,7 @@ namespace Xceed.Ftp.Engine
 
         incompleteReply.AddLine( receivedString );
 
-        if( incompleteReply.Type != FtpReplyType.Intermediate )
+        if( incompleteReply.Type != FtpReplyType.Incomplete )
         {
           if( newReplies == null )
             newReplies = new List<FtpReply>();
@@ -827,7 +827,7 @@ namespace Xceed.Ftp.Engine
       if( newReplies != null && newReplies.Count > 0 )
       {
         FtpReply reply = newReplies[ 0 ];
-        if( reply.Type != FtpReplyType.Intermediate )
+        if( reply.Type != FtpReplyType.Incomplete )
         {
           OnReplyReceived( reply );
         }
@@ -1037,7 +1037,7 @@ namespace Xceed.Ftp.Engine
               foreach( X509ChainStatus chainStatus in chain.ChainStatus )
                 chainStatusFlags |= chainStatus.Status;
 
-              var e = new CertificateReceivedEventArgs( m_serverCertificate, m_verificationFlags, chainStatusFlags );
+              var e = new CertificateReceivedEventArgs( m_serverCertificate, m_verificationFlags, ( VerificationStatus )chainStatusFlags );
               if( certificateReceived != null )
                 certificateReceived( this, e );
 

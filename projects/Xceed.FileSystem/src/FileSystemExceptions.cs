@@ -41,6 +41,11 @@ namespace Xceed.FileSystem
   {
     private const string DefaultMessage = "An internal error occurred in the file system component.";
 
+    public FileSystemInternalException()
+      : base( DefaultMessage, null, null )
+    {
+    }
+
     public FileSystemInternalException( string message )
       : base( message, null, null )
     {
@@ -94,6 +99,11 @@ namespace Xceed.FileSystem
 
     public FileSystemIOException( string message, FileSystemItem item, Exception innerException )
       : base( message, item, innerException )
+    {
+    }
+
+    public FileSystemIOException( FileSystemItem item, Exception innerException )
+      : base( innerException.Message, item, innerException )
     {
     }
   }

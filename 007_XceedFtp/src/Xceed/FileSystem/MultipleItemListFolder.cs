@@ -217,7 +217,7 @@ namespace Xceed.FileSystem
     /// its root is rebuilt under the destination. For example "C:\a\b\f.txt" goes to
     /// destination\a\b\f.txt, and "C:\f.txt" goes straight into the destination.
     /// </summary>
-    protected override void BuildList( FileSystemEventsSession session, FileSystemItem destination, bool forward, bool recursive, bool includeFolders, Filter[] filters )
+    protected override void BuildList( FileSystemEventsSession session, FileSystemItem destination, bool forward, bool recursive, bool includeSelf, bool includeFolders, Filter[] filters )
     {
       foreach( FileSystemItem item in m_fileSystemItemList )
       {

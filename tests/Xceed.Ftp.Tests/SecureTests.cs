@@ -1,0 +1,64 @@
+using System;
+using System.IO;
+using System.Text;
+using Xunit;
+
+namespace Xceed.Ftp.Tests
+{
+  public class SecureTests
+  {
+    [Fact]
+    public void ExplicitAndImplicitFtpsAndClearCommandChannel()
+    {
+      FtpTestServer.EnsureStarted();
+      FtpTestServer.RegisterFeatureLicense();
+      string serverFolder = FtpTestServer.CreateServerFolder( FtpTestServer.FolderA, "secure" );
+      File.WriteAllText( Path.Combine( serverFolder, "secret.txt" ), "over TLS" );
+
+      // Explicit: AUTH TLS, PBSZ 0, PROT P; the self-signed certificate is accepted by the handler.
+      FtpClient client = new FtpClient();
+      int certificates = 0;
+      client.CertificateReceived += delegate( object sender, CertificateReceivedEventArgs e )
+      {
+        certificates++;
+        Assert.NotEqual( VerificationStatus.ValidCertificate, e.Status );
+        e.Action = VerificationAction.Accept;
+      };
+
+      client.Connect( FtpTestServer.Host, FtpTestServer.Port );
+      client.Authenticate( AuthenticationMethod.Tls12, VerificationFlags.None, null, DataChannelProtection.Private );
+      client.Login( FtpTestServer.User, FtpTestServer.Password );
+      Assert.Equal( 1, certificates );
+      Assert.Equal( DataChannelProtection.Private, client.DataChannelProtection );
+      Assert.Contains( "127.0.0.1", client.ServerCertificate.Subject );
+
+      client.ChangeCurrentFolder( "/secure" );
+      MemoryStream received = new MemoryStream();
+      client.ReceiveFile( "secret.txt", received );
+      Assert.Equal( "over TLS", Encoding.ASCII.GetString( received.ToArray() ) );
+
+      // CCC: commands in clear, data still protected.
+      client.ClearCommandChannel();
+      Assert.Equal( "/secure", client.GetCurrentFolder() );
+      client.SendFile( new MemoryStream( Encoding.ASCII.GetBytes( "after CCC" ) ), "after.txt" );
+      Assert.Equal( "after CCC", File.ReadAllText( Path.Combine( serverFolder, "after.txt" ) ) );
+      client.Disconnect();
+
+      // A rejected certificate stops the connection.
+      FtpClient rejecting = new FtpClient();
+      rejecting.Connect( FtpTestServer.Host, FtpTestServer.Port );
+      Assert.Throws<FtpSslException>( () => rejecting.Authenticate( AuthenticationMethod.Tls12, VerificationFlags.None, null ) );
+      rejecting.Disconnect();
+
+      // Implicit: TLS from the first byte.
+      FtpClient implicitClient = new FtpClient();
+      implicitClient.CertificateReceived += delegate( object sender, CertificateReceivedEventArgs e ) { e.Action = VerificationAction.Accept; };
+      implicitClient.Connect( FtpTestServer.Host, FtpTestServer.ImplicitPort, AuthenticationMethod.Tls12, VerificationFlags.None, null );
+      implicitClient.Login( FtpTestServer.User, FtpTestServer.Password );
+      implicitClient.ChangeDataChannelProtection( DataChannelProtection.Private );
+      implicitClient.ChangeCurrentFolder( "/secure" );
+      Assert.Contains( "secret.txt", implicitClient.GetRawFolderContents( null, true ) );
+      implicitClient.Disconnect();
+    }
+  }
+}
