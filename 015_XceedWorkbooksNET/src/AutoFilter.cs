@@ -65,7 +65,7 @@ namespace Xceed.Workbooks.NET
 
             xmlWriter.WriteStartElement("autoFilter", Workbook.WorksheetDataNamespace.NamespaceName);
             if(this.CellRange != null)
-                xmlWriter.WriteAttributeString("ref", this.CellRange.Start.Address + ":" + this.CellRange.End.Address);
+                xmlWriter.WriteAttributeString("ref", this.CellRange.StartingElement.Address + ":" + this.CellRange.EndingElement.Address);
 
             // Visible buttons are the default and need no filterColumn elements; hidden ones need
             // one per column, with colId counted from 0 up to columnCount - 1.

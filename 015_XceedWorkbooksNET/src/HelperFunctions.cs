@@ -17,7 +17,7 @@ namespace Xceed.Workbooks.NET
 {
   #region HelperFunctions class
 
-  internal class HelperFunctions
+  internal partial class HelperFunctions
   {
     internal const string SharedStringsType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sharedStrings+xml";
     internal const string SheetType = "application/vnd.openxmlformats-officedocument.spreadsheetml.worksheet+xml";
@@ -98,7 +98,7 @@ namespace Xceed.Workbooks.NET
 
       foreach( var worksheetPart in GetWorksheetParts( package ).ToList() )
       {
-        package.DeletePart( worksheetPart.Uri );
+        DeletePart( package, worksheetPart.Uri );
       }
     }
 
@@ -191,9 +191,9 @@ namespace Xceed.Workbooks.NET
 
     /// <summary>
     /// Replaces any existing shared strings part and relationship with a new empty part, and
-    /// returns an empty &lt;sst&gt; document for the caller to fill and save.
+    /// returns that part for the caller to fill.
     /// </summary>
-    internal static XDocument AddSharedStrings( Package package )
+    internal static PackagePart AddSharedStrings( Package package )
     {
       var sharedStringsUri = new Uri( "/xl/sharedStrings.xml", UriKind.Relative );
       var mainWorkbookPart = GetMainWorkbookPart( package );
@@ -210,11 +210,7 @@ namespace Xceed.Workbooks.NET
       }
 
       mainWorkbookPart.CreateRelationship( sharedStringsUri, TargetMode.Internal, SharedStringRelationType );
-      package.CreatePart( sharedStringsUri, SharedStringsType, CompressionOption.Maximum );
-
-      return XDocument.Parse( "<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"?>\r\n"
-                            + "                  <d:sst xmlns:d=\"http://schemas.openxmlformats.org/spreadsheetml/2006/main\">\r\n"
-                            + "                  </d:sst>" );
+      return package.CreatePart( sharedStringsUri, SharedStringsType, CompressionOption.Maximum );
     }
 
     /// <summary>
@@ -238,8 +234,11 @@ namespace Xceed.Workbooks.NET
     internal static string AddTablePart( Package package, PackagePart sheetPackagePart, Table table )
     {
       var tablePart = package.CreatePart( new Uri( "/xl/tables/table" + table.Id.ToString() + ".xml", UriKind.Relative ), TableType, CompressionOption.Maximum );
-      var stream = new PackagePartStream( tablePart.GetStream( FileMode.Create, FileAccess.Write ) );
-      table.Write( stream );
+      using( var stream = new PackagePartStream( tablePart.GetStream( FileMode.Create, FileAccess.Write ) ) )
+      {
+        table.Write( stream );
+      }
+      table.UriString = tablePart.Uri.OriginalString;
 
       return sheetPackagePart.CreateRelationship( tablePart.Uri, TargetMode.Internal, TableRelationType ).Id;
     }
@@ -375,7 +374,8 @@ namespace Xceed.Workbooks.NET
     }
 
     /// <summary>
-    /// A null package, or one whose FileOpenAccess throws, is reported as closed.
+    /// A null package, or one whose FileOpenAccess throws, is reported as closed. Mono's Package
+    /// does not throw there after Close, but the part streams it then gives can't be read.
     /// </summary>
     internal static bool IsPackageClosed( Package package )
     {
@@ -385,6 +385,15 @@ namespace Xceed.Workbooks.NET
       try
       {
         _ = package.FileOpenAccess;
+
+        var part = package.GetParts().FirstOrDefault();
+        if( part != null )
+        {
+          using( var stream = part.GetStream( FileMode.Open, FileAccess.Read ) )
+          {
+            return !stream.CanRead;
+          }
+        }
       }
       catch( Exception )
       {
@@ -453,6 +462,8 @@ namespace Xceed.Workbooks.NET
       {
         case ResourceType.DefaultStyle:
           return "Xceed.Workbooks.NET.Resources.default_styles.xml.gz";
+        case ResourceType.DefaultTheme:
+          return "Xceed.Workbooks.NET.Resources.default_theme.xml.gz";
       }
 
       return null;
@@ -495,7 +506,8 @@ namespace Xceed.Workbooks.NET
 
     internal enum ResourceType
     {
-      DefaultStyle
+      DefaultStyle,
+      DefaultTheme
     }
   }
 

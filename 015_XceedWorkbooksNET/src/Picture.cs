@@ -14,6 +14,9 @@ namespace Xceed.Workbooks.NET
   {
     private float m_width;
     private float m_height;
+    private CellRange m_anchorPosition;
+    private Position m_absolutePosition;
+    private Anchor m_anchorType = Anchor.TwoCellAnchor;
 
     //Constructors
     /// <summary> Initializes a new instance of the <see cref="Picture"/> class from a ImageData. </summary>
@@ -32,8 +35,8 @@ namespace Xceed.Workbooks.NET
       {
         // The counter is incremented after its value is read, and the same number becomes both the
         // cNvPr id and the "PictureN" name.
-        Id = ( Workbook.PictureCounter++ ).ToString();
-        CreateName( Convert.ToInt32( Id ) );
+        Id = Workbook.PictureCounter++;
+        CreateName( Id );
       }
 
       if( stream != null )
@@ -44,7 +47,114 @@ namespace Xceed.Workbooks.NET
         this.Stream = stream;
         Image temp = Image.FromStream( stream );
         this.Format = FormatForStream( temp );
+        // Rewound again for the callers that measure the image.
+        stream.Position = 0;
       }
+    }
+
+    /// <summary>
+    /// The cells the picture is anchored to: one cell for a one-cell anchor, two corners for a
+    /// two-cell anchor. Setting it anchors the picture to cells.
+    /// </summary>
+    public CellRange AnchorPosition
+    {
+      get
+      {
+        return m_anchorPosition;
+      }
+      set
+      {
+        if( m_anchorPosition != null )
+        {
+          m_anchorPosition.ParentWorksheetElement = null;
+          foreach( var cell in m_anchorPosition.Elements )
+            cell.ParentRanges.RemoveAll( range => object.ReferenceEquals( range, m_anchorPosition ) );
+        }
+
+        m_anchorPosition = value;
+        if( value != null )
+        {
+          value.ParentWorksheetElement = this;
+          HelperFunctions.BindToCells( value );
+          m_absolutePosition = null;
+          m_anchorType = ( value.StartingElement == value.EndingElement ) ? Anchor.OneCellAnchor : Anchor.TwoCellAnchor;
+        }
+      }
+    }
+
+    /// <summary>
+    /// The position on the sheet of a picture anchored to no cell. Setting it makes the anchor
+    /// absolute.
+    /// </summary>
+    public Position AbsolutePosition
+    {
+      get
+      {
+        return m_absolutePosition;
+      }
+      set
+      {
+        if( value != null )
+        {
+          this.AnchorPosition = null;
+          m_anchorType = Anchor.AbsoluteAnchor;
+        }
+        m_absolutePosition = value;
+      }
+    }
+
+    public Anchor AnchorType
+    {
+      get
+      {
+        return m_anchorType;
+      }
+    }
+
+    /// <summary>
+    /// How a two-cell anchored picture follows its cells; stored as the editAs value (twoCell by
+    /// default, which moves and resizes).
+    /// </summary>
+    public TwoCellAnchorBehavior TwoCellAnchorBehavior
+    {
+      get
+      {
+        switch( this.Edit )
+        {
+          case EditType.OneCell:
+            return TwoCellAnchorBehavior.MoveAndNoResize;
+          case EditType.Absolute:
+            return TwoCellAnchorBehavior.NoMoveAndNoResize;
+          default:
+            return TwoCellAnchorBehavior.MoveAndResize;
+        }
+      }
+      set
+      {
+        this.ValidateCanModify();
+        this.Edit = ( value == TwoCellAnchorBehavior.MoveAndNoResize ) ? EditType.OneCell
+                  : ( value == TwoCellAnchorBehavior.NoMoveAndNoResize ) ? EditType.Absolute
+                  : EditType.None;
+      }
+    }
+
+    /// <summary>
+    /// The target of the image (or chart) relationship of a picture read from a drawing part,
+    /// relative to that part.
+    /// </summary>
+    internal string UriString
+    {
+      get;
+      set;
+    }
+
+    /// <summary>
+    /// True for an anchor that holds a graphic frame (a chart) rather than a picture.
+    /// </summary>
+    internal bool HasGraphicFrame
+    {
+      get;
+      private set;
     }
 
     // § MS-XLSX : Part 4 : 5.7.2.2 
@@ -181,10 +291,10 @@ namespace Xceed.Workbooks.NET
     // MS-OI29500 : 2.1.1547 : c:nvPicPr :=> c:cNvPr 
     // This element specifies the unique identifier for each shape.
     // ST_DrawingElementId
-    private string Id
+    internal int Id
     {
       get;
-      set;
+      private set;
     }
 
     // § MS-XLSX : Part 4 : 5.7.2.28
@@ -200,6 +310,8 @@ namespace Xceed.Workbooks.NET
     // This element specifies a two cell anchor placeholder for a group, a shape, a graphic frame, or a picture. 
     internal void Write( XmlWriter xmlWriter, Package package, PackagePart drawingPackagePart )
     {
+      this.UpdateDrawingPositions();
+
       // Exactly one anchor kind is chosen: a Coordinate means absolute, otherwise To being null
       // means one-cell, and any other case is two-cell.
       if( this.Coordinate != null )//absoluteAnchor
@@ -247,7 +359,7 @@ namespace Xceed.Workbooks.NET
 
       // Any non-zero size writes ext; otherwise the picture must have To, so a one-cell picture
       // with zero size fails here.
-      if( ( m_height != 0 ) && ( m_width != 0 ) )
+      if( ( m_height != 0 ) && ( m_width != 0 ) && ( this.To == null ) )
       {
         // § MS-XLSX : Part 4 : 5.7.3.6 (ext)
         // This element is the extent of image preparation
@@ -267,6 +379,15 @@ namespace Xceed.Workbooks.NET
         xmlWriter.WriteEndElement();
       }
 
+      // A graphic frame read from the file (a chart) is written back as a frame on its part.
+      if( this.HasGraphicFrame )
+      {
+        this.WriteGraphicFrame( xmlWriter, drawingPackagePart );
+        DrawingClientData.Write( xmlWriter );
+        xmlWriter.WriteEndElement();
+        return;
+      }
+
       // § MS-XLSX : Part 4 : 5.7.2.24 (CT_Picture)
       // This is where the picture itself is stored
       // https://msdn.microsoft.com/en-us/library/documentformat.openxml.drawing.picture.aspx			
@@ -281,7 +402,7 @@ namespace Xceed.Workbooks.NET
       xmlWriter.WriteStartElement( "cNvPr", Workbook.xdr.NamespaceName );
       // cNvPr always gets id, name and descr; a picture whose Description was never set has a null
       // descr passed to the writer.
-      xmlWriter.WriteAttributeString( "id", Id );
+      xmlWriter.WriteAttributeString( "id", Id.ToString() );
       xmlWriter.WriteAttributeString( "name", Name );
 
       xmlWriter.WriteAttributeString( "descr", Description );
@@ -331,6 +452,46 @@ namespace Xceed.Workbooks.NET
       xmlWriter.WriteEndElement();
     }
 
+    private void WriteGraphicFrame( XmlWriter xmlWriter, PackagePart drawingPackagePart )
+    {
+      const string ChartNamespace = "http://schemas.openxmlformats.org/drawingml/2006/chart";
+
+      xmlWriter.WriteStartElement( "graphicFrame", Workbook.xdr.NamespaceName );
+      xmlWriter.WriteAttributeString( "macro", "" );
+      xmlWriter.WriteStartElement( "nvGraphicFramePr", Workbook.xdr.NamespaceName );
+      xmlWriter.WriteStartElement( "cNvPr", Workbook.xdr.NamespaceName );
+      xmlWriter.WriteAttributeString( "id", Id.ToString() );
+      xmlWriter.WriteAttributeString( "name", Name );
+      xmlWriter.WriteEndElement();
+      xmlWriter.WriteElementString( "cNvGraphicFramePr", Workbook.xdr.NamespaceName, "" );
+      xmlWriter.WriteEndElement();
+
+      xmlWriter.WriteStartElement( "xfrm", Workbook.xdr.NamespaceName );
+      xmlWriter.WriteStartElement( "off", Workbook.a.NamespaceName );
+      xmlWriter.WriteAttributeString( "x", "0" );
+      xmlWriter.WriteAttributeString( "y", "0" );
+      xmlWriter.WriteEndElement();
+      xmlWriter.WriteStartElement( "ext", Workbook.a.NamespaceName );
+      xmlWriter.WriteAttributeString( "cx", "0" );
+      xmlWriter.WriteAttributeString( "cy", "0" );
+      xmlWriter.WriteEndElement();
+      xmlWriter.WriteEndElement();
+
+      var chartUri = PackUriHelper.ResolvePartUri( drawingPackagePart.Uri, new System.Uri( UriString, UriKind.Relative ) );
+      var relationshipId = drawingPackagePart.CreateRelationship( chartUri, TargetMode.Internal, "http://schemas.openxmlformats.org/officeDocument/2006/relationships/chart" ).Id;
+
+      xmlWriter.WriteStartElement( "graphic", Workbook.a.NamespaceName );
+      xmlWriter.WriteStartElement( "graphicData", Workbook.a.NamespaceName );
+      xmlWriter.WriteAttributeString( "uri", ChartNamespace );
+      xmlWriter.WriteStartElement( "c", "chart", ChartNamespace );
+      xmlWriter.WriteAttributeString( "id", Workbook.r.NamespaceName, relationshipId );
+      xmlWriter.WriteEndElement();
+      xmlWriter.WriteEndElement();
+      xmlWriter.WriteEndElement();
+
+      xmlWriter.WriteEndElement();
+    }
+
     // Here we fill the current object with data from the xmlReader.
     internal string Read( XmlReader xmlReader )
     {
@@ -366,6 +527,7 @@ namespace Xceed.Workbooks.NET
 
         if( xmlReader.LocalName == "graphicFrame" )
         {
+          this.HasGraphicFrame = true;
           // The frame's contents are skipped so that any blip or cNvPr inside it is not taken for
           // the picture.
           while( xmlReader.Read() )
@@ -398,7 +560,7 @@ namespace Xceed.Workbooks.NET
         // Get the name and id of the picture                
         if( xmlReader.LocalName == "cNvPr" && ( xmlReader.NodeType == XmlNodeType.Element ) )
         {
-          this.Id = xmlReader.GetAttribute( "id" );
+          this.Id = Convert.ToInt32( xmlReader.GetAttribute( "id" ) );
           this.Name = xmlReader.GetAttribute( "name" );
           Description = ( xmlReader.GetAttribute( "descr" ) != null ) ? xmlReader.GetAttribute( "descr" ) : "";
         }
@@ -416,9 +578,35 @@ namespace Xceed.Workbooks.NET
           break;
       }
 
+      // The anchor read becomes the picture's cells or position.
+      if( this.Coordinate != null )
+        this.AbsolutePosition = new Position( HelperFunctions.ConvertToMesure( this.Coordinate.X, Units.Inch ), HelperFunctions.ConvertToMesure( this.Coordinate.Y, Units.Inch ), Units.Inch, true );
+      else if( this.To != null )
+        this.AnchorPosition = new CellRange( this.Worksheet, this.From.RowId, this.From.ColumnId, this.To.RowId, this.To.ColumnId );
+      else if( this.From != null )
+        this.AnchorPosition = new CellRange( this.Worksheet, this.From.RowId, this.From.ColumnId );
+
       // An empty string means no embedded image was found, and the caller then discards the
       // picture.
       return imageId;
+    }
+
+    /// <summary>
+    /// Sizes in EMU, kept in DistanceMesureUnit.
+    /// </summary>
+    internal void SetHeightAndWidth( int height, int width )
+    {
+      this.Height = HelperFunctions.ConvertToMesure( height, this.DistanceMesureUnit );
+      this.Width = HelperFunctions.ConvertToMesure( width, this.DistanceMesureUnit );
+    }
+
+    /// <summary>
+    /// Gives a read graphic frame the next picture id and name.
+    /// </summary>
+    internal void SetNameAndId()
+    {
+      Id = Workbook.PictureCounter++;
+      CreateName( Id );
     }
 
     internal void CreateName( int pictureCount )
@@ -452,6 +640,61 @@ namespace Xceed.Workbooks.NET
         return ImageFormat.Bmp;
 
       throw new Exception( "Picture format is invalid." );
+    }
+
+    /// <summary>
+    /// The format of an image part from its file extension; an unknown one is taken as Png.
+    /// </summary>
+    internal static ImageFormat FormatForString( string uriString )
+    {
+      switch( Path.GetExtension( uriString ?? string.Empty ).ToLowerInvariant() )
+      {
+        case ".jpg":
+        case ".jpeg":
+          return ImageFormat.Jpeg;
+        case ".gif":
+          return ImageFormat.Gif;
+        case ".tif":
+        case ".tiff":
+          return ImageFormat.Tiff;
+        case ".bmp":
+          return ImageFormat.Bmp;
+        default:
+          return ImageFormat.Png;
+      }
+    }
+
+    /// <summary>
+    /// From, To and Coordinate, which Write uses, are rebuilt from the anchor; the offsets of a
+    /// read From or To are kept.
+    /// </summary>
+    private void UpdateDrawingPositions()
+    {
+      if( this.AnchorType == Anchor.AbsoluteAnchor )
+      {
+        var position = this.AbsolutePosition ?? new Position( 0, 0, Units.Inch, true );
+        this.Coordinate = new Coordinate( HelperFunctions.ConvertToEmu( position.X, position.Unit ), HelperFunctions.ConvertToEmu( position.Y, position.Unit ), Units.Emu );
+        this.From = null;
+        this.To = null;
+        return;
+      }
+
+      if( this.AnchorPosition == null )
+        return;
+
+      this.Coordinate = null;
+      this.From = Picture.CreateDrawingPosition( this.From, this.AnchorPosition.StartingElement );
+      this.To = ( this.AnchorType == Anchor.TwoCellAnchor ) ? Picture.CreateDrawingPosition( this.To, this.AnchorPosition.EndingElement ) : null;
+    }
+
+    private static DrawingPosition CreateDrawingPosition( DrawingPosition oldPosition, Cell cell )
+    {
+      var position = new DrawingPosition( cell.RowId, cell.ColumnId );
+      if( oldPosition != null && oldPosition.RowId == cell.RowId && oldPosition.ColumnId == cell.ColumnId )
+      {
+        position = oldPosition.Clone();
+      }
+      return position;
     }
 
     //Clone Methods
@@ -493,6 +736,15 @@ namespace Xceed.Workbooks.NET
       }
 
       copy.Width = this.Width;
+      copy.Edit = this.Edit;
+      copy.UriString = this.UriString;
+
+      if( this.AbsolutePosition != null )
+        copy.AbsolutePosition = new Position( this.AbsolutePosition.X, this.AbsolutePosition.Y, this.AbsolutePosition.Unit, true );
+      else if( this.AnchorPosition != null )
+        copy.AnchorPosition = ( this.AnchorType == Anchor.OneCellAnchor )
+          ? new CellRange( worksheet, this.AnchorPosition.StartingElement.RowId, this.AnchorPosition.StartingElement.ColumnId )
+          : new CellRange( worksheet, this.AnchorPosition.StartingElement.Address, this.AnchorPosition.EndingElement.Address );
 
       return copy;
     }

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -8,26 +10,23 @@ namespace Xceed.Workbooks.NET
   /// <summary>
   /// A worksheet row with a 0-based Id, a height in points, and lazily created cells.
   /// </summary>
-  public class Row : StyledWorksheetElement
+  public class Row : LinearWorksheetElement
   {
     internal static double DefaultRowHeight = 14.4;
     internal static int MaxRowCount = 1048576;
     internal static double MaxRowHeight = 409;
 
-    private readonly RowCellCollection m_cells;
+    private RowCellCollection m_cells;
     private double m_height;
 
-    internal Row( Worksheet worksheet, int id ) : base( worksheet )
+    internal Row( Worksheet worksheet, int id ) : base( worksheet, id )
     {
       m_cells = new RowCellCollection( worksheet, this );
 
-      Id = id;
-      Height = DefaultRowHeight;
+      m_height = DefaultRowHeight;
     }
 
     //********************************
-
-    public int Id { get; private set; }
 
     public RowCellCollection Cells => m_cells;
 
@@ -36,15 +35,62 @@ namespace Xceed.Workbooks.NET
       get => m_height;
       set
       {
+        ValidateCanModify();
+
         // Heights are limited to the range 0 to 409 points.
         if( ( value < 0 ) || ( value > MaxRowHeight ) )
           throw new InvalidDataException( "Row Height must be between 0 and " + MaxRowHeight.ToString() + "." );
 
         m_height = value;
+        HeightIsSet = true;
       }
     }
 
+    /// <summary>
+    /// True once a height was given (in code or in the file), even the default one.
+    /// </summary>
+    internal bool HeightIsSet { get; private set; }
+
     //********************************
+
+    /// <summary>
+    /// The row takes the height of its tallest cell content among columns startColumnId to
+    /// endColumnId, kept between minimumHeight and maximumHeight.
+    /// </summary>
+    public override void AutoFit( double minimumHeight = 0, double maximumHeight = 409, int startColumnId = 0, int endColumnId = 16384 )
+    {
+      if( minimumHeight < 0 || maximumHeight > MaxRowHeight || minimumHeight > maximumHeight )
+        throw new InvalidDataException( "Row with id " + this.Id.ToString() + " can AutoFit with height values ranging between 0 and " + MaxRowHeight.ToString() + " points." );
+
+      if( startColumnId > endColumnId )
+      {
+        int swapUtil = startColumnId;
+        startColumnId = endColumnId;
+        endColumnId = swapUtil;
+      }
+
+      bool hasCellContent = false;
+      double sizeMax = minimumHeight;
+      foreach( var cell in this.Cells )
+      {
+        if( ( cell.ColumnId >= startColumnId ) && ( cell.ColumnId <= endColumnId ) && ( cell.Value != null ) )
+        {
+          hasCellContent = true;
+          sizeMax = Math.Max( sizeMax, cell.GetCharactersHeightFromContent() );
+        }
+      }
+
+      if( hasCellContent || ( minimumHeight != 0.0 ) )
+        this.Height = Math.Min( Math.Round( sizeMax, 2 ), maximumHeight );
+    }
+
+    /// <summary>
+    /// Clamps a row id into 0 .. MaxRowCount - 1.
+    /// </summary>
+    internal static int GetRowId( int value )
+    {
+      return Math.Max( 0, Math.Min( value, MaxRowCount - 1 ) );
+    }
 
     protected internal override void ReadStyle( XmlReader xmlReader )
     {
@@ -61,13 +107,74 @@ namespace Xceed.Workbooks.NET
       if( xmlWriter == null )
         return;
 
-      var id = GetStyleId();
+      var id = GetStyleIdForWritingXml();
       if( id >= 0 )
       {
         xmlWriter.WriteAttributeString( "s", id.ToString() );
         // customFormat marks the row style as applying to the row itself.
         xmlWriter.WriteAttributeString( "customFormat", "1" );
       }
+    }
+
+    protected internal override IEnumerable<Cell> GetCells()
+    {
+      return this.Cells;
+    }
+
+    protected internal override void AddCell( Cell cell )
+    {
+      if( cell == null )
+        return;
+
+      m_cells.Add( cell.ColumnId, cell );
+    }
+
+    protected internal override void RemoveCell( Cell cell, bool resetCell = true )
+    {
+      m_cells.RemoveCell( cell.ColumnId );
+
+      if( resetCell )
+      {
+        Column column = this.Worksheet.Columns[ cell.ColumnId ];
+        column.Cells.RemoveCell( cell.RowId );
+
+        if( column.Cells.Count == 0 )
+          column.Reset();
+      }
+
+      if( m_cells.Count == 0 )
+        this.Reset();
+    }
+
+    protected internal override void UpdateStyleBorders( BorderCollection borders )
+    {
+      if( ( borders == null ) || ( borders.Count == 0 ) )
+        return;
+
+      borders.Remove( BorderType.Horizontal );
+      if( borders.TryGetValue( BorderType.Vertical, out Border verticalBorder ) )
+      {
+        borders.Add( BorderType.Left, verticalBorder );
+        borders.Add( BorderType.Right, verticalBorder );
+      }
+      else
+      {
+        borders.Remove( BorderType.Left );
+        borders.Remove( BorderType.Right );
+      }
+    }
+
+    protected internal override void Reset()
+    {
+      int rowId = this.Id;
+
+      m_height = DefaultRowHeight;
+      HeightIsSet = false;
+      m_cells.Clear();
+
+      base.Reset();
+
+      this.Worksheet.Rows.Remove( rowId );
     }
 
     internal void ReadCells( XmlReader xmlReader )
@@ -89,15 +196,17 @@ namespace Xceed.Workbooks.NET
       }
     }
     
-    internal void Read( XmlReader xmlReader )
+    protected internal override void Read( XmlReader xmlReader )
     {
+      base.Read( xmlReader );
+
       string heightValue = xmlReader.GetAttribute( "ht" );
       if( !string.IsNullOrEmpty( heightValue ) )
-        Height = double.Parse( heightValue, CultureInfo.InvariantCulture );
+        Height = Math.Min( double.Parse( heightValue, CultureInfo.InvariantCulture ), MaxRowHeight );
       ReadStyle( xmlReader );
     }
 
-    internal void Write( XmlWriter xmlWriter )
+    protected internal override void Write( XmlWriter xmlWriter )
     {
       if( xmlWriter == null )
         return;
@@ -112,6 +221,7 @@ namespace Xceed.Workbooks.NET
         xmlWriter.WriteAttributeString( "customHeight", "1" );
       }
 
+      base.Write( xmlWriter );
       WriteStyle( xmlWriter );
 
       foreach( var cell in m_cells )
@@ -121,21 +231,61 @@ namespace Xceed.Workbooks.NET
     }
 
     /// <summary>
-    /// A row is written if it holds any existing cell, has a custom height, or has a valid style;
-    /// otherwise it is omitted.
+    /// A row is written if it holds any existing cell, has a custom height, is hidden or has a
+    /// style; otherwise it is omitted.
     /// </summary>
-    internal bool CanWrite()
+    protected internal override bool CanWrite()
     {
       if( ( m_cells.Count > 0 )
        && m_cells.Any( cell => ( GetCellOrNull( cell.ColumnId ) != null ) ) )
         return true;
 
-      return ( Height != DefaultRowHeight ) ? true : this.Style.IsValid();
+      return ( Height != DefaultRowHeight ) || base.CanWrite() || !this.IsUsingDefaultStyle();
     }
 
     internal Cell GetCellOrNull( int columnId )
     {
       return m_cells.GetCellOrNull( columnId );
+    }
+
+    internal void SetId( int newId )
+    {
+      foreach( var cell in this.Cells.GetUnorderedCells().ToList() )
+      {
+        this.Worksheet.Columns[ cell.ColumnId ].Cells.SetCellRowId( cell.RowId, newId );
+        cell.SetRowId( newId );
+      }
+      this.Id = newId;
+    }
+
+    internal Row Clone( Worksheet worksheet, int id )
+    {
+      Row row = new Row( worksheet, id );
+      row.m_cells = this.Cells.Clone( worksheet, row );
+      // Each cloned cell is also held by its column of the new worksheet.
+      foreach( var cell in row.m_cells.GetUnorderedCells() )
+        worksheet.Columns[ cell.ColumnId ].Cells.Add( cell.RowId, cell );
+      row.SetStylePoolIndex( this.GetStylePoolIndex() );
+      row.m_height = m_height;
+      row.HeightIsSet = this.HeightIsSet;
+      row.IsHidden = this.IsHidden;
+      return row;
+    }
+
+    internal void CopyStyleFrom( Row sourceRow )
+    {
+      if( sourceRow == null )
+        return;
+
+      this.SetStylePoolIndex( sourceRow.GetStylePoolIndex() );
+      if( sourceRow.HeightIsSet )
+        this.Height = sourceRow.Height;
+
+      foreach( Cell sourceCell in sourceRow.Cells )
+      {
+        if( !sourceCell.IsUsingDefaultStyle() )
+          this.Cells[ sourceCell.ColumnId ].CopyStyleFrom( sourceCell );
+      }
     }
 
     private Cell ReadCell( XmlReader xmlReader )

@@ -41,6 +41,13 @@ namespace Xceed.Workbooks.NET
     {
     }
 
+    // Constructor for a table part read from the package
+    internal Table( Worksheet worksheet, string tableName, string uriString )
+      :this( worksheet, tableName )
+    {
+      UriString = uriString;
+    }
+
     private Table( Worksheet worksheet, string tableName, TableStyle tableStyle, bool showHeaderRow )
       :base( worksheet )
     {
@@ -51,7 +58,7 @@ namespace Xceed.Workbooks.NET
       Style = tableStyle;
       ShowHeaderRow = showHeaderRow;
       
-      m_columns = new TableColumnCollection();
+      m_columns = new TableColumnCollection( worksheet );
     }
 
     public AutoFilter AutoFilter
@@ -179,13 +186,13 @@ namespace Xceed.Workbooks.NET
     /// </summary>
     public void Resize( int startRowId, int startColumnId, int endRowId, int endColumnId )
     {
-      if( startRowId != CellRange.Start.RowId )
+      if( startRowId != CellRange.StartingElement.RowId )
       {
         throw new InvalidDataException( "This range won't work because it doesn't align with the existing table. "+
           "The table requires headers to remain in the same row and include at least one row of data, and the new range should overlap the existing table." );
       }
 
-      if( !( endColumnId >= CellRange.Start.ColumnId && startColumnId <= CellRange.End.ColumnId ) )
+      if( !( endColumnId >= CellRange.StartingElement.ColumnId && startColumnId <= CellRange.EndingElement.ColumnId ) )
       {
         throw new InvalidDataException( "This specified range is invalid. The top of the table must remain in the same row, "+ 
           "and the resulting table must overlap the original table. Specify a valid range." );
@@ -195,7 +202,7 @@ namespace Xceed.Workbooks.NET
       // restored afterwards.
       bool showFilterButton = AutoFilter.ShowFilterButton;
 
-      var tableColumns = new TableColumnCollection();
+      var tableColumns = new TableColumnCollection( Worksheet );
       if( ShowTotalRow )
       {
         foreach( var column in Columns )
@@ -245,6 +252,14 @@ namespace Xceed.Workbooks.NET
       get; private set;
     }
 
+    /// <summary>
+    /// The table part name; null until the table is read from or written to the package.
+    /// </summary>
+    internal string UriString
+    {
+      get; set;
+    }
+
     #endregion
 
     #region internal Methods
@@ -273,6 +288,43 @@ namespace Xceed.Workbooks.NET
           break;
         }
       }
+    }
+
+    /// <summary>
+    /// The properties of a table are not tracked one by one, so its part is rewritten on every
+    /// save.
+    /// </summary>
+    internal bool IsDirty()
+    {
+      return true;
+    }
+
+    /// <summary>
+    /// The copy covers the same addresses in worksheet, whose cells already hold the headers.
+    /// </summary>
+    internal Table Clone( Worksheet worksheet )
+    {
+      var table = new Table( worksheet, Name, CellRange.StartingElement.Address, CellRange.EndingElement.Address, Style, ShowHeaderRow )
+      {
+        ShowBandedColumns = ShowBandedColumns,
+        ShowBandedRows = ShowBandedRows,
+        ShowFirstColumnFormatting = ShowFirstColumnFormatting,
+        ShowLastColumnFormatting = ShowLastColumnFormatting,
+        _m_showTotalRow = _m_showTotalRow
+      };
+      table.AutoFilter.ShowFilterButton = AutoFilter.ShowFilterButton;
+
+      foreach( var tableColumn in table.Columns )
+      {
+        var sourceColumn = Columns[ tableColumn.Name ];
+        if( sourceColumn != null )
+        {
+          tableColumn.TotalRowFunction = sourceColumn.TotalRowFunction;
+          tableColumn.TotalRowFormula = sourceColumn.TotalRowFormula;
+          tableColumn.TotalRowLabel = sourceColumn.TotalRowLabel;
+        }
+      }
+      return table;
     }
 
     internal void Write( Stream destinationStream )
@@ -315,6 +367,8 @@ namespace Xceed.Workbooks.NET
       if( !string.IsNullOrEmpty( tableRange ) )
       {
         CellRange = GetCellRange( tableRange );
+        CellRange.ParentWorksheetElement = this;
+        HelperFunctions.BindToCells( CellRange );
       }
 
       string headerRowCount = xmlReader.GetAttribute( "headerRowCount" );
@@ -351,14 +405,14 @@ namespace Xceed.Workbooks.NET
     private void ReadTableColumn( XmlReader xmlReader )
     {
       //i.e. It means that we found a new column because attribute index is required.
-      int tableTopRowId = CellRange.Start.RowId;
-      int tableFirstColumnId = CellRange.Start.ColumnId;
-      int tableBottomRowId = CellRange.End.RowId;
+      int tableTopRowId = CellRange.StartingElement.RowId;
+      int tableFirstColumnId = CellRange.StartingElement.ColumnId;
+      int tableBottomRowId = CellRange.EndingElement.RowId;
 
       int currentColumnId = tableFirstColumnId + Columns.Count;
       Cell startColumnCell = Worksheet.Cells[ tableTopRowId, currentColumnId ];
       Cell endColumnCell = Worksheet.Cells[ tableBottomRowId, currentColumnId ];
-      var tableColumn = Columns.Add( this, startColumnCell, endColumnCell );
+      var tableColumn = Columns.Add( this, xmlReader.GetAttribute( "name" ), startColumnCell, endColumnCell );
       tableColumn.Read( xmlReader );
     }
 
@@ -411,7 +465,7 @@ namespace Xceed.Workbooks.NET
 
       if( CellRange != null )
       {
-        xmlWriter.WriteAttributeString( "ref", CellRange.Start.Address + ":" + CellRange.End.Address );
+        xmlWriter.WriteAttributeString( "ref", CellRange.StartingElement.Address + ":" + CellRange.EndingElement.Address );
       }
 
       xmlWriter.WriteAttributeString( "headerRowCount", ( ShowHeaderRow ? "1" : "0" ) );
@@ -493,13 +547,23 @@ namespace Xceed.Workbooks.NET
         throw new InvalidDataException( "The table must include at least one row of data" );
       }
 
+      // A resized table leaves its old range, so no cell still counts as part of it.
+      if( CellRange != null )
+      {
+        CellRange.ParentWorksheetElement = null;
+        foreach( Cell cell in CellRange.Elements )
+          cell.ParentRanges.RemoveAll( range => object.ReferenceEquals( range, CellRange ) );
+      }
+
       CellRange = new CellRange( Worksheet, firstRowId, firstColumnId, secondRowId, secondColumnId );
+      CellRange.ParentWorksheetElement = this;
+      HelperFunctions.BindToCells( CellRange );
 
-      int startColumnId = CellRange.Start.ColumnId;
-      int endColumnId = CellRange.End.ColumnId;
+      int startColumnId = CellRange.StartingElement.ColumnId;
+      int endColumnId = CellRange.EndingElement.ColumnId;
 
-      int startRowId = CellRange.Start.RowId;
-      int endRowId = CellRange.End.RowId;
+      int startRowId = CellRange.StartingElement.RowId;
+      int endRowId = CellRange.EndingElement.RowId;
 
       int columnId = 0;
       for( int dataColumnId = startColumnId; dataColumnId <= endColumnId; dataColumnId++ )
@@ -507,21 +571,14 @@ namespace Xceed.Workbooks.NET
         //The first row should be used for header. From actual implementation don't care about hidden cells.
         Cell startCell = Worksheet.Cells[ startRowId, dataColumnId ];
         Cell endCell = Worksheet.Cells[ endRowId, dataColumnId ];
-        TableColumn tableColumn = Columns.Add( this, startCell, endCell );
-        if( startCell.Value != null )
-        {
-          tableColumn.Name = startCell.Value.ToString();
-        }
-        else
-        {
-          tableColumn.Name = "Column" + ++columnId;
-          startCell.Value = tableColumn.Name;
-        }
+        // The column's name setter writes the name into the empty header cell.
+        string columnName = ( startCell.Value != null ) ? startCell.Value.ToString() : "Column" + ++columnId;
+        Columns.Add( this, columnName, startCell, endCell );
       }
 
       // The filter gets its own CellRange copy, so that changing the table's range later does not
       // change the filter's range.
-      AutoFilter = new AutoFilter( new CellRange( Worksheet, CellRange.Start.RowId, CellRange.Start.ColumnId, CellRange.End.RowId, CellRange.End.ColumnId ) );     
+      AutoFilter = new AutoFilter( new CellRange( Worksheet, CellRange.StartingElement.RowId, CellRange.StartingElement.ColumnId, CellRange.EndingElement.RowId, CellRange.EndingElement.ColumnId ) );     
     }
 
     /// <summary>
@@ -533,7 +590,7 @@ namespace Xceed.Workbooks.NET
     {
       if( Columns.Count > 0 )
       {
-        int row = CellRange.End.RowId;
+        int row = CellRange.EndingElement.RowId;
         if( ShowTotalRow )
         {
           row++;
@@ -543,10 +600,10 @@ namespace Xceed.Workbooks.NET
           row--;
         }
 
-        CellRange.End = Worksheet.Cells[ row, CellRange.End.ColumnId ];
+        CellRange.EndingElement = Worksheet.Cells[ row, CellRange.EndingElement.ColumnId ];
         foreach( TableColumn column in Columns )
         {
-          column.EndCell = Worksheet.Cells[ CellRange.End.RowId, column.EndCell.ColumnId ];
+          column.EndCell = Worksheet.Cells[ CellRange.EndingElement.RowId, column.EndCell.ColumnId ];
         }
       }
     }

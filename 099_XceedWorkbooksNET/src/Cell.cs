@@ -1047,7 +1047,8 @@ namespace Xceed.Workbooks.NET
         return;
 
       xmlWriter.WriteStartElement("f");
-      xmlWriter.WriteString(Formula);
+      // The file holds the formula without the "=" that Formula starts with.
+      xmlWriter.WriteString(Formula.StartsWith("=") ? Formula.Substring(1) : Formula);
       xmlWriter.WriteEndElement();
     }
 

@@ -111,14 +111,14 @@ namespace Xceed.Workbooks.NET
 
     public void Update( int columnIncrement, int rowIncrement, UpdateFormulaInfo info )
     {
-      // Absolute parts stay fixed only for Replace updates; every other update type moves them
+      // Absolute parts stay fixed only for copies (type None); every other update type moves them
       // too.
-      if( !m_absoluteRow || info.Type != UpdateType.Replace )
+      if( !m_absoluteRow || info.Type != UpdateFormulaInfoType.None )
       {
         RowId = RowId + rowIncrement;
       }
 
-      if( !m_absoluteColumn || info.Type != UpdateType.Replace )
+      if( !m_absoluteColumn || info.Type != UpdateFormulaInfoType.None )
       {
         ColumnId = ColumnId + columnIncrement;
       }

@@ -298,7 +298,7 @@ namespace Xceed.Workbooks.NET
       if( xmlWriter == null )
         return;
 
-      xmlWriter.WriteStartElement( "col", Workbook.MainNamespace.NamespaceName );
+      xmlWriter.WriteStartElement( "col", Workbook.sharedSpreadsheetML.NamespaceName );
 
       // The file uses 1-based column indexes, so id 0 is written as min="1"; max lets one element
       // cover a run of identical columns up to maxColumnId.

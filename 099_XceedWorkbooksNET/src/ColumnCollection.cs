@@ -329,7 +329,7 @@ namespace Xceed.Workbooks.NET
         {
           // The sign of increment chooses deletion or insertion handling; the row offset passed is
           // 0 because only columns move.
-          UpdateFormulaInfoType type = ( increment < 0 ) ? UpdateFormulaInfoType.RowColumnDeletion : UpdateFormulaInfoType.RowColumnInsertion;
+          UpdateFormulaInfoType type = ( increment < 0 ) ? UpdateFormulaInfoType.ColumnDeleted : UpdateFormulaInfoType.ColumnInserted;
           UpdateFormulaInfo updateFormulaInfo = new UpdateFormulaInfo( this.Worksheet?.Name, startColumnId, type );
           cell.UpdateFormula( increment, 0, updateFormulaInfo );
         }

@@ -55,6 +55,11 @@ namespace Xceed.Workbooks.NET
       base.AutoFit( minimumWidth, maximumWidth, startRowId, endRowId );
     }
 
+    protected internal override Column GetWorksheetElement( string address )
+    {
+      return this.Worksheet.Columns[ address ];
+    }
+
     protected internal override Column GetWorksheetElement( int id )
     {
       return this.Worksheet.Columns[ id ];

@@ -208,7 +208,7 @@ namespace Xceed.Workbooks.NET
           xmlWriter.WriteAttributeString( "indexed", "81" );
       }
       else
-        xmlWriter.WriteAttributeString( "rgb", ( this.Font.Color != null ) ? ColorHelper.ToHtmlColor( this.Font.Color.Value ).Replace( "#", "" ) : "000000");
+        xmlWriter.WriteAttributeString( "rgb", ( this.Font.Color != null ) ? ColorHelper.ToHex( this.Font.Color.Value, true ) : "FF000000");
 
       xmlWriter.WriteEndElement();
 

@@ -228,7 +228,7 @@ namespace Xceed.Workbooks.NET
 
       foreach( Hyperlink hyperlink in m_hyperlinks )
       {
-        hyperlink.Write( xmlWriter );
+        hyperlink.Write( xmlWriter, this.Workbook.Package.GetPart( new Uri( this.Worksheet.UriString, UriKind.Relative ) ) );
       }
 
       xmlWriter.WriteEndElement();

@@ -5,7 +5,6 @@ using System.IO.Packaging;
 using System.Xml;
 using Xceed.Document.NET;
 using Xceed.Drawing;
-using Xceed.Utils.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Xceed.Workbooks.NET;

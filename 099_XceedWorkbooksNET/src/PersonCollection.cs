@@ -43,7 +43,7 @@ namespace Xceed.Workbooks.NET
 
       if( personFind == false )
       {
-        Person newPerson = new Person( AnnotationCollection.EnvironmentUserName, System.Guid.NewGuid().ToString() );
+        Person newPerson = new Person( AnnotationCollection.EnvironmentUserName, System.Guid.NewGuid().ToString().ToUpper() );
         this.m_persons.Add( newPerson.Name, newPerson );
 
         m_isDirty = true;

@@ -331,7 +331,7 @@ namespace Xceed.Workbooks.NET
               newEndingElement = this.Worksheet.Cells[ anchorPosition.EndingElement.RowId - rowIncrement, anchorPosition.EndingElement.ColumnId ];
             }
           }
-          else if( picture.TwoCellAnchorBehavior == TwoCellAnchorBehavior.MoveButDonNotResize )
+          else if( picture.TwoCellAnchorBehavior == TwoCellAnchorBehavior.MoveAndNoResize )
           {
             // True when the start row lies inside the deleted band. The start is then moved to the
             // row just after the band, and the end keeps the original span.
@@ -425,7 +425,7 @@ namespace Xceed.Workbooks.NET
               newEndingElement = this.Worksheet.Cells[ anchorPosition.EndingElement.RowId, anchorPosition.EndingElement.ColumnId - columnIncrement ];
             }
           }
-          else if( picture.TwoCellAnchorBehavior == TwoCellAnchorBehavior.MoveButDonNotResize )
+          else if( picture.TwoCellAnchorBehavior == TwoCellAnchorBehavior.MoveAndNoResize )
           {
             if( picture.AnchorPosition.StartingElement.ColumnId >= startColumnId && picture.AnchorPosition.StartingElement.ColumnId <= startColumnId - columnIncrement - 1 )
             {
@@ -505,7 +505,7 @@ namespace Xceed.Workbooks.NET
               newStartingElement = this.Worksheet.Cells[ Row.GetRowId( anchorPosition.StartingElement.RowId - rowIncrement ), anchorPosition.StartingElement.ColumnId ];
             }
           }
-          else if( picture.TwoCellAnchorBehavior == TwoCellAnchorBehavior.MoveButDonNotResize && ( anchorPosition.StartingElement.RowId < startRowId && anchorPosition.EndingElement.RowId >= startRowId ) )
+          else if( picture.TwoCellAnchorBehavior == TwoCellAnchorBehavior.MoveAndNoResize && ( anchorPosition.StartingElement.RowId < startRowId && anchorPosition.EndingElement.RowId >= startRowId ) )
           {
             {
               newEndingElement = this.Worksheet.Cells[ Row.GetRowId( anchorPosition.EndingElement.RowId - rowIncrement ), anchorPosition.EndingElement.ColumnId ];
@@ -543,7 +543,7 @@ namespace Xceed.Workbooks.NET
               newStartingElement = this.Worksheet.Cells[ anchorPosition.StartingElement.RowId, anchorPosition.StartingElement.ColumnId - columnIncrement ];
             }
           }
-          else if( picture.TwoCellAnchorBehavior == TwoCellAnchorBehavior.MoveButDonNotResize && ( anchorPosition.StartingElement.ColumnId < startColumnId && anchorPosition.EndingElement.ColumnId >= startColumnId ) )
+          else if( picture.TwoCellAnchorBehavior == TwoCellAnchorBehavior.MoveAndNoResize && ( anchorPosition.StartingElement.ColumnId < startColumnId && anchorPosition.EndingElement.ColumnId >= startColumnId ) )
           {
             {
               newEndingElement = this.Worksheet.Cells[ anchorPosition.EndingElement.RowId, anchorPosition.EndingElement.ColumnId - columnIncrement ];
@@ -588,7 +588,7 @@ namespace Xceed.Workbooks.NET
               newEndingElement = this.Worksheet.Cells[ Row.GetRowId( anchorPosition.EndingElement.RowId - rowIncrement ), anchorPosition.EndingElement.ColumnId ];
             }
           }
-          else if( picture.TwoCellAnchorBehavior == TwoCellAnchorBehavior.MoveButDonNotResize )
+          else if( picture.TwoCellAnchorBehavior == TwoCellAnchorBehavior.MoveAndNoResize )
           {
             if( anchorPosition.StartingElement.RowId > startRowId - rowIncrement - 1 )
             {
@@ -716,7 +716,7 @@ namespace Xceed.Workbooks.NET
               newEndingElement = this.Worksheet.Cells[ anchorPosition.EndingElement.RowId, Column.GetColumnId( anchorPosition.EndingElement.ColumnId - columnIncrement ) ];
             }
           }
-          else if( picture.TwoCellAnchorBehavior == TwoCellAnchorBehavior.MoveButDonNotResize )
+          else if( picture.TwoCellAnchorBehavior == TwoCellAnchorBehavior.MoveAndNoResize )
           {
             if( anchorPosition.StartingElement.ColumnId > startColumnId - columnIncrement - 1 )
             {
@@ -831,7 +831,7 @@ namespace Xceed.Workbooks.NET
               newStartingElement = this.Worksheet.Cells[ Row.GetRowId( anchorPosition.StartingElement.RowId - rowIncrement ), anchorPosition.StartingElement.ColumnId ];
             }
           }
-          else if( ( picture.TwoCellAnchorBehavior == TwoCellAnchorBehavior.MoveButDonNotResize || picture.TwoCellAnchorBehavior == TwoCellAnchorBehavior.MoveAndResize ) )
+          else if( ( picture.TwoCellAnchorBehavior == TwoCellAnchorBehavior.MoveAndNoResize || picture.TwoCellAnchorBehavior == TwoCellAnchorBehavior.MoveAndResize ) )
           {
             if( anchorPosition.StartingElement.RowId >= startRowId )
             {
@@ -878,7 +878,7 @@ namespace Xceed.Workbooks.NET
               newStartingElement = this.Worksheet.Cells[ anchorPosition.StartingElement.RowId, Column.GetColumnId( anchorPosition.StartingElement.ColumnId - columnIncrement ) ];
             }
           }
-          else if( ( picture.TwoCellAnchorBehavior == TwoCellAnchorBehavior.MoveButDonNotResize || picture.TwoCellAnchorBehavior == TwoCellAnchorBehavior.MoveAndResize ) )
+          else if( ( picture.TwoCellAnchorBehavior == TwoCellAnchorBehavior.MoveAndNoResize || picture.TwoCellAnchorBehavior == TwoCellAnchorBehavior.MoveAndResize ) )
           {
             if( anchorPosition.StartingElement.ColumnId >= startColumnId )
             {

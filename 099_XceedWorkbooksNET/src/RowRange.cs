@@ -74,6 +74,11 @@ namespace Xceed.Workbooks.NET
       this.AutoFit( minimumHeight, maximumHeight, startColId, endColId );
     }
 
+    protected internal override Row GetWorksheetElement( string address )
+    {
+      return this.Worksheet.Rows[ int.Parse( address ) - 1 ];
+    }
+
     protected internal override Row GetWorksheetElement( int id )
     {
       return this.Worksheet.Rows[ id ];

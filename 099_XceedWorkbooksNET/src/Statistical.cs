@@ -213,7 +213,7 @@ namespace Xceed.Workbooks.NET
 
       // Each item is paired with its sort key. Anything that is not bool, int, double or DateTime
       // gets the key 0, so a string sorts as zero.
-      Func<Object, f<Object, double>> func =
+      Func<Object, StatisticalValue<Object, double>> func =
       ( value ) =>
       {
         double num = 0;
@@ -227,16 +227,16 @@ namespace Xceed.Workbooks.NET
         else if( value is DateTime )
           num = ( (DateTime)value ).ToOADate();
 
-        return new f<Object, double>( value, num );
+        return new StatisticalValue<Object, double>( value, num );
       };
 
       // Nulls and booleans are dropped before the key is computed, so they never take part in the
       // median.
-      List<f<Object, double>> valueObjectList = values
+      List<StatisticalValue<Object, double>> valueObjectList = values
         .Where( value => ( value != null ) && !( value is bool ) )
         .Select( func )
         .OrderBy( x => x.DoubleValue )
-        .ToList<f<Object, double>>();
+        .ToList<StatisticalValue<Object, double>>();
 
       int nbOfValues = valueObjectList.Count();
 
@@ -328,7 +328,7 @@ namespace Xceed.Workbooks.NET
       // The lambda builds the value to return and its ordering key separately. A DateTime is
       // returned as itself but ordered by its serial date, and a string is returned and ordered as
       // 0.0.
-      Func<Object, h<Object, double>> func =
+      Func<Object, StatisticalValue<Object, double>> func =
       ( value ) =>
       {
         double doubleValue = 0;
@@ -357,7 +357,7 @@ namespace Xceed.Workbooks.NET
           obj = value = (object)0.0;
         }
 
-        return new h<Object, double>( obj, doubleValue );
+        return new StatisticalValue<Object, double>( obj, doubleValue );
       };
 
       // OrderBy is stable, so when several items share the lowest key, the one that came first in
@@ -370,7 +370,7 @@ namespace Xceed.Workbooks.NET
       if( statisticalValueObject.Count() == 0 )
         return 0d;
 
-      return statisticalValueObject.First().ReturnValue;
+      return statisticalValueObject.First().OriginalValue;
     }
 
     /// <summary>

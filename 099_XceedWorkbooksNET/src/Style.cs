@@ -493,7 +493,7 @@ namespace Xceed.Workbooks.NET
         case nameof( Font.Superscript ):
         case nameof( Font.Color ):
         case nameof( Font.Italic ):
-        case nameof( Font.FontThemeColor ):
+        case Font.ThemeColorProperty:
           this.m_font.SetProperty( propertyName, newPropertyValue );
           return;
         case nameof( Fill.PatternStyle ):
@@ -546,7 +546,7 @@ namespace Xceed.Workbooks.NET
         }
       }
 
-      if( style.BuiltinType != BuiltinStyleType.None && this.BuiltinType == BuiltinStyleType.None )
+      if( style.BuiltinType != BuiltinStyleType.Normal && this.BuiltinType == BuiltinStyleType.Normal )
         this.m_builtinType = style.BuiltinType;
 
       if( style.Borders != null && style.Borders.Count > 0 )

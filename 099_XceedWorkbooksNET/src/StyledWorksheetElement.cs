@@ -343,8 +343,8 @@ namespace Xceed.Workbooks.NET
     /// </summary>
     private string GetXfId( BuiltinStyleType builtinType )
     {
-      // 0 indicates BuiltinStyleType.None
-      if( builtinType == BuiltinStyleType.None )
+      // 0 indicates BuiltinStyleType.Normal
+      if( builtinType == BuiltinStyleType.Normal )
         return "0";
 
       XmlStyles xmlStyles = this.Workbook.XmlStyles;

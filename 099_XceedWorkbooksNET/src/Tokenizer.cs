@@ -497,8 +497,8 @@ namespace Xceed.Workbooks.NET
         if( token.Type == TokenType.CellReference )
         {
           var reference = ( ( string )token.Value ).Split( new char[] { '!' } );
-          // References to another sheet are left alone unless the update is a copy or move.
-          if( reference.Length == 2 && info.WorksheetName != reference[ 0 ] && info.Type != UpdateFormulaType.CopiedMoved)
+          // References to another sheet are left alone unless the update is a copy or move (type None).
+          if( reference.Length == 2 && info.WorksheetName != reference[ 0 ] && info.Type != UpdateFormulaInfoType.None)
             continue;
 
           var cellAddress = CellAddressObject.Create( reference.Length == 1 ? reference[ 0 ] : reference[ 1 ] );
@@ -527,7 +527,7 @@ namespace Xceed.Workbooks.NET
         if( token.Type == TokenType.RangeReference )
         {
           var reference = ( ( string )token.Value ).Split( new char[] { '!' } );
-          if( reference.Length == 2 && info.WorksheetName != reference[ 0 ] && info.Type != UpdateFormulaType.CopiedMoved)
+          if( reference.Length == 2 && info.WorksheetName != reference[ 0 ] && info.Type != UpdateFormulaInfoType.None)
             continue;
 
           var range = reference[ reference.Length - 1 ].Split( new char[] { ':' } );

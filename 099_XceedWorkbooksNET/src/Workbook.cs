@@ -25,6 +25,11 @@ namespace Xceed.Workbooks.NET
     internal static XNamespace o = "urn:schemas-microsoft-com:office:office";
     internal static XNamespace x = "urn:schemas-microsoft-com:office:excel";
     internal static XNamespace v = "urn:schemas-microsoft-com:vml";
+    // Other names the callers read the namespaces under.
+    internal static XNamespace d = sharedSpreadsheetML, ns = sharedSpreadsheetML, Namespace = sharedSpreadsheetML, nsMain = sharedSpreadsheetML,
+      s_mainNamespace = sharedSpreadsheetML, MainNS = sharedSpreadsheetML, WorksheetDataNamespace = sharedSpreadsheetML, s_ns = sharedSpreadsheetML;
+    internal static XNamespace a = drawingML, s_drawingNs = drawingML, MainNamespace = drawingML;
+    internal static XNamespace xdr = drawingXML;
 
     private const string TrialTextPart1 = "This workbook was created using the trial version of Xceed Workbooks for .NET.";
     private const string TrialTextPart2 = "Please contact sales@vendor.example if you are ready to purchase.";
@@ -1955,7 +1960,7 @@ namespace Xceed.Workbooks.NET
       Border diagonalDownBorder;
       if( borders.TryGetValue( BorderType.DiagonalDown, out diagonalDownBorder ) )
       {
-        if( diagonalDownBorder.Style != BorderStyle.None )
+        if( diagonalDownBorder.Style != LineStyle.None )
         {
           borderElem.SetAttributeValue( "diagonalDown", "1" );
           UpdateBorderXElement( ref borderElem, borders, BorderType.DiagonalDown );
@@ -1965,7 +1970,7 @@ namespace Xceed.Workbooks.NET
       Border diagonalUpBorder;
       if( borders.TryGetValue( BorderType.DiagonalUp, out diagonalUpBorder ) )
       {
-        if( diagonalUpBorder.Style != BorderStyle.None )
+        if( diagonalUpBorder.Style != LineStyle.None )
         {
           borderElem.SetAttributeValue( "diagonalUp", "1" );
 
@@ -1996,7 +2001,7 @@ namespace Xceed.Workbooks.NET
       Border typeBorder;
       if( borders.TryGetValue( borderType, out typeBorder ) )
       {
-        if( typeBorder.Style != BorderStyle.None )
+        if( typeBorder.Style != LineStyle.None )
         {
           typeBorderElem.SetAttributeValue( "style", Border.GetLineStyleAsString( typeBorder.Style ) );
 

@@ -1518,7 +1518,7 @@ namespace Xceed.Workbooks.NET
           // relationship.
           if( ( tableUri == null ) || !this.Workbook.Package.PartExists( tableUri ) )
           {
-            tableRelationshipIdReference = HelperFunctions.AddTablePart( this.Workbook.Package, table );
+            tableRelationshipIdReference = HelperFunctions.AddTablePart( this.Workbook.Package, this.Workbook.Package.GetPart( new Uri( this.UriString, UriKind.Relative ) ), table );
           }
           else
           {
@@ -1526,10 +1526,12 @@ namespace Xceed.Workbooks.NET
             // cut to zero length first so no old bytes are left after shorter XML.
             if( table.IsDirty() )
             {
-              PackagePartStream stream = new PackagePartStream( this.Workbook.Package.GetPart( tableUri ).GetStream( FileMode.Open, FileAccess.ReadWrite ) );
-              stream.SetLength( 0 );
+              using( PackagePartStream stream = new PackagePartStream( this.Workbook.Package.GetPart( tableUri ).GetStream( FileMode.Open, FileAccess.ReadWrite ) ) )
+              {
+                stream.SetLength( 0 );
 
-              table.Write( stream );
+                table.Write( stream );
+              }
             }
 
             tableRelationshipIdReference = HelperFunctions.GetTableRelationshipId( table );
