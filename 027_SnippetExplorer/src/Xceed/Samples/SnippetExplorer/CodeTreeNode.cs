@@ -363,7 +363,8 @@ namespace Xceed.Samples.SnippetExplorer
     {
       get
       {
-        return m_treeNode.Text;
+        // Saved without the number prefix AddToTreeView puts in front, which loading adds again.
+        return System.Text.RegularExpressions.Regex.Replace( m_treeNode.Text, @"^(\d+\.)+ ", string.Empty );
       }
       set
       {
