@@ -7,8 +7,8 @@ namespace Xceed.Editors
   /// <summary>
   /// Immutable pair of a button background kind and an image kind, compared by value.
   /// </summary>
-  [ System.ComponentModel.Editor( "Xceed.Editors.Design.ButtonTypeUIEditor,Xceed.Editors.Design,Version=3.3.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6", typeof( System.Drawing.Design.UITypeEditor ) ) ]
-  [System.ComponentModel.TypeConverter( "Xceed.Editors.Design.ButtonTypeConverter,Xceed.Editors.Design,Version=3.3.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+  [ System.ComponentModel.Editor( "Xceed.Editors.Design.ButtonTypeUIEditor,Xceed.Editors.Design", typeof( System.Drawing.Design.UITypeEditor ) ) ]
+  [System.ComponentModel.TypeConverter( "Xceed.Editors.Design.ButtonTypeConverter,Xceed.Editors.Design" )]
   public class ButtonType
   {
     public ButtonType( ButtonBackgroundImageType backgroundImageType, ButtonImageType buttonImageType )

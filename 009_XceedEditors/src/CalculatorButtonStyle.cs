@@ -56,7 +56,7 @@ namespace Xceed.Editors
 
     [Description( "The button's visual appearance." )]
     [Category( "Appearance" )]
-    [TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design,Version=3.3.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+    [TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design" )]
     [DesignerSerializationVisibility( DesignerSerializationVisibility.Content )]
     public CalculatorButtonAppearance Appearance
     {

@@ -73,7 +73,10 @@ public class CalculatorButtonStyleList : ListBase
 	/// </summary>
 	internal void AddButtonStyle( CalculatorButtonStyle buttonStyle )
 	{
-		( ( object[] )this.Array )[ ( int )buttonStyle.ParentWinCalculatorButton.Function ] = buttonStyle;
+		// ListBase.Array is a copy of the items: the slot is set in it and the copy put back.
+		object[] buttonStyles = this.Array;
+		buttonStyles[ ( int )buttonStyle.ParentWinCalculatorButton.Function ] = buttonStyle;
+		this.ArrayInit( buttonStyles );
 	}
 
 	#endregion

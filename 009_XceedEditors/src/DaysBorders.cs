@@ -53,7 +53,7 @@ namespace Xceed.Editors
     /// Gets the <see cref="BorderInfo" /> for the left side of the day.
     /// </summary>
     [DesignerSerializationVisibility( DesignerSerializationVisibility.Content )]
-    [TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design,Version=3.3.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+    [TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design" )]
     public BorderInfo Left
     {
       get
@@ -69,7 +69,7 @@ namespace Xceed.Editors
     /// Gets the <see cref="BorderInfo" /> for the top side of the day.
     /// </summary>
     [DesignerSerializationVisibility( DesignerSerializationVisibility.Content )]
-    [TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design,Version=3.3.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+    [TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design" )]
     public BorderInfo Top
     {
       get
@@ -86,7 +86,7 @@ namespace Xceed.Editors
     /// Gets the <see cref="BorderInfo" /> for the right side of the day.
     /// </summary>
     [DesignerSerializationVisibility( DesignerSerializationVisibility.Content )]
-    [TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design,Version=3.3.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+    [TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design" )]
     public BorderInfo Right
     {
       get
@@ -103,7 +103,7 @@ namespace Xceed.Editors
     /// Gets the <see cref="BorderInfo" /> for the bottom side of the day.
     /// </summary>
     [DesignerSerializationVisibility( DesignerSerializationVisibility.Content )]
-    [TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design,Version=3.3.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+    [TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design" )]
     public BorderInfo Bottom
     {
       get

@@ -116,7 +116,7 @@ namespace Xceed.Editors
       // While an equal is pending, the result is not final yet, so the text box is not touched.
       if( (winNumericTextBox != null) && (this.EqualPending == false) )
       {
-        if( (e.Function == CalculatorFunctions.Equal) || (e.Function == CalculatorFunctions.None) )
+        if( e.Function == CalculatorFunctions.Equal )
         {
           NumericTextBoxArea textBoxArea = winNumericTextBox.TextBoxArea;
 
@@ -175,7 +175,7 @@ namespace Xceed.Editors
 
         // Null when the calculator is not hosted in a drop-down or the bound control is some other
         // kind.
-        return parentContainer.BoundCountrol as WinNumericTextBox;
+        return parentContainer.BoundControl as WinNumericTextBox;
       }
     }
 

@@ -8,8 +8,17 @@ namespace Xceed.Editors {
     /// Reads the current user's locale ID. It is queried again on every lookup, so a change to the
     /// user's regional settings is picked up by the next call.
     /// </summary>
-    [System.Runtime.InteropServices.DllImport("kernel32.dll")]
-    public static extern uint GetUserDefaultLCID();
+    public static uint GetUserDefaultLCID()
+    {
+      // kernel32 exists only on Windows; elsewhere the user's locale is the current culture.
+      if( Xceed.Utils.Win32.User32.IsUnix )
+        return ( uint )System.Globalization.CultureInfo.CurrentCulture.LCID;
+
+      return GetUserDefaultLCIDNative();
+    }
+
+    [System.Runtime.InteropServices.DllImport("kernel32.dll", EntryPoint="GetUserDefaultLCID")]
+    private static extern uint GetUserDefaultLCIDNative();
 
     /// <summary>
     /// The buffer is filled in characters, and cchData is its size in characters. The function
@@ -24,6 +33,11 @@ namespace Xceed.Editors {
     /// fails, it returns an empty string rather than throwing.
     /// </summary>
     public static string GetRegionalParam(uint lInfo) {
+      // Without kernel32 the first day of the week (0 = Monday) comes from the current culture;
+      // other lookups fail and give an empty string.
+      if( Xceed.Utils.Win32.User32.IsUnix )
+        return ( lInfo == LOCALE_IFIRSTDAYOFWEEK ) ? ( ( ( int )System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + 6 ) % 7 ).ToString() : string.Empty;
+
       // A 256-character buffer is used. Values longer than that cause the lookup to fail, and the
       // method then returns an empty string.
       System.Text.StringBuilder sb = new System.Text.StringBuilder(256);

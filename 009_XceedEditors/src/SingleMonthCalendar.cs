@@ -149,7 +149,7 @@ namespace Xceed.Editors
 								this.Month.ToString
 									(
 									"MMMM yyyy",
-									new CultureInfo( SystemRegionalConstants.GetUserDefaultLCID(), true )
+									new CultureInfo( (int)SystemRegionalConstants.GetUserDefaultLCID(), true )
 									)
 								);
 
@@ -331,6 +331,10 @@ namespace Xceed.Editors
 
 		private void ResetHoverTimer()
 		{
+			// Mono's WinForms tracks hover (WM_MOUSEHOVER) on its own; user32 is not there.
+			if( Xceed.Utils.Win32.User32.IsUnix )
+				return;
+
 			TRACKMOUSEEVENT tme = new TRACKMOUSEEVENT();
 			tme.dwFlags = TME_HOVER;
 
@@ -584,7 +588,7 @@ namespace Xceed.Editors
 							this.Month.ToString
 								(
 								"MMMM yyyy",
-								new CultureInfo( SystemRegionalConstants.GetUserDefaultLCID() )
+								new CultureInfo( (int)SystemRegionalConstants.GetUserDefaultLCID() )
 								)
 							);
 

@@ -12,7 +12,7 @@ using Xceed.UI;
 
 namespace Xceed.Editors
 {
-  [System.ComponentModel.TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design,Version=3.3.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" ),
+  [System.ComponentModel.TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design" ),
   System.ComponentModel.ToolboxItem( false )]
   public class TextBoxArea : System.Windows.Forms.TextBox, ICloneable, IKeyboardHandling
   {
@@ -548,7 +548,7 @@ namespace Xceed.Editors
     [Description( "The mask applied to the textbox's text." )]
     [Category( "Appearance" )]
     [Localizable( true )]
-    [Editor( "Xceed.Editors.Design.MaskUIEditor,Xceed.Editors.Design,Version=3.3.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6", typeof( UITypeEditor ) ),
+    [Editor( "Xceed.Editors.Design.MaskUIEditor,Xceed.Editors.Design", typeof( UITypeEditor ) ),
     RefreshProperties( RefreshProperties.Repaint )]
     public string Mask
     {
@@ -805,7 +805,7 @@ namespace Xceed.Editors
 
     [Description( "The character used to prompt a user for input." )]
     [Category( "Appearance" )]
-    [TypeConverter( "Xceed.Editors.Design.PaddingCharTypeConverter,Xceed.Editors.Design,Version=3.3.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+    [TypeConverter( "Xceed.Editors.Design.PaddingCharTypeConverter,Xceed.Editors.Design" )]
     [RefreshProperties( RefreshProperties.Repaint )]
     public char MaskPromptChar
     {

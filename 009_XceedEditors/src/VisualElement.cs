@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using Xceed.UI;
 using Xceed.Utils.Collections;
 using Xceed.Utils.Drawing;
+using ImageStyle = Xceed.UI.ImageStyle;
 
 namespace Xceed.Editors
 {
@@ -865,7 +866,7 @@ namespace Xceed.Editors
 
             Image image = BackgroundImage;
             if (image != null)
-                DrawTool.DrawImage(e.Graphics, ClientRectangle, image, BackgroundImageAlignment, BackgroundImageStyle, true, 1d);
+                DrawTool.DrawImage(e.Graphics, ClientRectangle, image, BackgroundImageAlignment, (Xceed.Utils.Drawing.ImageStyle)BackgroundImageStyle, true, 1d);
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ namespace Xceed.Editors
 	/// Represents a Windows calculator control.
 	/// </summary>
 	[
-	Designer( "Xceed.Editors.Design.WinCalculatorDesigner,Xceed.Editors.Design,Version=3.3.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )
+	Designer( "Xceed.Editors.Design.WinCalculatorDesigner,Xceed.Editors.Design" )
 	]
 	[
 	ToolboxItem( true ),
@@ -609,7 +609,7 @@ namespace Xceed.Editors
 		[
 		Description( "The WinCalculator's forumla box." ),
 		Category( "Appearance" ),
-		TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design,Version=3.3.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" ),
+		TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design" ),
 		DesignerSerializationVisibility( DesignerSerializationVisibility.Content )
 		]
 		public FormulaBoxAppearance FormulaBox
@@ -1478,7 +1478,7 @@ namespace Xceed.Editors
 			int panelX = 0;
 			int panelY = 0;
 
-			if( m_formulaBox.Position == FormulaBoxPosition.Top )
+			if( m_formulaBox.Position == FormulaBoxPositions.Top )
 			{
 				panelY = m_borderThickness;
 				formulaBoxY = panelY + panelHeight + formulaBoxMarginSize;

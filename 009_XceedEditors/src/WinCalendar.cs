@@ -14,7 +14,7 @@ namespace Xceed.Editors
 {
    [DefaultEvent( "SelectedDateChanged" )]
    [DefaultProperty( "Value" )]
-   [Designer("Xceed.Editors.Design.WinCalendarDesigner,Xceed.Editors.Design,Version=3.3.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6")]
+   [Designer("Xceed.Editors.Design.WinCalendarDesigner,Xceed.Editors.Design")]
    [ToolboxBitmap( typeof( WinCalendar ) )]
    [ToolboxItem(true)]
    public class WinCalendar : ThemedContainerControl, ISupportIntegralResizing, ICloneable
@@ -371,7 +371,7 @@ namespace Xceed.Editors
 
 		[Description("The selected date (the day which is currently selected/highlighted).")]
 		[Category("Data")]
-		[Editor( "Xceed.Editors.Design.CalendarDateTypeUIEditor,Xceed.Editors.Design,Version=3.3.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6", typeof( UITypeEditor ) )]
+		[Editor( "Xceed.Editors.Design.CalendarDateTypeUIEditor,Xceed.Editors.Design", typeof( UITypeEditor ) )]
 		public DateTime SelectedDate
 		{
 			get
@@ -462,7 +462,7 @@ namespace Xceed.Editors
 
 		[Description("The current date (the day which currently has the focus rectangle).")]
 		[Category("Data")]
-		[Editor( "Xceed.Editors.Design.CalendarDateTypeUIEditor,Xceed.Editors.Design,Version=3.3.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6", typeof( UITypeEditor ) )]
+		[Editor( "Xceed.Editors.Design.CalendarDateTypeUIEditor,Xceed.Editors.Design", typeof( UITypeEditor ) )]
 		public DateTime CurrentDate
 		{
 			get
@@ -540,7 +540,7 @@ namespace Xceed.Editors
 
 		[Description("The DateTime value assigned to the calendar when its SelectedDate is null (Nothing in Visual Basic).")]
 		[Category("Data")]
-		[Editor( "Xceed.Editors.Design.CalendarDateTypeUIEditor,Xceed.Editors.Design,Version=3.3.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6", typeof( UITypeEditor ) )]
+		[Editor( "Xceed.Editors.Design.CalendarDateTypeUIEditor,Xceed.Editors.Design", typeof( UITypeEditor ) )]
 		[Bindable( false )]
 		public DateTime NullDate
 		{
@@ -624,7 +624,7 @@ namespace Xceed.Editors
 
 		[Description("The first month displayed in the calendar.")]
 		[Category("Appearance")]
-		[Editor( "Xceed.Editors.Design.CalendarDateTypeUIEditor,Xceed.Editors.Design,Version=3.3.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6", typeof( UITypeEditor ) )]
+		[Editor( "Xceed.Editors.Design.CalendarDateTypeUIEditor,Xceed.Editors.Design", typeof( UITypeEditor ) )]
 		public DateTime FirstMonth
 		{
 			get
@@ -766,7 +766,7 @@ namespace Xceed.Editors
 
 		[Description("The minimum datetime value that can be assigned to the calendar.")]
 		[Category("Behavior")]
-		[Editor( "Xceed.Editors.Design.CalendarDateTypeUIEditor,Xceed.Editors.Design,Version=3.3.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6", typeof( UITypeEditor ) )]
+		[Editor( "Xceed.Editors.Design.CalendarDateTypeUIEditor,Xceed.Editors.Design", typeof( UITypeEditor ) )]
 		public DateTime MinValue
 		{
 			get
@@ -862,7 +862,7 @@ namespace Xceed.Editors
 
 		[Description("The maximum datetime value that can be assigned to the calendar.")]
 		[Category("Behavior")]
-		[Editor( "Xceed.Editors.Design.CalendarDateTypeUIEditor,Xceed.Editors.Design,Version=3.3.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6", typeof( UITypeEditor ) )]
+		[Editor( "Xceed.Editors.Design.CalendarDateTypeUIEditor,Xceed.Editors.Design", typeof( UITypeEditor ) )]
 		public DateTime MaxValue
 		{
 			get
@@ -924,7 +924,7 @@ namespace Xceed.Editors
 		[Description("The header that displays the month and year of the calendar as well as the next and previous navigation buttons.")]
 		[Category("Appearance")]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
-		[TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design,Version=3.3.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+		[TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design" )]
 		public MonthHeader MonthHeader
 		{
 			get
@@ -1151,7 +1151,7 @@ namespace Xceed.Editors
 		[Description("The header that displays the names of the days of the week. (Sunday, Monday, Tuesday, etc...).")]
 		[Category("Appearance")]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
-		[TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design,Version=3.3.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+		[TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design" )]
 		public WeekDaysHeader WeekDaysHeader
 		{
 			get
@@ -1300,7 +1300,7 @@ namespace Xceed.Editors
 		[Description("The borders surrounding the days in the calendar month(s).")]
       [Category("Appearance")]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
-		[TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design,Version=3.3.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+		[TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design" )]
 		public DaysBorders DaysBorders
 		{
 			get
@@ -3810,11 +3810,11 @@ namespace Xceed.Editors
 				// painting, so handlers draw on top of it.
 				if( e.Value == this.SelectedDate && e.Value != this.NullDate)
 				{
-               WinButton.PaintBackground( e, this.Theme, foreColor, backColor, e.ClipRectangle, new ButtonUIState( 0 ), null, ContentAlignment.MiddleCenter, ButtonBackgroundImageType.Caption, ImageStyle.Highlighted, 1.0 );
+               WinButton.PaintBackground( e, this.Theme, foreColor, backColor, e.ClipRectangle, new ButtonUIState( 0 ), null, ContentAlignment.MiddleCenter, ButtonBackgroundImageType.Caption, ImageStyle.Stretch, 1.0 );
 				}
 				else if( e.Value == DateTime.Today && this.HighlightToday )
 				{
-					WinButton.PaintBackground( e, this.Theme, foreColor, backColor, e.ClipRectangle, new ButtonUIState( ButtonUIState.Hot ), null, ContentAlignment.MiddleCenter, ButtonBackgroundImageType.ToolBar, ImageStyle.Highlighted, 1.0 );
+					WinButton.PaintBackground( e, this.Theme, foreColor, backColor, e.ClipRectangle, new ButtonUIState( ButtonUIState.Hot ), null, ContentAlignment.MiddleCenter, ButtonBackgroundImageType.ToolBar, ImageStyle.Stretch, 1.0 );
 				}
 				else
 				{

@@ -8,7 +8,7 @@ using Xceed.Utils.Drawing;
 namespace Xceed.Editors
 {
 	[ToolboxItem( true )]
-	[Designer( "Xceed.Editors.Design.BaseDesigner,Xceed.Editors.Design,Version=3.3.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+	[Designer( "Xceed.Editors.Design.BaseDesigner,Xceed.Editors.Design" )]
 	[ToolboxBitmap(typeof(WinCheckBox))]
 	public class WinCheckBox : ThemedControl, ICloneable
 	{

@@ -24,7 +24,7 @@ namespace Xceed.Editors
 
       // Only sort direction and width are copied. SortIndex is not carried over to the grid
       // column.
-      column.SortDirection = columnInfo.SortDirection;
+      column.SortDirection = ( Xceed.Grid.SortDirection )columnInfo.SortDirection;
       column.Width = columnInfo.Width;
 
       return column;
@@ -40,7 +40,7 @@ namespace Xceed.Editors
           column.DataType, 
           column.Width, 
           column.SortIndex, 
-          column.SortDirection );
+          ( ColumnSortDirection )column.SortDirection );
       }
       else
       {
@@ -48,7 +48,7 @@ namespace Xceed.Editors
         // ColumnInfo with no grid column attached.
         columnInfo.Name = column.FieldName;
         columnInfo.SortIndex = column.SortIndex;
-        columnInfo.SortDirection = column.SortDirection;
+        columnInfo.SortDirection = ( ColumnSortDirection )column.SortDirection;
         columnInfo.Width = column.Width;
       }
 
@@ -56,7 +56,7 @@ namespace Xceed.Editors
     }
   }
 
-  [TypeConverter("Xceed.Editors.Design.ColumnInfoConverter,Xceed.Editors.Design,Version=1.0.5471.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6")]
+  [TypeConverter("Xceed.Editors.Design.ColumnInfoConverter,Xceed.Editors.Design")]
   public class ColumnInfo
   {
     public ColumnInfo( string columnName, Type dataType, int width, 
@@ -206,7 +206,7 @@ namespace Xceed.Editors
         }
         else
         {
-          return m_column.SortDirection;
+          return ( ColumnSortDirection )m_column.SortDirection;
         }
       }
       set
@@ -219,7 +219,7 @@ namespace Xceed.Editors
         {
           // m_sortDirection is not updated here, so InternalSortDirection keeps the value from
           // before attachment.
-          m_column.SortDirection = value;
+          m_column.SortDirection = ( Xceed.Grid.SortDirection )value;
         }
       }
     }
@@ -279,7 +279,7 @@ namespace Xceed.Editors
     Xceed.Grid.Column m_column = null;
   }
 
-  [Editor( "Xceed.Editors.Design.ItemsUIEditor,Xceed.Editors.Design,Version=1.0.5471.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6", typeof( System.Drawing.Design.UITypeEditor ) )]
+  [Editor( "Xceed.Editors.Design.ItemsUIEditor,Xceed.Editors.Design", typeof( System.Drawing.Design.UITypeEditor ) )]
   public sealed class ColumnInfoList : Xceed.Utils.Collections.ListBase, IList
   {
     internal ColumnInfoList( WinComboBox winComboBox )

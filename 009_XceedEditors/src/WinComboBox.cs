@@ -23,7 +23,7 @@ namespace Xceed.Editors
 	[DefaultEvent( "SelectedItemChanged" )]
 	[DefaultProperty("SelectedItem")]
 	[ToolboxItem(true)]
-	[Designer("Xceed.Editors.Design.WinComboBoxDesigner,Xceed.Editors.Design,Version=1.0.5471.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6")]
+	[Designer("Xceed.Editors.Design.WinComboBoxDesigner,Xceed.Editors.Design")]
 public class WinComboBox : Xceed.Editors.WinTextBox, ISupportInitialize
 	{
 		/// <summary>
@@ -79,7 +79,7 @@ public class WinComboBox : Xceed.Editors.WinTextBox, ISupportInitialize
 			this.SetStyle( ControlStyles.DoubleBuffer, true );
 
 			WinButton dropDownButton = new WinButton();
-			WinComboBox.SetDropDownButtonDefaults( dropDownButton );
+			this.SetDropDownButtonDefaults( dropDownButton );
 			// The button joins SideButtons before it becomes the DropDownButton, so that it is
 			// part of the side-button layout when the drop-down logic uses it.
 			this.SideButtons.Add( dropDownButton );
@@ -340,7 +340,7 @@ public class WinComboBox : Xceed.Editors.WinTextBox, ISupportInitialize
 		[Category("DropDown"),
 		DesignerSerializationVisibility( DesignerSerializationVisibility.Content ),
 		Description( "The Xceed.Grid.GridControl used as the WinComboBox control's dropdown." ),
-		TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design,Version=1.0.5471.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6")]
+		TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design")]
 		[MergableProperty( false ) ]
 		public new GridControl DropDownControl
 		{
@@ -397,7 +397,7 @@ public class WinComboBox : Xceed.Editors.WinTextBox, ISupportInitialize
 		[Category("Data"),
 		DesignerSerializationVisibility( DesignerSerializationVisibility.Content ),
 		Description( "The collection of the items contained in the WinComboBox." )]
-		[Editor( "Xceed.Editors.Design.ItemsUIEditor,Xceed.Editors.Design,Version=1.0.5471.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6", typeof( System.Drawing.Design.UITypeEditor ) )]
+		[Editor( "Xceed.Editors.Design.ItemsUIEditor,Xceed.Editors.Design", typeof( System.Drawing.Design.UITypeEditor ) )]
 		public ComboBoxItemList Items
 		{
 			// Created on first access, so Items is never null.
@@ -415,7 +415,7 @@ public class WinComboBox : Xceed.Editors.WinTextBox, ISupportInitialize
 		[Category("Data"),
 		DesignerSerializationVisibility( DesignerSerializationVisibility.Content ),
 		Description( "The collection of the columns contained in the WinComboBox." )]
-		[Editor( "Xceed.Editors.Design.ItemsUIEditor,Xceed.Editors.Design,Version=1.0.5471.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6", typeof( System.Drawing.Design.UITypeEditor ) )]
+		[Editor( "Xceed.Editors.Design.ItemsUIEditor,Xceed.Editors.Design", typeof( System.Drawing.Design.UITypeEditor ) )]
 		public ColumnInfoList Columns
 		{
 			// Created on first access, so Columns is never null.
@@ -1108,7 +1108,7 @@ public class WinComboBox : Xceed.Editors.WinTextBox, ISupportInitialize
 		}
 
 		[Category("Data"),
-		TypeConverter( "Xceed.Grid.Design.ValueMemberConverter,Xceed.Editors.Design,Version=1.0.5471.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" ),
+		TypeConverter( "Xceed.Grid.Design.ValueMemberConverter,Xceed.Editors.Design" ),
 		Description( "Specifies the field of the data source from which to draw the value." ),
 		MergableProperty( false ) ]
 		public string ValueMember
@@ -1660,8 +1660,8 @@ public class WinComboBox : Xceed.Editors.WinTextBox, ISupportInitialize
 			foreach( ColumnInfo columnInfo in this.Columns )
 			{
 				// Columns unsorted wil be marked to be skipped during sorting
-				// with ColumnSortDirection.Unsorted.
-				if( columnInfo.SortDirection == ColumnSortDirection.Unsorted )
+				// with ColumnSortDirection.None.
+				if( columnInfo.SortDirection == ColumnSortDirection.None )
 				{
 					continue;
 				}
@@ -1784,7 +1784,7 @@ public class WinComboBox : Xceed.Editors.WinTextBox, ISupportInitialize
 
 					realCols.Add( col );
 
-					if( columnInfo.SortDirection != ColumnSortDirection.Unsorted )
+					if( columnInfo.SortDirection != ColumnSortDirection.None )
 					{
 						columnsToSort.Add( columnInfo );
 					}
@@ -1830,7 +1830,7 @@ public class WinComboBox : Xceed.Editors.WinTextBox, ISupportInitialize
 						realCols.Add( col );
 					}
 
-					if( columnInfo.SortDirection != ColumnSortDirection.Unsorted )
+					if( columnInfo.SortDirection != ColumnSortDirection.None )
 					{
 						columnsToSort.Add( columnInfo );
 					}

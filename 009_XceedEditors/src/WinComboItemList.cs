@@ -5,7 +5,7 @@ using Xceed.Grid;
 
 namespace Xceed.Editors 
 {
-  [TypeConverter("Xceed.Editors.Design.ComboBoxItemConverter,Xceed.Editors.Design,Version=1.0.5471.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6")]
+  [TypeConverter("Xceed.Editors.Design.ComboBoxItemConverter,Xceed.Editors.Design")]
   public sealed class ComboBoxItem
   {
     public ComboBoxItem( object[] values )

@@ -9,7 +9,7 @@ namespace Xceed.Editors
 {
   [ToolboxBitmap( typeof( Xceed.Editors.WinHorizontalScrollBar ) )]
   [ToolboxItem( true )]
-  [Designer( "Xceed.Editors.Design.BaseDesigner,Xceed.Editors.Design,Version=3.3.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+  [Designer( "Xceed.Editors.Design.BaseDesigner,Xceed.Editors.Design" )]
   public class WinHorizontalScrollBar : WinScrollBar, ICloneable
   {
     // [ Constructors ] -----------------------------------------------------

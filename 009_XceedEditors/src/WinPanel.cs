@@ -12,7 +12,7 @@ using Xceed.Utils.Win32;
 namespace Xceed.Editors{
 
   [
-  Designer( "Xceed.Editors.Design.PanelDesigner,Xceed.Editors.Design,Version=3.3.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )
+  Designer( "Xceed.Editors.Design.PanelDesigner,Xceed.Editors.Design" )
   ]
   [ToolboxItem(true)]
   [DesignerCategory("Control")]

@@ -113,7 +113,7 @@ namespace Xceed.Editors
     [Description( "The TextBoxArea responsible for the text area of the WinTextBoxBase control." )]
     [ReadOnly( true )]
     [DesignerSerializationVisibility( DesignerSerializationVisibility.Content )]
-    [TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design,Version=3.3.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+    [TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design" )]
     public TextBoxArea TextBoxArea
     {
       get

@@ -8,7 +8,7 @@ namespace Xceed.Editors
 {
 
   [Designer( "Xceed.Editors.Design.BaseDesigner,"
-+ "Xceed.Editors.Design,Version=3.3.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
++ "Xceed.Editors.Design" )]
   [ToolboxBitmap( typeof( Xceed.Editors.WinVerticalScrollBar ) )]
   [ToolboxItem( true )]
 

@@ -16,7 +16,7 @@ namespace Xceed.Editors
         public ComboBoxTextBoxArea(WinComboBox winComboBox) : base(winComboBox)
         {
             this.m_comboBox = winComboBox;
-            base.m_flags[WinTextBox.mask_denyDropDownSetControl] = true;
+            winComboBox.m_flags[WinTextBox.mask_denyDropDownSetControl] = true;
             base.m_flags[TextBoxArea.mask_enableMaskOnEnter] = true;
         }
 
@@ -181,7 +181,7 @@ namespace Xceed.Editors
         /// </summary>
         protected override void OnKeyPress(KeyPressEventArgs e)
         {
-            if ((!e.Handled && !this.m_comboBox.AllowFreeText) && ((this.m_comboBox.SearchMode == ComboSearchMode.ComboObject) && !char.IsControl(e.KeyChar)))
+            if ((!e.Handled && !this.m_comboBox.AllowFreeText) && ((this.m_comboBox.SearchMode == SearchMode.FirstChar) && !char.IsControl(e.KeyChar)))
             {
                 string firstDisplayColumnName = this.getFirstDisplayColumnName();
                 // If no display column can be found, the key is still swallowed and the selection
@@ -310,7 +310,7 @@ namespace Xceed.Editors
         /// The type of the owning combo box is passed to the base constructor. The grid gets its
         /// own BindingContext, so its current-position handling is separate from the form's.
         /// </summary>
-        public ListBoxGrid(WinComboBox combobox) : base(combobox.GetType())
+        public ListBoxGrid(WinComboBox combobox) : base(combobox.GetType(), new RowSelectorPane(), new FixedColumnSplitter())
         {
             this.m_combobox = combobox;
             base.SetStyle(ControlStyles.Selectable, false);

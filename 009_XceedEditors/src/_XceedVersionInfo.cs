@@ -10,7 +10,7 @@ namespace Xceed.Editors
 		/// <summary>
 		/// Keep the embedded version in step with Version when releasing.
 		/// </summary>
-		public const string DesignFullName = "Xceed.Editors.Design,Version=3.3.0,Culture=neutral,PublicKeyToken=ba83ff368b7563c6";
+		public const string DesignFullName = "Xceed.Editors.Design";
 		public const string FrameworkVersion = "4.0.30319";
 		#endregion Constant and Readonly Declarations
 	}

@@ -267,6 +267,23 @@ namespace Xceed.UI
         out previousButtonRectangle, out previousShaftRectangle, out thumbRectangle, out nextShaftRectangle, out nextButtonRectangle );
     }
 
+    /// <summary>
+    /// Lays the parts out for a thumb dragged to position and gives the value that position means.
+    /// </summary>
+    public virtual void CalculateHorizontalScrollBarRectangles( Rectangle rectangle, ScrollBarUIState state, int minimum, int maximum, int position, int largeChange, bool rightToLeft,
+      ref int newValue, ref Rectangle previousButtonRectangle, ref Rectangle previousShaftRectangle, ref Rectangle thumbRectangle, ref Rectangle nextShaftRectangle, ref Rectangle nextButtonRectangle )
+    {
+      newValue = this.CalculateHorizontalScrollBarRectanglesFromThumbPosition( rectangle, Theme.GetScrollBarState( state ), minimum, maximum, position, largeChange,
+        out previousButtonRectangle, out previousShaftRectangle, out thumbRectangle, out nextShaftRectangle, out nextButtonRectangle );
+    }
+
+    public virtual void CalculateVerticalScrollBarRectangles( Rectangle rectangle, ScrollBarUIState state, int minimum, int maximum, int position, int largeChange,
+      ref int newValue, ref Rectangle previousButtonRectangle, ref Rectangle previousShaftRectangle, ref Rectangle thumbRectangle, ref Rectangle nextShaftRectangle, ref Rectangle nextButtonRectangle )
+    {
+      newValue = this.CalculateVerticalScrollBarRectanglesFromThumbPosition( rectangle, Theme.GetScrollBarState( state ), minimum, maximum, position, largeChange,
+        out previousButtonRectangle, out previousShaftRectangle, out thumbRectangle, out nextShaftRectangle, out nextButtonRectangle );
+    }
+
     public virtual void PaintHorizontalScrollBar( Graphics graphics, Rectangle rectangle, ScrollBarUIState state, Color foreColor, Color backColor, double opacity,
       Rectangle previousButtonRectangle, Rectangle previousShaftRectangle, Rectangle thumbRectangle, Rectangle nextShaftRectangle, Rectangle nextButtonRectangle )
     {
@@ -307,6 +324,11 @@ namespace Xceed.UI
     public virtual void PaintTextBoxBorders( Graphics graphics, Rectangle rectangle, TextBoxUIState state, Color foreColor, Color backColor, double opacity )
     {
       this.PaintTextBoxBorder( graphics, rectangle, foreColor, backColor, opacity );
+    }
+
+    public virtual void PaintTextBoxBorders( Graphics graphics, Rectangle rectangle, TextBoxUIState state, double opacity )
+    {
+      this.PaintTextBoxBorder( graphics, rectangle, opacity );
     }
 
     #endregion

@@ -17,7 +17,8 @@ namespace Xceed.UI
 
     public ThemedContainerControl()
     {
-      m_helper = new ThemedControlHelper( this, this.Events );
+      if( m_helper == null )
+        m_helper = new ThemedControlHelper( this, this.Events );
 
       this.SetStyle( ControlStyles.DoubleBuffer | ControlStyles.AllPaintingInWmPaint | ControlStyles.ResizeRedraw, true );
 
@@ -51,6 +52,23 @@ namespace Xceed.UI
       }
     }
 
+    /// <summary>
+    /// Whether the control can take the focus; settable (the Selectable style).
+    /// </summary>
+    [Browsable( false )]
+    [DesignerSerializationVisibility( DesignerSerializationVisibility.Hidden )]
+    public new bool CanSelect
+    {
+      get
+      {
+        return base.CanSelect;
+      }
+      set
+      {
+        this.SetStyle( ControlStyles.Selectable, value );
+      }
+    }
+
     #region IThemed
 
     /// <summary>
@@ -61,35 +79,35 @@ namespace Xceed.UI
     {
       get
       {
-        return m_helper.UIStyle;
+        return this.Helper.UIStyle;
       }
       set
       {
-        if( m_helper.SetUIStyle( value ) )
+        if( this.Helper.SetUIStyle( value ) )
           this.OnUIStyleChanged( EventArgs.Empty );
       }
     }
 
     public void ResetUIStyle()
     {
-      if( m_helper.ResetUIStyle() )
+      if( this.Helper.ResetUIStyle() )
         this.OnUIStyleChanged( EventArgs.Empty );
     }
 
     private bool ShouldSerializeUIStyle()
     {
-      return m_helper.ShouldSerializeUIStyle();
+      return this.Helper.ShouldSerializeUIStyle();
     }
 
     public event EventHandler UIStyleChanged
     {
       add
       {
-        m_helper.AddHandler( StaticPropertyKeys.UIStyleChangedEventKey, value );
+        this.Helper.AddHandler( StaticPropertyKeys.UIStyleChangedEventKey, value );
       }
       remove
       {
-        m_helper.RemoveHandler( StaticPropertyKeys.UIStyleChangedEventKey, value );
+        this.Helper.RemoveHandler( StaticPropertyKeys.UIStyleChangedEventKey, value );
       }
     }
 
@@ -102,7 +120,7 @@ namespace Xceed.UI
     {
       get
       {
-        return m_helper.Theme;
+        return this.Helper.Theme;
       }
     }
 
@@ -116,11 +134,11 @@ namespace Xceed.UI
     {
       get
       {
-        return m_helper.ResourceAssembly;
+        return this.Helper.ResourceAssembly;
       }
       set
       {
-        m_helper.SetResourceAssembly( value );
+        this.Helper.SetResourceAssembly( value );
         this.OnUIStyleChanged( EventArgs.Empty );
       }
     }
@@ -132,7 +150,7 @@ namespace Xceed.UI
     {
       get
       {
-        return m_helper.AmbientTheme;
+        return this.Helper.AmbientTheme;
       }
     }
 
@@ -165,7 +183,7 @@ namespace Xceed.UI
 
     void IAmbientUIStyleListener.OnAmbientUIStyleChanged()
     {
-      if( !m_helper.ShouldSerializeUIStyle() )
+      if( !this.Helper.ShouldSerializeUIStyle() )
         this.OnUIStyleChanged( EventArgs.Empty );
     }
 
@@ -173,7 +191,7 @@ namespace Xceed.UI
     {
       base.OnParentChanged( e );
 
-      if( !m_helper.ShouldSerializeUIStyle() )
+      if( !this.Helper.ShouldSerializeUIStyle() )
         this.OnUIStyleChanged( EventArgs.Empty );
     }
 
@@ -185,28 +203,28 @@ namespace Xceed.UI
     {
       get
       {
-        return m_helper.Properties;
+        return this.Helper.Properties;
       }
     }
 
     protected object GetPropertyValue( object key )
     {
-      return m_helper.GetPropertyValue( key );
+      return this.Helper.GetPropertyValue( key );
     }
 
     protected void SetPropertyValue( object key, object value )
     {
-      m_helper.SetPropertyValue( key, value );
+      this.Helper.SetPropertyValue( key, value );
     }
 
     protected bool IsPropertyDefined( object key )
     {
-      return m_helper.IsPropertyDefined( key );
+      return this.Helper.IsPropertyDefined( key );
     }
 
     protected void RemovePropertyValue( object key )
     {
-      m_helper.RemovePropertyValue( key );
+      this.Helper.RemovePropertyValue( key );
     }
 
     /// <summary>
@@ -214,7 +232,7 @@ namespace Xceed.UI
     /// </summary>
     protected void RaiseEvent( object key, EventArgs e )
     {
-      m_helper.RaiseEvent( key, e );
+      this.Helper.RaiseEvent( key, e );
     }
 
     #endregion
@@ -233,6 +251,21 @@ namespace Xceed.UI
 
     #endregion
 
+
+    /// <summary>
+    /// Control's constructor already reads CreateParams (and so the property bag of a subclass)
+    /// before this class's constructor runs, so the helper is made on first use.
+    /// </summary>
+    private ThemedControlHelper Helper
+    {
+      get
+      {
+        if( m_helper == null )
+          m_helper = new ThemedControlHelper( this, this.Events );
+
+        return m_helper;
+      }
+    }
 
     private ThemedControlHelper m_helper;
   }

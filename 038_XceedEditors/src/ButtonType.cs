@@ -4,8 +4,8 @@ using System.Drawing.Design;
 
 namespace Xceed.Editors
 {
-	[TypeConverter( "Xceed.Editors.Design.ButtonTypeConverter,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
-	[Editor( "Xceed.Editors.Design.ButtonTypeUIEditor,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6", typeof( UITypeEditor ) )]
+	[TypeConverter( "Xceed.Editors.Design.ButtonTypeConverter,Xceed.Editors.Design" )]
+	[Editor( "Xceed.Editors.Design.ButtonTypeUIEditor,Xceed.Editors.Design", typeof( UITypeEditor ) )]
 	public class ButtonType
 	{
 		public ButtonType( ButtonBackgroundImageType backgroundImageType, ButtonImageType buttonImageType )

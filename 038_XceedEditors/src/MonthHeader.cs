@@ -170,7 +170,7 @@ namespace Xceed.Editors
       this.InvokeMonthHeaderChanged( EventArgs.Empty );
     }
 
-    [TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+    [TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design" )]
     [DesignerSerializationVisibility( DesignerSerializationVisibility.Content )]
     public WinButton TitleButton
     {
@@ -218,7 +218,7 @@ namespace Xceed.Editors
       this.InvokeMonthHeaderChanged( EventArgs.Empty );
     }
 
-    [TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+    [TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design" )]
     [DesignerSerializationVisibility( DesignerSerializationVisibility.Content )]
     public WinButton NextButton
     {
@@ -266,7 +266,7 @@ namespace Xceed.Editors
       this.InvokeMonthHeaderChanged( EventArgs.Empty );
     }
 
-    [TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+    [TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design" )]
     [DesignerSerializationVisibility( DesignerSerializationVisibility.Content )]
     public WinButton PreviousButton
     {

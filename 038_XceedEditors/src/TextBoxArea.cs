@@ -20,7 +20,7 @@ namespace Xceed.Editors
   /// parent is reached through ParentWinTextBox, and several members assume that parent exists.
   /// </summary>
   [ToolboxItem( false )]
-  [TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+  [TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design" )]
   public class TextBoxArea : TextBox, ICloneable, IKeyboardHandling
   {
     // Constructors
@@ -44,6 +44,7 @@ namespace Xceed.Editors
       MASK_CachedModifiedBeforeDroppedDown = BitVector32.CreateMask( MASK_TextModifiedByUser );
       MASK_PreventModifiedAffectation = BitVector32.CreateMask( MASK_CachedModifiedBeforeDroppedDown );
       MASK_CancellingFromDropDown = BitVector32.CreateMask( MASK_PreventModifiedAffectation );
+      mask_enableMaskOnEnter = BitVector32.CreateMask( MASK_CancellingFromDropDown );
     }
 
     /// <summary>
@@ -585,7 +586,7 @@ namespace Xceed.Editors
     [Category( "Appearance" )]
     [Localizable( true )]
     [RefreshPropertiesAttribute( RefreshProperties.Repaint )]
-    [Editor( "Xceed.Editors.Design.MaskUIEditor,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6", typeof( System.Drawing.Design.UITypeEditor ) )]
+    [Editor( "Xceed.Editors.Design.MaskUIEditor,Xceed.Editors.Design", typeof( System.Drawing.Design.UITypeEditor ) )]
     public string Mask
     {
       get
@@ -854,7 +855,7 @@ namespace Xceed.Editors
 
     [Description( "The character used to prompt a user for input." )]
     [Category( "Appearance" )]
-    [TypeConverter( "Xceed.Editors.Design.PaddingCharTypeConverter,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+    [TypeConverter( "Xceed.Editors.Design.PaddingCharTypeConverter,Xceed.Editors.Design" )]
     [RefreshProperties( RefreshProperties.Repaint )]
     public char MaskPromptChar
     {
@@ -2188,7 +2189,7 @@ namespace Xceed.Editors
     /// </summary>
     private bool InternalHideCaret()
     {
-      if( ( this.IsHandleCreated ) && ( HideCaret32( this.Handle ) == true ) )
+      if( ( this.IsHandleCreated ) && !User32.IsUnix && ( HideCaret32( this.Handle ) == true ) )
       {
         return true;
       }
@@ -2198,9 +2199,20 @@ namespace Xceed.Editors
       }
     }
 
+    // The caret calls of the 3.3 combo box.
+    internal bool InternalHideCaret32()
+    {
+      return this.InternalHideCaret();
+    }
+
+    internal bool InternalShowCaret32()
+    {
+      return this.InternalShowCaret();
+    }
+
     private bool InternalShowCaret()
     {
-      if( ( this.IsHandleCreated ) && ShowCaret32( this.Handle ) == true )
+      if( ( this.IsHandleCreated ) && !User32.IsUnix && ShowCaret32( this.Handle ) == true )
       {
         return true;
       }
@@ -2659,6 +2671,7 @@ namespace Xceed.Editors
     internal static readonly int MASK_CachedModifiedBeforeDroppedDown;
     internal static readonly int MASK_PreventModifiedAffectation;
     internal static readonly int MASK_CancellingFromDropDown;
+    internal static readonly int mask_enableMaskOnEnter;
 
     private int m_previousCursorPos;
 

@@ -14,7 +14,7 @@ using Xceed.Utils.Drawing;
 namespace Xceed.Editors
 {
   [ToolboxItem( true )]
-  [Designer( "Xceed.Editors.Design.WinButtonDesigner,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+  [Designer( "Xceed.Editors.Design.WinButtonDesigner,Xceed.Editors.Design" )]
   [ToolboxBitmap( typeof( WinButton ) )]
   public class WinButton: ThemedControl, IButtonControl, ISupportDropDown, ICloneable
   {

@@ -9,14 +9,13 @@ using System.Windows.Forms;
 using System.Windows.Forms.Design;
 
 using Xceed.Utils.Drawing;
-using Xceed.UI.Native;
 using Xceed.UI;
 
 namespace Xceed.Editors
 {
   [ToolboxBitmap( typeof( WinCheckBox ) ),
   ToolboxItem( true ),
-  Designer( "Xceed.Editors.Design.BaseDesigner,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+  Designer( "Xceed.Editors.Design.BaseDesigner,Xceed.Editors.Design" )]
   public class WinCheckBox : ThemedControl, ICloneable
   {
     #region Constants

@@ -10,7 +10,7 @@ using Xceed.Utils.Dates;
 
 namespace Xceed.Editors
 {
-  [Designer( "Xceed.Editors.Design.WinDatePickerDesigner,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+  [Designer( "Xceed.Editors.Design.WinDatePickerDesigner,Xceed.Editors.Design" )]
   [ToolboxItem( true )]
   [DefaultEvent( "ValueChanged" )]
   [DefaultProperty( "Value" )]
@@ -145,7 +145,7 @@ namespace Xceed.Editors
 
     [Description( "The WinCalendar associated with the date picker." )]
     [Category( "DropDown" )]
-    [TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+    [TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design" )]
     [DesignerSerializationVisibility( DesignerSerializationVisibility.Content )]
     [MergableProperty( false )]
     public WinCalendar DropDownControl
@@ -225,7 +225,7 @@ namespace Xceed.Editors
 		[Description( "The datetime value assigned to the date picker." )]
 		[Category( "Data" )]
 		[Bindable( true )]
-    [Editor( "Xceed.Editors.Design.CalendarDateTypeUIEditor,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6", typeof( System.Drawing.Design.UITypeEditor ) )]
+    [Editor( "Xceed.Editors.Design.CalendarDateTypeUIEditor,Xceed.Editors.Design", typeof( System.Drawing.Design.UITypeEditor ) )]
 		public DateTime Value
 		{
 			get
@@ -387,7 +387,7 @@ namespace Xceed.Editors
     [Description( "The DateTime value assigned to the date picker when its Value is null (Nothing in Visual Basic)." )]
     [Category( "Data" )]
     [Bindable( false )]
-    [Editor( "Xceed.Editors.Design.CalendarDateTypeUIEditor,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6", typeof( System.Drawing.Design.UITypeEditor ) )]
+    [Editor( "Xceed.Editors.Design.CalendarDateTypeUIEditor,Xceed.Editors.Design", typeof( System.Drawing.Design.UITypeEditor ) )]
     public DateTime NullDate
     {
       get
@@ -451,7 +451,7 @@ namespace Xceed.Editors
 
 		[Description( "The minimum datetime value that can be assigned to the date picker." )]
 		[Category( "Behavior" )]
-		[Editor( "Xceed.Editors.Design.CalendarDateTypeUIEditor,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6", typeof( System.Drawing.Design.UITypeEditor ) )]
+		[Editor( "Xceed.Editors.Design.CalendarDateTypeUIEditor,Xceed.Editors.Design", typeof( System.Drawing.Design.UITypeEditor ) )]
 		public DateTime MinValue
 		{
 			get
@@ -507,7 +507,7 @@ namespace Xceed.Editors
 
 		[Description( "The maximum datetim value that can be assigned to the date picker." )]
 		[Category( "Behavior" )]
-		[Editor( "Xceed.Editors.Design.CalendarDateTypeUIEditor,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6", typeof( System.Drawing.Design.UITypeEditor ) )]
+		[Editor( "Xceed.Editors.Design.CalendarDateTypeUIEditor,Xceed.Editors.Design", typeof( System.Drawing.Design.UITypeEditor ) )]
 		public DateTime MaxValue
 		{
 			get
@@ -558,7 +558,7 @@ namespace Xceed.Editors
     [Description( "The DatePickerTextBoxArea responsible for the text area of the WinDatePicker control." )]
 		[Category( "Data" )]
 		[ReadOnly( true )]
-		[TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+		[TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design" )]
 		[DesignerSerializationVisibility( DesignerSerializationVisibility.Content )]
 		public DatePickerTextBoxArea TextBoxArea
     {
@@ -657,7 +657,7 @@ namespace Xceed.Editors
 
     [Category( "Appearance" )]
     [Description( "The format specifier that will be used to display the date picker's Value." )]
-    [TypeConverter( "Xceed.Editors.Design.DateFormatSpecifierConverter,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+    [TypeConverter( "Xceed.Editors.Design.DateFormatSpecifierConverter,Xceed.Editors.Design" )]
     [DefaultValue( "" )]
     [Localizable( true )]
     public string DisplayFormatSpecifier
@@ -763,7 +763,7 @@ namespace Xceed.Editors
         }
 
         //Try to create a valid DateMaskInfo with this EditFormatProvider
-        DateMaskInfo newDateMaskInfo = null;
+        DateMaskInfo newDateMaskInfo = default( DateMaskInfo );
         try
         {
           string specifier = this.EditFormatSpecifier;
@@ -814,7 +814,7 @@ namespace Xceed.Editors
       if( base.IsPropertyDefined( WinDatePicker.EditFormatProviderPropertyKey ) )
       {
         //Try to create a valid DateMaskInfo with this EditFormatProvider
-        DateMaskInfo newDateMaskInfo = null;
+        DateMaskInfo newDateMaskInfo = default( DateMaskInfo );
         try
         {
           //Get default DateTimeFormatInfo it will be CultureInfo.CurrentCulture if the current thread CurrentCulture = InvariantCulture
@@ -897,7 +897,7 @@ namespace Xceed.Editors
 
     [Category( "Appearance" )]
     [Description( "The format specifier that will be used to edit the date picker's Value." )]
-    [TypeConverter( "Xceed.Editors.Design.DateFormatSpecifierConverter,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+    [TypeConverter( "Xceed.Editors.Design.DateFormatSpecifierConverter,Xceed.Editors.Design" )]
     [Localizable( true )]
     [DefaultValue( "" )]
     public string EditFormatSpecifier
@@ -928,7 +928,7 @@ namespace Xceed.Editors
         }
 
         //Try to create a valid DateMaskInfo with this EditFormatProvider
-        DateMaskInfo newDateMaskInfo = null;
+        DateMaskInfo newDateMaskInfo = default( DateMaskInfo );
         try
         {
           // A new edit specifier is validated against the active edit provider before anything is
@@ -970,7 +970,7 @@ namespace Xceed.Editors
       if( base.IsPropertyDefined( WinDatePicker.EditFormatSpecifierPropertyKey ) )
       {
         //Try to create a valid DateMaskInfo with this EditFormatProvider
-        DateMaskInfo newDateMaskInfo = null;
+        DateMaskInfo newDateMaskInfo = default( DateMaskInfo );
         try
         {
           // An empty specifier is handed to DateMaskInfo, which must then pick the provider's
@@ -1072,7 +1072,7 @@ namespace Xceed.Editors
 
     [Description( "The first month displayed in the date picker when dropdown is opened." )]
     [Category( "Appearance" )]
-    [Editor( "Xceed.Editors.Design.CalendarDateTypeUIEditor,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6", typeof( System.Drawing.Design.UITypeEditor ) )]
+    [Editor( "Xceed.Editors.Design.CalendarDateTypeUIEditor,Xceed.Editors.Design", typeof( System.Drawing.Design.UITypeEditor ) )]
     public DateTime FirstMonth
     {
       get
@@ -1628,7 +1628,7 @@ namespace Xceed.Editors
     /// Current mask description for the edit text. It is replaced only after a new mask has been
     /// built, and is restored if applying that mask fails.
     /// </summary>
-    private DateMaskInfo m_dateMaskInfo = null;
+    private DateMaskInfo m_dateMaskInfo;
 
     #endregion
   }

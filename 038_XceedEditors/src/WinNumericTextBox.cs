@@ -21,7 +21,7 @@ namespace Xceed.Editors
   [DefaultEvent( "ValueChanged" )]
   [DefaultProperty( "Value" )]
   [ToolboxBitmap( typeof( WinNumericTextBox ) )]
-  [Designer( "Xceed.Editors.Design.WinNumericTextBoxDesigner,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+  [Designer( "Xceed.Editors.Design.WinNumericTextBoxDesigner,Xceed.Editors.Design" )]
   public class WinNumericTextBox : WinTextBox, IWeakUserPreferenceChangedEventListener
   {
     private delegate void AdjustToUserPreferencesHandler( UserPreferenceChangedEventArgs e );
@@ -78,7 +78,7 @@ namespace Xceed.Editors
 
     #endregion
 
-    private DataTypeInfo m_dataTypeInfo = null;
+    private DataTypeInfo m_dataTypeInfo;
 
     #region Constructors
 
@@ -161,7 +161,7 @@ namespace Xceed.Editors
 
     [Category( "Data" )]
     [Description( "The datatype of the value entered in the WinNumericTextBox control." )]
-    [TypeConverter( "Xceed.Editors.Design.NumericDataTypeConverter,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+    [TypeConverter( "Xceed.Editors.Design.NumericDataTypeConverter,Xceed.Editors.Design" )]
     [RefreshProperties( RefreshProperties.Repaint )]
     public Type DataType
     {
@@ -621,7 +621,7 @@ namespace Xceed.Editors
 
     [Category( "Appearance" )]
     [Description( "The format specifier that will be used to display the WinNumericTextBox's Value." )]
-    [TypeConverter( "Xceed.Editors.Design.NumericFormatSpecifierConverter,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+    [TypeConverter( "Xceed.Editors.Design.NumericFormatSpecifierConverter,Xceed.Editors.Design" )]
     [DefaultValue( "" )]
     [Localizable( true )]
     public string DisplayFormatSpecifier
@@ -787,7 +787,7 @@ namespace Xceed.Editors
 
     [Category( "DropDown" )]
     [Description( "The WinCalculator used as the WinNumericTextBox's dropdown control." )]
-    [TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+    [TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design" )]
     [DesignerSerializationVisibility( DesignerSerializationVisibility.Content )]
     [MergableProperty( false )]
     public new WinCalculator DropDownControl
@@ -1018,7 +1018,7 @@ namespace Xceed.Editors
 
     [Category( "Behavior" )]
     [Description( "The maximum value of the Value property." )]
-    [TypeConverter( "Xceed.Editors.Design.NumericValueConverter,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+    [TypeConverter( "Xceed.Editors.Design.NumericValueConverter,Xceed.Editors.Design" )]
     [RefreshProperties( RefreshProperties.Repaint )]
     public object MaxValue
     {
@@ -1132,7 +1132,7 @@ namespace Xceed.Editors
 
     [Category( "Behavior" )]
     [Description( "The minimum value of the Value property." )]
-    [TypeConverter( "Xceed.Editors.Design.NumericValueConverter,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+    [TypeConverter( "Xceed.Editors.Design.NumericValueConverter,Xceed.Editors.Design" )]
     [RefreshProperties( RefreshProperties.Repaint )]
     public object MinValue
     {
@@ -1331,7 +1331,7 @@ namespace Xceed.Editors
 
     [Category( "Behavior" )]
     [Description( "The null (Nothing in Visual Basic) value of the WinNumericTextBox control." )]
-    [TypeConverter( "Xceed.Editors.Design.NumericValueConverter,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+    [TypeConverter( "Xceed.Editors.Design.NumericValueConverter,Xceed.Editors.Design" )]
     [RefreshProperties( RefreshProperties.Repaint )]
     public object NullValue
     {
@@ -1465,7 +1465,7 @@ namespace Xceed.Editors
 
     [Category( "Data" )]
     [Description( "The NumericTextBoxArea responsible for the text area of the WinNumericTextBox control." )]
-    [TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+    [TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design" )]
     [ReadOnly( true )]
     [DesignerSerializationVisibility( DesignerSerializationVisibility.Content )]
     public new NumericTextBoxArea TextBoxArea
@@ -1482,7 +1482,7 @@ namespace Xceed.Editors
 
     [Category( "Data" )]
     [Description( "The numeric value of the editor without seperators or other formatting characters." )]
-    [TypeConverter( "Xceed.Editors.Design.NumericValueConverter,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+    [TypeConverter( "Xceed.Editors.Design.NumericValueConverter,Xceed.Editors.Design" )]
     public object Value
     {
       get

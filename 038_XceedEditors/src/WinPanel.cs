@@ -10,7 +10,7 @@ using Xceed.Utils.Win32;
 
 namespace Xceed.Editors
 {
-  [Designer( "Xceed.Editors.Design.PanelDesigner,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+  [Designer( "Xceed.Editors.Design.PanelDesigner,Xceed.Editors.Design" )]
   [ToolboxItem( true )]
   [DesignerCategory( "Control" )]
   [ToolboxBitmap( typeof( Xceed.Editors.WinPanel ) )]

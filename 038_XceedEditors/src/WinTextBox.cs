@@ -7,7 +7,7 @@ using System.Windows.Forms;
 namespace Xceed.Editors
 {
 [ToolboxItem( true )]
-[Designer( "Xceed.Editors.Design.WinTextBoxDesigner,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" ), DesignerCategory( "Control" )]
+[Designer( "Xceed.Editors.Design.WinTextBoxDesigner,Xceed.Editors.Design" ), DesignerCategory( "Control" )]
 [ToolboxBitmapAttribute( typeof( WinTextBox ) )]
 public class WinTextBox : WinTextBoxBase, ISupportDropDown, ISupportInitialize, ICloneable
 {

@@ -144,7 +144,7 @@ namespace Xceed.Editors
 		[Category( "Data" )]
 		[DesignerSerializationVisibility( DesignerSerializationVisibility.Content )]
 		[ReadOnly(true)]
-		[TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.v2.6.Design,Version=2.6.20076.12370,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+		[TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design" )]
 		public TextBoxArea TextBoxArea
 		{
 			get

@@ -561,7 +561,7 @@ namespace Xceed.Editors
       int               parentY          = parentLocation.Y;
       Rectangle         screenRectangle  = ( Screen.FromPoint( parentLocation ) ).Bounds;
 
-      if( dropDownDirection == DropDownDirection.Auto )
+      if( dropDownDirection == DropDownDirection.Automatic )
       {
         if( parentY + parentHeight + this.Height <= screenRectangle.Bottom )
           dropDownDirection = DropDownDirection.Down;

@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 namespace Xceed.Editors
 {
 	[StructLayout( LayoutKind.Sequential )]
-	[TypeConverter( "Xceed.Editors.Design.MarginsConverter,Xceed.Editors.v2.6.Design,Version=2.6.20077.03500,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+	[TypeConverter( "Xceed.Editors.Design.MarginsConverter,Xceed.Editors.Design" )]
 	public struct Margins
 	{
 		private int m_marginsLeft;

@@ -73,7 +73,9 @@ namespace Xceed.Editors
 				// the Z-order calls run only once per show.
 				if(!m_visible)
 				{
-					if(m_ownerTopMost)
+					if( User32.IsUnix )
+						base.SetVisibleCore( true );
+					else if(m_ownerTopMost)
 					{
 						User32.ShowWindow(this.Handle , User32.SW_SHOWNA);
 
@@ -545,11 +547,36 @@ namespace Xceed.Editors
 
 		}
 
-		[DllImport("user32.dll", CharSet=CharSet.Auto, SetLastError=true)] 
-		internal static extern bool RedrawWindow( IntPtr hWnd, ref User32.RECT lprcUpdate, IntPtr hrgnUpdate, int flags ) ; 
+		internal static bool RedrawWindow( IntPtr hWnd, ref User32.RECT lprcUpdate, IntPtr hrgnUpdate, uint flags )
+		{
+			if( !User32.IsUnix )
+				return RedrawWindowNative( hWnd, ref lprcUpdate, hrgnUpdate, flags );
 
-		[DllImport("user32.dll")]
-		internal static extern IntPtr GetForegroundWindow() ;
+			// Under Mono: the window and its children are invalidated (and painted at once for RDW_UPDATENOW).
+			Control control = Control.FromHandle( hWnd );
+			if( control == null )
+				return false;
+
+			control.Invalidate( true );
+			if( ( flags & 0x0100 ) != 0 )
+				control.Update();
+			return true;
+		}
+
+		internal static IntPtr GetForegroundWindow()
+		{
+			if( !User32.IsUnix )
+				return GetForegroundWindowNative();
+
+			Form activeForm = Form.ActiveForm;
+			return ( activeForm == null ) ? IntPtr.Zero : activeForm.Handle;
+		}
+
+		[DllImport("user32.dll", EntryPoint="RedrawWindow", CharSet=CharSet.Auto, SetLastError=true)] 
+		private static extern bool RedrawWindowNative( IntPtr hWnd, ref User32.RECT lprcUpdate, IntPtr hrgnUpdate, uint flags ) ;
+
+		[DllImport("user32.dll", EntryPoint="GetForegroundWindow")]
+		private static extern IntPtr GetForegroundWindowNative() ;
 	
 		
 		
@@ -567,7 +594,8 @@ namespace Xceed.Editors
 
 			// A new Region is infinite. After the exclusion it covers everything except the grip
 			// triangle, so children do not paint over the grip.
-			Region region = new Region();
+			// (libgdiplus cannot clip to an infinite region: under Mono it starts from the rectangle.)
+			Region region = User32.IsUnix ? new Region( rectangle ) : new Region();
 			region.Exclude( gp );
 
 			foreach( Control control in this.Controls )

@@ -10,11 +10,12 @@ using Xceed.Utils;
 using Xceed.Utils.Licensing;
 using Xceed.Utils.Win32;
 using Xceed.Utils.Drawing;
+using ImageStyle = Xceed.UI.ImageStyle;
 
 namespace Xceed.Editors
 {
   [ToolboxItem( true )]
-  [Designer( "Xceed.Editors.Design.WinButtonDesigner,Xceed.Editors.v2.6.Design,Version=2.6.20077.03500,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+  [Designer( "Xceed.Editors.Design.WinButtonDesigner,Xceed.Editors.Design" )]
   [ToolboxBitmap( typeof( WinButton ) )]
   public class WinButton : ThemedControl, IButtonControl, ISupportDropDown, ICloneable
   {
@@ -3231,7 +3232,7 @@ namespace Xceed.Editors
               rectangle.Offset( 1, 1 );
             }
 
-            Xceed.Utils.Drawing.DrawTool.DrawImage( e.Graphics, rectangle, backgroundImage, backgroundImageAlignment, backgroundImageStyle, !uiState.IsDisabled, opacity );
+            Xceed.Utils.Drawing.DrawTool.DrawImage( e.Graphics, rectangle, backgroundImage, backgroundImageAlignment, (Xceed.Utils.Drawing.ImageStyle)backgroundImageStyle, !uiState.IsDisabled, opacity );
           }
           break;
 
@@ -3453,7 +3454,7 @@ namespace Xceed.Editors
       using( Stream resource = typeof( WinButton ).Assembly.GetManifestResourceStream( imageName ) )
       {
         Image image = Image.FromStream( resource );
-        Xceed.Utils.Drawing.DrawTool.DrawImage( graphics, rectangle, image, imageAlign, imageStyle, !uiState.IsDisabled, opacity );
+        Xceed.Utils.Drawing.DrawTool.DrawImage( graphics, rectangle, image, imageAlign, (Xceed.Utils.Drawing.ImageStyle)imageStyle, !uiState.IsDisabled, opacity );
         image.Dispose();
       }
     }

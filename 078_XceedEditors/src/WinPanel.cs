@@ -11,7 +11,7 @@ using Xceed.Utils.Win32.ThemesApi;
 namespace Xceed.Editors
 {
   [ToolboxItem( true )]
-  [Designer( "Xceed.Editors.Design.PanelDesigner,Xceed.Editors.v2.6.Design,Version=2.6.20077.03500,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+  [Designer( "Xceed.Editors.Design.PanelDesigner,Xceed.Editors.Design" )]
   [DesignerCategory( "Control" )]
   [ToolboxBitmap( typeof( Xceed.Editors.WinPanel ) )]
   [DefaultProperty( "BorderStyle" )]

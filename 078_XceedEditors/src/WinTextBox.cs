@@ -9,7 +9,7 @@ using Xceed.UI;
 namespace Xceed.Editors
 {
   [ToolboxItem( true )]
-  [Designer( "Xceed.Editors.Design.WinTextBoxDesigner,Xceed.Editors.v2.6.Design,Version=2.6.20077.03500,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+  [Designer( "Xceed.Editors.Design.WinTextBoxDesigner,Xceed.Editors.Design" )]
   [DesignerCategory( "Control" )]
   [ToolboxBitmap( typeof( WinTextBox ) )]
   public class WinTextBox : WinTextBoxBase, ISupportDropDown, ISupportInitialize, ICloneable
@@ -1182,6 +1182,20 @@ namespace Xceed.Editors
         m_batchInitialisationCount--;
 
       return;
+    }
+
+    // The flags and the initialization hooks of the 3.3 combo box.
+    internal System.Collections.Specialized.BitVector32 m_flags;
+    internal static readonly int mask_denyDropDownSetControl = System.Collections.Specialized.BitVector32.CreateMask();
+
+    internal virtual void InternalBeginInit()
+    {
+      this.BeginInit();
+    }
+
+    internal virtual void InternalEndInit()
+    {
+      this.EndInit();
     }
 
     #endregion

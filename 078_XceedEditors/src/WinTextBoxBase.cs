@@ -22,7 +22,7 @@ namespace Xceed.Editors
     private static readonly object TextPaddingChangedEventKey = new object();
 
     private bool m_backColorIsSet = false;
-    private TextBoxArea m_textBoxArea;
+    internal TextBoxArea m_textBoxArea;
     private bool m_fullyUnlock;
 
     [DllImport( "Gdi32.dll", EntryPoint = "CreateRectRgn" )]
@@ -150,7 +150,7 @@ namespace Xceed.Editors
     [Category( "Data" )]
     [DesignerSerializationVisibility( DesignerSerializationVisibility.Content )]
     [ReadOnly( true )]
-    [TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.v2.6.Design,Version=2.6.20077.03500,Culture=neutral,PublicKeyToken=ba83ff368b7563c6" )]
+    [TypeConverter( "Xceed.Editors.Design.BlankExpandableObjectConverter,Xceed.Editors.Design" )]
     public TextBoxArea TextBoxArea
     {
       get

@@ -46,6 +46,12 @@ namespace Xceed.Editors.Win32
 
 		public void Dispose( bool disposing )
 		{
+			if( m_messageFilter != null )
+			{
+				Application.RemoveMessageFilter( m_messageFilter );
+				m_messageFilter = null;
+			}
+
 			if( m_handle != IntPtr.Zero )
 			{
 				// Clearing the handle first makes a repeated or re-entrant Dispose do nothing.
@@ -100,6 +106,19 @@ namespace Xceed.Editors.Win32
 		{
 			set
 			{
+				// Under Mono there are no Windows hooks: a message filter of the thread sees the
+				// same mouse messages.
+				if( Xceed.Utils.Win32.User32.IsUnix )
+				{
+					if( ( m_messageFilter == null ) && ( value == HookType.Mouse ) )
+					{
+						m_messageFilter = new MouseMessageFilter( this );
+						Application.AddMessageFilter( m_messageFilter );
+					}
+
+					return;
+				}
+
 				// Setting it again while a hook is installed is ignored.
 				if(m_handle == IntPtr.Zero)
 				{
@@ -114,6 +133,46 @@ namespace Xceed.Editors.Win32
 				}
 			}
 		}
+
+		/// <summary>
+		/// Passes the mouse messages of the thread to Hook as a mouse hook would: wparam is the
+		/// message, lparam points to a MOUSEHOOKSTRUCT (screen point, window handle).
+		/// </summary>
+		private sealed class MouseMessageFilter : IMessageFilter
+		{
+			public MouseMessageFilter( Win32Hook hook )
+			{
+				m_hook = hook;
+			}
+
+			public bool PreFilterMessage( ref Message m )
+			{
+				if( ( m.Msg < 0x0200 ) || ( m.Msg > 0x020D ) )
+					return false;
+
+				IntPtr mouseHookStruct = Marshal.AllocHGlobal( 32 );
+
+				try
+				{
+					System.Drawing.Point point = Control.MousePosition;
+					Marshal.WriteInt32( mouseHookStruct, 0, point.X );
+					Marshal.WriteInt32( mouseHookStruct, 4, point.Y );
+					Marshal.WriteIntPtr( mouseHookStruct, 8, m.HWnd );
+					Marshal.WriteInt64( mouseHookStruct, 8 + IntPtr.Size, 0 );
+					Marshal.WriteInt64( mouseHookStruct, 16 + IntPtr.Size, 0 );
+
+					return ( m_hook.m_control != null ) && m_hook.Hook( 0, ( IntPtr )m.Msg, mouseHookStruct );
+				}
+				finally
+				{
+					Marshal.FreeHGlobal( mouseHookStruct );
+				}
+			}
+
+			private Win32Hook m_hook;
+		}
+
+		private MouseMessageFilter m_messageFilter;
 
 		protected Control Owner
 		{

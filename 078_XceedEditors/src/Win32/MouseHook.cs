@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
+using Xceed.Utils.Win32;
 
 namespace Xceed.Editors.Win32
 {
@@ -94,8 +95,17 @@ namespace Xceed.Editors.Win32
 			return IsChildDropDown( owner, child.Owner );
 		}
 
-		[ DllImport( "user32.dll", CharSet=CharSet.Auto ) ]
-		static extern IntPtr GetParent(IntPtr hWnd);
+		static IntPtr GetParent( IntPtr hWnd )
+		{
+			if( !User32.IsUnix )
+				return GetParentNative( hWnd );
+
+			Control control = Control.FromHandle( hWnd );
+			return ( ( control == null ) || ( control.Parent == null ) ) ? IntPtr.Zero : control.Parent.Handle;
+		}
+
+		[ DllImport( "user32.dll", EntryPoint="GetParent", CharSet=CharSet.Auto ) ]
+		static extern IntPtr GetParentNative(IntPtr hWnd);
 
 		[StructLayout(LayoutKind.Sequential, CharSet=CharSet.Auto)]
 		internal struct MOUSEHOOKSTRUCT

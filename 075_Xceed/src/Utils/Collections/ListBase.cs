@@ -87,13 +87,23 @@ namespace Xceed.Utils.Collections
       this.CheckFixedSize();
       this.OnValidate( value );
 
-      return m_items.Add( value );
+      int index = m_items.Count;
+      bool cancel = false;
+      this.OnInsert( ref index, value, ref cancel );
+
+      if( cancel )
+        return -1;
+
+      m_items.Insert( index, value );
+      this.OnInsertComplete( index, value );
+      return index;
     }
 
     protected void ListClear()
     {
       this.CheckFixedSize();
       m_items.Clear();
+      this.OnClearComplete();
     }
 
     protected bool ListContains( object value )
@@ -123,20 +133,56 @@ namespace Xceed.Utils.Collections
     protected void ListRemoveAt( int index )
     {
       this.CheckFixedSize();
+      object value = m_items[ index ];
       m_items.RemoveAt( index );
+      this.OnRemoveComplete( index, value );
     }
 
     protected void ListInsert( int index, object value )
     {
       this.CheckFixedSize();
       this.OnValidate( value );
+
+      bool cancel = false;
+      this.OnInsert( ref index, value, ref cancel );
+
+      if( cancel )
+        return;
+
       m_items.Insert( index, value );
+      this.OnInsertComplete( index, value );
     }
 
     protected void ListRemove( object value )
     {
       this.CheckFixedSize();
-      m_items.Remove( value );
+      int index = m_items.IndexOf( value );
+
+      if( index >= 0 )
+      {
+        m_items.RemoveAt( index );
+        this.OnRemoveComplete( index, value );
+      }
+    }
+
+    /// <summary>
+    /// Called before an item is inserted (Add included): a subclass may move the index or cancel.
+    /// The other hooks follow an insertion, a removal and a clear.
+    /// </summary>
+    protected virtual void OnInsert( ref int index, object value, ref bool cancel )
+    {
+    }
+
+    protected virtual void OnInsertComplete( int index, object value )
+    {
+    }
+
+    protected virtual void OnRemoveComplete( int index, object value )
+    {
+    }
+
+    protected virtual void OnClearComplete()
+    {
     }
 
     /// <summary>

@@ -100,6 +100,15 @@ namespace Xceed.Utils.Licensing
       get { return m_nbLicenses; }
     }
 
+    /// <summary>
+    /// Tells (in the trace output) that a feature needs a newer licence than this one; the caller
+    /// then throws a LicenseException.
+    /// </summary>
+    public void DisplayFeatureRequireUpgrade( int versionMajor, int versionMinor, LicenseProduct product, string feature )
+    {
+      System.Diagnostics.Trace.WriteLine( "The " + product.ToString() + " " + versionMajor.ToString() + "." + versionMinor.ToString() + " license does not cover the " + feature + "." );
+    }
+
     protected abstract ProductVersion[] AllowedVersions { get; }
 
     protected abstract Type LicenseeType { get; }

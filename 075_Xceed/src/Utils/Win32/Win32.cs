@@ -64,8 +64,8 @@ namespace Xceed.Utils.Win32
     [DllImport( "user32.dll" )]
     public static extern int ReleaseDC( IntPtr hWnd, IntPtr hDC );
 
-    [DllImport( "user32.dll" )]
-    public static extern IntPtr WindowFromPoint( POINT point );
+    [DllImport( "user32.dll", EntryPoint = "WindowFromPoint" )]
+    private static extern IntPtr WindowFromPointNative( POINT point );
 
     [DllImport( "user32.dll" )]
     public static extern int MapWindowPoints( IntPtr hWndFrom, IntPtr hWndTo, ref POINT point, int cPoints );

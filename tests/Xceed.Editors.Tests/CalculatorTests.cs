@@ -1,0 +1,62 @@
+using System;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Xceed.Editors.Tests
+{
+  public class CalculatorTests
+  {
+    private static decimal Run( WinCalculator calculator, params CalculatorFunctions[] functions )
+    {
+      foreach( CalculatorFunctions function in functions )
+        calculator.ExecuteFunction( function );
+
+      return ( decimal )calculator.GetValue( typeof( decimal ) );
+    }
+
+    [Fact]
+    public void E6_CalculatorEvaluatesWithPrecedenceAndParentheses()
+    {
+      Harness.Unlock();
+      WinCalculator calculator = new WinCalculator();
+
+      using( Form form = Harness.Show( calculator ) )
+      {
+        // 2 + 3 x 4 = 14 (x before +)
+        Assert.Equal( 14m, Run( calculator, CalculatorFunctions.Two, CalculatorFunctions.Add, CalculatorFunctions.Three,
+          CalculatorFunctions.Multiply, CalculatorFunctions.Four, CalculatorFunctions.Equal ) );
+
+        // ( 2 + 3 ) x 4 = 20
+        calculator.ExecuteFunction( CalculatorFunctions.Clear );
+        Assert.Equal( 20m, Run( calculator, CalculatorFunctions.OpenParenthesis, CalculatorFunctions.Two, CalculatorFunctions.Add,
+          CalculatorFunctions.Three, CalculatorFunctions.CloseParenthesis, CalculatorFunctions.Multiply, CalculatorFunctions.Four,
+          CalculatorFunctions.Equal ) );
+
+        // 1 / 4 = 0.25, then - 1 chained on the result
+        calculator.ExecuteFunction( CalculatorFunctions.Clear );
+        Assert.Equal( 0.25m, Run( calculator, CalculatorFunctions.One, CalculatorFunctions.Divide, CalculatorFunctions.Four, CalculatorFunctions.Equal ) );
+        Assert.Equal( -0.75m, Run( calculator, CalculatorFunctions.Subtract, CalculatorFunctions.One, CalculatorFunctions.Equal ) );
+      }
+    }
+
+    [Fact]
+    public void E6_DivisionByZeroPutsTheCalculatorInErrorUntilCleared()
+    {
+      Harness.Unlock();
+      WinCalculator calculator = new WinCalculator();
+
+      using( Form form = Harness.Show( calculator ) )
+      {
+        CalculatorErrors error = ( CalculatorErrors )( -1 );
+        calculator.Error += delegate( object sender, CalculatorErrorEventArgs e ) { error = e.Error; };
+
+        Run( calculator, CalculatorFunctions.Five, CalculatorFunctions.Divide, CalculatorFunctions.Zero, CalculatorFunctions.Equal );
+        Assert.Equal( CalculatorErrors.DivisionByZero, error );
+        Assert.Throws<InvalidOperationException>( () => calculator.ExecuteFunction( CalculatorFunctions.One ) );
+
+        calculator.ExecuteFunction( CalculatorFunctions.Clear );
+        Assert.Equal( 7m, Run( calculator, CalculatorFunctions.Seven, CalculatorFunctions.Equal ) );
+      }
+    }
+  }
+}
