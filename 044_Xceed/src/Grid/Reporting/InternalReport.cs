@@ -6,7 +6,7 @@ using Xceed.Reporting.Paper.Render;
 namespace Xceed.Grid.Reporting
 {
   [DefaultRenderer( typeof( InternalReportRenderer ) )]
-  internal class InternalReport : Report
+  internal class InternalReport : Xceed.Reporting.Paper.Report
   {
     public InternalReport( PropertyManager properties, Page page )
       : base( page )

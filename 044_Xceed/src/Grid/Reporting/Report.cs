@@ -1,4 +1,3 @@
-using Xceed.Utils.Math;
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
@@ -13,10 +12,8 @@ using System.Text.RegularExpressions;
 using Xceed.Editors;
 
 using Xceed.Reporting.Paper;
-using Xceed.Reporting.Paper.Drawing;
 using Xceed.Reporting.Paper.Render;
 using Xceed.Reporting.Paper.Print;
-using Xceed.Reporting.Paper.Encryption;
 
 using Xceed.Grid;
 using Xceed.Grid.Collections;
@@ -497,7 +494,8 @@ namespace Xceed.Grid.Reporting
             break;
 
           case ExportFormat.Pdf:
-            PdfExportPrintDocument pdfDocument = document = new PdfExportPrintDocument( null, null, fileName );
+            PdfExportPrintDocument pdfDocument = new PdfExportPrintDocument( null, null, fileName );
+            document = pdfDocument;
             this.InitializePrintDocument( document );
 
             PdfExportSettings pdfSettings = exportSettings as PdfExportSettings;
@@ -1567,7 +1565,7 @@ namespace Xceed.Grid.Reporting
       /// When a cut-off happens with no spanned elements pending, the grid report is flagged so
       /// PageRenderer.EndRender removes the page header and footer for that page.
       /// </summary>
-      protected override void OnCutOff( AreaResults sender, LayoutEventArgs eventArgs )
+      protected override void OnCutOff( AreaResults sender, Xceed.Reporting.Paper.LayoutEventArgs eventArgs )
       {
         base.OnCutOff( sender, eventArgs );
 

@@ -67,7 +67,7 @@ namespace Xceed.Grid.Reporting
       m_properties.UseSummaryRow = ( row is SummaryRow );
 
       Color backgroundColor = Color.Empty;
-      Image backgroundImage = null;
+      System.Drawing.Image backgroundImage = null;
 
       RowReportStyle gridRowReportStyle = null;
 
@@ -155,7 +155,7 @@ namespace Xceed.Grid.Reporting
         {
           object value = m_properties.GetValue( m_rowLocation, PropertyManager.BackgroundImage );
           if( value != null )
-            backgroundImage = ( Image )value;
+            backgroundImage = ( System.Drawing.Image )value;
         }
       }
 

@@ -1470,7 +1470,7 @@ namespace Xceed.Grid.Reporting
 
 
          protected override void OnAllChildrenCutOff( 
-            GroupAreaResults sender, LayoutEventArgs eventArgs )
+            GroupAreaResults sender, Xceed.Reporting.Paper.LayoutEventArgs eventArgs )
          {
             if( ! sender.AreaUsedAsConstraints )
             {

@@ -4,7 +4,6 @@ namespace Xceed.Reporting.Paper
   using System.Drawing;
 
   using Xceed.Utils;
-  using Xceed.Editors;
 
   /// <summary>
   /// Layout results for a group area: keeps the child list, cut-off children, spacing positions and

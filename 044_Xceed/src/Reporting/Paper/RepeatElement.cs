@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 
-using Xceed.Pdf;
 using Xceed.Reporting.Paper.Render;
 
 namespace Xceed.Reporting.Paper

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Drawing;
 
-using Xceed.Pdf;
 using Xceed.Reporting.Paper.Render;
 
 

@@ -1,4 +1,3 @@
-using Xceed.Pdf;
 using Xceed.Reporting.Paper.Render;
 
 namespace Xceed.Reporting.Paper

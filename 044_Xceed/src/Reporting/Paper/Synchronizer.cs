@@ -1,7 +1,6 @@
 using System;
 namespace Xceed.Reporting.Paper
 {
-	using Xceed.Pdf;
 	using Xceed.Reporting.Paper.Render;
 
 	/// <summary>

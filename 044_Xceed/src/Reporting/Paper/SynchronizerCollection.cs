@@ -1,5 +1,4 @@
 using System.Collections;
-using Xceed.Pdf;
 using Xceed.Reporting.Paper.Render;
 
 namespace Xceed.Reporting.Paper

@@ -994,7 +994,7 @@ namespace Xceed.Reporting.Paper  // From file: 'Paper\Render\ExpressionTypes.cs'
     { }
 
     [ExpressionEvaluationMethodAttribute()]
-    public Image EvaluateImage
+    public System.Drawing.Image EvaluateImage
     (
       ElementRenderer renderer,
       Environment environment 
@@ -1002,7 +1002,7 @@ namespace Xceed.Reporting.Paper  // From file: 'Paper\Render\ExpressionTypes.cs'
     {
       return EvaluateImageCore( renderer, environment );
     }
-    protected abstract Image EvaluateImageCore
+    protected abstract System.Drawing.Image EvaluateImageCore
     ( 
       ElementRenderer renderer,
       Environment environment 

@@ -30,7 +30,7 @@ namespace Xceed.Reporting.Paper.Render
 		/// The keep-together failure is also passed to the main element's renderer when that
 		/// renderer can handle border failures.
 		/// </summary>
-		protected override void OnKeepTogetherFailed( GroupAreaResults sender, Xceed.Grid.KeepTogetherEventArgs eventArgs )
+		protected override void OnKeepTogetherFailed( GroupAreaResults sender, KeepTogetherEventArgs eventArgs )
 		{
 			base.OnKeepTogetherFailed( sender, eventArgs );
 

@@ -284,7 +284,7 @@ namespace Xceed.Reporting.Paper.Render
     /// </summary>
     protected virtual void OnPartialChildrenSizeLimitsPosted( GroupAreaResults sender, ChildrenSizeLimitsPostedEventArgs eventArgs )
     {
-      this.Engine.OnPartialChildrenSizeLimitsPosted( this, sender, eventArgs );
+      Engine.OnPartialChildrenSizeLimitsPosted( this, sender, eventArgs );
     }
 
     #endregion
@@ -310,7 +310,7 @@ namespace Xceed.Reporting.Paper.Render
     /// </summary>
     protected virtual void OnKeepTogetherFailed( GroupAreaResults sender, KeepTogetherEventArgs eventArgs )
     {
-      this.Engine.OnKeepTogetherFailed( this, sender, eventArgs );
+      Engine.OnKeepTogetherFailed( this, sender, eventArgs );
     }
 
     #endregion
@@ -334,7 +334,7 @@ namespace Xceed.Reporting.Paper.Render
     /// </summary>
     protected virtual void OnAllChildrenCutOff( GroupAreaResults sender, LayoutEventArgs eventArgs )
     {
-      this.Engine.OnAllChildrenCutOff( this, sender, eventArgs );
+      Engine.OnAllChildrenCutOff( this, sender, eventArgs );
     }
 
     #endregion

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Drawing;
 
-using Xceed.Pdf;
-using Xceed.Pdf.Graphics;
 
 namespace Xceed.Reporting.Paper.Render
 {

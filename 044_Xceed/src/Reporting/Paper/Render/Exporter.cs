@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
 
-using Xceed.Pdf;
 using Xceed.Reporting.Paper.Render;
 
 namespace Xceed.Reporting.Paper.Render
@@ -51,7 +50,7 @@ namespace Xceed.Reporting.Paper.Render
 		#region Methods ----------------------------------------------------
 		public abstract void ExportText( bool multiline );
 
-		public abstract void ExportImage( string filename, Image image, ImageAttributes attributes, WrapMode wrapMode, RectangleD targetBounds, RectangleD portionBounds );
+		public abstract void ExportImage( string filename, System.Drawing.Image image, ImageAttributes attributes, WrapMode wrapMode, RectangleD targetBounds, RectangleD portionBounds );
 
 		public abstract void ExportFill();
 

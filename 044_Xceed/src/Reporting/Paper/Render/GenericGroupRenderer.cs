@@ -332,7 +332,7 @@ namespace Xceed.Reporting.Paper.Render
     protected virtual void OnInadequateSizeLimitsPosted( AreaResults sender, SizeLimitsPostedEventArgs eventArgs )
     {
       // Event simply forwarded to layout engine
-      this.Engine.OnInadequateSizeLimitsPosted( this, sender, eventArgs );
+      Engine.OnInadequateSizeLimitsPosted( this, sender, eventArgs );
     }
 
     #endregion
@@ -350,7 +350,7 @@ namespace Xceed.Reporting.Paper.Render
     /// </summary>
     protected virtual void OnCutOff( AreaResults sender, LayoutEventArgs eventArgs )
     {
-      this.Engine.OnCutOffFromPage( this, sender, eventArgs );
+      Engine.OnCutOffFromPage( this, sender, eventArgs );
 
       foreach( ILayoutableRenderer renderer in this.RenderingRendererList )
       {
@@ -373,7 +373,7 @@ namespace Xceed.Reporting.Paper.Render
     protected virtual void OnPartialChildrenSizeLimitsPosted( GroupAreaResults sender, ChildrenSizeLimitsPostedEventArgs eventArgs )
     {
       // Event simply forwarded to layout engine
-      this.Engine.OnPartialChildrenSizeLimitsPosted( this, sender, eventArgs );
+      Engine.OnPartialChildrenSizeLimitsPosted( this, sender, eventArgs );
     }
 
     #endregion
@@ -387,7 +387,7 @@ namespace Xceed.Reporting.Paper.Render
 
     protected virtual void OnKeepTogetherFailed( GroupAreaResults sender, KeepTogetherEventArgs eventArgs )
     {
-      this.Engine.OnKeepTogetherFailed( this, sender, eventArgs );
+      Engine.OnKeepTogetherFailed( this, sender, eventArgs );
     }
 
     #endregion
@@ -401,7 +401,7 @@ namespace Xceed.Reporting.Paper.Render
 
     protected virtual void OnAllChildrenCutOff( GroupAreaResults sender, LayoutEventArgs eventArgs )
     {
-      this.Engine.OnAllChildrenCutOff( this, sender, eventArgs );
+      Engine.OnAllChildrenCutOff( this, sender, eventArgs );
     }
 
     #endregion

@@ -272,7 +272,7 @@ namespace Xceed.Reporting.Paper.Render
     protected virtual void OnInadequateSizeLimitsPosted( AreaResults sender, SizeLimitsPostedEventArgs eventArgs )
     {
       // Event simply forwarded to layout engine
-      this.Engine.OnInadequateSizeLimitsPosted( this, sender, eventArgs );
+      Engine.OnInadequateSizeLimitsPosted( this, sender, eventArgs );
     }
 
     #endregion
@@ -289,7 +289,7 @@ namespace Xceed.Reporting.Paper.Render
     /// </summary>
     protected virtual void OnCutOff( AreaResults sender, LayoutEventArgs eventArgs )
     {
-      this.Engine.OnCutOffFromPage( this, sender, eventArgs );
+      Engine.OnCutOffFromPage( this, sender, eventArgs );
     }
 
     #endregion

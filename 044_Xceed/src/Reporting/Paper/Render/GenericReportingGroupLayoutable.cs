@@ -53,7 +53,7 @@ namespace Xceed.Reporting.Paper.Render
       // Do NOT post child error here (queueing allows all error results to be posted)
 
       // Event simply forwarded to ILayoutEngine
-      this.Engine.OnInadequateSizeLimitsPosted( this, sender, eventArgs );
+      Engine.OnInadequateSizeLimitsPosted( this, sender, eventArgs );
     }
 
     #endregion
@@ -68,7 +68,7 @@ namespace Xceed.Reporting.Paper.Render
     protected virtual void OnCutOff( AreaResults sender, LayoutEventArgs eventArgs )
     {
       // Event simply forwarded to ILayoutEngine
-      this.Engine.OnCutOffFromPage( this, sender, eventArgs );
+      Engine.OnCutOffFromPage( this, sender, eventArgs );
     }
 
     #endregion
@@ -82,7 +82,7 @@ namespace Xceed.Reporting.Paper.Render
 
     protected virtual void OnPartialChildrenSizeLimitsPosted( GroupAreaResults sender, ChildrenSizeLimitsPostedEventArgs eventArgs )
     {
-      this.Engine.OnPartialChildrenSizeLimitsPosted( this, sender, eventArgs );
+      Engine.OnPartialChildrenSizeLimitsPosted( this, sender, eventArgs );
     }
 
     #endregion
@@ -96,7 +96,7 @@ namespace Xceed.Reporting.Paper.Render
 
     protected virtual void OnKeepTogetherFailed( GroupAreaResults sender, KeepTogetherEventArgs eventArgs )
     {
-      this.Engine.OnKeepTogetherFailed( this, sender, eventArgs );
+      Engine.OnKeepTogetherFailed( this, sender, eventArgs );
     }
 
     #endregion

@@ -1,5 +1,4 @@
 using System;
-using Xceed.Grid;
 
 namespace Xceed.Reporting.Paper.Render
 {

@@ -5,7 +5,7 @@ namespace Xceed.Reporting.Paper.Render
 	/// <summary>
 	/// A set whose source list is its own Renderers collection.
 	/// </summary>
-	internal class RendererSet : Xceed.Grid.SetBase
+	internal class RendererSet : SetBase
 	{
 		#region ref Constructors
 		public RendererSet()
