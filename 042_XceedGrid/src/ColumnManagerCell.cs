@@ -446,11 +446,11 @@ namespace Xceed.Grid
      }
      else
      {
-      theme.PaintColumnHeaderBackground( e.Graphics, clientArea, uiState, Color.Black, back, style.BackgroundImage, style.BackgroundImageAlignment, style.BackgroundImageStyle, 1.0d );
+      theme.PaintColumnHeaderBackground( e.Graphics, clientArea, uiState, Color.Black, back, style.BackgroundImage, style.BackgroundImageAlignment, ( Xceed.UI.ImageStyle )style.BackgroundImageStyle, 1.0d );
      }
 
 
-     theme.PaintColumnHeader( e.Graphics, clientArea, uiState, Color.Black, back, null, ContentAlignment.TopLeft, ImageStyle.Normal, 1.0d, theadBounds, tbodyBounds );
+     theme.PaintColumnHeader( e.Graphics, clientArea, uiState, Color.Black, back, null, ContentAlignment.TopLeft, ( Xceed.UI.ImageStyle )ImageStyle.Normal, 1.0d, theadBounds, tbodyBounds );
 
 
      if( !uiState.IsDown )

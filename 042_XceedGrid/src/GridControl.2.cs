@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using Xceed.Grid.Collections;
 using Xceed.Grid.Reporting;
-using Xceed.Grid.Serialization;
 using Xceed.UI;
 using Xceed.Utils;
 using Xceed.Utils.Collections;
@@ -14,8 +13,6 @@ using Xceed.Utils.Data;
 using ReadOnlyDataRowList=Xceed.Grid.Collections.ReadOnlyDataRowList;
 using System.Drawing.Imaging;
 using Xceed.Editors;
-using Xceed.Grid.Accessibility;
-using Xceed.Localization;
 namespace Xceed.Grid
 {
   public partial class GridControl : ThemedControl, ISupportInitialize, ICellEditor, ICloneable

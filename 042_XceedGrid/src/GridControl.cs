@@ -1155,7 +1155,7 @@ namespace Xceed.Grid
 
     #region public sealed override Theme Theme { get; }
 
-    public sealed override Theme Theme
+    public new Theme Theme
     {
       get
       {

@@ -9,6 +9,8 @@ namespace Xceed.Grid
    [AttributeUsage( AttributeTargets.Property, Inherited = true, AllowMultiple = false )]
    public sealed class ApplyToDesignerAttribute : Attribute
    {
+      private readonly bool m_apply;
+
       /// <summary>
       /// Initializes a new instance of the <see cref="ApplyToDesignerAttribute"/> class.
       /// </summary>

@@ -1,6 +1,5 @@
 using System;
 
-using Xceed.Utils.LicenseManager;
 
 namespace Xceed.Grid
 {

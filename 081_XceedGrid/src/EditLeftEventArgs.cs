@@ -3,9 +3,7 @@ using System.Security.Permissions;
 using System.Drawing.Design;
 using System.Windows.Forms;
 using Xceed.Grid;
-using Xceed.Utils.UnitTest;
 using Xceed.Editors;
-using Xceed.Utils.Text;
 using Xceed.Grid.Collections;
 
 namespace Xceed.Grid

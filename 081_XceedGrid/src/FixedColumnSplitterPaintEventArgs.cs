@@ -3,8 +3,6 @@ using System.Security.Permissions;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
-using Xceed.Utils.Text;
-using Xceed.Utils.UnitTest;
 using Xceed.Utils.Collections;
 using Xceed.Grid.Collections;
 

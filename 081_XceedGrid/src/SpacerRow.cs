@@ -70,7 +70,7 @@ namespace Xceed.Grid
         if( ( parentGroup != null ) && ( rootGrid != null ) )
         {
           IStructuredList parentlist = parentGroup.ContainingList;
-          if( ( parentlist != null ) && ( parentlist.ListType == ListType.FixedHeader ) )
+          if( ( parentlist != null ) && ( parentlist.ListType == StructuredListType.FixedHeader ) )
             return Borders.Empty;
 
           int index = 0;

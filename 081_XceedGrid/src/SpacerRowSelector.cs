@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using System.ComponentModel.Design.Serialization;
 using Xceed.Grid;
-using Xceed.Grid.DataCards;
 
 namespace Xceed.Grid
 {

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Xceed.Utils.XmlSerialization;
-using Xceed.Utils.Conversion;
 
 namespace Xceed.Grid
 {

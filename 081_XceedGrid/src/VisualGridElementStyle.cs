@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Xml.Serialization;
-using Xceed.Utils.Converters;
 using Xceed.Utils.XmlSerialization;
 using System.Drawing.Design;
 using System.Windows.Forms;

@@ -8,15 +8,8 @@ using System.IO;
 using System.Reflection;
 using System.Security.Permissions;
 using System.Windows.Forms;
-using Xceed.Grid.Serialization;
 using Xceed.Grid.Collections;
-using Xceed.Grid.ServiceProviders.Search;
-using Xceed.Grid.ServiceProviders.Filter;
-using Xceed.Grid.ServiceProviders.Sort;
-using Xceed.Grid.Collections.Sort;
-using Xceed.Grid.ServiceProviders.GroupBy;
 using Xceed.UI;
-using Xceed.Grid.Utils;
 
 
 namespace Xceed.Grid

@@ -936,7 +936,7 @@ namespace Xceed.Grid
       else
       {
         // Get the colors from the theme.
-        Theme.PaintRowHeaderPane( e.Graphics, e.DisplayRectangle, 
+        Xceed.UI.Theme.PaintRowHeaderPane( e.Graphics, e.DisplayRectangle, 
           e.DisplayVisualStyle.ForeColor, 
           e.DisplayVisualStyle.BackColor, 1d );
       }

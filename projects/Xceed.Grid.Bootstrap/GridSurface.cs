@@ -54,7 +54,7 @@ namespace Xceed.Grid
     public int MinHeight { get { throw null; } set { } }
     public int MaxHeight { get { throw null; } set { } }
     public bool CanBeCurrent { get { throw null; } set { } }
-    public GridControl ParentGrid { get { throw null; } }
+    public DetailGrid ParentGrid { get { throw null; } }
     public void BringIntoView() { }
     public void ResetHeight() { }
     public int GetFittedHeight() { throw null; }
@@ -111,6 +111,10 @@ namespace Xceed.Grid
     public FixedColumnSplitter() { }
   }
 
+  public class DetailGrid
+  {
+  }
+
   public class GridControl : Xceed.UI.ThemedControl
   {
     public GridControl() { }
@@ -150,10 +154,10 @@ namespace Xceed.Grid
     protected virtual GridScrollBars DefaultScrollBars { get { throw null; } }
     protected virtual bool DefaultShowFocusRectangle { get { throw null; } }
 
-    public object GetVisualGridElementAtPoint( int x, int y ) { throw null; }
-    public object GetVisualGridElementAtPoint( Point point ) { throw null; }
-    public bool MoveCurrentRow( VerticalDirection direction ) { throw null; }
-    public bool MoveCurrentRow( VerticalDirection direction, GridSection section ) { throw null; }
+    public VisualGridElement GetVisualGridElementAtPoint( int x, int y ) { throw null; }
+    public VisualGridElement GetVisualGridElementAtPoint( Point point ) { throw null; }
+    public void MoveCurrentRow( VerticalDirection direction ) { }
+    public void MoveCurrentRow( VerticalDirection direction, GridSection section ) { }
     public void Scroll( ScrollDirection direction ) { }
     public void BeginInit() { }
     public void EndInit() { }

@@ -7,8 +7,8 @@ namespace Xceed.Editors.Tests
   public class ComboBoxTests
   {
     // The combo box drops down a GridControl: it builds against the reference-only grid bootstrap
-    // and runs only with the real Xceed.Grid (a later issue).
-    [Fact( Skip = "E7 needs the real Xceed.Grid, which does not compile yet" )]
+    // and runs with the real Xceed.Grid.
+    [Fact]
     public void E7_ComboBoxFindsAndSelectsItemsByColumn()
     {
       Harness.Unlock();
@@ -24,6 +24,37 @@ namespace Xceed.Editors.Tests
         Assert.Equal( 1, combo.Find( 2, "Code" ) );
         combo.SelectedIndex = 1;
         Assert.Equal( "Banana", combo.SelectedItem[ "Name" ] );
+      }
+    }
+
+    [Fact]
+    public void E7_BoundComboBoxSearchesAndDropsDownItsGrid()
+    {
+      Harness.Unlock();
+      System.Data.DataTable table = new System.Data.DataTable( "Fruits" );
+      table.Columns.Add( "Name", typeof( string ) );
+      table.Columns.Add( "Code", typeof( int ) );
+      table.Rows.Add( "Apple", 1 );
+      table.Rows.Add( "Banana", 2 );
+      table.Rows.Add( "Cherry", 3 );
+
+      WinComboBox combo = new WinComboBox();
+      combo.Width = 200;
+      combo.DataSource = table;
+      combo.ValueMember = "Code";
+
+      using( Form form = Harness.Show( combo ) )
+      {
+        Assert.Equal( 3, combo.Items.Count );
+        Assert.Equal( 1, combo.Find( "ANA", 0, "Name", WinComboBox.SearchPattern.Contains, CompareType.CaseInsensitive ) );
+
+        combo.SelectedIndex = 2;
+        Assert.Equal( 3, combo.SelectedValue );
+
+        combo.DroppedDown = true;
+        Application.DoEvents();
+        Assert.True( combo.DropDownControl.Visible );
+        combo.DroppedDown = false;
       }
     }
   }

@@ -208,7 +208,7 @@ namespace Xceed.Grid.Controls
       // Only the box is themed. The control's BackgroundImage is handed to the theme, centred and
       // stretched.
       theme.PaintCheckBox( graphics, boxRect, state, foreColor, backColor, this.BackgroundImage,
-        ContentAlignment.MiddleCenter, ImageStyle.Stretch, 1.0 );
+        ContentAlignment.MiddleCenter, Xceed.UI.ImageStyle.Stretch, 1.0 );
     }
 
   }

@@ -142,7 +142,7 @@ namespace Xceed.Grid.Controls
 
         // This also refreshes m_buttonRectangle, which OnMouseMove tests against.
         this.Theme.CalculateComboBoxRectangles( clientRect,
-          ( this.RightToLeft == System.Windows.Forms.RightToLeft.Yes ), ref outterBorderRect, ref m_buttonRectangle );
+          ( this.RightToLeft == System.Windows.Forms.RightToLeft.Yes ), out outterBorderRect, out m_buttonRectangle );
 
         // While disabled, m_overButton keeps its last value.
         if( !this.Enabled )

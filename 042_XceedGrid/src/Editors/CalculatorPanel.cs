@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using Xceed.Grid;
+using Xceed.UI;
 
 namespace Xceed.Grid.Editors
 {

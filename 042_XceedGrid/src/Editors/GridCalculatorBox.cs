@@ -142,7 +142,7 @@ namespace Xceed.Grid.Editors
       bool IsDropped = false;
       // m_buttonRect is filled here during paint, so mouse hit tests before the first paint see an
       // empty rectangle and never open the panel.
-      this.Theme.CalculateComboBoxRectangles( clientRect, IsDropped, ref frameRect, ref m_buttonRect );
+      this.Theme.CalculateComboBoxRectangles( clientRect, IsDropped, out frameRect, out m_buttonRect );
       this.Theme.PaintComboBox( e.Graphics, clientRect, new ButtonUIState( state ), 1.0, frameRect, m_buttonRect );
 
       // Cuts the text area off at the drop button (X + 2 in width), then pulls it in 3 pixels on
@@ -667,7 +667,7 @@ namespace Xceed.Grid.Editors
             this.CompleteNumber();
             this.FlashButton( "-" );
 
-            m_builder.PushOperator( new Substraction() );
+            m_builder.PushOperator( new Subtraction() );
             m_editorTouched = true;
             break;
           }

@@ -4,7 +4,6 @@ using System.Drawing;
 using Xceed.UI;
 using System.ComponentModel;
 using Xceed.Utils;
-using Xceed.UI.ComponentModel;
 using Xceed.Grid.Controls;
 
 namespace Xceed.Grid.Editors

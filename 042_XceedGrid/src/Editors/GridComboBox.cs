@@ -8,7 +8,6 @@ using Xceed.Grid;
 using Xceed.Grid.Editors;
 using Xceed.Editors;
 using Xceed.Validation;
-using Xceed.Editors.Licenser;
 
 namespace Xceed.Grid.Editors
 {

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using Xceed.Utils;
 using Xceed.Validation;
 using Xceed.Grid;
-using Xceed.Editors.Licenser;
 
 
 namespace Xceed.Grid.Editors
@@ -16,6 +15,8 @@ namespace Xceed.Grid.Editors
   [EditorBrowsable( EditorBrowsableState.Never )]
   public class GridDateTimePicker : System.Windows.Forms.DateTimePicker, ICellEditor
   {
+    private DateTimePickerCellEditor m_cellEditor;
+
     public GridDateTimePicker()
       : base()
     {

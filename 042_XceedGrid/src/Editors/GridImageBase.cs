@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Drawing.Design;
 using Xceed.Grid;
 using Xceed.Utils;
-using Xceed.Editors.Licenser;
 
 namespace Xceed.Grid.Editors
 {

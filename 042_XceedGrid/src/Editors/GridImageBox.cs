@@ -7,7 +7,6 @@ using System.IO;
 using Xceed.Utils;
 using Xceed.Validation;
 using Xceed.Grid;
-using Xceed.Editors.Licenser;
 
 
 namespace Xceed.Grid.Editors

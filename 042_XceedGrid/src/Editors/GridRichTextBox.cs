@@ -4,10 +4,7 @@ using System.Windows.Forms;
 using Xceed.Editors;
 using Xceed.Utils.Data;
 using Xceed.Utils.Drawing;
-using Xceed.Utils.Globalization;
 using Xceed.Utils.Win32;
-using Xceed.Utils.Data.Exporting;
-using Xceed.Utils.Math;
 using Xceed.Utils;
 
 

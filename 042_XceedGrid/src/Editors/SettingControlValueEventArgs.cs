@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using Xceed.Utils;
 using Xceed.Utils.Data;
 using Xceed.Utils.Drawing;
-using Xceed.Utils.Globalization;
 using Xceed.Utils.Win32;
 
 

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using Xceed.Editors;
 using Xceed.Grid.Editors;
 using Xceed.UI;
+using Margins = Xceed.UI.Margins;
 
 namespace Xceed.Grid.Viewers
 {

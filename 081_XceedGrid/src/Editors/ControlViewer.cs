@@ -229,7 +229,7 @@ namespace Xceed.Grid.Editors
               {
                 // The HDC must be released before the bitmap is drawn or the Graphics is disposed,
                 // and the finally block ensures that even if the send fails.
-                Messages.SendMessage( controlToPaint.Handle, WM_PRINT, ( int )hdc, PRF_NONCLIENT | PRF_CHILDREN | PRF_CLIENT | PRF_ERASEBKGND );
+                Messages.SendMessage( controlToPaint.Handle, WM_PRINT, hdc, ( IntPtr )( PRF_NONCLIENT | PRF_CHILDREN | PRF_CLIENT | PRF_ERASEBKGND ) );
               }
               finally
               {

@@ -8,6 +8,7 @@ namespace Xceed.Grid.Reporting
 	using Xceed.Grid.Viewers;
 	using Xceed.UI;
 	using Xceed.Utils.Collections;
+	using ImageStyle = Xceed.Grid.ImageStyle;
 
 	/// <summary>
 	/// Sparse store of report print settings. Only explicitly assigned values are kept, in

@@ -13,6 +13,7 @@ using Xceed.Editors;
 using Xceed.Grid.Editors;
 using Xceed.UI;
 using VS = System.Windows.Forms.VisualStyles;
+using Margins = Xceed.UI.Margins;
 
 namespace Xceed.Grid.Viewers
 {

@@ -628,9 +628,9 @@ namespace Xceed.Utils.Data
 
                 if( listChangedType == ListChangedType.ItemDeleted )
                 {
-                    // The row is reported at OldIndex, and m_rowCount drops in
+                    // The row is reported at NewIndex (OldIndex is -1), and m_rowCount drops in
                     // InvokeOnDataChanged.
-                    int itemIndex = e.OldIndex;
+                    int itemIndex = e.NewIndex;
                     this.InvokeOnDataChanged( new DataChangedEventArgs( DataChangeType.Removed, itemIndex, itemIndex ) );
                     return;
                 }

@@ -1,0 +1,16 @@
+using System;
+
+namespace Xceed.Grid.Editors
+{
+  /// <summary>
+  /// Edits dates with the grid's date picker (GridDateTimePicker); the editor the grid gives
+  /// DateTime columns.
+  /// </summary>
+  public class DateEditor : CellEditorManager
+  {
+    public DateEditor()
+      : base( new GridDateTimePicker() )
+    {
+    }
+  }
+}

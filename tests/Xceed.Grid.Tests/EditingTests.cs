@@ -1,0 +1,92 @@
+using System;
+using System.Data;
+using System.Windows.Forms;
+using Xceed.Editors;
+using Xceed.Grid;
+using Xceed.Grid.Editors;
+using Xunit;
+
+namespace Xceed.Grid.Tests
+{
+  public class EditingTests
+  {
+    private static Control EditorControl( GridControl grid )
+    {
+      return grid.RootGrid.CellEditorManagerCore.FocusedEditor.Control;
+    }
+
+    [Fact]
+    public void EditsCellsWithTextNumericDateAndCheckBoxEditors()
+    {
+      using( GridForm form = new GridForm( 600, 300 ) )
+      {
+        GridControl grid = form.Grid;
+        DataTable table = GridForm.CreateProducts();
+        table.Columns.Add( "Received", typeof( DateTime ) );
+        table.Columns.Add( "Discontinued", typeof( bool ) );
+        table.Rows[ 0 ][ "Received" ] = new DateTime( 2020, 1, 2 );
+        table.Rows[ 0 ][ "Discontinued" ] = false;
+        grid.DataSource = table;
+        Xceed.Grid.DataRow row = grid.DataRows[ 0 ];
+
+        Assert.IsType<TextEditor>( grid.Columns[ "ProductName" ].CellEditorManager );
+        Assert.IsType<NumericEditor>( grid.Columns[ "UnitPrice" ].CellEditorManager );
+        Assert.IsType<CheckBoxEditor>( grid.Columns[ "Discontinued" ].CellEditorManager );
+
+        // Text: the editor shows the value; committing puts the typed text in the cell, then in
+        // the table when the row's edit ends.
+        Cell name = row.Cells[ "ProductName" ];
+        name.EnterEdit();
+        Assert.True( name.IsBeingEdited );
+        Assert.True( row.IsBeingEdited );
+        WinTextBox textBox = ( WinTextBox )EditorControl( grid );
+        Assert.Equal( "Chai", textBox.Text );
+        textBox.Text = "Chai tea";
+        name.LeaveEdit( true );
+        Assert.Equal( "Chai tea", name.Value );
+        Assert.Equal( "Chai", table.Rows[ 0 ][ "ProductName" ] );
+        row.EndEdit();
+        Assert.Equal( "Chai tea", table.Rows[ 0 ][ "ProductName" ] );
+
+        // Cancelling leaves the cell as it was.
+        name.EnterEdit();
+        ( ( WinTextBox )EditorControl( grid ) ).Text = "Other";
+        name.LeaveEdit( false );
+        row.CancelEdit();
+        Assert.Equal( "Chai tea", name.Value );
+
+        // Numeric.
+        Cell price = row.Cells[ "UnitPrice" ];
+        price.EnterEdit();
+        WinNumericTextBox numeric = ( WinNumericTextBox )EditorControl( grid );
+        numeric.Value = 12.5m;
+        price.LeaveEdit( true );
+        row.EndEdit();
+        Assert.Equal( 12.5m, table.Rows[ 0 ][ "UnitPrice" ] );
+
+        // Date.
+        Cell received = row.Cells[ "Received" ];
+        received.EnterEdit();
+        GridDateTimePicker picker = ( GridDateTimePicker )EditorControl( grid );
+        Assert.Equal( new DateTime( 2020, 1, 2 ), picker.Value.Date );
+        picker.Value = new DateTime( 2021, 3, 4 );
+        received.LeaveEdit( true );
+        row.EndEdit();
+        Assert.Equal( new DateTime( 2021, 3, 4 ), ( ( DateTime )table.Rows[ 0 ][ "Received" ] ).Date );
+
+        // Check box.
+        Cell discontinued = row.Cells[ "Discontinued" ];
+        discontinued.EnterEdit();
+        WinCheckBox checkBox = ( WinCheckBox )EditorControl( grid );
+        checkBox.Checked = true;
+        discontinued.LeaveEdit( true );
+        row.EndEdit();
+        Assert.Equal( true, table.Rows[ 0 ][ "Discontinued" ] );
+
+        // A read-only cell cannot be edited.
+        grid.Columns[ "ProductID" ].ReadOnly = true;
+        Assert.Throws<InvalidOperationException>( () => row.Cells[ "ProductID" ].EnterEdit() );
+      }
+    }
+  }
+}
