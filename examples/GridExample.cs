@@ -11,9 +11,10 @@ namespace Examples
   /// <summary>
   /// Shows a Northwind-like Products table bound to a grid in a form, with column headers, sorted
   /// by category, grouped by category with summary rows.
-  ///   Examples.exe grid [--key KEY] [--seconds N] [--save file.png]
+  ///   Examples.exe grid [--key KEY] [--seconds N] [--save file.png] [--print PRINTER] [--export file.xml]
   /// --key sets Xceed.Grid.Licenser.LicenseKey first; --seconds closes the form after N seconds;
-  /// --save also writes the grid drawn to a bitmap. Without an accepted licence the grid refuses
+  /// --save also writes the grid drawn to a bitmap; --print prints the grid on the printer (e.g.
+  /// the CUPS "PDF" queue); --export writes it as an XML spreadsheet. Without an accepted licence the grid refuses
   /// to start, and the example prints what it answers.
   /// </summary>
   public static class GridExample
@@ -23,6 +24,8 @@ namespace Examples
       string key = null;
       int seconds = 0;
       string save = null;
+      string printer = null;
+      string export = null;
 
       for( int i = 0; i < args.Length; i++ )
       {
@@ -32,9 +35,13 @@ namespace Examples
           seconds = int.Parse( args[ ++i ] );
         else if( args[ i ] == "--save" && i + 1 < args.Length )
           save = args[ ++i ];
+        else if( args[ i ] == "--print" && i + 1 < args.Length )
+          printer = args[ ++i ];
+        else if( args[ i ] == "--export" && i + 1 < args.Length )
+          export = args[ ++i ];
         else
         {
-          Console.Error.WriteLine( "usage: Examples.exe grid [--key KEY] [--seconds N] [--save file.png]" );
+          Console.Error.WriteLine( "usage: Examples.exe grid [--key KEY] [--seconds N] [--save file.png] [--print PRINTER] [--export file.xml]" );
           return 2;
         }
       }
@@ -104,6 +111,20 @@ namespace Examples
           }
 
           Console.WriteLine( "Saved " + save );
+        }
+
+        if( export != null )
+        {
+          new Xceed.Grid.Exporting.ExcelExporter().Export( grid, export );
+          Console.WriteLine( "Exported " + export );
+        }
+
+        if( printer != null )
+        {
+          grid.ReportSettings.PrinterName = printer;
+          grid.ReportSettings.Title = form.Text;
+          grid.Print();
+          Console.WriteLine( "Printed on " + printer );
         }
 
         if( seconds > 0 )

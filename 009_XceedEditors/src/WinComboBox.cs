@@ -24,7 +24,7 @@ namespace Xceed.Editors
 	[DefaultProperty("SelectedItem")]
 	[ToolboxItem(true)]
 	[Designer("Xceed.Editors.Design.WinComboBoxDesigner,Xceed.Editors.Design")]
-public class WinComboBox : Xceed.Editors.WinTextBox, ISupportInitialize
+public partial class WinComboBox : Xceed.Editors.WinTextBox, ISupportInitialize
 	{
 		/// <summary>
 		/// How Find compares a column's text with the search text. Each pattern scans forward from
@@ -71,6 +71,11 @@ public class WinComboBox : Xceed.Editors.WinTextBox, ISupportInitialize
 					"described in the documentation's 'Licensing' topic." );
 			}
 
+			this.InitializeComboBox();
+		}
+
+		private void InitializeComboBox()
+		{
 			//Suppress the Layout event until the end of the constructor
 			//to avoid initializer problems (of m_textBoxArea for example)
 			//if a set of the height of the control happens within the constructor (like for WinIntegerUpDown)
@@ -78,7 +83,7 @@ public class WinComboBox : Xceed.Editors.WinTextBox, ISupportInitialize
 			
 			this.SetStyle( ControlStyles.DoubleBuffer, true );
 
-			WinButton dropDownButton = new WinButton();
+			WinButton dropDownButton = new WinButton( this.GetType() );
 			this.SetDropDownButtonDefaults( dropDownButton );
 			// The button joins SideButtons before it becomes the DropDownButton, so that it is
 			// part of the side-button layout when the drop-down logic uses it.
@@ -1048,6 +1053,7 @@ public class WinComboBox : Xceed.Editors.WinTextBox, ISupportInitialize
 		}
 		protected internal virtual void OnSelectedItemChanged( EventArgs e )
 		{
+			this.InvalidateImage();
 			this.RaiseEvent( WinComboBox.SelectedItemChangedEventKey, e );
 		}
         
@@ -1163,7 +1169,7 @@ public class WinComboBox : Xceed.Editors.WinTextBox, ISupportInitialize
 		/// <summary>
 		/// Serialized whenever a value is stored, even an empty string.
 		/// </summary>
-		internal bool ShouldSerializeValueMember()
+		public bool ShouldSerializeValueMember()
 		{
 			return this.IsPropertyDefined( WinComboBox.ValueMemberPropertyKey );
 		}
@@ -1456,7 +1462,7 @@ public class WinComboBox : Xceed.Editors.WinTextBox, ISupportInitialize
 			}
 		}
 
-		private bool ShouldSerializeDisplayFormat()
+		public bool ShouldSerializeDisplayFormat()
 		{
 			return this.IsPropertyDefined( WinComboBox.DisplayFormatPropertyKey );
 		}

@@ -25,6 +25,47 @@ namespace Xceed.Editors
         }
 
         /// <summary>
+        /// The image of the selected item is drawn over the border band after the base borders,
+        /// in the area the combo box keeps free for it beside the text (ImagePosition).
+        /// </summary>
+        protected override void PaintBordersCore(Graphics graphics, Rectangle windowRectangle)
+        {
+            base.PaintBordersCore(graphics, windowRectangle);
+
+            if ((this.m_comboBox == null) || (this.m_comboBox.ImagePosition == ImagePosition.None))
+            {
+                return;
+            }
+            Image image = this.m_comboBox.GetSelectedItemImage();
+            if (image == null)
+            {
+                return;
+            }
+            Margins padding = this.m_comboBox.ImagePadding;
+            Size imageSize = this.m_comboBox.ImageSize;
+            int left = (this.m_comboBox.ImagePosition == ImagePosition.Right)
+                ? (windowRectangle.Right - padding.Right - imageSize.Width)
+                : (windowRectangle.Left + padding.Left);
+            Rectangle area = new Rectangle(left, windowRectangle.Top + padding.Top, imageSize.Width, windowRectangle.Height - padding.Top - padding.Bottom);
+            if ((area.Width <= 0) || (area.Height <= 0))
+            {
+                return;
+            }
+            bool preserveAspectRatio = this.m_comboBox.PreserveImageAspectRatio;
+            Size drawnImageSize = preserveAspectRatio ? Xceed.Utils.Drawing.DrawTool.GetAspectRatioSize(area.Size, image.Size) : area.Size;
+            System.Drawing.Drawing2D.GraphicsContainer container = graphics.BeginContainer();
+            try
+            {
+                graphics.SetClip(area, System.Drawing.Drawing2D.CombineMode.Intersect);
+                Xceed.Utils.Drawing.DrawTool.DrawImage(graphics, area, image, this.m_comboBox.ImageAlignment, (Xceed.Utils.Drawing.ImageStyle)(int)this.m_comboBox.ImageStyle, this.m_comboBox.Enabled, 1, preserveAspectRatio, drawnImageSize);
+            }
+            finally
+            {
+                graphics.EndContainer(container);
+            }
+        }
+
+        /// <summary>
         /// Returns the first %name% token in DisplayFormat that names a column of the drop-down
         /// grid, or null when there is none. For "%Code% - %Name%" the loop starts at 0 and finds
         /// "Code" first; if no column is called "Code", it moves on to later starting positions and

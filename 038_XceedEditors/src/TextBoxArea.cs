@@ -2468,6 +2468,84 @@ namespace Xceed.Editors
     }
 
     /// <summary>
+    /// The padding (TextPadding, and the image band of a combo box) is the non-client band of
+    /// the edit window: WM_NCCALCSIZE takes it off the client area and WM_NCPAINT/WM_PRINT paint
+    /// it through PaintBorders (ported from the 3.3 text box area).
+    /// </summary>
+    protected override void WndProc( ref Message mesg )
+    {
+      switch( mesg.Msg )
+      {
+        case NativeMethods.WM_NCCALCSIZE:
+          if( mesg.WParam == IntPtr.Zero )
+          {
+            User32.RECT rect = ( User32.RECT )Marshal.PtrToStructure( mesg.LParam, typeof( User32.RECT ) );
+
+            rect.right -= m_padding.Right;
+            rect.left += m_padding.Left;
+            rect.bottom -= m_padding.Bottom;
+            rect.top += m_padding.Top;
+
+            Marshal.StructureToPtr( rect, mesg.LParam, false );
+            mesg.Result = IntPtr.Zero;
+          }
+          else
+          {
+            NCCALCSIZE_PARAMS param = ( NCCALCSIZE_PARAMS )Marshal.PtrToStructure( mesg.LParam, typeof( NCCALCSIZE_PARAMS ) );
+
+            param.rgrc0.right -= m_padding.Right;
+            param.rgrc0.left += m_padding.Left;
+            param.rgrc0.bottom -= m_padding.Bottom;
+            param.rgrc0.top += m_padding.Top;
+
+            Marshal.StructureToPtr( param, mesg.LParam, false );
+          }
+
+          base.WndProc( ref mesg );
+          break;
+
+        case NativeMethods.WM_NCHITTEST:
+          base.WndProc( ref mesg );
+
+          // A point in the padding band is reported as client, so clicks there reach the box.
+          if( ( mesg.Result == IntPtr.Zero ) && !this.ClientRectangle.Contains( this.PointToClient( new Point( mesg.LParam.ToInt32() ) ) ) )
+            mesg.Result = new IntPtr( NativeMethods.HTCLIENT );
+
+          break;
+
+        case NativeMethods.WM_NCPAINT:
+          base.WndProc( ref mesg );
+
+          IntPtr hdcNcPaint = User32.GetWindowDC( mesg.HWnd );
+
+          try
+          {
+            if( this.PaintBorders( mesg.HWnd, hdcNcPaint, mesg.WParam ) )
+              mesg.Result = IntPtr.Zero;
+          }
+          finally
+          {
+            if( hdcNcPaint != IntPtr.Zero )
+              User32.ReleaseDC( mesg.HWnd, hdcNcPaint );
+          }
+
+          break;
+
+        case NativeMethods.WM_PRINT:
+          base.WndProc( ref mesg );
+
+          if( ( ( int )mesg.LParam & NativeMethods.PRF_NONCLIENT ) != 0 )
+            this.PaintBorders( mesg.HWnd, mesg.WParam, IntPtr.Zero );
+
+          break;
+
+        default:
+          base.WndProc( ref mesg );
+          break;
+      }
+    }
+
+    /// <summary>
     /// Paints only the padding band. The clip excludes the rectangle inside m_padding, so the
     /// client text is not painted over.
     /// </summary>

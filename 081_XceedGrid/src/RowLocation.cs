@@ -14,5 +14,13 @@ namespace Xceed.Grid
         /// </summary>
         BottomMargin = 7,
         TopMargin = 8,
+        // Where the report (Xceed.Grid.Reporting) places a row list or reads a group's properties.
+        NotRow = 9,
+        BodyBefore = 10,
+        BodyItems = 11,
+        BodyAfter = 12,
+        GroupsFirst = 13,
+        GroupsLast = 14,
+        Group = 15,
     }
 }

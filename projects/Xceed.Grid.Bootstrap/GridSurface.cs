@@ -130,6 +130,7 @@ namespace Xceed.Grid
     public Cell CurrentCell { get { throw null; } set { } }
     public object DataSource { get { throw null; } set { } }
     public string DataMember { get { throw null; } set { } }
+    public void SetDataBinding( object dataSource, string dataMember ) { }
     public string ValueMember { get { throw null; } set { } }
     public new BorderStyle BorderStyle { get { throw null; } set { } }
     public bool SingleClickEdit { get { throw null; } set { } }

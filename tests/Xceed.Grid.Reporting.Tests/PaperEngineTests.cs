@@ -10,6 +10,9 @@ using Xunit;
 
 namespace Xceed.Grid.Reporting.Tests
 {
+  // The engine's report, not the grid report API of the parent namespace.
+  using Report = Xceed.Reporting.Paper.Report;
+
   /// <summary>
   /// The page-layout engine (Xceed.Reporting.Paper) driven through its own classes: a report whose
   /// root element is taller than a page is laid out and rendered over several pages.

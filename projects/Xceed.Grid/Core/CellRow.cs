@@ -14,7 +14,7 @@ namespace Xceed.Grid
   /// the cells until EndEdit commits them (to the data source for a bound row) or CancelEdit
   /// drops them.
   /// </summary>
-  public abstract partial class CellRow : Row
+  public abstract partial class CellRow : Row, System.ComponentModel.ISupportInitialize
   {
     protected CellRow()
       : base()

@@ -64,7 +64,7 @@ namespace Xceed.Grid.Collections
   /// <summary>
   /// Rows of a group or grid section (header, footer, fixed header/footer, template).
   /// </summary>
-  public class RowList : GridElementListBase, IStructuredList
+  public class RowList : GridElementListBase, IStructuredList, IList
   {
     internal RowList( GroupBase parent, StructuredListType listType )
     {
@@ -177,6 +177,51 @@ namespace Xceed.Grid.Collections
       if( m_parent != null )
         m_parent.OnStructureChanged();
     }
+
+    #region IList (the report reads row lists as lists)
+
+    object IList.this[ int index ]
+    {
+      get { return this.Items[ index ]; }
+      set { throw new NotSupportedException( "Use RemoveAt and Insert to replace a row." ); }
+    }
+
+    bool IList.IsReadOnly
+    {
+      get { return false; }
+    }
+
+    bool IList.IsFixedSize
+    {
+      get { return false; }
+    }
+
+    int IList.Add( object value )
+    {
+      return this.Add( ( Row )value );
+    }
+
+    bool IList.Contains( object value )
+    {
+      return this.Items.Contains( value );
+    }
+
+    int IList.IndexOf( object value )
+    {
+      return this.Items.IndexOf( value );
+    }
+
+    void IList.Insert( int index, object value )
+    {
+      this.Insert( index, ( Row )value );
+    }
+
+    void IList.Remove( object value )
+    {
+      this.Remove( value as Row );
+    }
+
+    #endregion
 
     private GroupBase m_parent;
     private StructuredListType m_listType;
@@ -534,7 +579,7 @@ namespace Xceed.Grid.Collections
   /// <summary>
   /// A read-only list of data rows (sorted rows, the rows of a group).
   /// </summary>
-  public class ReadOnlyDataRowList : GridElementListBase, IStructuredList
+  public class ReadOnlyDataRowList : GridElementListBase, IStructuredList, IList
   {
     internal ReadOnlyDataRowList( GroupBase parent )
     {
@@ -591,6 +636,61 @@ namespace Xceed.Grid.Collections
     {
       return false;
     }
+
+    #region IList (read-only; the report reads row lists as lists)
+
+    object IList.this[ int index ]
+    {
+      get { return this.Items[ index ]; }
+      set { throw new NotSupportedException( "The list is read-only." ); }
+    }
+
+    bool IList.IsReadOnly
+    {
+      get { return true; }
+    }
+
+    bool IList.IsFixedSize
+    {
+      get { return true; }
+    }
+
+    int IList.Add( object value )
+    {
+      throw new NotSupportedException( "The list is read-only." );
+    }
+
+    void IList.Clear()
+    {
+      throw new NotSupportedException( "The list is read-only." );
+    }
+
+    bool IList.Contains( object value )
+    {
+      return this.Items.Contains( value );
+    }
+
+    int IList.IndexOf( object value )
+    {
+      return this.Items.IndexOf( value );
+    }
+
+    void IList.Insert( int index, object value )
+    {
+      throw new NotSupportedException( "The list is read-only." );
+    }
+
+    void IList.Remove( object value )
+    {
+      throw new NotSupportedException( "The list is read-only." );
+    }
+
+    void IList.RemoveAt( int index )
+    {
+      throw new NotSupportedException( "The list is read-only." );
+    }
+
+    #endregion
 
     private GroupBase m_parent;
   }

@@ -16,6 +16,21 @@ namespace Xceed.Grid
   /// </summary>
   public partial class DetailGrid : GroupBase, ISupportInitialize
   {
+    #region Report style
+
+    [Browsable( false )]
+    public new Xceed.Grid.Reporting.GridReportStyle ReportStyle
+    {
+      get { return ( Xceed.Grid.Reporting.GridReportStyle )( ( GridElement )this ).ReportStyle; }
+    }
+
+    internal override Xceed.Grid.Reporting.GridElementReportStyle CreateReportStyle()
+    {
+      return new Xceed.Grid.Reporting.GridReportStyle();
+    }
+
+    #endregion
+
     public DetailGrid()
       : this( new RowSelectorPane(), new DetailGridMargin(), new FixedColumnSplitter() )
     {

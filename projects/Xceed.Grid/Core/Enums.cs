@@ -23,12 +23,26 @@ namespace Xceed.Grid
   }
 
   /// <summary>
+  /// Where a cell viewer puts its image (in Xceed.Grid: the viewers and the report read it).
+  /// </summary>
+  public enum ImageArea
+  {
+    AllContent = 0,
+    None,
+    Left,
+    Right,
+    Overlay,
+  }
+
+  /// <summary>
   /// The grid's own vertical alignment: Default lets the element decide, Inherit takes the parent's.
   /// </summary>
   public enum VerticalAlignment
   {
     Top = 0,
     Center = 1,
+    // The report's name for Center.
+    Middle = Center,
     Bottom = 2,
     Default = 3,
     Inherit = 4,
@@ -53,6 +67,8 @@ namespace Xceed.Grid
   public enum ImageStyle
   {
     Stretch = 0,
+    // The report's name for Stretch (zoomed, keeping the aspect ratio when asked).
+    ZoomImage = Stretch,
     Tile = 1,
     Align = 2,
     Normal = 3,
@@ -259,25 +275,20 @@ namespace Xceed.Grid.Viewers
   public enum ViewerImageAlignment
   {
     CellAmbient = 0,
-    TopLeft,
-    TopCenter,
-    TopRight,
-    MiddleLeft,
-    MiddleCenter,
-    MiddleRight,
-    BottomLeft,
-    BottomCenter,
-    BottomRight,
+    // The report's name for CellAmbient: the image follows the cell's alignments.
+    FromHorVerAlignment = CellAmbient,
+    // The values of ContentAlignment, which the report casts them to.
+    TopLeft = 1,
+    TopCenter = 2,
+    TopRight = 4,
+    MiddleLeft = 16,
+    MiddleCenter = 32,
+    MiddleRight = 64,
+    BottomLeft = 256,
+    BottomCenter = 512,
+    BottomRight = 1024,
   }
 
-  public enum ImageArea
-  {
-    AllContent = 0,
-    None,
-    Left,
-    Right,
-    Overlay,
-  }
 }
 
 namespace Xceed.Grid.Editors

@@ -14,6 +14,21 @@ namespace Xceed.Grid
   /// </summary>
   public abstract class GroupBase : VisualGridElement
   {
+    #region Report style
+
+    [Browsable( false )]
+    public new Xceed.Grid.Reporting.GroupReportStyle ReportStyle
+    {
+      get { return ( Xceed.Grid.Reporting.GroupReportStyle )( ( GridElement )this ).ReportStyle; }
+    }
+
+    internal override Xceed.Grid.Reporting.GridElementReportStyle CreateReportStyle()
+    {
+      return new Xceed.Grid.Reporting.GroupReportStyle();
+    }
+
+    #endregion
+
     protected GroupBase()
     {
       m_headerRows = new RowList( this, StructuredListType.Header );
@@ -264,6 +279,14 @@ namespace Xceed.Grid
       this.CollectDisplayRows( rows, ( rowState & RowState.Paintable ) != 0 );
       index = 0;
       return ( rows.Count == 0 ) ? null : ( Row )rows[ 0 ];
+    }
+
+    /// <summary>
+    /// The group's level among its grid's group levels (0 for a first-level group, -1 for a grid).
+    /// </summary>
+    public int Level
+    {
+      get { return this.GetDepth() - 1; }
     }
 
     /// <summary>

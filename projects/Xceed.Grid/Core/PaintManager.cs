@@ -981,6 +981,40 @@ namespace Xceed.Grid
       }
     }
 
+    #region Printing (used by PrintManager)
+
+    internal void PrintElement( Graphics graphics, VisualGridElement element, Rectangle bounds )
+    {
+      this.PaintElement( graphics, element, bounds, VisualGridElementState.None );
+    }
+
+    internal void PrintElementBackground( Graphics graphics, VisualGridElement element, Rectangle bounds )
+    {
+      this.PaintElementBackground( graphics, element, bounds );
+    }
+
+    internal int GetPrintColumnsOffset( DetailGrid grid )
+    {
+      return this.GetColumnsOffset( grid );
+    }
+
+    internal int GetPrintGroupMarginWidth( DetailGrid grid )
+    {
+      return this.GetGroupMarginWidth( grid );
+    }
+
+    internal int GetPrintSplitterWidth( DetailGrid grid )
+    {
+      return this.GetSplitterWidth( grid );
+    }
+
+    internal int GetPrintRowDepth( Row row )
+    {
+      return this.GetRowDepth( row );
+    }
+
+    #endregion
+
     private bool IsHotTracked( Cell cell )
     {
       return false;

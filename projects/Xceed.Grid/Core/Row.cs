@@ -14,6 +14,21 @@ namespace Xceed.Grid
   /// </summary>
   public abstract partial class Row : VisualGridElement
   {
+    #region Report style
+
+    [Browsable( false )]
+    public new Xceed.Grid.Reporting.RowReportStyle ReportStyle
+    {
+      get { return ( Xceed.Grid.Reporting.RowReportStyle )( ( GridElement )this ).ReportStyle; }
+    }
+
+    internal override Xceed.Grid.Reporting.GridElementReportStyle CreateReportStyle()
+    {
+      return new Xceed.Grid.Reporting.RowReportStyle();
+    }
+
+    #endregion
+
     protected Row()
       : this( new RowSelector() )
     {

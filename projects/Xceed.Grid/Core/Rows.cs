@@ -339,6 +339,21 @@ namespace Xceed.Grid
   /// </summary>
   public class SummaryRow : CellRow
   {
+    #region Report style
+
+    [Browsable( false )]
+    public new Xceed.Grid.Reporting.SummaryRowReportStyle ReportStyle
+    {
+      get { return ( Xceed.Grid.Reporting.SummaryRowReportStyle )( ( GridElement )this ).ReportStyle; }
+    }
+
+    internal override Xceed.Grid.Reporting.GridElementReportStyle CreateReportStyle()
+    {
+      return new Xceed.Grid.Reporting.SummaryRowReportStyle();
+    }
+
+    #endregion
+
     public SummaryRow()
     {
     }

@@ -8,7 +8,17 @@ using System.Drawing.Printing;
 namespace Xceed.Grid.Reporting
 {
   /// <summary>
-  /// A line of a report (a border): thickness in hundredths of an inch, colour and dash style,
+  /// How thick a report line is; None draws no line.
+  /// </summary>
+  public enum ReportLineThickness
+  {
+    None = 0,
+    Thin = 1,
+    Thick = 2,
+  }
+
+  /// <summary>
+  /// A line of a report (a border): thickness, colour and dash style,
   /// each defined or not (undefined values come from the report's defaults).
   /// </summary>
   [TypeConverter( typeof( Xceed.Grid.Reporting.Design.ReportLineConverter ) )]
@@ -18,7 +28,7 @@ namespace Xceed.Grid.Reporting
     {
     }
 
-    public ReportLine( int thickness, Color foreColor, DashStyle dashStyle )
+    public ReportLine( ReportLineThickness thickness, Color foreColor, DashStyle dashStyle )
     {
       this.Thickness = thickness;
       this.ForeColor = foreColor;
@@ -26,14 +36,11 @@ namespace Xceed.Grid.Reporting
     }
 
     [Description( "The thickness of the line." )]
-    public int Thickness
+    public ReportLineThickness Thickness
     {
-      get { return m_thicknessDefined ? m_thickness : 0; }
+      get { return m_thicknessDefined ? m_thickness : ReportLineThickness.None; }
       set
       {
-        if( value < 0 )
-          throw new ArgumentOutOfRangeException( "value", value, "The thickness cannot be negative." );
-
         m_thickness = value;
         m_thicknessDefined = true;
       }
@@ -99,7 +106,7 @@ namespace Xceed.Grid.Reporting
       return this.MemberwiseClone();
     }
 
-    private int m_thickness;
+    private ReportLineThickness m_thickness;
     private bool m_thicknessDefined;
     private Color m_foreColor;
     private bool m_foreColorDefined;
@@ -127,6 +134,7 @@ namespace Xceed.Grid.Reporting
       m_column = template.m_column;
       m_visible = template.m_visible;
       m_width = template.m_width;
+      m_widthDefined = template.m_widthDefined;
     }
 
     public override object Clone()
@@ -153,12 +161,26 @@ namespace Xceed.Grid.Reporting
           throw new ArgumentOutOfRangeException( "value", value, "The width cannot be negative." );
 
         m_width = value;
+        m_widthDefined = true;
       }
+    }
+
+    [Browsable( false )]
+    public bool IsWidthDefined
+    {
+      get { return m_widthDefined; }
+    }
+
+    public void ResetWidth()
+    {
+      m_width = 0;
+      m_widthDefined = false;
     }
 
     private Column m_column; // = null
     private bool m_visible = true;
     private int m_width; // = 0
+    private bool m_widthDefined; // = false
   }
 }
 
@@ -206,7 +228,7 @@ namespace Xceed.Grid
     /// Values for the %name% variables of the report's texts.
     /// </summary>
     [Browsable( false )]
-    public Hashtable CustomVariables
+    public System.Collections.Specialized.StringDictionary CustomVariables
     {
       get { return m_customVariables; }
     }
@@ -277,6 +299,14 @@ namespace Xceed.Grid
       get { return m_paperSource != null; }
     }
 
+    /// <summary>
+    /// Whether a paper source is chosen (by its name in the designer).
+    /// </summary>
+    public bool IsPaperSourceNameDefined
+    {
+      get { return m_paperSource != null; }
+    }
+
     public ColumnLayout ColumnLayout
     {
       get { return m_columnLayout ?? ColumnLayout.Spanned; }
@@ -300,7 +330,7 @@ namespace Xceed.Grid
 
     private GridControl m_gridControl;
     private string m_title; // = null
-    private Hashtable m_customVariables = new Hashtable();
+    private System.Collections.Specialized.StringDictionary m_customVariables = new System.Collections.Specialized.StringDictionary();
     private string m_printerName; // = null
     private bool? m_color; // = null
     private bool? m_landscape; // = null
@@ -310,90 +340,4 @@ namespace Xceed.Grid
     private ColumnLayout? m_columnLayout; // = null
   }
 
-  /// <summary>
-  /// Printing is a later issue (grid.md §5.7): these are the declarations GridControl and
-  /// GridPrintDocument are written against. Printing or previewing throws NotSupportedException.
-  /// </summary>
-  internal class PrintManager
-  {
-    public PrintManager( GridControl gridControl, RowSelectorPane rowSelectorPane )
-    {
-      m_gridControl = gridControl;
-      m_rowSelectorPane = rowSelectorPane;
-    }
-
-    public void PrintGrid( bool preview )
-    {
-      throw new NotSupportedException( "Printing and print preview are not available in this build of the grid." );
-    }
-
-    public void CalculateRectangleForOnePage( Graphics graphics, Rectangle pageRectangle, Hashtable firstColumnPaintIndex,
-      ref Row currentPrintingRow, out Hashtable lastColumnPaintIndex, out Rectangle firstPageRectangle )
-    {
-      throw new NotSupportedException( "Printing is not available in this build of the grid." );
-    }
-
-    public void PrintGridBackground( Graphics graphics, Rectangle pageRectangle )
-    {
-      throw new NotSupportedException( "Printing is not available in this build of the grid." );
-    }
-
-    public void PrintRowSelectorPane( Graphics graphics )
-    {
-      throw new NotSupportedException( "Printing is not available in this build of the grid." );
-    }
-
-    public void PrintGroupMargins( Graphics graphics )
-    {
-      throw new NotSupportedException( "Printing is not available in this build of the grid." );
-    }
-
-    public void PrintVisibleFixedHeadersRows( Graphics graphics )
-    {
-      throw new NotSupportedException( "Printing is not available in this build of the grid." );
-    }
-
-    public void PrintVisibleBodyRows( Graphics graphics )
-    {
-      throw new NotSupportedException( "Printing is not available in this build of the grid." );
-    }
-
-    public void PrintVisibleFixedFootersRows( Graphics graphics )
-    {
-      throw new NotSupportedException( "Printing is not available in this build of the grid." );
-    }
-
-    public void PrintFixedColumnSplitters( Graphics graphics )
-    {
-      throw new NotSupportedException( "Printing is not available in this build of the grid." );
-    }
-
-    public void PrintDetailGridTreeLines( Graphics graphics, Rectangle bodyRectangle, Row firstPrintingRow )
-    {
-      throw new NotSupportedException( "Printing is not available in this build of the grid." );
-    }
-
-    private GridControl m_gridControl;
-    private RowSelectorPane m_rowSelectorPane;
-  }
-}
-
-namespace Xceed.Grid.Exporting
-{
-  /// <summary>
-  /// Excel export is a later issue (grid.md §5.7): only what CustomStyleList reads is declared.
-  /// </summary>
-  public class ExcelExporter
-  {
-    public ExcelExporter()
-    {
-    }
-
-    internal bool ExportInProgress
-    {
-      get { return m_exportInProgress; }
-    }
-
-    private bool m_exportInProgress; // = false
-  }
 }

@@ -309,6 +309,45 @@ namespace Xceed.Grid.Viewers
       this.RaiseEvent( eventKey, EventArgs.Empty );
     }
 
+    private void Reset( object key, object eventKey )
+    {
+      if( !this.IsPropertyDefined( key ) )
+        return;
+
+      this.RemovePropertyValue( key );
+      this.RaiseEvent( eventKey, EventArgs.Empty );
+    }
+
+    public void ResetImageAlignment()
+    {
+      this.Reset( CellViewerManager.ImageAlignmentPropertyKey, CellViewerManager.ImageAlignmentChangedEventKey );
+    }
+
+    public void ResetImageArea()
+    {
+      this.Reset( CellViewerManager.ImageAreaPropertyKey, CellViewerManager.ImageAreaChangedEventKey );
+    }
+
+    public void ResetImagePadding()
+    {
+      this.Reset( CellViewerManager.ImagePaddingPropertyKey, CellViewerManager.ImagePaddingChangedEventKey );
+    }
+
+    public void ResetImageSize()
+    {
+      this.Reset( CellViewerManager.ImageSizePropertyKey, CellViewerManager.ImageSizeChangedEventKey );
+    }
+
+    public void ResetImageStyle()
+    {
+      this.Reset( CellViewerManager.ImageStylePropertyKey, CellViewerManager.ImageStyleChangedEventKey );
+    }
+
+    public void ResetPreserveImageAspectRatio()
+    {
+      this.Reset( CellViewerManager.PreserveImageAspectRatioPropertyKey, CellViewerManager.PreserveImageAspectRatioChangedEventKey );
+    }
+
     #endregion
 
     #region Text, image and control
@@ -350,6 +389,47 @@ namespace Xceed.Grid.Viewers
     {
       return this.GetImageCore( value, CellImageFormatInfo.CreateFromCell( cell ), cell );
     }
+
+    /// <summary>
+    /// The image of a value outside any cell (the report asks it for the cells it prints).
+    /// </summary>
+    public Image GetImage( object value )
+    {
+      return this.GetImageCore( value, new CellImageFormatInfo( null, string.Empty, null, string.Empty, null, Color.Empty, Color.Empty ), null );
+    }
+
+    #endregion
+
+    #region Report style
+
+    /// <summary>
+    /// How the viewer prints in a report; created on first read.
+    /// </summary>
+    [Category( "Appearance" )]
+    [DesignerSerializationVisibility( DesignerSerializationVisibility.Content )]
+    public Xceed.Grid.Reporting.CellViewerManagerReportStyle ReportStyle
+    {
+      get
+      {
+        Xceed.Grid.Reporting.CellViewerManagerReportStyle reportStyle = this.GetPropertyValue( CellViewerManager.ReportStylePropertyKey ) as Xceed.Grid.Reporting.CellViewerManagerReportStyle;
+
+        if( reportStyle == null )
+        {
+          reportStyle = new Xceed.Grid.Reporting.CellViewerManagerReportStyle();
+          this.Properties[ CellViewerManager.ReportStylePropertyKey ] = reportStyle;
+        }
+
+        return reportStyle;
+      }
+    }
+
+    [Browsable( false )]
+    public bool IsReportStyleDefined
+    {
+      get { return this.IsPropertyDefined( CellViewerManager.ReportStylePropertyKey ); }
+    }
+
+    private static readonly object ReportStylePropertyKey = new object();
 
     #endregion
 

@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Printing;
+using System.IO;
+using Xceed.Grid;
+using Xunit;
+
+namespace Xceed.Grid.Tests
+{
+  /// <summary>
+  /// Printing the grid: GridControl.Print sends it to the CUPS "PDF" printer (cups-pdf, set up by
+  /// tests/Xceed.Grid.Reporting.Tests/printer.sh), whose PDF pdftotext reads back; the print
+  /// preview builds one page per band of rows and columns.
+  /// </summary>
+  public class PrintingTests
+  {
+    [Fact]
+    public void PrintsTheGridToThePdfPrinter()
+    {
+      using( GridForm form = new GridForm() )
+      {
+        GridControl grid = form.Grid;
+        grid.DataSource = GridForm.CreateProducts();
+        grid.FixedHeaderRows.Add( new ColumnManagerRow() );
+        grid.Columns[ "ProductName" ].Width = 250;
+        grid.ReportSettings.PrinterName = "PDF";
+        grid.ReportSettings.Title = "Products";
+        form.DoEvents();
+
+        DateTime printed = DateTime.Now;
+        grid.Print();
+
+        string text = Run( "pdftotext", "-layout \"" + WaitForPrintedPdf( printed ) + "\" -" );
+        Assert.Contains( "ProductName", text );
+        Assert.Contains( "Chang", text );
+        Assert.Contains( "Uncle Bob's Organic Dried Pears", text );
+        Assert.Contains( "Produce", text );
+      }
+    }
+
+    /// <summary>
+    /// Rows that do not fit go to the next page; columns that do not fit across print on further
+    /// pages with the same rows; a page range previews only its pages, numbered as in the whole.
+    /// </summary>
+    [Fact]
+    public void PreviewBuildsAPagePerBandOfRowsAndColumns()
+    {
+      using( GridForm form = new GridForm() )
+      {
+        GridControl grid = form.Grid;
+        grid.DataSource = GridForm.CreateNumbers( 100, 3 );
+        form.DoEvents();
+
+        GridPrintDocument document = new GridPrintDocument( grid );
+        PaperSize paper = document.DefaultPageSettings.PaperSize;
+        Margins margins = document.DefaultPageSettings.Margins;
+        int bodyHeight = paper.Height - margins.Top - margins.Bottom;
+
+        foreach( Row row in grid.FixedHeaderRows )
+        {
+          if( row.Visible )
+            bodyHeight -= row.Height + row.Borders.Top + row.Borders.Bottom;
+        }
+
+        Row dataRow = grid.DataRows[ 0 ];
+        int rowsPerPage = bodyHeight / ( dataRow.Height + dataRow.Borders.Top + dataRow.Borders.Bottom );
+        int rowPages = ( 100 + rowsPerPage - 1 ) / rowsPerPage;
+        Assert.True( rowPages > 1 );
+
+        Assert.Equal( rowPages, Preview( document, null ) );
+
+        // Each column wider than half the page: one page per column for each band of rows.
+        foreach( Column column in grid.Columns )
+          column.Width = paper.Width / 2 + 10;
+
+        Assert.Equal( rowPages * 3, Preview( document, null ) );
+
+        List<int> numbers = new List<int>();
+        document.PrinterSettings.PrintRange = PrintRange.SomePages;
+        document.PrinterSettings.FromPage = 2;
+        document.PrinterSettings.ToPage = 3;
+        Assert.Equal( 2, Preview( document, numbers ) );
+        Assert.Equal( new int[] { 1, 2, 3 }, numbers.ToArray() );
+      }
+    }
+
+    private static int Preview( GridPrintDocument document, List<int> pageNumbers )
+    {
+      PreviewPrintController controller = new PreviewPrintController();
+      document.PrintController = controller;
+      QueryPrintPageEventHandler handler = delegate( object sender, QueryPrintPageEventArgs e ) { pageNumbers.Add( e.PageNumber ); };
+
+      if( pageNumbers != null )
+        document.QueryPrintPage += handler;
+
+      document.Print();
+      document.QueryPrintPage -= handler;
+      return controller.GetPreviewPageInfo().Length;
+    }
+
+    internal static string Run( string program, string arguments )
+    {
+      ProcessStartInfo info = new ProcessStartInfo( program, arguments );
+      info.UseShellExecute = false;
+      info.RedirectStandardOutput = true;
+      info.RedirectStandardError = true;
+
+      using( Process process = Process.Start( info ) )
+      {
+        string output = process.StandardOutput.ReadToEnd();
+        string error = process.StandardError.ReadToEnd();
+        process.WaitForExit();
+        Assert.True( process.ExitCode == 0, program + " " + arguments + " failed:\n" + error );
+        return output;
+      }
+    }
+
+    /// <summary>
+    /// The PDF the CUPS "PDF" queue writes for the next job.
+    /// </summary>
+    private static string WaitForPrintedPdf( DateTime printedAfter )
+    {
+      string folder = "/var/spool/cups-pdf/" + System.Environment.UserName;
+      DateTime limit = DateTime.Now.AddSeconds( 60 );
+
+      while( DateTime.Now < limit )
+      {
+        if( Directory.Exists( folder ) )
+        {
+          foreach( string file in Directory.GetFiles( folder, "*.pdf" ) )
+          {
+            FileInfo info = new FileInfo( file );
+
+            if( info.LastWriteTime >= printedAfter.AddSeconds( -1 ) && info.Length > 0 )
+            {
+              System.Threading.Thread.Sleep( 1000 );
+              return file;
+            }
+          }
+        }
+
+        System.Threading.Thread.Sleep( 500 );
+      }
+
+      throw new TimeoutException( "No PDF came out of the CUPS PDF printer in " + folder + " (run printer.sh)." );
+    }
+  }
+}
