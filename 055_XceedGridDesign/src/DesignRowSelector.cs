@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
 
-using Xceed.Utils.UI;
 
 namespace Xceed.Grid.Design
 {

@@ -3,12 +3,10 @@ using System.ComponentModel;
 using System.Collections.Specialized;
 using System.ComponentModel.Design;
 using System.Windows.Forms.Design;
-using Xceed.Utils.UI;
 using Xceed.Grid;
 using Xceed.Grid.Editors;
 using System.Collections;
 using Xceed.Editors;
-using Xceed.Utils.Providers;
 
 namespace Xceed.Grid.Design
 {

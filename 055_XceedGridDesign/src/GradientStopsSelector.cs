@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using Xceed.Utils.UI;
 using Xceed.Grid;
 using Xceed.Grid.Collections;
 using System.ComponentModel.Design;

@@ -418,7 +418,7 @@ namespace Xceed.Grid.Design
         ||
         ( ( e.Component is Row )
         && ( ( e.Member.Name == "MaxHeight" ) || ( e.Member.Name == "MinHeight" ) )
-        && ( ( ( Row )e.Component ).AutoHeightMode != RowAutoHeightMode.None ) ) )
+        && ( ( ( Row )e.Component ).AutoHeightMode != AutoHeightMode.None ) ) )
       {
         // Rebuild the whole IDE grid to reflect the style changes or 
         // AutoHeight changes.

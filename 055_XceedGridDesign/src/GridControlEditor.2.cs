@@ -7,7 +7,6 @@ namespace Xceed.Grid.Design
 	using System.ComponentModel.Design;
 	using System.Windows.Forms;
 	using Xceed.Grid.Collections;
-	using Xceed.Grid.Persistence;
 	using Xceed.UI;
 	using Xceed.Utils.Collections;
 	using Xceed.Utils.Data;

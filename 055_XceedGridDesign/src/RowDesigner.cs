@@ -52,7 +52,7 @@ namespace Xceed.Grid.Design
 
         // The lookup can yield null when the registered editor is not a GridControlEditor, and
         // every caller dereferences it.
-        return Xceed.Grid.Editors.AllEditors.Editors[ gridControl ] as GridControlEditor;
+        return Xceed.Grid.Design.AllEditors.Editors[ gridControl ] as GridControlEditor;
       }
     }
 

@@ -690,7 +690,7 @@ namespace Xceed.Grid.Samples
 				foreach( BlockCell cell in row.Cells )
 				{
 					// There is no need to count blocks that are not breakable
-					if( cell.BlockInfo.BlockType == BlockTypeEnum.BreakableBlock && cell.BlockInfo.NbHit > 0 )
+					if( cell.BlockInfo.BlockType != BlockTypeEnum.UnbreakableBlock && cell.BlockInfo.NbHit > 0 )
 						count++;
 				}
 			}

@@ -22,8 +22,7 @@ namespace Xceed.Grid.Samples
       {
         // Points[0] is the top-left corner because AddRectangles only appends after the first
         // figure.
-        return new Point( m_path.PathData.Points[ 0 ].X,
-          m_path.PathData.Points[ 0 ].Y );
+        return Point.Round( m_path.PathData.Points[ 0 ] );
       }
       set
       {
@@ -38,16 +37,16 @@ namespace Xceed.Grid.Samples
       GraphicsPath GpDetectHit = new GraphicsPath();
       PathGradientBrush PgbHit = null;
       HitPointSideEnum hitPointSide = HitPointSideEnum.Up;
-      Point hitPointReferencePoint = m_path.PathData.Points[ 0 ];
-      Point hitPointMidPoint = new Point( m_path.PathData.Points[ 0 ].X + ( m_path.PathData.Points[ 2 ].X / 2 ),
-        m_path.PathData.Points[ 0 ].Y + ( m_path.PathData.Points[ 2 ].Y / 2 ) );
+      Point hitPointReferencePoint = Point.Round( m_path.PathData.Points[ 0 ] );
+      Point hitPointMidPoint = Point.Round( new PointF( m_path.PathData.Points[ 0 ].X + ( m_path.PathData.Points[ 2 ].X / 2 ),
+        m_path.PathData.Points[ 0 ].Y + ( m_path.PathData.Points[ 2 ].Y / 2 ) ) );
 
       // Each pass tests the triangle from the previous corner to corner i and the mid point; the
       // first containing triangle picks the side, and with no match the side stays Up.
       for( int i = 1; i < m_path.PathData.Points.Length - 1; i++ )
       {
         GpDetectHit.Reset();
-        GpDetectHit.AddPolygon( new Point[] { hitPointReferencePoint, m_path.PathData.Points[ i ], 
+        GpDetectHit.AddPolygon( new Point[] { hitPointReferencePoint, Point.Round( m_path.PathData.Points[ i ] ), 
           hitPointMidPoint } );
         PgbHit = new PathGradientBrush( GpDetectHit );
 
@@ -57,7 +56,7 @@ namespace Xceed.Grid.Samples
           break;
         }
 
-        hitPointReferencePoint = m_path.PathData.Points[ i ];
+        hitPointReferencePoint = Point.Round( m_path.PathData.Points[ i ] );
       }
 
       return hitPointSide;
@@ -114,5 +113,10 @@ namespace Xceed.Grid.Samples
       }
       return invertAngle;
     }
+
+    private const int BLOCK_WIDTH = 40;
+    private const int BLOCK_HEIGHT = 20;
+
+    private GraphicsPath m_path;
   }
 }

@@ -36,13 +36,13 @@ namespace Xceed.Grid.Samples
     static public ConfigurationData LoadConfiguration()
     {
       // See if file configuration exists
-      if( File.Exists( Application.StartupPath + "\\Configuration.xml" ) == false )
+      if( File.Exists( Path.Combine( Application.StartupPath, "Configuration.xml" ) ) == false )
       {
         ConfigurationData initialConfiguration = new ConfigurationData();
         initialConfiguration.CreateFile();
       }
 
-      using( FileStream dataFile = new FileStream( Application.StartupPath + "\\Configuration.xml", FileMode.Open, FileAccess.Read ) )
+      using( FileStream dataFile = new FileStream( Path.Combine( Application.StartupPath, "Configuration.xml" ), FileMode.Open, FileAccess.Read ) )
       {
         XmlSerializer xmlSerializer = new XmlSerializer( typeof( ConfigurationData ) );
         return ( ConfigurationData ) xmlSerializer.Deserialize( dataFile );
@@ -54,7 +54,7 @@ namespace Xceed.Grid.Samples
     /// </summary>
     public void SaveConfiguration()
     {
-      using( FileStream dataFile = new FileStream( Application.StartupPath + "\\Configuration.xml", FileMode.Create, FileAccess.Write ) )
+      using( FileStream dataFile = new FileStream( Path.Combine( Application.StartupPath, "Configuration.xml" ), FileMode.Create, FileAccess.Write ) )
       {
         XmlSerializer xmlSerializer = new XmlSerializer( typeof( ConfigurationData ) );
         xmlSerializer.Serialize( dataFile, this );

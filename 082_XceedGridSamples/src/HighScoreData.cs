@@ -30,14 +30,14 @@ namespace Xceed.Grid.Samples
 
     public static HighScoreData LoadHighScore()
     {
-      if( !File.Exists( Application.StartupPath + "\\HighScores.xml" ) )
+      if( !File.Exists( Path.Combine( Application.StartupPath, "HighScores.xml" ) ) )
       {
         HighScoreData highScoreData = new HighScoreData();
         // The blank table is saved, then read back below like an existing file.
         highScoreData.CreateFile();
       }
 
-      using( FileStream stream = new FileStream( Application.StartupPath + "\\HighScores.xml", FileMode.Open, FileAccess.Read ) )
+      using( FileStream stream = new FileStream( Path.Combine( Application.StartupPath, "HighScores.xml" ), FileMode.Open, FileAccess.Read ) )
       {
         XmlSerializer serializer = new XmlSerializer( typeof( HighScoreData ) );
         return ( HighScoreData )serializer.Deserialize( stream );
@@ -47,7 +47,7 @@ namespace Xceed.Grid.Samples
     public void SaveHighScore()
     {
       // FileMode.Create replaces any existing file, so every save rewrites the whole table.
-      using( FileStream stream = new FileStream( Application.StartupPath + "\\HighScores.xml", FileMode.Create, FileAccess.Write ) )
+      using( FileStream stream = new FileStream( Path.Combine( Application.StartupPath, "HighScores.xml" ), FileMode.Create, FileAccess.Write ) )
       {
         XmlSerializer serializer = new XmlSerializer( typeof( HighScoreData ) );
         serializer.Serialize( stream, this );

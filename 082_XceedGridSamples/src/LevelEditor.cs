@@ -750,7 +750,7 @@ namespace Xceed.Grid.Samples
     /// </summary>
     private void AddLevel()
     {
-      this.svdEditor.InitialDirectory = System.Windows.Forms.Application.StartupPath + "\\Levels";
+      this.svdEditor.InitialDirectory = System.IO.Path.Combine( System.Windows.Forms.Application.StartupPath, "Levels" );
 
       if ( this.svdEditor.ShowDialog( this ) == DialogResult.OK )
       {
@@ -1015,7 +1015,7 @@ namespace Xceed.Grid.Samples
 
     private void OpenLevel()
     {
-      this.opdEditor.InitialDirectory = System.Windows.Forms.Application.StartupPath + "\\Levels";
+      this.opdEditor.InitialDirectory = System.IO.Path.Combine( System.Windows.Forms.Application.StartupPath, "Levels" );
 
       if ( this.opdEditor.ShowDialog( this ) == DialogResult.OK )
       {

@@ -62,13 +62,13 @@ namespace Xceed.Grid.Samples
     {
       // On first run the definition file and the level files are written to disk before being read
       // back below.
-      if( !File.Exists( Application.StartupPath + @"\LevelsDefinition.xml" ) )
+      if( !File.Exists( Path.Combine( Application.StartupPath, "LevelsDefinition.xml" ) ) )
       {
         LevelsManager levelsManager = new LevelsManager();
         levelsManager.CreateLevelsDefinitionFile();
       }
 
-      using( FileStream stream = new FileStream( Application.StartupPath + @"\LevelsDefinition.xml",
+      using( FileStream stream = new FileStream( Path.Combine( Application.StartupPath, "LevelsDefinition.xml" ),
                               FileMode.Open, FileAccess.Read ) )
       {
         XmlSerializer serializer = new XmlSerializer( typeof( LevelsManager ) );
@@ -98,7 +98,7 @@ namespace Xceed.Grid.Samples
     public void SaveLevelsDefinition()
     {
       // FileMode.Create replaces any existing definition file.
-      using( FileStream stream = new FileStream( Application.StartupPath + @"\LevelsDefinition.xml",
+      using( FileStream stream = new FileStream( Path.Combine( Application.StartupPath, "LevelsDefinition.xml" ),
                FileMode.Create, FileAccess.Write ) )
       {
         XmlSerializer serializer = new XmlSerializer( typeof( LevelsManager ) );
@@ -114,7 +114,7 @@ namespace Xceed.Grid.Samples
       // Ten entries, matching the embedded resources Level1.xml to Level10.xml.
       levelsDefinition = new LevelsDefinition[ 10 ];
 
-      string levelFilePath = Application.StartupPath + @"\Levels\";
+      string levelFilePath = Path.Combine( Application.StartupPath, "Levels" ) + Path.DirectorySeparatorChar;
 
       for( int i = 0; i < levelsDefinition.Length; i++ )
       {
@@ -130,7 +130,7 @@ namespace Xceed.Grid.Samples
 
     private void CreateLevelsFiles()
     {
-      string levelFilePath = Application.StartupPath + @"\Levels\";
+      string levelFilePath = Path.Combine( Application.StartupPath, "Levels" ) + Path.DirectorySeparatorChar;
 
       if( !Directory.Exists( levelFilePath ) )
       {

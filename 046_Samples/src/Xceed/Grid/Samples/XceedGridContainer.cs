@@ -218,7 +218,7 @@ namespace Xceed.Grid.Samples
     {
       StyleSheet styleSheet = new StyleSheet();
 
-      styleSheet.Grid.BorderStyle = BorderStyle.None;
+      styleSheet.Grid.BorderStyle = System.Windows.Forms.BorderStyle.None;
       styleSheet.Grid.BackColor = Color.White;
       styleSheet.Grid.ForeColor = Color.Black;
       styleSheet.Grid.Font = new Font( "Verdana", 8.25f); // 11 pixels

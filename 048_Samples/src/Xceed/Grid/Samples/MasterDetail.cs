@@ -470,7 +470,7 @@ namespace Xceed.Grid.Samples
 
 			Column folderIconColumn = new Column( "FolderIcon", typeof( Bitmap ) );
 			Column nameColumn = new Column( "Name", typeof( string ) );
-			folderIconColumn.CellViewerManager.ImagePadding = new Margins( 0 );
+			folderIconColumn.CellViewerManager.ImagePadding = new Xceed.UI.Margins( 0 );
 			detailGrid.Columns.Add( folderIconColumn );
 			detailGrid.Columns.Add( nameColumn );
 			detailGrid.AllowCellNavigation = false;
@@ -504,7 +504,7 @@ namespace Xceed.Grid.Samples
 			detailGrid.Columns.Add( dateModifiedColumn );
 			detailGrid.Columns.Add( sizeColumn );
 
-			fileIconColumn.CellViewerManager.ImagePadding = new Margins( 0 );
+			fileIconColumn.CellViewerManager.ImagePadding = new Xceed.UI.Margins( 0 );
 
 			nameColumn.Title = "Name";
 			dateModifiedColumn.Title = "Date Modified";

@@ -424,7 +424,7 @@ namespace Xceed.Grid.Samples
 		/// The trailing backslash lets file names be appended directly.
 		/// </summary>
 		private static readonly string StylesFolder =
-			Application.UserAppDataPath + "\\Contoso report styles\\";
+			System.IO.Path.Combine( Application.UserAppDataPath, "Contoso report styles" ) + System.IO.Path.DirectorySeparatorChar;
 
 		private System.Data.DataSet m_northWindDataSet;
 		private Xceed.Grid.Samples.XceedGroupBox groupBox;

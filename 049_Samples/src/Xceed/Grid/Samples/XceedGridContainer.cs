@@ -19,7 +19,7 @@ namespace Xceed.Grid.Samples
 		{
 			StyleSheet styleSheet = new StyleSheet();
 
-			styleSheet.Grid.BorderStyle = BorderStyle.None;
+			styleSheet.Grid.BorderStyle = System.Windows.Forms.BorderStyle.None;
 
 			styleSheet.Grid.BackColor = Color.White;
 			styleSheet.Grid.ForeColor = Color.Black;

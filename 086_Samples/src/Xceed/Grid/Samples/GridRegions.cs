@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using Xceed.Grid;
 using Xceed.Grid.Viewers;
 using Xceed.Grid.Editors;
-using Xceed.Grid.DataBinding;
 using Xceed.UI;
 
 namespace Xceed.Grid.Samples
@@ -295,23 +294,23 @@ namespace Xceed.Grid.Samples
 
 			switch( m_gridControl.HorizontalHighlightedLocation )
 			{
-				case RowLocation.FixedHeaderRows:
+				case RowLocation.FixedHeader:
 				labels[ i++ ] = "Fixed Header Rows.  These rows won't scroll along with the grid.";
 				break;
 
-				case RowLocation.HeaderRows:
+				case RowLocation.Header:
 				labels[ i++ ] = "Header Rows.  They can be in the GridControl, groups or detail grids.  These rows will scroll along with the grid.";
 				break;
 
-				case RowLocation.DataRows:
+				case RowLocation.Data:
 				labels[ i++ ] = "Data Rows.  They can be in the GridControl, groups or detail grids. These rows will scroll along with the grid.";
 				break;
 
-				case RowLocation.FooterRows:
+				case RowLocation.Footer:
 				labels[ i++ ] = "Footer Rows.  They can be in GridControl, groups or detail grids.  These rows will scroll along with the grid.";
 				break;
 
-				case RowLocation.FixedFooterRows:
+				case RowLocation.FixedFooter:
 				labels[ i++ ] = "Fixed Footer Rows.  These rows won't scroll along with the grid.";
 				break;
 			}

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 
-using Xceed.UI.Licensing;
 using Xceed.Grid;
 
 namespace Xceed.Grid.Samples

@@ -736,8 +736,8 @@ namespace Xceed.Grid.Samples
 				case "Windows XP Blue":
 					// Assembly.LoadFrom throws if the DLL is not in the application's startup
 					// folder.
-					this.gridContainer.ResourceAssembly = Assembly.LoadFrom( Application.StartupPath + "\\Xceed.UI.WindowsXP.Blue.DLL" );
-					this.gridContainer.UIStyle = UIStyle.CustomAssemblyBase;
+					this.gridContainer.ResourceAssembly = Assembly.LoadFrom( System.IO.Path.Combine( Application.StartupPath, "Xceed.UI.WindowsXP.Blue.DLL" ) );
+					this.gridContainer.UIStyle = UIStyle.ResourceAssembly;
 
 					// The options container reuses the assembly already loaded for the grid
 					// container, so both panes draw from the same resources.
@@ -753,8 +753,8 @@ namespace Xceed.Grid.Samples
 					this.m_supplierEditor.TemplateControl.DropDownControl.ApplyStyleSheet( StyleSheet.Default );
 					break;
 				case "Windows XP Olive Green":
-					this.gridContainer.ResourceAssembly = Assembly.LoadFrom( Application.StartupPath + "\\Xceed.UI.WindowsXP.OliveGreen.DLL" );
-					this.gridContainer.UIStyle = UIStyle.CustomAssemblyBase;
+					this.gridContainer.ResourceAssembly = Assembly.LoadFrom( System.IO.Path.Combine( Application.StartupPath, "Xceed.UI.WindowsXP.OliveGreen.DLL" ) );
+					this.gridContainer.UIStyle = UIStyle.ResourceAssembly;
 
 					this.optionsContainer.ResourceAssembly = this.gridContainer.ResourceAssembly;
 					this.optionsContainer.UIStyle = this.gridContainer.UIStyle;
@@ -768,8 +768,8 @@ namespace Xceed.Grid.Samples
 					this.m_supplierEditor.TemplateControl.DropDownControl.ApplyStyleSheet( StyleSheet.Default );
 					break;
 				case "Windows XP Silver":
-					this.gridContainer.ResourceAssembly = Assembly.LoadFrom( Application.StartupPath + "\\Xceed.UI.WindowsXP.Silver.DLL" );
-					this.gridContainer.UIStyle = UIStyle.CustomAssemblyBase;
+					this.gridContainer.ResourceAssembly = Assembly.LoadFrom( System.IO.Path.Combine( Application.StartupPath, "Xceed.UI.WindowsXP.Silver.DLL" ) );
+					this.gridContainer.UIStyle = UIStyle.ResourceAssembly;
 
 					this.optionsContainer.ResourceAssembly = this.gridContainer.ResourceAssembly;
 					this.optionsContainer.UIStyle = this.gridContainer.UIStyle;

@@ -129,7 +129,7 @@ namespace Xceed.Grid.Samples
 		private void InitializeComponent()
 		{
 			System.Resources.ResourceManager resources = new System.Resources.ResourceManager(typeof(ValidationControl));
-			this.groupBox1 = new Xceed.Grid.XceedGroupBox();
+			this.groupBox1 = new XceedGroupBox();
 			this.validationInventory = new Xceed.Grid.Samples.Validation.ValidationConfig();
 			this.cbxValidationLevel = new Xceed.Editors.WinComboBox();
 			this.winButton4 = new Xceed.Editors.WinButton();
@@ -141,7 +141,7 @@ namespace Xceed.Grid.Samples
 			this.lblValidationCriteria = new System.Windows.Forms.Label();
 			this.lblValidationArguments = new System.Windows.Forms.Label();
 			this.lblColumn = new System.Windows.Forms.Label();
-			this.groupBox2 = new Xceed.Grid.XceedGroupBox();
+			this.groupBox2 = new XceedGroupBox();
 			this.btnAllGrid = new Xceed.Editors.WinButton();
 			this.btnAllDataRows = new Xceed.Editors.WinButton();
 			this.btnInsertionRow = new Xceed.Editors.WinButton();
@@ -165,9 +165,9 @@ namespace Xceed.Grid.Samples
 			this.cellinsertionRow1Quantity = new Xceed.Grid.InsertionCell();
 			this.cellinsertionRow1Inventory = new Xceed.Grid.InsertionCell();
 			this.cellinsertionRow1Weight = new Xceed.Grid.InsertionCell();
-			this.optionsContainer = new Xceed.Grid.XceedOptionsContainer();
+			this.optionsContainer = new XceedOptionsContainer();
 			this.lblHint = new System.Windows.Forms.Label();
-			this.gridContainer = new Xceed.Grid.XceedGridContainer();
+			this.gridContainer = new XceedGridContainer();
 			this.validationProvider1 = new Xceed.Validation.ValidationProvider();
 			this.groupBox1.SuspendLayout();
 			((System.ComponentModel.ISupportInitialize)(this.cbxValidationLevel)).BeginInit();

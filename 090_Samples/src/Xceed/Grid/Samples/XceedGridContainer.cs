@@ -59,7 +59,7 @@ namespace Xceed.Grid.Samples
     {
       StyleSheet gridStyles = new StyleSheet();
 
-      gridStyles.Grid.BorderStyle = BorderStyle.None;
+      gridStyles.Grid.BorderStyle = System.Windows.Forms.BorderStyle.None;
       gridStyles.Grid.BackColor = Color.White;
       gridStyles.Grid.ForeColor = Color.Black;
       gridStyles.Grid.Font = new Font( "Verdana", 8.25f );

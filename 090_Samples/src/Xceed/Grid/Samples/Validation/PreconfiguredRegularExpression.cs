@@ -6,8 +6,6 @@ using System.Text.RegularExpressions;
 using Xceed.Editors;
 using Xceed.Grid;
 using Xceed.Grid.Editors;
-using Xceed.Grid.Renderers;
-using Xceed.Grid.Visitors;
 using Xceed.Validation;
 
 

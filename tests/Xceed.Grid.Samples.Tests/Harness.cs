@@ -1,0 +1,141 @@
+using System;
+using System.ComponentModel;
+using System.Data;
+using System.Reflection;
+using System.Drawing;
+using System.Windows.Forms;
+using Xceed.Grid.Samples.SampleData;
+using Xunit;
+
+[assembly: CollectionBehavior( DisableTestParallelization = true )]
+
+namespace Xceed.Grid.Samples.Tests
+{
+  /// <summary>
+  /// Puts the grid and the editors behind their licence checks the way their designers do
+  /// (Licenser.Unlock), creates a demo through its DemoStarter and shows it on a form.
+  /// </summary>
+  internal static class Harness
+  {
+    public static void Unlock()
+    {
+      Xceed.Grid.Licenser.Unlock();
+      Xceed.Editors.Licenser.Unlock();
+
+      if( !s_listening )
+      {
+        Application.ThreadException += delegate( object sender, System.Threading.ThreadExceptionEventArgs e ) { s_error = e.Exception; };
+        s_listening = true;
+      }
+    }
+
+    /// <summary>
+    /// Runs the program's Main: the placeholder key it sets is refused by the licence check.
+    /// </summary>
+    public static void MainStopsAtTheLicenceCheck( Type mainEntry )
+    {
+      MethodInfo main = mainEntry.Assembly.EntryPoint;
+      Assert.NotNull( main );
+      Assert.Equal( mainEntry, main.DeclaringType );
+
+      TargetInvocationException error = Assert.Throws<TargetInvocationException>( () => main.Invoke( null, null ) );
+      Assert.IsType<LicenseException>( error.InnerException );
+    }
+
+    public static DataSet Northwind()
+    {
+      return DataProvider.GetNorthwindDataSet();
+    }
+
+    /// <summary>
+    /// Shows the demo control the way the Live Explorer does: docked in the play area of a form.
+    /// </summary>
+    public static Form Show( Control demo )
+    {
+      Form form = new Form();
+      form.StartPosition = FormStartPosition.Manual;
+      form.Location = new Point( 0, 0 );
+      form.ClientSize = new Size( 816, 590 );
+      demo.Dock = DockStyle.Fill;
+      form.Controls.Add( demo );
+      form.Show();
+      Pump();
+      return form;
+    }
+
+    public static void Pump()
+    {
+      for( int i = 0; i < 5; i++ )
+        Application.DoEvents();
+
+      Exception error = s_error;
+      s_error = null;
+
+      if( error != null )
+        throw new InvalidOperationException( "The message loop raised an exception.", error );
+    }
+
+    /// <summary>
+    /// Drives the real X pointer and keyboard (xdotool) and lets the controls see the events.
+    /// </summary>
+    public static void Input( params object[] arguments )
+    {
+      using( System.Diagnostics.Process process = System.Diagnostics.Process.Start( new System.Diagnostics.ProcessStartInfo( "xdotool", string.Join( " ", Array.ConvertAll( arguments, a => a.ToString() ) ) ) { UseShellExecute = false } ) )
+      {
+        while( !process.WaitForExit( 20 ) )
+          Pump();
+      }
+
+      for( int i = 0; i < 10; i++ )
+      {
+        System.Threading.Thread.Sleep( 20 );
+        Pump();
+      }
+    }
+
+    public static void MoveTo( Control control, Point point )
+    {
+      Point screen = control.PointToScreen( point );
+      Input( "mousemove", screen.X, screen.Y );
+    }
+
+    public static T Find<T>( Control root, string name ) where T : Control
+    {
+      Control[] found = root.Controls.Find( name, true );
+      Assert.True( found.Length > 0, name + " not found" );
+      return Assert.IsAssignableFrom<T>( found[ 0 ] );
+    }
+
+    public static T FindFirst<T>( Control root ) where T : Control
+    {
+      foreach( Control child in root.Controls )
+      {
+        if( child is T )
+          return ( T )child;
+
+        T found = FindFirst<T>( child );
+
+        if( found != null )
+          return found;
+      }
+
+      return null;
+    }
+
+    public static int VisibleDataRows( GridControl grid )
+    {
+      int count = 0;
+
+      foreach( DataRow row in grid.DataRows )
+      {
+        if( ( ( GridElement )row ).Visible )
+          count++;
+      }
+
+      return count;
+    }
+
+    private static bool s_listening;
+    private static Exception s_error;
+  }
+}
