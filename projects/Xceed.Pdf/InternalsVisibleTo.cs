@@ -1,2 +1,2 @@
-// Tests begin behind the licence check through the internal Licenser.Unlock().
+// Tests begin behind the licence check by setting the internal licence through reflection.
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo( "Xceed.Pdf.Tests" )]
