@@ -527,14 +527,15 @@ public partial class WinComboBox : Xceed.Editors.WinTextBox, ISupportInitialize
 			}
 		}
 		/// <summary>
-		/// Columns are resynced and the items cleared before handlers are notified.
+		/// Columns are resynced and, unbound, the items cleared before handlers are notified.
 		/// </summary>
 		protected internal virtual void OnDataMemberChanged( EventArgs e )
 		{
 			this.UpdateColumnsWithNewDataBinding();
 
-			// Clear the items
-			this.Items.Clear();
+			// Clear the items; bound rows come from the source.
+			if( this.DataSource == null )
+				this.Items.Clear();
 
 			this.RaiseEvent( WinComboBox.DataMemberChangedEventKey, e );
 		}

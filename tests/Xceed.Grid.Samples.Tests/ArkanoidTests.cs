@@ -19,7 +19,7 @@ namespace Xceed.Grid.Samples.Tests
       Harness.MainStopsAtTheLicenceCheck( typeof( Arkanoid::Xceed.Grid.Samples.MainEntry ) );
     }
 
-    [Fact( Skip = "grid (issues 11/13): a row in FixedFooterRows has a null GridControl (PaddleRow.ShowPaddle)" )]
+    [Fact]
     public void Arkanoid_StartsALevelAndMovesThePaddle()
     {
       Harness.Unlock();

@@ -19,7 +19,7 @@ namespace Xceed.Grid.Samples.Tests
       Harness.MainStopsAtTheLicenceCheck( typeof( DynamicEditorDisplay::Xceed.Grid.Samples.MainEntry ) );
     }
 
-    [Fact( Skip = "grid/editors: the bound combo editor's WinComboBox clears its items (DataRows.Clear) after the grid raised DataMemberChanged for the binding, and the grid refuses to clear the rows of a bound grid" )]
+    [Fact]
     public void DynamicEditorDisplay_TogglesSingleClickEdit()
     {
       Harness.Unlock();

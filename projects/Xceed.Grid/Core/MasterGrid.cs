@@ -43,12 +43,6 @@ namespace Xceed.Grid
       m_fixedFooterRows = new StructuredRowList( StructuredListType.FixedFooter, this );
       m_selectedRows = new SelectedRowList( this );
       m_cellEditorManagerCore = new CellEditorManagerCore( this );
-
-      // The spacers close the fixed rows off from the body.
-      m_fixedHeaderRows.Add( fixedHeaderSpacerRow );
-      m_fixedFooterRows.Add( fixedFooterSpacerRow );
-      fixedHeaderSpacerRow.Visible = false;
-      fixedFooterSpacerRow.Visible = false;
     }
 
     #region Grid control

@@ -175,6 +175,25 @@ namespace Xceed.Utils.Win32
       return IntPtr.Zero;
     }
 
+    /// <summary>
+    /// Under Mono only a client point of a control mapped to the screen (a null target window).
+    /// </summary>
+    public static int MapWindowPoints( IntPtr hWndFrom, IntPtr hWndTo, ref POINT point, int cPoints )
+    {
+      if( !IsUnix )
+        return MapWindowPointsNative( hWndFrom, hWndTo, ref point, cPoints );
+
+      System.Windows.Forms.Control control = System.Windows.Forms.Control.FromHandle( hWndFrom );
+
+      if( ( control == null ) || ( hWndTo != IntPtr.Zero ) )
+        return 0;
+
+      System.Drawing.Point screenPoint = control.PointToScreen( new System.Drawing.Point( point.x, point.y ) );
+      point.x = screenPoint.X;
+      point.y = screenPoint.Y;
+      return 1;
+    }
+
     [DllImport( "user32.dll", EntryPoint = "GetAncestor" )]
     private static extern IntPtr GetAncestorNative( IntPtr hWnd, int flags );
 

@@ -67,8 +67,8 @@ namespace Xceed.Utils.Win32
     [DllImport( "user32.dll", EntryPoint = "WindowFromPoint" )]
     private static extern IntPtr WindowFromPointNative( POINT point );
 
-    [DllImport( "user32.dll" )]
-    public static extern int MapWindowPoints( IntPtr hWndFrom, IntPtr hWndTo, ref POINT point, int cPoints );
+    [DllImport( "user32.dll", EntryPoint = "MapWindowPoints" )]
+    private static extern int MapWindowPointsNative( IntPtr hWndFrom, IntPtr hWndTo, ref POINT point, int cPoints );
   }
 
   /// <summary>
