@@ -25,6 +25,10 @@ namespace Xceed.UI
       m_marginsBottom = bottom;
     }
 
+    public Margins( int all ) : this( all, all, all, all )
+    {
+    }
+
     /// <summary>
     /// Returns a new all-zero value on each call. IsEmpty is true only for this value.
     /// </summary>

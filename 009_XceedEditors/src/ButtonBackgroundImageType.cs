@@ -16,6 +16,14 @@ namespace Xceed.Editors
     SpinDown,
     SpinLeft,
     SpinRight,
-    ToolBar
+    ToolBar,
+    Normal,
+    Gray,
+    WinXP,
+    StretchImage,
+    Others,
+    RectangleNormal,
+    RectangleSunken,
+    FromContactImages
   };
 }

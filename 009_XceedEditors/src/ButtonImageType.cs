@@ -53,6 +53,13 @@ namespace Xceed.Editors
     SpinUp,
     SpinDown,
     Undo,
-    VerticalPin
+    VerticalPin,
+    DropDown,
+    DropDown3LinesTriangle,
+    MediumDropDown,
+    TriangleUp,
+    TriangleDown,
+    DownArrowBlue,
+    Bitmap
   };
 }

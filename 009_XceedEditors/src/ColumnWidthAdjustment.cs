@@ -19,6 +19,14 @@ namespace Xceed.Editors
 			/// ExtendLastColumn, None and FitToItems are not flags and cannot be combined.
 			/// </summary>
 			ExtendLastColumn,
-			None
+			None,
+			/// <summary>
+			/// Each visible column takes the width its title and cells need.
+			/// </summary>
+			FitToContent,
+			/// <summary>
+			/// A column narrower than its largest cell content is widened to it; none is narrowed.
+			/// </summary>
+			ExtendToFitLargestCellContent
 	}
 }

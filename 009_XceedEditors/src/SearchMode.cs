@@ -10,5 +10,10 @@ namespace Xceed.Editors
 		/// </summary>
 		FirstChar,
 		None,
+		/// <summary>
+		/// Typing completes the text with the first item that starts with what was typed so far;
+		/// the completed part stays selected, so the next character replaces it.
+		/// </summary>
+		AutoComplete,
 	}
 }

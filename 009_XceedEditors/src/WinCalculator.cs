@@ -1451,6 +1451,10 @@ namespace Xceed.Editors
 		/// <param name="e">A <see cref="T:System.Windows.Forms.LayoutEventArgs"/> that contains the event data.</param>
 		protected override void OnLayout( LayoutEventArgs e )
 		{
+			// A copy being built (template constructor) has no parts to place yet.
+			if( m_formulaBox == null )
+				return;
+
 			int height = base.Bounds.Height;
 			int width = base.Bounds.Width;
 

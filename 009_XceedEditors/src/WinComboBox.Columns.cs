@@ -69,6 +69,19 @@ namespace Xceed.Editors
       m_sortDirection = sortDirection;
     }
 
+    public ColumnInfo( string columnName, Type dataType, int width,
+      int sortIndex, ColumnSortDirection sortDirection, bool visible )
+      : this( columnName, dataType, width, sortIndex, sortDirection )
+    {
+      m_visible = visible;
+    }
+
+    public ColumnInfo( string columnName, Type dataType, int width,
+      int sortIndex, Xceed.Grid.SortDirection sortDirection, bool visible )
+      : this( columnName, dataType, width, sortIndex, ( ColumnSortDirection )sortDirection, visible )
+    {
+    }
+
     /// <summary>
     /// Width stays at the default of 100 and SortIndex at -1, from the field initializers.
     /// </summary>
@@ -224,6 +237,28 @@ namespace Xceed.Editors
       }
     }
 
+    public bool Visible
+    {
+      get
+      {
+        if( m_column == null )
+        {
+          return m_visible;
+        }
+        else
+        {
+          return m_column.Visible;
+        }
+      }
+      set
+      {
+        m_visible = value;
+
+        if( m_column != null )
+          m_column.Visible = value;
+      }
+    }
+
     [ReadOnly( true )]
     public Type DataType
     {
@@ -277,6 +312,7 @@ namespace Xceed.Editors
     ColumnSortDirection m_sortDirection = ColumnSortDirection.None;
     Type m_dataType = typeof( string );
     Xceed.Grid.Column m_column = null;
+    bool m_visible = true;
   }
 
   [Editor( "Xceed.Editors.Design.ItemsUIEditor,Xceed.Editors.Design", typeof( System.Drawing.Design.UITypeEditor ) )]
@@ -422,6 +458,7 @@ namespace Xceed.Editors
         }
 
         newColumn.Width = columnInfo.Width;
+        newColumn.Visible = columnInfo.Visible;
         // The visible position follows the list position, e.g. inserting at 2 shows the column
         // third.
         newColumn.VisibleIndex = index;

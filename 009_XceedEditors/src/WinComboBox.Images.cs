@@ -324,6 +324,36 @@ namespace Xceed.Editors
 		}
 
 		/// <summary>
+		/// The image painted beside the text: the selected item's image, which QueryImage
+		/// handlers may replace (also with null).
+		/// </summary>
+		internal Image GetImageToPaint()
+		{
+			QueryImageEventArgs e = new QueryImageEventArgs( this.GetSelectedItemImage() );
+			this.OnQueryImage( e );
+			return e.Image;
+		}
+
+		[Category( "Appearance" )]
+		[Description( "Raised when the image of the selected item is about to be painted." )]
+		public event QueryImageEventHandler QueryImage
+		{
+			add
+			{
+				this.Events.AddHandler( WinComboBox.QueryImageEventKey, value );
+			}
+			remove
+			{
+				this.Events.RemoveHandler( WinComboBox.QueryImageEventKey, value );
+			}
+		}
+
+		protected internal virtual void OnQueryImage( QueryImageEventArgs e )
+		{
+			this.RaiseEvent( WinComboBox.QueryImageEventKey, e );
+		}
+
+		/// <summary>
 		/// The image is drawn in the text area's non-client band, which is repainted with the frame.
 		/// </summary>
 		internal void InvalidateImage()
@@ -367,6 +397,7 @@ namespace Xceed.Editors
 		private static readonly object ImagePositionPropertyKey = new object();
 		private static readonly object ImageSizePropertyKey = new object();
 		private static readonly object PreserveImageAspectRatioPropertyKey = new object();
+		private static readonly object QueryImageEventKey = new object();
 
 		#endregion
 	}

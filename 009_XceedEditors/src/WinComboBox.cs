@@ -657,6 +657,9 @@ public partial class WinComboBox : Xceed.Editors.WinTextBox, ISupportInitialize
 			}
 			set
 			{
+				if( value == SearchMode.AutoComplete )
+					Licenser.CheckWinComboBoxFullTextSearchMode();
+
 				if( value.Equals( this.GetPropertyValue( WinComboBox.SearchModeKey ) ) )
 				{
 					return;
@@ -1991,6 +1994,14 @@ public partial class WinComboBox : Xceed.Editors.WinTextBox, ISupportInitialize
 		/// The text shown is whatever e.Text holds after the handlers run, and it is left fully
 		/// selected.
 		/// </summary>
+		/// <summary>
+		/// Shows the selected item's text again (AutoComplete typing over a row already current).
+		/// </summary>
+		internal void RefreshSelectedItemText()
+		{
+			this.FormatSelectedItem();
+		}
+
 		private void FormatSelectedItem()
 		{
 			// Call OnQueryItemText() to do the work for us.
@@ -2047,6 +2058,14 @@ public partial class WinComboBox : Xceed.Editors.WinTextBox, ISupportInitialize
 		void ISupportInitialize.EndInit()
 		{
 			this.InternalEndInit();
+		}
+
+		/// <summary>
+		/// The public EndInit ends the batch the same way (InternalEndInit calls it).
+		/// </summary>
+		public override void EndInit()
+		{
+			base.EndInit();
 
 			if( this.InBatchInitialization == false )
 			{

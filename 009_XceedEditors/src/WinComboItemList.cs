@@ -398,6 +398,30 @@ namespace Xceed.Editors
       return ( ( IList )this ).Contains( item );
     }
 
+    /// <summary>
+    /// True when an item holds the same values, in the same order.
+    /// </summary>
+    public bool Contains( object[] values )
+    {
+      for( int index = 0; index < this.Count; index++ )
+      {
+        ComboBoxItem item = this[ index ];
+
+        if( item.ValueCount != values.Length )
+          continue;
+
+        int i = 0;
+
+        while( ( i < values.Length ) && object.Equals( item[ i ], values[ i ] ) )
+          i++;
+
+        if( i == values.Length )
+          return true;
+      }
+
+      return false;
+    }
+
     bool IList.Contains( object value )
     {
       ComboBoxItem item = value as ComboBoxItem;

@@ -36,7 +36,7 @@ namespace Xceed.Editors
             {
                 return;
             }
-            Image image = this.m_comboBox.GetSelectedItemImage();
+            Image image = this.m_comboBox.GetImageToPaint();
             if (image == null)
             {
                 return;
@@ -140,7 +140,7 @@ namespace Xceed.Editors
                         }
                         else
                         {
-                            dropDownControl.MoveCurrentRow(VerticalDirection.PageUp, GridSection.Data);
+                            dropDownControl.MoveCurrentRow(VerticalDirection.PageUp, GridSection.Current);
                         }
                         // BringIntoView is only called while the list is open, because a closed
                         // list has nothing visible to scroll.
@@ -168,7 +168,7 @@ namespace Xceed.Editors
                         }
                         else
                         {
-                            dropDownControl.MoveCurrentRow(VerticalDirection.PageDown, GridSection.Data);
+                            dropDownControl.MoveCurrentRow(VerticalDirection.PageDown, GridSection.Current);
                         }
                         if ((dropDownControl.CurrentRow != null) && this.m_comboBox.DroppedDown)
                         {
@@ -185,7 +185,7 @@ namespace Xceed.Editors
                         {
                             dropDownControl.CurrentRow = dropDownControl.SelectedRows[0];
                         }
-                        dropDownControl.MoveCurrentRow(VerticalDirection.Up, GridSection.Data);
+                        dropDownControl.MoveCurrentRow(VerticalDirection.Up, GridSection.Current);
                         if ((dropDownControl.CurrentRow != null) && this.m_comboBox.DroppedDown)
                         {
                             dropDownControl.CurrentRow.BringIntoView();
@@ -201,7 +201,7 @@ namespace Xceed.Editors
                         {
                             dropDownControl.CurrentRow = dropDownControl.SelectedRows[0];
                         }
-                        dropDownControl.MoveCurrentRow(VerticalDirection.Down, GridSection.Data);
+                        dropDownControl.MoveCurrentRow(VerticalDirection.Down, GridSection.Current);
                         if ((dropDownControl.CurrentRow != null) && this.m_comboBox.DroppedDown)
                         {
                             dropDownControl.CurrentRow.BringIntoView();
@@ -222,6 +222,39 @@ namespace Xceed.Editors
         /// </summary>
         protected override void OnKeyPress(KeyPressEventArgs e)
         {
+            // AutoComplete: the text typed so far (before the selection) plus the key selects the
+            // first item whose first display column starts with it; the rest of the item's text
+            // is selected. With no such item the key is typed when free text is allowed.
+            // Backspace searches again with one typed character less.
+            if (!e.Handled && (this.m_comboBox.SearchMode == SearchMode.AutoComplete) && (!char.IsControl(e.KeyChar) || (e.KeyChar == '\b')))
+            {
+                string firstDisplayColumnName = this.getFirstDisplayColumnName();
+                if ((firstDisplayColumnName != null) && (firstDisplayColumnName.Length > 0))
+                {
+                    string typedText = base.Text.Substring(0, Math.Min(base.SelectionStart, base.Text.Length));
+                    if (e.KeyChar != '\b')
+                    {
+                        typedText += e.KeyChar;
+                    }
+                    else if (typedText.Length > 0)
+                    {
+                        typedText = typedText.Substring(0, typedText.Length - 1);
+                    }
+                    int foundIndex = this.m_comboBox.Find(typedText, 0, firstDisplayColumnName, WinComboBox.SearchPattern.StartsWith, this.m_comboBox.CompareType);
+                    if (foundIndex >= 0)
+                    {
+                        this.m_comboBox.SelectedIndex = foundIndex;
+                        this.m_comboBox.RefreshSelectedItemText();
+                        int length = Math.Min(typedText.Length, base.Text.Length);
+                        base.Select(length, base.Text.Length - length);
+                        e.Handled = true;
+                    }
+                    else if (!this.m_comboBox.AllowFreeText)
+                    {
+                        e.Handled = true;
+                    }
+                }
+            }
             if ((!e.Handled && !this.m_comboBox.AllowFreeText) && ((this.m_comboBox.SearchMode == SearchMode.FirstChar) && !char.IsControl(e.KeyChar)))
             {
                 string firstDisplayColumnName = this.getFirstDisplayColumnName();
@@ -281,13 +314,13 @@ namespace Xceed.Editors
                     // of the list. A partial notch, for example 60, still counts as one step.
                     while (i > 0)
                     {
-                        this.m_comboBox.DropDownControl.MoveCurrentRow(VerticalDirection.Up, GridSection.Data);
+                        this.m_comboBox.DropDownControl.MoveCurrentRow(VerticalDirection.Up, GridSection.Current);
                         i -= 120;
                         base.SelectAll();
                     }
                     while (i < 0)
                     {
-                        this.m_comboBox.DropDownControl.MoveCurrentRow(VerticalDirection.Down, GridSection.Data);
+                        this.m_comboBox.DropDownControl.MoveCurrentRow(VerticalDirection.Down, GridSection.Current);
                         i += 120;
                         base.SelectAll();
                     }
@@ -401,6 +434,25 @@ namespace Xceed.Editors
                 case ColumnWidthAdjustment.FitToItems:
                     this.FitColumnsToFittedWidth();
                     break;
+                case ColumnWidthAdjustment.FitToContent:
+                case ColumnWidthAdjustment.ExtendToFitLargestCellContent:
+                    this.FitVisibleColumnsToContent(this.m_combobox.ColumnWidthAdjustment == ColumnWidthAdjustment.ExtendToFitLargestCellContent);
+                    break;
+            }
+        }
+
+        private void FitVisibleColumnsToContent(bool extendOnly)
+        {
+            foreach (Column column in base.Columns)
+            {
+                if (column.Visible)
+                {
+                    int width = column.GetFittedWidth();
+                    if (!extendOnly || width > column.Width)
+                    {
+                        column.Width = width;
+                    }
+                }
             }
         }
 

@@ -249,6 +249,21 @@ namespace Xceed.UI
     }
 
     /// <summary>
+    /// Adds to target a copy of each child of source, in the same order: the copy constructors of
+    /// the derived controls find their parts (text area, buttons, panels) at the template's
+    /// indexes. Layout waits until the derived copy has its parts.
+    /// </summary>
+    internal static void CopyChildControls( Control source, Control target )
+    {
+      target.SuspendLayout();
+
+      foreach( Control child in source.Controls )
+        target.Controls.Add( ThemedControlHelper.CloneControl( child ) );
+
+      target.ResumeLayout( false );
+    }
+
+    /// <summary>
     /// Copies from source to target the writable properties of the given type that the source
     /// would serialize (set away from their default), except the excluded ones. The forced ones
     /// are copied whatever their value.

@@ -37,6 +37,7 @@ namespace Xceed.UI
 
       m_helper = new ThemedControlHelper( this, this.Events, template.m_helper );
       ThemedControlHelper.CopyControlProperties( template, this, typeof( ScrollableControl ), new string[] { "Parent", "Name", "Site" }, null );
+      ThemedControlHelper.CopyChildControls( template, this );
     }
 
     #endregion CONSTRUCTORS

@@ -19,5 +19,9 @@ namespace Xceed.UI
     /// What a control answers when neither it nor a parent sets a style: the System theme.
     /// </summary>
     Default = 5,
+    /// <summary>
+    /// No theme of this assembly draws this look: controls set to it use the System theme.
+    /// </summary>
+    Office2003 = 6,
   }
 }

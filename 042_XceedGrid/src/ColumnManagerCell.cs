@@ -19,7 +19,8 @@ namespace Xceed.Grid
      ResizerReady,
      ResizingColumn,
      ColumnPressed,
-     MovingColumn
+     MovingColumn,
+     Over
     }
 
     private const int m_resizeColumnMinWidth = 3;
@@ -110,7 +111,7 @@ namespace Xceed.Grid
     {
      get
      {
-      return true;
+      return false;
      }
     }
 
@@ -212,6 +213,17 @@ namespace Xceed.Grid
     [Browsable( false )]
     [EditorBrowsable( EditorBrowsableState.Never )]
     public override bool IsCellViewerAmbient
+    {
+     get
+     {
+      return false;
+     }
+    }
+
+    // The column's viewer manager is not the column manager cell's either (reports read it).
+    [Browsable( false )]
+    [EditorBrowsable( EditorBrowsableState.Never )]
+    public override bool IsCellViewerManagerAmbient
     {
      get
      {
@@ -530,6 +542,7 @@ namespace Xceed.Grid
        switch( columnManagerCellMouseState )
        {
         case ColumnManagerCellMouseState.Idle:
+        case ColumnManagerCellMouseState.Over:
          this.SetMouseState( ColumnManagerCellMouseState.ColumnPressed );
 
          // Point where the press started; a move more than m_mouseMoveThreshold pixels from it
@@ -1099,15 +1112,15 @@ namespace Xceed.Grid
       else
       {
        // The mouse in not near a resize boundary so the detection column should be null and
-       // the state should be idle.
+       // the state should be over.
        m_columnToManipulate = null;
-       this.SetMouseState( ColumnManagerCellMouseState.Idle );
+       this.SetMouseState( ColumnManagerCellMouseState.Over );
       }
      }
      else
      {
       this.m_columnToManipulate = null;
-      this.SetMouseState( ColumnManagerCellMouseState.Idle );
+      this.SetMouseState( ColumnManagerCellMouseState.Over );
      }
     }
 

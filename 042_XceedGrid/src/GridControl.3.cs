@@ -1202,9 +1202,8 @@ namespace Xceed.Grid
                                     if( row.IsBeingEdited )
                                     {
                                         handled = true;
-                                        // An insertion row is committed by EndEdit(true). Other
-                                        // rows use EndEdit with no arguments.
-                                        row.EndEdit( true );
+                                        // EndEdit adds the insertion row's values as a new data row.
+                                        row.EndEdit();
                                     }
                                 }
                                 else

@@ -307,6 +307,8 @@ namespace Xceed.Grid
       //defaults for BackColor and ForeColor
       this.BackColor = MasterGrid.DefaultBackColorConst;
       this.ForeColor = MasterGrid.DefaultForeColorConst;
+      // Column headers are dragged onto other headers and the group-by row.
+      this.AllowDrop = true;
 
       m_paintManager = new PaintManager( this, rowSelectorPane );
       m_scrollManager = new ScrollManager( this );

@@ -71,7 +71,12 @@ namespace Xceed.Grid.Samples
       printDialog.Document = m_document;
 
       if( printDialog.ShowDialog( this ) == DialogResult.OK )
+      {
+        // The preview control may leave its preview controller on the document (Mono does): print
+        // through the standard one.
+        m_document.PrintController = new StandardPrintController();
         m_document.Print();
+      }
     }
 
     private void btnZoomIn_Click( object sender, EventArgs e )

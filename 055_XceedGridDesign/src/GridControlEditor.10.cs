@@ -260,8 +260,8 @@ namespace Xceed.Grid.Design
             if( column.CellEditorManager != null )
               this.DesignerHost.DestroyComponent( column.CellEditorManager );
 
-            if( column.CellViewerManager != null )
-              this.DesignerHost.DestroyComponent( column.CellViewerManager );
+            if( column.CellViewerManager is IComponent )
+              this.DesignerHost.DestroyComponent( ( IComponent )column.CellViewerManager );
 
             column.ResetCellEditorManager();
             column.ResetCellViewerManager();

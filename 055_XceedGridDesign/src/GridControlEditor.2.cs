@@ -746,11 +746,11 @@ namespace Xceed.Grid.Design
 				if( element.ParentGrid.DataRowTemplateStyles.Count == 0 )
 					tooltipObject = element.ParentGrid.DataRowTemplate;
 				else
-					tooltipObject = m_builtEditorDictionary[ element.ParentRow ] as IComponent;
+					tooltipObject = m_builtEditorDictionary[ ( ( Cell )element ).ParentRow ] as IComponent;
 			}
 			else if( element is Cell && columnsCountIsZero )
 			{
-				tooltipObject = (Row)m_builtEditorDictionary[ element.ParentRow ];
+				tooltipObject = (Row)m_builtEditorDictionary[ ( ( Cell )element ).ParentRow ];
 			}
 			else if( isBuiltElement )
 			{

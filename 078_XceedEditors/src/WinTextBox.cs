@@ -405,6 +405,10 @@ namespace Xceed.Editors
 
             //This will set the container's properties to handle the default way of properly resizing.
             m_dropDownContainer.SetDropDownControlToDefault( tempControl );
+
+            // The default control is new: derived boxes set it up (a calculator starts from the
+            // shown value).
+            OnDropDownControlChanged( EventArgs.Empty );
           }
 
           return tempControl;

@@ -2538,7 +2538,7 @@ namespace Xceed.Grid
 
 				// In a synchronized detail, the header width is the widest result across every
 				// detail grid at the same position under the master.
-				if( grid.IsSynchronizedRoot( null ) )
+				if( !( grid is MasterGrid ) && grid.IsSynchronizedRoot( null ) )
 					headerWidth = this.GetFittedWidthOfSynchronizedDetail( grid, columnIndex, AutoWidthMode.None, graphics, printing );
 				else
 					headerWidth = grid.GetColumnFittedWidth( columnIndex, AutoWidthMode.None, graphics, printing );

@@ -20,6 +20,8 @@ namespace Xceed.Grid
         RowToolTip = 0x00000020,
         CellBlink = 0x00000040,
         CellColor = 0x00000080,
-        CellToolTip = 0x00000100
+        CellToolTip = 0x00000100,
+        // What the grid does when ErrorBehaviors is not set (GridControl.DefaultErrorBehaviors).
+        Default = RowSelectorBlink | RowSelectorIcon | RowSelectorToolTip | CellBlink | CellColor | CellToolTip
     }
 }

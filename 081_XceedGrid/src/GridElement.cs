@@ -1425,9 +1425,11 @@ namespace Xceed.Grid
       // reads false.
       set
       {
-        if( this.IsPropertyDefined( GridElement.VisiblePropertyKey ) == true
-          &&
-          ( ( bool ) this.GetPropertyValue( GridElement.VisiblePropertyKey ) ) == value )
+        // Compared with the element's own flag: a value it only takes from its template does not
+        // stop it from storing its own (and laying the grid out again).
+        object own = this.GetEntryValue( GridElement.VisiblePropertyKey );
+
+        if( ( own != null ) && ( ( bool ) own ) == value )
           return;
 
         // Stored as an explicit true or false. Only ResetVisible goes back to the unset state.

@@ -14,13 +14,13 @@ namespace Xceed.Grid
     public ApplyToDesignerAttribute( bool applyToDesigner ) { }
   }
 
-  public enum GridSection { ColumnHeaders, Data, FixedFooters, FixedHeaders }
-  public enum VerticalDirection { Up, Down, PageUp, PageDown, Top, Bottom }
+  public enum GridSection { ColumnHeaders, Data, FixedFooters, FixedHeaders, Current = 0 }
+  public enum VerticalDirection { Up, Down, Top, Bottom, PageUp, PageDown }
   public enum SortDirection { None, Ascending, Descending }
-  public enum ScrollDirection { LineUp, LineDown, PageUp, PageDown, Top, Bottom }
+  public enum ScrollDirection { LineUp = 1, LineDown = 2 }
   [Flags]
   public enum GridScrollBars { None = 0, Horizontal = 1, Vertical = 2, Both = 3, ForcedHorizontal = 4, ForcedVertical = 8, ForcedBoth = 12 }
-  public enum AutoHeightMode { None, AllContent, Minimum }
+  public enum AutoHeightMode { None = 0, Minimum = 1, AllContent = 2, Editor = 3, EditControl = Editor, VisibleAndInvisibleCells = 4 }
   [Flags]
   public enum ErrorBehaviors { None = 0, ErrorIcon = 1, ErrorBackColor = 2, ErrorForeColor = 4, ErrorToolTip = 8 }
 

@@ -10,8 +10,10 @@ if ! command -v cupsd >/dev/null 2>&1 || [ ! -e /usr/lib/cups/backend/cups-pdf ]
 fi
 
 # One output folder per user, whatever HOME is.
+# Every job its own file ("job_<id>-<title>.pdf"; Mono prints all documents as "Untitled").
 if [ -f /etc/cups/cups-pdf.conf ]; then
   sed -i 's|^#\?Out .*|Out /var/spool/cups-pdf/${USER}|' /etc/cups/cups-pdf.conf
+  sed -i 's|^#\?Label .*|Label 1|' /etc/cups/cups-pdf.conf
 fi
 
 running() { lpstat -r 2>/dev/null | grep -q 'is running'; }

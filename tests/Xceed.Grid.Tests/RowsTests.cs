@@ -143,9 +143,10 @@ namespace Xceed.Grid.Tests
         Assert.Equal( 2, grid.SelectedRows.Count );
         Assert.Same( grid.DataRows[ 4 ].Cells[ "UnitPrice" ], grid.CurrentCell );
 
-        // Removing the current row leaves no current row.
+        // Removing the current row makes the row shown after it current.
+        Xceed.Grid.DataRow next = grid.DataRows[ 5 ];
         grid.DataRows[ 4 ].Remove();
-        Assert.Null( grid.CurrentRow );
+        Assert.Same( next, grid.CurrentRow );
         Assert.Single( grid.SelectedRows );
       }
     }

@@ -108,6 +108,15 @@ namespace Xceed.Grid.Collections
       return this.ListAdd( value );
     }
 
+    public void AddRange( Cell[] values )
+    {
+      if( values == null )
+        throw new ArgumentNullException( "values" );
+
+      foreach( Cell value in values )
+        this.ListAdd( value );
+    }
+
     #endregion Methods
 
     #region Properties
@@ -151,9 +160,19 @@ namespace Xceed.Grid.Collections
       Cell cell = null;
 
       CellRow templateParentRow = m_parentRow.Template as CellRow;
+
+      // A template that has left its grid (another DataRowTemplate was set since) cannot make
+      // cells any more: unless it still holds this cell, the row makes its own.
+      if( ( templateParentRow != null ) && ( templateParentRow.ParentGrid == null )
+          && ( ( index >= templateParentRow.Cells.Count ) || ( templateParentRow.Cells.GetRawItem( index ) == null ) ) )
+        templateParentRow = null;
+
       if( templateParentRow != null )
       {
-        if( parentGrid.GetRootGrid().SynchronizeDetailGridsToUse )
+        // A detail grid template (no root grid yet) matches its cells by field name.
+        MasterGrid rootGrid = parentGrid.GetRootGrid();
+
+        if( ( rootGrid != null ) && rootGrid.SynchronizeDetailGridsToUse )
         {
           Cell templateParentRowCell = templateParentRow.Cells.ListGetItem( index ) as Cell;
           cell = templateParentRowCell.CreateInstance();
@@ -200,7 +219,7 @@ namespace Xceed.Grid.Collections
         virtualizationMode = rootGrid.UIVirtualizationMode;
       }
 
-      if( virtualizationMode == UIVirtualizationMode.None )
+      if( ( virtualizationMode == UIVirtualizationMode.None ) || ( virtualizationMode == UIVirtualizationMode.Disabled ) )
       {
         // Promote the this column cell to a strong reference when
         // there is no virtualization applied on the grid.
@@ -256,6 +275,29 @@ namespace Xceed.Grid.Collections
       if( !valueCell.Initialized )
       {
         valueCell.FuturContainingList = this;
+        cancel = true;
+        return;
+      }
+
+      // A cell whose field already has its column's cell here takes that cell's place: the
+      // designer adds a row's cells after the grid has its columns.
+      DetailGrid grid = m_parentRow.ParentGrid;
+      int linkedIndex = ( m_matchWithColumn && ( grid != null ) ) ? grid.Columns.IndexOf( valueCell.FieldName ) : -1;
+
+      if( ( linkedIndex >= 0 ) && ( linkedIndex < m_firstUnlinkedCellIndex ) )
+      {
+        Cell linkedCell = this.GetRawItem( linkedIndex ) as Cell;
+
+        if( linkedCell != null )
+        {
+          linkedCell.SetParentColumn( null );
+          linkedCell.SetParentRow( null );
+        }
+
+        valueCell.SetParentColumn( grid.Columns[ linkedIndex ] );
+        this.InternalRemoveAt( linkedIndex );
+        this.InternalInsert( linkedIndex, valueCell );
+        valueCell.SetParentRow( m_parentRow );
         cancel = true;
         return;
       }

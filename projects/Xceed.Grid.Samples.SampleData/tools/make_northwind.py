@@ -107,6 +107,8 @@ def schema():
         out += ['          <xs:element name="%s">' % t, '            <xs:complexType>', '              <xs:sequence>']
         for c, ty in cols:
             opt = '' if c in KEYS[t] else ' minOccurs="0"'
+            if KEYS[t] == [c] and ty == I:
+                opt = ' msdata:AutoIncrement="true"'
             out.append('                <xs:element name="%s" type="%s"%s />' % (c, ty, opt))
         out += ['              </xs:sequence>', '            </xs:complexType>', '          </xs:element>']
     out += ['        </xs:choice>', '      </xs:complexType>']

@@ -474,6 +474,12 @@ namespace Xceed.Grid
     /// </summary>
     protected internal virtual string GetDisplayTextCore()
     {
+      // A viewer shows the value its own way (a combo viewer: the text of the matching item).
+      CellViewerManager viewer = this.CellViewerManager;
+
+      if( viewer != null )
+        return viewer.GetText( this.Value, this );
+
       return VisualGridElement.FormatValue( this.Value, CellTextFormatInfo.CreateFromCell( this ) );
     }
 

@@ -210,6 +210,13 @@ namespace Xceed.Grid
       if( ( rootGrid != null ) && ( rootGrid.EditingCell != null ) && ( rootGrid.EditingCell.ParentRow == this ) )
         rootGrid.CellEditorManagerCore.EndEdit( true );
 
+      // EndingEdit may keep the row in edit.
+      CancelEventArgs ending = new CancelEventArgs();
+      this.OnEndingEdit( ending );
+
+      if( ending.Cancel )
+        return;
+
       try
       {
         this.CommitEdit();
@@ -302,6 +309,22 @@ namespace Xceed.Grid
     {
       this.RaiseEvent( CellRow.EditBegunEventKey, e );
     }
+
+    /// <summary>
+    /// Raised by EndEdit before the values are committed; cancelling it keeps the row in edit.
+    /// </summary>
+    public event CancelEventHandler EndingEdit
+    {
+      add { this.AddHandler( CellRow.EndingEditEventKey, value ); }
+      remove { this.RemoveHandler( CellRow.EndingEditEventKey, value ); }
+    }
+
+    protected virtual void OnEndingEdit( CancelEventArgs e )
+    {
+      this.RaiseEvent( CellRow.EndingEditEventKey, e );
+    }
+
+    private static readonly object EndingEditEventKey = new object();
 
     public event EventHandler EditEnded
     {
@@ -441,6 +464,11 @@ namespace Xceed.Grid
       }
     }
 
+    public void ResetErrorDescription()
+    {
+      this.ErrorDescription = string.Empty;
+    }
+
     /// <summary>
     /// True when the row or one of its cells (already made) has an error description.
     /// </summary>
@@ -494,13 +522,19 @@ namespace Xceed.Grid
       if( ( grid == null ) || ( graphics == null ) )
         return height;
 
-      bool allContent = ( mode == AutoHeightMode.AllContent );
-      bool fitEditors = this.FitHeightToEditors;
+      // VisibleAndInvisibleCells measures all the content of every cell, hidden columns included;
+      // Editor fits the height to the cells' editor controls.
+      bool allCells = ( mode == AutoHeightMode.VisibleAndInvisibleCells );
+      bool allContent = ( mode == AutoHeightMode.AllContent ) || allCells;
+      bool editorControls = ( mode == AutoHeightMode.Editor );
+      bool fitEditors = this.FitHeightToEditors || editorControls;
 
       if( !allContent && !fitEditors )
         return height;
 
-      foreach( Column column in grid.Columns.GetPaintableColumnsInOrder() )
+      mode = allContent ? AutoHeightMode.AllContent : AutoHeightMode.Minimum;
+
+      foreach( Column column in allCells ? ( IEnumerable )grid.Columns : grid.Columns.GetPaintableColumnsInOrder() )
       {
         Cell cell = this.Cells[ column.Index ];
 
@@ -513,7 +547,11 @@ namespace Xceed.Grid
         if( ( editor != null ) && ( editor.TemplateControl != null || editor.CellEditor != null ) )
         {
           Control control = ( editor.CellEditor != null ) ? editor.CellEditor.Control : editor.TemplateControl;
-          int editorHeight = editor.GetFittedHeight( control, cell, ( mode == AutoHeightMode.None ) ? AutoHeightMode.Minimum : mode, column.Width, graphics, printing );
+          int editorHeight = editor.GetFittedHeight( control, cell, mode, column.Width, graphics, printing );
+
+          // An editor that proposes no height: in Editor mode, its control's own height.
+          if( ( editorHeight <= 0 ) && editorControls && ( control != null ) )
+            editorHeight = control.Height;
 
           if( editorHeight > 0 )
             height = Math.Max( height, editorHeight + cell.Borders.Top + cell.Borders.Bottom );

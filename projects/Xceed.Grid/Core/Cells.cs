@@ -20,6 +20,11 @@ namespace Xceed.Grid
       this.Initialize( fieldName );
     }
 
+    public new void Initialize( string fieldName )
+    {
+      base.Initialize( fieldName );
+    }
+
     protected DataCell( DataCell template )
       : base( template )
     {
@@ -87,6 +92,11 @@ namespace Xceed.Grid
     public InsertionCell( string fieldName )
     {
       this.Initialize( fieldName );
+    }
+
+    public new void Initialize( string fieldName )
+    {
+      base.Initialize( fieldName );
     }
 
     protected InsertionCell( InsertionCell template )

@@ -422,6 +422,27 @@ namespace Xceed.Grid.Collections
 
     internal void ColumnDisplayPositionChanged( Column column )
     {
+      // The column moves to its new visible index and the others keep their order around it, so
+      // the visible indexes stay 0 to Count - 1.
+      if( !m_repositioning )
+      {
+        ArrayList ordered = new ArrayList( this.Items );
+        ordered.Remove( column );
+        ordered.Sort( new VisibleIndexComparer() );
+        ordered.Insert( Math.Max( 0, Math.Min( column.VisibleIndex, ordered.Count ) ), column );
+        m_repositioning = true;
+
+        try
+        {
+          for( int i = 0; i < ordered.Count; i++ )
+            ( ( Column )ordered[ i ] ).VisibleIndex = i;
+        }
+        finally
+        {
+          m_repositioning = false;
+        }
+      }
+
       this.UpdatePaintIndexes();
 
       if( m_parentGrid != null )
@@ -489,6 +510,7 @@ namespace Xceed.Grid.Collections
     }
 
     private DetailGrid m_parentGrid;
+    private bool m_repositioning;
     private ArrayList m_fixedColumns = new ArrayList();
     private ArrayList m_scrollingColumns = new ArrayList();
   }
@@ -1188,6 +1210,24 @@ namespace Xceed.Grid.Collections
     public int IndexOf( VisualGridElementStyle style )
     {
       return this.Items.IndexOf( style );
+    }
+
+    public bool Contains( VisualGridElementStyle style )
+    {
+      return this.Items.Contains( style );
+    }
+
+    public void Insert( int index, VisualGridElementStyle style )
+    {
+      if( style == null )
+        throw new ArgumentNullException( "style" );
+
+      this.Items.Insert( index, style );
+    }
+
+    public void RemoveAt( int index )
+    {
+      this.Items.RemoveAt( index );
     }
   }
 }

@@ -681,6 +681,17 @@ namespace Xceed.Grid
       DataRow row = this.CreateDataRow();
       row.DataIndex = dataIndex;
       this.InsertDataRowCore( row, -1 );
+
+      // Virtualization disabled: the row's cells are made with it (and kept), not on first use.
+      if( this.UIVirtualizationMode == UIVirtualizationMode.Disabled )
+      {
+        CellList cells = row.Cells;
+
+        for( int i = 0; i < cells.Count; i++ )
+        {
+          Cell cell = cells[ i ];
+        }
+      }
     }
 
     private void InsertDataRowCore( DataRow row, int index )
@@ -705,6 +716,7 @@ namespace Xceed.Grid
         throw new ArgumentException( "The data row does not belong to the grid.", "row" );
 
       MasterGrid rootGrid = this.GetRootGrid();
+      DataRow nextCurrentRow = this.GetNextCurrentRow( rootGrid, row );
 
       if( rootGrid != null )
         rootGrid.OnRowRemoving( row );
@@ -722,6 +734,33 @@ namespace Xceed.Grid
       }
 
       this.OnDataRowsChangedCore();
+      this.MoveCurrentRowTo( rootGrid, nextCurrentRow );
+    }
+
+    /// <summary>
+    /// When the current row goes away, the row shown after it (or else before it) becomes current.
+    /// </summary>
+    private DataRow GetNextCurrentRow( MasterGrid rootGrid, DataRow row )
+    {
+      if( ( rootGrid == null ) || ( rootGrid.CurrentRow != row ) )
+        return null;
+
+      ReadOnlyDataRowList rows = this.GetSortedDataRows( true );
+      int index = rows.IndexOf( row );
+
+      if( index < 0 )
+        return null;
+
+      if( index + 1 < rows.Count )
+        return rows[ index + 1 ];
+
+      return ( index > 0 ) ? rows[ index - 1 ] : null;
+    }
+
+    private void MoveCurrentRowTo( MasterGrid rootGrid, DataRow row )
+    {
+      if( ( row != null ) && ( m_dataRows.Contains( row ) ) && row.CanBeCurrent && ( rootGrid.CurrentRow == null ) )
+        rootGrid.CurrentRow = row;
     }
 
     private void RemoveDataRowCore( DataRow row )
@@ -788,10 +827,11 @@ namespace Xceed.Grid
         }
       }
 
+      MasterGrid rootGrid = this.GetRootGrid();
+      DataRow nextCurrentRow = ( removed == null ) ? null : this.GetNextCurrentRow( rootGrid, removed );
+
       if( removed != null )
       {
-        MasterGrid rootGrid = this.GetRootGrid();
-
         if( rootGrid != null )
           rootGrid.OnRowRemoving( removed );
 
@@ -800,6 +840,7 @@ namespace Xceed.Grid
 
       this.ShiftDataIndexes( index + 1, -1 );
       this.OnDataRowsChangedCore();
+      this.MoveCurrentRowTo( rootGrid, nextCurrentRow );
     }
 
     internal void OnSourceItemModified( int index )
@@ -866,6 +907,7 @@ namespace Xceed.Grid
       }
 
       this.UpdateSortAndGrouping();
+      this.RaiseEvent( DetailGrid.SortedColumnsChangedEventKey, EventArgs.Empty );
 
       GridControl gridControl = this.GridControl;
 

@@ -10,6 +10,9 @@ namespace Xceed.Grid
     None = 0,
     Minimum = 1,
     AllContent = 2,
+    Editor = 3,
+    EditControl = Editor,
+    VisibleAndInvisibleCells = 4,
   }
 
   /// <summary>
@@ -32,6 +35,8 @@ namespace Xceed.Grid
     Left,
     Right,
     Overlay,
+    // Beside the text, on its left: the image follows the text's alignment.
+    BeforeText,
   }
 
   /// <summary>
@@ -117,6 +122,9 @@ namespace Xceed.Grid
     LeftOverflow,
     InlineLeft,
     RightOverflow,
+    // The title stands before the cell (in the columns to its left) / is followed by the value in the cell.
+    Before = LeftOverflow,
+    Followed = InlineLeft,
   }
 
   public enum GroupByCellLayout
@@ -154,6 +162,9 @@ namespace Xceed.Grid
     End,
     LeftmostPage,
     RightmostPage,
+    CursorIntoView,
+    LineUp = Up,
+    LineDown = Down,
   }
 
   public enum HorizontalDirection
@@ -347,6 +358,9 @@ namespace Xceed.Grid.Reporting
     OnLimit,
     LimitedExpansion,
     UpToLimit,
+    // The row grows with its content, with no cap / up to RowHeightExpansionLimit.
+    GrowWithoutLimit,
+    Grow = OnLimit,
   }
 
   public enum RowLayout
@@ -368,6 +382,7 @@ namespace Xceed.Grid.Reporting
     Inches,
     SixteenthsOfAnInch,
     HundredthsOfAnInch,
+    Inch = Inches,
   }
 }
 

@@ -12,6 +12,7 @@ namespace Xceed.Grid
   public delegate void QueryGroupKeysEventHandler( object sender, QueryGroupKeysEventArgs e );
   public delegate void InitializingDetailGridEventHandler( object sender, InitializingDetailGridEventArgs e );
   public delegate void QueryPrintPageEventHandler( object sender, QueryPrintPageEventArgs e );
+  public delegate void RowInsertedEventHandler( object sender, RowInsertedEventArgs e );
   internal delegate void ColumnPaintableStateChangedEventHandler( object sender, ColumnPaintableStateChangedEventArgs e );
 
   /// <summary>

@@ -51,6 +51,11 @@ namespace Xceed.Grid
       set { m_groupBy = ( value == null ) ? string.Empty : value; }
     }
 
+    public void ResetGroupBy()
+    {
+      this.GroupBy = string.Empty;
+    }
+
     /// <summary>
     /// The value the data rows of the group share.
     /// </summary>
@@ -151,6 +156,25 @@ namespace Xceed.Grid
     internal Group GroupTemplate
     {
       get { return m_groupTemplate; }
+    }
+
+    /// <summary>
+    /// A new group template for a grid, grouping by groupBy, made from this one (a GroupByRow's
+    /// GroupTemplate): its settings, rows and side margin follow this template's.
+    /// </summary>
+    internal Group CreateGroupTemplate( string groupBy )
+    {
+      Group group = new Group( groupBy );
+      group.SetTemplate( this );
+      group.m_sideMargin = m_sideMargin.CreateInstance( group );
+
+      foreach( Row row in this.HeaderRows )
+        group.HeaderRows.Add( row.CreateInstance() );
+
+      foreach( Row row in this.FooterRows )
+        group.FooterRows.Add( row.CreateInstance() );
+
+      return group;
     }
 
     internal void Initialize( DetailGrid parentGrid, GroupBase parentGroup, ReadOnlyGroupList containingList, object key, int level )

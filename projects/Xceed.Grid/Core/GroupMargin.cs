@@ -70,6 +70,7 @@ namespace Xceed.Grid
           throw new ArgumentOutOfRangeException( "value", value, "The width cannot be negative." );
 
         this.SetPropertyValue( GroupMargin.WidthPropertyKey, value );
+        this.RaiseEvent( GroupMargin.WidthChangedEventKey, EventArgs.Empty );
 
         DetailGrid grid = this.ParentGrid;
 
@@ -92,7 +93,16 @@ namespace Xceed.Grid
     public void ResetWidth()
     {
       this.RemovePropertyValue( GroupMargin.WidthPropertyKey );
+      this.RaiseEvent( GroupMargin.WidthChangedEventKey, EventArgs.Empty );
     }
+
+    public event EventHandler WidthChanged
+    {
+      add { this.AddHandler( GroupMargin.WidthChangedEventKey, value ); }
+      remove { this.RemoveHandler( GroupMargin.WidthChangedEventKey, value ); }
+    }
+
+    private static readonly object WidthChangedEventKey = new object();
 
     /// <summary>
     /// Showing or hiding a margin (the row selector pane) changes the layout.

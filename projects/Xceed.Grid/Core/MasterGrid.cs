@@ -114,6 +114,9 @@ namespace Xceed.Grid
         m_cellEditorManagerCore.RemoveAllEditors();
 
       this.DataManager.Dispose();
+
+      // The grid's elements no longer belong to a grid control (GridControl is null).
+      m_gridControl = null;
     }
 
     #endregion
@@ -238,7 +241,8 @@ namespace Xceed.Grid
     }
 
     /// <summary>
-    /// Removes the data rows and the columns.
+    /// Removes the data rows and the columns, the fixed and scrolling header and footer rows,
+    /// the group templates and the detail grid templates.
     /// </summary>
     public void Clear()
     {
@@ -250,6 +254,12 @@ namespace Xceed.Grid
 
       this.ClearDataRowsCore();
       this.Columns.Clear();
+      this.FixedHeaderRows.Clear();
+      this.FixedFooterRows.Clear();
+      this.HeaderRows.Clear();
+      this.FooterRows.Clear();
+      this.GroupTemplates.Clear();
+      this.DetailGridTemplates.Clear();
       this.UpdateSortAndGrouping();
     }
 

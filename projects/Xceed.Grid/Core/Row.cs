@@ -368,6 +368,7 @@ namespace Xceed.Grid
         this.SetPropertyValue( Row.HeightPropertyKey, newHeight );
 
       this.OnLayoutChanged();
+      this.RaiseEvent( Row.HeightChangedEventKey, EventArgs.Empty );
     }
 
     public void ResetHeight()

@@ -199,6 +199,15 @@ namespace Xceed.Grid
         m_row.OnMouseDown( e );
     }
 
+    /// <summary>
+    /// What a press on the selector does: the grid's selectors have no resizing or positioning
+    /// mode, so it is always Default.
+    /// </summary>
+    protected RowSelectorMouseState MouseState
+    {
+      get { return RowSelectorMouseState.Default; }
+    }
+
     private static readonly object HotTrackingPropertyKey = new object();
 
     private Row m_row; // = null

@@ -279,7 +279,8 @@ namespace Xceed.Grid
 
       base.EndEdit( validateOnly );
 
-      if( validateOnly || ( grid == null ) )
+      // Still in edit: EndingEdit or ValidationError kept the row in edit.
+      if( validateOnly || ( grid == null ) || this.IsBeingEdited )
         return;
 
       DataRow row = grid.DataRows.AddNew();
@@ -292,7 +293,24 @@ namespace Xceed.Grid
 
       row.EndEdit();
       this.ClearValues();
+      this.OnRowInserted( new RowInsertedEventArgs( row ) );
     }
+
+    /// <summary>
+    /// Raised once EndEdit has added the new data row to the grid.
+    /// </summary>
+    public event RowInsertedEventHandler RowInserted
+    {
+      add { this.AddHandler( InsertionRow.RowInsertedEventKey, value ); }
+      remove { this.RemoveHandler( InsertionRow.RowInsertedEventKey, value ); }
+    }
+
+    protected virtual void OnRowInserted( RowInsertedEventArgs e )
+    {
+      this.RaiseEvent( InsertionRow.RowInsertedEventKey, e );
+    }
+
+    private static readonly object RowInsertedEventKey = new object();
 
     public override void CancelEdit()
     {
@@ -489,7 +507,8 @@ namespace Xceed.Grid
     }
 
     /// <summary>
-    /// Splits a placeholder "FUNCTION:Field:format:level" (or "FUNCTION(Field):format") into its
+    /// Splits a placeholder "FUNCTION:Field:format:level" (or "FUNCTION(Field):format", or
+    /// "FUNCTION:Field format=f") into its
     /// parts; the function name is upper-cased, missing parts are empty and the level stays as
     /// given when absent.
     /// </summary>
@@ -528,6 +547,15 @@ namespace Xceed.Grid
 
         if( parts.Length > 2 )
           format = parts[ 2 ];
+
+        // The format may also be named after the field: "MIN:UnitPrice format=c".
+        int named = parameters.IndexOf( " format=", StringComparison.OrdinalIgnoreCase );
+
+        if( named > 0 )
+        {
+          format = parameters.Substring( named + 8 ).Trim().Trim( '"' );
+          parameters = parameters.Substring( 0, named ).Trim();
+        }
 
         int level;
 
@@ -751,9 +779,63 @@ namespace Xceed.Grid
     {
     }
 
+    protected GroupByRow( RowSelector rowSelector )
+      : base( rowSelector )
+    {
+    }
+
     protected GroupByRow( GroupByRow template )
       : base( template )
     {
+      m_groupTemplate = template.m_groupTemplate;
+    }
+
+    /// <summary>
+    /// The box of one group template in the row.
+    /// </summary>
+    public class GroupByCell
+    {
+      internal GroupByCell( Group group, Rectangle displayRectangle )
+      {
+        m_group = group;
+        m_displayRectangle = displayRectangle;
+      }
+
+      public Group Group
+      {
+        get { return m_group; }
+      }
+
+      public Rectangle DisplayRectangle
+      {
+        get { return m_displayRectangle; }
+      }
+
+      private Group m_group;
+      private Rectangle m_displayRectangle;
+    }
+
+    /// <summary>
+    /// The boxes of the group templates where the row is displayed (grid coordinates).
+    /// </summary>
+    protected GroupByCell[] GetCells()
+    {
+      GridControl gridControl = this.GridControl;
+      DetailGrid grid = this.ParentGrid;
+
+      if( ( gridControl == null ) || ( grid == null ) )
+        return new GroupByCell[ 0 ];
+
+      using( Graphics graphics = gridControl.CreateGraphics() )
+      {
+        Rectangle[] rects = this.GetCellRectangles( graphics, this.DisplayRectangle );
+        GroupByCell[] cells = new GroupByCell[ rects.Length ];
+
+        for( int i = 0; i < rects.Length; i++ )
+          cells[ i ] = new GroupByCell( grid.GroupTemplates[ i ], rects[ i ] );
+
+        return cells;
+      }
     }
 
     protected internal override Row CreateInstance()
@@ -809,6 +891,27 @@ namespace Xceed.Grid
         return ( value != GridElementBase.PropertyNotSetObject ) ? ( Font )value : this.Font;
       }
       set { this.SetPropertyValue( GroupByRow.CellFontPropertyKey, value ); this.Invalidate(); }
+    }
+
+    /// <summary>
+    /// The template of the groups the row creates when a column header is dropped on it: by
+    /// default a group with a group manager row above its rows.
+    /// </summary>
+    [Category( "Behavior" )]
+    [Description( "The template of the groups created by dropping a column header on the row." )]
+    [DesignerSerializationVisibility( DesignerSerializationVisibility.Content )]
+    public Group GroupTemplate
+    {
+      get
+      {
+        if( m_groupTemplate == null )
+        {
+          m_groupTemplate = new Group();
+          m_groupTemplate.HeaderRows.Add( new GroupManagerRow() );
+        }
+
+        return m_groupTemplate;
+      }
     }
 
     public GroupByCellLayout CellLayout
@@ -941,10 +1044,12 @@ namespace Xceed.Grid
     /// </summary>
     protected virtual void InsertGroupCore( DetailGrid detailGrid, int index, string fieldName )
     {
+      Group group = this.GroupTemplate.CreateGroupTemplate( fieldName );
+
       if( ( index < 0 ) || ( index > detailGrid.GroupTemplates.Count ) )
-        detailGrid.GroupTemplates.Add( new Group( fieldName ) );
+        detailGrid.GroupTemplates.Add( group );
       else
-        detailGrid.GroupTemplates.Insert( index, new Group( fieldName ) );
+        detailGrid.GroupTemplates.Insert( index, group );
 
       this.UpdateGrouping( detailGrid );
     }
@@ -985,5 +1090,7 @@ namespace Xceed.Grid
     private static readonly object CellForeColorPropertyKey = new object();
     private static readonly object CellFontPropertyKey = new object();
     private static readonly object CellLayoutPropertyKey = new object();
+
+    private Group m_groupTemplate; // = null
   }
 }

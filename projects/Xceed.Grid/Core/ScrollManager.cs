@@ -150,7 +150,7 @@ namespace Xceed.Grid
     }
 
     /// <summary>
-    /// Scrolls one step (a row or a column), a page, or to an end.
+    /// Scrolls one step (a row or a column), a page, to an end, or to the current cell.
     /// </summary>
     public void Scroll( ScrollDirection direction )
     {
@@ -184,6 +184,12 @@ namespace Xceed.Grid
           break;
         case ScrollDirection.RightmostPage:
           paintManager.SetFirstVisibleColumn( m_gridControl.RootGrid.Columns.PaintableScrollingColumnCount - 1 );
+          break;
+        case ScrollDirection.CursorIntoView:
+          if( m_gridControl.CurrentCell != null )
+            m_gridControl.CurrentCell.BringIntoView();
+          else if( m_gridControl.CurrentRow != null )
+            m_gridControl.CurrentRow.BringIntoView();
           break;
       }
     }

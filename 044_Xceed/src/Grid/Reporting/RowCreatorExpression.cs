@@ -323,7 +323,7 @@ namespace Xceed.Grid.Reporting
 
          float width;
 
-         if( columnReportStyle != null )
+         if( columnReportStyle != null && columnReportStyle.IsWidthDefined )
             width = columnReportStyle.Width;
          else
             width = Report.ConvertWidth( column.Width );

@@ -248,7 +248,10 @@ namespace Xceed.Grid
 
         try
         {
-          value = manager.GetControlValue( control, cell, cell.DataType ?? typeof( object ) );
+          // A row that does not enforce its columns' data types takes the editor's value as it is.
+          CellRow row = cell.ParentRow;
+          Type returnDataType = ( ( row == null ) || row.EnforceCellDataTypes ) ? cell.DataType : null;
+          value = manager.GetControlValue( control, cell, returnDataType ?? typeof( object ) );
 
           LeavingEditEventArgs leaving = new LeavingEditEventArgs( value, true );
           cell.OnLeavingEdit( leaving );

@@ -25,6 +25,15 @@ namespace Xceed.Grid.Editors
     {
     }
 
+    /// <summary>
+    /// A text box whose typed text follows the mask (as TextViewer(string) shows it).
+    /// </summary>
+    public TextEditor( string mask )
+      : this()
+    {
+      this.Mask = mask;
+    }
+
     protected TextEditor( WinTextBoxBase templateControl, string propertyName, bool handleActivationClick )
       : base( templateControl, propertyName, true, handleActivationClick )
     {

@@ -18,6 +18,39 @@ namespace Xceed.Utils.Windows
       this.Owner = owner;
     }
 
+    /// <summary>
+    /// A see-through window (opacity from 0 to 1), e.g. the image of a dragged row.
+    /// </summary>
+    public FloatingWindow( double opacity, Form owner )
+      : this( owner )
+    {
+      this.Opacity = opacity;
+    }
+
+    /// <summary>
+    /// The offset of the pointer inside the window, kept by SetLocation.
+    /// </summary>
+    public Point TranslationPoint
+    {
+      get { return m_translationPoint; }
+      set { m_translationPoint = value; }
+    }
+
+    public bool IsVisible
+    {
+      get { return this.Visible; }
+    }
+
+    /// <summary>
+    /// Moves the window so that the screen point falls at TranslationPoint inside it.
+    /// </summary>
+    public void SetLocation( Point screenPoint )
+    {
+      this.Location = new Point( screenPoint.X - m_translationPoint.X, screenPoint.Y - m_translationPoint.Y );
+    }
+
+    private Point m_translationPoint = Point.Empty;
+
     protected override bool ShowWithoutActivation
     {
       get { return true; }

@@ -11,6 +11,11 @@ namespace Xceed.Utils
   /// </summary>
   internal static class XceedConvert
   {
+    public static object ChangeType( object value, Type conversionType )
+    {
+      return XceedConvert.ChangeType( value, conversionType, null );
+    }
+
     public static object ChangeType( object value, Type conversionType, IFormatProvider provider )
     {
       if( conversionType == null )

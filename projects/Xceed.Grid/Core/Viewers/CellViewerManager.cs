@@ -472,6 +472,28 @@ namespace Xceed.Grid.Viewers
         {
           textRect = Rectangle.Empty;
         }
+        else if( area == ImageArea.BeforeText )
+        {
+          // The image and the text right after it form one block, placed by the cell's alignment.
+          imageArea.Width = Math.Min( rect.Width, size.Width + padding.Left + padding.Right );
+          string text = this.GetTextCore( value, CellTextFormatInfo.CreateFromCell( cell ), cell ) ?? string.Empty;
+          int textWidth = ( int )Math.Ceiling( e.Graphics.MeasureString( text, style.Font ).Width ) + 1
+            + 2 * GridControl.CellTextMargin + this.TextPadding.Left + this.TextPadding.Right;
+          textWidth = Math.Min( textWidth, rect.Width - imageArea.Width );
+          HorizontalAlignment hAlign = style.HorizontalAlignment;
+
+          if( ( hAlign == HorizontalAlignment.Default ) || ( hAlign == HorizontalAlignment.Inherit ) )
+            hAlign = cell.GetDefaultHorizontalAlignment();
+
+          int free = rect.Width - imageArea.Width - textWidth;
+
+          if( hAlign == HorizontalAlignment.Center )
+            imageArea.X += free / 2;
+          else if( hAlign == HorizontalAlignment.Right )
+            imageArea.X += free;
+
+          textRect = new Rectangle( imageArea.Right, rect.Y, textWidth, rect.Height );
+        }
 
         imageArea = new Rectangle( imageArea.X + padding.Left, imageArea.Y + padding.Top,
           Math.Max( 0, imageArea.Width - padding.Left - padding.Right ), Math.Max( 0, imageArea.Height - padding.Top - padding.Bottom ) );

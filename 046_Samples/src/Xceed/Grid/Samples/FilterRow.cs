@@ -12,6 +12,8 @@ namespace Xceed.Grid.Samples
   {
     public FilterRow()
     {
+      // The cells hold FilterKeys, not values of their columns' types.
+      this.EnforceCellDataTypes = false;
     }
 
     protected FilterRow( FilterRow template )
@@ -118,6 +120,10 @@ namespace Xceed.Grid.Samples
       {
         m_editor.AnyImage = value;
         m_viewer.AnyImage = value;
+
+        // The image goes left of the text, in the editor (asked through QueryImage) and the viewer.
+        m_editor.TemplateControl.ImagePosition = ( value == null ) ? Xceed.Editors.ImagePosition.None : Xceed.Editors.ImagePosition.Left;
+        m_viewer.ImageArea = ( value == null ) ? ImageArea.None : ImageArea.Left;
       }
     }
 
@@ -212,7 +218,14 @@ namespace Xceed.Grid.Samples
 
       this.CellEditorManager = m_editor;
       this.CellViewerManager = m_viewer;
-      this.Value = FilterKey.AnyKey;
+    }
+
+    /// <summary>
+    /// A cell no filter was chosen in filters nothing: any value.
+    /// </summary>
+    protected override object GetValue()
+    {
+      return base.GetValue() ?? FilterKey.AnyKey;
     }
 
     private FilterEditor m_editor;

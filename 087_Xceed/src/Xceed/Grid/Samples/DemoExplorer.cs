@@ -187,7 +187,8 @@ namespace Xceed.Grid.Samples
       foreach( Section section in m_sections )
         items.AddRange( section.SubSections );
       m_welcomeListView.Items = ( SubSection[] )items.ToArray( typeof( SubSection ) );
-      m_welcomeListView.CurrentItemChanged += new EventHandler( this.welcomeListView_CurrentItemChanged );
+      m_welcomeListView.Click += new EventHandler( this.welcomeListView_Click );
+      m_welcomeListView.KeyDown += new KeyEventHandler( this.welcomeListView_KeyDown );
 
       this.Controls.Add( m_playArea );
       this.Controls.Add( m_headerPanel );
@@ -235,7 +236,20 @@ namespace Xceed.Grid.Samples
         this.ShowDemo( subSection );
     }
 
-    private void welcomeListView_CurrentItemChanged( object sender, EventArgs e )
+    // Hovering or the arrow keys only highlight a thumbnail; a click or Enter runs its demo.
+    private void welcomeListView_Click( object sender, EventArgs e )
+    {
+      if( m_welcomeListView.MouseOverItem != null )
+        this.ShowWelcomeItem();
+    }
+
+    private void welcomeListView_KeyDown( object sender, KeyEventArgs e )
+    {
+      if( e.KeyData == Keys.Enter )
+        this.ShowWelcomeItem();
+    }
+
+    private void ShowWelcomeItem()
     {
       SubSection subSection = m_welcomeListView.CurrentItem;
 
