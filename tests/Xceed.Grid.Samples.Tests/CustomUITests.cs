@@ -50,8 +50,7 @@ namespace Xceed.Grid.Samples.Tests
     }
 
     // As its user runs it, in the program's message loop: the header row's text scrolls; a click
-    // on "Header and footer rows" stops the custom painting (the text stands still); the column
-    // header under the mouse takes the hover colours.
+    // on "Header and footer rows" stops the custom painting (the text stands still).
     [Fact]
     public void CustomUI_ScrollsItsTextInItsMessageLoop()
     {
