@@ -14,7 +14,7 @@ namespace Xceed.Grid
     public ApplyToDesignerAttribute( bool applyToDesigner ) { }
   }
 
-  public enum GridSection { ColumnHeaders, Data, FixedFooters, FixedHeaders, Current = 0 }
+  public enum GridSection { Current = 0, Data, Header, Footer }
   public enum VerticalDirection { Up, Down, Top, Bottom, PageUp, PageDown }
   public enum SortDirection { None, Ascending, Descending }
   public enum ScrollDirection { LineUp = 1, LineDown = 2 }

@@ -78,7 +78,7 @@ namespace Xceed.Grid.Samples.Tests
             shots[ step ] = Draw( grid, grid.FixedHeaderRows[ 0 ].Bounds );
 
             if( step == 1 )
-              Click( demo.CheckHeaderFooterRows.PointToScreen( new Point( 8, demo.CheckHeaderFooterRows.Height / 2 ) ), true );
+              Click( demo.CheckHeaderFooterRows.PointToScreen( new Point( 8, demo.CheckHeaderFooterRows.Height / 2 ) ) );
           }
           catch( Exception e )
           {
@@ -100,9 +100,9 @@ namespace Xceed.Grid.Samples.Tests
       Assert.True( Same( shots[ 2 ], shots[ 3 ] ), "the text stands still" );
     }
 
-    private static void Click( Point screen, bool click )
+    private static void Click( Point screen )
     {
-      using( System.Diagnostics.Process process = System.Diagnostics.Process.Start( "xdotool", "mousemove " + screen.X + " " + screen.Y + ( click ? " click 1" : "" ) ) )
+      using( System.Diagnostics.Process process = System.Diagnostics.Process.Start( "xdotool", "mousemove " + screen.X + " " + screen.Y + " click 1" ) )
         process.WaitForExit();
     }
 
