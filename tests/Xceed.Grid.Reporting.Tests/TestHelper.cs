@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using Xunit;
@@ -49,32 +50,57 @@ namespace Xceed.Grid.Reporting.Tests
     }
 
     /// <summary>
-    /// The PDF the CUPS "PDF" queue (cups-pdf, see printer.sh) writes for the next job.
+    /// The PDFs the CUPS "PDF" queue (cups-pdf, see printer.sh) has written so far: taken before a job is sent.
     /// </summary>
-    internal static string WaitForPrintedPdf( DateTime printedAfter )
+    internal static string[] PrintedPdfs()
     {
       string folder = "/var/spool/cups-pdf/" + System.Environment.UserName;
+      return Directory.Exists( folder ) ? Directory.GetFiles( folder, "*.pdf" ) : new string[ 0 ];
+    }
+
+    /// <summary>
+    /// The PDF the queue writes for a job sent after <paramref name="before"/> was taken: a new file, whole
+    /// (its size no longer grows), that holds the given text; other tests and users print to the same queue.
+    /// </summary>
+    internal static string WaitForPrintedPdf( string[] before, string holding )
+    {
+      string folder = "/var/spool/cups-pdf/" + System.Environment.UserName;
+      HashSet<string> others = new HashSet<string>( before );
+      Dictionary<string, long> sizes = new Dictionary<string, long>();
+      Dictionary<string, long> readAt = new Dictionary<string, long>();
       DateTime limit = DateTime.Now.AddSeconds( 60 );
 
       while( DateTime.Now < limit )
       {
-        if( Directory.Exists( folder ) )
+        System.Threading.Thread.Sleep( 500 );
+
+        foreach( string file in PrintedPdfs() )
         {
-          foreach( string file in Directory.GetFiles( folder, "*.pdf" ) )
+          long length = new FileInfo( file ).Length;
+          long previous;
+          bool growing = !sizes.TryGetValue( file, out previous ) || previous != length;
+          sizes[ file ] = length;
+          if( others.Contains( file ) || length == 0 || growing || ( readAt.TryGetValue( file, out previous ) && previous == length ) )
+            continue;
+
+          readAt[ file ] = length;
+
+          ProcessStartInfo info = new ProcessStartInfo( "pdftotext", "-layout \"" + file + "\" -" );
+          info.UseShellExecute = false;
+          info.RedirectStandardOutput = true;
+          info.RedirectStandardError = true;
+          using( Process process = Process.Start( info ) )
           {
-            FileInfo info = new FileInfo( file );
-            if( info.LastWriteTime >= printedAfter.AddSeconds( -1 ) && info.Length > 0 )
-            {
-              System.Threading.Thread.Sleep( 1000 );
+            string text = process.StandardOutput.ReadToEnd();
+            process.StandardError.ReadToEnd();
+            process.WaitForExit();
+            if( process.ExitCode == 0 && text.Contains( holding ) )
               return file;
-            }
           }
         }
-
-        System.Threading.Thread.Sleep( 500 );
       }
 
-      throw new TimeoutException( "No PDF came out of the CUPS PDF printer in " + folder + " (run printer.sh)." );
+      throw new TimeoutException( "No PDF holding \"" + holding + "\" came out of the CUPS PDF printer in " + folder + " (run printer.sh)." );
     }
   }
 }
