@@ -188,6 +188,30 @@ namespace Xceed.Compression.Tests
       Assert.Throws<LicenseException>( () => Xceed.Compression.Formats.Licenser.LicenseKey = "ZIN72-ABCDE-FGHIJ-KLMN" );
     }
 
+    /// <summary>
+    /// Without a licence (a new domain, where no test licence is registered) the formatted streams give
+    /// the licence exception, not a failure of the footer written over the absent inner stream.
+    /// </summary>
+    [Fact]
+    public void FormattedStreamsWithoutLicenceGiveTheLicenceException()
+    {
+      AppDomain domain = AppDomain.CreateDomain( "unlicensed", null, AppDomain.CurrentDomain.SetupInformation );
+      try
+      {
+        domain.DoCallBack( CompressWithoutLicence );
+      }
+      finally
+      {
+        AppDomain.Unload( domain );
+      }
+    }
+
+    private static void CompressWithoutLicence()
+    {
+      Assert.Throws<LicenseException>( () => GZipCompressedStream.Compress( new byte[ 3 ] ) );
+      Assert.Throws<LicenseException>( () => XceedCompressedStream.Compress( new byte[ 3 ] ) );
+    }
+
     private static byte[] ReadSome( Stream stream, int count )
     {
       byte[] buffer = new byte[ count ];

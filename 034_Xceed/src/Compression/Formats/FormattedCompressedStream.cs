@@ -287,8 +287,8 @@ namespace Xceed.Compression.Formats
 
       if( m_firstWrite )
       {
-        m_firstWrite = false;
         m_innerStream = this.WriteHeader( m_headerFooterStream );
+        m_firstWrite = false;
       }
 
       if( m_innerStream == null )
