@@ -151,6 +151,8 @@ namespace Xceed.Compression
         m_stream = inner;
         m_compressor = compressor;
         m_decompressor = decompressor;
+        // A PPMd engine writes its header when created: its end mark must follow, even with no data.
+        m_dataWritten = compressor is ManagedPPMdCompressor;
       }
       catch( Exception e )
       {

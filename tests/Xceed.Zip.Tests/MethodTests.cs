@@ -40,11 +40,12 @@ namespace Xceed.Zip.Tests
     }
 
     /// <summary>
-    /// BZip2 and LZMA entries written here are read by 7z.
+    /// BZip2, LZMA and PPMd entries written here, an empty one too, are read by 7z.
     /// </summary>
     [Theory]
     [InlineData( CompressionMethod.BZip2 )]
     [InlineData( CompressionMethod.LZMA )]
+    [InlineData( CompressionMethod.PPMd )]
     public void WrittenMethodsAreReadBy7z( CompressionMethod method )
     {
       using( TempDir dir = new TempDir() )
@@ -56,6 +57,7 @@ namespace Xceed.Zip.Tests
         ZipArchive zip = new ZipArchive( new DiskFile( zipPath ) );
         zip.DefaultCompressionMethod = method;
         new DiskFile( source ).CopyTo( zip, true );
+        new DiskFile( dir.Write( "empty.txt", "" ) ).CopyTo( zip, true );
 
         Assert.Contains( "Everything is Ok", Tool.Run( "7z", "t " + Tool.Quote( zipPath ) ) );
         Assert.Equal( content, Tool.Run( "7z", "x -so " + Tool.Quote( zipPath ) + " data.txt" ) );
