@@ -242,6 +242,12 @@ public class IsolatedFile : AbstractFile
       {
         return false;
       }
+
+      // Mono's store gives this when the parent folder does not exist.
+      catch( System.Security.SecurityException )
+      {
+        return false;
+      }
     }
   }
 

@@ -335,6 +335,11 @@ namespace Xceed.FileSystem
                 {
                     return false;
                 }
+                // Mono's store gives this when the parent folder does not exist.
+                catch (System.IndexOutOfRangeException)
+                {
+                    return false;
+                }
             }
         }
         //=========================================================================

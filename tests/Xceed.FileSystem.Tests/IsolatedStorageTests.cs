@@ -40,6 +40,11 @@ namespace Xceed.FileSystem.Tests
           Assert.Equal( "isolated", File.ReadAllText( temp.Combine( "back", "tree", "note.txt" ) ) );
           Assert.Equal( "alpha", File.ReadAllText( temp.Combine( "back", "tree", "a.txt" ) ) );
 
+          // Into a sub-folder not made yet: Mono's store fails the look-ups under it with other errors than "not found".
+          new DiskFolder( temp.Combine( "tree" ) ).CopyTo( new IsolatedFolder( store.FullName + "new/deeper" ), true );
+          Assert.True( new IsolatedFile( store.FullName + "new/deeper/tree/sub/b.txt" ).Exists );
+          Assert.False( new IsolatedFile( store.FullName + "none/x.txt" ).Exists );
+
           b.Delete();
           Assert.False( new IsolatedFile( store.FullName + "tree/sub/b.txt" ).Exists );
         }
