@@ -92,6 +92,8 @@ namespace Examples
       }
       catch( LicenseException ex )
       {
+        // Nothing was zipped: the zip file begun for it is removed.
+        File.Delete( zipPath );
         Console.WriteLine( "License refused: " + ex.Message );
         return 3;
       }

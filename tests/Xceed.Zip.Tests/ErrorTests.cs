@@ -31,6 +31,36 @@ namespace Xceed.Zip.Tests
     }
 
     /// <summary>
+    /// The zip example, its licence refused (a new domain, where no test licence is registered),
+    /// leaves no zip file behind.
+    /// </summary>
+    [Fact]
+    public void ZipExampleRefusedLeavesNoZipFile()
+    {
+      using( TempDir dir = new TempDir() )
+      {
+        dir.Write( "in/a.txt", "alpha" );
+        AppDomain domain = AppDomain.CreateDomain( "unlicensed", null, AppDomain.CurrentDomain.SetupInformation );
+        try
+        {
+          domain.SetData( "folder", dir.Combine( "in" ) );
+          domain.DoCallBack( ZipWithoutLicence );
+        }
+        finally
+        {
+          AppDomain.Unload( domain );
+        }
+
+        Assert.False( File.Exists( dir.Combine( "in.zip" ) ) );
+      }
+    }
+
+    private static void ZipWithoutLicence()
+    {
+      Assert.Equal( 3, Examples.ZipExample.Run( new[] { ( string )AppDomain.CurrentDomain.GetData( "folder" ) } ) );
+    }
+
+    /// <summary>
     /// A missing part of a split archive fails the read (ZipIOException) once DiskRequired answers
     /// Fail.
     /// </summary>
