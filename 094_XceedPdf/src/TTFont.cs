@@ -65,11 +65,14 @@ namespace Xceed.Pdf
       }
       else
       {
+        // Not embedded: the reader finds the face by its name, which carries the style (",Bold",
+        // ",Italic", ",BoldItalic"); the widths are measured with the drawing font (GlyphWidth).
         _ascent = 0.8f;
         _descent = 0.2f;
         _height = 1.0f;
-        _internalStyle = ( FontStyle )0;
-        _name = null;
+        _internalStyle = ( ( _internalFont != null ) ? _internalFont.Style : _localStyle ) & ( FontStyle.Bold | FontStyle.Italic );
+        _name = PostScriptName( sourceName ) + ( ( _internalStyle == 0 ) ? "" : "," + _internalStyle.ToString().Replace( ", ", "" ) );
+        _measureName = sourceName;
       }
 
       if( string.IsNullOrEmpty( _name ) )
@@ -84,7 +87,13 @@ namespace Xceed.Pdf
       if( ch == '\0' )
         return 0;
       if( _corrupted )
-        return 500;
+      {
+        // 1000 pixels at 96 dpi: one em in thousandths.
+        int width;
+        if( !_measuredWidths.TryGetValue( ch, out width ) )
+          _measuredWidths[ ch ] = width = ( int )Math.Round( Xceed.Drawing.Font.GetTextWidth( ch.ToString(), _measureName, 750f, _internalStyle ) );
+        return width;
+      }
       return _ttf.GlyphWidth( ch );
     }
 
@@ -261,6 +270,8 @@ namespace Xceed.Pdf
     private Xceed.Pdf.Utils.TrueType.Font _ttf;
     private FontDescriptor _descriptor;
     private System.Collections.Generic.List<char[]> _codes;
+    private string _measureName;
+    private System.Collections.Generic.Dictionary<char, int> _measuredWidths = new System.Collections.Generic.Dictionary<char, int>();
   }
 
   /// <summary>

@@ -31,6 +31,11 @@ namespace Xceed.Pdf.Tests
       g.Brush = new SolidBrush( Color.Parse( 0, 0, 200 ) );
       g.DrawString( 50, 150, "Bold blue" );
 
+      // Arial: here a file the TrueType reader refuses, written unembedded; its style and widths are kept.
+      g.Font = new Xceed.Drawing.Font( "Arial", 14, FontStyle.Bold | FontStyle.Italic );
+      g.DrawString( 50, 250, "Styled Arial" );
+      Assert.True( g.StringWidth( "iiii" ) < g.StringWidth( "mmmm" ) / 2 );
+
       g.Font = dejaVu;
       g.Brush = new SolidBrush( Color.Black );
       float width = g.StringWidth( "Measured" );
@@ -52,6 +57,7 @@ namespace Xceed.Pdf.Tests
       Assert.Matches( @"\n\S+\s+TrueType\s+\S+\s+no\s+no\s+yes", fonts );
       Assert.Matches( @"DejaVuSans\s+TrueType\s+\S+\s+yes\s+no\s+yes", fonts );
       Assert.Matches( @"DejaVuSans-Bold\s+TrueType\s+\S+\s+yes\s+no\s+yes", fonts );
+      Assert.Matches( @"[,-]BoldItalic\s+TrueType", fonts );
 
       // The word's box found by pdftotext has the width Graphics measured.
       string boxes = PdfTestHelper.Tool( "pdftotext", "-bbox \"" + file + "\" -" );

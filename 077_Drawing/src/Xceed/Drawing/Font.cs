@@ -67,14 +67,14 @@ namespace Xceed.Drawing
     /// <summary>
     /// Width in pixels (96 dpi) of a single line of text.
     /// </summary>
-    public static float GetTextWidth( string text, string fontName, float size )
+    public static float GetTextWidth( string text, string fontName, float size, FontStyle style = FontStyle.Regular )
     {
       if( string.IsNullOrEmpty( text ) )
         return 0f;
 
       lock( s_measureLock )
       {
-        using( var font = new System.Drawing.Font( fontName, size, System.Drawing.GraphicsUnit.Point ) )
+        using( var font = new System.Drawing.Font( fontName, size, ( System.Drawing.FontStyle )style, System.Drawing.GraphicsUnit.Point ) )
         {
           return Font.MeasureGraphics.MeasureString( text, font, int.MaxValue, System.Drawing.StringFormat.GenericTypographic ).Width;
         }
