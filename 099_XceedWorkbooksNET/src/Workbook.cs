@@ -251,9 +251,7 @@ namespace Xceed.Workbooks.NET
     {
       if( HelperFunctions.IsPackageClosed( m_package ) )
       {
-        // Here the source is chosen by stream length, while Save and SaveAs(string) choose by
-        // whether a file name is set.
-        var wb = (m_stream.Length > 0 ? Load( m_stream ) : Load( m_filename ));
+        var wb = (!string.IsNullOrEmpty( m_filename ) ? Load( m_filename ) : Load( m_stream ));
         wb.SaveAs( stream );
         return;
       }

@@ -381,9 +381,7 @@ namespace Xceed.Workbooks.NET
         {
           newSheet = this[ sourceWorksheet.Id ];
           m_worksheets.Add( newSheetName, newSheet.Clone( newSheetName, this.Count() ) );
-          // This assumes the dictionary enumerates the newly added entry last, which holds only
-          // while no entries have been removed before.
-          newSheet = m_worksheets.Last().Value;
+          newSheet = m_worksheets[ newSheetName ];
 
           if( destinationWorksheetIndex != null )
           {

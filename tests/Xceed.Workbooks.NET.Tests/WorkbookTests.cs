@@ -22,6 +22,11 @@ namespace Xceed.Workbooks.NET.Tests
         workbook.Worksheets[ 0 ].Cells[ "A1" ].Value = "Hello";
         workbook.Worksheets[ 0 ].Cells[ "B2" ].Value = 42;
         workbook.Save();
+        var saved = new MemoryStream();
+        workbook.SaveAs( saved );
+        saved.Position = 0;
+        using( var fromSaved = Workbook.Load( saved ) )
+          Assert.Equal( "Hello", fromSaved.Worksheets[ 0 ].Cells[ "A1" ].Value );
       }
 
       TestHelpers.AssertValidOpenXml( path );
@@ -63,6 +68,9 @@ namespace Xceed.Workbooks.NET.Tests
         workbook.Worksheets.Remove( "Copy" );
         workbook.Worksheets.Move( "Summary", 0 );
         workbook.Worksheets.Remove( "Temp" );
+        var again = workbook.Worksheets.Copy( "Figures" );
+        Assert.Equal( "Figures (2)", again.Name );
+        workbook.Worksheets.Remove( again.Name );
         Assert.Equal( 3, workbook.Worksheets.Count );
         Assert.Throws<InvalidDataException>( () => workbook.Worksheets.Add( "Figures" ) );
         workbook.Save();
