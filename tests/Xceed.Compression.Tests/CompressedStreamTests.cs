@@ -120,6 +120,31 @@ namespace Xceed.Compression.Tests
       return output.ToArray();
     }
 
+    /// <summary>
+    /// Deflate data coming in pieces of one size (as from a socket) lands each time at the same place
+    /// of the stream's read buffer: every piece must reach the inflater.
+    /// </summary>
+    [Fact]
+    public void DeflateReadsDataComingInEqualPieces()
+    {
+      byte[] data = TestData.Text( 100000 );
+      byte[] compressed = Write( data, CompressionMethod.Deflated, CompressionLevel.Normal );
+
+      Assert.Equal( data, ReadAll( new CompressedStream( new PieceStream( compressed ), CompressionMethod.Deflated, CompressionLevel.Normal ) ) );
+    }
+
+    private class PieceStream : MemoryStream
+    {
+      public PieceStream( byte[] data ) : base( data )
+      {
+      }
+
+      public override int Read( byte[] buffer, int offset, int count )
+      {
+        return base.Read( buffer, offset, Math.Min( count, 100 ) );
+      }
+    }
+
     [Fact]
     public void Deflate64CannotBeWritten()
     {

@@ -68,10 +68,9 @@ namespace Xceed.Compression.CompressionEngine.Managed
       if( inflater.IsFinished )
         return ReturnCode.Z_STREAM_END;
 
-      // Input left from an earlier call stays with the inflater; only new input is handed over.
-      bool leftover = ( z.next_in == z.fedArray ) && ( z.next_in_index + z.avail_in == z.fedEnd );
-
-      if( ( z.avail_in > 0 ) && !leftover && inflater.IsNeedingInput )
+      // Input left from an earlier call stays with the inflater, which then needs none: only an
+      // inflater that used all it was given takes the input (avail_in was set to 0 after it).
+      if( ( z.avail_in > 0 ) && inflater.IsNeedingInput )
       {
         inflater.SetInput( z.next_in, ( int )z.next_in_index, ( int )z.avail_in );
         z.fedArray = z.next_in;
