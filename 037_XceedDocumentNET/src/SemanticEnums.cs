@@ -5,11 +5,11 @@ namespace Xceed.Document.NET
     /// </summary>
     internal enum SemanticAlignment { Left, Center, Right, Justify, Distribute }
     internal enum SemanticBreakType { Line, Page, Column }
-    internal enum SemanticLineSpacingRule { Auto, Exact, AtLeast }
+    internal enum SemanticLineSpacingRule { Auto, Exact, AtLeast, ProportionalMultiplier }
     internal enum SemanticUnderlineType { None, Single, Double, Thick, Dotted, Dash, DotDash, DotDotDash, Wave }
     internal enum SemanticVerticalAlignment { Top, Center, Bottom }
     internal enum SemanticWidthType { Auto, Dxa, Pct, Nil }
-    internal enum SemanticWrapType { Inline, Square, Tight, Through, TopBottom, BehindText, InFrontOfText }
+    internal enum SemanticWrapType { Inline, Square, Tight, Through, TopBottom, BehindText, InFrontOfText, SquareLeft }
     internal enum SemanticContentControlType { RichText, PlainText, ComboBox, DropDownList, Date, CheckBox, Picture, Group, RepeatingSection }
     internal enum SemanticSectionBreakType { NextPage, Continuous, EvenPage, OddPage, NewColumn }
     /// <summary>

@@ -11,6 +11,7 @@ namespace Xceed.Document.NET
         WrapTight,
         WrapThrough,
         WrapBehindText,
-        WrapInFrontOfText
+        WrapInFrontOfText,
+        None
     }
 }

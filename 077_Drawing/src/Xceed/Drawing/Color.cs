@@ -12,6 +12,7 @@ namespace Xceed.Drawing
     public static Color Blue { get { return new Color( unchecked( ( int )0xFF0000FF ) ); } }
     public static Color DarkOrange { get { return new Color( unchecked( ( int )0xFFFF8C00 ) ); } }
     public static Color Transparent { get { return new Color( 0x00FFFFFF ); } }
+    public static Color Empty { get { return new Color( 0 ); } }
 
     private Color( int argb )
     {
@@ -26,6 +27,17 @@ namespace Xceed.Drawing
     public static Color Parse( int argb )
     {
       return new Color( argb );
+    }
+
+    /// <summary>Hex digits RRGGBB (opaque) or AARRGGBB, as colours are written in XML.</summary>
+    public static Color Parse( string hex )
+    {
+      if( hex == null )
+        throw new ArgumentNullException( "hex" );
+      var digits = hex.TrimStart( '#' );
+      if( digits.Length != 6 && digits.Length != 8 )
+        throw new FormatException( "A colour is RRGGBB or AARRGGBB: " + hex );
+      return new Color( unchecked( ( int )uint.Parse( digits.Length == 6 ? "FF" + digits : digits, System.Globalization.NumberStyles.HexNumber ) ) );
     }
 
     public static Color Parse( int r, int g, int b )

@@ -1,0 +1,347 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.IO.Packaging;
+using System.Linq;
+using System.Xml.Linq;
+using Xceed.Drawing;
+
+namespace Xceed.Document.NET
+{
+  /// <summary>
+  /// Base of every chart: the chart part (c:chartSpace, or cx:chartSpace for the extension charts),
+  /// its plot area and the series in it.
+  /// </summary>
+  public abstract class BaseChart
+  {
+    internal static readonly string ColorXml = "<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"?><cs:colorStyle xmlns:cs=\"http://schemas.microsoft.com/office/drawing/2012/chartStyle\" xmlns:a=\"http://schemas.openxmlformats.org/drawingml/2006/main\" meth=\"cycle\" id=\"10\"><a:schemeClr val=\"accent1\"/></cs:colorStyle>";
+    internal static readonly string StyleXml = "<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"?><cs:chartStyle xmlns:cs=\"http://schemas.microsoft.com/office/drawing/2012/chartStyle\" xmlns:a=\"http://schemas.openxmlformats.org/drawingml/2006/main\" id=\"201\"/>";
+
+    internal int _chartIndex;
+
+    protected BaseChart()
+    {
+      this.ExternalXml = new XElement( Document.c + "chartSpace",
+        new XAttribute( XNamespace.Xmlns + "c", Document.c.NamespaceName ),
+        new XAttribute( XNamespace.Xmlns + "a", Document.a.NamespaceName ),
+        new XAttribute( XNamespace.Xmlns + "r", Document.r.NamespaceName ),
+        new XElement( Document.c + "chart",
+          new XElement( Document.c + "plotArea", new XElement( Document.c + "layout" ) ),
+          new XElement( Document.c + "plotVisOnly", new XAttribute( "val", "1" ) ) ) );
+      var plotArea = this.ExternalXml.Descendants( Document.c + "plotArea" ).First();
+      var chartXml = this.CreateExternalChartXml();
+      plotArea.Add( chartXml );
+      if( this.IsAxisExist )
+        this.CreateChartAxis( chartXml, plotArea );
+    }
+
+    internal BaseChart( Paragraph parentParagraph, PackageRelationship packageRelationship, PackagePart packagePart, XDocument chartDocument, XElement plotArea )
+    {
+      this.ParentParagraph = parentParagraph;
+      this.RelationPackage = packageRelationship;
+      this.PackagePart = packagePart;
+      this.Document = parentParagraph?.Document;
+      this.ExternalXml = chartDocument?.Root;
+    }
+
+    internal Document Document { get; set; }
+    internal Paragraph ParentParagraph { get; set; }
+    internal PackageRelationship RelationPackage { get; set; }
+    public PackagePart PackagePart { get; set; }
+
+    /// <summary>The chart part's root element.</summary>
+    public XElement ExternalXml { get; internal set; }
+
+    public virtual bool IsAxisExist { get { return true; } }
+    public virtual short MaxSeriesCount { get { return short.MaxValue; } }
+
+    public bool ShowLegend
+    {
+      get { return this.ChartRoot?.Element( Document.c + "legend" ) != null; }
+      set
+      {
+        var root = this.ChartRoot;
+        if( root == null )
+          return;
+        var legend = root.Element( Document.c + "legend" );
+        if( value && legend == null )
+          root.Element( Document.c + "plotArea" )?.AddAfterSelf( new ChartLegend( ChartLegendPosition.Right, false ).Xml );
+        else if( !value )
+          legend?.Remove();
+      }
+    }
+
+    public List<BaseSeries> Series
+    {
+      get
+      {
+        var result = new List<BaseSeries>();
+        var chartXml = this.GetChartTypeXElement();
+        if( chartXml == null )
+          return result;
+        foreach( var element in chartXml.Elements( this.SeriesElementName ) )
+          result.Add( this.CreateSeries( element ) );
+        return result;
+      }
+    }
+
+    public void AddSeries( BaseSeries series )
+    {
+      if( series == null )
+        throw new ArgumentNullException( "series" );
+      if( !this.AllowedSeriesType.IsInstanceOfType( series ) )
+        throw new InvalidOperationException( "Series type " + series.GetType().Name + " is not allowed in " + this.GetType().Name + "." );
+      var chartXml = this.GetChartTypeXElement();
+      var existing = chartXml.Elements( this.SeriesElementName ).ToList();
+      if( existing.Count >= this.MaxSeriesCount )
+        throw new InvalidOperationException( "Maximum series for this chart is " + this.MaxSeriesCount + "." );
+      var index = existing.Count;
+      var idx = series.Xml.Element( Document.c + "idx" );
+      if( idx != null )
+        idx.SetAttributeValue( "val", index );
+      var order = series.Xml.Element( Document.c + "order" );
+      if( order != null )
+        order.SetAttributeValue( "val", index );
+      if( existing.Count > 0 )
+        existing.Last().AddAfterSelf( series.Xml );
+      else
+      {
+        var varyColors = chartXml.Element( Document.c + "varyColors" );
+        var last = chartXml.Elements().LastOrDefault( e => e.Name.LocalName == "barDir" || e.Name.LocalName == "grouping" || e.Name.LocalName == "varyColors" || e.Name.LocalName == "scatterStyle" || e.Name.LocalName == "radarStyle" || e.Name.LocalName == "ofPieType" );
+        if( last != null )
+          last.AddAfterSelf( series.Xml );
+        else
+          chartXml.AddFirst( series.Xml );
+      }
+      series.PackagePart = this.PackagePart;
+      this.AdjustXml( series );
+    }
+
+    protected XElement ChartRoot { get { return this.ExternalXml?.Element( Document.c + "chart" ); } }
+
+    protected virtual XName SeriesElementName { get { return Document.c + "ser"; } }
+    protected abstract BaseSeries CreateSeries( XElement element );
+    protected abstract Type AllowedSeriesType { get; }
+    protected abstract XElement CreateExternalChartXml();
+    protected virtual XElement GetChartTypeXElement()
+    {
+      return this.ExternalXml?.Descendants( Document.c + this.GetChartTypeXmlName() ).FirstOrDefault();
+    }
+    protected abstract string GetChartTypeXmlName();
+
+    /// <summary>A category axis and a value axis, each crossing the other.</summary>
+    protected virtual void CreateChartAxis( XElement chartXml, XElement plotAreaXml )
+    {
+      var catId = Axis.GenerateAxisPositionId();
+      var valId = Axis.GenerateAxisPositionId();
+      chartXml.Add( new XElement( Document.c + "axId", new XAttribute( "val", catId ) ) );
+      chartXml.Add( new XElement( Document.c + "axId", new XAttribute( "val", valId ) ) );
+      plotAreaXml.Add( new XElement( Document.c + "catAx",
+        new XElement( Document.c + "axId", new XAttribute( "val", catId ) ),
+        new XElement( Document.c + "scaling", new XElement( Document.c + "orientation", new XAttribute( "val", "minMax" ) ) ),
+        new XElement( Document.c + "delete", new XAttribute( "val", "0" ) ),
+        new XElement( Document.c + "axPos", new XAttribute( "val", ValueAxis.BottomAxPos ) ),
+        new XElement( Document.c + "crossAx", new XAttribute( "val", valId ) ) ) );
+      plotAreaXml.Add( ValueAxis.CreateValAxXml( valId, catId, ValueAxis.LeftAxPos ) );
+    }
+
+    internal virtual string GetChartUri( int chartIndex ) { return "/word/charts/chart" + chartIndex + ".xml"; }
+    internal virtual string GetContentType() { return "application/vnd.openxmlformats-officedocument.drawingml.chart+xml"; }
+    internal virtual string GetRelashionshipType() { return "http://schemas.openxmlformats.org/officeDocument/2006/relationships/chart"; }
+    internal virtual void AddColorAndStyle() { }
+    internal virtual void ReplaceDataPoint() { }
+    internal virtual void AdjustXml( BaseSeries serie ) { }
+
+    internal static string GetRelationshipIdByTargetUri( PackageRelationshipCollection relationships, Uri target )
+    {
+      foreach( var relationship in relationships )
+      {
+        var uri = relationship.TargetUri.IsAbsoluteUri ? relationship.TargetUri : PackUriHelper.ResolvePartUri( relationship.SourceUri, relationship.TargetUri );
+        if( uri.OriginalString == target.OriginalString )
+          return relationship.Id;
+      }
+      return null;
+    }
+  }
+
+  /// <summary>Base of the charts drawn in c:chartSpace with c:ser series.</summary>
+  public abstract class Chart : BaseChart
+  {
+    protected Chart() : base() { }
+    internal Chart( Paragraph parentParagraph, PackageRelationship packageRelationship, PackagePart packagePart, XDocument chartDocument, XElement plotArea )
+      : base( parentParagraph, packageRelationship, packagePart, chartDocument, plotArea ) { }
+  }
+
+  /// <summary>Base of every series: its XML element (c:ser or cx:series) and the data points.</summary>
+  public abstract class BaseSeries
+  {
+    internal const float DefaultWidth = 0.75f;
+    internal const float MaxWidth = 1584f * 12700f;
+
+    protected BaseSeries( string name )
+    {
+      this.Xml = new XElement( Document.c + "ser",
+        new XElement( Document.c + "idx", new XAttribute( "val", "0" ) ),
+        new XElement( Document.c + "order", new XAttribute( "val", "0" ) ),
+        new XElement( Document.c + "tx", new XElement( Document.c + "strRef", new XElement( Document.c + "f", "" ),
+          new XElement( Document.c + "strCache", new XElement( Document.c + "ptCount", new XAttribute( "val", "1" ) ),
+            new XElement( Document.c + "pt", new XAttribute( "idx", "0" ), new XElement( Document.c + "v", name ) ) ) ) ) );
+    }
+
+    protected BaseSeries( XElement xml )
+    {
+      this.Xml = xml;
+    }
+
+    internal XElement Xml { get; set; }
+    internal PackagePart _packagePart;
+    internal virtual PackagePart PackagePart { get { return _packagePart; } set { _packagePart = value; } }
+
+    internal void SetXml( XElement xml ) { this.Xml = xml; }
+
+    public virtual float Width
+    {
+      get
+      {
+        var width = this.Xml.Element( Document.c + "spPr" )?.Element( Document.a + "ln" )?.Attribute( "w" );
+        return width == null ? DefaultWidth : float.Parse( width.Value, CultureInfo.InvariantCulture ) / 12700f;
+      }
+      set
+      {
+        var size = value * 12700f;
+        if( size < 0 || size > MaxWidth )
+          throw new ArgumentOutOfRangeException( "Width", "Argument is outside the allowable range of values." );
+        this.GetOrCreateLine().SetAttributeValue( "w", ( ( int )size ).ToString( CultureInfo.InvariantCulture ) );
+      }
+    }
+
+    public virtual Color Color
+    {
+      get
+      {
+        var value = this.Xml.Element( Document.c + "spPr" )?.Element( Document.a + "solidFill" )?.Element( Document.a + "srgbClr" )?.Attribute( "val" )?.Value;
+        return string.IsNullOrEmpty( value ) ? Color.Empty : Color.Parse( int.Parse( "FF" + value, NumberStyles.HexNumber ) );
+      }
+      set
+      {
+        var spPr = this.GetOrCreateSpPr();
+        spPr.Element( Document.a + "solidFill" )?.Remove();
+        spPr.AddFirst( new XElement( Document.a + "solidFill", new XElement( Document.a + "srgbClr", new XAttribute( "val", value.ToHex() ) ) ) );
+      }
+    }
+
+    internal virtual void DataPointsPicture( BaseChart chart ) { }
+
+    internal bool IsPicture()
+    {
+      return this.LoadedDataPoints.OfType<DataPoint>().Any( point => point.IsPicture() );
+    }
+
+    internal void AppendPicture()
+    {
+      foreach( var point in this.LoadedDataPoints.OfType<DataPoint>() )
+      {
+        point.PackagePart = this.PackagePart;
+        if( point.IsPicture() )
+          point.AppendPicture();
+      }
+    }
+
+    internal void AddMarker()
+    {
+      foreach( var point in this.LoadedDataPoints.OfType<DataPoint>() )
+        point.AddMarker();
+    }
+
+    protected virtual IEnumerable<DataPointBase> LoadedDataPoints { get { return Enumerable.Empty<DataPointBase>(); } }
+    protected virtual void InitializeDataPoint() { }
+    protected virtual void InsertDataPoint( DataPointBase dataPoint ) { }
+    internal virtual void AddDataPointXml() { }
+
+    internal void MarkerXml()
+    {
+      if( this.Xml.Name.Namespace == Document.c && this.Xml.Element( Document.c + "marker" ) == null )
+        ( this.Xml.Element( Document.c + "spPr" ) ?? this.Xml.Element( Document.c + "tx" ) )?.AddAfterSelf( new XElement( Document.c + "marker", new XElement( Document.c + "symbol", new XAttribute( "val", "none" ) ) ) );
+    }
+
+    private XElement GetOrCreateSpPr()
+    {
+      var spPr = this.Xml.Element( Document.c + "spPr" );
+      if( spPr == null )
+      {
+        spPr = new XElement( Document.c + "spPr" );
+        ( this.Xml.Element( Document.c + "tx" ) ?? this.Xml.Element( Document.c + "order" ) )?.AddAfterSelf( spPr );
+        if( spPr.Parent == null )
+          this.Xml.AddFirst( spPr );
+      }
+      return spPr;
+    }
+
+    private XElement GetOrCreateLine()
+    {
+      var spPr = this.GetOrCreateSpPr();
+      var ln = spPr.Element( Document.a + "ln" );
+      if( ln == null )
+        spPr.Add( ln = new XElement( Document.a + "ln" ) );
+      return ln;
+    }
+  }
+
+  /// <summary>A c:ser series with per-point markers and pictures.</summary>
+  public abstract class CommonSeries : BaseSeries
+  {
+    protected CommonSeries( string name ) : base( name ) { }
+    protected CommonSeries( XElement xml ) : base( xml ) { }
+
+    protected virtual XElement GetSpPrElement( XElement colorData, string widthValue = null )
+    {
+      var ln = new XElement( Document.a + "ln" );
+      if( widthValue != null )
+        ln.SetAttributeValue( "w", widthValue );
+      return new XElement( Document.c + "spPr", colorData, ln );
+    }
+  }
+
+  /// <summary>The series of the bar, line, pie and radar charts.</summary>
+  public abstract class Series : CommonSeries
+  {
+    protected Series( string name ) : base( name ) { }
+    protected Series( XElement xml ) : base( xml ) { }
+  }
+
+  internal static class Axis
+  {
+    private static int s_lastId = 148921728;
+
+    internal static string GenerateAxisPositionId()
+    {
+      return System.Threading.Interlocked.Increment( ref s_lastId ).ToString( CultureInfo.InvariantCulture );
+    }
+  }
+
+  /// <summary>A c:valAx element.</summary>
+  public class ValueAxis
+  {
+    internal const string BottomAxPos = "b";
+    internal const string LeftAxPos = "l";
+
+    internal ValueAxis( XElement xml )
+    {
+      this.Xml = xml;
+    }
+
+    internal XElement Xml { get; private set; }
+
+    internal static XElement CreateValAxXml( string id, string crossId, string position )
+    {
+      return new XElement( Document.c + "valAx",
+        new XElement( Document.c + "axId", new XAttribute( "val", id ) ),
+        new XElement( Document.c + "scaling", new XElement( Document.c + "orientation", new XAttribute( "val", "minMax" ) ) ),
+        new XElement( Document.c + "delete", new XAttribute( "val", "0" ) ),
+        new XElement( Document.c + "axPos", new XAttribute( "val", position ) ),
+        new XElement( Document.c + "majorGridlines" ),
+        new XElement( Document.c + "crossAx", new XAttribute( "val", crossId ) ) );
+    }
+  }
+}

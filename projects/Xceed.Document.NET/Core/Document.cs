@@ -1,0 +1,609 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.IO.Packaging;
+using System.Linq;
+using System.Xml.Linq;
+
+namespace Xceed.Document.NET
+{
+  /// <summary>
+  /// A .docx document: the package, its main, styles, settings, font table, numbering, notes and
+  /// comments parts as XDocuments, the sections and the body's paragraphs and tables.
+  /// </summary>
+  public partial class Document : Container
+  {
+    #region Namespaces
+
+    internal static XNamespace w = "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
+    internal static XNamespace r = "http://schemas.openxmlformats.org/officeDocument/2006/relationships";
+    internal static XNamespace rel = "http://schemas.openxmlformats.org/package/2006/relationships";
+    internal static XNamespace a = "http://schemas.openxmlformats.org/drawingml/2006/main";
+    internal static XNamespace c = "http://schemas.openxmlformats.org/drawingml/2006/chart";
+    internal static XNamespace mainChartNs = c;
+    internal static XNamespace drawingNs = a;
+    internal static XNamespace DrawingNamespace = a;
+    internal static XNamespace cx = "http://schemas.microsoft.com/office/drawing/2014/chartex";
+    internal static XNamespace wp = "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing";
+    internal static XNamespace pic = "http://schemas.openxmlformats.org/drawingml/2006/picture";
+    internal static XNamespace v = "urn:schemas-microsoft-com:vml";
+    internal static XNamespace o = "urn:schemas-microsoft-com:office:office";
+    internal static XNamespace w10 = "urn:schemas-microsoft-com:office:word";
+    internal static XNamespace w14 = "http://schemas.microsoft.com/office/word/2010/wordml";
+    internal static XNamespace w15 = "http://schemas.microsoft.com/office/word/2012/wordml";
+    internal static XNamespace w16 = "http://schemas.microsoft.com/office/word/2018/wordml";
+    internal static XNamespace w16cex = "http://schemas.microsoft.com/office/word/2018/wordml/cex";
+    internal static XNamespace w16cid = "http://schemas.microsoft.com/office/word/2016/wordml/cid";
+    internal static XNamespace cr = "http://schemas.microsoft.com/office/comments/2020/reactions";
+    internal static XNamespace d = "http://www.w3.org/2000/09/xmldsig#";
+    internal static XNamespace doffice = "http://schemas.microsoft.com/office/2006/digsig";
+
+    internal const string MainContentType = "application/vnd.openxmlformats-officedocument.wordprocessingml.document.main+xml";
+    internal const string OfficeDocumentRelType = "http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument";
+    internal const string RelTypeBase = "http://schemas.openxmlformats.org/officeDocument/2006/relationships/";
+    private const string ContentTypeBase = "application/vnd.openxmlformats-officedocument.wordprocessingml.";
+
+    #endregion
+
+    #region Internal Members
+
+    internal Package _package;
+    internal MemoryStream _memoryStream;
+    internal XDocument _mainDoc;
+    internal XDocument _styles;
+    internal XDocument _fontTable;
+    internal XDocument _numbering;
+    internal XDocument _settings;
+    internal XDocument _footnotes;
+    internal XDocument _endnotes;
+    internal XDocument _theme;
+    internal PackagePart _stylesPart;
+    internal PackagePart _fontTablePart;
+    internal PackagePart _numberingPart;
+    internal PackagePart _settingsPart;
+    internal PackagePart _footnotesPart;
+    internal PackagePart _endnotesPart;
+    internal string _filename;
+    internal Stream _stream;
+
+    internal Comments m_comments;
+    internal CommentsExtended m_commentsEx;
+    internal CommentsIds m_commentsIds;
+    internal CommentsExtensible m_commentsExtensible;
+    internal People m_people;
+
+    private readonly List<Header> m_headers = new List<Header>();
+    private readonly List<List> m_lists = new List<List>();
+
+    #endregion
+
+    internal Document( Document document, XElement xml ) : base( document, xml )
+    {
+      this.Document = this;
+      this.CoreProperties = new Dictionary<string, string>();
+      this.CustomProperties = new Dictionary<string, CustomProperty>();
+    }
+
+    #region Public entry points
+
+    /// <summary>Creates a new, empty document that Save writes to the file.</summary>
+    public static Document Create( string filename )
+    {
+      Document document = new Document( null, null );
+      Document.PrepareDocument( ref document, DocumentTypes.Document );
+      document._filename = filename;
+      return document;
+    }
+
+    /// <summary>Creates a new, empty document that Save writes to the stream.</summary>
+    public static Document Create( Stream stream )
+    {
+      Document document = new Document( null, null );
+      Document.PrepareDocument( ref document, DocumentTypes.Document );
+      document._stream = stream;
+      return document;
+    }
+
+    /// <summary>
+    /// Loads a .docx file; a .txt file gives a new document with one paragraph a line. Save writes
+    /// back to the same file.
+    /// </summary>
+    public static Document Load( string filename )
+    {
+      if( filename == null )
+        throw new ArgumentNullException( "filename" );
+      if( !File.Exists( filename ) )
+        throw new FileNotFoundException( "The document could not be found.", filename );
+
+      Document document = new Document( null, null );
+      if( string.Equals( Path.GetExtension( filename ), ".txt", StringComparison.OrdinalIgnoreCase ) )
+      {
+        Document.PrepareDocument( ref document, DocumentTypes.Document );
+        TxtConverter.TxtToWord( ref document, filename );
+      }
+      else
+      {
+        using( var file = File.OpenRead( filename ) )
+          document.Open( file );
+      }
+      document._filename = filename;
+      return document;
+    }
+
+    /// <summary>Loads a .docx from a stream; Save writes back to it.</summary>
+    public static Document Load( Stream stream )
+    {
+      if( stream == null )
+        throw new ArgumentNullException( "stream" );
+      Document document = new Document( null, null );
+      document.Open( stream );
+      document._stream = stream;
+      return document;
+    }
+
+    public virtual void Save( string password = "" )
+    {
+      if( !string.IsNullOrEmpty( _filename ) )
+        this.SaveAs( _filename );
+      else if( _stream != null )
+        this.SaveAs( _stream );
+      else
+        throw new InvalidOperationException( "Saving needs to be done to a document or a stream." );
+    }
+
+    /// <summary>Saves to the file; a .txt file gets the paragraphs' text, one a line.</summary>
+    public void SaveAs( string filename )
+    {
+      if( string.Equals( Path.GetExtension( filename ), ".txt", StringComparison.OrdinalIgnoreCase ) )
+      {
+        TxtConverter.ExportToTxt( this.Paragraphs.Select( p => p.Text ), filename );
+        return;
+      }
+      this.Flush();
+      using( var file = new FileStream( filename, FileMode.Create, FileAccess.Write ) )
+        _memoryStream.WriteTo( file );
+    }
+
+    public void SaveAs( Stream stream )
+    {
+      this.Flush();
+      if( stream.CanSeek )
+      {
+        stream.SetLength( 0 );
+        stream.Position = 0;
+      }
+      _memoryStream.WriteTo( stream );
+      stream.Flush();
+    }
+
+    public virtual Document Copy()
+    {
+      this.Flush();
+      var copy = new Document( null, null );
+      copy.Open( new MemoryStream( _memoryStream.ToArray() ) );
+      copy._filename = _filename;
+      copy._stream = _stream;
+      return copy;
+    }
+
+    public List<Section> Sections
+    {
+      get
+      {
+        var body = this.Xml;
+        var sections = new List<Section>();
+        foreach( var sectPr in body.Descendants( w + "sectPr" ).Where( s => s.Parent.Name == w + "pPr" || s.Parent == body ) )
+          sections.Add( new Section( this, sectPr ) );
+        return sections;
+      }
+    }
+
+    public List<List> Lists { get { return m_lists; } }
+
+    public List<Comment> Comments
+    {
+      get { return this.GetCommentsList(); }
+    }
+
+    public Dictionary<string, string> CoreProperties { get; private set; }
+    public Dictionary<string, CustomProperty> CustomProperties { get; private set; }
+
+    public double PageWidth { get { return this.LastSection.PageWidth; } set { this.LastSection.PageWidth = value; } }
+    public double PageHeight { get { return this.LastSection.PageHeight; } set { this.LastSection.PageHeight = value; } }
+    public double MarginLeft { get { return this.LastSection.MarginLeft; } set { this.LastSection.MarginLeft = value; } }
+    public double MarginRight { get { return this.LastSection.MarginRight; } set { this.LastSection.MarginRight = value; } }
+    public double MarginTop { get { return this.LastSection.MarginTop; } set { this.LastSection.MarginTop = value; } }
+    public double MarginBottom { get { return this.LastSection.MarginBottom; } set { this.LastSection.MarginBottom = value; } }
+
+    public void AddCoreProperty( string propertyName, string propertyValue )
+    {
+      if( string.IsNullOrEmpty( propertyName ) || propertyName.IndexOf( ':' ) < 1 )
+        throw new ArgumentException( "A core property name is prefix:name, such as dc:title.", "propertyName" );
+      this.CoreProperties[ propertyName ] = propertyValue;
+    }
+
+    public void AddCustomProperty( CustomProperty property )
+    {
+      this.CustomProperties[ property.Name ] = property;
+    }
+
+    /// <summary>A new numbering instance for the options; its items are placed with InsertList.</summary>
+    public List AddList( ListOptions listOptions )
+    {
+      var list = new List( this, listOptions ?? new ListOptions() );
+      m_lists.Add( list );
+      return list;
+    }
+
+    /// <summary>Appends the list's items to the body.</summary>
+    public List InsertList( List list )
+    {
+      foreach( var item in list.Items )
+        this.AddToBody( item.Xml );
+      return list;
+    }
+
+    /// <summary>Adds an image part to the package; Paragraph.AppendPicture shows it.</summary>
+    public Image AddImage( string filename )
+    {
+      using( var file = File.OpenRead( filename ) )
+        return this.AddImage( file, Path.GetExtension( filename ), Path.GetFileName( filename ) );
+    }
+
+    public Image AddImage( Stream stream, string extension = ".png" )
+    {
+      return this.AddImage( stream, extension, null );
+    }
+
+    /// <summary>
+    /// Puts the watermark in the header of each section it is for (all of them, or those it
+    /// selected), creating the header where the section has none.
+    /// </summary>
+    public void AddWatermark( Watermark watermark )
+    {
+      if( watermark == null )
+        throw new ArgumentNullException( "watermark" );
+      var sections = this.Sections;
+      for( int i = 0; i < sections.Count; i++ )
+      {
+        if( watermark.Sections.Count > 0 && !watermark.Sections.Contains( i ) )
+          continue;
+        var header = sections[ i ].Header ?? sections[ i ].AddHeader();
+        header.WriteWatermark( watermark );
+      }
+    }
+
+    #endregion
+
+    #region Package
+
+    internal static void PrepareDocument( ref Document document, DocumentTypes documentType )
+    {
+      if( document == null )
+        document = new Document( null, null );
+      var memory = new MemoryStream();
+      using( var package = Package.Open( memory, FileMode.Create, FileAccess.ReadWrite ) )
+      {
+        var main = package.CreatePart( new Uri( "/word/document.xml", UriKind.Relative ), MainContentType, CompressionOption.Normal );
+        package.CreateRelationship( main.Uri, TargetMode.Internal, OfficeDocumentRelType );
+        WritePart( main, DocumentTemplate.MainDocument() );
+        foreach( var item in new[] {
+          Tuple.Create( "styles", DocumentTemplate.Styles() ),
+          Tuple.Create( "settings", DocumentTemplate.Settings() ),
+          Tuple.Create( "fontTable", DocumentTemplate.FontTable() ) } )
+        {
+          var part = package.CreatePart( new Uri( "/word/" + item.Item1 + ".xml", UriKind.Relative ), ContentTypeBase + item.Item1 + "+xml", CompressionOption.Normal );
+          main.CreateRelationship( new Uri( item.Item1 + ".xml", UriKind.Relative ), TargetMode.Internal, RelTypeBase + item.Item1 );
+          WritePart( part, item.Item2 );
+        }
+        var core = package.CreatePart( new Uri( "/docProps/core.xml", UriKind.Relative ), "application/vnd.openxmlformats-package.core-properties+xml", CompressionOption.Normal );
+        package.CreateRelationship( core.Uri, TargetMode.Internal, "http://schemas.openxmlformats.org/package/2006/relationships/metadata/core-properties" );
+        WritePart( core, DocumentTemplate.CoreProperties() );
+      }
+      memory.Position = 0;
+      document.Open( memory );
+      if( documentType == DocumentTypes.PDF )
+        document.Xml.Elements( w + "p" ).Remove();
+    }
+
+    /// <summary>Copies the stream into memory, opens it as a package and reads its parts.</summary>
+    private void Open( Stream stream )
+    {
+      var memory = new MemoryStream();
+      if( stream.CanSeek )
+        stream.Position = 0;
+      stream.CopyTo( memory );
+      memory.Position = 0;
+      Package package;
+      try
+      {
+        package = Package.Open( memory, FileMode.Open, FileAccess.ReadWrite );
+      }
+      catch( Exception exception )
+      {
+        throw new FileFormatException( "The file is not a valid .docx document.", exception );
+      }
+      var main = HelperFunctions.GetMainDocumentPart( package );
+      if( main == null )
+        throw new FileFormatException( "The file is not a valid .docx document: it has no main document part." );
+
+      _memoryStream = memory;
+      _package = package;
+      this.PackagePart = main;
+      _mainDoc = ReadPart( main );
+      this.Xml = _mainDoc.Root.Element( w + "body" );
+      _stylesPart = this.GetRelatedPart( "styles" );
+      _styles = _stylesPart == null ? null : ReadPart( _stylesPart );
+      _settingsPart = this.GetRelatedPart( "settings" );
+      _settings = _settingsPart == null ? null : ReadPart( _settingsPart );
+      _fontTablePart = this.GetRelatedPart( "fontTable" );
+      _fontTable = _fontTablePart == null ? null : ReadPart( _fontTablePart );
+      _numberingPart = this.GetRelatedPart( "numbering" );
+      _numbering = _numberingPart == null ? null : ReadPart( _numberingPart );
+      _footnotesPart = this.GetRelatedPart( "footnotes" );
+      _footnotes = _footnotesPart == null ? null : ReadPart( _footnotesPart );
+      _endnotesPart = this.GetRelatedPart( "endnotes" );
+      _endnotes = _endnotesPart == null ? null : ReadPart( _endnotesPart );
+      var themePart = this.GetRelatedPart( "theme" );
+      _theme = themePart == null ? null : ReadPart( themePart );
+      this.ReadCoreProperties();
+      this.LoadCommentsParts();
+      m_lists.Clear();
+      if( _numbering != null )
+        foreach( var num in _numbering.Root.Elements( w + "num" ) )
+          m_lists.Add( new List( this, int.Parse( num.Attribute( w + "numId" ).Value, CultureInfo.InvariantCulture ) ) );
+    }
+
+    /// <summary>Writes every XDocument back to its part and flushes the package into memory.</summary>
+    private void Flush()
+    {
+      WritePart( this.PackagePart, _mainDoc );
+      if( _stylesPart != null && _styles != null ) WritePart( _stylesPart, _styles );
+      if( _settingsPart != null && _settings != null ) WritePart( _settingsPart, _settings );
+      if( _fontTablePart != null && _fontTable != null ) WritePart( _fontTablePart, _fontTable );
+      if( _numbering != null ) WritePart( this.GetNumberingPart(), _numbering );
+      if( _footnotesPart != null && _footnotes != null ) WritePart( _footnotesPart, _footnotes );
+      if( _endnotesPart != null && _endnotes != null ) WritePart( _endnotesPart, _endnotes );
+      foreach( var header in m_headers )
+        WritePart( header.PackagePart, header.Xml.Document );
+      this.WriteCoreProperties();
+      this.SaveCommentsOnPackages();
+      _package.Flush();
+    }
+
+    internal PackagePart GetNumberingPart()
+    {
+      if( _numberingPart == null )
+        _numberingPart = this.CreateRelatedPart( "numbering", ContentTypeBase + "numbering+xml", "numbering.xml" );
+      return _numberingPart;
+    }
+
+    internal PackagePart GetRelatedPart( string type )
+    {
+      var relationship = this.PackagePart.GetRelationshipsByType( RelTypeBase + type ).FirstOrDefault();
+      if( relationship == null )
+        return null;
+      var uri = PackUriHelper.ResolvePartUri( this.PackagePart.Uri, relationship.TargetUri );
+      return _package.PartExists( uri ) ? _package.GetPart( uri ) : null;
+    }
+
+    internal PackagePart CreateRelatedPart( string type, string contentType, string fileName )
+    {
+      var uri = new Uri( "/word/" + fileName, UriKind.Relative );
+      var part = _package.PartExists( uri ) ? _package.GetPart( uri ) : _package.CreatePart( uri, contentType, CompressionOption.Normal );
+      if( !this.PackagePart.GetRelationshipsByType( RelTypeBase + type ).Any( rel => PackUriHelper.ResolvePartUri( this.PackagePart.Uri, rel.TargetUri ) == uri ) )
+        this.PackagePart.CreateRelationship( new Uri( fileName, UriKind.Relative ), TargetMode.Internal, RelTypeBase + type );
+      return part;
+    }
+
+    internal static XDocument ReadPart( PackagePart part )
+    {
+      using( var stream = part.GetStream( FileMode.Open, FileAccess.Read ) )
+        return XDocument.Load( stream );
+    }
+
+    internal static void WritePart( PackagePart part, XDocument xml )
+    {
+      using( var writer = new StreamWriter( new PackagePartStream( part.GetStream( FileMode.Create, FileAccess.Write ) ) ) )
+        xml.Save( writer, SaveOptions.None );
+    }
+
+    private Image AddImage( Stream stream, string extension, string fileName )
+    {
+      extension = ( extension ?? ".png" ).TrimStart( '.' ).ToLowerInvariant();
+      int index = 1;
+      Uri uri;
+      while( _package.PartExists( uri = new Uri( "/word/media/image" + index + "." + extension, UriKind.Relative ) ) )
+        index++;
+      var contentType = extension == "jpg" || extension == "jpeg" ? "image/jpeg" : "image/" + extension;
+      var part = _package.CreatePart( uri, contentType, CompressionOption.Normal );
+      using( var partStream = part.GetStream( FileMode.Create, FileAccess.Write ) )
+        stream.CopyTo( partStream );
+      var relationship = this.PackagePart.CreateRelationship( new Uri( "media/image" + index + "." + extension, UriKind.Relative ), TargetMode.Internal, RelTypeBase + "image" );
+      return new Image( this, relationship ) { FileName = fileName ?? Path.GetFileName( uri.OriginalString ) };
+    }
+
+    internal Header CreateHeader()
+    {
+      int index = 1;
+      while( _package.PartExists( new Uri( "/word/header" + index + ".xml", UriKind.Relative ) ) )
+        index++;
+      var part = _package.CreatePart( new Uri( "/word/header" + index + ".xml", UriKind.Relative ), ContentTypeBase + "header+xml", CompressionOption.Normal );
+      var relationship = this.PackagePart.CreateRelationship( new Uri( "header" + index + ".xml", UriKind.Relative ), TargetMode.Internal, RelTypeBase + "header" );
+      var xml = new XDocument( new XElement( w + "hdr", DocumentTemplate.RootNamespaces(), new XElement( w + "p" ) ) );
+      var header = new Header( this, xml.Root, part, relationship.Id );
+      m_headers.Add( header );
+      return header;
+    }
+
+    internal Header GetHeader( string relationshipId )
+    {
+      var header = m_headers.FirstOrDefault( h => h.RelationshipId == relationshipId );
+      if( header != null || !this.PackagePart.RelationshipExists( relationshipId ) )
+        return header;
+      var relationship = this.PackagePart.GetRelationship( relationshipId );
+      var part = _package.GetPart( PackUriHelper.ResolvePartUri( this.PackagePart.Uri, relationship.TargetUri ) );
+      header = new Header( this, ReadPart( part ).Root, part, relationshipId );
+      m_headers.Add( header );
+      return header;
+    }
+
+    private Section LastSection
+    {
+      get
+      {
+        var sectPr = this.Xml.Element( w + "sectPr" );
+        if( sectPr == null )
+          this.Xml.Add( sectPr = DocumentTemplate.SectionProperties() );
+        return new Section( this, sectPr );
+      }
+    }
+
+    #endregion
+
+    #region Core properties
+
+    private const string CorePropertiesNs = "http://schemas.openxmlformats.org/package/2006/metadata/core-properties";
+    private static readonly Dictionary<string, XNamespace> CorePrefixes = new Dictionary<string, XNamespace>
+    {
+      { "cp", CorePropertiesNs }, { "dc", "http://purl.org/dc/elements/1.1/" }, { "dcterms", "http://purl.org/dc/terms/" }
+    };
+
+    private PackagePart GetCorePropertiesPart()
+    {
+      var relationship = _package.GetRelationshipsByType( "http://schemas.openxmlformats.org/package/2006/relationships/metadata/core-properties" ).FirstOrDefault();
+      if( relationship == null )
+        return null;
+      var uri = PackUriHelper.ResolvePartUri( new Uri( "/", UriKind.Relative ), relationship.TargetUri );
+      return _package.PartExists( uri ) ? _package.GetPart( uri ) : null;
+    }
+
+    private void ReadCoreProperties()
+    {
+      this.CoreProperties.Clear();
+      var part = this.GetCorePropertiesPart();
+      if( part == null )
+        return;
+      foreach( var element in ReadPart( part ).Root.Elements() )
+      {
+        var prefix = CorePrefixes.FirstOrDefault( p => p.Value == element.Name.Namespace ).Key;
+        if( prefix != null )
+          this.CoreProperties[ prefix + ":" + element.Name.LocalName ] = element.Value;
+      }
+    }
+
+    private void WriteCoreProperties()
+    {
+      var part = this.GetCorePropertiesPart();
+      if( part == null )
+      {
+        part = _package.CreatePart( new Uri( "/docProps/core.xml", UriKind.Relative ), "application/vnd.openxmlformats-package.core-properties+xml", CompressionOption.Normal );
+        _package.CreateRelationship( part.Uri, TargetMode.Internal, "http://schemas.openxmlformats.org/package/2006/relationships/metadata/core-properties" );
+      }
+      var root = new XElement( XName.Get( "coreProperties", CorePropertiesNs ), CorePrefixes.Select( p => new XAttribute( XNamespace.Xmlns + p.Key, p.Value ) ) );
+      foreach( var property in this.CoreProperties )
+      {
+        var parts = property.Key.Split( ':' );
+        XNamespace ns;
+        if( parts.Length == 2 && CorePrefixes.TryGetValue( parts[ 0 ], out ns ) )
+          root.Add( new XElement( ns + parts[ 1 ], property.Value ) );
+      }
+      WritePart( part, new XDocument( root ) );
+    }
+
+    #endregion
+
+    #region Body
+
+    /// <summary>Appends the element to the body, before the body's own section properties.</summary>
+    internal void AddToBody( XElement element )
+    {
+      var sectPr = this.Xml.Element( w + "sectPr" );
+      if( sectPr != null )
+        sectPr.AddBeforeSelf( element );
+      else
+        this.Xml.Add( element );
+    }
+
+    internal override void AppendElement( XElement element )
+    {
+      this.AddToBody( element );
+    }
+
+    internal double GetDocDefaultFontSize()
+    {
+      var size = _styles?.Root.Element( w + "docDefaults" )?.Element( w + "rPrDefault" )?.Element( w + "rPr" )?.Element( w + "sz" )?.Attribute( w + "val" )?.Value;
+      double halfPoints;
+      return size != null && double.TryParse( size, NumberStyles.Float, CultureInfo.InvariantCulture, out halfPoints ) ? halfPoints / 2 : 11d;
+    }
+
+    internal string GetDocDefaultFontFamily()
+    {
+      var fonts = _styles?.Root.Element( w + "docDefaults" )?.Element( w + "rPrDefault" )?.Element( w + "rPr" )?.Element( w + "rFonts" );
+      return fonts?.Attribute( w + "ascii" )?.Value ?? "Calibri";
+    }
+
+    /// <summary>
+    /// Removes the elements left empty below the given one (runs, paragraphs, sdt content...) with
+    /// no attributes, children or text, repeating until none is left.
+    /// </summary>
+    internal static void RemoveEmptyElements( XElement xml )
+    {
+      bool removed;
+      do
+      {
+        var empty = xml.Descendants().Where( e => !e.HasElements && !e.HasAttributes && string.IsNullOrEmpty( e.Value ) && e.Name.Namespace == w ).ToList();
+        removed = empty.Count > 0;
+        empty.ForEach( e => e.Remove() );
+      }
+      while( removed );
+    }
+
+    #endregion
+
+    #region Signature lines
+
+    /// <summary>A signature part of the package names the line's SetupID.</summary>
+    internal static bool IsSignatureLineSigned( SignatureLine signatureLine )
+    {
+      return GetSignatureObject( signatureLine ) != null;
+    }
+
+    /// <summary>The signature part for the line holds a signature value.</summary>
+    internal static bool IsSignatureLineValid( SignatureLine signatureLine )
+    {
+      var signature = GetSignatureObject( signatureLine )?.Document?.Root;
+      return signature != null && !string.IsNullOrEmpty( signature.Element( d + "SignatureValue" )?.Value );
+    }
+
+    private static XElement GetSignatureObject( SignatureLine signatureLine )
+    {
+      var package = signatureLine.Document?._package;
+      if( package == null )
+        return null;
+      foreach( var part in package.GetParts().Where( p => p.ContentType == "application/vnd.openxmlformats-package.digital-signature-xmlsignature+xml" ) )
+      {
+        var setupId = ReadPart( part ).Root.Descendants( doffice + "SetupID" ).FirstOrDefault();
+        if( setupId != null && setupId.Value == signatureLine.IdString )
+          return setupId;
+      }
+      return null;
+    }
+
+    #endregion
+  }
+
+  /// <summary>A custom document property (docProps/custom.xml).</summary>
+  public class CustomProperty
+  {
+    public CustomProperty( string name, object value )
+    {
+      this.Name = name;
+      this.Value = value;
+    }
+
+    public string Name { get; private set; }
+    public object Value { get; private set; }
+  }
+}
