@@ -366,7 +366,12 @@ namespace Xceed.Document.NET
       if( _footnotesPart != null && _footnotes != null ) WritePart( _footnotesPart, _footnotes );
       if( _endnotesPart != null && _endnotes != null ) WritePart( _endnotesPart, _endnotes );
       foreach( var header in m_headers )
+      {
+        // A header holds at least one paragraph.
+        if( !header.Xml.Elements( w + "p" ).Any() )
+          header.Xml.Add( new XElement( w + "p" ) );
         WritePart( header.PackagePart, header.Xml.Document );
+      }
       this.WriteCoreProperties();
       this.SaveCommentsOnPackages();
       _package.Flush();
@@ -431,7 +436,7 @@ namespace Xceed.Document.NET
         index++;
       var part = _package.CreatePart( new Uri( "/word/header" + index + ".xml", UriKind.Relative ), ContentTypeBase + "header+xml", CompressionOption.Normal );
       var relationship = this.PackagePart.CreateRelationship( new Uri( "header" + index + ".xml", UriKind.Relative ), TargetMode.Internal, RelTypeBase + "header" );
-      var xml = new XDocument( new XElement( w + "hdr", DocumentTemplate.RootNamespaces(), new XElement( w + "p" ) ) );
+      var xml = new XDocument( new XElement( w + "hdr", DocumentTemplate.RootNamespaces() ) );
       var header = new Header( this, xml.Root, part, relationship.Id );
       m_headers.Add( header );
       return header;

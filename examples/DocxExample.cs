@@ -1,0 +1,54 @@
+using System;
+using System.ComponentModel;
+using Xceed.Document.NET;
+
+namespace Examples
+{
+  /// <summary>
+  /// Writes a .docx with a heading, a paragraph and a two-column table.
+  ///   Examples.exe docx output.docx [--key LICENSEKEY]
+  /// </summary>
+  public static class DocxExample
+  {
+    public static int Run( string[] args )
+    {
+      string output = null, key = null;
+      for( int i = 0; i < args.Length; i++ )
+      {
+        if( args[ i ] == "--key" && i + 1 < args.Length )
+          key = args[ ++i ];
+        else if( output == null )
+          output = args[ i ];
+      }
+
+      if( output == null )
+      {
+        Console.Error.WriteLine( "usage: Examples.exe docx <output.docx> [--key LICENSEKEY]" );
+        return 2;
+      }
+
+      try
+      {
+        if( key != null )
+          Licenser.LicenseKey = key;
+
+        var document = Document.Create( output );
+        document.InsertParagraph( "Quarterly report" ).Heading( HeadingType.Heading1 );
+        document.InsertParagraph( "Sales by region:" );
+        var table = document.InsertTable( 3, 2 );
+        string[,] cells = { { "Region", "Sales" }, { "North", "120" }, { "South", "95" } };
+        for( int row = 0; row < 3; row++ )
+          for( int column = 0; column < 2; column++ )
+            table.Rows[ row ].Cells[ column ].Paragraphs[ 0 ].Append( cells[ row, column ] );
+        document.Save();
+        Console.WriteLine( "Wrote " + output + ": " + document.Paragraphs.Count + " paragraphs, 1 table." );
+        return 0;
+      }
+      catch( LicenseException exception )
+      {
+        Console.WriteLine( "Licence refused: " + exception.Message );
+        return 1;
+      }
+    }
+  }
+}
