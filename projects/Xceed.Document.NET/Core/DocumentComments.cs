@@ -115,7 +115,7 @@ namespace Xceed.Document.NET
     {
       if( m_comments == null )
         this.InitializeCommentsParts();
-      var comment = new Comment( this, text, author, date ) { ParentParaId = parentParaId };
+      var comment = new Comment( this, text, author, date ) { ParentParaId = parentParaId, DurableId = CommentsHelperFunctions.GenerateValidHexParaOrDurableId() };
       comment = this.WriteComment( comment );
       m_commentsEx.AddCommentElement( comment );
       return comment;
