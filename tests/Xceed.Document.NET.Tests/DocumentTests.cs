@@ -107,6 +107,40 @@ namespace Xceed.Document.NET.Tests
     }
 
     [Fact]
+    public void CoreAndCustomProperties_AreSavedAndLoaded()
+    {
+      var path = TestHelpers.TempFile();
+      var document = Document.Create( path );
+      document.AddCoreProperty( "dc:title", "Report" );
+      document.AddCustomProperty( new CustomProperty( "Pages", 12 ) );
+      document.AddCustomProperty( new CustomProperty( "Client", "ACME" ) );
+      Assert.Throws<ArgumentException>( () => document.AddCoreProperty( "title", "no prefix" ) );
+      document.Save();
+
+      Assert.Equal( "Report", TestHelpers.Docx( path, "print(doc.core_properties.title)" ) );
+      var loaded = Document.Load( path );
+      Assert.Equal( "Report", loaded.CoreProperties[ "dc:title" ] );
+      Assert.Equal( 12, loaded.CustomProperties[ "Pages" ].Value );
+      Assert.Equal( "ACME", loaded.CustomProperties[ "Client" ].Value );
+    }
+
+    [Fact]
+    public void CommentEnd_AtACharacterIndex_SplitsTheRunThere()
+    {
+      var path = TestHelpers.TempFile();
+      var document = Document.Create( path );
+      var first = document.InsertParagraph( "Start" );
+      var last = document.InsertParagraph( "Hello world" );
+      var comment = first.AddComment( "Spans two paragraphs", "Ann Lee", DateTime.UtcNow );
+      comment.SetCommentEndTo( last, 5 );
+      document.Save();
+
+      var runs = TestHelpers.Part( path, "word/document.xml" ).Root.Descendants( TestHelpers.W + "p" ).ElementAt( 1 ).Elements().Select( e => e.Name.LocalName + ":" + e.Value ).ToArray();
+      Assert.Equal( new[] { "r:Hello", "commentRangeEnd:", "r:", "r: world" }, runs );
+      Assert.Equal( "Hello world", TestHelpers.Docx( path, "print(doc.paragraphs[1].text)" ) );
+    }
+
+    [Fact]
     public void LoadingAFileThatIsNotADocx_GivesFileFormatException()
     {
       var path = TestHelpers.TempFile();

@@ -218,8 +218,8 @@ namespace Xceed.Document.NET
 
     public void AddCoreProperty( string propertyName, string propertyValue )
     {
-      if( string.IsNullOrEmpty( propertyName ) || propertyName.IndexOf( ':' ) < 1 )
-        throw new ArgumentException( "A core property name is prefix:name, such as dc:title.", "propertyName" );
+      if( Array.IndexOf( CorePropertyNames, propertyName ) < 0 )
+        throw new ArgumentException( "A core property is one of " + string.Join( ", ", CorePropertyNames ) + ".", "propertyName" );
       this.CoreProperties[ propertyName ] = propertyValue;
     }
 
@@ -297,9 +297,7 @@ namespace Xceed.Document.NET
           main.CreateRelationship( new Uri( item.Item1 + ".xml", UriKind.Relative ), TargetMode.Internal, RelTypeBase + item.Item1 );
           WritePart( part, item.Item2 );
         }
-        var core = package.CreatePart( new Uri( "/docProps/core.xml", UriKind.Relative ), "application/vnd.openxmlformats-package.core-properties+xml", CompressionOption.Normal );
-        package.CreateRelationship( core.Uri, TargetMode.Internal, "http://schemas.openxmlformats.org/package/2006/relationships/metadata/core-properties" );
-        WritePart( core, DocumentTemplate.CoreProperties() );
+        package.PackageProperties.Creator = string.Empty;
       }
       memory.Position = 0;
       document.Open( memory );
@@ -348,6 +346,7 @@ namespace Xceed.Document.NET
       var themePart = this.GetRelatedPart( "theme" );
       _theme = themePart == null ? null : ReadPart( themePart );
       this.ReadCoreProperties();
+      this.ReadCustomProperties();
       this.LoadCommentsParts();
       m_lists.Clear();
       if( _numbering != null )
@@ -373,6 +372,7 @@ namespace Xceed.Document.NET
         WritePart( header.PackagePart, header.Xml.Document );
       }
       this.WriteCoreProperties();
+      this.WriteCustomProperties();
       this.SaveCommentsOnPackages();
       _package.Flush();
     }
@@ -469,51 +469,117 @@ namespace Xceed.Document.NET
 
     #region Core properties
 
-    private const string CorePropertiesNs = "http://schemas.openxmlformats.org/package/2006/metadata/core-properties";
-    private static readonly Dictionary<string, XNamespace> CorePrefixes = new Dictionary<string, XNamespace>
+    /// <summary>The core properties by their prefixed names, over the package's own PackageProperties.</summary>
+    private static readonly string[] CorePropertyNames =
     {
-      { "cp", CorePropertiesNs }, { "dc", "http://purl.org/dc/elements/1.1/" }, { "dcterms", "http://purl.org/dc/terms/" }
+      "dc:title", "dc:subject", "dc:creator", "cp:keywords", "dc:description", "cp:lastModifiedBy", "cp:revision", "cp:category", "cp:contentStatus", "dc:language", "dc:identifier", "cp:version"
     };
 
-    private PackagePart GetCorePropertiesPart()
+    private static string GetCoreProperty( PackageProperties properties, string name )
     {
-      var relationship = _package.GetRelationshipsByType( "http://schemas.openxmlformats.org/package/2006/relationships/metadata/core-properties" ).FirstOrDefault();
-      if( relationship == null )
-        return null;
-      var uri = PackUriHelper.ResolvePartUri( new Uri( "/", UriKind.Relative ), relationship.TargetUri );
-      return _package.PartExists( uri ) ? _package.GetPart( uri ) : null;
+      switch( name )
+      {
+        case "dc:title": return properties.Title;
+        case "dc:subject": return properties.Subject;
+        case "dc:creator": return properties.Creator;
+        case "cp:keywords": return properties.Keywords;
+        case "dc:description": return properties.Description;
+        case "cp:lastModifiedBy": return properties.LastModifiedBy;
+        case "cp:revision": return properties.Revision;
+        case "cp:category": return properties.Category;
+        case "cp:contentStatus": return properties.ContentStatus;
+        case "dc:language": return properties.Language;
+        case "dc:identifier": return properties.Identifier;
+        default: return properties.Version;
+      }
     }
 
     private void ReadCoreProperties()
     {
       this.CoreProperties.Clear();
-      var part = this.GetCorePropertiesPart();
-      if( part == null )
-        return;
-      foreach( var element in ReadPart( part ).Root.Elements() )
+      foreach( var name in CorePropertyNames )
       {
-        var prefix = CorePrefixes.FirstOrDefault( p => p.Value == element.Name.Namespace ).Key;
-        if( prefix != null )
-          this.CoreProperties[ prefix + ":" + element.Name.LocalName ] = element.Value;
+        var value = GetCoreProperty( _package.PackageProperties, name );
+        if( value != null )
+          this.CoreProperties[ name ] = value;
       }
     }
 
     private void WriteCoreProperties()
     {
-      var part = this.GetCorePropertiesPart();
-      if( part == null )
-      {
-        part = _package.CreatePart( new Uri( "/docProps/core.xml", UriKind.Relative ), "application/vnd.openxmlformats-package.core-properties+xml", CompressionOption.Normal );
-        _package.CreateRelationship( part.Uri, TargetMode.Internal, "http://schemas.openxmlformats.org/package/2006/relationships/metadata/core-properties" );
-      }
-      var root = new XElement( XName.Get( "coreProperties", CorePropertiesNs ), CorePrefixes.Select( p => new XAttribute( XNamespace.Xmlns + p.Key, p.Value ) ) );
+      var properties = _package.PackageProperties;
       foreach( var property in this.CoreProperties )
       {
-        var parts = property.Key.Split( ':' );
-        XNamespace ns;
-        if( parts.Length == 2 && CorePrefixes.TryGetValue( parts[ 0 ], out ns ) )
-          root.Add( new XElement( ns + parts[ 1 ], property.Value ) );
+        switch( property.Key )
+        {
+          case "dc:title": properties.Title = property.Value; break;
+          case "dc:subject": properties.Subject = property.Value; break;
+          case "dc:creator": properties.Creator = property.Value; break;
+          case "cp:keywords": properties.Keywords = property.Value; break;
+          case "dc:description": properties.Description = property.Value; break;
+          case "cp:lastModifiedBy": properties.LastModifiedBy = property.Value; break;
+          case "cp:revision": properties.Revision = property.Value; break;
+          case "cp:category": properties.Category = property.Value; break;
+          case "cp:contentStatus": properties.ContentStatus = property.Value; break;
+          case "dc:language": properties.Language = property.Value; break;
+          case "dc:identifier": properties.Identifier = property.Value; break;
+          case "cp:version": properties.Version = property.Value; break;
+        }
       }
+    }
+
+    private const string CustomPropertiesRelType = "http://schemas.openxmlformats.org/officeDocument/2006/relationships/custom-properties";
+    private static readonly XNamespace CustomNs = "http://schemas.openxmlformats.org/officeDocument/2006/custom-properties";
+    private static readonly XNamespace VariantNs = "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes";
+
+    private PackagePart GetCustomPropertiesPart()
+    {
+      var relationship = _package.GetRelationshipsByType( CustomPropertiesRelType ).FirstOrDefault();
+      return relationship == null ? null : _package.GetPart( PackUriHelper.ResolvePartUri( new Uri( "/", UriKind.Relative ), relationship.TargetUri ) );
+    }
+
+    /// <summary>docProps/custom.xml: each property's typed value (vt:lpwstr, i4, r8, bool, filetime).</summary>
+    private void ReadCustomProperties()
+    {
+      this.CustomProperties.Clear();
+      var part = this.GetCustomPropertiesPart();
+      if( part == null )
+        return;
+      foreach( var property in ReadPart( part ).Root.Elements( CustomNs + "property" ) )
+      {
+        var value = property.Elements().FirstOrDefault();
+        object typed = value?.Value;
+        switch( value?.Name.LocalName )
+        {
+          case "i4": typed = int.Parse( value.Value, CultureInfo.InvariantCulture ); break;
+          case "r8": typed = double.Parse( value.Value, CultureInfo.InvariantCulture ); break;
+          case "bool": typed = value.Value == "true" || value.Value == "1"; break;
+          case "filetime": typed = DateTime.Parse( value.Value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal ); break;
+        }
+        var name = property.Attribute( "name" ).Value;
+        this.CustomProperties[ name ] = new CustomProperty( name, typed );
+      }
+    }
+
+    private void WriteCustomProperties()
+    {
+      var part = this.GetCustomPropertiesPart();
+      if( part == null )
+      {
+        if( this.CustomProperties.Count == 0 )
+          return;
+        part = _package.CreatePart( new Uri( "/docProps/custom.xml", UriKind.Relative ), "application/vnd.openxmlformats-officedocument.custom-properties+xml", CompressionOption.Normal );
+        _package.CreateRelationship( part.Uri, TargetMode.Internal, CustomPropertiesRelType );
+      }
+      int id = 2;
+      var root = new XElement( CustomNs + "Properties", new XAttribute( XNamespace.Xmlns + "vt", VariantNs ),
+        this.CustomProperties.Values.Select( p => new XElement( CustomNs + "property",
+          new XAttribute( "fmtid", "{D5CDD505-2E9C-101B-9397-08002B2CF9AE}" ), new XAttribute( "pid", id++ ), new XAttribute( "name", p.Name ),
+          p.Value is int ? new XElement( VariantNs + "i4", p.Value )
+          : p.Value is double ? new XElement( VariantNs + "r8", ( ( double )p.Value ).ToString( CultureInfo.InvariantCulture ) )
+          : p.Value is bool ? new XElement( VariantNs + "bool", ( bool )p.Value ? "true" : "false" )
+          : p.Value is DateTime ? new XElement( VariantNs + "filetime", ( ( DateTime )p.Value ).ToUniversalTime().ToString( "yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture ) )
+          : new XElement( VariantNs + "lpwstr", Convert.ToString( p.Value, CultureInfo.InvariantCulture ) ) ) ) );
       WritePart( part, new XDocument( root ) );
     }
 

@@ -85,12 +85,5 @@ namespace Xceed.Document.NET
       return new XDocument( new XElement( w + "fonts", RootNamespaces(),
         new[] { "Calibri", "Times New Roman", "Symbol", "Courier New", "Wingdings" }.Select( name => new XElement( w + "font", new XAttribute( w + "name", name ) ) ) ) );
     }
-
-    internal static XDocument CoreProperties()
-    {
-      XNamespace cp = "http://schemas.openxmlformats.org/package/2006/metadata/core-properties";
-      return new XDocument( new XElement( cp + "coreProperties", new XAttribute( XNamespace.Xmlns + "cp", cp ),
-        new XAttribute( XNamespace.Xmlns + "dc", "http://purl.org/dc/elements/1.1/" ) ) );
-    }
   }
 }
