@@ -201,7 +201,7 @@ namespace Xceed.Document.NET
                                                                  new XElement(XName.Get("textpath", "urn:schemas-microsoft-com:vml"),
                                                                                                    new XAttribute("style", "font-family:'" + Font.Name + "';font-size:" + FontSize.ToString() + "pt"),
                                                                                                    new XAttribute("string", Text)),
-                                                                 new XElement(XName.Get("wrap", Document.w.NamespaceName),
+                                                                 new XElement(XName.Get("wrap", Document.w10.NamespaceName),
                                                                               new XAttribute("anchorx", "margin"),
                                                                               new XAttribute("anchory", "margin")))))));
       headerXml.Add(sdtContent);

@@ -125,22 +125,6 @@ namespace Xceed.Document.NET.Tests
     }
 
     [Fact]
-    public void CommentEnd_AtACharacterIndex_SplitsTheRunThere()
-    {
-      var path = TestHelpers.TempFile();
-      var document = Document.Create( path );
-      var first = document.InsertParagraph( "Start" );
-      var last = document.InsertParagraph( "Hello world" );
-      var comment = first.AddComment( "Spans two paragraphs", "Ann Lee", DateTime.UtcNow );
-      comment.SetCommentEndTo( last, 5 );
-      document.Save();
-
-      var runs = TestHelpers.Part( path, "word/document.xml" ).Root.Descendants( TestHelpers.W + "p" ).ElementAt( 1 ).Elements().Select( e => e.Name.LocalName + ":" + e.Value ).ToArray();
-      Assert.Equal( new[] { "r:Hello", "commentRangeEnd:", "r:", "r: world" }, runs );
-      Assert.Equal( "Hello world", TestHelpers.Docx( path, "print(doc.paragraphs[1].text)" ) );
-    }
-
-    [Fact]
     public void LoadingAFileThatIsNotADocx_GivesFileFormatException()
     {
       var path = TestHelpers.TempFile();

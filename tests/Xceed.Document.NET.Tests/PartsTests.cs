@@ -122,7 +122,7 @@ namespace Xceed.Document.NET.Tests
       var signature = shape.Element( O + "signatureline" );
       Assert.Equal( "Jane Doe", signature.Attribute( O + "suggestedsigner" ).Value );
       Assert.Equal( "CEO", signature.Attribute( O + "suggestedsigner2" ).Value );
-      Assert.Equal( "False", signature.Attribute( "showsigndate" ).Value );
+      Assert.Equal( "false", signature.Attribute( "showsigndate" ).Value );
       Assert.Contains( "mso-position-horizontal:center", shape.Attribute( "style" ).Value );
       Assert.Contains( "mso-position-horizontal-relative:page", shape.Attribute( "style" ).Value );
 

@@ -334,7 +334,7 @@ namespace Xceed.Document.NET
             new XAttribute( Document.o + "suggestedsigner", options.Signer ?? string.Empty ), new XAttribute( Document.o + "suggestedsigner2", options.SignerTitle ?? string.Empty ),
             new XAttribute( Document.o + "suggestedsigneremail", options.SignerEmail ?? string.Empty ),
             new XAttribute( Document.o + "signinginstructions", options.Instructions ?? string.Empty ),
-            new XAttribute( "allowcomments", options.AllowComments.ToString() ), new XAttribute( "showsigndate", options.ShowDate.ToString() ),
+            new XAttribute( "allowcomments", options.AllowComments ? "true" : "false" ), new XAttribute( "showsigndate", options.ShowDate ? "true" : "false" ),
             new XAttribute( "issignatureline", "t" ) ) ) );
       var run = new XElement( Document.w + "r", pict );
       this.Xml.Add( run );
@@ -388,11 +388,6 @@ namespace Xceed.Document.NET
     public List<Row> Rows
     {
       get { return this.Xml.Elements( Document.w + "tr" ).Select( r => new Row( this.Document, r ) ).ToList(); }
-    }
-
-    public int ColumnCount
-    {
-      get { return this.Xml.Element( Document.w + "tblGrid" )?.Elements( Document.w + "gridCol" ).Count() ?? 0; }
     }
 
     /// <summary>Sets one of the table's borders: style (single, double, dashed, none...), size in eighths of a point, colour.</summary>

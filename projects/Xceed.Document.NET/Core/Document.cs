@@ -209,12 +209,10 @@ namespace Xceed.Document.NET
     public Dictionary<string, string> CoreProperties { get; private set; }
     public Dictionary<string, CustomProperty> CustomProperties { get; private set; }
 
-    public double PageWidth { get { return this.LastSection.PageWidth; } set { this.LastSection.PageWidth = value; } }
-    public double PageHeight { get { return this.LastSection.PageHeight; } set { this.LastSection.PageHeight = value; } }
-    public double MarginLeft { get { return this.LastSection.MarginLeft; } set { this.LastSection.MarginLeft = value; } }
-    public double MarginRight { get { return this.LastSection.MarginRight; } set { this.LastSection.MarginRight = value; } }
-    public double MarginTop { get { return this.LastSection.MarginTop; } set { this.LastSection.MarginTop = value; } }
-    public double MarginBottom { get { return this.LastSection.MarginBottom; } set { this.LastSection.MarginBottom = value; } }
+    /// <summary>The page width and side margins of the body's own (last) section, in points.</summary>
+    public double PageWidth { get { return this.LastSection.PageWidth; } }
+    public double MarginLeft { get { return this.LastSection.MarginLeft; } }
+    public double MarginRight { get { return this.LastSection.MarginRight; } }
 
     public void AddCoreProperty( string propertyName, string propertyValue )
     {
@@ -301,8 +299,6 @@ namespace Xceed.Document.NET
       }
       memory.Position = 0;
       document.Open( memory );
-      if( documentType == DocumentTypes.PDF )
-        document.Xml.Elements( w + "p" ).Remove();
     }
 
     /// <summary>Copies the stream into memory, opens it as a package and reads its parts.</summary>
