@@ -56,6 +56,25 @@ namespace Xceed.Document.NET.Tests
     }
 
     [Fact]
+    public void WatermarkScope_ChoosesTheHeaders_AndSelectedSectionsOnly()
+    {
+      var path = TestHelpers.TempFile();
+      var document = Document.Create( path );
+      var watermark = new TextWatermark { Text = "FIRST", Scope = SectionScope.FirstPage | SectionScope.EvenPages };
+      document.AddWatermark( watermark );
+      var unselected = new TextWatermark { Text = "NONE" };
+      unselected.SelectSections( 3 );
+      document.AddWatermark( unselected );
+      document.Save();
+
+      var sectPr = TestHelpers.Part( path, "word/document.xml" ).Root.Descendants( TestHelpers.W + "sectPr" ).Single();
+      Assert.Equal( new[] { "even", "first" }, sectPr.Elements( TestHelpers.W + "headerReference" ).Select( h => h.Attribute( TestHelpers.W + "type" ).Value ).OrderBy( t => t ).ToArray() );
+      Assert.NotNull( sectPr.Element( TestHelpers.W + "titlePg" ) );
+      Assert.NotNull( TestHelpers.Part( path, "word/settings.xml" ).Root.Element( TestHelpers.W + "evenAndOddHeaders" ) );
+      Assert.Equal( "FIRST|FIRST", TestHelpers.Docx( path, "s = doc.sections[0]\nprint('|'.join(e.get('string') for h in (s.first_page_header, s.even_page_header) for e in h._element.iter('{urn:schemas-microsoft-com:vml}textpath')))" ) );
+    }
+
+    [Fact]
     public void Job5_CommentsWithRepliesLikesAndResolve_FillTheCommentsParts()
     {
       var path = TestHelpers.TempFile();

@@ -451,19 +451,45 @@ namespace Xceed.Document.NET
     /// <summary>The default header, or null when the section has none.</summary>
     public Header Header
     {
-      get
-      {
-        var reference = this.Xml.Elements( Document.w + "headerReference" ).FirstOrDefault( h => h.Attribute( Document.w + "type" )?.Value == "default" );
-        return reference == null ? null : this.Document.GetHeader( reference.Attribute( Document.r + "id" ).Value );
-      }
+      get { return this.GetHeader( "default" ); }
     }
 
     /// <summary>Gives the section a new, empty default header.</summary>
     public Header AddHeader()
     {
+      return this.AddHeader( "default" );
+    }
+
+    /// <summary>The header of the type (default, first or even), or null.</summary>
+    internal Header GetHeader( string type )
+    {
+      var reference = this.Xml.Elements( Document.w + "headerReference" ).FirstOrDefault( h => h.Attribute( Document.w + "type" )?.Value == type );
+      return reference == null ? null : this.Document.GetHeader( reference.Attribute( Document.r + "id" ).Value );
+    }
+
+    /// <summary>
+    /// A new header of the type; a first-page header turns on the section's title page, an
+    /// even-page one the document's different odd and even headers.
+    /// </summary>
+    internal Header AddHeader( string type )
+    {
       var header = this.Document.CreateHeader();
-      this.Xml.Elements( Document.w + "headerReference" ).Where( h => h.Attribute( Document.w + "type" )?.Value == "default" ).Remove();
-      this.Xml.AddFirst( new XElement( Document.w + "headerReference", new XAttribute( Document.w + "type", "default" ), new XAttribute( Document.r + "id", header.RelationshipId ) ) );
+      this.Xml.Elements( Document.w + "headerReference" ).Where( h => h.Attribute( Document.w + "type" )?.Value == type ).Remove();
+      this.Xml.AddFirst( new XElement( Document.w + "headerReference", new XAttribute( Document.w + "type", type ), new XAttribute( Document.r + "id", header.RelationshipId ) ) );
+      if( type == "first" && this.Xml.Element( Document.w + "titlePg" ) == null )
+      {
+        var before = this.Xml.Elements().FirstOrDefault( e => e.Name.LocalName == "textDirection" || e.Name.LocalName == "bidi" || e.Name.LocalName == "rtlGutter" || e.Name.LocalName == "docGrid" || e.Name.LocalName == "printerSettings" );
+        if( before != null ) before.AddBeforeSelf( new XElement( Document.w + "titlePg" ) ); else this.Xml.Add( new XElement( Document.w + "titlePg" ) );
+      }
+      var settings = this.Document._settings?.Root;
+      if( type == "even" && settings != null && settings.Element( Document.w + "evenAndOddHeaders" ) == null )
+      {
+        // It follows the tab stop and hyphenation settings, which come before it in the schema's order.
+        var after = settings.Elements().LastOrDefault( e => e.Name.LocalName == "defaultTabStop" || e.Name.LocalName == "autoHyphenation" || e.Name.LocalName == "consecutiveHyphenLimit"
+          || e.Name.LocalName == "hyphenationZone" || e.Name.LocalName == "doNotHyphenateCaps" || e.Name.LocalName == "showEnvelope" || e.Name.LocalName == "summaryLength"
+          || e.Name.LocalName == "clickAndTypeStyle" || e.Name.LocalName == "defaultTableStyle" );
+        if( after != null ) after.AddAfterSelf( new XElement( Document.w + "evenAndOddHeaders" ) ); else settings.AddFirst( new XElement( Document.w + "evenAndOddHeaders" ) );
+      }
       return header;
     }
 

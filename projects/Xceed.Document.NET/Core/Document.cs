@@ -255,8 +255,9 @@ namespace Xceed.Document.NET
     }
 
     /// <summary>
-    /// Puts the watermark in the header of each section it is for (all of them, or those it
-    /// selected), creating the header where the section has none.
+    /// Puts the watermark in the headers of each section it is for (all of them, or those it
+    /// selected): the default header for odd pages, the first-page and even-page headers as its
+    /// scope asks, creating the headers that are missing.
     /// </summary>
     public void AddWatermark( Watermark watermark )
     {
@@ -267,8 +268,13 @@ namespace Xceed.Document.NET
       {
         if( watermark.Sections.Count > 0 && !watermark.Sections.Contains( i ) )
           continue;
-        var header = sections[ i ].Header ?? sections[ i ].AddHeader();
-        header.WriteWatermark( watermark );
+        foreach( var scope in new[] { Tuple.Create( SectionScope.OddPages, "default" ), Tuple.Create( SectionScope.FirstPage, "first" ), Tuple.Create( SectionScope.EvenPages, "even" ) } )
+        {
+          if( !watermark.HasScope( scope.Item1 ) )
+            continue;
+          var header = sections[ i ].GetHeader( scope.Item2 ) ?? sections[ i ].AddHeader( scope.Item2 );
+          header.WriteWatermark( watermark );
+        }
       }
     }
 
