@@ -107,6 +107,12 @@ namespace Xceed.Document.NET.Tests
       Assert.Equal( new[] { "Please check", "Checked" }, loaded.Comments.Select( c => c.Text ).ToArray() );
       Assert.True( loaded.Comments[ 0 ].Resolved );
       Assert.Equal( "Commented text", loaded.Paragraphs[ 0 ].Text );
+
+      // A loaded comment takes a reply into the parts it was read from.
+      loaded.Comments[ 0 ].AddReply( "Thanks", "Dan Fox", date.AddHours( 2 ) );
+      loaded.Save();
+      Assert.Equal( 3, TestHelpers.Part( path, "word/comments.xml" ).Root.Elements( TestHelpers.W + "comment" ).Count() );
+      Assert.Equal( 4, TestHelpers.Part( path, "word/people.xml" ).Root.Elements( W15 + "person" ).Count() );
     }
 
     [Fact]
