@@ -58,7 +58,7 @@ namespace Xceed.Document.NET
     {
       if( rowCount < 1 || columnCount < 1 )
         throw new ArgumentOutOfRangeException( rowCount < 1 ? "rowCount" : "columnCount", "A table has at least one row and one column." );
-      var table = Table.Create( this.Document, rowCount, columnCount, this.GetAvailableWidthTwips() );
+      var table = Table.Create( this.Document, rowCount, columnCount, ( int )( this.GetAvailableWidth() * 20 ) );
       this.AppendElement( table.Xml );
       return table;
     }
@@ -66,18 +66,6 @@ namespace Xceed.Document.NET
     internal virtual void AppendElement( XElement element )
     {
       this.Xml.Add( element );
-    }
-
-    private int GetAvailableWidthTwips()
-    {
-      try
-      {
-        return ( int )( this.GetAvailableWidth() * 20 );
-      }
-      catch( NullReferenceException )
-      {
-        return 9360;
-      }
     }
   }
 

@@ -428,7 +428,7 @@ namespace Xceed.Document.NET
       using( var partStream = part.GetStream( FileMode.Create, FileAccess.Write ) )
         stream.CopyTo( partStream );
       var relationship = this.PackagePart.CreateRelationship( new Uri( "media/image" + index + "." + extension, UriKind.Relative ), TargetMode.Internal, RelTypeBase + "image" );
-      return new Image( this, relationship ) { FileName = fileName ?? Path.GetFileName( uri.OriginalString ) };
+      return new Image( relationship ) { FileName = fileName ?? Path.GetFileName( uri.OriginalString ) };
     }
 
     internal Header CreateHeader()

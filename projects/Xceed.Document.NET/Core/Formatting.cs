@@ -50,13 +50,11 @@ namespace Xceed.Document.NET
   /// <summary>An image part of the document and the main part's relationship to it.</summary>
   public class Image
   {
-    internal Image( Document document, PackageRelationship relationship )
+    internal Image( PackageRelationship relationship )
     {
-      this.Document = document;
       _pr = relationship;
     }
 
-    internal Document Document { get; private set; }
     internal PackageRelationship _pr;
 
     public string Id { get { return _pr.Id; } }
