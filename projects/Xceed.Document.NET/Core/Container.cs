@@ -526,11 +526,11 @@ namespace Xceed.Document.NET
           new XElement( Document.w + "docPartGallery", new XAttribute( Document.w + "val", "Watermarks" ) ),
           new XElement( Document.w + "docPartUnique" ) ) ) );
       var text = watermark as TextWatermark;
+      foreach( var existing in this.Xml.Elements( Document.w + "sdt" ).ToList() )
+        if( text != null ? TextWatermark.Create( existing ) != null : existing.Descendants( Document.w + "r" ).Any( r => PictureWatermark.Create( r ) != null ) )
+          existing.Remove();
       if( text != null )
       {
-        foreach( var existing in this.Xml.Elements( Document.w + "sdt" ).ToList() )
-          if( TextWatermark.Create( existing ) != null )
-            existing.Remove();
         text.WriteNewWatermark( sdt );
         this.Xml.AddFirst( sdt );
         return;
