@@ -26,5 +26,23 @@ namespace Xceed.Wpf.Toolkit
         return _NextTabCommand;
       }
     }
+
+    private static RoutedCommand _AddTabCommand = new RoutedCommand();
+    public static RoutedCommand AddTab
+    {
+      get
+      {
+        return _AddTabCommand;
+      }
+    }
+
+    private static RoutedCommand _RemoveTabCommand = new RoutedCommand();
+    public static RoutedCommand RemoveTab
+    {
+      get
+      {
+        return _RemoveTabCommand;
+      }
+    }
   }
 }

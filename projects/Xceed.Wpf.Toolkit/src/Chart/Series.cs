@@ -1,0 +1,167 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+
+namespace Xceed.Wpf.Toolkit.Chart
+{
+  /// <summary>
+  /// A set of data points drawn by one layout engine (columns by default) in an Area. Refresh
+  /// rebuilds its primitives through the engine; the Area lays them out.
+  /// </summary>
+  public class Series
+  {
+    private readonly DataPointsList<DataPoint> m_dataPoints = new DataPointsList<DataPoint>();
+    private readonly ChartPrimitivesList<ChartPrimitive> m_layoutPrimitives = new ChartPrimitivesList<ChartPrimitive>();
+    private readonly ChartPrimitivesList<ChartPrimitive> m_layoutHints = new ChartPrimitivesList<ChartPrimitive>();
+    private LayoutEngine m_layout;
+
+    public Series()
+    {
+      this.DefaultInterior = new SolidColorBrush( Colors.SteelBlue );
+      this.HintLineLength = 10d;
+      m_dataPoints.ListChanged += ( sender, e ) => this.Refresh();
+    }
+
+    public Area Area { get; internal set; }
+
+    public DataPointsList<DataPoint> DataPoints
+    {
+      get { return m_dataPoints; }
+    }
+
+    public ChartPrimitivesList<ChartPrimitive> LayoutPrimitives
+    {
+      get { return m_layoutPrimitives; }
+    }
+
+    public ChartPrimitivesList<ChartPrimitive> LayoutHints
+    {
+      get { return m_layoutHints; }
+    }
+
+    /// <summary>The engine that draws the series; a ColumnLayout until another is set.</summary>
+    public LayoutEngine Layout
+    {
+      get
+      {
+        if( m_layout == null )
+          m_layout = new ColumnLayout();
+
+        return m_layout;
+      }
+      set
+      {
+        m_layout = value;
+        this.Template = null;
+        this.Refresh();
+      }
+    }
+
+    public string Title { get; set; }
+
+    public SolidColorBrush DefaultInterior { get; set; }
+
+    public bool UseGradientBackground { get; set; }
+
+    public bool UseAnimations { get; set; }
+
+    public bool IsSmooth { get; set; }
+
+    public bool ShowHintLabels { get; set; }
+
+    public bool ShowPointsInLegend { get; set; }
+
+    public double HintLineLength { get; set; }
+
+    /// <summary>Room left between doughnut slices.</summary>
+    public double Spacing { get; set; }
+
+    public DataTemplate Template { get; set; }
+
+    public DataTemplate MarkerTemplate { get; set; }
+
+    public DataTemplate HintLineTemplate { get; set; }
+
+    public DataTemplate HintLabelTemplate { get; set; }
+
+    /// <summary>The data range the layout covered; united by the engine in PerformLayout.</summary>
+    public DataRange XRange { get; set; }
+
+    public DataRange YRange { get; set; }
+
+    public DataPoint[] GetSortedPoints()
+    {
+      DataPoint[] points = m_dataPoints.ToArray();
+      Array.Sort( points, new DataPointComparer() );
+      return points;
+    }
+
+    /// <summary>Rebuilds the primitives and hints through the layout engine and has the area lay them out again.</summary>
+    public void Refresh()
+    {
+      LayoutEngine layout = this.Layout;
+
+      if( this.Template == null )
+        layout.ApplyDefaultTemplate( this );
+
+      m_layoutPrimitives.Clear();
+      m_layoutHints.Clear();
+      layout.CreateElements( this, m_layoutPrimitives );
+      layout.CreateHints( this, m_layoutHints );
+
+      if( this.Area != null )
+        this.Area.OnSeriesRefreshed( this );
+    }
+  }
+
+  /// <summary>An axis of an area: Reversed runs its values the other way (Y down).</summary>
+  public class Axis
+  {
+    public bool Reversed { get; set; }
+  }
+
+  /// <summary>Maps data values to points of its LayoutBounds over its X and Y ranges.</summary>
+  public class AxesGrid
+  {
+    internal AxesGrid( Area area )
+    {
+      this.Area = area;
+    }
+
+    internal Area Area { get; private set; }
+
+    public Rect LayoutBounds { get; internal set; }
+
+    public DataRange XRange { get; internal set; }
+
+    public DataRange YRange { get; internal set; }
+
+    public Point GetActualPoint( DataPoint point )
+    {
+      return this.GetActualPoint( new Point( point.X, point.Y ) );
+    }
+
+    public Point GetActualPoint( Point point )
+    {
+      Rect bounds = this.LayoutBounds;
+      DataRange x = AxesGrid.NonEmpty( this.XRange );
+      DataRange y = AxesGrid.NonEmpty( this.YRange );
+      double px = bounds.Left + ( point.X - x.Start ) / x.Length * bounds.Width;
+      double fy = ( point.Y - y.Start ) / y.Length * bounds.Height;
+      double py = this.Area.YAxis.Reversed ? bounds.Top + fy : bounds.Bottom - fy;
+      return new Point( px, py );
+    }
+
+    internal static DataRange NonEmpty( DataRange range )
+    {
+      if( range == null )
+        return new DataRange( 0, 1 );
+
+      if( range.Length == 0 )
+        return new DataRange( range.Start - 0.5, range.End + 0.5 );
+
+      return range;
+    }
+  }
+}
