@@ -15,6 +15,8 @@ namespace Xceed.Wpf.Toolkit.Chart
     private readonly ChartPrimitivesList<ChartPrimitive> m_layoutPrimitives = new ChartPrimitivesList<ChartPrimitive>();
     private readonly ChartPrimitivesList<ChartPrimitive> m_layoutHints = new ChartPrimitivesList<ChartPrimitive>();
     private LayoutEngine m_layout;
+    private DataTemplate m_hintLineTemplate;
+    private DataTemplate m_hintLabelTemplate;
 
     public Series()
     {
@@ -81,9 +83,19 @@ namespace Xceed.Wpf.Toolkit.Chart
 
     public DataTemplate MarkerTemplate { get; set; }
 
-    public DataTemplate HintLineTemplate { get; set; }
+    /// <summary>The hint's line template; NativeHintLineTemplate of the chart's resources until one is set.</summary>
+    public DataTemplate HintLineTemplate
+    {
+      get { return m_hintLineTemplate ?? ( DataTemplate )LayoutEngine.DefaultResources[ "NativeHintLineTemplate" ]; }
+      set { m_hintLineTemplate = value; }
+    }
 
-    public DataTemplate HintLabelTemplate { get; set; }
+    /// <summary>The hint's label template; NativeHintLabelTemplate of the chart's resources until one is set.</summary>
+    public DataTemplate HintLabelTemplate
+    {
+      get { return m_hintLabelTemplate ?? ( DataTemplate )LayoutEngine.DefaultResources[ "NativeHintLabelTemplate" ]; }
+      set { m_hintLabelTemplate = value; }
+    }
 
     /// <summary>The data range the layout covered; united by the engine in PerformLayout.</summary>
     public DataRange XRange { get; set; }
