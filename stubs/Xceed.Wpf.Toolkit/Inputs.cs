@@ -41,13 +41,8 @@ namespace Xceed.Wpf.Toolkit
     Hour12,
     Hour24,
     Minute,
-    Month,
-    MonthName,
     Other,
-    Period,
-    TimeZone,
-    Second,
-    Year
+    Second
   }
 
   /// <summary>One part of a formatted time text: its kind, format, and place in the text.</summary>

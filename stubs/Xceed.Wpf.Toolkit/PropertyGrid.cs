@@ -34,19 +34,6 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid
     public static readonly DependencyProperty ValueProperty = DependencyProperty.Register( "Value", typeof( object ), typeof( PropertyItem ),
       new FrameworkPropertyMetadata( null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, ( d, e ) => ( ( PropertyItem )d ).OnValueChanged( e.NewValue ) ) );
 
-    public PropertyItem()
-    {
-    }
-
-    public PropertyItem( object instance, PropertyDescriptor descriptor )
-    {
-      this.Instance = instance;
-      this.PropertyDescriptor = descriptor;
-      this.DisplayName = descriptor.DisplayName;
-      this.Category = descriptor.Category;
-      this.Value = descriptor.GetValue( instance );
-    }
-
     public object Value
     {
       get { return this.GetValue( ValueProperty ); }
@@ -70,13 +57,6 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid
           && !object.Equals( this.PropertyDescriptor.GetValue( this.Instance ), newValue ) )
         this.PropertyDescriptor.SetValue( this.Instance, newValue );
     }
-  }
-
-  public class PropertyDefinition
-  {
-    public IList<object> TargetProperties { get; set; }
-
-    public string DisplayName { get; set; }
   }
 
   /// <summary>Shows a list property as expandable items, one per element.</summary>

@@ -65,14 +65,12 @@ namespace Xceed.Wpf.Toolkit
 
   public enum MaterialSliderBubbleLocationEnum
   {
-    Over,
-    Under
+    Over
   }
 
   public enum MaterialButtonModeEnum
   {
-    Rectangle,
-    Round
+    Rectangle
   }
 
   public enum TransitionMode
@@ -83,8 +81,7 @@ namespace Xceed.Wpf.Toolkit
 
   public enum PreviousNextButtonsPosition
   {
-    AfterTabItems,
-    BeforeTabItems
+    AfterTabItems
   }
 
   public enum ChatMessageRole
@@ -96,9 +93,7 @@ namespace Xceed.Wpf.Toolkit
 
   public enum ChatMessageStatus
   {
-    Sending,
-    Sent,
-    Failed
+    Sent
   }
 }
 
