@@ -199,6 +199,8 @@ namespace Xceed.Wpf.Toolkit
         container.Owner = this.Owner;
 
       this.Container = container;
+      // Open boxes are closed with Cancel when the session is locked (IAutoClose).
+      MessageBoxInactivityNotificationData.RegisterMessageBoxToDisplay( this );
       return container;
     }
 
