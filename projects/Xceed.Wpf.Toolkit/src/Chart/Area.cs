@@ -12,6 +12,7 @@ namespace Xceed.Wpf.Toolkit.Chart
   public class Area : Panel
   {
     private readonly SeriesList<Series> m_series = new SeriesList<Series>();
+    private readonly TitleLabel m_titleLabel = new TitleLabel();
 
     public Area()
     {
@@ -19,6 +20,7 @@ namespace Xceed.Wpf.Toolkit.Chart
       this.XAxis = new Axis();
       this.YAxis = new Axis();
       m_series.ListChanged += this.OnSeriesListChanged;
+      this.SyncChildren();
     }
 
     public event EventHandler LegendRefresh;
@@ -28,7 +30,27 @@ namespace Xceed.Wpf.Toolkit.Chart
       get { return m_series; }
     }
 
-    public string Title { get; set; }
+    /// <summary>Shown centred at the top of the area; the legend groups the area's series under it.</summary>
+    public string Title
+    {
+      get
+      {
+        return m_titleLabel.Text;
+      }
+      set
+      {
+        m_titleLabel.Text = value;
+        m_titleLabel.Content = value;
+        this.InvalidateArrange();
+        this.RaiseLegendRefresh();
+      }
+    }
+
+    /// <summary>Whether the grid lines, ticks and value labels are shown (not for a doughnut).</summary>
+    public bool ShowAxesGrid
+    {
+      get { return m_series.All( s => s.Layout.LayoutType != PredefinedLayoutTypes.Doughnut ); }
+    }
 
     public AxesGrid AxesGrid { get; private set; }
 
@@ -87,6 +109,11 @@ namespace Xceed.Wpf.Toolkit.Chart
       this.LayoutBounds = bounds;
       this.AxesGrid.LayoutBounds = bounds;
 
+      m_titleLabel.Visibility = string.IsNullOrEmpty( this.Title ) ? Visibility.Collapsed : Visibility.Visible;
+      m_titleLabel.Measure( new Size( double.PositiveInfinity, double.PositiveInfinity ) );
+      m_titleLabel.CenterLocation = new Point( finalSize.Width / 2, m_titleLabel.DesiredSize.Height / 2 );
+      m_titleLabel.PerformLayout();
+
       DataRange xRange = null;
       DataRange yRange = null;
       foreach( Series series in m_series )
@@ -100,6 +127,7 @@ namespace Xceed.Wpf.Toolkit.Chart
 
       this.AxesGrid.XRange = xRange;
       this.AxesGrid.YRange = yRange;
+      this.AxesGrid.ArrangeLevels( this.ShowAxesGrid );
 
       foreach( Series series in m_series )
         series.Layout.ArrangePrimitives( series );
@@ -138,6 +166,16 @@ namespace Xceed.Wpf.Toolkit.Chart
     private void SyncChildren()
     {
       this.InternalChildren.Clear();
+      foreach( GridLine line in this.AxesGrid.GridLines )
+        this.InternalChildren.Add( line );
+
+      foreach( Tick tick in this.AxesGrid.Ticks )
+        this.InternalChildren.Add( tick );
+
+      foreach( LevelLabel label in this.AxesGrid.Labels )
+        this.InternalChildren.Add( label );
+
+      this.InternalChildren.Add( m_titleLabel );
       foreach( Series series in m_series )
       {
         foreach( ChartPrimitive primitive in series.LayoutPrimitives )

@@ -133,12 +133,38 @@ namespace Xceed.Wpf.Toolkit.Chart
     public bool Reversed { get; set; }
   }
 
-  /// <summary>Maps data values to points of its LayoutBounds over its X and Y ranges.</summary>
+  /// <summary>
+  /// The grid of an area: maps data values to points of its LayoutBounds over its X and Y ranges,
+  /// and draws a horizontal grid line and a value label at each of Divisions + 1 levels of the Y
+  /// range, a tick and a value label at each level of the X range.
+  /// </summary>
   public class AxesGrid
   {
+    internal const int Divisions = 5;
+
+    private readonly GridPrimitivesList<GridLine> m_gridLines = new GridPrimitivesList<GridLine>();
+    private readonly TicksList<Tick> m_ticks = new TicksList<Tick>();
+    private readonly LabelsList<LevelLabel> m_labels = new LabelsList<LevelLabel>();
+
     internal AxesGrid( Area area )
     {
       this.Area = area;
+
+      for( int level = 0; level <= Divisions; level++ )
+      {
+        GridLine line = new GridLine( Orientation.Horizontal );
+        line.AxesGrid = this;
+        line.Info.Interior = Brushes.LightGray;
+        m_gridLines.Add( line );
+
+        Tick tick = new Tick( Orientation.Vertical );
+        tick.AxesGrid = this;
+        tick.Info.Interior = Brushes.Gray;
+        m_ticks.Add( tick );
+
+        m_labels.Add( new LevelLabel() { Level = level } );
+        m_labels.Add( new LevelLabel() { Level = level } );
+      }
     }
 
     internal Area Area { get; private set; }
@@ -148,6 +174,22 @@ namespace Xceed.Wpf.Toolkit.Chart
     public DataRange XRange { get; internal set; }
 
     public DataRange YRange { get; internal set; }
+
+    public GridPrimitivesList<GridLine> GridLines
+    {
+      get { return m_gridLines; }
+    }
+
+    public TicksList<Tick> Ticks
+    {
+      get { return m_ticks; }
+    }
+
+    /// <summary>The Y value labels (even indexes) and the X value labels (odd indexes) of each level.</summary>
+    public LabelsList<LevelLabel> Labels
+    {
+      get { return m_labels; }
+    }
 
     public Point GetActualPoint( DataPoint point )
     {
@@ -165,6 +207,46 @@ namespace Xceed.Wpf.Toolkit.Chart
       return new Point( px, py );
     }
 
+    /// <summary>Places the lines, ticks and labels of each level over the current ranges and bounds.</summary>
+    internal void ArrangeLevels( bool showGrid )
+    {
+      Rect bounds = this.LayoutBounds;
+      DataRange x = AxesGrid.NonEmpty( this.XRange );
+      DataRange y = AxesGrid.NonEmpty( this.YRange );
+      DataTemplate lineTemplate = ( DataTemplate )LayoutEngine.DefaultResources[ "NativeGridLineTemplate" ];
+
+      for( int level = 0; level <= Divisions; level++ )
+      {
+        double yValue = y.Start + level * y.Length / Divisions;
+        double xValue = x.Start + level * x.Length / Divisions;
+
+        GridLine line = m_gridLines[ level ];
+        line.GridPoint = new Point( x.Start, yValue );
+        line.CalculatePoints( bounds );
+        line.ContentTemplate = lineTemplate;
+        line.Content = line.Info;
+        line.Visibility = showGrid ? Visibility.Visible : Visibility.Collapsed;
+        line.Arrange( new Rect( bounds.Size ) );
+
+        Tick tick = m_ticks[ level ];
+        tick.GridPoint = new Point( xValue, y.Start );
+        tick.CalculatePoints( bounds );
+        tick.ContentTemplate = lineTemplate;
+        tick.Content = tick.Info;
+        tick.Visibility = line.Visibility;
+        tick.Arrange( new Rect( bounds.Size ) );
+
+        // Inside the grid: Y values along the left edge, X values along the bottom (top when reversed).
+        AxesGrid.PlaceLabel( m_labels[ level * 2 ], yValue, line.Visibility, label => new Point( bounds.Left + label.DesiredSize.Width / 2, this.GetActualPoint( line.GridPoint ).Y ) );
+        AxesGrid.PlaceLabel( m_labels[ level * 2 + 1 ], xValue, line.Visibility, label =>
+        {
+          Point at = this.GetActualPoint( tick.GridPoint );
+          double offset = tick.Length / 2 + label.DesiredSize.Height / 2;
+          return new Point( at.X, this.Area.YAxis.Reversed ? at.Y + offset : at.Y - offset );
+        } );
+      }
+    }
+
     internal static DataRange NonEmpty( DataRange range )
     {
       if( range == null )
@@ -174,6 +256,17 @@ namespace Xceed.Wpf.Toolkit.Chart
         return new DataRange( range.Start - 0.5, range.End + 0.5 );
 
       return range;
+    }
+
+    private static void PlaceLabel( LevelLabel label, double value, Visibility visibility, Func<LevelLabel, Point> center )
+    {
+      string text = value.ToString( "G4", System.Globalization.CultureInfo.CurrentCulture );
+      label.Text = text;
+      label.Content = text;
+      label.Visibility = visibility;
+      label.Measure( new Size( double.PositiveInfinity, double.PositiveInfinity ) );
+      label.CenterLocation = center( label );
+      label.PerformLayout();
     }
   }
 }
