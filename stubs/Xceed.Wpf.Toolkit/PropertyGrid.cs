@@ -7,6 +7,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 
 namespace Xceed.Wpf.Toolkit.PropertyGrid
@@ -71,22 +72,33 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid
 
 namespace Xceed.Wpf.Toolkit.PropertyGrid.Editors
 {
+  using Xceed.Wpf.Toolkit;
+
   public interface ITypeEditor
   {
     FrameworkElement ResolveEditor( Xceed.Wpf.Toolkit.PropertyGrid.PropertyItem propertyItem );
   }
 
-  /// <summary>Edits a colour property: a ColorPicker-like element whose SelectedColor is bound to the item's Value.</summary>
+  /// <summary>
+  /// Edits a colour property: a drop-down of the standard and available colours (ColorPickerColors)
+  /// whose selected colour is bound two-way to the item's Value, through CreateValueConverter().
+  /// </summary>
   public class ColorEditor : ITypeEditor
   {
     public FrameworkElement ResolveEditor( Xceed.Wpf.Toolkit.PropertyGrid.PropertyItem propertyItem )
     {
       ComboBox editor = new ComboBox();
+      List<ColorItem> colors = new List<ColorItem>( ColorPickerColors.StandardColours );
+      colors.AddRange( ColorPickerColors.AvailableColours );
+      editor.ItemsSource = colors;
+      editor.DisplayMemberPath = "Name";
+      editor.SelectedValuePath = "Color";
+
       Binding binding = new Binding( "Value" );
       binding.Source = propertyItem;
       binding.Mode = BindingMode.TwoWay;
       binding.Converter = this.CreateValueConverter();
-      editor.SetBinding( ComboBox.SelectedItemProperty, binding );
+      editor.SetBinding( Selector.SelectedValueProperty, binding );
       return editor;
     }
 
