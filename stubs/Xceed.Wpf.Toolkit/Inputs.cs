@@ -1,6 +1,7 @@
 // Stand-in: the Toolkit core's input controls (InputBase, TimeSpanUpDown, DateTimePicker, DropDownButton,
 // WatermarkTextBox, ColorItem). Plain: Text and Value kept in step through the overridable conversions,
-// increment/decrement from the Up/Down keys, the text box found as PART_TextBox. No spinner chrome.
+// increment/decrement from the Up/Down keys, the text box found as PART_TextBox, DateTimePickerCommands.TodayCommand
+// handled by the date picker. No spinner or calendar chrome.
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -63,6 +64,11 @@ namespace Xceed.Wpf.Toolkit
 
   public class TimeSpanUpDown : InputBase
   {
+    static TimeSpanUpDown()
+    {
+      DefaultStyleKeyProperty.OverrideMetadata( typeof( TimeSpanUpDown ), new FrameworkPropertyMetadata( typeof( TimeSpanUpDown ) ) );
+    }
+
     public static readonly DependencyProperty ValueProperty = DependencyProperty.Register( "Value", typeof( TimeSpan? ), typeof( TimeSpanUpDown ),
       new FrameworkPropertyMetadata( null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, ( d, e ) => ( ( TimeSpanUpDown )d ).SyncTextAndValueProperties( false, null ) ) );
 
@@ -211,8 +217,19 @@ namespace Xceed.Wpf.Toolkit
     }
   }
 
+  /// <summary>A date and time in a text box; DateTimePickerCommands.TodayCommand sets today's date.</summary>
   public class DateTimePicker : Control
   {
+    static DateTimePicker()
+    {
+      DefaultStyleKeyProperty.OverrideMetadata( typeof( DateTimePicker ), new FrameworkPropertyMetadata( typeof( DateTimePicker ) ) );
+    }
+
+    public DateTimePicker()
+    {
+      this.CommandBindings.Add( new CommandBinding( DateTimePickerCommands.TodayCommand, ( s, e ) => this.Value = DateTime.Today ) );
+    }
+
     public static readonly DependencyProperty ValueProperty = DependencyProperty.Register( "Value", typeof( DateTime? ), typeof( DateTimePicker ),
       new FrameworkPropertyMetadata( null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, ( d, e ) => ( ( DateTimePicker )d ).OnValueChanged( ( DateTime? )e.OldValue, ( DateTime? )e.NewValue ) ) );
 
