@@ -76,7 +76,7 @@ namespace Xceed.Wpf.Toolkit.Tests
     {
       var window = new { WindowStyleOverride = 1 };
       Assert.Equal( "WindowStyleOverride", ReflectionHelper.GetPropertyOrFieldName( () => window.WindowStyleOverride ) );
-      Assert.Throws<ArgumentException>( () => ReflectionHelper.GetPropertyOrFieldName( () => 1 + 1 ) );
+      Assert.Throws<InvalidOperationException>( () => ReflectionHelper.GetPropertyOrFieldName( () => 1 + 1 ) );
     }
 
     // TimeSpanMSUpDown reads its text through TimeSpanExt.ExtTryParse.
