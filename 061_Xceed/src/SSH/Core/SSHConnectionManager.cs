@@ -15,6 +15,7 @@ namespace Xceed.SSH.Core
       Connecting = 2,
       Identifying = 3,
       KeyExchange = 4,
+      KeyExchanging = KeyExchange,
       Authenticating = 5,
       Connected = 6
     }
@@ -202,6 +203,28 @@ namespace Xceed.SSH.Core
       {
         TraceWriterInternal.ExternalTextWriter = value;
       }
+    }
+
+    #endregion
+
+    #region TraceWriterTimestamp Properties
+
+    public string TraceWriterTimestampFormat
+    {
+      get { return TraceWriterInternal.TimestampFormat; }
+      set { TraceWriterInternal.TimestampFormat = value; }
+    }
+
+    public IFormatProvider TraceWriterTimestampFormatProvider
+    {
+      get { return TraceWriterInternal.TimestampFormatProvider; }
+      set { TraceWriterInternal.TimestampFormatProvider = value; }
+    }
+
+    public bool TraceWriterTimestampUTC
+    {
+      get { return TraceWriterInternal.TimestampUTC; }
+      set { TraceWriterInternal.TimestampUTC = value; }
     }
 
     #endregion
