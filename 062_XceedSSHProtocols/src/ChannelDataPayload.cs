@@ -61,6 +61,13 @@ namespace Xceed.SSH.Protocols
 			}
 		}
 
+		public void SetData( byte[] data, int offset, int count )
+		{
+			m_data = data;
+
+			SetDataWindow( offset, count );
+		}
+
 		public byte[] Data
 		{
 			get

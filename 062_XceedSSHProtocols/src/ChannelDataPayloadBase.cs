@@ -14,7 +14,7 @@ namespace Xceed.SSH.Protocols
       get { return PacketID; }
     }
 
-    public int GetPacketOverhead()
+    public virtual int GetPacketOverhead()
     {
       return BaseSize;
     }

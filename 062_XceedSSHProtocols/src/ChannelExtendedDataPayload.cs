@@ -6,6 +6,12 @@ namespace Xceed.SSH.Protocols
   public class ChannelExtendedDataPayload : SSHPacketPayload, ISSHConnectionProtocolChannelWindowDataConsumer
 	{
 		public const byte PacketID = 95;
+
+		public static class DataType
+		{
+			public const int SSH_EXTENDED_DATA_STDERR = 1;
+		}
+
 		public const int BaseSize = 13;
 		public int RecipientChannel;
 		public int DataTypeCode;

@@ -7,6 +7,11 @@ namespace Xceed.SSH.Protocols
 	{
 		public int RecipientChannel;
 
+		public static class Constants
+		{
+			public const byte SSH_MSG_CHANNEL_DATA = 94;
+		}
+
 		public ChannelPayload()
 		{
 		}

@@ -14,6 +14,18 @@ namespace Xceed.SSH.Protocols
       {
         returnValue = new HMacSha196DataIntegrityAlgorithm();
       }
+      else if( string.CompareOrdinal( algorithmName, "hmac-sha2-256" ) == 0 )
+      {
+        returnValue = new HMacSha2256DataIntegrityAlgorithm();
+      }
+      else if( string.CompareOrdinal( algorithmName, "hmac-sha2-256-96" ) == 0 )
+      {
+        returnValue = new HMacSha225696DataIntegrityAlgorithm();
+      }
+      else if( string.CompareOrdinal( algorithmName, "hmac-sha2-512" ) == 0 )
+      {
+        returnValue = new HMacSha2512DataIntegrityAlgorithm();
+      }
       else if( string.CompareOrdinal( algorithmName, "hmac-md5" ) == 0 )
       {
         returnValue = new HMacMD5DataIntegrityAlgorithm();

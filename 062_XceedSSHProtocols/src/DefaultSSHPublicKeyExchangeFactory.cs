@@ -10,6 +10,14 @@ namespace Xceed.SSH.Protocols
       {
         returnValue = new SshDssPublicKeyAlgorithm();
       }
+      else if( string.CompareOrdinal( algorithmName, "rsa-sha2-256" ) == 0 )
+      {
+        returnValue = new SshRsaSha256PublicKeyAlgorithm();
+      }
+      else if( string.CompareOrdinal( algorithmName, "rsa-sha2-512" ) == 0 )
+      {
+        returnValue = new SshRsaSha512PublicKeyAlgorithm();
+      }
       else if( string.CompareOrdinal( algorithmName, "ssh-rsa" ) == 0 )
       {
         returnValue = new SshRsaPublicKeyAlgorithm();

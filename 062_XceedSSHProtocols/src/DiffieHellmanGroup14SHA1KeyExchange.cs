@@ -54,6 +54,11 @@ namespace Xceed.SSH.Protocols
                                                 publicKeyAlgorithm, out sharedSecret, out exchangeHash, out exchangeHashSignature );
     }
 
+    public HashAlgorithm CreateHashAlgorithm()
+    {
+      return new SHA1CryptoServiceProvider();
+    }
+
     public override string ToString()
     {
       return "diffie-hellman-group14-sha1";

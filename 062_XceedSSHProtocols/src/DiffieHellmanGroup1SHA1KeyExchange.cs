@@ -51,6 +51,11 @@ namespace Xceed.SSH.Protocols
 													  publicKeyAlgorithm, out sharedSecret, out exchangeHash, out exchangeHashSignature );
 		}
 
+		public HashAlgorithm CreateHashAlgorithm()
+		{
+			return new SHA1CryptoServiceProvider();
+		}
+
 		public override string ToString()
 		{
 			return "diffie-hellman-group1-sha1";

@@ -118,8 +118,9 @@ namespace Xceed.SSH.Protocols
 			// Calculate shared secret
 			sharedSecret = this.CalculateSharedSecret( replyPayload.F );
 
-			// Calculate an exchange hash
-			using( HashAlgorithm hash = publicKeyAlgorithm.CreateHashAlgorithm() )
+			// Calculate an exchange hash, with the hash of the key exchange method: both groups are -sha1
+			// (RFC 4253 section 8), whatever hash the host key signs with.
+			using( HashAlgorithm hash = new SHA1CryptoServiceProvider() )
 			{
 				using( CryptoStream stream = new CryptoStream( Stream.Null, hash, CryptoStreamMode.Write ) )
 				{

@@ -313,6 +313,9 @@ namespace Xceed.SSH.Protocols
 			// Key exchange initialization
 			PacketIOManagerInternal.AddPacketPayloadType<KeyExchangeInitializationPayload>( 20 );
 
+			// Diffie-Hellman key exchange reply
+			PacketIOManagerInternal.AddPacketPayloadType<DiffieHellmanKeyExchangeReplyPayload>( 31 );
+
 			// New keys
 			PacketIOManagerInternal.AddPacketPayloadType<NewKeysPayload>(
 				21, new PacketHandlerDelegate( OnNewKeysPacketReceived ), 5 );
@@ -788,6 +791,38 @@ namespace Xceed.SSH.Protocols
 
 			// Setup the cipher for encryption
 			encryptionAlgorithm.CurrentTransform = encryptionAlgorithmSymmetric.CreateEncryptor( encryptionKey2, iv2 );
+		}
+
+		/// <summary>
+		/// Derives the six keys of RFC 4253 section 7.2: HASH(K || H || X || session_id) with X from
+		/// "A" to "F"; FitKey extends each one to the size its algorithm needs.
+		/// </summary>
+		public void DeriveKeys( byte[] sharedSecret, byte[] exchangeHash, byte[] sessionIdentifier, ISSHKeyExchangeAlgorithm keyExchangeAlgorithm,
+			out byte[] ivClientToServer, out byte[] ivServerToClient,
+			out byte[] encryptionKeyClientToServer, out byte[] encryptionKeyServerToClient,
+			out byte[] integrityKeyClientToServer, out byte[] integrityKeyServerToClient )
+		{
+			byte[][] keys = new byte[ 6 ][];
+
+			using( HashAlgorithm hashAlgorithm = keyExchangeAlgorithm.CreateHashAlgorithm() )
+			{
+				for( int i = 0; i < keys.Length; i++ )
+				{
+					MemoryStream stream = new MemoryStream();
+					SSHMPInt.Write( sharedSecret, stream );
+					stream.Write( exchangeHash, 0, exchangeHash.Length );
+					stream.WriteByte( (byte)( 'A' + i ) );
+					stream.Write( sessionIdentifier, 0, sessionIdentifier.Length );
+					keys[ i ] = hashAlgorithm.ComputeHash( stream.ToArray() );
+				}
+			}
+
+			ivClientToServer = keys[ 0 ];
+			ivServerToClient = keys[ 1 ];
+			encryptionKeyClientToServer = keys[ 2 ];
+			encryptionKeyServerToClient = keys[ 3 ];
+			integrityKeyClientToServer = keys[ 4 ];
+			integrityKeyServerToClient = keys[ 5 ];
 		}
 
 		/// <summary>
