@@ -868,7 +868,7 @@ namespace Xceed.SSH.Protocols
 				using( HashAlgorithm hashAlgorithm = keyExchangeAlgorithm.CreateHashAlgorithm() )
 				{
 					// Each round hashes the shared secret as an mpint, the exchange hash and the
-					// previous block. Example: a 16-byte key and 20-byte hash blocks with a
+					// key so far. Example: a 16-byte key and 20-byte hash blocks with a
 					// 32-byte target give 16 + 16 bytes, with the last block truncated.
 					while( remaining > 0 )
 					{
@@ -878,11 +878,10 @@ namespace Xceed.SSH.Protocols
 						{
 							SSHMPInt.Write( sharedSecret, teeStream );
 							teeStream.Write( exchangeHash, 0, exchangeHash.Length );
-							teeStream.Write( soFar, 0, soFar.Length );
+							teeStream.Write( result, 0, bufferPosition );
 						}
 
-						// Only the newest block is chained into the next round, not the whole key
-						// produced so far.
+						// Each round hashes the whole key produced so far (RFC 4253 section 7.2).
 						key = soFar = hashAlgorithm.Hash;
 
 						int toCopy = Math.Min( remaining, key.Length );
