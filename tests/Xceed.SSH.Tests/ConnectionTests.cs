@@ -129,12 +129,16 @@ namespace Xceed.SSH.Tests
 
         connection.Connect();
 
-        // sshd drops the connection after MaxAuthTries (6) failed attempts, with a disconnect message.
-        for( int i = 0; ( i < 10 ) && !disconnected.WaitOne( 0 ); i++ )
+        // sshd drops the connection after MaxAuthTries (6) failed attempts, with a disconnect
+        // message; a key it does not know fails three times a call (rsa-sha2-256, -512, ssh-rsa).
+        ISSHPublicKeyAuthenticationData unknownKey = new GeneratedRsaKey();
+        Assert.Throws<SSHAuthenticationFailedException>( () => connection.Authentication.Authenticate( "ssh-connection", SSHTestServer.User, connection.Transport.PublicKeyAlgorithmFactory, unknownKey ) );
+
+        for( int i = 0; ( i < 5 ) && !disconnected.WaitOne( 0 ); i++ )
         {
           try
           {
-            connection.Authentication.Authenticate( "ssh-connection", SSHTestServer.User, "wrong" );
+            connection.Authentication.Authenticate( "ssh-connection", SSHTestServer.User, connection.Transport.PublicKeyAlgorithmFactory, unknownKey );
           }
           catch( SSHException )
           {

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net.Sockets;
+using System.Security.Cryptography;
 using System.Threading;
 using Xceed.SSH.Core;
 using Xceed.SSH.Protocols;
@@ -145,6 +146,13 @@ namespace Xceed.SSH.Tests
         if( this.TransportCreated != null )
           this.TransportCreated( this.Transport );
 
+        // A close from the server tears the connection down on a pool thread, which wakes the
+        // waiting receivers.
+        this.Transport.Disconnected += delegate( bool remote, int reasonCode, string description, string languageTag )
+        {
+          ThreadPool.QueueUserWorkItem( delegate { this.Disconnect( (SSHDisconnectReason)reasonCode, description ); } );
+        };
+
         this.PerformConnect();
         this.Transport.Connect( this );
         ( (ISSHKeyExchangeProvider)this ).KeyExchange( null );
@@ -232,5 +240,34 @@ namespace Xceed.SSH.Tests
 
       Assert.True( transport.NewKeysInstalledEvent.WaitOne( this.ReceivePayloadTimeout ), "server keys installed" );
     }
+  }
+
+  /// <summary>
+  /// A new RSA user key that the server does not know.
+  /// </summary>
+  internal sealed class GeneratedRsaKey : ISSHPublicKeyAuthenticationData
+  {
+    private readonly SshRsaPublicKeyPayload m_public = new SshRsaPublicKeyPayload();
+    private readonly SshRsaPrivateKeyPayload m_private = new SshRsaPrivateKeyPayload();
+
+    public GeneratedRsaKey()
+    {
+      using( RSACryptoServiceProvider rsa = new RSACryptoServiceProvider( 2048 ) )
+      {
+        RSAParameters parameters = rsa.ExportParameters( true );
+        m_public.E = parameters.Exponent;
+        m_public.N = parameters.Modulus;
+        m_private.PrivateExponent = parameters.D;
+        m_private.P = parameters.P;
+        m_private.Q = parameters.Q;
+        m_private.InverseQModP = parameters.InverseQ;
+      }
+    }
+
+    public void Reset() { }
+    public ISSHEncryptionAlgorithmFactory EncryptionAlgorithmFactory { get; set; }
+    public string PublicKeyAlgorithmString { get { return "ssh-rsa"; } }
+    public SshPublicKeyPayload PublicKeyPayload { get { return m_public; } }
+    public SshPrivateKeyPayload PrivateKeyPayload { get { return m_private; } }
   }
 }

@@ -710,6 +710,22 @@ namespace Xceed.SSH.Core
 
 						if (!this.WaitForPackets(timeout, cancelReceive, trace, selector))
 						{
+							// Once the selector is unlinked, the read thread can no longer hand it a packet;
+							// one handed over while the cancel or the timeout won the wait is taken.
+							lock (this.m_packetReceiveLock)
+							{
+								if (packetSelectorNode.List != null)
+									packetSelectorNode.List.Remove(packetSelectorNode);
+							}
+
+							if (selector.Packet != null)
+							{
+								received = selector.Packet.OpaquePayload;
+								this.ReleasePacketSelectorNode(packetSelectorNode);
+								packetSelectorNode = null;
+								break;
+							}
+
 							bool isCanceled = false;
 
 							if (cancelReceive != null)
@@ -725,11 +741,6 @@ namespace Xceed.SSH.Core
 							// waited, but no packet came within the timeout...
 							// most likely, a byte count mismatch or a packet
 							// loss has occurred.
-							// also, there is a possible race condition to remove
-							// the selector from the list in the event that a packet
-							// arrives just after the timeout expires. we need to
-							// lock before checking that the packet is still in the
-							// list and so forth, but again only for that purpose.
 							this.ReleasePacketSelectorNode(packetSelectorNode);
 							packetSelectorNode = null;
 
