@@ -122,13 +122,6 @@ namespace Xceed.SSH.Tests
       this.KeyExchangeProvider = this;
       this.ReceivePayloadTimeout = 15000;
 
-      // Only what the server and the factories share, as a user of the library sets the lists.
-      this.KeyExchangeAlgorithmList = new SSHAlgorithmList( new string[] { SSHKeyExchangeMethods.DiffieHellmanGroup14SHA1, SSHKeyExchangeMethods.DiffieHellmanGroup1SHA1 } );
-      this.PublicKeyAlgorithmList = new SSHAlgorithmList( new string[] { "rsa-sha2-256", "rsa-sha2-512", "ssh-rsa" } );
-      this.EncryptionAlgorithmListClientToServer = new SSHAlgorithmList( new string[] { "aes128-ctr" } );
-      this.EncryptionAlgorithmListServerToClient = new SSHAlgorithmList( new string[] { "aes128-ctr" } );
-      this.DataIntegrityAlgorithmListClientToServer = new SSHAlgorithmList( new string[] { "hmac-sha1" } );
-      this.DataIntegrityAlgorithmListServerToClient = new SSHAlgorithmList( new string[] { "hmac-sha1" } );
     }
 
     public void Connect()

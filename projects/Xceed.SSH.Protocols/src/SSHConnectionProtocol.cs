@@ -351,6 +351,7 @@ namespace Xceed.SSH.Protocols
     private long m_localWindow;
     private long m_remoteWindow;
     private int m_closeSent;
+    private int m_closed;
 
     internal SSHConnectionProtocolChannel( SSHConnectionProtocol protocol, int senderChannel, int windowSize, int windowAdjustThreshold, int maximumWindowSize )
     {
@@ -408,19 +409,26 @@ namespace Xceed.SSH.Protocols
 
     internal void OnClosed()
     {
-      if( this.State == SSHConnectionProtocolChannelState.Closed )
+      if( Interlocked.Exchange( ref m_closed, 1 ) != 0 )
         return;
 
       this.State = SSHConnectionProtocolChannelState.Closed;
-      this.ClosedEvent.Set();
 
       lock( m_windowLock )
       {
         Monitor.PulseAll( m_windowLock );
       }
 
-      if( this.ChannelClosed != null )
-        this.ChannelClosed( this, EventArgs.Empty );
+      // The handlers run before the waiters of ClosedEvent go on.
+      try
+      {
+        if( this.ChannelClosed != null )
+          this.ChannelClosed( this, EventArgs.Empty );
+      }
+      finally
+      {
+        this.ClosedEvent.Set();
+      }
     }
 
     internal void AddRemoteWindow( uint bytes )
