@@ -154,7 +154,13 @@ namespace Xceed.SSH.Tests
     [Fact]
     public void ClosedPortFailsAndLeavesTheConnectionReusable()
     {
-      using( TestConnection connection = new TestConnection( 2224 ) )
+      // A port just freed: nothing listens on it.
+      System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener( System.Net.IPAddress.Loopback, 0 );
+      listener.Start();
+      int closedPort = ( (System.Net.IPEndPoint)listener.LocalEndpoint ).Port;
+      listener.Stop();
+
+      using( TestConnection connection = new TestConnection( closedPort ) )
       {
         Assert.Throws<SocketException>( () => connection.Connect() );
         Assert.Equal( SSHConnectionManager.States.NotConnected, connection.State );

@@ -11,10 +11,11 @@ namespace Xceed.SSH.Protocols
   public class NoEncryptionAlgorithm : ISSHEncryptionAlgorithm
   {
     private ICryptoTransform m_transform = new IdentityTransform();
+    private readonly SymmetricAlgorithm m_algorithm = new NoSymmetricAlgorithm();
 
     public int CipherBlockSize { get { return 8; } }
     public ICryptoTransform CurrentTransform { get { return m_transform; } set { m_transform = value; } }
-    public SymmetricAlgorithm EncryptionAlgorithm { get { return null; } }
+    public SymmetricAlgorithm EncryptionAlgorithm { get { return m_algorithm; } }
     public int IVSize { get { return 0; } }
 
     public void Dispose()
@@ -24,6 +25,38 @@ namespace Xceed.SSH.Protocols
     public override string ToString()
     {
       return "none";
+    }
+
+    /// <summary>
+    /// No key, no IV, and transforms that copy (a key file with "Encryption: none" goes through it).
+    /// </summary>
+    private class NoSymmetricAlgorithm : SymmetricAlgorithm
+    {
+      public NoSymmetricAlgorithm()
+      {
+        this.KeySizeValue = 0;
+        this.BlockSizeValue = 8;
+      }
+
+      public override ICryptoTransform CreateEncryptor( byte[] rgbKey, byte[] rgbIV )
+      {
+        return new IdentityTransform();
+      }
+
+      public override ICryptoTransform CreateDecryptor( byte[] rgbKey, byte[] rgbIV )
+      {
+        return new IdentityTransform();
+      }
+
+      public override void GenerateIV()
+      {
+        this.IVValue = new byte[ 0 ];
+      }
+
+      public override void GenerateKey()
+      {
+        this.KeyValue = new byte[ 0 ];
+      }
     }
 
     private class IdentityTransform : ICryptoTransform
