@@ -96,6 +96,27 @@ namespace Xceed.SSH.Tests
       }
     }
 
+    [Fact]
+    public void KeysExchangedAgainKeepTheSessionGoing()
+    {
+      using( TestConnection connection = new TestConnection() )
+      {
+        connection.Connect();
+        connection.AuthenticateWithPassword( SSHTestServer.Password );
+        byte[] sessionIdentifier = connection.SessionIdentifier;
+        byte[] firstExchangeHash = connection.Transport.ExchangeHash;
+
+        ( (ISSHKeyExchangeProvider)connection ).KeyExchange( null );
+
+        Assert.NotEqual( firstExchangeHash, connection.Transport.ExchangeHash );
+        Assert.Same( sessionIdentifier, connection.SessionIdentifier );
+
+        SSHConnectionProtocolChannel channel = connection.Connection.OpenInteractiveSessionChannel( 65536, 32768, 65536, 32768 );
+        connection.Connection.StartCommand( channel, "echo rekeyed" );
+        Assert.Equal( "rekeyed\n", Encoding.ASCII.GetString( ChannelTests.ReadAll<ChannelDataPayload>( connection, channel ) ) );
+      }
+    }
+
     /// <summary>
     /// The data of one kind the channel receives until the server closes it.
     /// </summary>
