@@ -105,8 +105,8 @@ namespace Xceed.SSH.Core
   }
 
   /// <summary>
-  /// A read-only view of the next bytes of a stream. A transient window drains what is left of
-  /// it when it is closed, so the stream under it stays in step.
+  /// A read-only view of the next bytes of a stream. Closing it closes the inner stream unless
+  /// Transient.
   /// </summary>
   public class WindowStream : Stream
   {
@@ -139,14 +139,8 @@ namespace Xceed.SSH.Core
 
     protected override void Dispose( bool disposing )
     {
-      if( disposing && this.Transient && ( m_stream != null ) )
-      {
-        byte[] buffer = new byte[ 4096 ];
-
-        while( this.Read( buffer, 0, buffer.Length ) > 0 )
-        {
-        }
-      }
+      if( disposing && !this.Transient && ( m_stream != null ) )
+        m_stream.Close();
 
       m_stream = null;
       base.Dispose( disposing );

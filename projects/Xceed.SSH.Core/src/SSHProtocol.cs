@@ -243,7 +243,7 @@ namespace Xceed.SSH.Core
 
     public IEnumerator<string> GetEnumerator()
     {
-      return m_names.ToArray().AsEnumerable().GetEnumerator();
+      return ( (IEnumerable<string>)m_names.ToArray() ).GetEnumerator();
     }
 
     IEnumerator IEnumerable.GetEnumerator()
@@ -273,14 +273,6 @@ namespace Xceed.SSH.Core
           }
         }
       }
-    }
-  }
-
-  internal static class SSHEnumerableExtensions
-  {
-    public static IEnumerable<string> AsEnumerable( this string[] names )
-    {
-      return names;
     }
   }
 }
