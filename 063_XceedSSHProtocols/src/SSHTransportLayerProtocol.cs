@@ -313,6 +313,9 @@ namespace Xceed.SSH.Protocols
 			// Key exchange initialization
 			PacketIOManagerInternal.AddPacketPayloadType<KeyExchangeInitializationPayload>( 20 );
 
+			// Diffie-Hellman key exchange reply
+			PacketIOManagerInternal.AddPacketPayloadType<DiffieHellmanKeyExchangeReplyPayload>( 31 );
+
 			// New keys
 			PacketIOManagerInternal.AddPacketPayloadType<NewKeysPayload>(
 				21, new PacketHandlerDelegate( OnNewKeysPacketReceived ), 5 );
@@ -791,6 +794,38 @@ namespace Xceed.SSH.Protocols
 		}
 
 		/// <summary>
+		/// Derives the six keys of RFC 4253 section 7.2: HASH(K || H || X || session_id) with X from
+		/// "A" to "F"; FitKey extends each one to the size its algorithm needs.
+		/// </summary>
+		public void DeriveKeys( byte[] sharedSecret, byte[] exchangeHash, byte[] sessionIdentifier, ISSHKeyExchangeAlgorithm keyExchangeAlgorithm,
+			out byte[] ivClientToServer, out byte[] ivServerToClient,
+			out byte[] encryptionKeyClientToServer, out byte[] encryptionKeyServerToClient,
+			out byte[] integrityKeyClientToServer, out byte[] integrityKeyServerToClient )
+		{
+			byte[][] keys = new byte[ 6 ][];
+
+			using( HashAlgorithm hashAlgorithm = keyExchangeAlgorithm.CreateHashAlgorithm() )
+			{
+				for( int i = 0; i < keys.Length; i++ )
+				{
+					MemoryStream stream = new MemoryStream();
+					SSHMPInt.Write( sharedSecret, stream );
+					stream.Write( exchangeHash, 0, exchangeHash.Length );
+					stream.WriteByte( (byte)( 'A' + i ) );
+					stream.Write( sessionIdentifier, 0, sessionIdentifier.Length );
+					keys[ i ] = hashAlgorithm.ComputeHash( stream.ToArray() );
+				}
+			}
+
+			ivClientToServer = keys[ 0 ];
+			ivServerToClient = keys[ 1 ];
+			encryptionKeyClientToServer = keys[ 2 ];
+			encryptionKeyServerToClient = keys[ 3 ];
+			integrityKeyClientToServer = keys[ 4 ];
+			integrityKeyServerToClient = keys[ 5 ];
+		}
+
+		/// <summary>
 		/// Derives a key of targetSize bits from the given bytes: it truncates them when they are
 		/// longer and extends them with repeated hashes when they are shorter. Returns null for a
 		/// size under 8 bits, and returns the same array when the lengths already match.
@@ -833,7 +868,7 @@ namespace Xceed.SSH.Protocols
 				using( HashAlgorithm hashAlgorithm = keyExchangeAlgorithm.CreateHashAlgorithm() )
 				{
 					// Each round hashes the shared secret as an mpint, the exchange hash and the
-					// previous block. Example: a 16-byte key and 20-byte hash blocks with a
+					// key so far. Example: a 16-byte key and 20-byte hash blocks with a
 					// 32-byte target give 16 + 16 bytes, with the last block truncated.
 					while( remaining > 0 )
 					{
@@ -843,11 +878,10 @@ namespace Xceed.SSH.Protocols
 						{
 							SSHMPInt.Write( sharedSecret, teeStream );
 							teeStream.Write( exchangeHash, 0, exchangeHash.Length );
-							teeStream.Write( soFar, 0, soFar.Length );
+							teeStream.Write( result, 0, bufferPosition );
 						}
 
-						// Only the newest block is chained into the next round, not the whole key
-						// produced so far.
+						// Each round hashes the whole key produced so far (RFC 4253 section 7.2).
 						key = soFar = hashAlgorithm.Hash;
 
 						int toCopy = Math.Min( remaining, key.Length );
