@@ -150,7 +150,7 @@ namespace Xceed.SmartUI.Controls.OfficeTaskPane
 
 		protected override UIStyle.UIStyle DefaultUIStyle
 		{
-			get { return UIStyle.UIStyle.Office2003; }
+			get { return Xceed.SmartUI.UIStyle.UIStyle.Office2003; }
 		}
 
 		/// <summary>
@@ -158,7 +158,7 @@ namespace Xceed.SmartUI.Controls.OfficeTaskPane
 		/// </summary>
 		protected override bool IsUIStyleSupported( UIStyle.UIStyle style )
 		{
-			return ( style == UIStyle.UIStyle.Office2003 || style == UIStyle.UIStyle.VisualStudio2005 );
+			return ( style == Xceed.SmartUI.UIStyle.UIStyle.Office2003 || style == Xceed.SmartUI.UIStyle.UIStyle.VisualStudio2005 );
 		}
 
 		#endregion UIStyle Property

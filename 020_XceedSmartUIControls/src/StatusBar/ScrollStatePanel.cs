@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.Windows.Forms;
-using Xceed.SmartUI.Graphics;
 
 namespace Xceed.SmartUI.Controls.StatusBar
 {

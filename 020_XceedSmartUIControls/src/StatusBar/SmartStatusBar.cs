@@ -6,7 +6,6 @@ using System.Drawing.Design;
 using System.Security.Permissions;
 using Xceed.SmartUI.UIStyle;
 using Xceed.SmartUI.Controls.MenuBar;
-using Xceed.SmartUI.Graphics;
 using Xceed.SmartUI.Controls.OutlookShortcutBar;
 using Xceed.SmartUI.Controls.ExplorerTaskPane;
 using Xceed.SmartUI.Controls.OfficeTaskPane;
@@ -132,11 +131,11 @@ namespace Xceed.SmartUI.Controls.StatusBar
 
     protected override bool IsUIStyleSupported( UIStyle.UIStyle style )
     {
-      return ( style == UIStyle.UIStyle.Default )
-          || ( style == UIStyle.UIStyle.OfficeXP )
-          || ( style == UIStyle.UIStyle.Office2003 )
-          || ( style == UIStyle.UIStyle.Office2007 )
-          || ( style == UIStyle.UIStyle.Office2007Silver );
+      return ( style == Xceed.SmartUI.UIStyle.UIStyle.Default )
+          || ( style == Xceed.SmartUI.UIStyle.UIStyle.OfficeXP )
+          || ( style == Xceed.SmartUI.UIStyle.UIStyle.Office2003 )
+          || ( style == Xceed.SmartUI.UIStyle.UIStyle.Office2007 )
+          || ( style == Xceed.SmartUI.UIStyle.UIStyle.Office2007Silver );
     }
 
     protected override Size DefaultSize
@@ -154,7 +153,7 @@ namespace Xceed.SmartUI.Controls.StatusBar
     /// </summary>
     protected override void PaintItemsBackground( SmartPaintEventArgs e )
     {
-      bool colorSchemeIsSet = ( ( e.SmartPaint.UIStyle == UIStyle.UIStyle.Office2003 ) || ( e.SmartPaint.UIStyle == UIStyle.UIStyle.Office2007 ) );
+      bool colorSchemeIsSet = ( ( e.SmartPaint.UIStyle == Xceed.SmartUI.UIStyle.UIStyle.Office2003 ) || ( e.SmartPaint.UIStyle == Xceed.SmartUI.UIStyle.UIStyle.Office2007 ) );
       if( colorSchemeIsSet == true )
       {
         colorSchemeIsSet = !this.ShouldSerializeBackColor();

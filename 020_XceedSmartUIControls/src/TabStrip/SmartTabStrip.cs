@@ -151,11 +151,11 @@ namespace Xceed.SmartUI.Controls.TabStrip
       }
     }
 
-    protected override UIStyle DefaultUIStyle
+    protected override UIStyle.UIStyle DefaultUIStyle
     {
       get
       {
-        return UIStyle.ExplorerStyle;
+        return Xceed.SmartUI.UIStyle.UIStyle.ExplorerStyle;
       }
     }
 
@@ -181,9 +181,9 @@ namespace Xceed.SmartUI.Controls.TabStrip
     /// <summary>
     /// Only ExplorerStyle is accepted, which matches DefaultUIStyle.
     /// </summary>
-    protected override bool IsUIStyleSupported( UIStyle style )
+    protected override bool IsUIStyleSupported( UIStyle.UIStyle style )
     {
-      return ( style == UIStyle.ExplorerStyle );
+      return ( style == Xceed.SmartUI.UIStyle.UIStyle.ExplorerStyle );
     }
 
     /// <summary>

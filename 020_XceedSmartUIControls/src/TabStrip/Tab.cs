@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
-using Xceed.SmartUI.Graphics;
 
 namespace Xceed.SmartUI.Controls.TabStrip
 {

@@ -1,0 +1,179 @@
+// Stand-in (plain) for the SmartUI item framework that no folder holds: an item's drop-down (a borderless form
+// holding a SmartControl of the item's items, made from the item's DropDownAttribute) and the real child control an
+// item may carry (shared/gaps/smartui-docking.md §1.3). Not the product's framework.
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using Xceed.SmartUI.Controls;
+
+namespace Xceed.SmartUI.Attributes
+{
+  /// <summary>Names the form an item's items drop down in.</summary>
+  [AttributeUsage( AttributeTargets.Class, Inherited = true )]
+  public sealed class DropDownAttribute : Attribute
+  {
+    public DropDownAttribute( Type form )
+      : this( form, false, false )
+    {
+    }
+
+    public DropDownAttribute( Type form, bool fitWidthToItems, bool fitHeightToItems )
+    {
+      this.FormType = form;
+      this.FitWidthToItems = fitWidthToItems;
+      this.FitHeightToItems = fitHeightToItems;
+    }
+
+    public Type FormType { get; private set; }
+    public bool FitWidthToItems { get; private set; }
+    public bool FitHeightToItems { get; private set; }
+  }
+}
+
+namespace Xceed.SmartUI.Forms
+{
+  public class SettingLocationEventArgs : EventArgs
+  {
+    public SettingLocationEventArgs( Point location, Size size, Rectangle anchorRectangle )
+    {
+      this.Location = location;
+      this.Size = size;
+      this.AnchorRectangle = anchorRectangle;
+    }
+
+    public Point Location { get; set; }
+    public Size Size { get; private set; }
+    /// <summary>The item the drop-down hangs from, in screen coordinates.</summary>
+    public Rectangle AnchorRectangle { get; private set; }
+  }
+
+  public class DropDownForm : Form
+  {
+    private readonly SmartItem m_parentItem;
+    private readonly SmartControl m_smartControl;
+
+    public DropDownForm( Form owner, SmartItem parentItem )
+    {
+      m_parentItem = parentItem;
+      this.FormBorderStyle = FormBorderStyle.None;
+      this.ShowInTaskbar = false;
+      this.StartPosition = FormStartPosition.Manual;
+      this.ControlBox = false;
+      this.Text = string.Empty;
+      this.Owner = owner;
+      m_smartControl = new SmartControl( parentItem );
+      m_smartControl.Dock = DockStyle.Fill;
+      m_smartControl.Items.Borders = new SingleLineBorders();
+      if( m_smartControl.Items.BackColor.IsEmpty )
+        m_smartControl.Items.BackColor = SystemColors.Menu;
+      this.Controls.Add( m_smartControl );
+    }
+
+    public SmartItem ParentItem { get { return m_parentItem; } }
+
+    public SmartControl SmartControl { get { return m_smartControl; } }
+
+    /// <summary>Called just before the form shows.</summary>
+    protected virtual void DroppingDown()
+    {
+    }
+
+    protected virtual void OnSettingLocation( SettingLocationEventArgs e )
+    {
+    }
+
+    internal void DropDown()
+    {
+      // The items' size: the layout runs on a control as wide as the widest item.
+      Size size = this.MeasureItems();
+      m_smartControl.Size = size;
+      this.DroppingDown();
+      size = m_smartControl.Size;
+      SmartControl parentControl = m_parentItem.ParentSmartControl;
+      Rectangle anchor = m_parentItem.Bounds;
+      if( parentControl != null )
+        anchor = parentControl.RectangleToScreen( anchor );
+      // Items of a bar drop below it; items of a drop-down open to their right.
+      Point location = ( m_parentItem.ParentItem == null ) ? new Point( anchor.Left, anchor.Bottom ) : new Point( anchor.Right, anchor.Top );
+      SettingLocationEventArgs e = new SettingLocationEventArgs( location, size, anchor );
+      this.OnSettingLocation( e );
+      this.Bounds = new Rectangle( e.Location, size );
+      this.Show();
+      m_smartControl.Size = this.ClientSize;
+    }
+
+    private Size MeasureItems()
+    {
+      int width = 0;
+      foreach( SmartItem item in m_smartControl.VisibleItems )
+        width = Math.Max( width, item.IdealSize.Width );
+      Xceed.SmartUI.UIStyle.Margins margins = m_smartControl.Items.Margins;
+      m_smartControl.Size = new Size( width + margins.Left + margins.Right, 10 );
+      m_smartControl.Items.Layout.Refresh();
+      Size required = m_smartControl.Items.GetRequiredSize();
+      return new Size( Math.Max( required.Width, width + margins.Left + margins.Right ), Math.Max( required.Height, 4 ) );
+    }
+
+    internal void CloseUp()
+    {
+      m_smartControl.ReleaseItems();
+      this.Close();
+      this.Dispose();
+    }
+
+    protected override bool ShowWithoutActivation { get { return true; } }
+  }
+}
+
+namespace Xceed.SmartUI.VirtualControls
+{
+  /// <summary>A real child control an item puts on its SmartControl over part of itself.</summary>
+  public abstract class VirtualControl : IDisposable
+  {
+    protected abstract Control Control { get; }
+
+    internal void Attach( SmartControl owner, Rectangle bounds )
+    {
+      Control control = this.Control;
+      if( control.Parent != owner )
+        owner.Controls.Add( control );
+      if( control.Bounds != bounds )
+        control.Bounds = bounds;
+      control.Visible = true;
+    }
+
+    public Color BackColor
+    {
+      get { return this.Control.BackColor; }
+      set { this.Control.BackColor = value; }
+    }
+
+    public string Text
+    {
+      get { return this.Control.Text; }
+      set { this.Control.Text = value; }
+    }
+
+    public void Dispose()
+    {
+      this.Control.Dispose();
+    }
+  }
+
+  public class VirtualTextBox : VirtualControl
+  {
+    private readonly TextBox m_textBox = new TextBox();
+
+    public VirtualTextBox()
+    {
+      m_textBox.BorderStyle = BorderStyle.None;
+      m_textBox.Visible = false;
+    }
+
+    protected override Control Control { get { return m_textBox; } }
+
+    public TextBox TextBox { get { return m_textBox; } }
+
+    public int PreferredHeight { get { return m_textBox.PreferredHeight; } }
+  }
+}
