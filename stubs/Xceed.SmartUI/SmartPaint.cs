@@ -279,12 +279,12 @@ namespace Xceed.SmartUI
       return new Rectangle( bounds.X + ( bounds.Width - size ) / 2, bounds.Y + ( bounds.Height - size ) / 2, size, size );
     }
 
-    /// <summary>A sunken bar filled to percent (0 to 100) in the highlight colour.</summary>
+    /// <summary>A sunken bar filled to the fraction (0 to 1) in the highlight colour.</summary>
     public void DrawProgressBar( Rectangle bounds, double percent )
     {
       this.DrawSunkenBorder( bounds );
       Rectangle inner = Rectangle.Inflate( bounds, -2, -2 );
-      inner.Width = (int)( inner.Width * Math.Max( 0.0, Math.Min( 100.0, percent ) ) / 100.0 );
+      inner.Width = (int)( inner.Width * Math.Max( 0.0, Math.Min( 1.0, percent ) ) );
       this.FillRectangle( SystemColors.Highlight, inner );
     }
 
