@@ -62,7 +62,8 @@ namespace Xceed.SmartUI.Forms
       this.Text = string.Empty;
       this.Owner = owner;
       m_smartControl = new SmartControl( parentItem );
-      m_smartControl.Dock = DockStyle.Fill;
+      // The form follows its control's size (a drop-down sizes the control).
+      m_smartControl.SizeChanged += delegate { this.ClientSize = m_smartControl.Size; };
       m_smartControl.Items.Borders = new SingleLineBorders();
       if( m_smartControl.Items.BackColor.IsEmpty )
         m_smartControl.Items.BackColor = SystemColors.Menu;
@@ -71,6 +72,7 @@ namespace Xceed.SmartUI.Forms
 
     public SmartItem ParentItem { get { return m_parentItem; } }
 
+    /// <summary>The control of the items; sizing it sizes the form.</summary>
     public SmartControl SmartControl { get { return m_smartControl; } }
 
     /// <summary>Called just before the form shows.</summary>
@@ -85,10 +87,9 @@ namespace Xceed.SmartUI.Forms
     internal void DropDown()
     {
       // The items' size: the layout runs on a control as wide as the widest item.
-      Size size = this.MeasureItems();
-      m_smartControl.Size = size;
+      m_smartControl.Size = this.MeasureItems();
       this.DroppingDown();
-      size = m_smartControl.Size;
+      Size size = m_smartControl.Size;
       SmartControl parentControl = m_parentItem.ParentSmartControl;
       Rectangle anchor = m_parentItem.Bounds;
       if( parentControl != null )
@@ -99,7 +100,8 @@ namespace Xceed.SmartUI.Forms
       this.OnSettingLocation( e );
       this.Bounds = new Rectangle( e.Location, size );
       this.Show();
-      m_smartControl.Size = this.ClientSize;
+      // Mono gives a form its default size when it first shows.
+      this.Bounds = new Rectangle( e.Location, size );
     }
 
     private Size MeasureItems()
@@ -109,7 +111,8 @@ namespace Xceed.SmartUI.Forms
         width = Math.Max( width, item.IdealSize.Width );
       Xceed.SmartUI.UIStyle.Margins margins = m_smartControl.Items.Margins;
       m_smartControl.Size = new Size( width + margins.Left + margins.Right, 10 );
-      m_smartControl.Items.Layout.Refresh();
+      m_smartControl.InvalidateLayout();
+      m_smartControl.EnsureLayout();
       Size required = m_smartControl.Items.GetRequiredSize();
       return new Size( Math.Max( required.Width, width + margins.Left + margins.Right ), Math.Max( required.Height, 4 ) );
     }

@@ -7,9 +7,12 @@ using Xceed.SmartUI.Forms;
 // The menu bar's items 020 names and no folder holds, modelled on MenuItem (shared/gaps/smartui-docking.md §1.4).
 namespace Xceed.SmartUI.Controls.MenuBar
 {
-  /// <summary>An item of the menu bar itself: its items drop down below it.</summary>
+  /// <summary>
+  /// An item of the menu bar itself: its items drop down below it. Not a MenuItem: a MenuItem's hover starts the
+  /// timer that closes its collection's open drop-down, which on the bar would close the menu just opened.
+  /// </summary>
   [DropDownAttribute( typeof( TopMenuForm ) )]
-  public class MainMenuItem : MenuItem
+  public class MainMenuItem : SmartItem
   {
     private int m_minStripWidth;
 
@@ -38,8 +41,7 @@ namespace Xceed.SmartUI.Controls.MenuBar
 
     private void Initialize()
     {
-      // Clicking a bar item opens or closes its menu; the menus stay.
-      this.CloseMenusOnClick = false;
+      m_minStripWidth = (int)this.Font.GetHeight();
     }
 
     /// <summary>Whether the items shown only in extend mode show in this menu.</summary>
@@ -52,14 +54,20 @@ namespace Xceed.SmartUI.Controls.MenuBar
       set { m_minStripWidth = value; }
     }
 
-    protected override bool DefaultFitWidthToLayout
-    {
-      get { return false; }
-    }
-
     protected override SmartLayout CreateDefaultLayout()
     {
       return new PopupMenuLayout();
+    }
+
+    protected override void OnMouseLeave( EventArgs e )
+    {
+      this.Invalidate();
+      base.OnMouseLeave( e );
+    }
+
+    protected override SmartItemAccessibleObject CreateAccessibilityInstance()
+    {
+      return new MenuItemAccessibleObject( this );
     }
 
     /// <summary>Opens the next bar menu (wrapping), its first item selected.</summary>
@@ -87,6 +95,9 @@ namespace Xceed.SmartUI.Controls.MenuBar
     {
       // While a bar menu is open, pointing at another bar item opens its menu instead.
       SmartItem dropped = this.ContainingCollection == null ? null : this.ContainingCollection.DroppedDownItem;
+      if( this.CanBeSelected )
+        this.Selected = true;
+      this.Invalidate();
       base.OnMouseEnter( e );
       if( dropped != null && dropped != this && this.Items.Count > 0 )
         this.ContainingCollection.DroppedDownItem = this;

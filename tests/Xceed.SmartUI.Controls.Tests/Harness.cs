@@ -1,0 +1,106 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using Xceed.SmartUI;
+using Xceed.SmartUI.Controls;
+using Xunit;
+
+[assembly: CollectionBehavior( DisableTestParallelization = true )]
+
+namespace Xceed.SmartUI.Controls.Tests
+{
+  /// <summary>Shows SmartControls on a form, drives the real X pointer and keyboard (xdotool) and draws controls to bitmaps.</summary>
+  internal static class Harness
+  {
+    private static bool s_listening;
+    private static Exception s_error;
+
+    public static Form Show( params Control[] controls )
+    {
+      if( !s_listening )
+      {
+        // An exception in an event handler of the message loop fails the test at the next Pump.
+        Application.ThreadException += delegate( object sender, System.Threading.ThreadExceptionEventArgs e ) { s_error = e.Exception; };
+        s_listening = true;
+      }
+      Form form = new Form();
+      form.StartPosition = FormStartPosition.Manual;
+      form.Location = new Point( 10, 10 );
+      form.Size = new Size( 520, 400 );
+      for( int i = controls.Length - 1; i >= 0; i-- )
+        form.Controls.Add( controls[ i ] );
+      form.Show();
+      form.Activate();
+      Pump();
+      return form;
+    }
+
+    public static void Pump()
+    {
+      for( int i = 0; i < 5; i++ )
+        Application.DoEvents();
+      Exception error = s_error;
+      s_error = null;
+      if( error != null )
+        throw new InvalidOperationException( "The message loop raised an exception.", error );
+    }
+
+    public static void XDo( params object[] arguments )
+    {
+      using( System.Diagnostics.Process process = System.Diagnostics.Process.Start( new System.Diagnostics.ProcessStartInfo( "xdotool", string.Join( " ", Array.ConvertAll( arguments, a => a.ToString() ) ) ) { UseShellExecute = false } ) )
+      {
+        while( !process.WaitForExit( 20 ) )
+          Pump();
+      }
+      for( int i = 0; i < 10; i++ )
+      {
+        System.Threading.Thread.Sleep( 20 );
+        Pump();
+      }
+    }
+
+    /// <summary>Clicks the middle of an item with the real pointer.</summary>
+    public static void Click( SmartItem item )
+    {
+      Rectangle bounds = item.Bounds;
+      Click( item.ParentSmartControl, new Point( bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2 ) );
+    }
+
+    public static void Click( Control control, Point client )
+    {
+      Point point = control.PointToScreen( client );
+      XDo( "mousemove", point.X, point.Y );
+      XDo( "click", 1 );
+    }
+
+    public static void Key( string keys )
+    {
+      XDo( "key", keys );
+    }
+
+    public static Bitmap Draw( Control control )
+    {
+      Bitmap bitmap = new Bitmap( control.Width, control.Height );
+      control.DrawToBitmap( bitmap, new Rectangle( Point.Empty, control.Size ) );
+      return bitmap;
+    }
+
+    /// <summary>How many pixels of the area differ from its top-left pixel (something was drawn there).</summary>
+    public static int Inked( Bitmap bitmap, Rectangle area )
+    {
+      area.Intersect( new Rectangle( Point.Empty, bitmap.Size ) );
+      Color background = bitmap.GetPixel( area.X, area.Y );
+      int count = 0;
+      for( int x = area.Left; x < area.Right; x++ )
+        for( int y = area.Top; y < area.Bottom; y++ )
+          if( bitmap.GetPixel( x, y ).ToArgb() != background.ToArgb() )
+            count++;
+      return count;
+    }
+
+    public static Color Middle( Bitmap bitmap, Rectangle area )
+    {
+      return bitmap.GetPixel( area.X + area.Width / 2, area.Y + 2 );
+    }
+  }
+}
