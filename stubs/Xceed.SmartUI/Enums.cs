@@ -49,10 +49,12 @@ namespace Xceed.SmartUI.UIStyle
   /// <summary>Named colours of the current look (SmartPaint.GetColorFromTheme).</summary>
   public enum ThemeColor
   {
-    Background, Border, Borders, DisabledBorders, BorderHotTracking, BorderOffice2003, BorderSelected,
-    BackColorHotTracking, BackColorYellowDark, OfficeXP_BackColorYellowLight, OfficeXP_ForeColorTextSelected,
-    TextPressed, TextShadow, TextBorderColorBack, TextBoxToolBorderOvered, DropDownButton, DropDownButtonDown,
-    DropDownButtonOver, GrayTextSelect, LinkText, MenuBack, MenuBorder, MenuImageShadow, MenuSelect, MenuText,
+    // 020's tools also name the first twelve by number: 2-4 fills (hot, pressed, checked), 5-7 their borders,
+    // 8-10 their texts, 11 the image shadow.
+    Background, Border, BackColorHotTracking, BackColorYellowDark, OfficeXP_BackColorYellowLight, BorderHotTracking,
+    BorderSelected, BorderOffice2003, OfficeXP_ForeColorTextSelected, TextPressed, MenuSelect, TextShadow,
+    Borders, DisabledBorders, TextBorderColorBack, TextBoxToolBorderOvered, DropDownButton, DropDownButtonDown,
+    DropDownButtonOver, GrayTextSelect, LinkText, MenuBack, MenuBorder, MenuImageShadow, MenuText,
     SeparatorColor, ShortcutBarItemBackColorDown, ShortcutBarItemBackColorHover, ShortcutBarItemHoverBorder,
     ShortcutBarItemPushedBorder, ShortcutBarSubMenuBackColor, StatusBarBorder, TaskPaneBackground, ToolBarBackColor
   }

@@ -693,7 +693,7 @@ namespace Xceed.SmartUI.Controls
               s_shortcutControls.Remove( reference );
             continue;
           }
-          if( control != target && control.FindForm() == form && control.ProcessShortcut( keyData ) )
+          if( control.FindForm() == form && control.ProcessShortcut( keyData ) )
             return true;
         }
         return false;

@@ -97,11 +97,11 @@ namespace Xceed.SmartUI
         case ThemeColor.Borders:
         case ThemeColor.MenuBorder:
         case ThemeColor.StatusBarBorder:
-        case ThemeColor.BorderOffice2003:
           return office ? Color.FromArgb( 59, 97, 156 ) : SystemColors.ControlDark;
         case ThemeColor.DisabledBorders:
         case ThemeColor.SeparatorColor:
           return office ? Color.FromArgb( 154, 176, 210 ) : SystemColors.ControlDark;
+        case ThemeColor.BorderOffice2003:
         case ThemeColor.BorderHotTracking:
         case ThemeColor.BorderSelected:
         case ThemeColor.ShortcutBarItemHoverBorder:
@@ -109,15 +109,16 @@ namespace Xceed.SmartUI
         case ThemeColor.TextBoxToolBorderOvered:
           return office ? Color.FromArgb( 0, 0, 128 ) : SystemColors.Highlight;
         case ThemeColor.BackColorHotTracking:
-        case ThemeColor.OfficeXP_BackColorYellowLight:
         case ThemeColor.ShortcutBarItemBackColorHover:
         case ThemeColor.MenuBack:
         case ThemeColor.DropDownButtonOver:
-          return office ? Color.FromArgb( 255, 238, 194 ) : SystemColors.ControlLight;
+          return office ? Color.FromArgb( 255, 238, 194 ) : SystemColors.ControlLightLight;
+        case ThemeColor.OfficeXP_BackColorYellowLight:
+          return office ? Color.FromArgb( 255, 192, 111 ) : SystemColors.ControlLight;
         case ThemeColor.BackColorYellowDark:
         case ThemeColor.ShortcutBarItemBackColorDown:
         case ThemeColor.DropDownButtonDown:
-          return office ? Color.FromArgb( 254, 128, 62 ) : SystemColors.ControlDark;
+          return office ? Color.FromArgb( 254, 128, 62 ) : SystemColors.ControlLight;
         case ThemeColor.DropDownButton:
           return SystemColors.Control;
         case ThemeColor.TextShadow:
