@@ -127,6 +127,9 @@ namespace Xceed.SmartUI
       if( items.Count == 0 || item.DropDownAttribute != null || ( expandable != null && !expandable.Expanded ) )
       {
         items.Shown = false;
+        if( item.DropDownAttribute == null )
+          foreach( SmartItem hidden in items )
+            hidden.m_localBounds = Rectangle.Empty;
         return 0;
       }
       SmartLayout layout = items.Layout;
