@@ -105,6 +105,16 @@ namespace Xceed.SmartUI.Controls.Tests
       return count;
     }
 
+    public static int Count( Bitmap bitmap, Rectangle area, Color color )
+    {
+      int count = 0;
+      for( int x = Math.Max( 0, area.Left ); x < Math.Min( bitmap.Width, area.Right ); x++ )
+        for( int y = Math.Max( 0, area.Top ); y < Math.Min( bitmap.Height, area.Bottom ); y++ )
+          if( bitmap.GetPixel( x, y ).ToArgb() == color.ToArgb() )
+            count++;
+      return count;
+    }
+
     public static Color Middle( Bitmap bitmap, Rectangle area )
     {
       return bitmap.GetPixel( area.X + area.Width / 2, area.Y + 2 );
