@@ -27,8 +27,9 @@ namespace Xceed.SmartUI.Controls.Tests
       form.StartPosition = FormStartPosition.Manual;
       form.Location = new Point( 10, 10 );
       form.Size = new Size( 520, 400 );
-      for( int i = controls.Length - 1; i >= 0; i-- )
-        form.Controls.Add( controls[ i ] );
+      // docked in reverse order: a Fill control comes first
+      foreach( Control control in controls )
+        form.Controls.Add( control );
       form.Show();
       form.Activate();
       Pump();
