@@ -407,8 +407,8 @@ namespace Xceed.SmartUI.Controls
 
     protected virtual void PaintItemsBackground( SmartPaintEventArgs e )
     {
-      Color back = m_items.BackColor.IsEmpty ? this.BackColor : m_items.BackColor;
-      e.SmartPaint.FillRectangle( back, e.Bounds );
+      // the control's BackColor is already painted (OnPaintBackground)
+      e.SmartPaint.FillRectangle( m_items.BackColor, e.Bounds );
       if( m_items.Borders != null )
         m_items.Borders.Paint( e.SmartPaint, e.Bounds );
     }
