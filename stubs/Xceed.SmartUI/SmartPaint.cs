@@ -163,6 +163,12 @@ namespace Xceed.SmartUI
         light = office ? Color.FromArgb( 255, 244, 204 ) : SystemColors.ControlLight;
         dark = office ? Color.FromArgb( 255, 208, 145 ) : SystemColors.ControlLight;
       }
+      else if( part == ThemePart.Pane )
+      {
+        // the Outlook bar's pane, dark under its light captions
+        light = SystemColors.ControlDark;
+        dark = ControlPaint.Dark( SystemColors.ControlDark, 0.1f );
+      }
       else if( name == "Border" || name.Contains( "Separator" ) || name.Contains( "Gripper" ) )
       {
         this.FillRectangle( this.GetColorFromTheme( ThemeColor.SeparatorColor ), bounds );
