@@ -84,6 +84,48 @@ namespace Xceed.SmartUI.Forms
     {
     }
 
+    // The open drop-downs, the last opened last.
+    private static readonly System.Collections.ArrayList s_open = new System.Collections.ArrayList();
+
+    /// <summary>A press of the mouse outside every open drop-down (and off the item of the first) closes them.</summary>
+    internal static void CloseOthers( Control target )
+    {
+      if( s_open.Count == 0 )
+        return;
+      Form form = ( target == null ) ? null : target.FindForm();
+      if( form is DropDownForm )
+        return;
+      DropDownForm first = (DropDownForm)s_open[ 0 ];
+      if( target != null && target == first.ParentItem.ParentSmartControl && first.ParentItem.Bounds.Contains( target.PointToClient( Control.MousePosition ) ) )
+        return;
+      first.ParentItem.CloseDropDown();
+    }
+
+    /// <summary>Arrows, Enter and Escape go to the last opened drop-down; Escape closes it.</summary>
+    internal static bool ProcessKey( Keys keyData )
+    {
+      if( s_open.Count == 0 )
+        return false;
+      DropDownForm last = (DropDownForm)s_open[ s_open.Count - 1 ];
+      switch( keyData )
+      {
+        case Keys.Escape:
+          SmartItem item = last.ParentItem;
+          item.CloseDropDown();
+          if( item.CanBeSelected )
+            item.Selected = true;
+          return true;
+        case Keys.Up:
+        case Keys.Down:
+        case Keys.Left:
+        case Keys.Right:
+        case Keys.Enter:
+          last.SmartControl.RaiseKeyDownInternal( new KeyEventArgs( keyData ) );
+          return true;
+      }
+      return false;
+    }
+
     internal void DropDown()
     {
       // The items' size: the layout runs on a control as wide as the widest item.
@@ -99,6 +141,7 @@ namespace Xceed.SmartUI.Forms
       SettingLocationEventArgs e = new SettingLocationEventArgs( location, size, anchor );
       this.OnSettingLocation( e );
       this.Bounds = new Rectangle( e.Location, size );
+      s_open.Add( this );
       this.Show();
       // Mono gives a form its default size when it first shows.
       this.Bounds = new Rectangle( e.Location, size );
@@ -119,6 +162,7 @@ namespace Xceed.SmartUI.Forms
 
     internal void CloseUp()
     {
+      s_open.Remove( this );
       m_smartControl.ReleaseItems();
       this.Close();
       this.Dispose();

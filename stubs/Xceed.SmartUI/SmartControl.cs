@@ -669,18 +669,30 @@ namespace Xceed.SmartUI.Controls
       }
     }
 
-    /// <summary>Gives the key presses of a form to the item shortcuts of its SmartControls, wherever the focus is.</summary>
+    /// <summary>
+    /// Gives the key presses of a form to the open drop-downs (they never take the focus), then to the item shortcuts
+    /// of its SmartControls, wherever the focus is; a press of the mouse outside the open drop-downs closes them.
+    /// </summary>
     private class ShortcutFilter : IMessageFilter
     {
       public bool PreFilterMessage( ref Message m )
       {
+        if( m.Msg != 0x201 && m.Msg != 0x204 && m.Msg != 0x207 && m.Msg != 0x100 && m.Msg != 0x104 )
+          return false;
+        Control target = Target( m.HWnd );
+        if( m.Msg == 0x201 || m.Msg == 0x204 || m.Msg == 0x207 )
+        {
+          Xceed.SmartUI.Forms.DropDownForm.CloseOthers( target );
+          return false;
+        }
         if( m.Msg != 0x100 && m.Msg != 0x104 )
           return false;
-        Control target = Control.FromChildHandle( m.HWnd );
+        Keys keyData = (Keys)( (int)m.WParam.ToInt64() & 0xFFFF ) | Control.ModifierKeys;
+        if( Xceed.SmartUI.Forms.DropDownForm.ProcessKey( keyData ) )
+          return true;
         Form form = ( target == null ) ? null : target.FindForm();
         if( form == null )
           return false;
-        Keys keyData = (Keys)( (int)m.WParam.ToInt64() & 0xFFFF ) | Control.ModifierKeys;
         object[] controls;
         lock( s_shortcutControls )
           controls = s_shortcutControls.ToArray();
@@ -698,6 +710,24 @@ namespace Xceed.SmartUI.Controls
         }
         return false;
       }
+    }
+
+    /// <summary>The control of a window (Mono throws for a window subclassed by a NativeWindow that is no control).</summary>
+    private static Control Target( IntPtr handle )
+    {
+      try
+      {
+        return Control.FromChildHandle( handle );
+      }
+      catch( InvalidCastException )
+      {
+        return null;
+      }
+    }
+
+    internal void RaiseKeyDownInternal( KeyEventArgs e )
+    {
+      this.OnKeyDown( e );
     }
 
     #endregion

@@ -74,10 +74,10 @@ namespace Xceed.SmartUI.Controls.Tests
       XDo( "click", 1 );
     }
 
-    /// <summary>Presses keys with the real keyboard; the pointer goes to the active form's bottom-right corner first (X gives the keys to the window under the pointer here).</summary>
+    /// <summary>Presses keys with the real keyboard; the pointer goes to the test's form's bottom-right corner first (X gives the keys to the window under the pointer here).</summary>
     public static void Key( string keys )
     {
-      Form form = Form.ActiveForm ?? ( Application.OpenForms.Count > 0 ? Application.OpenForms[ 0 ] : null );
+      Form form = Application.OpenForms.Count > 0 ? Application.OpenForms[ 0 ] : null;
       if( form != null )
       {
         Point corner = form.PointToScreen( new Point( form.ClientSize.Width - 2, form.ClientSize.Height - 2 ) );

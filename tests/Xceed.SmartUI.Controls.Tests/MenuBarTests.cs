@@ -63,6 +63,27 @@ namespace Xceed.SmartUI.Controls.Tests
         Harness.Key( "ctrl+n" );
         Assert.Equal( "&New", clicked );
 
+        // the keyboard walks the menus: Alt+F opens File on its first entry, Down moves, Enter opens the
+        // sub-menu, Enter clicks its entry; Escape closes a menu, a click elsewhere closes them all
+        clicked = null;
+        Harness.Key( "alt+f" );
+        Assert.True( file.IsDropDownOpen, "alt+f" );
+        Assert.True( newItem.Selected, "first entry" );
+        Harness.Key( "Down" );
+        Assert.True( recent.Selected, "down" );
+        Harness.Key( "Return" );
+        Assert.True( recent.IsDropDownOpen, "enter opens" );
+        Harness.Key( "Escape" );
+        Assert.False( recent.IsDropDownOpen, "escape" );
+        Assert.True( file.IsDropDownOpen, "escape closes one" );
+        Harness.Key( "Return" );
+        Harness.Key( "Return" );
+        Assert.Equal( "a.txt", clicked );
+        Assert.False( file.IsDropDownOpen, "closed after click" );
+        Harness.Click( file );
+        Harness.Click( focus, new Point( 5, 5 ) );
+        Assert.False( file.IsDropDownOpen, "click elsewhere" );
+
         // Alt+E opens Edit; Right moves to the next menu (wrapping to File)
         Harness.Key( "alt+e" );
         Assert.True( edit.IsDropDownOpen, "line 68" );
