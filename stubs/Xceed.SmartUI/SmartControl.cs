@@ -94,7 +94,7 @@ namespace Xceed.SmartUI.Controls
     public ImageList ImageList
     {
       get { return m_imageList; }
-      set { m_imageList = value; this.InvalidateLayout(); }
+      set { m_imageList = value; this.InvalidateSizes(); }
     }
 
     public event SmartItemEventHandler ItemClick;
@@ -251,7 +251,7 @@ namespace Xceed.SmartUI.Controls
           throw new ArgumentException( "The " + value + " UIStyle is not supported by " + this.GetType().Name + "." );
         m_uiStyle = value;
         m_uiStyleSet = true;
-        this.InvalidateLayout();
+        this.InvalidateSizes();
         this.OnUIStyleChanged( EventArgs.Empty );
       }
     }
@@ -294,7 +294,7 @@ namespace Xceed.SmartUI.Controls
       {
         m_font = value;
         base.Font = value;
-        this.InvalidateLayout();
+        this.InvalidateSizes();
       }
     }
 
@@ -387,7 +387,25 @@ namespace Xceed.SmartUI.Controls
     protected override void OnFontChanged( EventArgs e )
     {
       base.OnFontChanged( e );
+      this.InvalidateSizes();
+    }
+
+    /// <summary>The items measure themselves again (the look, font or images they inherit changed).</summary>
+    private void InvalidateSizes()
+    {
+      if( m_items == null )
+        return;
+      InvalidateSizes( m_items );
       this.InvalidateLayout();
+    }
+
+    private static void InvalidateSizes( SmartItemCollection items )
+    {
+      foreach( SmartItem item in items )
+      {
+        item.m_idealSizeValid = false;
+        InvalidateSizes( item.Items );
+      }
     }
 
     #endregion

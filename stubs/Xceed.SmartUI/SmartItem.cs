@@ -29,7 +29,7 @@ namespace Xceed.SmartUI
     private bool m_enabled = true, m_visible = true, m_useMnemonic = true;
     private bool m_hasMouseOver, m_hasMouseDown;
     private Size m_idealSize;
-    private bool m_idealSizeValid;
+    internal bool m_idealSizeValid;
     private object m_fitWidth, m_fitHeight;
     private SmartItemAccessibleObject m_accessibleObject;
     private VirtualControl m_virtualControl;
