@@ -24,6 +24,21 @@ namespace Examples
   /// </summary>
   public static class SmartUIExample
   {
+    /// <summary>Prints each item clicked (at any depth) and shows it in the status bar.</summary>
+    private static void WatchClicks( SmartItemCollection items, Panel status )
+    {
+      foreach( SmartItem item in items )
+      {
+        SmartItem watched = item;
+        item.Click += delegate
+        {
+          Console.WriteLine( "clicked: " + watched.Text.Replace( "&", "" ) );
+          status.Text = watched.Text.Replace( "&", "" );
+        };
+        WatchClicks( item.Items, status );
+      }
+    }
+
     public static int Run( string[] args )
     {
       int seconds = 0;
@@ -125,14 +140,8 @@ namespace Examples
       form.Controls.Add( menuBar );
       form.Controls.Add( statusBar );
 
-      Xceed.SmartUI.Controls.SmartItemEventHandler clicked = delegate( object sender, Xceed.SmartUI.Controls.SmartItemEventArgs e )
-      {
-        Console.WriteLine( "clicked: " + e.Item.Text.Replace( "&", "" ) );
-        status.Text = e.Item.Text.Replace( "&", "" );
-      };
-      menuBar.ItemClick += clicked;
-      toolBar.ItemClick += clicked;
-      outlook.ItemClick += clicked;
+      foreach( Xceed.SmartUI.Controls.SmartControl control in new Xceed.SmartUI.Controls.SmartControl[] { menuBar, toolBar, outlook } )
+        WatchClicks( control.Items, status );
       exit.Click += delegate { form.Close(); };
 
       form.Shown += delegate

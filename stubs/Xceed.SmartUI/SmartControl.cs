@@ -10,15 +10,6 @@ using Xceed.SmartUI.UIStyle;
 
 namespace Xceed.SmartUI.Controls
 {
-  /// <summary>Arguments of SmartControl.ItemClick.</summary>
-  public class SmartItemEventArgs : EventArgs
-  {
-    public SmartItemEventArgs( SmartItem item ) { this.Item = item; }
-    public SmartItem Item { get; private set; }
-  }
-
-  public delegate void SmartItemEventHandler( object sender, SmartItemEventArgs e );
-
   [ToolboxItem( false )]
   public class SmartControl : Control
   {
@@ -95,14 +86,6 @@ namespace Xceed.SmartUI.Controls
     {
       get { return m_imageList; }
       set { m_imageList = value; this.InvalidateSizes(); }
-    }
-
-    public event SmartItemEventHandler ItemClick;
-
-    internal void RaiseItemClick( SmartItem item, EventArgs e )
-    {
-      if( this.ItemClick != null )
-        this.ItemClick( this, new SmartItemEventArgs( item ) );
     }
 
     protected virtual SmartLayout CreateDefaultLayout() { return new VerticalLayout(); }
@@ -183,16 +166,7 @@ namespace Xceed.SmartUI.Controls
           value.MakeVisibleInternal();
           value.SelectedChangedInternal();
         }
-        this.OnSelectedItemChanged( EventArgs.Empty );
       }
-    }
-
-    public event EventHandler SelectedItemChanged;
-
-    protected virtual void OnSelectedItemChanged( EventArgs e )
-    {
-      if( this.SelectedItemChanged != null )
-        this.SelectedItemChanged( this, e );
     }
 
     protected SmartItem GetNextItem( SmartItem item )
@@ -256,18 +230,12 @@ namespace Xceed.SmartUI.Controls
       }
     }
 
-    public event EventHandler UIStyleChanged;
-
     protected virtual Xceed.SmartUI.UIStyle.UIStyle DefaultUIStyle { get { return Xceed.SmartUI.UIStyle.UIStyle.Standard; } }
 
     protected virtual bool IsUIStyleSupported( Xceed.SmartUI.UIStyle.UIStyle style ) { return true; }
 
-    internal bool IsUIStyleSupportedInternal( Xceed.SmartUI.UIStyle.UIStyle style ) { return this.IsUIStyleSupported( style ); }
-
     protected virtual void OnUIStyleChanged( EventArgs e )
     {
-      if( this.UIStyleChanged != null )
-        this.UIStyleChanged( this, e );
     }
 
     protected new virtual Color DefaultBackColor { get { return SystemColors.Control; } }
@@ -611,12 +579,8 @@ namespace Xceed.SmartUI.Controls
       }
     }
 
-    public event EventHandler DropDownBegun;
-
     protected virtual void OnDropDownBegun( EventArgs e )
     {
-      if( this.DropDownBegun != null )
-        this.DropDownBegun( this, e );
     }
 
     internal void RaiseDropDownBegun()

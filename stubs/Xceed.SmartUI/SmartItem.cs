@@ -64,11 +64,7 @@ namespace Xceed.SmartUI
     public event EventHandler Click;
     public event EventHandler TextChanged { add { this.Events.AddHandler( TextChangedEvent, value ); } remove { this.Events.RemoveHandler( TextChangedEvent, value ); } }
     public event EventHandler ImageChanged, ImageIndexChanged, DisabledImageIndexChanged, DownImageIndexChanged,
-      OverImageIndexChanged, FontChanged, OverFontChanged, ForeColorChanged, OverForeColorChanged, UseMnemonicChanged,
-      EnabledChanged, VisibleChanged, SelectedChanged, DropDownOpened, DropDownClosed;
-    public event MouseEventHandler MouseDown, MouseUp, MouseMove;
-    public event EventHandler MouseEnter, MouseLeave;
-    public event KeyEventHandler KeyDown;
+      OverImageIndexChanged, FontChanged, OverFontChanged, ForeColorChanged, OverForeColorChanged, UseMnemonicChanged;
 
     #endregion
 
@@ -513,8 +509,6 @@ namespace Xceed.SmartUI
         {
           m_enabled = value;
           this.Invalidate();
-          if( EnabledChanged != null )
-            EnabledChanged( this, EventArgs.Empty );
         }
       }
     }
@@ -542,8 +536,6 @@ namespace Xceed.SmartUI
         {
           m_visible = value;
           this.InvalidateLayout();
-          if( VisibleChanged != null )
-            VisibleChanged( this, EventArgs.Empty );
         }
       }
     }
@@ -599,8 +591,6 @@ namespace Xceed.SmartUI
     protected virtual void OnSelectedChanged( EventArgs e )
     {
       this.Invalidate();
-      if( SelectedChanged != null )
-        SelectedChanged( this, e );
     }
 
     protected virtual bool AllowTabStop( SmartItem selectedSmartItem, bool forward )
@@ -633,23 +623,19 @@ namespace Xceed.SmartUI
     internal void RaiseMouseMove( MouseEventArgs e ) { this.OnMouseMove( e ); }
     internal void RaiseKeyDown( KeyEventArgs e ) { this.OnKeyDown( e ); }
 
-    protected virtual void OnMouseEnter( EventArgs e ) { if( MouseEnter != null ) MouseEnter( this, e ); }
-    protected virtual void OnMouseLeave( EventArgs e ) { if( MouseLeave != null ) MouseLeave( this, e ); }
-    protected virtual void OnMouseMove( MouseEventArgs e ) { if( MouseMove != null ) MouseMove( this, e ); }
-    protected virtual void OnMouseUp( MouseEventArgs e ) { if( MouseUp != null ) MouseUp( this, e ); }
+    protected virtual void OnMouseEnter( EventArgs e ) { }
+    protected virtual void OnMouseLeave( EventArgs e ) { }
+    protected virtual void OnMouseMove( MouseEventArgs e ) { }
+    protected virtual void OnMouseUp( MouseEventArgs e ) { }
 
     protected virtual void OnMouseDown( MouseEventArgs e )
     {
-      if( MouseDown != null )
-        MouseDown( this, e );
       if( this.CanBeSelected )
         this.Selected = true;
     }
 
     protected virtual void OnKeyDown( KeyEventArgs e )
     {
-      if( KeyDown != null )
-        KeyDown( this, e );
       if( !e.Handled && ( e.KeyData == Keys.Enter || e.KeyData == Keys.Space ) )
       {
         this.DoClick( ClickSource.Keyboard );
@@ -678,9 +664,6 @@ namespace Xceed.SmartUI
       }
       if( Click != null )
         Click( this, e );
-      SmartControl control = this.RootSmartControl;
-      if( control != null )
-        control.RaiseItemClick( this, e );
     }
 
     public bool IsMnemonic( Keys key )
@@ -744,8 +727,6 @@ namespace Xceed.SmartUI
         control.RaiseDropDownBegun();
       m_dropDownForm.DropDown();
       this.Invalidate();
-      if( DropDownOpened != null )
-        DropDownOpened( this, EventArgs.Empty );
     }
 
     public void CloseDropDown()
@@ -767,8 +748,6 @@ namespace Xceed.SmartUI
         if( m_containingCollection != null && m_containingCollection.DroppedDownItem == this )
           m_containingCollection.ClearDroppedDownItem();
         this.Invalidate();
-        if( DropDownClosed != null )
-          DropDownClosed( this, EventArgs.Empty );
       }
       if( closeAll && this.ParentItem != null )
         this.ParentItem.CloseDropDown( true );
@@ -803,11 +782,6 @@ namespace Xceed.SmartUI
       Rectangle itemBounds = this.Bounds;
       bounds.Offset( itemBounds.Location );
       virtualControl.Attach( control, bounds );
-    }
-
-    internal VirtualControl ExistingVirtualControl
-    {
-      get { return m_virtualControl; }
     }
 
     protected virtual string DefaultAccessibleDefaultActionDescription { get { return string.Empty; } }
@@ -850,7 +824,6 @@ namespace Xceed.SmartUI
     internal SmartLayout CreateDefaultLayoutInternal() { return this.CreateDefaultLayout(); }
     internal void PaintForegroundInternal( SmartItemPaintEventArgs e ) { this.PaintForeground( e ); }
     internal void SelectedChangedInternal() { this.OnSelectedChanged( EventArgs.Empty ); }
-    internal bool AllowTabStopInternal( SmartItem selected, bool forward ) { return this.AllowTabStop( selected, forward ); }
     internal void MakeVisibleInternal() { this.MakeVisible(); }
     internal void ProcessMnemonicInternal() { this.ProcessMnemonic(); }
     internal Cursor CursorInternal { get { return this.DefaultCursor; } }

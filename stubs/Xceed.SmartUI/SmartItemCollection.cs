@@ -69,8 +69,6 @@ namespace Xceed.SmartUI
       set { m_displayControl = value; }
     }
 
-    internal SmartControl OwnerControl { get { return m_ownerControl; } }
-
     public int Count { get { return m_list.Count; } }
 
     public SmartItem this[ int index ] { get { return (SmartItem)m_list[ index ]; } }

@@ -36,6 +36,22 @@ namespace Xceed.SmartUI.Controls.Tests
       return form;
     }
 
+    /// <summary>Calls back with the text of any item of the control (at any depth) that clicks.</summary>
+    public static void WatchClicks( SmartControl control, Action<string> clicked )
+    {
+      WatchClicks( control.Items, clicked );
+    }
+
+    private static void WatchClicks( SmartItemCollection items, Action<string> clicked )
+    {
+      foreach( SmartItem item in items )
+      {
+        SmartItem watched = item;
+        item.Click += delegate { clicked( watched.Text ); };
+        WatchClicks( item.Items, clicked );
+      }
+    }
+
     public static void Pump()
     {
       for( int i = 0; i < 5; i++ )

@@ -29,7 +29,7 @@ namespace Xceed.SmartUI.Controls.Tests
       focus.Dock = DockStyle.Bottom;
 
       string clicked = null;
-      menuBar.ItemClick += delegate( object sender, SmartItemEventArgs e ) { clicked = e.Item.Text; };
+      Harness.WatchClicks( menuBar, text => clicked = text );
       using( Form form = Harness.Show( menuBar, focus ) )
       {
         Assert.Equal( "Ctrl+N", newItem.ShortcutText );

@@ -44,10 +44,10 @@ namespace Xceed.SmartUI.Controls.Tests
       pane.Items.AddRange( new SmartItem[] { open, create } );
 
       string clicked = null;
-      SmartItemEventHandler handler = delegate( object sender, SmartItemEventArgs e ) { clicked = e.Item.Text; };
-      outlook.ItemClick += handler;
-      tabs.ItemClick += handler;
-      pane.ItemClick += handler;
+      Action<string> handler = text => clicked = text;
+      Harness.WatchClicks( outlook, handler );
+      Harness.WatchClicks( tabs, handler );
+      Harness.WatchClicks( pane, handler );
       using( Form form = Harness.Show( pane, tabs, outlook ) )
       {
         // Outlook bar: the open group shows its shortcuts between the headers; the other header sits at the bottom

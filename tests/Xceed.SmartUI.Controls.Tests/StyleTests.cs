@@ -137,7 +137,7 @@ namespace Xceed.SmartUI.Controls.Tests
         Assert.Equal( AccessibleRole.PushButton, save.Role );
         Assert.Equal( "Press", save.DefaultAction );
         string clicked = null;
-        toolBar.ItemClick += delegate( object sender, SmartItemEventArgs e ) { clicked = e.Item.Text; };
+        Harness.WatchClicks( toolBar, text => clicked = text );
         save.DoDefaultAction();
         Assert.Equal( "Save", clicked );
         Assert.True( ( toolBar.AccessibilityObject.GetChild( 2 ).State & AccessibleStates.Pressed ) != 0, "checked" );

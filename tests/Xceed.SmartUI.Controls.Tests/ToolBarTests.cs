@@ -33,7 +33,7 @@ namespace Xceed.SmartUI.Controls.Tests
       toolBar.Items.AddRange( new SmartItem[] { save, new SeparatorTool(), bold, left, right, view, undo, label, find, zoom } );
 
       string clicked = null;
-      toolBar.ItemClick += delegate( object sender, SmartItemEventArgs e ) { clicked = e.Item.Text; };
+      Harness.WatchClicks( toolBar, text => clicked = text );
       using( Form form = Harness.Show( toolBar ) )
       {
         // a tool clicks with the mouse and with its shortcut
