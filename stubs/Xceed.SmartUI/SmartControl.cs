@@ -230,7 +230,7 @@ namespace Xceed.SmartUI.Controls
       }
     }
 
-    protected virtual Xceed.SmartUI.UIStyle.UIStyle DefaultUIStyle { get { return Xceed.SmartUI.UIStyle.UIStyle.Standard; } }
+    protected virtual Xceed.SmartUI.UIStyle.UIStyle DefaultUIStyle { get { return Xceed.SmartUI.UIStyle.UIStyle.Default; } }
 
     protected virtual bool IsUIStyleSupported( Xceed.SmartUI.UIStyle.UIStyle style ) { return true; }
 
