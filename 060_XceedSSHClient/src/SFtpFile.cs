@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Xceed.FileSystem;
+using Xceed.SSH.Core;
 using Xceed.SSH.SFtp;
 
 namespace Xceed.SSH.Client
@@ -567,14 +568,34 @@ namespace Xceed.SSH.Client
     /// <summary>
     /// Update calls nest. Only the outermost EndUpdate sends the accumulated changes.
     /// </summary>
+    public void BeginUpdate( object options )
+    {
+      BeginUpdate( null, null );
+    }
+
     public void BeginUpdate( FileSystemEvents events, object userData )
     {
       m_references++;
     }
 
+    public void BeginUpdate( FileSystemEvents events, object userData, object options )
+    {
+      BeginUpdate( events, userData );
+    }
+
     public void EndUpdate()
     {
       EndUpdate( null, null );
+    }
+
+    public void EndUpdate( object options )
+    {
+      EndUpdate( null, null );
+    }
+
+    public void EndUpdate( FileSystemEvents events, object userData, object options )
+    {
+      EndUpdate( events, userData );
     }
 
     public void EndUpdate( FileSystemEvents events, object userData )
