@@ -1,0 +1,100 @@
+using System;
+using System.IO;
+using System.Text;
+using Xceed.SSH.Client;
+using Xceed.SSH.Core;
+using Xceed.SSH.SFtp;
+
+namespace Examples
+{
+  /// <summary>
+  /// Runs a command on an SSH server, or lists an SFTP folder:
+  ///   Examples.exe ssh host port user password "command"
+  ///   Examples.exe ssh host port user password --sftp /folder
+  /// The command's output and error go to this program's, and its exit status is returned.
+  /// </summary>
+  public static class SshExample
+  {
+    public static int Run( string[] args )
+    {
+      int port;
+
+      if( ( args.Length < 5 ) || !int.TryParse( args[ 1 ], out port ) || ( ( args[ 4 ] == "--sftp" ) && ( args.Length < 6 ) ) )
+      {
+        Console.Error.WriteLine( "usage: Examples.exe ssh host port user password (\"command\" | --sftp /folder)" );
+        return 2;
+      }
+
+      try
+      {
+        using( SSHClient ssh = new SSHClient() )
+        {
+          ssh.Connect( args[ 0 ], port );
+          ssh.Authenticate( args[ 2 ], args[ 3 ] );
+
+          try
+          {
+            if( args[ 4 ] == "--sftp" )
+              return SshExample.List( ssh, args[ 5 ] );
+
+            using( ExecuteCommandSession session = new ExecuteCommandSession( ssh ) )
+            {
+              session.Connect( args[ 4 ] );
+
+              // The error stream is read on another thread, so neither stream fills its window.
+              Stream error = session.GetErrorStream();
+              System.Threading.Thread errorThread = new System.Threading.Thread( () => error.CopyTo( Console.OpenStandardError() ) );
+              errorThread.Start();
+
+              using( Stream output = Console.OpenStandardOutput() )
+              {
+                session.GetOutputStream().CopyTo( output );
+              }
+
+              errorThread.Join();
+              session.SessionCompletedWaitHandle.WaitOne();
+
+              return session.ExitStatus ?? 0;
+            }
+          }
+          finally
+          {
+            ssh.Disconnect();
+          }
+        }
+      }
+      catch( SSHException exception )
+      {
+        Console.Error.WriteLine( "SSH error: " + exception.Message );
+        return 1;
+      }
+    }
+
+    private static int List( SSHClient ssh, string folder )
+    {
+      SFtpClient sftp = new SFtpClient();
+      sftp.Connect( ssh );
+
+      try
+      {
+        foreach( NameResponsePayload chunk in sftp.ReadDirectory( folder ) )
+        {
+          foreach( FilenameAttributesPair item in chunk.FilenameAttributesPairs )
+          {
+            if( ( item.Filename == "." ) || ( item.Filename == ".." ) )
+              continue;
+
+            Console.WriteLine( "{0,-9} {1,12} {2:yyyy-MM-dd HH:mm} {3}",
+              item.Attributes.Type, item.Attributes.Size, item.Attributes.ModifyDateTime, item.Filename );
+          }
+        }
+      }
+      finally
+      {
+        sftp.Disconnect();
+      }
+
+      return 0;
+    }
+  }
+}

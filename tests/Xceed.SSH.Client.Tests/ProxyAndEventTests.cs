@@ -1,0 +1,79 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using Xceed.SSH.Core;
+using Xceed.SSH.Protocols;
+using Xunit;
+
+namespace Xceed.SSH.Client.Tests
+{
+  public class ProxyAndEventTests
+  {
+    [Fact]
+    public void ConnectsThroughASocks5ProxyWithItsLogin()
+    {
+      SshTestServer.EnsureStarted();
+
+      using( SSHClient ssh = new SSHClient() )
+      {
+        ssh.ProxyClient = new SOCKS5ProxyClient( SshTestServer.Host, SshTestServer.ProxyPort, SshTestServer.ProxyUser, SshTestServer.ProxyPassword );
+        ssh.Connect( SshTestServer.Host, SshTestServer.Port );
+        ssh.Authenticate( SshTestServer.User, SshTestServer.Password );
+
+        using( ExecuteCommandSession session = new ExecuteCommandSession( ssh ) )
+        {
+          session.Connect( "echo proxied" );
+          Assert.Equal( "proxied\n", new StreamReader( session.GetOutputStream() ).ReadToEnd() );
+        }
+      }
+
+      // A wrong proxy password is refused by the proxy.
+      using( SSHClient ssh = new SSHClient() )
+      {
+        ssh.ProxyClient = new SOCKS5ProxyClient( SshTestServer.Host, SshTestServer.ProxyPort, SshTestServer.ProxyUser, "wrong" );
+        Assert.ThrowsAny<SSHException>( () => ssh.Connect( SshTestServer.Host, SshTestServer.Port ) );
+      }
+    }
+
+    [Fact]
+    public void RaisesTheHostKeyEventAndWritesTheTrace()
+    {
+      SshTestServer.EnsureStarted();
+      StringWriter trace = new StringWriter();
+      byte[] hostKey = null;
+
+      using( SSHClient ssh = new SSHClient() )
+      {
+        ssh.TraceWriter = trace;
+        ssh.HostKeyReceived += delegate( object sender, HostKeyReceivedEventArgs e )
+        {
+          hostKey = e.HostKey;
+          e.AcceptHostKey = true;
+        };
+
+        ssh.Connect( SshTestServer.Host, SshTestServer.Port );
+        ssh.Authenticate( SshTestServer.User, SshTestServer.Password );
+      }
+
+      Assert.NotNull( hostKey );
+      Assert.Contains( "ssh-rsa", System.Text.Encoding.ASCII.GetString( hostKey ) );
+      Assert.Contains( "SendPacket", trace.ToString() );
+
+      // A rejected host key ends the connection with the code's exception.
+      using( SSHClient ssh = new SSHClient() )
+      {
+        ssh.HostKeyReceived += delegate( object sender, HostKeyReceivedEventArgs e ) { e.AcceptHostKey = false; };
+        Assert.ThrowsAny<SSHException>( () => ssh.Connect( SshTestServer.Host, SshTestServer.Port ) );
+        Assert.False( ssh.Connected );
+      }
+    }
+
+    [Fact]
+    public void TheLicenseKeyIsRefusedAndTheJobsRunWithoutOne()
+    {
+      Assert.Throws<LicenseException>( () => Licenser.LicenseKey = "any key" );
+      Assert.Equal( string.Empty, Licenser.LicenseKey );
+      Assert.Throws<LicenseException>( () => Xceed.SSH.SFtp.Licenser.LicenseKey = "any key" );
+    }
+  }
+}
