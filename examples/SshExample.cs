@@ -39,16 +39,18 @@ namespace Examples
 
             using( ExecuteCommandSession session = new ExecuteCommandSession( ssh ) )
             {
+              // The streams are asked for before the command starts: data that comes before is not kept.
+              Stream output = session.GetOutputStream();
+              Stream error = session.GetErrorStream();
               session.Connect( args[ 4 ] );
 
               // The error stream is read on another thread, so neither stream fills its window.
-              Stream error = session.GetErrorStream();
               System.Threading.Thread errorThread = new System.Threading.Thread( () => error.CopyTo( Console.OpenStandardError() ) );
               errorThread.Start();
 
-              using( Stream output = Console.OpenStandardOutput() )
+              using( Stream console = Console.OpenStandardOutput() )
               {
-                session.GetOutputStream().CopyTo( output );
+                output.CopyTo( console );
               }
 
               errorThread.Join();

@@ -45,7 +45,7 @@ namespace Xceed.SSH.Client
         SSHHostKeyUtils.GetHostKeyLength( null, null );
 
         // Force Core license verification.
-        SSHBool temp;
+        SSHBool temp = new SSHBool();
         temp.Value = true;
       }
     }

@@ -14,10 +14,13 @@ namespace Xceed.SSH.Client.Tests
       {
         using( ExecuteCommandSession session = new ExecuteCommandSession( ssh ) )
         {
+          // The streams are asked for first: data that comes before is not kept.
+          Stream output = session.GetOutputStream();
+          Stream error = session.GetErrorStream();
           session.Connect( "echo out; echo err 1>&2; exit 3" );
 
-          Assert.Equal( "out\n", new StreamReader( session.GetOutputStream() ).ReadToEnd() );
-          Assert.Equal( "err\n", new StreamReader( session.GetErrorStream() ).ReadToEnd() );
+          Assert.Equal( "out\n", new StreamReader( output ).ReadToEnd() );
+          Assert.Equal( "err\n", new StreamReader( error ).ReadToEnd() );
           Assert.True( session.SessionCompletedWaitHandle.WaitOne( 20000 ) );
           Assert.Equal( 3, session.ExitStatus );
         }
@@ -39,10 +42,10 @@ namespace Xceed.SSH.Client.Tests
       using( SSHClient ssh = SshTestServer.Connect() )
       using( ExecuteCommandSession session = new ExecuteCommandSession( ssh ) )
       {
+        StreamReader output = new StreamReader( session.GetOutputStream() );
         session.Connect( "sh" );
 
         Stream input = session.GetInputStream();
-        StreamReader output = new StreamReader( session.GetOutputStream() );
         byte[] line = Encoding.ASCII.GetBytes( "echo $((6 * 7))\n" );
         input.Write( line, 0, line.Length );
 

@@ -22,8 +22,9 @@ namespace Xceed.SSH.Client.Tests
 
         using( ExecuteCommandSession session = new ExecuteCommandSession( ssh ) )
         {
+          Stream output = session.GetOutputStream();
           session.Connect( "echo proxied" );
-          Assert.Equal( "proxied\n", new StreamReader( session.GetOutputStream() ).ReadToEnd() );
+          Assert.Equal( "proxied\n", new StreamReader( output ).ReadToEnd() );
         }
       }
 

@@ -15,6 +15,7 @@ namespace Xceed.SSH.Client.Tests
       string serverFolder = SshTestServer.CreateServerFolder( "sftp" );
       File.WriteAllText( Path.Combine( serverFolder, "there.txt" ), "on the server" );
       Directory.CreateDirectory( Path.Combine( serverFolder, "sub" ) );
+      SshTestServer.Chmod( serverFolder );
 
       using( SSHClient ssh = SshTestServer.Connect() )
       {

@@ -65,8 +65,14 @@ namespace Xceed.SSH.Client.Tests
         Directory.Delete( path, true );
 
       Directory.CreateDirectory( path );
-      Run( "chmod", "777 \"" + path + "\"" );
+      Chmod( path );
       return path;
+    }
+
+    /// <summary>Lets the server's user write what the tests made on disk.</summary>
+    public static void Chmod( string path )
+    {
+      Run( "chmod", "-R 777 \"" + path + "\"" );
     }
 
     public static string CreateTempFolder()

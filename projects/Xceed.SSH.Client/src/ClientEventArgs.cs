@@ -16,6 +16,11 @@ namespace Xceed.SSH.Client
   public delegate void InitializingSFtpReadStreamEventHandler( object sender, InitializingSFtpReadStreamEventArgs e );
 
   /// <summary>
+  /// Answers the prompts of a keyboard-interactive exchange: each request's Response is set.
+  /// </summary>
+  public delegate void KeyBoardInteractiveAuthenticationHandler( string userName, string name, string instruction, string languageTag, KeyboardInteractiveRequest[] requests );
+
+  /// <summary>
   /// The server's host key during the key exchange. Setting AcceptHostKey to false rejects it;
   /// left null, the key is accepted.
   /// </summary>

@@ -49,7 +49,7 @@ namespace Xceed.SSH.Core
       this.Read( stream, id, ref count );
     }
 
-    public int Write( Stream stream, ref int count )
+    public virtual int Write( Stream stream, ref int count )
     {
       int written = SSHByte.Write( this.ID, stream );
       written += this.DoWrite( stream );
