@@ -37,11 +37,12 @@ namespace Xceed.SSH.Client.Tests
     }
 
     [Fact]
-    public void RaisesTheHostKeyEventAndWritesTheTrace()
+    public void RaisesTheHostKeyAndBannerEventsAndWritesTheTrace()
     {
       SshTestServer.EnsureStarted();
       StringWriter trace = new StringWriter();
       byte[] hostKey = null;
+      string banner = null;
 
       using( SSHClient ssh = new SSHClient() )
       {
@@ -51,11 +52,14 @@ namespace Xceed.SSH.Client.Tests
           hostKey = e.HostKey;
           e.AcceptHostKey = true;
         };
+        ssh.AuthenticationBannerReceived += delegate( object sender, AuthenticationBannerReceivedEventArgs e ) { banner = e.BannerMessage; };
 
-        ssh.Connect( SshTestServer.Host, SshTestServer.Port );
+        ssh.Connect( SshTestServer.Host, SshTestServer.BannerPort );
         ssh.Authenticate( SshTestServer.User, SshTestServer.Password );
+        Assert.True( ssh.Authenticated );
       }
 
+      Assert.Equal( "Xceed SSH test banner\n", banner );
       Assert.NotNull( hostKey );
       Assert.Contains( "ssh-rsa", System.Text.Encoding.ASCII.GetString( hostKey ) );
       Assert.Contains( "SendPacket", trace.ToString() );

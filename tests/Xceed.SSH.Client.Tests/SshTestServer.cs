@@ -10,13 +10,15 @@ using Xunit;
 namespace Xceed.SSH.Client.Tests
 {
   /// <summary>
-  /// The sshd of tests/Xceed.SSH.Tests/servers.sh and the SOCKS5 proxy of socks.sh (started here
-  /// when they are not running), with the FTP tests' user, whose home is the SFTP folder.
+  /// The sshd of tests/Xceed.SSH.Tests/servers.sh, its copy with a banner and the SOCKS5 proxy of
+  /// servers.sh (started here when they are not running), with the FTP tests' user, whose home is
+  /// the SFTP folder.
   /// </summary>
   internal static class SshTestServer
   {
     public const string Host = "127.0.0.1";
     public const int Port = 2223;
+    public const int BannerPort = 2224;
     public const int ProxyPort = 1080;
     public const string User = "ftptest";
     public const string Password = "ftptest-pw";
@@ -35,11 +37,8 @@ namespace Xceed.SSH.Client.Tests
         if( s_started )
           return;
 
-        if( !IsListening( Port ) )
+        if( !IsListening( Port ) || !IsListening( BannerPort ) || !IsListening( ProxyPort ) )
           RunScript( "servers.sh" );
-
-        if( !IsListening( ProxyPort ) )
-          RunScript( "socks.sh" );
 
         s_started = true;
       }
