@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net.Sockets;
+using System.Security.Cryptography;
 using System.Threading;
 using Xceed.SSH.Core;
 using Xceed.SSH.Protocols;
@@ -121,13 +122,6 @@ namespace Xceed.SSH.Tests
       this.KeyExchangeProvider = this;
       this.ReceivePayloadTimeout = 15000;
 
-      // Only what the server and the factories share, as a user of the library sets the lists.
-      this.KeyExchangeAlgorithmList = new SSHAlgorithmList( new string[] { SSHKeyExchangeMethods.DiffieHellmanGroup14SHA1, SSHKeyExchangeMethods.DiffieHellmanGroup1SHA1 } );
-      this.PublicKeyAlgorithmList = new SSHAlgorithmList( new string[] { "rsa-sha2-256", "rsa-sha2-512", "ssh-rsa" } );
-      this.EncryptionAlgorithmListClientToServer = new SSHAlgorithmList( new string[] { "aes128-ctr" } );
-      this.EncryptionAlgorithmListServerToClient = new SSHAlgorithmList( new string[] { "aes128-ctr" } );
-      this.DataIntegrityAlgorithmListClientToServer = new SSHAlgorithmList( new string[] { "hmac-sha1" } );
-      this.DataIntegrityAlgorithmListServerToClient = new SSHAlgorithmList( new string[] { "hmac-sha1" } );
     }
 
     public void Connect()
@@ -144,6 +138,13 @@ namespace Xceed.SSH.Tests
 
         if( this.TransportCreated != null )
           this.TransportCreated( this.Transport );
+
+        // A close from the server tears the connection down on a pool thread, which wakes the
+        // waiting receivers.
+        this.Transport.Disconnected += delegate( bool remote, int reasonCode, string description, string languageTag )
+        {
+          ThreadPool.QueueUserWorkItem( delegate { this.Disconnect( (SSHDisconnectReason)reasonCode, description ); } );
+        };
 
         this.PerformConnect();
         this.Transport.Connect( this );
@@ -232,5 +233,34 @@ namespace Xceed.SSH.Tests
 
       Assert.True( transport.NewKeysInstalledEvent.WaitOne( this.ReceivePayloadTimeout ), "server keys installed" );
     }
+  }
+
+  /// <summary>
+  /// A new RSA user key that the server does not know.
+  /// </summary>
+  internal sealed class GeneratedRsaKey : ISSHPublicKeyAuthenticationData
+  {
+    private readonly SshRsaPublicKeyPayload m_public = new SshRsaPublicKeyPayload();
+    private readonly SshRsaPrivateKeyPayload m_private = new SshRsaPrivateKeyPayload();
+
+    public GeneratedRsaKey()
+    {
+      using( RSACryptoServiceProvider rsa = new RSACryptoServiceProvider( 2048 ) )
+      {
+        RSAParameters parameters = rsa.ExportParameters( true );
+        m_public.E = parameters.Exponent;
+        m_public.N = parameters.Modulus;
+        m_private.PrivateExponent = parameters.D;
+        m_private.P = parameters.P;
+        m_private.Q = parameters.Q;
+        m_private.InverseQModP = parameters.InverseQ;
+      }
+    }
+
+    public void Reset() { }
+    public ISSHEncryptionAlgorithmFactory EncryptionAlgorithmFactory { get; set; }
+    public string PublicKeyAlgorithmString { get { return "ssh-rsa"; } }
+    public SshPublicKeyPayload PublicKeyPayload { get { return m_public; } }
+    public SshPrivateKeyPayload PrivateKeyPayload { get { return m_private; } }
   }
 }
