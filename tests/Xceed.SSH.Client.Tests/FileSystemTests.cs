@@ -39,6 +39,14 @@ namespace Xceed.SSH.Client.Tests
         Assert.Equal( "top", File.ReadAllText( Path.Combine( local, "back", "tree", "top.txt" ) ) );
         Assert.Equal( data, File.ReadAllBytes( Path.Combine( local, "back", "tree", "leaf", "data.bin" ) ) );
 
+        // A date set on a file reaches the server when its update ends.
+        AbstractFile top = tree.GetFile( "top.txt" );
+        DateTime written = new DateTime( 2021, 6, 5, 4, 3, 2, DateTimeKind.Local );
+        top.LastWriteDateTime = written;
+        Assert.Equal( written, File.GetLastWriteTime( Path.Combine( serverFolder, "tree", "top.txt" ) ) );
+        top.Refresh();
+        Assert.Equal( written, top.LastWriteDateTime );
+
         // An SFtpFile is refused for a folder, and deleting a tree removes it from the server.
         Assert.Throws<FileSystemException>( () => new SFtpFile( session, serverFolder + "/tree" ) );
         tree.Delete();

@@ -26,6 +26,14 @@ namespace Xceed.SSH.Client.Tests
         string[] names = sftp.ReadDirectory( serverFolder ).SelectMany( chunk => chunk.FilenameAttributesPairs ).Select( pair => pair.Filename ).OrderBy( n => n ).ToArray();
         Assert.Equal( new[] { ".", "..", "sub", "there.txt" }, names );
 
+        // A long listing comes in several chunks.
+        for( int i = 0; i < 250; i++ )
+          File.WriteAllText( Path.Combine( serverFolder, "sub", "f" + i ), string.Empty );
+
+        NameResponsePayload[] chunks = sftp.ReadDirectory( serverFolder + "/sub" );
+        Assert.True( chunks.Length > 1 );
+        Assert.Equal( 252, chunks.Sum( chunk => chunk.FilenameAttributesPairs.Length ) );
+
         // Upload and download of a file larger than one read and one write request.
         byte[] data = new byte[ 300000 ];
         new Random( 7 ).NextBytes( data );
