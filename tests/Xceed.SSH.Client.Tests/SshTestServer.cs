@@ -18,7 +18,7 @@ namespace Xceed.SSH.Client.Tests
   {
     public const string Host = "127.0.0.1";
     public const int Port = 2223;
-    public const int BannerPort = 2224;
+    public const int BannerPort = 2225;
     public const int ProxyPort = 1080;
     public const string User = "ftptest";
     public const string Password = "ftptest-pw";

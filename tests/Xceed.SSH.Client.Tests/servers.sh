@@ -2,7 +2,7 @@
 # Starts the servers of tests/Xceed.SSH.Client.Tests on 127.0.0.1 (idempotent; run as root), after
 # the sshd of tests/Xceed.SSH.Tests/servers.sh (port 2223):
 #   microsocks  port 1080: SOCKS5 proxy, RFC 1929 login sshproxy / sshproxy-pw
-#   sshd        port 2224: the same server, with a banner before authentication
+#   sshd        port 2225: the same server, with a banner before authentication
 set -e
 
 ROOT=${XCEED_SSH_TEST_ROOT:-/tmp/xceed-ssh-servers}
@@ -31,8 +31,8 @@ if ! port_open 1080; then
 fi
 printf 'Xceed SSH test banner\n' > "$ROOT/banner.txt"
 if ! { [ -f "$ROOT/sshd-banner.pid" ] && kill -0 "$(cat "$ROOT/sshd-banner.pid")" 2>/dev/null; }; then
-  /usr/sbin/sshd -f "$ROOT/sshd_config" -o Port=2224 -o Banner="$ROOT/banner.txt" -o PidFile="$ROOT/sshd-banner.pid" -E "$ROOT/sshd-banner.log"
+  /usr/sbin/sshd -f "$ROOT/sshd_config" -o Port=2225 -o Banner="$ROOT/banner.txt" -o PidFile="$ROOT/sshd-banner.pid" -E "$ROOT/sshd-banner.log"
   i=0
-  while [ $i -lt 50 ] && ! port_open 2224; do i=$((i+1)); sleep 0.1; done
+  while [ $i -lt 50 ] && ! port_open 2225; do i=$((i+1)); sleep 0.1; done
 fi
-echo "SOCKS5 proxy ready: 127.0.0.1:1080 ($PROXY_USER); sshd with banner: 127.0.0.1:2224"
+echo "SOCKS5 proxy ready: 127.0.0.1:1080 ($PROXY_USER); sshd with banner: 127.0.0.1:2225"
