@@ -10,7 +10,7 @@ namespace Xceed.SSH.Client.Tests
   public class ProxyAndEventTests
   {
     [Fact]
-    public void ConnectsThroughASocks5ProxyWithItsLogin()
+    public void ConnectsThroughSocksProxies()
     {
       SshTestServer.EnsureStarted();
 
@@ -26,6 +26,15 @@ namespace Xceed.SSH.Client.Tests
           session.Connect( "echo proxied" );
           Assert.Equal( "proxied\n", new StreamReader( output ).ReadToEnd() );
         }
+      }
+
+      // SOCKS4 (the address given as such).
+      using( SSHClient ssh = new SSHClient() )
+      {
+        ssh.ProxyClient = new SOCKS4ProxyClient( SshTestServer.Host, SshTestServer.Socks4ProxyPort, "xceed" );
+        ssh.Connect( SshTestServer.Host, SshTestServer.Port );
+        ssh.Authenticate( SshTestServer.User, SshTestServer.Password );
+        Assert.True( ssh.Authenticated );
       }
 
       // A wrong proxy password is refused by the proxy.

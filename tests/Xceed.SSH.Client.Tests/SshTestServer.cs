@@ -10,8 +10,8 @@ using Xunit;
 namespace Xceed.SSH.Client.Tests
 {
   /// <summary>
-  /// The sshd of tests/Xceed.SSH.Tests/servers.sh, its copy with a banner and the SOCKS5 proxy of
-  /// servers.sh (started here when they are not running), with the FTP tests' user, whose home is
+  /// The sshd of tests/Xceed.SSH.Tests/servers.sh, its copy with a banner and the SOCKS5 and SOCKS4
+  /// proxies of servers.sh (started here when they are not running), with the FTP tests' user, whose home is
   /// the SFTP folder.
   /// </summary>
   internal static class SshTestServer
@@ -20,6 +20,7 @@ namespace Xceed.SSH.Client.Tests
     public const int Port = 2223;
     public const int BannerPort = 2225;
     public const int ProxyPort = 1080;
+    public const int Socks4ProxyPort = 1081;
     public const string User = "ftptest";
     public const string Password = "ftptest-pw";
     public const string ProxyUser = "sshproxy";
@@ -37,7 +38,7 @@ namespace Xceed.SSH.Client.Tests
         if( s_started )
           return;
 
-        if( !IsListening( Port ) || !IsListening( BannerPort ) || !IsListening( ProxyPort ) )
+        if( !IsListening( Port ) || !IsListening( BannerPort ) || !IsListening( ProxyPort ) || !IsListening( Socks4ProxyPort ) )
           RunScript( "servers.sh" );
 
         s_started = true;
