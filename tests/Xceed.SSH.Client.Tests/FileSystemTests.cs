@@ -47,6 +47,12 @@ namespace Xceed.SSH.Client.Tests
         top.Refresh();
         Assert.Equal( written, top.LastWriteDateTime );
 
+        // Renaming an item renames it on the server.
+        top.Name = "renamed.txt";
+        Assert.Equal( "top", File.ReadAllText( Path.Combine( serverFolder, "tree", "renamed.txt" ) ) );
+        tree.GetFolder( "leaf" ).Name = "branch";
+        Assert.True( Directory.Exists( Path.Combine( serverFolder, "tree", "branch" ) ) );
+
         // An SFtpFile is refused for a folder, and deleting a tree removes it from the server.
         Assert.Throws<FileSystemException>( () => new SFtpFile( session, serverFolder + "/tree" ) );
         tree.Delete();
