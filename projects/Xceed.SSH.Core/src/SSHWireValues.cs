@@ -56,17 +56,11 @@ namespace Xceed.SSH.Core
 
   public struct SSHBool
   {
-    private bool m_value;
+    public bool Value;
 
     public SSHBool( bool value )
     {
-      m_value = value;
-    }
-
-    public bool Value
-    {
-      get { return m_value; }
-      set { m_value = value; }
+      Value = value;
     }
 
     public static bool Read( Stream stream, ref int count )

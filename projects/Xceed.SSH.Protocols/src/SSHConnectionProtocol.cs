@@ -96,13 +96,13 @@ namespace Xceed.SSH.Protocols
     /// <summary>
     /// Opens a "session" channel (RFC 4254 section 6.1).
     /// </summary>
-    public SSHConnectionProtocolChannel OpenInteractiveSessionChannel( int windowSize, int windowAdjustThreshold, int maximumWindowSize, int maximumPacketSize )
+    public SSHConnectionProtocolChannel OpenInteractiveSessionChannel( int windowSize, int windowAdjustThreshold, long maximumWindowSize, int maximumPacketSize )
     {
       SSHConnectionProtocolChannel channel;
 
       lock( m_channels )
       {
-        channel = new SSHConnectionProtocolChannel( this, m_nextChannel++, windowSize, windowAdjustThreshold, maximumWindowSize );
+        channel = new SSHConnectionProtocolChannel( this, m_nextChannel++, windowSize, windowAdjustThreshold, ( int )Math.Min( maximumWindowSize, int.MaxValue ) );
         m_channels.Add( channel.SenderChannel, channel );
       }
 
