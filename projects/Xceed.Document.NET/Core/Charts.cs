@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -97,12 +98,13 @@ namespace Xceed.Document.NET
       if( existing.Count >= this.MaxSeriesCount )
         throw new InvalidOperationException( "Maximum series for this chart is " + this.MaxSeriesCount + "." );
       var index = existing.Count;
-      var idx = series.Xml.Element( Document.c + "idx" );
-      if( idx != null )
-        idx.SetAttributeValue( "val", index );
-      var order = series.Xml.Element( Document.c + "order" );
-      if( order != null )
-        order.SetAttributeValue( "val", index );
+      if( series.Xml.Name.Namespace == Document.c )
+      {
+        // A c:ser starts with its index and order, numbered in the chart.
+        series.Xml.Element( Document.c + "order" )?.Remove();
+        series.Xml.Element( Document.c + "idx" )?.Remove();
+        series.Xml.AddFirst( new XElement( Document.c + "idx", new XAttribute( "val", index ) ), new XElement( Document.c + "order", new XAttribute( "val", index ) ) );
+      }
       if( existing.Count > 0 )
         existing.Last().AddAfterSelf( series.Xml );
       else
@@ -143,7 +145,7 @@ namespace Xceed.Document.NET
         new XElement( Document.c + "delete", new XAttribute( "val", "0" ) ),
         new XElement( Document.c + "axPos", new XAttribute( "val", ValueAxis.BottomAxPos ) ),
         new XElement( Document.c + "crossAx", new XAttribute( "val", valId ) ) ) );
-      plotAreaXml.Add( ValueAxis.CreateValAxXml( valId, catId, ValueAxis.LeftAxPos ) );
+      plotAreaXml.Add( ValueAxis.CreateValAxXml( valId, ValueAxis.LeftAxPos, catId ) );
     }
 
     internal virtual string GetChartUri( int chartIndex ) { return "/word/charts/chart" + chartIndex + ".xml"; }
@@ -235,12 +237,12 @@ namespace Xceed.Document.NET
 
     internal bool IsPicture()
     {
-      return this.LoadedDataPoints.OfType<DataPoint>().Any( point => point.IsPicture() );
+      return this.Points.Any( point => point.IsPicture() );
     }
 
     internal void AppendPicture()
     {
-      foreach( var point in this.LoadedDataPoints.OfType<DataPoint>() )
+      foreach( var point in this.Points )
       {
         point.PackagePart = this.PackagePart;
         if( point.IsPicture() )
@@ -250,19 +252,23 @@ namespace Xceed.Document.NET
 
     internal void AddMarker()
     {
-      foreach( var point in this.LoadedDataPoints.OfType<DataPoint>() )
+      foreach( var point in this.Points )
         point.AddMarker();
     }
 
+    /// <summary>The points the series holds in memory; null when none were bound or loaded.</summary>
     protected virtual IEnumerable<DataPointBase> LoadedDataPoints { get { return Enumerable.Empty<DataPointBase>(); } }
+
+    private IEnumerable<DataPoint> Points { get { return ( this.LoadedDataPoints ?? Enumerable.Empty<DataPointBase>() ).OfType<DataPoint>(); } }
     protected virtual void InitializeDataPoint() { }
     protected virtual void InsertDataPoint( DataPointBase dataPoint ) { }
     internal virtual void AddDataPointXml() { }
 
+    /// <summary>Reads the markers of the loaded points from their XML, as each point does.</summary>
     internal void MarkerXml()
     {
-      if( this.Xml.Name.Namespace == Document.c && this.Xml.Element( Document.c + "marker" ) == null )
-        ( this.Xml.Element( Document.c + "spPr" ) ?? this.Xml.Element( Document.c + "tx" ) )?.AddAfterSelf( new XElement( Document.c + "marker", new XElement( Document.c + "symbol", new XAttribute( "val", "none" ) ) ) );
+      foreach( var point in this.Points )
+        point.MarkerXml();
     }
 
     private XElement GetOrCreateSpPr()
@@ -303,11 +309,41 @@ namespace Xceed.Document.NET
     }
   }
 
-  /// <summary>The series of the bar, line, pie and radar charts.</summary>
+  /// <summary>The series of the bar, line, pie and radar charts: a value for each category.</summary>
   public abstract class Series : CommonSeries
   {
     protected Series( string name ) : base( name ) { }
     protected Series( XElement xml ) : base( xml ) { }
+
+    /// <summary>The categories (c:cat) and the values (c:val) of the series, in order.</summary>
+    public void Bind( ICollection list, string categoryPropertyName, string valuePropertyName )
+    {
+      if( list == null )
+        throw new ArgumentNullException( "list" );
+      XNamespace c = Document.c;
+      var strCache = new XElement( c + "strCache", new XElement( c + "ptCount", new XAttribute( "val", list.Count ) ) );
+      var numCache = new XElement( c + "numCache", new XElement( c + "formatCode", "General" ), new XElement( c + "ptCount", new XAttribute( "val", list.Count ) ) );
+      int idx = 0;
+      foreach( object item in list )
+      {
+        var category = item.GetType().GetProperty( categoryPropertyName ).GetValue( item, null );
+        var value = Convert.ToDouble( item.GetType().GetProperty( valuePropertyName ).GetValue( item, null ) );
+        strCache.Add( new XElement( c + "pt", new XAttribute( "idx", idx ), new XElement( c + "v", Convert.ToString( category, CultureInfo.InvariantCulture ) ) ) );
+        numCache.Add( new XElement( c + "pt", new XAttribute( "idx", idx ), new XElement( c + "v", value.ToString( CultureInfo.InvariantCulture ) ) ) );
+        idx++;
+      }
+      this.Xml.Element( c + "cat" )?.Remove();
+      this.Xml.Element( c + "val" )?.Remove();
+      var cat = new XElement( c + "cat", new XElement( c + "strRef", new XElement( c + "f", "" ), strCache ) );
+      var val = new XElement( c + "val", new XElement( c + "numRef", new XElement( c + "f", "" ), numCache ) );
+      var after = this.Xml.Elements().LastOrDefault( e => Array.IndexOf( SeriesHead, e.Name.LocalName ) >= 0 );
+      if( after != null )
+        after.AddAfterSelf( cat, val );
+      else
+        this.Xml.AddFirst( cat, val );
+    }
+
+    private static readonly string[] SeriesHead = { "idx", "order", "tx", "spPr", "invertIfNegative", "pictureOptions", "marker", "explosion", "dPt", "dLbls", "trendline", "errBars" };
   }
 
   internal static class Axis
@@ -333,7 +369,7 @@ namespace Xceed.Document.NET
 
     internal XElement Xml { get; private set; }
 
-    internal static XElement CreateValAxXml( string id, string crossId, string position )
+    internal static XElement CreateValAxXml( string id, string position, string crossId )
     {
       return new XElement( Document.c + "valAx",
         new XElement( Document.c + "axId", new XAttribute( "val", id ) ),

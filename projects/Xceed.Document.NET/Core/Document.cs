@@ -23,7 +23,7 @@ namespace Xceed.Document.NET
     internal static XNamespace c = "http://schemas.openxmlformats.org/drawingml/2006/chart";
     internal static XNamespace mainChartNs = c;
     internal static XNamespace drawingNs = a;
-    internal static XNamespace DrawingNamespace = a;
+    internal static XNamespace DrawingNamespace = c;
     internal static XNamespace cx = "http://schemas.microsoft.com/office/drawing/2014/chartex";
     internal static XNamespace wp = "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing";
     internal static XNamespace pic = "http://schemas.openxmlformats.org/drawingml/2006/picture";
@@ -376,6 +376,7 @@ namespace Xceed.Document.NET
       this.WriteCoreProperties();
       this.WriteCustomProperties();
       this.SaveCommentsOnPackages();
+      this.FlushCharts();
       _package.Flush();
     }
 

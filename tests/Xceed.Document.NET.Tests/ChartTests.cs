@@ -1,0 +1,82 @@
+using System.Linq;
+using System.Xml.Linq;
+using Xunit;
+
+namespace Xceed.Document.NET.Tests
+{
+  public class ChartTests
+  {
+    private static readonly XNamespace C = "http://schemas.openxmlformats.org/drawingml/2006/chart";
+    private static readonly XNamespace R = "http://schemas.openxmlformats.org/officeDocument/2006/relationships";
+
+    public ChartTests()
+    {
+      TestHelpers.Unlock();
+    }
+
+    private class Point
+    {
+      public string Name { get; set; }
+      public double X { get; set; }
+      public double Y { get; set; }
+      public double Size { get; set; }
+    }
+
+    private static readonly Point[] Points = { new Point { Name = "a", X = 1, Y = 10, Size = 3 }, new Point { Name = "b", X = 2, Y = 20, Size = 4 } };
+
+    private static BaseSeries MakeSeries( BaseChart chart, string name, double factor )
+    {
+      var points = Points.Select( p => new Point { Name = p.Name, X = p.X, Y = p.Y * factor, Size = p.Size } ).ToArray();
+      if( chart is BubbleChart )
+      {
+        var bubble = new BubbleSeries( name );
+        bubble.Bind( points, "X", "Y", "Size" );
+        return bubble;
+      }
+      if( chart is ScatterChart )
+      {
+        var scatter = new ScatterSeries( name );
+        scatter.Bind( points, "X", "Y" );
+        return scatter;
+      }
+      Series series = chart is RadarChart ? ( Series )new RadarSeries( name ) : new PieSeries( name );
+      series.Bind( points, "Name", "Y" );
+      return series;
+    }
+
+    [Fact]
+    public void Job1_FiveChartClasses_WithTwoSeries_WriteTheirChartParts()
+    {
+      var path = TestHelpers.TempFile();
+      var document = Document.Create( path );
+      var charts = new BaseChart[] { document.AddChart<BubbleChart>(), document.AddChart<ScatterChart>(), document.AddChart<RadarChart>(), document.AddChart<DoughnutChart>(), document.AddChart<OfPieChart>() };
+      foreach( var chart in charts )
+      {
+        chart.AddSeries( MakeSeries( chart, "first", 1 ) );
+        // The pie charts hold a single series.
+        if( chart.MaxSeriesCount > 1 )
+          chart.AddSeries( MakeSeries( chart, "second", 2 ) );
+        document.InsertChart( chart );
+      }
+      document.Save();
+
+      var body = TestHelpers.Part( path, "word/document.xml" ).Root;
+      var relationIds = body.Descendants( C + "chart" ).Select( e => ( string )e.Attribute( R + "id" ) ).ToArray();
+      var rels = TestHelpers.Part( path, "word/_rels/document.xml.rels" ).Root.Elements().Where( e => ( ( string )e.Attribute( "Type" ) ).EndsWith( "/chart" ) ).ToDictionary( e => ( string )e.Attribute( "Id" ), e => ( string )e.Attribute( "Target" ) );
+      var types = new[] { "bubbleChart", "scatterChart", "radarChart", "doughnutChart", "ofPieChart" };
+      Assert.Equal( 5, relationIds.Length );
+      for( int i = 0; i < 5; i++ )
+      {
+        var chartXml = TestHelpers.Part( path, "word/" + rels[ relationIds[ i ] ] ).Root;
+        var typeElement = chartXml.Descendants( C + types[ i ] ).Single();
+        var series = typeElement.Elements( C + "ser" ).ToList();
+        Assert.Equal( charts[ i ].MaxSeriesCount > 1 ? 2 : 1, series.Count );
+        var values = series.Select( s => string.Join( ",", s.Elements().Where( e => e.Name == C + "yVal" || e.Name == C + "val" ).Descendants( C + "v" ).Select( v => v.Value ) ) ).ToArray();
+        Assert.Equal( "10,20", values[ 0 ] );
+        if( series.Count > 1 )
+          Assert.Equal( "20,40", values[ 1 ] );
+        Assert.Equal( Enumerable.Range( 0, series.Count ).Select( n => n.ToString() ), series.Select( s => ( string )s.Element( C + "idx" ).Attribute( "val" ) ) );
+      }
+    }
+  }
+}
