@@ -217,7 +217,8 @@ namespace Xceed.Document.NET
 			if( element.Parent == null )
 			{
 				string rootNamespace = _strategy.GetRootNamespace();
-				if( rootNamespace != null )
+				// The DOM builder may already have set it as the root's attribute.
+				if( rootNamespace != null && !element.Attributes.ContainsKey( "xmlns" ) )
 				{
 					_output.Append( " xmlns=" );
 					_output.Append( _strategy.SerializeAttributeValue( "xmlns", rootNamespace ) );

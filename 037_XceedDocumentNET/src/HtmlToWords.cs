@@ -9,7 +9,7 @@ using System.Net;
 
 namespace Xceed.Document.NET
 {
-    internal static class HtmlToWords
+    internal static partial class HtmlToWords
     {
 
         #region Regular Expresions

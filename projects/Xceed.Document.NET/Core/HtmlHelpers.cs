@@ -57,10 +57,10 @@ namespace Xceed.Document.NET
     {
       var properties = new Dictionary<string, string>( StringComparer.OrdinalIgnoreCase );
       var selectors = new List<string> { tag.TagName };
-      var classes = tag.GetAttribute( "class" );
+      var classes = HTMLHelperFunctions.GetAttributeValue( tag, "class" );
       if( !string.IsNullOrEmpty( classes ) )
         selectors.AddRange( classes.Split( new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries ).Select( c => "." + c ).Concat( classes.Split( new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries ).Select( c => tag.TagName + "." + c ) ) );
-      var id = tag.GetAttribute( "id" );
+      var id = HTMLHelperFunctions.GetAttributeValue( tag, "id" );
       if( !string.IsNullOrEmpty( id ) )
         selectors.Add( "#" + id );
       foreach( var selector in selectors )
@@ -260,7 +260,7 @@ namespace Xceed.Document.NET
     /// <summary>An img tag's picture (a local file or a base64 data URI) at its width and height.</summary>
     internal static void InsertPictureInParagraph( Paragraph paragraph, HtmlTag tag )
     {
-      var source = tag.GetAttribute( "src" );
+      var source = HTMLHelperFunctions.GetAttributeValue( tag, "src" );
       if( string.IsNullOrEmpty( source ) )
         return;
       Image image;
@@ -271,15 +271,26 @@ namespace Xceed.Document.NET
         image = paragraph.Document.AddImage( source );
       else
         return;
-      var width = ConvertToPoints( tag.GetAttribute( "width" ) is string w && Regex.IsMatch( w, @"^\d+$" ) ? w + "px" : tag.GetAttribute( "width" ), null ) ?? 100;
-      var height = ConvertToPoints( tag.GetAttribute( "height" ) is string h && Regex.IsMatch( h, @"^\d+$" ) ? h + "px" : tag.GetAttribute( "height" ), null ) ?? width;
+      var width = ConvertToPoints( HTMLHelperFunctions.GetAttributeValue( tag, "width" ) is string w && Regex.IsMatch( w, @"^\d+$" ) ? w + "px" : HTMLHelperFunctions.GetAttributeValue( tag, "width" ), null ) ?? 100;
+      var height = ConvertToPoints( HTMLHelperFunctions.GetAttributeValue( tag, "height" ) is string h && Regex.IsMatch( h, @"^\d+$" ) ? h + "px" : HTMLHelperFunctions.GetAttributeValue( tag, "height" ), null ) ?? width;
       paragraph.AppendPicture( image, width, height );
     }
 
     /// <summary>An a tag as a w:hyperlink to its href, with the tag's text.</summary>
+    /// <summary>A plain attribute's value: the parser keeps it under the key "value".</summary>
+    internal static string GetAttributeValue( HtmlTag tag, string name )
+    {
+      Dictionary<string, string> properties;
+      string value;
+      foreach( var map in new[] { tag.InheritedAttributes, tag.NonInheritedAttributes } )
+        if( map != null && map.TryGetValue( name, out properties ) && properties.TryGetValue( "value", out value ) )
+          return value;
+      return null;
+    }
+
     internal static void InsertLinkInParagraph( Paragraph paragraph, HtmlTag tag )
     {
-      var href = tag.GetAttribute( "href" );
+      var href = HTMLHelperFunctions.GetAttributeValue( tag, "href" );
       var text = System.Net.WebUtility.HtmlDecode( tag.InnerText ?? string.Empty );
       if( string.IsNullOrEmpty( href ) )
       {

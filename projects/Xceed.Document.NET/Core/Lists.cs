@@ -18,6 +18,7 @@ namespace Xceed.Document.NET
       this.ListOptions = options;
       this.Items = new List<Paragraph>();
       this.NumId = this.CreateNumbering();
+      this.AddListItem( string.Empty );
     }
 
     internal List( Document document, int numId ) : base( document, null )
@@ -36,6 +37,15 @@ namespace Xceed.Document.NET
     {
       if( level < 0 || level > 8 )
         throw new ArgumentOutOfRangeException( "level", "A list level is from 0 to 8." );
+      // A list is created with its first item (HTMLList fills it); while that item is still
+      // empty, the first AddListItem writes into it.
+      if( this.Items.Count == 1 && !this.Items[ 0 ].Xml.Elements().Any( e => e.Name != Document.w + "pPr" ) )
+      {
+        this.Items[ 0 ].Properties.Element( Document.w + "numPr" ).Element( Document.w + "ilvl" ).SetAttributeValue( Document.w + "val", level );
+        if( !string.IsNullOrEmpty( text ) )
+          this.Items[ 0 ].Append( text, formatting );
+        return this;
+      }
       var paragraph = new Paragraph( this.Document, new XElement( Document.w + "p" ), 0 );
       paragraph.StyleId = "ListParagraph";
       paragraph.Properties.Add( new XElement( Document.w + "numPr",

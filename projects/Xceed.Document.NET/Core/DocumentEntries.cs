@@ -52,6 +52,27 @@ namespace Xceed.Document.NET
       return paragraph;
     }
 
+    /// <summary>
+    /// Appends the HTML's headings, paragraphs, lists and tables to the body; returns the elements
+    /// added, none for empty HTML.
+    /// </summary>
+    public List<DocumentElement> InsertHtml( string html )
+    {
+      return HtmlToWords.InsertHtml( this, this, html );
+    }
+
+    /// <summary>The document as HTML, following the options' doctype (HTML5 by default).</summary>
+    public string ConvertToHtml( HtmlConversionOptions options = null )
+    {
+      return new HtmlConverter( this, options ).ConvertToHtml();
+    }
+
+    /// <summary>Writes the document as an HTML file.</summary>
+    public void ConvertToHtml( string filePath, HtmlConversionOptions options = null )
+    {
+      new HtmlConverter( this, options ).Convert( filePath );
+    }
+
     /// <summary>Writes the inserted charts' XML back to their parts.</summary>
     private void FlushCharts()
     {

@@ -1,0 +1,57 @@
+using System.Linq;
+using Xunit;
+
+namespace Xceed.Document.NET.Tests
+{
+  public class HtmlTests
+  {
+    public HtmlTests()
+    {
+      TestHelpers.Unlock();
+    }
+
+    [Fact]
+    public void Job2_HtmlBecomesParagraphsNumberingAndATable()
+    {
+      var path = TestHelpers.TempFile();
+      var document = Document.Create( path );
+      document.InsertHtml( "<html><body><h1>Report</h1><p>Some <b>bold</b> and <i>italic</i> text with <a href=\"https://example.com/\">a link</a>.</p>" +
+        "<ol><li>one</li><li>two</li></ol><table><tr><th>Name</th><th>Qty</th></tr><tr><td>pens</td><td>3</td></tr></table></body></html>" );
+      document.Save();
+
+      var output = TestHelpers.Docx( path,
+        "for p in doc.paragraphs: print(p.style.name + '|' + p.text + '|' + ('num' if p._p.pPr is not None and p._p.pPr.numPr is not None else ''))\n" +
+        "runs = doc.paragraphs[1].runs\n" +
+        "print([r.text for r in runs if r.bold], [r.text for r in runs if r.italic])\n" +
+        "print(doc.part.rels[doc.paragraphs[1]._p.xpath('.//w:hyperlink/@r:id')[0]].target_ref)\n" +
+        "print(';'.join(c.text for row in doc.tables[0].rows for c in row.cells))" );
+      Assert.Equal( "Heading 1|Report|\nNormal|Some bold and italic text with a link.|\nList Paragraph|one|num\nList Paragraph|two|num\n['bold'] ['italic']\nhttps://example.com/\nName;Qty;pens;3", output );
+    }
+
+    [Fact]
+    public void Job2_EmptyHtml_AddsNothing()
+    {
+      var document = Document.Create( TestHelpers.TempFile() );
+      Assert.Empty( document.InsertHtml( "  " ) );
+      Assert.Empty( document.Paragraphs );
+    }
+
+    [Fact]
+    public void Job2_DocumentBecomesHtml5AndXhtml()
+    {
+      var document = Document.Create( TestHelpers.TempFile() );
+      document.InsertParagraph( "Title" ).Heading( HeadingType.Heading1 );
+      document.InsertParagraph( "Line one" );
+      document.InsertParagraph( "Line two" );
+
+      var html5 = document.ConvertToHtml( new HtmlConversionOptions { DoctypeStrategy = HtmlDoctypeStrategyFactory.Create( HtmlDoctypeType.Html5 ) } );
+      var xhtml = document.ConvertToHtml( new HtmlConversionOptions { DoctypeStrategy = HtmlDoctypeStrategyFactory.Create( HtmlDoctypeType.Xhtml11 ) } );
+      Assert.StartsWith( "<!DOCTYPE html>", html5.TrimStart() );
+      Assert.Contains( "<h1", html5 );
+      Assert.Contains( "Line two", html5 );
+      Assert.Contains( "xmlns=\"http://www.w3.org/1999/xhtml\"", xhtml );
+      Assert.Contains( "XHTML", xhtml );
+      System.Xml.Linq.XDocument.Parse( xhtml.Substring( xhtml.IndexOf( "<html" ) ) );
+    }
+  }
+}
