@@ -73,6 +73,12 @@ namespace Xceed.Document.NET
       new HtmlConverter( this, options ).Convert( filePath );
     }
 
+    /// <summary>Splits the document into new documents, one a piece, as the options say.</summary>
+    public List<Document> Split( SplitOptions options )
+    {
+      return new DocumentSplitter( this, options ).Split();
+    }
+
     /// <summary>Writes the inserted charts' XML back to their parts.</summary>
     private void FlushCharts()
     {
