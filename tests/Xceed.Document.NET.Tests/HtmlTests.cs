@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -13,11 +14,12 @@ namespace Xceed.Document.NET.Tests
     [Fact]
     public void Job2_HtmlBecomesParagraphsNumberingAndATable()
     {
+      // Through the example: docx <output> --html <input>.
       var path = TestHelpers.TempFile();
-      var document = Document.Create( path );
-      document.InsertHtml( "<html><body><h1>Report</h1><p>Some <b>bold</b> and <i>italic</i> text with <a href=\"https://example.com/\">a link</a>.</p>" +
+      var html = Path.ChangeExtension( path, ".html" );
+      File.WriteAllText( html, "<html><body><h1>Report</h1><p>Some <b>bold</b> and <i>italic</i> text with <a href=\"https://example.com/\">a link</a>.</p>" +
         "<ol><li>one</li><li>two</li></ol><table><tr><th>Name</th><th>Qty</th></tr><tr><td>pens</td><td>3</td></tr></table></body></html>" );
-      document.Save();
+      Assert.Equal( 0, Examples.DocxExample.Run( new[] { path, "--html", html } ) );
 
       var output = TestHelpers.Docx( path,
         "for p in doc.paragraphs: print(p.style.name + '|' + p.text + '|' + ('num' if p._p.pPr is not None and p._p.pPr.numPr is not None else ''))\n" +

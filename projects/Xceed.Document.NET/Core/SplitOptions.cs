@@ -86,35 +86,4 @@ namespace Xceed.Document.NET
       return new XDocument( new XElement( originalStyles.Root ) );
     }
   }
-
-  /// <summary>A paragraph as the PDF writer lays it out: the document paragraph it comes from.</summary>
-  internal class PdfParagraph
-  {
-    private readonly Paragraph m_paragraph;
-
-    internal PdfParagraph( Paragraph paragraph )
-    {
-      m_paragraph = paragraph;
-    }
-
-    internal Paragraph GetOriginalParagraph()
-    {
-      return m_paragraph;
-    }
-  }
-
-  /// <summary>A page of the PDF being written: its number and size in points.</summary>
-  internal class PdfPageInfo
-  {
-    internal PdfPageInfo( int pageNumber, double width, double height )
-    {
-      this.PageNumber = pageNumber;
-      this.Width = width;
-      this.Height = height;
-    }
-
-    internal int PageNumber { get; private set; }
-    internal double Width { get; private set; }
-    internal double Height { get; private set; }
-  }
 }

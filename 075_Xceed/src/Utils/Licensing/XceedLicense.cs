@@ -33,7 +33,8 @@ namespace Xceed.Utils.Licensing
     XceedDataGridFreeWPFNET,
     Xceed3DViewsWPFNET,
     XceedPdfNET,
-    XceedWordsNET
+    XceedWordsNET,
+    XceedPDFCreatorNET
   }
 
   /// <summary>
