@@ -1,5 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using Xunit;
 
 namespace Xceed.Document.NET.Tests
@@ -37,6 +40,26 @@ namespace Xceed.Document.NET.Tests
         Assert.Equal( "Heading 1|Chapter " + name + "\nNormal|Text of " + name + "\nChapter " + name,
           TestHelpers.Docx( path, "for p in doc.paragraphs: print(p.style.name + '|' + p.text)\nprint(doc.core_properties.title)" ) );
       }
+    }
+
+    [Fact]
+    public void Split_ByPageBreakSectionAndBookmark_CutsWhereEachMarkIs()
+    {
+      var document = Document.Create( TestHelpers.TempFile() );
+      XNamespace w = TestHelpers.W;
+      document.InsertParagraph( "One" ).Xml.Add( new XElement( w + "r", new XElement( w + "br", new XAttribute( w + "type", "page" ) ) ) );
+      var two = document.InsertParagraph( "Two" );
+      two.Xml.AddFirst( new XElement( w + "bookmarkStart", new XAttribute( w + "id", 1 ), new XAttribute( w + "name", "two" ) ) );
+      two.Xml.Add( new XElement( w + "bookmarkEnd", new XAttribute( w + "id", 1 ) ) );
+      document.InsertParagraph( "Three" ).Xml.AddFirst( new XElement( w + "pPr", new XElement( w + "sectPr", new XElement( w + "type", new XAttribute( w + "val", "nextPage" ) ) ) ) );
+      document.InsertParagraph( "Four" );
+
+      Func<SplitOptions, string> split = options => string.Join( "|", document.Split( options ).Select( piece => string.Join( ",", piece.Paragraphs.Select( p => p.Text ) ) ) );
+      // A break reads as a new line in the paragraph's text.
+      Assert.Equal( "One\n|Two,Three,Four", split( new PageBreakSplitOptions() ) );
+      Assert.Equal( "One\n,Two,Three|Four", split( new SectionSplitOptions() ) );
+      Assert.Equal( "One\n|Two,Three,Four", split( new BookmarkSplitOptions() ) );
+      Assert.Equal( "One\n,Two,Three,Four", split( new BookmarkSplitOptions { BookmarkNames = new List<string> { "other" } } ) );
     }
 
     [Fact]
