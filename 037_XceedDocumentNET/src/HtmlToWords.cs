@@ -220,7 +220,8 @@ namespace Xceed.Document.NET
                         //Apply formattings for all possible tags
                         HtmlToWords.ProcessTagStyles(htmlTag, newParagraph); 
 
-                        if (htmlTag.Children != null && htmlTag.Children.Count > 0)
+                        // A link already holds its text (ProcessTagStyles inserted it).
+                        if (htmlTag.Children != null && htmlTag.Children.Count > 0 && tagName != "a")
                         {
                             foreach (var childNode in htmlTag.Children)
                             {
@@ -379,7 +380,8 @@ namespace Xceed.Document.NET
                         //Apply formattings for all possible tags
                         HtmlToWords.ProcessTagStyles(htmlTag, newParagraph);
 
-                        if (htmlTag.Children != null && htmlTag.Children.Count > 0)
+                        // A link already holds its text (ProcessTagStyles inserted it).
+                        if (htmlTag.Children != null && htmlTag.Children.Count > 0 && tagName != "a")
                         {
                             foreach (var childNode in htmlTag.Children)
                             {

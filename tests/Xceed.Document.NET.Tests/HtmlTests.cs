@@ -18,16 +18,20 @@ namespace Xceed.Document.NET.Tests
       var path = TestHelpers.TempFile();
       var html = Path.ChangeExtension( path, ".html" );
       File.WriteAllText( html, "<html><body><h1>Report</h1><p>Some <b>bold</b> and <i>italic</i> text with <a href=\"https://example.com/\">a link</a>.</p>" +
-        "<ol><li>one</li><li>two</li></ol><table><tr><th>Name</th><th>Qty</th></tr><tr><td>pens</td><td>3</td></tr></table></body></html>" );
+        "<ol><li>one</li><li>two</li></ol><ul><li>dot</li></ul><table><tr><th>Name</th><th>Qty</th></tr><tr><td>pens</td><td>3</td></tr></table></body></html>" );
       Assert.Equal( 0, Examples.DocxExample.Run( new[] { path, "--html", html } ) );
 
       var output = TestHelpers.Docx( path,
-        "for p in doc.paragraphs: print(p.style.name + '|' + p.text + '|' + ('num' if p._p.pPr is not None and p._p.pPr.numPr is not None else ''))\n" +
+        "for p in doc.paragraphs: print(p.style.name + '|' + ''.join(p._p.xpath('.//w:t/text()')) + '|' + ('num' if p._p.pPr is not None and p._p.pPr.numPr is not None else ''))\n" +
         "runs = doc.paragraphs[1].runs\n" +
         "print([r.text for r in runs if r.bold], [r.text for r in runs if r.italic])\n" +
         "print(doc.part.rels[doc.paragraphs[1]._p.xpath('.//w:hyperlink/@r:id')[0]].target_ref)\n" +
         "print(';'.join(c.text for row in doc.tables[0].rows for c in row.cells))" );
-      Assert.Equal( "Heading 1|Report|\nNormal|Some bold and italic text with a link.|\nList Paragraph|one|num\nList Paragraph|two|num\n['bold'] ['italic']\nhttps://example.com/\nName;Qty;pens;3", output );
+      Assert.Equal( "Heading 1|Report|\nNormal|Some bold and italic text with a link.|\nList Paragraph|one|num\nList Paragraph|two|num\nList Paragraph|dot|num\n['bold'] ['italic']\nhttps://example.com/\nName;Qty;pens;3", output );
+      // The ordered list is numbered, the unordered one bulleted.
+      var formats = TestHelpers.Part( path, "word/numbering.xml" ).Root.Elements( TestHelpers.W + "abstractNum" )
+        .Select( a => ( string )a.Element( TestHelpers.W + "lvl" ).Element( TestHelpers.W + "numFmt" ).Attribute( TestHelpers.W + "val" ) );
+      Assert.Equal( new[] { "decimal", "bullet" }, formats );
     }
 
     [Fact]

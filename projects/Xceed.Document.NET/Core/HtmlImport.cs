@@ -31,7 +31,7 @@ namespace Xceed.Document.NET
         foreach( var child in tag.Children )
           ConvertHtmlNodeToDocumentElement( document, paragraph, child, paragraph );
         if( paragraph.Xml.Elements( Document.w + "r" ).Any() || paragraph.Xml.Elements( Document.w + "hyperlink" ).Any() )
-          inserted.Add( container.InsertParagraph( paragraph ) );
+          inserted.Add( container.InsertParagraph( MarkFormatting( paragraph ) ) );
         return;
       }
       if( tag != null && tag.TagName == "table" )
@@ -56,7 +56,19 @@ namespace Xceed.Document.NET
         inserted.Add( list );
       }
       else if( element is Paragraph )
-        inserted.Add( container.InsertParagraph( ( Paragraph )element ) );
+        inserted.Add( container.InsertParagraph( MarkFormatting( ( Paragraph )element ) ) );
+    }
+
+    /// <summary>The default run formatting CreateParagraph gives a paragraph becomes its mark's (pPr/rPr).</summary>
+    private static Paragraph MarkFormatting( Paragraph paragraph )
+    {
+      var rPr = paragraph.Xml.Element( Document.w + "rPr" );
+      if( rPr != null )
+      {
+        rPr.Remove();
+        paragraph.Properties.Add( rPr );
+      }
+      return paragraph;
     }
 
     /// <summary>The table's rows (in thead, tbody, tfoot or directly under it) and their td/th cells.</summary>

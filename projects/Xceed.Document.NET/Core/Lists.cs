@@ -124,7 +124,8 @@ namespace Xceed.Document.NET
   /// <summary>How one level of a list is numbered and indented.</summary>
   public class ListLevelConfig
   {
-    public NumberingFormat NumberingFormat { get; set; } = NumberingFormat.decimalNormal;
+    /// <summary>Null: the list type's own format (bullets or decimal numbers).</summary>
+    public NumberingFormat? NumberingFormat { get; set; }
     public string NumberingLevelText { get; set; }
     public Formatting Formatting { get; set; }
     public Indentation Indentation { get; set; }
