@@ -78,5 +78,28 @@ namespace Xceed.Document.NET.Tests
         Assert.Equal( Enumerable.Range( 0, series.Count ).Select( n => n.ToString() ), series.Select( s => ( string )s.Element( C + "idx" ).Attribute( "val" ) ) );
       }
     }
+
+    [Fact]
+    public void ChartTitleLegendAndGridLines_AreWrittenInTheChartPart()
+    {
+      var path = TestHelpers.TempFile();
+      var document = Document.Create( path );
+      var chart = document.AddChart<ScatterChart>();
+      chart.AddSeries( MakeSeries( chart, "first", 1 ) );
+      chart.Title = new ChartTitle();
+      chart.Title.Title.Text = "Growth";
+      chart.ShowLegend = true;
+      chart.Legend.Position = ChartLegendPosition.Bottom;
+      chart.ValuesAxis[ 0 ].MajorGridLines.SetSolidLine( Xceed.Drawing.Color.Parse( 255, 0, 0 ) );
+      document.InsertChart( chart );
+      document.Save();
+
+      var chartXml = TestHelpers.Part( path, "word/charts/chart1.xml" ).Root.Element( C + "chart" );
+      XNamespace a = "http://schemas.openxmlformats.org/drawingml/2006/main";
+      Assert.Equal( new[] { "title", "autoTitleDeleted", "plotArea", "legend", "plotVisOnly" }, chartXml.Elements().Select( e => e.Name.LocalName ) );
+      Assert.Equal( "Growth", string.Concat( chartXml.Element( C + "title" ).Descendants( a + "t" ).Select( t => t.Value ) ) );
+      Assert.Equal( "b", ( string )chartXml.Element( C + "legend" ).Element( C + "legendPos" ).Attribute( "val" ) );
+      Assert.Equal( "FF0000", ( string )chartXml.Descendants( C + "valAx" ).First().Element( C + "majorGridlines" ).Descendants( a + "srgbClr" ).Single().Attribute( "val" ) );
+    }
   }
 }

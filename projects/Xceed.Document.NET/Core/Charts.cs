@@ -73,6 +73,36 @@ namespace Xceed.Document.NET
       }
     }
 
+    /// <summary>The chart's c:title; null when it has none. Setting null removes it.</summary>
+    public ChartTitle Title
+    {
+      get
+      {
+        var title = this.ChartRoot?.Element( Document.c + "title" );
+        return title == null ? null : new ChartTitle( title );
+      }
+      set
+      {
+        var root = this.ChartRoot;
+        if( root == null )
+          return;
+        root.Element( Document.c + "title" )?.Remove();
+        root.Element( Document.c + "autoTitleDeleted" )?.Remove();
+        if( value != null )
+          root.AddFirst( value.Xml, new XElement( Document.c + "autoTitleDeleted", new XAttribute( "val", "0" ) ) );
+      }
+    }
+
+    /// <summary>The chart's c:legend, as ShowLegend adds it; null when it has none.</summary>
+    public ChartLegend Legend
+    {
+      get
+      {
+        var legend = this.ChartRoot?.Element( Document.c + "legend" );
+        return legend == null ? null : new ChartLegend( legend );
+      }
+    }
+
     public List<BaseSeries> Series
     {
       get
@@ -368,6 +398,16 @@ namespace Xceed.Document.NET
     }
 
     internal XElement Xml { get; private set; }
+
+    /// <summary>The axis's c:majorGridlines; null when it has none.</summary>
+    public GridLines MajorGridLines
+    {
+      get
+      {
+        var gridLines = this.Xml.Element( Document.c + "majorGridlines" );
+        return gridLines == null ? null : new GridLines( gridLines );
+      }
+    }
 
     internal static XElement CreateValAxXml( string id, string position, string crossId )
     {
