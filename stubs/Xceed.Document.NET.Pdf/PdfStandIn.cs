@@ -48,20 +48,23 @@ namespace Xceed.Document.NET
       pdf.Generate( stream );
     }
 
-    /// <summary>A grid of equal columns across the text width, each cell holding its paragraphs' runs.</summary>
+    /// <summary>
+    /// A grid of equal columns across the text width, each cell holding its paragraphs' runs; each
+    /// row goes on the next page when it does not fit.
+    /// </summary>
     private static PdfPageInfo DrawTable( Table table, PdfPageInfo page )
     {
       var rows = table.Rows;
       int columnCount = rows.Select( r => r.Cells.Count ).DefaultIfEmpty( 0 ).Max();
       if( columnCount == 0 )
         return page;
-      var pdfTable = new PdfTable();
-      pdfTable.Left = page.Left;
-      pdfTable.Top = page.Top;
-      pdfTable.Width = page.TextWidth;
       var line = new PdfBorder( 0.5f, Color.Black );
       foreach( var row in rows )
       {
+        var pdfTable = new PdfTable();
+        pdfTable.Left = page.Left;
+        pdfTable.Top = page.Top;
+        pdfTable.Width = page.TextWidth;
         var pdfRow = pdfTable.AddRow();
         foreach( var cell in row.Cells )
         {
@@ -75,16 +78,17 @@ namespace Xceed.Document.NET
           for( int i = 0; i < paragraphs.Count; i++ )
             new PdfParagraph( paragraphs[ i ] ).AddRuns( text, i < paragraphs.Count - 1 );
         }
-      }
-      pdfTable.Measure( page.Graphics );
-      if( page.Top + pdfTable.Height > page.Bottom && !page.IsEmpty )
-      {
-        page = page.Next();
-        pdfTable.Top = page.Top;
         pdfTable.Measure( page.Graphics );
+        if( page.Top + pdfTable.Height > page.Bottom && !page.IsEmpty )
+        {
+          page = page.Next();
+          pdfTable.Top = page.Top;
+          pdfTable.Measure( page.Graphics );
+        }
+        pdfTable.Draw( page.Graphics );
+        page.Advance( pdfTable.Height );
       }
-      pdfTable.Draw( page.Graphics );
-      page.Advance( pdfTable.Height + PdfParagraph.SpaceAfter );
+      page.Advance( PdfParagraph.SpaceAfter );
       return page;
     }
   }
