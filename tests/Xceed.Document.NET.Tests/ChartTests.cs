@@ -53,13 +53,18 @@ namespace Xceed.Document.NET.Tests
       foreach( var chart in charts )
       {
         chart.AddSeries( MakeSeries( chart, "first", 1 ) );
-        // The pie charts hold a single series.
+        // The doughnut and of-pie charts hold a single series: a second one is refused.
+        var second = MakeSeries( chart, "second", 2 );
         if( chart.MaxSeriesCount > 1 )
-          chart.AddSeries( MakeSeries( chart, "second", 2 ) );
+          chart.AddSeries( second );
+        else
+          Assert.Throws<System.InvalidOperationException>( () => chart.AddSeries( second ) );
         document.InsertChart( chart );
       }
       document.Save();
 
+      // python-docx opens it and finds the five charts inline (shape type 12: chart).
+      Assert.Equal( "12,12,12,12,12", TestHelpers.Docx( path, "print(','.join(str(int(s.type)) for s in doc.inline_shapes))" ) );
       var body = TestHelpers.Part( path, "word/document.xml" ).Root;
       var relationIds = body.Descendants( C + "chart" ).Select( e => ( string )e.Attribute( R + "id" ) ).ToArray();
       var rels = TestHelpers.Part( path, "word/_rels/document.xml.rels" ).Root.Elements().Where( e => ( ( string )e.Attribute( "Type" ) ).EndsWith( "/chart" ) ).ToDictionary( e => ( string )e.Attribute( "Id" ), e => ( string )e.Attribute( "Target" ) );
