@@ -1156,9 +1156,9 @@ namespace Xceed.Wpf.DataGrid
       HashSet<VirtualizedItemInfo> commitingItems = new HashSet<VirtualizedItemInfo>();
 
       ICollection<DataGridVirtualizingCommitItemsQuery> queries = state.GetCommitItemsQueries;
-      foreach(DataGridVirtualizingCommitItemsQuery query in queries.Where(q => !q.CancelToken.IsCancellationRequested))
+      foreach(DataGridVirtualizingCommitItemsQuery pendingQuery in queries.Where(q => !q.CancelToken.IsCancellationRequested))
       {
-        foreach(VirtualizedItemInfo itemInfo in query.Items)
+        foreach(VirtualizedItemInfo itemInfo in pendingQuery.Items)
         {
           commitingItems.Add(itemInfo);
         }

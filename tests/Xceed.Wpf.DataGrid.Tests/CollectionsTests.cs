@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xceed.Utils.Collections;
+using Xceed.Wpf.DataGrid;
 using Xunit;
 
 namespace Xceed.Wpf.DataGrid.Tests

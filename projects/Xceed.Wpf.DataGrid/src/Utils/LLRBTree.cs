@@ -11,6 +11,7 @@ namespace Xceed.Utils.Collections
     IBinaryTreeNode<T> InsertBefore( T value, IBinaryTreeNode<T> node );
     IBinaryTreeNode<T> InsertAfter( T value, IBinaryTreeNode<T> node );
     bool Remove( T value );
+    bool Remove( IBinaryTreeNode<T> node );
     void Clear();
   }
 
@@ -81,13 +82,19 @@ namespace Xceed.Utils.Collections
       this.EnsureValue( value );
 
       var node = this.FindNode( value );
-      if( node == null || node.Tree != this )
+      if( node == null || node.OwnerTree != this )
         return false;
 
       this.RemoveNode( node );
       this.ClearNode( node );
       m_count--;
       return true;
+    }
+
+    public bool Remove( IBinaryTreeNode<T> node )
+    {
+      var target = node as Node;
+      return ( target != null ) && ( target.OwnerTree == this ) && this.Remove( target.Value );
     }
 
     public void Clear()
@@ -135,7 +142,7 @@ namespace Xceed.Utils.Collections
     private Node EnsureNode( IBinaryTreeNode<T> node )
     {
       var target = node as Node;
-      if( target == null || target.Tree != this )
+      if( target == null || target.OwnerTree != this )
         throw new ArgumentException( "The node is not in this tree.", "node" );
 
       return target;
@@ -405,13 +412,16 @@ namespace Xceed.Utils.Collections
     {
       protected Node( LLRBTree<T> tree, T value )
       {
-        this.Tree = tree;
+        this.OwnerTree = tree;
         this.Value = value;
       }
 
       public T Value { get; private set; }
 
-      internal LLRBTree<T> Tree { get; private set; }
+      // The tree holding this node (null once removed).
+      public IBinaryTree<T> Tree { get { return this.OwnerTree; } }
+
+      internal LLRBTree<T> OwnerTree { get; private set; }
       internal bool IsRed { get; set; }
       internal Node ParentNode { get; set; }
       internal Node LeftNode { get; set; }
@@ -422,7 +432,7 @@ namespace Xceed.Utils.Collections
       {
         get
         {
-          return this.Tree;
+          return this.OwnerTree;
         }
       }
 
@@ -485,7 +495,7 @@ namespace Xceed.Utils.Collections
         this.ParentNode = null;
         this.LeftNode = null;
         this.RightNode = null;
-        this.Tree = null;
+        this.OwnerTree = null;
       }
     }
 

@@ -157,6 +157,92 @@ namespace Xceed.Utils.Collections
     private readonly Dictionary<WeakKey, TValue> m_entries = new Dictionary<WeakKey, TValue>();
   }
 
+  // Observable list of distinct values (a column's distinct values): adding a value already present does nothing.
+  public class ObservableHashList : ObservableCollection<object>
+  {
+    // Orders the values (natural order unless a comparer is given).
+    public void Sort( IComparer comparer = null )
+    {
+      comparer = comparer ?? Comparer.Default;
+      var sorted = this.ToList();
+      sorted.Sort( ( x, y ) => comparer.Compare( x, y ) );
+
+      for( int i = 0; i < sorted.Count; i++ )
+      {
+        int oldIndex = this.IndexOf( sorted[ i ] );
+        if( oldIndex != i )
+          this.Move( oldIndex, i );
+      }
+    }
+
+    protected override void InsertItem( int index, object item )
+    {
+      if( m_items.Contains( item ?? s_null ) )
+        return;
+
+      m_items.Add( item ?? s_null );
+      base.InsertItem( index, item );
+    }
+
+    protected override void RemoveItem( int index )
+    {
+      m_items.Remove( this[ index ] ?? s_null );
+      base.RemoveItem( index );
+    }
+
+    protected override void SetItem( int index, object item )
+    {
+      m_items.Remove( this[ index ] ?? s_null );
+      m_items.Add( item ?? s_null );
+      base.SetItem( index, item );
+    }
+
+    protected override void ClearItems()
+    {
+      m_items.Clear();
+      base.ClearItems();
+    }
+
+    // Changes made inside are announced once, as a reset, at the end.
+    public IDisposable DeferINotifyCollectionChanged()
+    {
+      m_deferCount++;
+      return new Xceed.Utils.Wpf.ActionDisposable( () =>
+      {
+        if( --m_deferCount == 0 && m_changedWhileDeferred )
+        {
+          m_changedWhileDeferred = false;
+          base.OnCollectionChanged( new NotifyCollectionChangedEventArgs( NotifyCollectionChangedAction.Reset ) );
+        }
+      } );
+    }
+
+    protected override void OnCollectionChanged( NotifyCollectionChangedEventArgs e )
+    {
+      if( m_deferCount > 0 )
+      {
+        m_changedWhileDeferred = true;
+        return;
+      }
+
+      base.OnCollectionChanged( e );
+    }
+
+    private int m_deferCount;
+    private bool m_changedWhileDeferred;
+
+    public new bool Contains( object item )
+    {
+      return m_items.Contains( item ?? s_null );
+    }
+
+    private static readonly object s_null = new object();
+    private readonly HashSet<object> m_items = new HashSet<object>();
+  }
+}
+
+namespace Xceed.Wpf.DataGrid
+{
   // Linked list with a hash of its nodes: Find, Contains and Remove by value take constant time. Values are unique.
   public class HashedLinkedList<T> : IEnumerable<T>
   {
@@ -258,60 +344,5 @@ namespace Xceed.Utils.Collections
 
     private readonly LinkedList<T> m_list = new LinkedList<T>();
     private readonly Dictionary<T, LinkedListNode<T>> m_nodes = new Dictionary<T, LinkedListNode<T>>();
-  }
-
-  // Observable list of distinct values (a column's distinct values): adding a value already present does nothing.
-  public class ObservableHashList : ObservableCollection<object>
-  {
-    // Orders the values (natural order unless a comparer is given).
-    public void Sort( IComparer comparer = null )
-    {
-      comparer = comparer ?? Comparer.Default;
-      var sorted = this.ToList();
-      sorted.Sort( ( x, y ) => comparer.Compare( x, y ) );
-
-      for( int i = 0; i < sorted.Count; i++ )
-      {
-        int oldIndex = this.IndexOf( sorted[ i ] );
-        if( oldIndex != i )
-          this.Move( oldIndex, i );
-      }
-    }
-
-    protected override void InsertItem( int index, object item )
-    {
-      if( m_items.Contains( item ?? s_null ) )
-        return;
-
-      m_items.Add( item ?? s_null );
-      base.InsertItem( index, item );
-    }
-
-    protected override void RemoveItem( int index )
-    {
-      m_items.Remove( this[ index ] ?? s_null );
-      base.RemoveItem( index );
-    }
-
-    protected override void SetItem( int index, object item )
-    {
-      m_items.Remove( this[ index ] ?? s_null );
-      m_items.Add( item ?? s_null );
-      base.SetItem( index, item );
-    }
-
-    protected override void ClearItems()
-    {
-      m_items.Clear();
-      base.ClearItems();
-    }
-
-    public new bool Contains( object item )
-    {
-      return m_items.Contains( item ?? s_null );
-    }
-
-    private static readonly object s_null = new object();
-    private readonly HashSet<object> m_items = new HashSet<object>();
   }
 }

@@ -1,0 +1,1 @@
+global using ViewBase = Xceed.Wpf.DataGrid.Views.ViewBase;
