@@ -12,7 +12,7 @@ using Xceed.Wpf.DataGrid.Print;
 
 namespace Xceed.Wpf.DataGrid
 {
-  internal interface IVirtualList : IList<object>, IList
+  internal interface IVirtualList : IList<object>, IList, System.Collections.Specialized.INotifyCollectionChanged, INotifyPropertyChanged
   {
     void NotifyCollectionChanged( System.Collections.Specialized.NotifyCollectionChangedEventArgs e );
     void NotifyPropertyChanged( PropertyChangedEventArgs e );
