@@ -111,6 +111,14 @@ namespace Xceed.Wpf.Controls
 
       int startPosition = this.SelectionStart;
 
+      // Typing the literal under the caret steps over it.
+      if( ( e.Text.Length == 1 ) && ( startPosition < m_maskedTextProvider.Length ) && !m_maskedTextProvider.IsEditPosition( startPosition )
+        && ( m_maskedTextProvider[ startPosition ] == e.Text[ 0 ] ) )
+      {
+        this.CaretIndex = startPosition + 1;
+        return;
+      }
+
       // Typing the literal that ends the current field completes it and moves past the literal.
       if( ( e.Text.Length == 1 ) && ( startPosition < m_maskedTextProvider.Length )
         && m_maskedTextProvider.IsEditPosition( startPosition ) && this.TryAutoComplete( e.Text[ 0 ], startPosition ) )
