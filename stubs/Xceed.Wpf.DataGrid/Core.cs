@@ -157,6 +157,7 @@ namespace Xceed.Wpf.DataGrid
       m_dataGridContext = new DataGridContext( this, null, null, m_columns );
       this.SetValue( ParentDataGridControlPropertyKey, this );
       this.SetValue( DataGridContextPropertyKey, m_dataGridContext );
+      this.View = new TableView();
     }
 
     public ViewBase View

@@ -413,6 +413,8 @@ namespace Xceed.Wpf.DataGrid
 
     protected internal virtual void PrepareContainer( DataGridContext dataGridContext, object item )
     {
+      this.PrepareDefaultStyleKey( dataGridContext.View );
+
       var column = this.ParentColumn;
       if( column != null )
         this.Content = column.GetCellValue( item );
@@ -559,6 +561,11 @@ namespace Xceed.Wpf.DataGrid
 
   public class Row : Control
   {
+    static Row()
+    {
+      DefaultStyleKeyProperty.OverrideMetadata( typeof( Row ), new FrameworkPropertyMetadata( typeof( Row ) ) );
+    }
+
     public Panel CellsHostPanel { get; internal set; }
     public IEnumerable<Cell> CellsInView { get { return this.Cells; } }
     internal int CellsInViewCount { get { return this.Cells.Count; } }
@@ -589,6 +596,7 @@ namespace Xceed.Wpf.DataGrid
     {
       this.DataContext = item;
       DataGridControl.SetDataGridContext( this, dataGridContext );
+      this.PrepareDefaultStyleKey( dataGridContext.View );
       this.SynchronizeActualAndTemplateCells( dataGridContext, dataGridContext.Columns, false );
 
       foreach( var cell in this.Cells )
