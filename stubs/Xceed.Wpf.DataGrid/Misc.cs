@@ -136,11 +136,86 @@ namespace Xceed.Wpf.DataGrid
   {
   }
 
-  // The list of a column's distinct values to check for the auto-filter; its commands select all or none.
-  public class AutoFilterControl : Control
+  // The list of a column's distinct values (AutoFilterColumn, of the grid's collection view) whose selected ones
+  // are the auto-filter values of that field; its commands select all or none.
+  public class AutoFilterControl : ListBox
   {
     public static readonly RoutedCommand SelectAllAutoFilterValues = new RoutedCommand( "SelectAllAutoFilterValues", typeof( AutoFilterControl ) );
     public static readonly RoutedCommand ClearAutoFilterValues = new RoutedCommand( "ClearAutoFilterValues", typeof( AutoFilterControl ) );
+
+    public static readonly DependencyProperty AutoFilterColumnProperty = DependencyProperty.Register( "AutoFilterColumn", typeof( ColumnBase ), typeof( AutoFilterControl ),
+      new FrameworkPropertyMetadata( null, ( d, e ) => ( ( AutoFilterControl )d ).Refresh() ) );
+
+    public AutoFilterControl()
+    {
+      this.SelectionMode = SelectionMode.Multiple;
+      this.CommandBindings.Add( new CommandBinding( SelectAllAutoFilterValues, ( s, e ) => this.SelectAll(), this.OnCanExecute ) );
+      this.CommandBindings.Add( new CommandBinding( ClearAutoFilterValues, ( s, e ) => this.UnselectAll(), this.OnCanExecute ) );
+      this.Loaded += ( s, e ) => this.Refresh();
+    }
+
+    public ColumnBase AutoFilterColumn
+    {
+      get { return ( ColumnBase )GetValue( AutoFilterColumnProperty ); }
+      set { SetValue( AutoFilterColumnProperty, value ); }
+    }
+
+    private DataGridCollectionViewBase CollectionView
+    {
+      get
+      {
+        var dataGridContext = DataGridControl.GetDataGridContext( this );
+        return ( dataGridContext != null ) ? dataGridContext.ItemsSourceCollection as DataGridCollectionViewBase : null;
+      }
+    }
+
+    private void OnCanExecute( object sender, CanExecuteRoutedEventArgs e )
+    {
+      e.CanExecute = ( m_values != null );
+    }
+
+    // Distinct values listed, the field's auto-filter values selected.
+    private void Refresh()
+    {
+      var view = this.CollectionView;
+      var column = this.AutoFilterColumn;
+      m_values = null;
+
+      if( view == null || column == null )
+      {
+        this.ItemsSource = null;
+        return;
+      }
+
+      view.RefreshDistinctValuesForField( view.ItemProperties[ column.FieldName ] );
+      var distinctValues = view.DistinctValues[ column.FieldName ];
+      this.ItemsSource = distinctValues;
+
+      var values = view.GetAutoFilterValues( column.FieldName );
+      foreach( var value in values.Cast<object>().Where( distinctValues.Contains ).ToList() )
+        this.SelectedItems.Add( value );
+
+      m_values = values;
+    }
+
+    protected override void OnSelectionChanged( SelectionChangedEventArgs e )
+    {
+      base.OnSelectionChanged( e );
+
+      if( m_values == null )
+        return;
+
+      foreach( var item in e.RemovedItems )
+        m_values.Remove( item );
+
+      foreach( var item in e.AddedItems )
+      {
+        if( !m_values.Contains( item ) )
+          m_values.Add( item );
+      }
+    }
+
+    private IList m_values;
   }
 
   public class RowPresenter : ContentPresenter
