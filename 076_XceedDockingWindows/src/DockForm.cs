@@ -20,7 +20,8 @@ namespace Xceed.DockingWindows
       this.TopLevel = true;
 
       // The brush lives as long as the form and is released in Dispose, not per paint.
-      m_backgroundBrush = CreateWindowMoveFrameBrush();
+      // Under Mono gdi32 has no CreateBitmap: the same one-pixel checkerboard as a hatch brush.
+      m_backgroundBrush = User32.IsUnix ? ( Brush )new System.Drawing.Drawing2D.HatchBrush( System.Drawing.Drawing2D.HatchStyle.Percent50, Color.Black, Color.White ) : CreateWindowMoveFrameBrush();
     }
 
     protected override void Dispose ( bool disposing )

@@ -145,7 +145,7 @@ namespace Xceed.DockingWindows
             // The context menu always comes from the main dock manager, not from this group's own
             // manager.
             DockLayoutManager dlm = this.DockLayoutManager.MainDockManager;
-            dlm.ContextMenu.Show( this, Control.MousePosition );
+            dlm.ContextMenu.Show( this, this.PointToClient( Control.MousePosition ) );
           }
         }
       }

@@ -42,7 +42,7 @@ namespace Xceed.DockingWindows.TabStrip
       m_previousScrollButton.Size = ButtonSize;
       m_previousScrollButton.Visible = false;
       m_previousScrollButton.Style = this.Style;
-      m_previousScrollButton.PreviousScrollButtonDirection = false;
+      m_previousScrollButton.PreviousScrollButtonDirection = true;
       m_previousScrollButton.Parent = this;
       m_previousScrollButton.MouseUp +=new MouseEventHandler( this.m_previousScrollButton_MouseUp );
 

@@ -11,6 +11,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Xceed.DockingWindows.Layout;
+using Xceed.DockingWindows.TabStrip;
 using Xceed.Utils.Drawing;
 using Xceed.Utils.KeyboardMouse;
 using Xceed.Utils.Win32;
@@ -1371,14 +1372,6 @@ namespace Xceed.DockingWindows.TabbedMdi
       {
         if( GetTabGroup( childForm ) == null )
         {
-          // Adds the child here and again in the else branch below. When no group is selected, the
-          // child is added to the first group twice.
-          if( SelectedTabGroup == null && TabGroups.Count > 0 )
-          {
-            SelectedTabGroup = TabGroups[0];
-            SelectedTabGroup.MdiForms.Add( childForm );
-          }
-
           if( TabGroups.Count == 0 )
           {
             TabbedMdiTabGroup tabGroup = new TabbedMdiTabGroup();

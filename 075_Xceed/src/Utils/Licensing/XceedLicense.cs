@@ -32,7 +32,8 @@ namespace Xceed.Utils.Licensing
     XceedDataGridProWPFNET,
     XceedDataGridFreeWPFNET,
     Xceed3DViewsWPFNET,
-    XceedPdfNET
+    XceedPdfNET,
+    XceedDockingWindowsNET
   }
 
   /// <summary>

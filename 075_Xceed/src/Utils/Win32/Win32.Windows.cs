@@ -65,7 +65,7 @@ namespace Xceed.Utils.Win32
     {
       get
       {
-        return ( Environment.OSVersion.Platform == PlatformID.Unix ) || ( Environment.OSVersion.Platform == PlatformID.MacOSX );
+        return ( System.Environment.OSVersion.Platform == PlatformID.Unix ) || ( System.Environment.OSVersion.Platform == PlatformID.MacOSX );
       }
     }
 
@@ -216,7 +216,7 @@ namespace Xceed.Utils.Win32
   /// <summary>
   /// Window message numbers and SendMessage.
   /// </summary>
-  internal sealed class Messages
+  internal sealed partial class Messages
   {
     private Messages()
     {

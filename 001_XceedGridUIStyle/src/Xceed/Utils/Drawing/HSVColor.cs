@@ -13,7 +13,7 @@ namespace Xceed.Utils.Drawing
     /// a <see cref="System.Drawing.Color"/>.
     /// </summary>
     /// <param name="color">A <see cref="System.Drawing.Color"/></param>
-    public HSVColor( Drawing.Color color )
+    public HSVColor( System.Drawing.Color color )
     {
       RGBToHSV( color );
     }
@@ -103,12 +103,12 @@ namespace Xceed.Utils.Drawing
     /// Returns a <see cref="System.Drawing.Color"/> from the current
     /// <see cref="HSVColor"/> instance.
     /// </summary>
-    public Drawing.Color ToColor()
+    public System.Drawing.Color ToColor()
     {
       return HSVToRGB();
     }
 
-    private Drawing.Color HSVToRGB()
+    private System.Drawing.Color HSVToRGB()
     {
       double red = 0;
       double green = 0;
@@ -177,10 +177,10 @@ namespace Xceed.Utils.Drawing
       }
 
       // Components are truncated when scaled from 0..1 to 0..255. Alpha is always 255.
-      return Drawing.Color.FromArgb( (int)( red * 255.0d ), (int)( green * 255.0d ), (int)( blue * 255.0d ) );
+      return System.Drawing.Color.FromArgb( (int)( red * 255.0d ), (int)( green * 255.0d ), (int)( blue * 255.0d ) );
     }
 
-    private void RGBToHSV( Drawing.Color color )
+    private void RGBToHSV( System.Drawing.Color color )
     {
       double red = (double)color.R / 255.0d;
       double green = (double)color.G / 255.0d;

@@ -93,6 +93,10 @@ namespace Xceed.Utils.Drawing
     /// </summary>
     public static void DrawWindowMoveFrame( Rectangle rectangle, Size thickness )
     {
+      // Under Mono there is no desktop window DC to invert: no frame is drawn.
+      if( ( System.Environment.OSVersion.Platform == PlatformID.Unix ) || ( System.Environment.OSVersion.Platform == PlatformID.MacOSX ) )
+        return;
+
       IntPtr hwnd = User32.GetDesktopWindow();
       IntPtr hdc = User32.GetDCEx( hwnd, IntPtr.Zero, DeviceContextOption.DCX_WINDOW | DeviceContextOption.DCX_CACHE | DeviceContextOption.DCX_LOCKWINDOWUPDATE );
 
