@@ -17,8 +17,10 @@ namespace Xceed.DockingWindows.TabbedMdi
         throw new ArgumentNullException( "form" );
       
       m_bIsListening = true;
-      // Needs the form's handle; reading Handle creates it if it does not exist.
-      this.AssignHandle( form.Handle );
+      // Needs the form's handle; reading Handle creates it if it does not exist. Under Mono a
+      // handle its control owns cannot be subclassed a second time (the form would lose messages).
+      if( !Xceed.Utils.Win32.User32.IsUnix )
+        this.AssignHandle( form.Handle );
     }
 
     public void StopListening()

@@ -33,7 +33,8 @@ namespace Xceed.DockingWindows.TabbedMdi
 
       // If there is no handle yet, the handle is attached later through ChangeHandle when
       // HandleCreated fires.
-      if( form.IsHandleCreated )
+      // Under Mono a handle its control owns cannot be subclassed a second time.
+      if( form.IsHandleCreated && !Xceed.Utils.Win32.User32.IsUnix )
       {
         this.AssignHandle( form.Handle );
       }
@@ -45,7 +46,9 @@ namespace Xceed.DockingWindows.TabbedMdi
     public void ChangeHandle()
     {
       this.ReleaseHandle();          
-      this.AssignHandle( m_form.Handle );
+
+      if( !Xceed.Utils.Win32.User32.IsUnix )
+        this.AssignHandle( m_form.Handle );
     }
 
     public void StopListening()

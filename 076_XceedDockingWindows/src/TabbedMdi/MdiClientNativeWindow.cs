@@ -14,7 +14,9 @@ namespace Xceed.DockingWindows.TabbedMdi
       if( mdiClient == null )
         throw new ArgumentNullException( "form" );
       
-      this.AssignHandle( mdiClient.Handle );
+      // Under Mono a handle its control owns cannot be subclassed a second time.
+      if( !User32.IsUnix )
+        this.AssignHandle( mdiClient.Handle );
     }
 
     protected override void WndProc(ref Message m)

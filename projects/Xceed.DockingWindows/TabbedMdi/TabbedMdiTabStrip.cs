@@ -58,10 +58,11 @@ namespace Xceed.DockingWindows.TabbedMdi
         Form form = tab.MdiChild;
 
         m_group.ResumeRedrawForm( form );
-        form.BringToFront();
 
         if( ( manager.SelectedTabGroup == m_group ) && form.Visible && ( manager.MdiContainerForm.ActiveMdiChild != form ) )
           form.Activate();
+
+        form.BringToFront();
       }
 
       base.OnSelectedTabChanged( e );

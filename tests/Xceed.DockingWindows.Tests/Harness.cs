@@ -1,0 +1,154 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using Xceed.DockingWindows.TabbedMdi;
+using Xunit;
+
+[assembly: CollectionBehavior( DisableTestParallelization = true )]
+
+namespace Xceed.DockingWindows.Tests
+{
+  /// <summary>
+  /// Begins behind the licence check through the code's own Licenser.Unlock, shows MDI forms and
+  /// drives the real X pointer and keyboard (xdotool).
+  /// </summary>
+  internal static class Harness
+  {
+    public static void Unlock()
+    {
+      Licenser.Unlock();
+
+      if( !s_listening )
+      {
+        Application.ThreadException += delegate( object sender, System.Threading.ThreadExceptionEventArgs e ) { s_error = e.Exception; };
+        s_listening = true;
+      }
+    }
+
+    /// <summary>
+    /// An MDI form at (10,10) with children named "Document 1".."Document n", shown.
+    /// </summary>
+    public static Form ShowMdiForm( int children )
+    {
+      Unlock();
+
+      Form form = new Form();
+      form.IsMdiContainer = true;
+      form.StartPosition = FormStartPosition.Manual;
+      form.Location = new Point( 10, 10 );
+      form.ClientSize = new Size( 600, 400 );
+      form.Show();
+      Pump();
+
+      for( int i = 1; i <= children; i++ )
+        ShowChild( form, "Document " + i );
+
+      return form;
+    }
+
+    public static Form ShowChild( Form mdiForm, string text )
+    {
+      Form child = new Form();
+      child.Text = text;
+      child.BackColor = Color.White;
+      child.MdiParent = mdiForm;
+      child.Show();
+      Pump();
+      return child;
+    }
+
+    public static string[] TabTexts( TabbedMdiTabGroup group )
+    {
+      string[] texts = new string[ group.TabStrip.Tabs.Count ];
+
+      for( int i = 0; i < texts.Length; i++ )
+        texts[ i ] = group.TabStrip.Tabs[ i ].Text;
+
+      return texts;
+    }
+
+    /// <summary>
+    /// The middle of a tab on the screen.
+    /// </summary>
+    public static Point TabCenter( TabStrip.Tab tab )
+    {
+      Rectangle bounds = tab.Bounds;
+      return tab.TabStrip.PointToScreen( new Point( bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2 ) );
+    }
+
+    /// <summary>
+    /// The control drawn by DrawToBitmap; a form's children (and an MDI client's child forms) are
+    /// drawn one by one at their places, under Mono a form's DrawToBitmap draws only itself. With
+    /// DOCKING_TESTS_PNG set to a folder, the picture is saved there too.
+    /// </summary>
+    public static Bitmap Draw( Control control )
+    {
+      Bitmap bitmap = new Bitmap( control.ClientSize.Width, control.ClientSize.Height );
+      control.DrawToBitmap( bitmap, new Rectangle( Point.Empty, control.ClientSize ) );
+
+      if( control is Form )
+      {
+        for( int i = control.Controls.Count - 1; i >= 0; i-- )
+        {
+          Control child = control.Controls[ i ];
+
+          if( !child.Visible )
+            continue;
+
+          child.DrawToBitmap( bitmap, child.Bounds );
+
+          if( child is MdiClient )
+          {
+            for( int j = child.Controls.Count - 1; j >= 0; j-- )
+            {
+              Control mdiChild = child.Controls[ j ];
+              Rectangle bounds = mdiChild.Bounds;
+              bounds.Offset( child.Location );
+
+              if( mdiChild.Visible )
+                mdiChild.DrawToBitmap( bitmap, bounds );
+            }
+          }
+        }
+      }
+
+      string folder = Environment.GetEnvironmentVariable( "DOCKING_TESTS_PNG" );
+
+      if( !string.IsNullOrEmpty( folder ) )
+        bitmap.Save( System.IO.Path.Combine( folder, control.GetType().Name + "-" + ( s_saved++ ) + ".png" ) );
+
+      return bitmap;
+    }
+
+    public static void Pump()
+    {
+      for( int i = 0; i < 5; i++ )
+        Application.DoEvents();
+
+      Exception error = s_error;
+      s_error = null;
+
+      if( error != null )
+        throw new InvalidOperationException( "The message loop raised an exception.", error );
+    }
+
+    public static void Xdo( params object[] arguments )
+    {
+      using( System.Diagnostics.Process process = System.Diagnostics.Process.Start( new System.Diagnostics.ProcessStartInfo( "xdotool", string.Join( " ", Array.ConvertAll( arguments, a => a.ToString() ) ) ) { UseShellExecute = false } ) )
+      {
+        while( !process.WaitForExit( 20 ) )
+          Pump();
+      }
+
+      for( int i = 0; i < 10; i++ )
+      {
+        System.Threading.Thread.Sleep( 20 );
+        Pump();
+      }
+    }
+
+    private static bool s_listening;
+    private static Exception s_error;
+    private static int s_saved;
+  }
+}
