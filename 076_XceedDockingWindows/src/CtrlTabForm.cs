@@ -523,12 +523,24 @@ namespace Xceed.DockingWindows
 
 			// Records a bit of lParam from any key down. Key up needs this flag before it ends the
 			// selection.
-			if((m.LParam.ToInt64() & 0x00100000) != 0x00000000)
+			if( IsControlKeyMessage( ref m ) )
 			{
 				m_ctrlPressed = true;
 			}
 
 			return false;
+		}
+
+		/// <summary>
+		/// The lParam bit the Ctrl key's scan code sets on Windows. Under Mono lParam carries the X
+		/// key code instead: there the key itself (VK_CONTROL) is tested.
+		/// </summary>
+		private static bool IsControlKeyMessage( ref Message m )
+		{
+			if( Xceed.Utils.Win32.User32.IsUnix )
+				return ( m.WParam.ToInt64() == 17 );
+
+			return ( m.LParam.ToInt64() & 0x00100000 ) != 0x00000000;
 		}
 
 		protected virtual bool PreFilterKeyUp(ref Message m)
@@ -542,7 +554,7 @@ namespace Xceed.DockingWindows
 			}
 			else
 			{
-				if((m.LParam.ToInt64() & 0x00100000) != 0x00000000)
+				if( IsControlKeyMessage( ref m ) )
 				{
 					if(m.WParam.ToInt64() == 17 || m.WParam.ToInt64() == 0x00020000)
 					{
