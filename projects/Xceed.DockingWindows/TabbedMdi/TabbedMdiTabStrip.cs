@@ -59,6 +59,10 @@ namespace Xceed.DockingWindows.TabbedMdi
 
         m_group.ResumeRedrawForm( form );
 
+        // With no group selected yet (the manager has just been attached), this one becomes it
+        if( manager.SelectedTabGroup == null )
+          manager.SelectedTabGroup = m_group;
+
         if( ( manager.SelectedTabGroup == m_group ) && form.Visible && ( manager.MdiContainerForm.ActiveMdiChild != form ) )
           form.Activate();
 
