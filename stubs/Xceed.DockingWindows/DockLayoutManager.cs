@@ -358,15 +358,13 @@ namespace Xceed.DockingWindows
       anchor = new AutoHideAnchor( position );
       anchor.Dock = ToDockStyle( ( DockPosition )( int )position );
 
-      TabStrip.TabStrip strip = new TabStrip.TabStrip();
+      TabStrip.TabStrip strip = new AutoHideTabStrip( this );
       strip.Kind = TabStripKind.AutoHideAnchor;
       strip.FitMode = FitMode.Clip;
       strip.AllowDrag = false;
       strip.Orientation = ( ( position == AutoHidePosition.Left ) || ( position == AutoHidePosition.Right ) ) ? Orientation.Vertical : Orientation.Horizontal;
       strip.ContentPosition = ( ( position == AutoHidePosition.Left ) || ( position == AutoHidePosition.Top ) ) ? ContentPosition.Bottom : ContentPosition.Top;
       strip.Dock = DockStyle.Fill;
-      strip.SelectedTabChanged += new EventHandler( this.OnAnchorSelectedTabChanged );
-      strip.MouseMove += new MouseEventHandler( this.OnAnchorMouseMove );
       anchor.Controls.Add( strip );
 
       m_anchors[ position ] = anchor;
@@ -402,29 +400,19 @@ namespace Xceed.DockingWindows
       }
     }
 
-    private void OnAnchorMouseMove( object sender, MouseEventArgs e )
+    /// <summary>
+    /// An anchor's tab under the mouse: its tool window is selected and its group shown.
+    /// </summary>
+    internal void ShowAutoHideTab( DockedToolWindowTab tab )
     {
-      TabStrip.TabStrip strip = ( TabStrip.TabStrip )sender;
-      DockedToolWindowTab tab = strip.GetTabAtPoint( e.Location ) as DockedToolWindowTab;
-
-      if( tab != null )
-        tab.Selected = true;
-    }
-
-    private void OnAnchorSelectedTabChanged( object sender, EventArgs e )
-    {
-      DockedToolWindowTab tab = ( ( TabStrip.TabStrip )sender ).SelectedTab as DockedToolWindowTab;
-
-      if( tab == null )
-        return;
-
       DockedWindow host = tab.ToolWindow.Host as DockedWindow;
 
-      if( ( host != null ) && ( host.AutoHideWindow != null ) )
-      {
-        host.SetSelectedToolWindowNoFocus( tab.ToolWindow );
-        this.SetCurrentVisibleAutoHideWindow( host.AutoHideWindow, false );
-      }
+      if( ( host == null ) || ( host.AutoHideWindow == null ) )
+        return;
+
+      tab.Selected = true;
+      host.SetSelectedToolWindowNoFocus( tab.ToolWindow );
+      this.SetCurrentVisibleAutoHideWindow( host.AutoHideWindow, false );
     }
 
     private void PlaceAutoHideWindow( AutoHideWindow autoHideWindow )
@@ -503,5 +491,28 @@ namespace Xceed.DockingWindows
     private Hashtable m_anchors = new Hashtable();
     private DockLayoutGroup m_root;
     private DockLayoutClientHost m_clientHost;
+  }
+
+  /// <summary>
+  /// Stand-in: the strip of an auto-hide anchor; the mouse over a tab shows that tab's group.
+  /// </summary>
+  internal class AutoHideTabStrip : TabStrip.TabStrip
+  {
+    public AutoHideTabStrip( DockLayoutManager manager )
+    {
+      m_manager = manager;
+    }
+
+    protected override void OnMouseMove( MouseEventArgs e )
+    {
+      base.OnMouseMove( e );
+
+      DockedToolWindowTab tab = this.GetTabAtPoint( e.Location ) as DockedToolWindowTab;
+
+      if( tab != null )
+        m_manager.ShowAutoHideTab( tab );
+    }
+
+    private DockLayoutManager m_manager;
   }
 }

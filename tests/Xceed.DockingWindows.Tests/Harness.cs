@@ -77,40 +77,15 @@ namespace Xceed.DockingWindows.Tests
     }
 
     /// <summary>
-    /// The control drawn by DrawToBitmap; a form's children (and an MDI client's child forms) are
-    /// drawn one by one at their places, under Mono a form's DrawToBitmap draws only itself. With
+    /// The control drawn by DrawToBitmap, its children (and an MDI client's child forms) drawn one
+    /// by one at their places: under Mono DrawToBitmap draws a control alone. With
     /// DOCKING_TESTS_PNG set to a folder, the picture is saved there too.
     /// </summary>
     public static Bitmap Draw( Control control )
     {
       Bitmap bitmap = new Bitmap( control.ClientSize.Width, control.ClientSize.Height );
       control.DrawToBitmap( bitmap, new Rectangle( Point.Empty, control.ClientSize ) );
-
-      if( control is Form )
-      {
-        for( int i = control.Controls.Count - 1; i >= 0; i-- )
-        {
-          Control child = control.Controls[ i ];
-
-          if( !child.Visible )
-            continue;
-
-          child.DrawToBitmap( bitmap, child.Bounds );
-
-          if( child is MdiClient )
-          {
-            for( int j = child.Controls.Count - 1; j >= 0; j-- )
-            {
-              Control mdiChild = child.Controls[ j ];
-              Rectangle bounds = mdiChild.Bounds;
-              bounds.Offset( child.Location );
-
-              if( mdiChild.Visible )
-                mdiChild.DrawToBitmap( bitmap, bounds );
-            }
-          }
-        }
-      }
+      DrawChildren( control, bitmap, Point.Empty );
 
       string folder = Environment.GetEnvironmentVariable( "DOCKING_TESTS_PNG" );
 
@@ -118,6 +93,22 @@ namespace Xceed.DockingWindows.Tests
         bitmap.Save( System.IO.Path.Combine( folder, control.GetType().Name + "-" + ( s_saved++ ) + ".png" ) );
 
       return bitmap;
+    }
+
+    private static void DrawChildren( Control parent, Bitmap bitmap, Point offset )
+    {
+      for( int i = parent.Controls.Count - 1; i >= 0; i-- )
+      {
+        Control child = parent.Controls[ i ];
+
+        if( !child.Visible )
+          continue;
+
+        Rectangle bounds = child.Bounds;
+        bounds.Offset( offset );
+        child.DrawToBitmap( bitmap, bounds );
+        DrawChildren( child, bitmap, bounds.Location );
+      }
     }
 
     public static void Pump()

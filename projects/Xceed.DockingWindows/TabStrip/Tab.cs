@@ -237,10 +237,18 @@ namespace Xceed.DockingWindows.TabStrip
         format.LineAlignment = StringAlignment.Center;
         format.Trimming = StringTrimming.EllipsisCharacter;
 
-        if( !horizontal )
-          format.FormatFlags |= StringFormatFlags.DirectionVertical;
+        if( horizontal )
+        {
+          graphics.DrawString( m_text, font, brush, content, format );
+          return;
+        }
 
-        graphics.DrawString( m_text, font, brush, content, format );
+        // Vertical strips: the text turned a quarter clockwise, top to bottom
+        GraphicsState state = graphics.Save();
+        graphics.TranslateTransform( content.Right, content.Top );
+        graphics.RotateTransform( 90 );
+        graphics.DrawString( m_text, font, brush, new Rectangle( 0, 0, content.Height, content.Width ), format );
+        graphics.Restore( state );
       }
     }
 

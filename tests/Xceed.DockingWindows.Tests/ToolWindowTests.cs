@@ -1,0 +1,134 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using System.Xml;
+using Xunit;
+
+namespace Xceed.DockingWindows.Tests
+{
+  public class ToolWindowTests
+  {
+    /// <summary>
+    /// Job 6 (over the docking stand-in): tool windows dock, join a group, switch by their tabs,
+    /// float, dock back, auto-hide and show from their anchor, tear off into a floating window,
+    /// and the layout is saved.
+    /// </summary>
+    [Fact]
+    public void ToolWindowsDockFloatAutoHideAndSaveTheLayout()
+    {
+      Harness.Unlock();
+      Form form = new Form();
+      form.StartPosition = FormStartPosition.Manual;
+      form.Location = new Point( 10, 10 );
+      form.ClientSize = new Size( 600, 400 );
+      Panel client = new Panel();
+      client.Dock = DockStyle.Fill;
+      form.Controls.Add( client );
+      form.Show();
+      Harness.Pump();
+
+      try
+      {
+        DockLayoutManager manager = new DockLayoutManager( form );
+        manager.Style = DockingStyle.VS2005;
+        ToolWindow solution = new ToolWindow( "solution", "Solution" );
+        ToolWindow properties = new ToolWindow( "properties", "Properties" );
+        manager.ToolWindows.Add( solution );
+        manager.ToolWindows.Add( properties );
+        Harness.Pump();
+
+        Assert.Equal( ToolWindowState.Docked, solution.State );
+        ToolWindowGroup propertiesGroup = properties.ParentGroup;
+        Assert.NotSame( solution.ParentGroup, propertiesGroup );
+
+        // Properties joins Solution's group; its old group is no longer valid
+        propertiesGroup.DockTo( solution, DockPosition.Group );
+        Harness.Pump();
+        ToolWindowGroup group = solution.ParentGroup;
+        Assert.Same( group, properties.ParentGroup );
+        Assert.Equal( 2, group.ToolWindows.Count );
+        Assert.Same( properties, group.SelectedToolWindow );
+        Assert.Throws<InvalidOperationException>( () => propertiesGroup.State );
+
+        // a click on Solution's tab selects it
+        DockedWindowTabStrip strip = ( ( DockedWindow )solution.Parent ).TabStrip;
+        Point point = Harness.TabCenter( strip.Tabs[ 0 ] );
+        Harness.Xdo( "mousemove", point.X, point.Y, "click", 1 );
+        Assert.Same( solution, group.SelectedToolWindow );
+        Assert.True( solution.Visible );
+        Assert.False( properties.Visible );
+        Assert.Throws<ArgumentException>( () => group.SelectedToolWindow = new ToolWindow() );
+
+        group.State = ToolWindowState.Floating;
+        Harness.Pump();
+        Assert.Equal( ToolWindowState.Floating, properties.State );
+        Assert.True( solution.FloatingWindow.Visible );
+
+        group.State = ToolWindowState.Docked;
+        Harness.Pump();
+        Assert.Equal( ToolWindowState.Docked, solution.State );
+        Assert.Null( solution.FloatingWindow );
+        Assert.Equal( 0, solution.Parent.Left );
+
+        // auto-hide: a tab on the left anchor; hovering it shows the group beside the anchor
+        group.State = ToolWindowState.AutoHide;
+        Harness.Pump();
+        Assert.Equal( ToolWindowState.AutoHide, solution.State );
+        Assert.Null( manager.CurrentVisibleAutoHideWindow );
+        AutoHideAnchor anchor = null;
+
+        foreach( Control control in form.Controls )
+        {
+          if( control is AutoHideAnchor )
+            anchor = ( AutoHideAnchor )control;
+        }
+
+        Assert.Equal( AutoHidePosition.Left, anchor.AutoHidePosition );
+        Assert.Equal( manager.AutoHideFrameAppearance.LeftRightWidth, anchor.Width );
+        Assert.Equal( anchor.Right, client.Left );
+        TabStrip.TabStrip anchorStrip = ( TabStrip.TabStrip )anchor.Controls[ 0 ];
+        Assert.Equal( 2, anchorStrip.Tabs.Count );
+
+        point = Harness.TabCenter( anchorStrip.Tabs[ 1 ] );
+        Harness.Xdo( "mousemove", point.X, point.Y );
+        Assert.NotNull( manager.CurrentVisibleAutoHideWindow );
+        Assert.True( manager.CurrentVisibleAutoHideWindow.Visible );
+        Assert.Equal( anchor.Right, manager.CurrentVisibleAutoHideWindow.Left );
+        Assert.Same( properties, group.SelectedToolWindow );
+
+        group.State = ToolWindowState.Docked;
+        Harness.Pump();
+        Assert.False( anchor.Visible );
+
+        // a tab dragged out of its strip floats its tool window alone (VS2005)
+        strip = ( ( DockedWindow )solution.Parent ).TabStrip;
+        point = Harness.TabCenter( strip.Tabs[ 0 ] );
+        Harness.Xdo( "mousemove", point.X, point.Y, "mousedown", 1 );
+        Harness.Xdo( "mousemove", point.X + 10, point.Y - 60 );
+        Harness.Xdo( "mousemove", point.X + 150, point.Y - 100, "mouseup", 1 );
+        Assert.Equal( ToolWindowState.Floating, solution.State );
+        Assert.Equal( ToolWindowState.Docked, properties.State );
+        Assert.NotSame( solution.ParentGroup, properties.ParentGroup );
+
+        StringWriter text = new StringWriter();
+
+        using( XmlWriter writer = XmlWriter.Create( text ) )
+          manager.SaveLayout( writer );
+
+        XmlDocument layout = new XmlDocument();
+        layout.LoadXml( text.ToString() );
+        Assert.Equal( "VS2005", layout.DocumentElement.GetAttribute( "Style" ) );
+        XmlNodeList windows = layout.SelectNodes( "/DockLayout/Group/DockedWindow" );
+        Assert.Equal( 2, windows.Count );
+        Assert.NotNull( layout.SelectSingleNode( "/DockLayout/Group/ClientHost" ) );
+        Assert.NotNull( layout.SelectSingleNode( "//DockedWindow[@State='Floating']/ToolWindow[@Key='solution']" ) );
+        Assert.NotNull( layout.SelectSingleNode( "//DockedWindow[@State='Docked' and @Position='Left']/ToolWindow[@Key='properties']" ) );
+      }
+      finally
+      {
+        form.Close();
+      }
+    }
+  }
+}
