@@ -67,6 +67,28 @@ namespace Xceed.DockingWindows.TabStrip
 
     protected abstract void PaintGlyph( Graphics graphics, Rectangle bounds, Color color );
 
+    /// <summary>
+    /// Under Mono hiding a control repaints its parent at once (Control.Update), and the strip
+    /// hides its buttons while it lays itself out in its own paint: there the button is hidden
+    /// once the strip's paint is over.
+    /// </summary>
+    protected override void SetVisibleCore( bool value )
+    {
+      m_visible = value;
+
+      if( value || !Xceed.Utils.Win32.User32.IsUnix || !this.IsHandleCreated || ( this.Parent == null ) || !this.Parent.IsHandleCreated )
+      {
+        base.SetVisibleCore( value );
+        return;
+      }
+
+      this.BeginInvoke( new MethodInvoker( delegate
+      {
+        if( !m_visible && !this.IsDisposed )
+          base.SetVisibleCore( false );
+      } ) );
+    }
+
     protected override void OnPaint( PaintEventArgs e )
     {
       Rectangle bounds = this.ClientRectangle;
@@ -134,6 +156,7 @@ namespace Xceed.DockingWindows.TabStrip
     }
 
     private RenderStyle m_style;
+    private bool m_visible;
     private bool m_hot;
     private bool m_pressed;
   }
