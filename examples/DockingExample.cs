@@ -104,9 +104,9 @@ namespace Examples
 
           if( save != null )
           {
-            using( Bitmap bitmap = new Bitmap( form.Width, form.Height ) )
+            using( Bitmap bitmap = new Bitmap( form.ClientSize.Width, form.ClientSize.Height ) )
             {
-              form.DrawToBitmap( bitmap, new Rectangle( Point.Empty, form.Size ) );
+              Draw( form, bitmap, Point.Empty );
               bitmap.Save( save );
               Console.WriteLine( "saved " + save );
             }
@@ -121,6 +121,26 @@ namespace Examples
         form.Close();
 
       return 0;
+    }
+
+    /// <summary>
+    /// The control's children drawn one by one at their places, inner ones too (under Mono
+    /// DrawToBitmap draws a control alone).
+    /// </summary>
+    private static void Draw( Control parent, Bitmap bitmap, Point offset )
+    {
+      for( int i = parent.Controls.Count - 1; i >= 0; i-- )
+      {
+        Control child = parent.Controls[ i ];
+
+        if( !child.Visible )
+          continue;
+
+        Rectangle bounds = child.Bounds;
+        bounds.Offset( offset );
+        child.DrawToBitmap( bitmap, bounds );
+        Draw( child, bitmap, bounds.Location );
+      }
     }
   }
 }
