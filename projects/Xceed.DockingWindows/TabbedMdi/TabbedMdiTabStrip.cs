@@ -106,6 +106,10 @@ namespace Xceed.DockingWindows.TabbedMdi
     internal void ShowMenu( Form form, bool dragMenu, Point location )
     {
       TabbedMdiManager manager = m_group.Manager;
+
+      if( m_menu != null )
+        m_menu.Dispose();
+
       ContextMenuStrip menu = new ContextMenuStrip();
 
       if( !dragMenu && manager.AllowClose )
