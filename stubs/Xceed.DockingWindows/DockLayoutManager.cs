@@ -52,6 +52,8 @@ namespace Xceed.DockingWindows
       m_hostForm.Layout += new LayoutEventHandler( this.OnHostFormLayout );
       m_messageFilter = new AutoHideMessageFilter( this );
       Application.AddMessageFilter( m_messageFilter );
+      CtrlTabForm.Instanse.NeedFillDockingList += new EventHandler( this.OnCtrlTabFormNeedFillDockingList );
+      CtrlTabForm.Instanse.DockingSelect += new EventHandler( this.OnCtrlTabFormDockingSelect );
     }
 
     public Form HostForm
@@ -319,6 +321,8 @@ namespace Xceed.DockingWindows
       {
         Application.RemoveMessageFilter( m_messageFilter );
         m_messageFilter = null;
+        CtrlTabForm.Instanse.NeedFillDockingList -= new EventHandler( this.OnCtrlTabFormNeedFillDockingList );
+        CtrlTabForm.Instanse.DockingSelect -= new EventHandler( this.OnCtrlTabFormDockingSelect );
       }
 
       base.Dispose( disposing );
@@ -341,6 +345,42 @@ namespace Xceed.DockingWindows
         host.ToolWindows.Remove( e.ToolWindow );
 
       e.ToolWindow.DockLayoutManager = null;
+    }
+
+    /// <summary>
+    /// Ctrl+Tab in the host form (active, or holding the focus) lists its tool windows in the window
+    /// list's docking column.
+    /// </summary>
+    private void OnCtrlTabFormNeedFillDockingList( object sender, EventArgs e )
+    {
+      if( ( Form.ActiveForm != m_hostForm ) && !m_hostForm.ContainsFocus )
+        return;
+
+      foreach( ToolWindow toolWindow in m_toolWindows )
+      {
+        CtrlTabListItem item = new CtrlTabListItem( toolWindow.Text, null );
+        item.Tag = toolWindow;
+        CtrlTabForm.Instanse.DockingList.Items.Add( item );
+      }
+    }
+
+    /// <summary>
+    /// The tool window picked in the list is brought up in its group (an auto-hidden group is shown).
+    /// </summary>
+    private void OnCtrlTabFormDockingSelect( object sender, EventArgs e )
+    {
+      ToolWindow toolWindow = CtrlTabForm.Instanse.DockingList.SelectedItem.Tag as ToolWindow;
+      DockedWindow host = ( toolWindow == null ) ? null : toolWindow.Host as DockedWindow;
+
+      if( ( host == null ) || !m_toolWindows.Contains( toolWindow ) )
+        return;
+
+      host.SetSelectedToolWindowNoFocus( toolWindow );
+
+      if( host.AutoHideWindow != null )
+        this.SetCurrentVisibleAutoHideWindow( host.AutoHideWindow, false );
+
+      toolWindow.Focus();
     }
 
     private void OnHostFormLayout( object sender, LayoutEventArgs e )

@@ -10,8 +10,8 @@ namespace Xceed.DockingWindows.Tests
   public class ToolWindowTests
   {
     /// <summary>
-    /// Job 6 (over the docking stand-in): tool windows dock, join a group, switch by their tabs,
-    /// float, dock back, auto-hide and show from their anchor, tear off into a floating window,
+    /// Job 6 (over the docking stand-in): tool windows dock, join a group, switch by their tabs and
+    /// by Ctrl+Tab, float, dock back, auto-hide and show from their anchor, tear off into a floating window,
     /// and the layout is saved.
     /// </summary>
     [Fact]
@@ -59,6 +59,15 @@ namespace Xceed.DockingWindows.Tests
         Assert.True( solution.Visible );
         Assert.False( properties.Visible );
         Assert.Throws<ArgumentException>( () => group.SelectedToolWindow = new ToolWindow() );
+
+        // Ctrl+Tab lists the tool windows; releasing Ctrl picks the second one
+        CtrlTabForm.Instanse.ShowMdiList = false; // no tabbed MDI here (another test's manager may have left it on)
+        form.Activate();
+        Harness.Pump();
+        Harness.Xdo( "keydown", "ctrl", "key", "Tab" );
+        Assert.Equal( new[] { "Solution", "Properties" }, new[] { CtrlTabForm.Instanse.DockingList.Items[ 0 ].Text, CtrlTabForm.Instanse.DockingList.Items[ 1 ].Text } );
+        Harness.Xdo( "keyup", "ctrl" );
+        Assert.Same( properties, group.SelectedToolWindow );
 
         group.State = ToolWindowState.Floating;
         Harness.Pump();
