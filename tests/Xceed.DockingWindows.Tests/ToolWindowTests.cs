@@ -24,6 +24,9 @@ namespace Xceed.DockingWindows.Tests
       form.ClientSize = new Size( 600, 400 );
       Panel client = new Panel();
       client.Dock = DockStyle.Fill;
+      TextBox box = new TextBox();
+      box.Location = new Point( 300, 10 );
+      client.Controls.Add( box );
       form.Controls.Add( client );
       form.Show();
       Harness.Pump();
@@ -105,6 +108,19 @@ namespace Xceed.DockingWindows.Tests
         Assert.True( manager.CurrentVisibleAutoHideWindow.Visible );
         Assert.Equal( anchor.Right, manager.CurrentVisibleAutoHideWindow.Left );
         Assert.Same( properties, group.SelectedToolWindow );
+
+        // the mouse going into the flyout and out of it again hides it, once it no longer holds the
+        // focus (Ctrl+Tab gave it to Properties)
+        AutoHideWindow flyout = manager.CurrentVisibleAutoHideWindow;
+        point = flyout.PointToScreen( new Point( flyout.Width / 2, flyout.Height / 2 ) );
+        Harness.Xdo( "mousemove", point.X, point.Y );
+        Harness.Xdo( "mousemove", point.X + flyout.Width, point.Y );
+        Assert.Same( flyout, manager.CurrentVisibleAutoHideWindow );
+        box.Focus();
+        Harness.Xdo( "mousemove", point.X, point.Y );
+        Harness.Xdo( "mousemove", point.X + flyout.Width, point.Y );
+        Assert.Null( manager.CurrentVisibleAutoHideWindow );
+        Assert.False( flyout.Visible );
 
         group.State = ToolWindowState.Docked;
         Harness.Pump();
