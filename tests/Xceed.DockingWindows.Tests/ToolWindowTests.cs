@@ -98,6 +98,8 @@ namespace Xceed.DockingWindows.Tests
 
         Assert.Equal( AutoHidePosition.Left, anchor.AutoHidePosition );
         Assert.Equal( manager.AutoHideFrameAppearance.LeftRightWidth, anchor.Width );
+        manager.AutoHideFrameAppearance.LeftRightWidth = 30;
+        Assert.Equal( 30, anchor.Width );
         Assert.Equal( anchor.Right, client.Left );
         TabStrip.TabStrip anchorStrip = ( TabStrip.TabStrip )anchor.Controls[ 0 ];
         Assert.Equal( 2, anchorStrip.Tabs.Count );
@@ -136,6 +138,17 @@ namespace Xceed.DockingWindows.Tests
         Assert.Equal( ToolWindowState.Docked, properties.State );
         Assert.NotSame( solution.ParentGroup, properties.ParentGroup );
 
+        // VS2003: the drag shows an outline and drops the window floating where the mouse is let go
+        manager.Style = DockingStyle.VS2003;
+        strip = ( ( DockedWindow )properties.Parent ).TabStrip;
+        point = Harness.TabCenter( strip.Tabs[ 0 ] );
+        Harness.Xdo( "mousemove", point.X, point.Y, "mousedown", 1 );
+        Harness.Xdo( "mousemove", point.X + 10, point.Y - 60 );
+        Harness.Xdo( "mousemove", point.X + 200, point.Y - 120, "mouseup", 1 );
+        Assert.Equal( ToolWindowState.Floating, properties.State );
+        Assert.Equal( new Point( point.X + 200, point.Y - 120 ), properties.FloatingWindow.Location );
+        solution.ParentGroup.State = ToolWindowState.Docked;
+
         StringWriter text = new StringWriter();
 
         using( XmlWriter writer = XmlWriter.Create( text ) )
@@ -143,12 +156,12 @@ namespace Xceed.DockingWindows.Tests
 
         XmlDocument layout = new XmlDocument();
         layout.LoadXml( text.ToString() );
-        Assert.Equal( "VS2005", layout.DocumentElement.GetAttribute( "Style" ) );
+        Assert.Equal( "VS2003", layout.DocumentElement.GetAttribute( "Style" ) );
         XmlNodeList windows = layout.SelectNodes( "/DockLayout/Group/DockedWindow" );
         Assert.Equal( 2, windows.Count );
         Assert.NotNull( layout.SelectSingleNode( "/DockLayout/Group/ClientHost" ) );
-        Assert.NotNull( layout.SelectSingleNode( "//DockedWindow[@State='Floating']/ToolWindow[@Key='solution']" ) );
-        Assert.NotNull( layout.SelectSingleNode( "//DockedWindow[@State='Docked' and @Position='Left']/ToolWindow[@Key='properties']" ) );
+        Assert.NotNull( layout.SelectSingleNode( "//DockedWindow[@State='Docked' and @Position='Left']/ToolWindow[@Key='solution']" ) );
+        Assert.NotNull( layout.SelectSingleNode( "//DockedWindow[@State='Floating']/ToolWindow[@Key='properties']" ) );
       }
       finally
       {
