@@ -82,6 +82,31 @@ namespace Xceed.DockingWindows.Tests
     }
 
     /// <summary>
+    /// A manager attached to an MDI form with no child yet: the first child opened gets one tab.
+    /// </summary>
+    [Fact]
+    public void FirstChildOfAnEmptyFormGetsOneTab()
+    {
+      Form form = Harness.ShowMdiForm( 0 );
+
+      try
+      {
+        TabbedMdiManager manager = new TabbedMdiManager( form );
+        Harness.Pump();
+        Assert.Null( manager.SelectedTabGroup );
+
+        Harness.ShowChild( form, "Document 1" );
+        Assert.Single( manager.TabGroups );
+        Assert.Equal( new[] { "Document 1" }, Harness.TabTexts( manager.TabGroups[ 0 ] ) );
+        Assert.Single( manager.TabGroups[ 0 ].MdiForms );
+      }
+      finally
+      {
+        form.Close();
+      }
+    }
+
+    /// <summary>
     /// The groups keep their shares of the client when it is resized, the last one reaching its
     /// end, and are laid out again when the orientation flips.
     /// </summary>
