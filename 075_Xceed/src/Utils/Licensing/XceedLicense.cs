@@ -34,7 +34,8 @@ namespace Xceed.Utils.Licensing
     Xceed3DViewsWPFNET,
     XceedPdfNET,
     XceedWordsNET,
-    XceedPDFCreatorNET
+    XceedPDFCreatorNET,
+    XceedDockingWindowsNET
   }
 
   /// <summary>
