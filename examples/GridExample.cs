@@ -89,8 +89,6 @@ namespace Examples
       Group byCategory = new Group( "Category" );
       grid.GroupTemplates.Add( byCategory );
       GroupManagerRow groupHeader = new GroupManagerRow();
-      // The row is one font line high; under Mono's font metrics a clipped partial line would hide the title.
-      groupHeader.ClipPartialLine = false;
       byCategory.HeaderRows.Add( groupHeader );
       SummaryRow categoryTotals = new SummaryRow();
       byCategory.FooterRows.Add( categoryTotals );

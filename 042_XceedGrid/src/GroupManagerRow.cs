@@ -237,8 +237,8 @@ namespace Xceed.Grid
       if( mode == AutoHeightMode.None )
         throw new ArgumentException( "GetFittedHeight cannot be called with AutoHeightMode.None.", "mode" );
 
-      // Height comes from the font plus 2, but is never below the button bottom + 1 = 14 pixels.
-      int height = ( int ) Math.Ceiling( this.Font.GetHeight( graphics ) );
+      // Height comes from one drawn line of the font plus 2, but is never below the button bottom + 1 = 14 pixels.
+      int height = ( int ) Math.Ceiling( graphics.MeasureString( "X", this.Font ).Height );
 
       // Two pixels of white space are left on top and on the bottom of the display height.
       height += 2;

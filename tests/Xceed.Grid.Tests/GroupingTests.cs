@@ -66,6 +66,8 @@ namespace Xceed.Grid.Tests
           int count = grid.Groups[ 2 ].GetSortedDataRowCount( true );
           Assert.True( count > 0 );
           Assert.Equal( "Category : Produce - " + count + " item(s)", ( ( GroupManagerRow )header ).Title );
+          Rectangle title = header.Bounds;
+          Assert.True( PaintingTests.CountDark( bitmap, new Rectangle( title.Left + 20, title.Top, 200, title.Height ) ) > 30 );
         }
       }
     }

@@ -44,7 +44,7 @@ namespace Xceed.Grid.Tests
       }
     }
 
-    private static int CountDark( Bitmap bitmap, Rectangle area )
+    internal static int CountDark( Bitmap bitmap, Rectangle area )
     {
       int count = 0;
 
