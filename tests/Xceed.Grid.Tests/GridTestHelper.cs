@@ -115,6 +115,17 @@ namespace Xceed.Grid.Tests
     }
 
     /// <summary>
+    /// Data dropped at a point of the grid as Mono delivers it: after the drag has ended, with no drag over before.
+    /// </summary>
+    public void Drop( object data, Point point, DragDropEffects effect )
+    {
+      Point screen = this.Grid.PointToScreen( point );
+      DragEventArgs e = new DragEventArgs( new DataObject( data ), 0, screen.X, screen.Y, effect, effect );
+      typeof( Control ).GetMethod( "OnDragDrop", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic ).Invoke( this.Grid, new object[] { e } );
+      this.DoEvents();
+    }
+
+    /// <summary>
     /// A grid of rowCount rows and columnCount integer columns C0, C1... (cell value row * 100 + column).
     /// </summary>
     public static DataTable CreateNumbers( int rowCount, int columnCount )

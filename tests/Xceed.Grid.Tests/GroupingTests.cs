@@ -48,8 +48,7 @@ namespace Xceed.Grid.Tests
         Assert.True( chai.Paintable );
 
         // A column header dropped on the group-by row adds a second grouping level.
-        DragEventArgs drop = new DragEventArgs( new DataObject( grid.Columns[ "Discontinued" ] ), 0, 0, 0, DragDropEffects.Link, DragDropEffects.Link );
-        groupByRow.OnDragDrop( drop );
+        form.Drop( grid.Columns[ "Discontinued" ], GridForm.Center( groupByRow ), DragDropEffects.Link );
 
         Assert.Equal( 2, grid.GroupTemplates.Count );
         Group condiments = grid.Groups[ 1 ];

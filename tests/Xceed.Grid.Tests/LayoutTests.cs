@@ -120,8 +120,7 @@ namespace Xceed.Grid.Tests
         Assert.Equal( width + 40, name.Width );
 
         // A header dropped on another moves its column there.
-        DragEventArgs drop = new DragEventArgs( new DataObject( grid.Columns[ "UnitPrice" ] ), 0, 0, 0, DragDropEffects.Move, DragDropEffects.Move );
-        headers.OnHeaderDragDrop( ( ColumnManagerCell )headers.Cells[ "ProductID" ], drop );
+        form.Drop( grid.Columns[ "UnitPrice" ], GridForm.Center( headers.Cells[ "ProductID" ] ), DragDropEffects.Move );
         Assert.Equal( 0, grid.Columns[ "UnitPrice" ].VisibleIndex );
         Assert.Equal( 1, grid.Columns[ "ProductID" ].VisibleIndex );
         Assert.True( headers.Cells[ "UnitPrice" ].Bounds.Left < headers.Cells[ "ProductID" ].Bounds.Left );

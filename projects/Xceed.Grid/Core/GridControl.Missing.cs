@@ -409,7 +409,9 @@ namespace Xceed.Grid
     {
       base.OnDragDrop( e );
 
-      VisualGridElement element = m_lastDragOverTarget;
+      // Mono can deliver the drop after DoGridElementDragDrop has returned and cleared the drag-over target.
+      Point point = this.PointToClient( new Point( e.X, e.Y ) );
+      VisualGridElement element = m_lastDragOverTarget ?? ( ( m_paintManager == null ) ? null : m_paintManager.GetVisualGridElementAtPoint( point ) );
       m_lastDragOverTarget = null;
 
       if( element != null )
