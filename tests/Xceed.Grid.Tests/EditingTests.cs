@@ -88,5 +88,57 @@ namespace Xceed.Grid.Tests
         Assert.Throws<InvalidOperationException>( () => row.Cells[ "ProductID" ].EnterEdit() );
       }
     }
-  }
+
+    [Fact]
+    public void KeysStartAndEndEditsInTextNumericAndComboEditors()
+    {
+      using( GridForm form = new GridForm( 600, 300 ) )
+      {
+        GridControl grid = form.Grid;
+        DataTable table = GridForm.CreateProducts();
+        grid.DataSource = table;
+        DataTable categories = new DataTable( "Categories" );
+        categories.Columns.Add( "CategoryName", typeof( string ) );
+        categories.Rows.Add( "Beverages" );
+        categories.Rows.Add( "Produce" );
+        grid.Columns[ "Category" ].CellEditorManager = new ComboBoxEditor( categories, string.Empty, "CategoryName" );
+        form.Form.Activate();
+        Xceed.Grid.DataRow row = grid.DataRows[ 1 ];
+
+        // F2 and Enter open the current cell's editor; Enter ends the edit.
+        Cell name = row.Cells[ "ProductName" ];
+        form.ClickAt( GridForm.Center( name ) );
+        form.Input( "key F2" );
+        Assert.True( name.IsBeingEdited );
+        form.Input( "type X" );
+        form.Input( "key Return" );
+        Assert.False( name.IsBeingEdited );
+        Assert.Equal( "ChangX", name.Value );
+        form.Input( "key Return" );
+        Assert.True( name.IsBeingEdited );
+        form.Input( "key Escape" );
+        Assert.False( name.IsBeingEdited );
+        form.Input( "type Tea" );
+        form.Input( "key Return" );
+        Assert.Equal( "Tea", name.Value );
+
+        // A typed character opens the editor and is its first one.
+        Cell price = row.Cells[ "UnitPrice" ];
+        form.ClickAt( GridForm.Center( price ) );
+        form.Input( "type 42" );
+        Assert.True( price.IsBeingEdited );
+        form.Input( "key Return" );
+        Assert.False( price.IsBeingEdited );
+        Assert.Equal( 42m, price.Value );
+
+        Cell category = row.Cells[ "Category" ];
+        form.ClickAt( GridForm.Center( category ) );
+        form.Input( "type Produce" );
+        Assert.True( category.IsBeingEdited );
+        form.Input( "key Return" );
+        Assert.False( category.IsBeingEdited );
+        Assert.Equal( "Produce", category.Value );
+      }
+    }
+}
 }

@@ -105,6 +105,36 @@ namespace Xceed.Grid.Tests
     }
 
     /// <summary>
+    /// Real X input (xdotool arguments), seen through the application's message loop: Mono's
+    /// DoEvents gives keys to no PreProcessMessage/ProcessCmdKey, as a program's loop does.
+    /// </summary>
+    public void Input( string arguments )
+    {
+      using( System.Diagnostics.Process process = System.Diagnostics.Process.Start( new System.Diagnostics.ProcessStartInfo( "xdotool", arguments ) { UseShellExecute = false } ) )
+      using( ApplicationContext context = new ApplicationContext() )
+      using( Timer timer = new Timer() )
+      {
+        int ticks = 0;
+        timer.Interval = 20;
+        timer.Tick += delegate
+        {
+          if( process.HasExited && ( ++ticks > 10 ) )
+            context.ExitThread();
+        };
+        timer.Start();
+        Application.Run( context );
+      }
+
+      this.DoEvents();
+    }
+
+    public void ClickAt( Point point )
+    {
+      Point screen = this.Grid.PointToScreen( point );
+      this.Input( "mousemove " + screen.X + " " + screen.Y + " click 1" );
+    }
+
+    /// <summary>
     /// A key pressed in the grid, as the keyboard gives it.
     /// </summary>
     public void Key( Keys keyData )

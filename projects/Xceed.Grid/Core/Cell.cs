@@ -801,8 +801,10 @@ namespace Xceed.Grid
 
       if( textBox != null )
       {
-        textBox.Text = e.KeyChar.ToString();
-        textBox.SelectionStart = textBox.Text.Length;
+        // The character is typed over the editor's text, so that its own key handling (a combo's search) sees it.
+        textBox.SelectAll();
+        Message message = Message.Create( textBox.Handle, 0x0102 /* WM_CHAR */, ( IntPtr )e.KeyChar, IntPtr.Zero );
+        textBox.WindowTarget.OnMessage( ref message );
       }
     }
 

@@ -130,7 +130,7 @@ namespace Xceed.Grid
     }
 
     /// <summary>
-    /// The keys that start editing the current cell when the grid is used as an editor.
+    /// The keys that start editing the current cell (in a text editor, and in the grid when it is used as an editor).
     /// </summary>
     internal static readonly Keys[] ActivationKeys = new Keys[] { Keys.F2, Keys.Enter, Keys.Space };
 

@@ -169,6 +169,20 @@ namespace Xceed.Grid.Editors
       }
     }
 
+    /// <summary>
+    /// The grid's activation keys (F2, Enter, Space) and the characters the text box takes open it.
+    /// </summary>
+    protected override bool IsActivationKeyCore( Cell cell, Keys keyData )
+    {
+      return ( Array.IndexOf( GridControl.ActivationKeys, keyData ) != -1 ) || base.IsActivationKeyCore( cell, keyData );
+    }
+
+    protected override bool IsActivationCharCore( Cell cell, char charCode )
+    {
+      Xceed.UI.IKeyboardHandling keyboard = this.TemplateControl as Xceed.UI.IKeyboardHandling;
+      return !char.IsControl( charCode ) && ( ( keyboard == null ) || keyboard.IsInputChar( charCode ) );
+    }
+
     protected override bool IsInputKeyCore( Control control, Cell cell, Keys keyData )
     {
       switch( keyData & Keys.KeyCode )
