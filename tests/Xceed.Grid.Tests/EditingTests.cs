@@ -90,12 +90,14 @@ namespace Xceed.Grid.Tests
     }
 
     [Fact]
-    public void KeysStartAndEndEditsInTextNumericAndComboEditors()
+    public void KeysStartAndEndEditsInTextNumericComboAndDateEditors()
     {
       using( GridForm form = new GridForm( 600, 300 ) )
       {
         GridControl grid = form.Grid;
         DataTable table = GridForm.CreateProducts();
+        table.Columns.Add( "Received", typeof( DateTime ) );
+        table.Rows[ 1 ][ "Received" ] = new DateTime( 2020, 1, 2 );
         grid.DataSource = table;
         DataTable categories = new DataTable( "Categories" );
         categories.Columns.Add( "CategoryName", typeof( string ) );
@@ -138,6 +140,15 @@ namespace Xceed.Grid.Tests
         form.Input( "key Return" );
         Assert.False( category.IsBeingEdited );
         Assert.Equal( "Produce", category.Value );
+
+        // The date editor shows and takes a short date (Mono's picker moves between its parts with the arrow keys only).
+        Cell received = row.Cells[ "Received" ];
+        form.ClickAt( GridForm.Center( received ) );
+        form.Input( "key space" );
+        Assert.True( received.IsBeingEdited );
+        foreach( string keys in new string[] { "key Right", "type 07", "key Right", "type 07", "key Right", "type 2022", "key Return" } )
+          form.Input( keys );
+        Assert.Equal( new DateTime( 2022, 7, 7 ), received.Value );
       }
     }
 }
