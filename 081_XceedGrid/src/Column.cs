@@ -195,6 +195,10 @@ namespace Xceed.Grid
 		/// </summary>
 		~Column()
 		{
+			// At the process's end the editors' window system may already be closed.
+			if( Environment.HasShutdownStarted )
+				return;
+
 			this.DisposeCachedDefaultCellEditorManagerIfNeeded();
 			this.DisposeCachedDefaultCellViewerManagerIfNeeded();
 		}

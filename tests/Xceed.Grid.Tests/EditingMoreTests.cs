@@ -134,5 +134,54 @@ namespace Xceed.Grid.Tests
         Assert.Equal( "Chang", name.Value );
       }
     }
-  }
+
+    /// <summary>
+    /// A program that showed grids and edited their cells ends with exit code 0: the columns'
+    /// finalizers left at the end release no editor through the closed window system.
+    /// </summary>
+    [Fact]
+    public void AProcessThatShowedGridsExitsCleanly()
+    {
+      string script = System.IO.Path.GetTempFileName() + ".cs";
+      System.IO.File.WriteAllText( script, @"
+Xceed.Grid.Licenser.Unlock();
+Xceed.Editors.Licenser.Unlock();
+for( int i = 0; i < 10; i++ )
+{
+  System.Windows.Forms.Form form = new System.Windows.Forms.Form();
+  Xceed.Grid.GridControl grid = new Xceed.Grid.GridControl();
+  form.Controls.Add( grid );
+  System.Data.DataTable table = new System.Data.DataTable();
+  table.Columns.Add( ""A"", typeof( string ) );
+  table.Columns.Add( ""B"", typeof( System.DateTime ) );
+  table.Rows.Add( ""x"", System.DateTime.Now );
+  grid.DataSource = table;
+  form.Show();
+  System.Windows.Forms.Application.DoEvents();
+  grid.DataRows[ 0 ].Cells[ 0 ].EnterEdit();
+  grid.DataRows[ 0 ].Cells[ 0 ].LeaveEdit( true );
+  form.Close();
+}
+System.Console.WriteLine( ""grids shown"" );
+" );
+
+      string folder = System.IO.Path.GetDirectoryName( new Uri( typeof( GridControl ).Assembly.CodeBase ).LocalPath );
+      string references = string.Join( " ", Array.ConvertAll( new string[] { "Xceed.Grid", "Xceed.Editors", "Xceed.UI" }, name => "-r:" + System.IO.Path.Combine( folder, name + ".dll" ) ) );
+
+      try
+      {
+        using( System.Diagnostics.Process process = System.Diagnostics.Process.Start( new System.Diagnostics.ProcessStartInfo( "csharp", references + " -r:System.Windows.Forms -r:System.Data " + script ) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true } ) )
+        {
+          string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
+          process.WaitForExit();
+          Assert.Contains( "grids shown", output );
+          Assert.True( process.ExitCode == 0, output );
+        }
+      }
+      finally
+      {
+        System.IO.File.Delete( script );
+      }
+    }
+}
 }
