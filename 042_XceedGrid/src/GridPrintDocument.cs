@@ -65,6 +65,14 @@ namespace Xceed.Grid
 			GraphicsContainer containerState = e.Graphics.BeginContainer();
 			try
 			{
+				// The printer's hundredths of an inch given as 0.72 point: the same page, on which Mono's
+				// print surface (libgdiplus) draws text where and as large as it measures it.
+				if( ( e.Graphics.PageUnit == GraphicsUnit.Display ) && ( this.PrintController != null ) && !this.PrintController.IsPreview )
+				{
+					e.Graphics.PageUnit = GraphicsUnit.Point;
+					e.Graphics.ScaleTransform( 0.72f, 0.72f );
+				}
+
 				// Clip to the page 
 				e.Graphics.SetClip( pageRectangle, CombineMode.Intersect );
 

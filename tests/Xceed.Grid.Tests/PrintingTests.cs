@@ -22,7 +22,11 @@ namespace Xceed.Grid.Tests
       using( GridForm form = new GridForm() )
       {
         GridControl grid = form.Grid;
-        grid.DataSource = GridForm.CreateProducts();
+        System.Data.DataTable table = GridForm.CreateProducts();
+        // Other jobs may print on the same queue: this one's PDF is known by a name of its own.
+        string marker = "Printed" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 );
+        table.Rows.Add( 7, marker, "Produce", 1234.5m );
+        grid.DataSource = table;
         grid.FixedHeaderRows.Add( new ColumnManagerRow() );
         grid.Columns[ "ProductName" ].Width = 250;
         grid.ReportSettings.PrinterName = "PDF";
@@ -32,8 +36,10 @@ namespace Xceed.Grid.Tests
         DateTime printed = DateTime.Now;
         grid.Print();
 
-        string text = Run( "pdftotext", "-layout \"" + WaitForPrintedPdf( printed ) + "\" -" );
+        string text = WaitForPrintedPdf( printed, marker );
         Assert.Contains( "ProductName", text );
+        // The right-aligned numbers print whole, in their columns.
+        Assert.Matches( @"\b7 +" + marker + @" +Produce +1234\.5\b", text );
         Assert.Contains( "Chang", text );
         Assert.Contains( "Uncle Bob's Organic Dried Pears", text );
         Assert.Contains( "Produce", text );
@@ -118,9 +124,9 @@ namespace Xceed.Grid.Tests
     }
 
     /// <summary>
-    /// The PDF the CUPS "PDF" queue writes for the next job.
+    /// The text of the PDF the CUPS "PDF" queue writes for the job that printed the marker.
     /// </summary>
-    private static string WaitForPrintedPdf( DateTime printedAfter )
+    private static string WaitForPrintedPdf( DateTime printedAfter, string marker )
     {
       string folder = "/var/spool/cups-pdf/" + System.Environment.UserName;
       DateTime limit = DateTime.Now.AddSeconds( 60 );
@@ -136,7 +142,10 @@ namespace Xceed.Grid.Tests
             if( info.LastWriteTime >= printedAfter.AddSeconds( -1 ) && info.Length > 0 )
             {
               System.Threading.Thread.Sleep( 1000 );
-              return file;
+              string text = Run( "pdftotext", "-layout \"" + file + "\" -" );
+
+              if( text.Contains( marker ) )
+                return text;
             }
           }
         }
