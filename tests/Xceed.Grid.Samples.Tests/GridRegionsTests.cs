@@ -25,8 +25,13 @@ namespace Xceed.Grid.Samples.Tests
       Harness.Unlock();
       Control demo = GridRegions::Xceed.Grid.Samples.DemoStarter.GetDemoControl( Harness.Northwind() );
 
-      using( Form form = Harness.Show( demo ) )
+      // The program's own window: its last body row is partly shown under the fixed footer.
+      using( Form form = GridRegions::Xceed.Grid.Samples.XceedUnifiedLook.GetStartUpForm( demo, "Grid regions" ) )
       {
+        form.StartPosition = FormStartPosition.Manual;
+        form.Location = Point.Empty;
+        form.Show();
+        Harness.Pump();
         GridRegions::Xceed.Grid.Samples.HotTrackGridControl grid = Harness.FindFirst<GridRegions::Xceed.Grid.Samples.HotTrackGridControl>( demo );
         Label legend = Harness.Find<Label>( demo, "labelLegendText1" );
         Label legend2 = Harness.Find<Label>( demo, "labelLegendText2" );

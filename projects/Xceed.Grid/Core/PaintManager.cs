@@ -553,8 +553,11 @@ namespace Xceed.Grid
       this.EnsureLayout();
       Rectangle client = this.GetGridClientRectangle();
 
-      foreach( RowLayout layout in m_rows )
+      // The rows painted last are on top: the fixed footers over a partly shown body row.
+      for( int i = m_rows.Count - 1; i >= 0; i-- )
       {
+        RowLayout layout = ( RowLayout )m_rows[ i ];
+
         if( ( y < layout.Bounds.Top ) || ( y >= layout.Bounds.Bottom ) )
           continue;
 
