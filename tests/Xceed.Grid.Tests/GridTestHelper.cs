@@ -105,12 +105,53 @@ namespace Xceed.Grid.Tests
     }
 
     /// <summary>
+    /// Real X input (xdotool arguments), seen through the application's message loop: Mono's
+    /// DoEvents gives keys to no PreProcessMessage/ProcessCmdKey, as a program's loop does.
+    /// </summary>
+    public void Input( string arguments )
+    {
+      using( System.Diagnostics.Process process = System.Diagnostics.Process.Start( new System.Diagnostics.ProcessStartInfo( "xdotool", arguments ) { UseShellExecute = false } ) )
+      using( ApplicationContext context = new ApplicationContext() )
+      using( Timer timer = new Timer() )
+      {
+        int ticks = 0;
+        timer.Interval = 20;
+        timer.Tick += delegate
+        {
+          if( process.HasExited && ( ++ticks > 10 ) )
+            context.ExitThread();
+        };
+        timer.Start();
+        Application.Run( context );
+      }
+
+      this.DoEvents();
+    }
+
+    public void ClickAt( Point point )
+    {
+      Point screen = this.Grid.PointToScreen( point );
+      this.Input( "mousemove " + screen.X + " " + screen.Y + " click 1" );
+    }
+
+    /// <summary>
     /// A key pressed in the grid, as the keyboard gives it.
     /// </summary>
     public void Key( Keys keyData )
     {
       KeyEventArgs e = new KeyEventArgs( keyData );
       typeof( Control ).GetMethod( "OnKeyDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic ).Invoke( this.Grid, new object[] { e } );
+      this.DoEvents();
+    }
+
+    /// <summary>
+    /// Data dropped at a point of the grid as Mono delivers it: after the drag has ended, with no drag over before.
+    /// </summary>
+    public void Drop( object data, Point point, DragDropEffects effect )
+    {
+      Point screen = this.Grid.PointToScreen( point );
+      DragEventArgs e = new DragEventArgs( new DataObject( data ), 0, screen.X, screen.Y, effect, effect );
+      typeof( Control ).GetMethod( "OnDragDrop", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic ).Invoke( this.Grid, new object[] { e } );
       this.DoEvents();
     }
 

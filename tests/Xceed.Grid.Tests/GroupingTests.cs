@@ -48,8 +48,7 @@ namespace Xceed.Grid.Tests
         Assert.True( chai.Paintable );
 
         // A column header dropped on the group-by row adds a second grouping level.
-        DragEventArgs drop = new DragEventArgs( new DataObject( grid.Columns[ "Discontinued" ] ), 0, 0, 0, DragDropEffects.Link, DragDropEffects.Link );
-        groupByRow.OnDragDrop( drop );
+        form.Drop( grid.Columns[ "Discontinued" ], GridForm.Center( groupByRow ), DragDropEffects.Link );
 
         Assert.Equal( 2, grid.GroupTemplates.Count );
         Group condiments = grid.Groups[ 1 ];
@@ -66,6 +65,8 @@ namespace Xceed.Grid.Tests
           int count = grid.Groups[ 2 ].GetSortedDataRowCount( true );
           Assert.True( count > 0 );
           Assert.Equal( "Category : Produce - " + count + " item(s)", ( ( GroupManagerRow )header ).Title );
+          Rectangle title = header.Bounds;
+          Assert.True( PaintingTests.CountDark( bitmap, new Rectangle( title.Left + 20, title.Top, 200, title.Height ) ) > 30 );
         }
       }
     }

@@ -22,7 +22,11 @@ namespace Xceed.Grid.Tests
       using( GridForm form = new GridForm() )
       {
         GridControl grid = form.Grid;
-        grid.DataSource = GridForm.CreateProducts();
+        System.Data.DataTable table = GridForm.CreateProducts();
+        // Other jobs may print on the same queue: this one's PDF is known by a name of its own.
+        string marker = "Printed" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 );
+        table.Rows.Add( 7, marker, "Produce", 1234.5m );
+        grid.DataSource = table;
         grid.FixedHeaderRows.Add( new ColumnManagerRow() );
         grid.Columns[ "ProductName" ].Width = 250;
         grid.ReportSettings.PrinterName = "PDF";
@@ -32,8 +36,10 @@ namespace Xceed.Grid.Tests
         string[] before = PrintedPdfs();
         grid.Print();
 
-        string text = Run( "pdftotext", "-layout \"" + WaitForPrintedPdf( before, "Uncle Bob's Organic Dried Pears" ) + "\" -" );
+        string text = Run( "pdftotext", "-layout \"" + WaitForPrintedPdf( before, marker ) + "\" -" );
         Assert.Contains( "ProductName", text );
+        // The right-aligned numbers print whole, in their columns.
+        Assert.Matches( @"\b7 +" + marker + @" +Produce +1234\.5\b", text );
         Assert.Contains( "Chang", text );
         Assert.Contains( "Uncle Bob's Organic Dried Pears", text );
         Assert.Contains( "Produce", text );

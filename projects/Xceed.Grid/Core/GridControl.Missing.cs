@@ -130,7 +130,7 @@ namespace Xceed.Grid
     }
 
     /// <summary>
-    /// The keys that start editing the current cell when the grid is used as an editor.
+    /// The keys that start editing the current cell (in a text editor, and in the grid when it is used as an editor).
     /// </summary>
     internal static readonly Keys[] ActivationKeys = new Keys[] { Keys.F2, Keys.Enter, Keys.Space };
 
@@ -409,7 +409,9 @@ namespace Xceed.Grid
     {
       base.OnDragDrop( e );
 
-      VisualGridElement element = m_lastDragOverTarget;
+      // Mono can deliver the drop after DoGridElementDragDrop has returned and cleared the drag-over target.
+      Point point = this.PointToClient( new Point( e.X, e.Y ) );
+      VisualGridElement element = m_lastDragOverTarget ?? ( ( m_paintManager == null ) ? null : m_paintManager.GetVisualGridElementAtPoint( point ) );
       m_lastDragOverTarget = null;
 
       if( element != null )
