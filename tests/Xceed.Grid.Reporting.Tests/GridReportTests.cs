@@ -118,7 +118,7 @@ namespace Xceed.Grid.Reporting.Tests
 
     /// <summary>
     /// The report exported to HTML holds the grid's values; to JPEG (one file a page) and TIFF (one
-    /// frame a page) it gives images that ImageMagick decodes.
+    /// frame a page) it gives images that ImageMagick decodes, the JPEG pages inked.
     /// </summary>
     [Fact]
     public void ExportsAGridReportToHtmlAndImages()
@@ -148,7 +148,11 @@ namespace Xceed.Grid.Reporting.Tests
         string[] pages = Directory.GetFiles( Path.GetDirectoryName( jpeg ), "products_*.jpg" );
         Assert.Equal( frames.Length, pages.Length );
         foreach( string page in pages )
-          Assert.Contains( "JPEG", TestHelper.Run( "identify", "\"" + page + "\"" ) );
+        {
+          // A page is white with the report's text on it: neither blank (all black or all white).
+          double mean = double.Parse( TestHelper.Run( "identify", "-format %[fx:mean] \"" + page + "\"" ), System.Globalization.CultureInfo.InvariantCulture );
+          Assert.InRange( mean, 0.5, 0.999 );
+        }
       }
     }
   }

@@ -204,6 +204,22 @@ namespace Xceed.Grid.Reporting.Tests
     }
 
     /// <summary>
+    /// A layer (a header's fill) lies behind its element: the header's text stays visible on it.
+    /// </summary>
+    [Fact]
+    public void DrawsALayerBehindTheElementItBorders()
+    {
+      HorizontalGroup header = new HorizontalGroup();
+      header.Elements.Add( new Label( "Header" ) );
+      header.Borders.AddLayer( new Fill( Color.LightSteelBlue ) );
+
+      List<RenderedPage> pages = RenderPages( new Report( new Page( header ) ), new Rectangle( 10, 10, 300, 200 ) );
+
+      Assert.Equal( "Header", pages[ 0 ].Texts[ 0 ] );
+      Assert.True( pages[ 0 ].Inked );
+    }
+
+    /// <summary>
     /// A group kept together that does not fit in the rest of the page goes whole to the next one.
     /// </summary>
     [Fact]

@@ -48,10 +48,10 @@ namespace Xceed.Grid.Reporting
         m_currentGraphics.Dispose();
         m_currentGraphics = null;
       }
-      if( m_currentMetafile != null )
+      if( m_currentBitmap != null )
       {
-        m_currentMetafile.Dispose();
-        m_currentMetafile = null;
+        m_currentBitmap.Dispose();
+        m_currentBitmap = null;
       }
 
       base.OnStartPrint (document, e);
@@ -63,34 +63,17 @@ namespace Xceed.Grid.Reporting
 
     public override Graphics OnStartPage( PrintDocument document, PrintPageEventArgs e )
     {
-      // The Metafile constructor needs a reference device context. A 1 × 1 bitmap's Graphics
-      // supplies one only for the duration of this call.
-      using( Bitmap bitmap = new Bitmap( 1, 1 ) )
-      {
-        using( Graphics dummyGraphics = Graphics.FromImage( bitmap ) )
-        {
-          IntPtr metafileDeviceContext = dummyGraphics.GetHdc();
-          try
-          {
-            // The page is first recorded as vectors at page-bound size, so it can be rasterised at
-            // any scale in OnEndPage.
-            m_currentMetafile = new Metafile( metafileDeviceContext,
-                                              e.PageBounds,
-                                              MetafileFrameUnit.Pixel,
-                                              EmfType.EmfPlusOnly );
-            m_currentGraphics = Graphics.FromImage( m_currentMetafile );
-            // JPEG has no transparency. Without this white fill, undrawn areas of the page would
-            // come out black.
-            m_currentGraphics.FillRectangle( Brushes.White, e.PageBounds );
-          }
-          finally
-          {
-            // The device context must be released before dummyGraphics is disposed, and it is
-            // released even if metafile creation throws.
-            dummyGraphics.ReleaseHdc( metafileDeviceContext );
-          }
-        }
-      }
+      // The page is drawn straight into a bitmap of the requested final size, scaled: libgdiplus
+      // (Mono) records EMF+ metafiles but does not play them back, so a recorded page came out blank.
+      m_currentBitmap = new Bitmap( ( e.PageBounds.Width * m_resolution ),
+                                      ( e.PageBounds.Height * m_resolution ) );
+      m_currentBitmap.SetResolution( ( 100 * m_resolution ), ( 100 * m_resolution ) );
+      m_currentGraphics = Graphics.FromImage( m_currentBitmap );
+      m_currentGraphics.PageUnit = GraphicsUnit.Pixel;
+      m_currentGraphics.ScaleTransform( m_resolution, m_resolution );
+      // JPEG has no transparency. Without this white fill, undrawn areas of the page would
+      // come out black.
+      m_currentGraphics.FillRectangle( Brushes.White, e.PageBounds );
 
       // The document draws the page into this Graphics, which stays alive until OnEndPage.
       return m_currentGraphics;
@@ -102,29 +85,16 @@ namespace Xceed.Grid.Reporting
 
     public override void OnEndPage( PrintDocument document, PrintPageEventArgs e )
     {
-      // The metafile recording is completed only when its Graphics is disposed. That disposal must
-      // happen before the metafile is drawn onto the bitmap.
+      // The page's drawing is completed only when its Graphics is disposed, before the bitmap is saved.
       if( m_currentGraphics != null )
       {
         m_currentGraphics.Dispose();
         m_currentGraphics = null;
       }
-      if( m_currentMetafile != null )
+      if( m_currentBitmap != null )
       {
-        // Create a bitmap with the requested final size.
-        Bitmap bitmap = new Bitmap(   ( e.PageBounds.Width * m_resolution ),
-                                      ( e.PageBounds.Height * m_resolution ) );
-        bitmap.SetResolution(   ( 100 * m_resolution ),
-                                ( 100 * m_resolution ) );
-
-        // Convert the vector metafile to a bitmap.
-        using( Graphics bitmapGraphics = Graphics.FromImage( bitmap ) )
-        {
-          bitmapGraphics.DrawImage( m_currentMetafile, new Rectangle( Point.Empty, bitmap.Size ) );
-        }
-
-        m_currentMetafile.Dispose();
-        m_currentMetafile = null;
+        Bitmap bitmap = m_currentBitmap;
+        m_currentBitmap = null;
 
         // Save the page bitmap.
         string fileName = string.Format(  "{0}_{1:000}{2}",
@@ -142,7 +112,7 @@ namespace Xceed.Grid.Reporting
 
     #endregion
 
-    private Image m_currentMetafile;
+    private Bitmap m_currentBitmap;
     private Graphics m_currentGraphics;
     private string m_fileNameWithoutExtension;
     private string m_fileExtension;

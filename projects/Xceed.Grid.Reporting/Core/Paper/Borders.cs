@@ -49,7 +49,8 @@ namespace Xceed.Reporting.Paper
       this.FavorPhysicalHeight = false;
       this.RenderCount = -1;
       this.RepeatWithMainElement = true;
-      this.BehaveAsHeader = true;
+      // A layer lies behind its main element: it is not placed as a header, which is drawn after.
+      this.BehaveAsHeader = !( this is Layer );
     }
 
     public Element Element;
