@@ -220,6 +220,32 @@ namespace Xceed.Grid.Reporting.Tests
     }
 
     /// <summary>
+    /// A page header band (a group, as a grid report makes it) keeps its height on a page the
+    /// content does not fill: the content starts right under it, and the footer stays at the bottom.
+    /// </summary>
+    [Fact]
+    public void KeepsThePageHeaderToItsHeightOnTheLastPage()
+    {
+      VerticalGroup root = new VerticalGroup( new SpacingList( 0f ) );
+      for( int i = 0; i < 12; i++ )
+        root.Elements.Add( CreateLine( "Line " + i ) );
+
+      Page page = new Page( root );
+      page.Borders.AddVerticalHeader( new HorizontalGroup( new Label( "Header" ) ) );
+      page.Borders.AddVerticalFooter( new HorizontalGroup( new Label( "Footer" ) ) );
+
+      List<RenderedPage> pages = RenderPages( new Report( page ), new Rectangle( 10, 10, 300, 200 ) );
+
+      Assert.Equal( 2, pages.Count );
+      foreach( RenderedPage rendered in pages )
+      {
+        Assert.Equal( rendered.LabelBounds[ 0 ].Y + rendered.LabelBounds[ 0 ].Height, rendered.LabelBounds[ 1 ].Y, 3 );
+        RectangleD footer = rendered.LabelBounds[ rendered.Texts.Count - 1 ];
+        Assert.Equal( 210.0, footer.Y + footer.Height, 3 );
+      }
+    }
+
+    /// <summary>
     /// A group kept together that does not fit in the rest of the page goes whole to the next one.
     /// </summary>
     [Fact]

@@ -1159,6 +1159,8 @@ namespace Xceed.Grid.Reporting
         body.BordersExpression = new RowBordersExpression( forCounter, rowList, rowLocation, body.VisibleExpression, properties, shouldIndent );
         body.MaxHeightExpression = new RowMaxHeightExpression( forCounter, rowList, rowLocation, properties );
         body.MinHeightExpression = new RowMinHeightExpression( forCounter, rowList, rowLocation, properties );
+        // A row keeps its own height: the room left on a page (its last) is not shared out to the rows.
+        body.Weight = 0.0;
 
         var repeatBody = new RepeatElement( forCounter, body );
         repeatBody.Spacing = Report.DefaultVerticalSpacingList;

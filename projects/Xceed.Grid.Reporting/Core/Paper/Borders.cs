@@ -267,7 +267,7 @@ namespace Xceed.Reporting.Paper
     /// </summary>
     public TopBorder AddVerticalHeader( Element element )
     {
-      TopBorder border = new TopBorder( element, 0.0F, false );
+      TopBorder border = new TopBorder( PageBorderCollection.Band( element ), 0.0F, false );
       this.Add( border );
       return border;
     }
@@ -277,9 +277,20 @@ namespace Xceed.Reporting.Paper
     /// </summary>
     public BottomBorder AddVerticalFooter( Element element )
     {
-      BottomBorder border = new BottomBorder( element, 0.0F, false );
+      BottomBorder border = new BottomBorder( PageBorderCollection.Band( element ), 0.0F, false );
       this.Add( border );
       return border;
+    }
+
+    /// <summary>
+    /// A page header or footer keeps the height of its element: the room the content leaves on a
+    /// page (its last page) is not shared with it, so the content starts under the header.
+    /// </summary>
+    private static Element Band( Element element )
+    {
+      VerticalGroup band = new VerticalGroup( element );
+      band.Weight = 0.0;
+      return band;
     }
 
     /// <summary>
