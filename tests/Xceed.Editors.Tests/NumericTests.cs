@@ -34,15 +34,37 @@ namespace Xceed.Editors.Tests
         WinCalculator calculator = box.DropDownControl;
         Assert.True( calculator.Visible );
 
-        calculator.ExecuteFunction( CalculatorFunctions.Multiply );
-        calculator.ExecuteFunction( CalculatorFunctions.Three );
-        calculator.ExecuteFunction( CalculatorFunctions.Equal );
-        Harness.Pump();
+        // Its buttons take clicks of the real mouse.
+        NumericTests.Click( calculator, CalculatorFunctions.Multiply );
+        NumericTests.Click( calculator, CalculatorFunctions.Three );
+        NumericTests.Click( calculator, CalculatorFunctions.Equal );
         Assert.Equal( 36m, box.Value );
 
         box.DroppedDown = false;
         Harness.Pump();
       }
+    }
+
+    /// <summary>
+    /// Clicks the calculator's button of a function with the real mouse (its panel holds one
+    /// button a function, in their order).
+    /// </summary>
+    private static void Click( WinCalculator calculator, CalculatorFunctions function )
+    {
+      Control button = NumericTests.FindButton( calculator, function );
+      System.Drawing.Point point = button.PointToScreen( new System.Drawing.Point( button.Width / 2, button.Height / 2 ) );
+      Harness.Mouse( "mousemove", point.X, point.Y, "click", 1 );
+    }
+
+    private static Control FindButton( WinCalculator calculator, CalculatorFunctions function )
+    {
+      foreach( Control control in calculator.Controls )
+      {
+        if( control.Controls.Count == Enum.GetNames( typeof( CalculatorFunctions ) ).Length )
+          return control.Controls[ ( int )function ];
+      }
+
+      throw new InvalidOperationException( "no button panel" );
     }
   }
 }

@@ -146,7 +146,8 @@ namespace Xceed.Utils.Win32
     }
 
     /// <summary>
-    /// Under Mono: the deepest visible control of the open forms under the screen point.
+    /// Under Mono: the deepest visible control of the topmost open form under the screen point
+    /// (topmost forms, such as drop-downs, first, then the last opened first).
     /// </summary>
     public static IntPtr WindowFromPoint( POINT point )
     {
@@ -154,8 +155,12 @@ namespace Xceed.Utils.Win32
         return WindowFromPointNative( point );
 
       System.Drawing.Point screenPoint = new System.Drawing.Point( point.x, point.y );
+      System.Collections.Generic.List<System.Windows.Forms.Form> forms = new System.Collections.Generic.List<System.Windows.Forms.Form>();
 
       foreach( System.Windows.Forms.Form form in System.Windows.Forms.Application.OpenForms )
+        forms.Insert( form.TopMost ? 0 : forms.FindLastIndex( f => f.TopMost ) + 1, form );
+
+      foreach( System.Windows.Forms.Form form in forms )
       {
         if( !form.Visible || !form.Bounds.Contains( screenPoint ) )
           continue;
