@@ -866,9 +866,8 @@ namespace Xceed.Editors
 
         /// <summary>
         /// The hit test is done at the left edge of the data area, just after the row selector and
-        /// border, so a click anywhere along the row's height finds that row. The list is closed
-        /// for any row hit. The current row is set here only when the exact point lies outside
-        /// every grid element. Otherwise the element itself takes the click.
+        /// border, so a click anywhere along the row's height finds that row, which becomes the
+        /// current row before the list is closed.
         /// </summary>
         protected override void OnMouseDown(MouseEventArgs e)
         {
@@ -891,11 +890,8 @@ namespace Xceed.Editors
             }
             if (row != null)
             {
+                base.CurrentRow = row;
                 this.m_combobox.DroppedDown = false;
-                if (base.GetVisualGridElementAtPoint(e.X, e.Y) == null)
-                {
-                    base.CurrentRow = row;
-                }
             }
             base.OnMouseDown(e);
         }

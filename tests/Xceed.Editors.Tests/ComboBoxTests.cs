@@ -55,6 +55,24 @@ namespace Xceed.Editors.Tests
         Application.DoEvents();
         Assert.True( combo.DropDownControl.Visible );
         combo.DroppedDown = false;
+
+        // A click on a row of the drop-down grid selects it and closes the list.
+        combo.DroppedDown = true;
+        Harness.Pump();
+        Xceed.Grid.GridControl grid = combo.DropDownControl;
+        int x = grid.ClientSize.Width / 2;
+        int y = 0;
+        while( y < grid.ClientSize.Height )
+        {
+          Xceed.Grid.DataCell cell = grid.GetVisualGridElementAtPoint( x, y ) as Xceed.Grid.DataCell;
+          if( ( cell != null ) && ( ( ( Xceed.Grid.DataRow )cell.ParentRow ).Index == 0 ) )
+            break;
+          y++;
+        }
+        System.Drawing.Point point = grid.PointToScreen( new System.Drawing.Point( x, y + 3 ) );
+        Harness.Mouse( "mousemove", point.X, point.Y, "click", 1 );
+        Assert.False( combo.DroppedDown );
+        Assert.Equal( 1, combo.SelectedValue );
       }
     }
   }
