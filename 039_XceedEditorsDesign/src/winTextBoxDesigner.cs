@@ -19,7 +19,7 @@ namespace Xceed.Editors.Design
   {
     private bool m_addingTroughVerb;
 
-    protected WinTextBoxDesigner()
+    public WinTextBoxDesigner()
     {
       Licenser.Unlock();
     }

@@ -44,6 +44,26 @@ namespace Xceed.Editors.Tests
       }
     }
 
+    /// <summary>
+    /// A text box put on a design surface gets its designer (a forms designer creates it through its
+    /// public constructor), with its verbs.
+    /// </summary>
+    [Fact]
+    public void D1_TextBoxGoesOnADesignSurfaceWithItsDesigner()
+    {
+      Harness.Unlock();
+
+      using( System.ComponentModel.Design.DesignSurface surface = new System.ComponentModel.Design.DesignSurface() )
+      {
+        surface.BeginLoad( typeof( Form ) );
+        System.ComponentModel.Design.IDesignerHost host = ( System.ComponentModel.Design.IDesignerHost )surface.GetService( typeof( System.ComponentModel.Design.IDesignerHost ) );
+        WinTextBox box = ( WinTextBox )host.CreateComponent( typeof( WinTextBox ) );
+
+        Xceed.Editors.Design.WinTextBoxDesigner designer = Assert.IsType<Xceed.Editors.Design.WinTextBoxDesigner>( host.GetDesigner( box ) );
+        Assert.Equal( "Add button", designer.Verbs[ 0 ].Text );
+      }
+    }
+
     [Fact]
     public void E2_MaskedInputFormatsTypedText()
     {
