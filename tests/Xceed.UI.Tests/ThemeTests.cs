@@ -144,6 +144,28 @@ namespace Xceed.UI.Tests
 
         Bitmap down = Pixels.Draw( g => theme.PaintButton( g, new Rectangle( 0, 0, 30, 30 ), new ButtonUIState( ButtonUIState.Down ), 1d ), 30, 30 );
         Assert.True( down.GetPixel( 2, 15 ).GetBrightness() > down.GetPixel( 27, 15 ).GetBrightness() );
+
+        // A tiled image skin repeats its centre (18 pixels: 9 blue, then 9 green) at its own size.
+        string tiles = Path.Combine( folder, "Tiles.resources" );
+        using( ResourceWriter writer = new ResourceWriter( tiles ) )
+        {
+          Bitmap image = new Bitmap( 24, 24 );
+          using( Graphics g = Graphics.FromImage( image ) )
+          {
+            g.Clear( Color.Red );
+            g.FillRectangle( Brushes.Blue, 3, 3, 9, 18 );
+            g.FillRectangle( Brushes.Lime, 12, 3, 9, 18 );
+          }
+          writer.AddResource( "Button", "TileImageSkin" );
+          writer.AddResource( "Button.Image", image );
+          writer.AddResource( "Button.Margins", "3,3,3,3" );
+        }
+
+        WindowsXPTheme tiled = new WindowsXPTheme( "Tiles", tiles );
+        Bitmap wide = Pixels.Draw( g => tiled.PaintButton( g, new Rectangle( 0, 0, 60, 30 ), new ButtonUIState( 0 ), 1d ), 60, 30 );
+        Assert.Equal( Color.Red.ToArgb(), wide.GetPixel( 1, 12 ).ToArgb() );
+        Assert.Equal( Color.Lime.ToArgb(), wide.GetPixel( 3 + 13, 12 ).ToArgb() );
+        Assert.Equal( Color.Blue.ToArgb(), wide.GetPixel( 3 + 40, 12 ).ToArgb() );
       }
       finally
       {

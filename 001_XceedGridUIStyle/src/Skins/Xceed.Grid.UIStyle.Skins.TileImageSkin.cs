@@ -5,9 +5,9 @@ using Xceed.Utils.Drawing;
 
 namespace Xceed.UI.Skins
 {
-  // An image that is stretched over 9 cells. The 4 corners are kept without changes,
-  // the 4 edges are stretched horizontally or vertically, and the center cell is
-  // stretched on both direction to match the same ratio the edges are stretched
+  // An image that is tiled over 9 cells. The 4 corners are kept without changes,
+  // the 4 edges are tiled horizontally or vertically, and the center cell is
+  // tiled in both directions
   internal class TileImageSkin : BitmapSkin
   {
     /// <summary>
@@ -80,7 +80,7 @@ namespace Xceed.UI.Skins
       // Paint top edge
       if( m_sizingMargins.Top != 0 )
       {
-        Xceed.Utils.Drawing.DrawTool.DrawStretchImage( graphics, new Rectangle( m_sizingMargins.Left, 0, SkinBitmap.Width - m_sizingMargins.Left - m_sizingMargins.Right, m_sizingMargins.Top ), new Rectangle( m_sizingMargins.Left, 0, rectangle.Width - m_sizingMargins.Left - m_sizingMargins.Right, m_sizingMargins.Top ), SkinBitmap, true, opacity );
+        Xceed.Utils.Drawing.DrawTool.DrawTileImage( graphics, new Rectangle( m_sizingMargins.Left, 0, SkinBitmap.Width - m_sizingMargins.Left - m_sizingMargins.Right, m_sizingMargins.Top ), new Rectangle( m_sizingMargins.Left, 0, rectangle.Width - m_sizingMargins.Left - m_sizingMargins.Right, m_sizingMargins.Top ), SkinBitmap, true, opacity );
       }
 
       // Paint each corner (ignoring if no margin)
@@ -92,13 +92,13 @@ namespace Xceed.UI.Skins
       // Paint left edge
       if( m_sizingMargins.Left != 0 )
       {
-        Xceed.Utils.Drawing.DrawTool.DrawStretchImage( graphics, new Rectangle( 0, m_sizingMargins.Top, m_sizingMargins.Left, SkinBitmap.Height - m_sizingMargins.Top - m_sizingMargins.Bottom ), new Rectangle( 0, m_sizingMargins.Top, m_sizingMargins.Left, rectangle.Height - m_sizingMargins.Top - m_sizingMargins.Bottom ), SkinBitmap, true, opacity );
+        Xceed.Utils.Drawing.DrawTool.DrawTileImage( graphics, new Rectangle( 0, m_sizingMargins.Top, m_sizingMargins.Left, SkinBitmap.Height - m_sizingMargins.Top - m_sizingMargins.Bottom ), new Rectangle( 0, m_sizingMargins.Top, m_sizingMargins.Left, rectangle.Height - m_sizingMargins.Top - m_sizingMargins.Bottom ), SkinBitmap, true, opacity );
       }
 
       // Paint right edge
       if( m_sizingMargins.Right != 0 )
       {
-        Xceed.Utils.Drawing.DrawTool.DrawStretchImage( graphics, new Rectangle( SkinBitmap.Width - m_sizingMargins.Right, m_sizingMargins.Top, m_sizingMargins.Right, SkinBitmap.Height - m_sizingMargins.Top - m_sizingMargins.Bottom ), new Rectangle( rectangle.Width - m_sizingMargins.Right, m_sizingMargins.Top, m_sizingMargins.Right, rectangle.Height - m_sizingMargins.Top - m_sizingMargins.Bottom ), SkinBitmap, true, opacity );
+        Xceed.Utils.Drawing.DrawTool.DrawTileImage( graphics, new Rectangle( SkinBitmap.Width - m_sizingMargins.Right, m_sizingMargins.Top, m_sizingMargins.Right, SkinBitmap.Height - m_sizingMargins.Top - m_sizingMargins.Bottom ), new Rectangle( rectangle.Width - m_sizingMargins.Right, m_sizingMargins.Top, m_sizingMargins.Right, rectangle.Height - m_sizingMargins.Top - m_sizingMargins.Bottom ), SkinBitmap, true, opacity );
       }
 
       // Paint each corner (ignoring if no margin)
@@ -110,7 +110,7 @@ namespace Xceed.UI.Skins
       // Paint bottom edge
       if( m_sizingMargins.Bottom != 0 )
       {
-        Xceed.Utils.Drawing.DrawTool.DrawStretchImage( graphics, new Rectangle( m_sizingMargins.Left, SkinBitmap.Height - m_sizingMargins.Bottom, SkinBitmap.Width - m_sizingMargins.Left - m_sizingMargins.Right, m_sizingMargins.Bottom ), new Rectangle( m_sizingMargins.Left, rectangle.Height - m_sizingMargins.Bottom, rectangle.Width - m_sizingMargins.Left - m_sizingMargins.Right, m_sizingMargins.Bottom ), SkinBitmap, true, opacity );
+        Xceed.Utils.Drawing.DrawTool.DrawTileImage( graphics, new Rectangle( m_sizingMargins.Left, SkinBitmap.Height - m_sizingMargins.Bottom, SkinBitmap.Width - m_sizingMargins.Left - m_sizingMargins.Right, m_sizingMargins.Bottom ), new Rectangle( m_sizingMargins.Left, rectangle.Height - m_sizingMargins.Bottom, rectangle.Width - m_sizingMargins.Left - m_sizingMargins.Right, m_sizingMargins.Bottom ), SkinBitmap, true, opacity );
       }
 
       // Paint each corner (ignoring if no margin)
@@ -138,7 +138,7 @@ namespace Xceed.UI.Skins
       else
       {
         // Draw the middle
-        Xceed.Utils.Drawing.DrawTool.DrawStretchImage( graphics, new Rectangle( m_sizingMargins.Left, m_sizingMargins.Top, SkinBitmap.Width - m_sizingMargins.Left - m_sizingMargins.Right, SkinBitmap.Height - m_sizingMargins.Bottom - m_sizingMargins.Top ), destinationRectangle, SkinBitmap, true, opacity );
+        Xceed.Utils.Drawing.DrawTool.DrawTileImage( graphics, new Rectangle( m_sizingMargins.Left, m_sizingMargins.Top, SkinBitmap.Width - m_sizingMargins.Left - m_sizingMargins.Right, SkinBitmap.Height - m_sizingMargins.Bottom - m_sizingMargins.Top ), destinationRectangle, SkinBitmap, true, opacity );
       }
 
       // Reverses the earlier translation so the caller's Graphics keeps its original transform.
