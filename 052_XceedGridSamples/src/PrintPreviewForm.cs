@@ -81,12 +81,29 @@ namespace Xceed.Grid.Samples
 
     private void btnZoomIn_Click( object sender, EventArgs e )
     {
-      m_previewControl.Zoom = m_previewControl.Zoom * 1.25;
+      m_previewControl.Zoom = this.ShownZoom() * 1.25;
     }
 
     private void btnZoomOut_Click( object sender, EventArgs e )
     {
-      m_previewControl.Zoom = m_previewControl.Zoom / 1.25;
+      m_previewControl.Zoom = this.ShownZoom() / 1.25;
+    }
+
+    /// <summary>
+    /// Mono reports a Zoom of 0 while the control fits the page to its window (AutoZoom): the
+    /// fitted zoom is then worked out from the page's size on the screen.
+    /// </summary>
+    private double ShownZoom()
+    {
+      if( !m_previewControl.AutoZoom || ( m_previewControl.Zoom > 0 ) )
+        return m_previewControl.Zoom;
+
+      Rectangle page = m_document.DefaultPageSettings.Bounds;
+      using( Graphics graphics = m_previewControl.CreateGraphics() )
+      {
+        return Math.Min( m_previewControl.ClientSize.Width / ( page.Width * graphics.DpiX / 100d ),
+                         m_previewControl.ClientSize.Height / ( page.Height * graphics.DpiY / 100d ) );
+      }
     }
 
     private void btnPrevious_Click( object sender, EventArgs e )

@@ -97,13 +97,20 @@ namespace Xceed.Grid.Samples.Tests
 
             previewControl = Harness.FindFirst<PrintPreviewControl>( preview );
             Assert.IsAssignableFrom<GridPrintDocument>( previewControl.Document );
-            zoom = previewControl.Zoom;
             DialogScript.ClickButton( preview, "Zoom in" );
             return true;
           },
           () =>
           {
-            Assert.Equal( zoom * 1.25, previewControl.Zoom, 3 );
+            // The preview zooms in from the page fitted to its window, then out again.
+            zoom = previewControl.Zoom;
+            Assert.True( zoom > 0.2, "zoom " + zoom );
+            DialogScript.ClickButton( preview, "Zoom out" );
+            return true;
+          },
+          () =>
+          {
+            Assert.Equal( zoom / 1.25, previewControl.Zoom, 3 );
             DialogScript.ClickButton( preview, "Print..." );
             return true;
           },
