@@ -29,9 +29,11 @@ namespace Xceed.Grid.Samples
       {
         Rectangle cellRect = e.DisplayRectangle;
 
-        // The container scopes the clip set below. EndContainer restores the previous clip, so the
-        // separator line and the arrow are not limited to it.
-        GraphicsContainer graphicsContainer = e.Graphics.BeginContainer();
+        // The saved state scopes the clip set below. Restore brings the previous clip back, so the
+        // separator line and the arrow are not limited to it. (A container, which does the same,
+        // is not used: libgdiplus (Mono) paints nothing in one begun on an already clipped
+        // graphics, as the grid's cells are.)
+        GraphicsState graphicsState = e.Graphics.Save();
 
         e.Graphics.SetClip( cellRect );
 
@@ -63,7 +65,7 @@ namespace Xceed.Grid.Samples
 
         e.Graphics.FillRectangle( new LinearGradientBrush( cellRect, upperEndColor, lowerEndColor, 90, false ), cellRect );
 
-        e.Graphics.EndContainer( graphicsContainer );
+        e.Graphics.Restore( graphicsState );
 
         // Draw a vertical line on the right side to seperate the cells
         e.Graphics.DrawLine( Pens.DarkGray,

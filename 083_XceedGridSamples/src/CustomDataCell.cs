@@ -54,7 +54,9 @@ namespace Xceed.Grid.Samples
       {
         Rectangle cellPaintRect = e.DisplayRectangle;
 
-        GraphicsContainer graphicsContainer = e.Graphics.BeginContainer();
+        // The state is saved rather than a container begun: libgdiplus (Mono) paints nothing in a
+        // container begun on an already clipped graphics, as the grid's cells are.
+        GraphicsState graphicsState = e.Graphics.Save();
 
         e.Graphics.SetClip( cellPaintRect );
 
@@ -68,7 +70,7 @@ namespace Xceed.Grid.Samples
         // BackColor.
         e.Graphics.FillRectangle( new HatchBrush( HatchStyle.DottedDiamond, Color.FromArgb( 180, 132, 132, 132 ), this.BackColor ), cellPaintRect );
 
-        e.Graphics.EndContainer( graphicsContainer );
+        e.Graphics.Restore( graphicsState );
       }
       else
       {

@@ -51,7 +51,9 @@ namespace Xceed.Grid.Samples
       {
         Rectangle paintRect = e.DisplayRectangle;
 
-        GraphicsContainer graphicsContainer = e.Graphics.BeginContainer();
+        // The state is saved rather than a container begun: libgdiplus (Mono) paints nothing in a
+        // container begun on an already clipped graphics, as the grid's cells are.
+        GraphicsState graphicsState = e.Graphics.Save();
 
         e.Graphics.SetClip( paintRect );
 
@@ -63,7 +65,7 @@ namespace Xceed.Grid.Samples
 
         e.Graphics.FillRectangle( new HatchBrush( HatchStyle.DottedDiamond, Color.FromArgb( 231, 247, 246 ), Color.FromArgb( 211, 227, 226 ) ), paintRect );
 
-        e.Graphics.EndContainer( graphicsContainer );
+        e.Graphics.Restore( graphicsState );
       }
       else
         base.PaintBackground( e );

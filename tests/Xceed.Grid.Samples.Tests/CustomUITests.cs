@@ -37,6 +37,16 @@ namespace Xceed.Grid.Samples.Tests
 
         Bitmap custom = Draw( grid );
 
+        // The column headers show their gradient (lighter at the top; the start of the first
+        // header holds no text), the data rows their hatch (they differ from their plain look).
+        Rectangle header = grid.FixedHeaderRows[ 1 ].Bounds;
+        Assert.True( custom.GetPixel( header.X + 20, header.Y + 1 ).GetBrightness() > custom.GetPixel( header.X + 20, header.Y + header.Height / 2 ).GetBrightness() );
+
+        Rectangle rows = new Rectangle( header.X, header.Bottom, header.Width, grid.Height - header.Bottom - 40 );
+        demo.CheckDataRows.Checked = false;
+        Assert.False( Same( custom.Clone( rows, custom.PixelFormat ), Draw( grid, rows ) ) );
+        demo.CheckDataRows.Checked = true;
+
         foreach( CheckBox part in new CheckBox[] { demo.CheckColumnManager, demo.CheckDataRows, demo.CheckRowSelectionPane,
           demo.CheckHeaderFooterRows, demo.CheckGroupManagerRow, demo.CheckExpandGroupButton } )
         {
