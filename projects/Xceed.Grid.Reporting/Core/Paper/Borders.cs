@@ -49,7 +49,8 @@ namespace Xceed.Reporting.Paper
       this.FavorPhysicalHeight = false;
       this.RenderCount = -1;
       this.RepeatWithMainElement = true;
-      this.BehaveAsHeader = true;
+      // A layer lies behind its main element: it is not placed as a header, which is drawn after.
+      this.BehaveAsHeader = !( this is Layer );
     }
 
     public Element Element;
@@ -266,7 +267,7 @@ namespace Xceed.Reporting.Paper
     /// </summary>
     public TopBorder AddVerticalHeader( Element element )
     {
-      TopBorder border = new TopBorder( element, 0.0F, false );
+      TopBorder border = new TopBorder( PageBorderCollection.Band( element ), 0.0F, false );
       this.Add( border );
       return border;
     }
@@ -276,9 +277,20 @@ namespace Xceed.Reporting.Paper
     /// </summary>
     public BottomBorder AddVerticalFooter( Element element )
     {
-      BottomBorder border = new BottomBorder( element, 0.0F, false );
+      BottomBorder border = new BottomBorder( PageBorderCollection.Band( element ), 0.0F, false );
       this.Add( border );
       return border;
+    }
+
+    /// <summary>
+    /// A page header or footer keeps the height of its element: the room the content leaves on a
+    /// page (its last page) is not shared with it, so the content starts under the header.
+    /// </summary>
+    private static Element Band( Element element )
+    {
+      VerticalGroup band = new VerticalGroup( element );
+      band.Weight = 0.0;
+      return band;
     }
 
     /// <summary>
