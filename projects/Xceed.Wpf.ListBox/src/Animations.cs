@@ -40,8 +40,21 @@ namespace Xceed.Wpf.ListBox
 
     internal static double GetValue( double reference, double change, double progress, AnimationDirection direction )
     {
+      return AnimationValues.GetValue( reference, change, progress, direction );
+    }
+  }
+
+  /// <summary>
+  /// The value of an animated layout value at a point of its transition (kept free of WPF types).
+  /// ToReferencePosition follows TransitionAnimation.ComputeLayoutInfoValue: the whole change at
+  /// the start, none at the end.
+  /// </summary>
+  internal static class AnimationValues
+  {
+    internal static double GetValue( double reference, double change, double progress, AnimationDirection direction )
+    {
       if( direction == AnimationDirection.ToReferencePosition )
-        return reference + TransitionAnimation.ComputeLayoutInfoValue( progress, change );
+        return reference + change + ( progress * -change );
 
       return reference + ( change * progress );
     }

@@ -1,0 +1,78 @@
+using System.Windows;
+using Xceed.Wpf.ListBox.PositioningFunction;
+using Xunit;
+
+namespace Xceed.Wpf.ListBox.Tests
+{
+  /// <summary>The rules the list box's panel and transition path rests on that take no WPF control.</summary>
+  public class LayoutTests
+  {
+    // StackPanel (vertical): the layout manager places containers one under the other until the
+    // viewport is filled.
+    [Fact]
+    public void VerticalPositioningStacksContainersUntilTheViewportIsFilled()
+    {
+      PositioningFunctionBase positioning = new VerticalPositioning();
+      var size = new Size( 200, 40 );
+      positioning.UpdateEffectiveViewportSizeInPixels( new Size( 200, 100 ) );
+      positioning.PrepareLayoutPass( 0, size, size );
+      positioning.ResetPositioningIndexes();
+
+      var tops = new System.Collections.Generic.List<double>();
+      while( !positioning.IsLayoutFilled( true ) && tops.Count < 10 )
+      {
+        Point position;
+        double proportion, inViewport, angle;
+        int percentage;
+        positioning.PlaceContainerForward( size, false, out position, out proportion, out inViewport, out percentage, out angle );
+        tops.Add( position.Y );
+      }
+
+      Assert.Equal( new double[] { 0, 40, 80 }, tops.GetRange( 0, 3 ).ToArray() );
+      Assert.InRange( tops.Count, 3, 4 );
+    }
+
+    // PathPanel's z-index: linear between the stops around the item's place on the path.
+    [Fact]
+    public void ZIndexIsInterpolatedBetweenTheStops()
+    {
+      var function = new ZIndexFunction();
+      IZIndexFunction zIndex = function;
+      Assert.Equal( ZIndexFunction.MaxZIndex, zIndex.GetZIndex( 30, false, false ) );
+
+      function.ZIndexStops.Add( new ZIndexStop( 1, 0 ) );
+      function.ZIndexStops.Add( new ZIndexStop( 0, 0 ) );
+      function.ZIndexStops.Add( new ZIndexStop( 0.5, 1 ) );
+
+      Assert.Equal( ZIndexFunction.MaxZIndex, zIndex.GetZIndex( 50, false, false ) );
+      Assert.InRange( zIndex.GetZIndex( 25, false, false ), 49999, 50000 );
+      Assert.InRange( zIndex.GetZIndex( 75, false, false ), 49999, 50000 );
+      Assert.Equal( 0, zIndex.GetZIndex( 100, false, false ) );
+    }
+
+    // A transition starts a changed value off its new one by the change and ends on it; an added
+    // or removed container's value moves from its reference by the change.
+    [Fact]
+    public void AnimatedValuesMoveBetweenTheOldAndNewLayout()
+    {
+      Assert.Equal( 130, AnimationValues.GetValue( 100, 30, 0, AnimationDirection.ToReferencePosition ) );
+      Assert.Equal( 115, AnimationValues.GetValue( 100, 30, 0.5, AnimationDirection.ToReferencePosition ) );
+      Assert.Equal( 100, AnimationValues.GetValue( 100, 30, 1, AnimationDirection.ToReferencePosition ) );
+
+      Assert.Equal( 1, AnimationValues.GetValue( 1, -1, 0, AnimationDirection.FromReferencePosition ) );
+      Assert.Equal( 0.25, AnimationValues.GetValue( 1, -1, 0.75, AnimationDirection.FromReferencePosition ) );
+      Assert.Equal( 0, AnimationValues.GetValue( 1, -1, 1, AnimationDirection.FromReferencePosition ) );
+    }
+
+    // A configuration's cached size grows: the panel lays out again when the growth is across its
+    // layout direction.
+    [Fact]
+    public void ACachedSizeGrowthAcrossTheLayoutInvalidatesIt()
+    {
+      var taller = new CachedSizeChangedEventArgs( new Size( 100, 20 ), new Size( 100, 30 ) );
+      Assert.True( taller.ShouldInvalidateLayout( ContainerLayoutMode.Horizontal ) );
+      Assert.True( taller.ShouldInvalidateLayout( ContainerLayoutMode.Floating ) );
+      Assert.False( taller.ShouldInvalidateLayout( ContainerLayoutMode.Vertical ) );
+    }
+  }
+}
