@@ -10,17 +10,10 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Solribex.Controller;
 using Solribex.SOA.Search;
+using Solribex.VirtualizingCollection.Interfaces;
 
 namespace Solribex.VirtualizingCollection
 {
-  /// <summary>A source of items that can be filtered, sorted and asked for a column's distinct values.</summary>
-  public interface IItemsProviderBase : IEnumerable
-  {
-    IEnumerable Distinct( string propertyName, Type foreignType, Type unitType );
-
-    Type ItemWrapperType { get; }
-  }
-
   public interface IItemsProvider<T> : IItemsProviderBase, IEnumerable<T>
   {
     int FetchCount();
@@ -32,7 +25,7 @@ namespace Solribex.VirtualizingCollection
   {
     List<MatchCriteria> FilterCriteria { get; }
 
-    List<MatchSort> SortDirection { get; }
+    MatchSort SortDirection { get; set; }
   }
 
   /// <summary>
@@ -46,7 +39,6 @@ namespace Solribex.VirtualizingCollection
     public ItemsProvider()
     {
       this.FilterCriteria = new List<MatchCriteria>();
-      this.SortDirection = new List<MatchSort>();
     }
 
     public ItemsProvider( IEnumerable<T> items )
@@ -63,7 +55,8 @@ namespace Solribex.VirtualizingCollection
 
     public List<MatchCriteria> FilterCriteria { get; private set; }
 
-    public List<MatchSort> SortDirection { get; private set; }
+    /// <summary>The sort (an empty property name: none).</summary>
+    public MatchSort SortDirection { get; set; }
 
     public virtual Type ItemWrapperType
     {
@@ -79,17 +72,14 @@ namespace Solribex.VirtualizingCollection
         items = items.Where( item => alternatives.Any( c => c.IsMatch( item ) ) );
       }
 
-      IOrderedEnumerable<T> sorted = null;
-      foreach( MatchSort sort in this.SortDirection )
+      MatchSort sort = this.SortDirection;
+      if( sort != null && !string.IsNullOrEmpty( sort.PropertyName ) )
       {
         Func<T, object> key = item => GetPropertyValue( item, sort.PropertyName );
-        if( sorted == null )
-          sorted = ( sort.SortOrder == SortOrder.Asc ) ? items.OrderBy( key ) : items.OrderByDescending( key );
-        else
-          sorted = ( sort.SortOrder == SortOrder.Asc ) ? sorted.ThenBy( key ) : sorted.ThenByDescending( key );
+        items = ( sort.SortOrder == SortOrder.Asc ) ? items.OrderBy( key ) : items.OrderByDescending( key );
       }
 
-      return ( sorted ?? items ).ToList();
+      return items.ToList();
     }
 
     public int FetchCount()
@@ -149,9 +139,9 @@ namespace Solribex.VirtualizingCollection
   {
     private readonly List<T> m_items = new List<T>();
 
-    public AsyncVirtualizingCollection( IItemsProvider<T> itemsProvider )
+    public AsyncVirtualizingCollection( IItemsProviderBase itemsProvider )
     {
-      this.ItemsProvider = itemsProvider;
+      this.ItemsProvider = ( IItemsProvider<T> )itemsProvider;
       this.PageSize = 100;
       this.Reload();
     }
@@ -254,9 +244,11 @@ namespace Solribex.VirtualizingCollection
 
     public Dictionary<string, string> FiltersText { get; private set; }
 
-    public bool HasFilter()
+    /// <summary>Whether a value of the column is checked.</summary>
+    public bool HasFilter( string columnHeader )
     {
-      return this.Filters.Values.Any( items => items.Any( item => item.IsChecked ) );
+      List<CheckedListItem> items;
+      return columnHeader != null && this.Filters.TryGetValue( columnHeader, out items ) && items.Any( item => item.IsChecked );
     }
   }
 
@@ -311,5 +303,33 @@ namespace Solribex.VirtualizingCollection
     {
       return ( obj.ColumnHeader ?? string.Empty ).GetHashCode() ^ ( obj.FilterHeader ?? string.Empty ).GetHashCode();
     }
+  }
+}
+
+namespace Solribex.VirtualizingCollection.Interfaces
+{
+  /// <summary>A source of items that can be filtered, sorted and asked for a column's distinct values.</summary>
+  public interface IItemsProviderBase : IEnumerable
+  {
+    IEnumerable Distinct( string propertyName, Type foreignType, Type unitType );
+
+    Type ItemWrapperType { get; }
+  }
+}
+
+namespace Solribex.VirtualizingCollection.CollectionFilter
+{
+  /// <summary>An item of a filtered tree or list that is edited on a clone of its instance.</summary>
+  public interface IItemWrapper : ICloneable
+  {
+    object OriginalInstance { get; }
+
+    object ClonedInstance { get; }
+
+    bool IsCloned { get; }
+
+    void CloneInstance();
+
+    void DisposeClone();
   }
 }

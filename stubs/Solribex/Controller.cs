@@ -6,22 +6,98 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using Solribex.VirtualizingCollection;
+using Solribex.VirtualizingCollection.Interfaces;
 
 namespace Solribex.Controller
 {
-  public interface IBaseItemWrapper
+  public enum EnumViewModelActionType
   {
-    object ModelInstance { get; }
+    View,
+    Details,
+    Edit,
+    Insert,
+    Update
   }
 
-  /// <summary>A model type: its name, type, device target and items, kept in memory.</summary>
+  public delegate void SelectedModelRemovedEventHandler( object sender );
+
+  public delegate void CancelOrConfirmEditModelEventHandler( object sender );
+
+  public interface IBaseItemWrapper
+  {
+    object ModelInstance { get; set; }
+  }
+
+  /// <summary>An item being edited: its model, the model as it was, and the clone the edits go to.</summary>
+  public interface IEditableItemWrapper : IBaseItemWrapper
+  {
+    object OriginalInstance { get; }
+
+    object ClonedInstance { get; }
+
+    bool IsNew { get; }
+
+    bool IsEdit { get; set; }
+
+    void DisposeClone();
+
+    void HideButtons();
+
+    void UnregisterOnPropertyChanged( PropertyChangedEventHandler handler );
+  }
+
+  /// <summary>
+  /// A model type: its name, type and items, kept in memory; tells its views when an item is
+  /// removed and when an edit is confirmed or cancelled. DeviceTarget is the device the program's
+  /// attributes are read for.
+  /// </summary>
   public abstract class ModelInfo : SpecializedNotifyPropertyChanged
   {
+    private event SelectedModelRemovedEventHandler SelectedModelRemoved;
+    private event CancelOrConfirmEditModelEventHandler CancelOrConfirmEditModel;
+
+    public static string DeviceTarget { get; set; }
+
     public string ModelName { get; set; }
 
     public abstract Type ModelType { get; }
 
-    public string DeviceTarget { get; set; }
+    public abstract bool Insert( object model );
+
+    public abstract bool Update( object model );
+
+    public abstract bool Delete( object model );
+
+    /// <summary>Takes the item out of the views (after a delete): its views close.</summary>
+    public void RemoveItemFromList( object model )
+    {
+      if( this.SelectedModelRemoved != null )
+        this.SelectedModelRemoved( model );
+    }
+
+    /// <summary>Loads the items (kept in memory here: tells the tree they are there).</summary>
+    public void PopulateItems()
+    {
+      this.SetChanged( "Items" );
+    }
+
+    public void RegisterOnSelectedModelRemoved( SelectedModelRemovedEventHandler handler )
+    {
+      this.SelectedModelRemoved -= handler;
+      this.SelectedModelRemoved += handler;
+    }
+
+    public void RegisterOnCancelOrConfirmEditModel( CancelOrConfirmEditModelEventHandler handler )
+    {
+      this.CancelOrConfirmEditModel -= handler;
+      this.CancelOrConfirmEditModel += handler;
+    }
+
+    protected void OnCancelOrConfirmEditModel( object model )
+    {
+      if( this.CancelOrConfirmEditModel != null )
+        this.CancelOrConfirmEditModel( model );
+    }
 
     public ModelInfo Parent { get; set; }
 
@@ -50,6 +126,45 @@ namespace Solribex.Controller
       get { return typeof( TModel ); }
     }
 
+    public override bool Insert( object model )
+    {
+      TModel item = Unwrap( model );
+      if( item == null || this.Items.Contains( item ) )
+        return false;
+      this.Items.Add( item );
+      this.SetChanged( "Items" );
+      return true;
+    }
+
+    /// <summary>Puts the edited model in place of the item equal to it (IEquatable on the key type), or of the same instance.</summary>
+    public override bool Update( object model )
+    {
+      TModel item = Unwrap( model );
+      if( item == null )
+        return false;
+      int index = this.Items.IndexOf( this.Items.FirstOrDefault( existing => object.ReferenceEquals( existing, item ) || existing.Equals( item ) ) );
+      if( index < 0 )
+        return false;
+      this.Items[ index ] = item;
+      this.OnCancelOrConfirmEditModel( item );
+      return true;
+    }
+
+    public override bool Delete( object model )
+    {
+      TModel item = Unwrap( model );
+      bool removed = ( item != null ) && this.Items.Remove( item );
+      if( removed )
+        this.SetChanged( "Items" );
+      return removed;
+    }
+
+    private static TModel Unwrap( object model )
+    {
+      IBaseItemWrapper wrapper = model as IBaseItemWrapper;
+      return ( ( wrapper != null ) ? wrapper.ModelInstance : model ) as TModel;
+    }
+
     public override IItemsProviderBase GetItemsProvider()
     {
       return new ItemsProvider<EditableItemWrapper<TModel>>( this.Items.Select( model => new EditableItemWrapper<TModel>( model ) ) );
@@ -65,6 +180,26 @@ namespace Solribex.Controller
       m_modelInstance = modelInstance;
     }
 
+    /// <summary>Whether the item's action buttons show (the views bind to it).</summary>
+    public bool AreButtonsVisible { get; private set; }
+
+    public bool IsModelInstanceNullOrEmpty
+    {
+      get { return m_modelInstance == null; }
+    }
+
+    public void ShowButtons()
+    {
+      this.AreButtonsVisible = true;
+      this.SetChanged( "AreButtonsVisible" );
+    }
+
+    public void HideButtons()
+    {
+      this.AreButtonsVisible = false;
+      this.SetChanged( "AreButtonsVisible" );
+    }
+
     public T ModelInstance
     {
       get { return m_modelInstance; }
@@ -74,16 +209,63 @@ namespace Solribex.Controller
     object IBaseItemWrapper.ModelInstance
     {
       get { return m_modelInstance; }
+      set { this.ModelInstance = ( T )value; }
     }
   }
 
-  public class EditableItemWrapper<T> : BaseItemWrapper<T> where T : class
+  /// <summary>An item being edited: the edits go to a clone of the model (ClonedInstance) until they are confirmed.</summary>
+  public class EditableItemWrapper<T> : BaseItemWrapper<T>, IEditableItemWrapper where T : class
   {
+    private T m_clone;
+
     public EditableItemWrapper( T modelInstance )
-      : base( modelInstance )
+      : this( modelInstance, false, false )
     {
     }
 
+    public EditableItemWrapper( T modelInstance, bool isNew, bool isEdit )
+      : base( modelInstance )
+    {
+      this.IsNew = isNew;
+      this.IsEdit = isEdit;
+      this.IsLoaded = modelInstance != null;
+    }
+
+    public bool IsNew { get; set; }
+
     public bool IsEdit { get; set; }
+
+    public bool IsLoaded { get; set; }
+
+    public object OriginalInstance
+    {
+      get { return this.ModelInstance; }
+    }
+
+    public object ClonedInstance
+    {
+      get
+      {
+        if( m_clone == null && this.ModelInstance is ICloneable )
+          m_clone = ( T )( ( ICloneable )this.ModelInstance ).Clone();
+        return m_clone ?? this.ModelInstance;
+      }
+    }
+
+    public void DisposeClone()
+    {
+      IDisposable disposable = m_clone as IDisposable;
+      m_clone = null;
+      if( disposable != null )
+        disposable.Dispose();
+    }
+
+    /// <summary>The model takes the confirmed clone.</summary>
+    public void RefreshModelInstance()
+    {
+      if( m_clone != null )
+        this.ModelInstance = m_clone;
+      m_clone = null;
+    }
   }
 }

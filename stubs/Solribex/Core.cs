@@ -56,6 +56,11 @@ namespace Solribex.UI
     {
       return Solribex.Internationalization.DisplayAttributeInternationalizable.GetLocalizedDisplayName( this );
     }
+
+    public string GetLocalizedGroupName()
+    {
+      return Solribex.Internationalization.DisplayAttributeInternationalizable.GetLocalizedGroupName( this );
+    }
   }
 }
 
@@ -68,21 +73,48 @@ namespace Solribex.Internationalization
     {
       if( attribute == null || attribute.Name == null )
         return null;
-      return StringTable.ResourceManager.GetString( attribute.Name ) ?? attribute.Name;
+      return Lookup( attribute.Name );
     }
 
     public static string GetLocalizedGroupName( Solribex.UI.DisplayAttribute attribute )
     {
       if( attribute == null || attribute.GroupName == null )
         return null;
-      return StringTable.ResourceManager.GetString( attribute.GroupName ) ?? attribute.GroupName;
+      return Lookup( attribute.GroupName );
+    }
+
+    private static string Lookup( string key )
+    {
+      try
+      {
+        return StringTable.ResourceManager.GetString( key ) ?? key;
+      }
+      catch( System.Resources.MissingManifestResourceException )
+      {
+        return key;
+      }
     }
   }
 
-  /// <summary>The framework's own strings (none are shipped: every lookup falls back to its key).</summary>
+  /// <summary>The framework's own strings (no resources are shipped: a display name's lookup falls back to the name).</summary>
   public static class StringTable
   {
     public static readonly System.Resources.ResourceManager ResourceManager = new System.Resources.ResourceManager( typeof( StringTable ) );
+
+    public static string InsertButton_ToolTip
+    {
+      get { return "Insert"; }
+    }
+
+    public static string DeleteModel_MessageBox_Text
+    {
+      get { return "Delete the selected item?"; }
+    }
+
+    public static string DeleteModel_MessageBox_Caption
+    {
+      get { return "Delete"; }
+    }
   }
 }
 
@@ -97,39 +129,61 @@ namespace Solribex.Reflection
 
   public class PropertyInfoAndAttribute<T> where T : Attribute
   {
-    public PropertyInfoAndAttribute( PropertyInfo propertyInfo, T attribute )
+    public PropertyInfoAndAttribute( PropertyInfo property, T attribute )
     {
-      this.PropertyInfo = propertyInfo;
+      this.Property = property;
       this.Attribute = attribute;
     }
 
-    public PropertyInfo PropertyInfo { get; private set; }
+    public PropertyInfo Property { get; private set; }
 
     public T Attribute { get; private set; }
   }
 
-  /// <summary>The attributes of a type and of its public properties.</summary>
+  /// <summary>The attributes of a type and of its public properties; "by target" keeps those for a device target (or for all).</summary>
   public static class AttributeExplorer
   {
-    public static T QueryFirstOrNull<T>( Type type ) where T : Attribute
+    public static T QueryFirstOrNull<T>( MemberInfo member ) where T : Attribute
     {
-      return ( type == null ) ? null : type.GetCustomAttributes( typeof( T ), true ).OfType<T>().FirstOrDefault();
+      return ( member == null ) ? null : member.GetCustomAttributes( typeof( T ), true ).OfType<T>().FirstOrDefault();
+    }
+
+    public static T QueryFirstOrNullByTarget<T>( MemberInfo member, string target ) where T : Attribute
+    {
+      return ( member == null ) ? null : member.GetCustomAttributes( typeof( T ), true ).OfType<T>().FirstOrDefault( attribute => IsForTarget( attribute, target ) );
+    }
+
+    public static IEnumerable<PropertyInfoAndAttribute<T>> QueryProperties<T>( Type type ) where T : Attribute
+    {
+      return QueryProperties<T>( type, RequiredAttribute.MustMatch );
     }
 
     public static IEnumerable<PropertyInfoAndAttribute<T>> QueryProperties<T>( Type type, RequiredAttribute required ) where T : Attribute
     {
       foreach( PropertyInfo property in type.GetProperties( BindingFlags.Public | BindingFlags.Instance ) )
       {
-        T attribute = property.GetCustomAttributes( typeof( T ), true ).OfType<T>().FirstOrDefault();
+        T attribute = QueryFirstOrNull<T>( property );
         if( attribute != null || required != RequiredAttribute.MustMatch )
           yield return new PropertyInfoAndAttribute<T>( property, attribute );
       }
     }
 
+    public static List<PropertyInfoAndAttribute<T>> QueryPropertiesByTarget<T>( Type type, string target ) where T : Attribute
+    {
+      return QueryProperties<T>( type ).Where( p => IsForTarget( p.Attribute, target ) ).ToList();
+    }
+
     public static PropertyInfoAndAttribute<T> QueryPropertyByName<T>( Type type, string propertyName ) where T : Attribute
     {
       PropertyInfo property = ( type == null ) ? null : type.GetProperty( propertyName );
-      return ( property == null ) ? null : new PropertyInfoAndAttribute<T>( property, property.GetCustomAttributes( typeof( T ), true ).OfType<T>().FirstOrDefault() );
+      T attribute = QueryFirstOrNull<T>( property );
+      return ( attribute == null ) ? null : new PropertyInfoAndAttribute<T>( property, attribute );
+    }
+
+    private static bool IsForTarget( Attribute attribute, string target )
+    {
+      Solribex.Data.TargetedAttribute targeted = attribute as Solribex.Data.TargetedAttribute;
+      return targeted == null || targeted.Target == null || targeted.Target == target;
     }
   }
 }
@@ -211,5 +265,68 @@ namespace Solribex.SOA.Search
     public string PropertyName { get; private set; }
 
     public SortOrder SortOrder { get; private set; }
+  }
+}
+
+namespace Solribex.Data
+{
+  /// <summary>A model type's row: read from the database (the constraint the view models put on a model's key type).</summary>
+  public interface DbReadable
+  {
+  }
+
+  /// <summary>An attribute that applies to one device target only (none: to every target).</summary>
+  public abstract class TargetedAttribute : Attribute
+  {
+    public string Target { get; set; }
+  }
+
+  /// <summary>A model property's database column.</summary>
+  [AttributeUsage( AttributeTargets.Property )]
+  public class ColumnAttribute : Attribute
+  {
+    public System.Data.DbType DbType { get; set; }
+
+    public bool EnforceNotNull { get; set; }
+
+    public bool PrimaryKey { get; set; }
+  }
+
+  /// <summary>A foreign key: the property holds the key (ForeignProperty) of a ForeignType model, chosen among the UnitType's.</summary>
+  [AttributeUsage( AttributeTargets.Property )]
+  public class AssociationAttribute : TargetedAttribute
+  {
+    public AssociationAttribute()
+    {
+      this.ForeignProperty = "Id";
+    }
+
+    public Type ForeignType { get; set; }
+
+    public Type UnitType { get; set; }
+
+    public string ForeignProperty { get; set; }
+  }
+
+  /// <summary>How many grid columns a property's editor spans.</summary>
+  [AttributeUsage( AttributeTargets.Property )]
+  public class SizeAttribute : Attribute
+  {
+    public int Size { get; set; }
+  }
+}
+
+namespace Solribex
+{
+  public static class ListExtensions
+  {
+    /// <summary>The index of the first item that matches, or -1.</summary>
+    public static int IndexOf<T>( this IList<T> list, Func<T, bool> match )
+    {
+      for( int i = 0; i < list.Count; i++ )
+        if( match( list[ i ] ) )
+          return i;
+      return -1;
+    }
   }
 }

@@ -21,8 +21,8 @@ namespace Solribex.Desktop.Controls
     public ForeignColumnChild( PropertyInfoAndAttribute<DisplayAttribute> property, Type foreignType )
     {
       this.ForeignType = foreignType;
-      this.PropertyName = property.PropertyInfo.Name;
-      this.PropertyHeader = ( property.Attribute == null ) ? property.PropertyInfo.Name : ( property.Attribute.GetLocalizedDisplayName() ?? property.PropertyInfo.Name );
+      this.PropertyName = property.Property.Name;
+      this.PropertyHeader = ( property.Attribute == null ) ? property.Property.Name : ( property.Attribute.GetLocalizedDisplayName() ?? property.Property.Name );
     }
 
     public Type ForeignType { get; private set; }
@@ -89,6 +89,28 @@ namespace Solribex.Desktop.Controls.Helpers
         }
       }
       return null;
+    }
+  }
+}
+
+namespace Solribex.Desktop.Controls.Helpers
+{
+  public static class DataGridHelper
+  {
+    /// <summary>The cell at the row and column of the data grid (the row is brought into view first), or null.</summary>
+    public static System.Windows.Controls.DataGridCell GetCell( System.Windows.Controls.DataGrid dataGrid, int rowIndex, int columnIndex )
+    {
+      if( rowIndex < 0 || rowIndex >= dataGrid.Items.Count )
+        return null;
+      var row = dataGrid.ItemContainerGenerator.ContainerFromIndex( rowIndex ) as System.Windows.Controls.DataGridRow;
+      if( row == null )
+      {
+        dataGrid.ScrollIntoView( dataGrid.Items[ rowIndex ] );
+        dataGrid.UpdateLayout();
+        row = dataGrid.ItemContainerGenerator.ContainerFromIndex( rowIndex ) as System.Windows.Controls.DataGridRow;
+      }
+      var presenter = ( row == null ) ? null : VisualHelpers.FindChild<System.Windows.Controls.Primitives.DataGridCellsPresenter>( row );
+      return ( presenter == null ) ? null : presenter.ItemContainerGenerator.ContainerFromIndex( columnIndex ) as System.Windows.Controls.DataGridCell;
     }
   }
 }
