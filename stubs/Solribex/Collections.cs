@@ -41,10 +41,10 @@ namespace Solribex.VirtualizingCollection
       this.FilterCriteria = new List<MatchCriteria>();
     }
 
-    public ItemsProvider( IEnumerable<T> items )
+    public ItemsProvider( IList<object> items )
       : this()
     {
-      this.Items = items.ToList();
+      this.Items = ( items == null ) ? new List<T>() : items.Cast<T>().ToList();
     }
 
     public List<T> Items
@@ -320,7 +320,7 @@ namespace Solribex.VirtualizingCollection.Interfaces
 namespace Solribex.VirtualizingCollection.CollectionFilter
 {
   /// <summary>An item of a filtered tree or list that is edited on a clone of its instance.</summary>
-  public interface IItemWrapper : ICloneable
+  public interface IItemWrapper
   {
     object OriginalInstance { get; }
 

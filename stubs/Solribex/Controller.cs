@@ -167,7 +167,7 @@ namespace Solribex.Controller
 
     public override IItemsProviderBase GetItemsProvider()
     {
-      return new ItemsProvider<EditableItemWrapper<TModel>>( this.Items.Select( model => new EditableItemWrapper<TModel>( model ) ) );
+      return new ItemsProvider<EditableItemWrapper<TModel>>() { Items = this.Items.Select( model => new EditableItemWrapper<TModel>( model ) ).ToList() };
     }
   }
 
