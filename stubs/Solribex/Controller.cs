@@ -103,6 +103,12 @@ namespace Solribex.Controller
 
     public abstract IItemsProviderBase GetItemsProvider();
 
+    /// <summary>The models tree shows a model type by its name.</summary>
+    public override string ToString()
+    {
+      return this.ModelName;
+    }
+
     public ModelInfo GetParentInfoByType( Type modelType )
     {
       for( ModelInfo info = this; info != null; info = info.Parent )
