@@ -18,7 +18,7 @@ namespace Xceed.Wpf.ListBox
   public class ListBox : Control
   {
     public static readonly DependencyProperty ItemsSourceProperty =
-      DependencyProperty.Register( "ItemsSource", typeof( IEnumerable ), typeof( ListBox ), new PropertyMetadata( null ) );
+      DependencyProperty.Register( "ItemsSource", typeof( IEnumerable ), typeof( ListBox ), new PropertyMetadata( null, OnItemsSourceChanged ) );
 
     public static readonly DependencyProperty ItemsPanelProperty =
       DependencyProperty.Register( "ItemsPanel", typeof( ItemsPanelTemplate ), typeof( ListBox ), new PropertyMetadata( null ) );
@@ -26,11 +26,43 @@ namespace Xceed.Wpf.ListBox
     private readonly ListBoxContainerConfigurationBase m_itemConfiguration = new ListBoxContainerConfigurationBase( typeof( ListBoxItem ) );
     private readonly ListBoxContainerConfigurationBase m_groupHeaderConfiguration = new ListBoxContainerConfigurationBase( typeof( ListBoxGroupHeader ) );
 
+    private const string ItemsPresenterPartName = "PART_ItemsPresenter";
+
     public ListBox()
     {
       this.AnimationSettings = new AnimationSettings();
       this.GroupDescriptions = new ObservableCollection<GroupDescription>();
       this.DataSourceEnumeratorWrapper = new DataSourceEnumeratorWrapper( this );
+      this.Template = CreateTemplate();
+    }
+
+    /// <summary>
+    /// Grid → ScrollViewer (scrolled by the ItemsPresenter's IScrollInfo, which hands on to the
+    /// panel) → 017's ItemsPresenter.
+    /// </summary>
+    private static ControlTemplate CreateTemplate()
+    {
+      FrameworkElementFactory presenter = new FrameworkElementFactory( typeof( ItemsPresenter ), ItemsPresenterPartName );
+      FrameworkElementFactory scrollViewer = new FrameworkElementFactory( typeof( ScrollViewer ) );
+      scrollViewer.SetValue( ScrollViewer.CanContentScrollProperty, true );
+      scrollViewer.AppendChild( presenter );
+      FrameworkElementFactory root = new FrameworkElementFactory( typeof( Grid ) );
+      root.AppendChild( scrollViewer );
+      return new ControlTemplate( typeof( ListBox ) ) { VisualTree = root };
+    }
+
+    /// <summary>The presenter loads the items panel (the ItemsPanel, or its default StackPanel).</summary>
+    public override void OnApplyTemplate()
+    {
+      base.OnApplyTemplate();
+      ItemsPresenter presenter = this.GetTemplateChild( ItemsPresenterPartName ) as ItemsPresenter;
+      if( presenter != null )
+        presenter.InitializeAndLoadItemsPanelTemplate();
+    }
+
+    protected override System.Windows.Automation.Peers.AutomationPeer OnCreateAutomationPeer()
+    {
+      return new Xceed.Wpf.ListBox.UIAutomation.ListBoxAutomationPeer( this );
     }
 
     public IEnumerable ItemsSource
@@ -67,6 +99,24 @@ namespace Xceed.Wpf.ListBox
     internal ListBoxContainerConfigurationBase GetContainerFactory( ConfigurationType configurationType )
     {
       return ( configurationType == ConfigurationType.GroupHeader ) ? m_groupHeaderConfiguration : m_itemConfiguration;
+    }
+
+    /// <summary>A new source, or an item added to or removed from it, lays the panel out again (with its transition).</summary>
+    private static void OnItemsSourceChanged( DependencyObject sender, DependencyPropertyChangedEventArgs e )
+    {
+      ListBox listBox = ( ListBox )sender;
+      if( e.OldValue is System.Collections.Specialized.INotifyCollectionChanged )
+        ( ( System.Collections.Specialized.INotifyCollectionChanged )e.OldValue ).CollectionChanged -= listBox.OnItemsChanged;
+      if( e.NewValue is System.Collections.Specialized.INotifyCollectionChanged )
+        ( ( System.Collections.Specialized.INotifyCollectionChanged )e.NewValue ).CollectionChanged += listBox.OnItemsChanged;
+      listBox.OnItemsChanged( listBox, EventArgs.Empty );
+    }
+
+    private void OnItemsChanged( object sender, EventArgs e )
+    {
+      PanelBase panel = this.Panel;
+      if( panel != null )
+        panel.Refresh();
     }
 
     private static void FindPanel( DependencyObject element, ref PanelBase panel )
@@ -231,6 +281,10 @@ namespace Xceed.Wpf.ListBox
 
   public class ListBoxItem : ListBoxContainer
   {
+    protected override System.Windows.Automation.Peers.AutomationPeer OnCreateAutomationPeer()
+    {
+      return new Xceed.Wpf.ListBox.UIAutomation.ListBoxItemAutomationPeer( this );
+    }
   }
 
   public class ListBoxGroupHeader : ListBoxContainer

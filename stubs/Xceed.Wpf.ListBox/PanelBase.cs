@@ -255,6 +255,7 @@ namespace Xceed.Wpf.ListBox
 
     internal void Refresh()
     {
+      this.LayoutManager.Invalidate();
       this.LayoutManager.UpdateViewportContent( this.RenderSize );
       this.InvalidateMeasure();
     }
@@ -416,6 +417,8 @@ namespace Xceed.Wpf.ListBox
   {
     private readonly PanelBase m_panel;
     private TransitionAnimation m_runningTransition;
+    private int m_itemCount = -1;
+    private string m_layoutKey;
 
     internal LayoutManager( PanelBase panel )
     {
@@ -435,14 +438,23 @@ namespace Xceed.Wpf.ListBox
 
       ListBoxContainerConfigurationBase configuration = listBox.GetContainerFactory( ConfigurationType.Item );
       IList<object> items = listBox.DataSourceEnumeratorWrapper.Items;
+
+      // Laid out again only when the items, the current index, the viewport or the positioning changed.
+      string layoutKey = string.Join( "|", items.Count, m_panel.EnumeratorHelper.CurrentIndex, viewportSize, positioning.GetHashCode(), configuration.CachedSize );
+      if( layoutKey == m_layoutKey && m_panel.Children.Count > 0 )
+        return;
+      m_layoutKey = layoutKey;
+
       List<ListBoxContainer> oldContainers = new List<ListBoxContainer>();
       foreach( ListBoxContainer container in m_panel.Children )
         oldContainers.Add( container );
 
       TransitionAnimation transition = null;
-      if( oldContainers.Count > 0 && items.Count != oldContainers.Count )
+      int previousItemCount = m_itemCount;
+      m_itemCount = items.Count;
+      if( oldContainers.Count > 0 && previousItemCount >= 0 && items.Count != previousItemCount )
       {
-        transition = ( items.Count > oldContainers.Count ) ? ( TransitionAnimation )m_panel.CreateAddingItemTransitionAnimation() : m_panel.CreateRemovingItemTransitionAnimation();
+        transition = ( items.Count > previousItemCount ) ? ( TransitionAnimation )m_panel.CreateAddingItemTransitionAnimation() : m_panel.CreateRemovingItemTransitionAnimation();
         transition.Initialize( oldContainers, null );
       }
 
@@ -484,6 +496,12 @@ namespace Xceed.Wpf.ListBox
         Panel.SetZIndex( container, zIndex.GetZIndex( percentage, false, false ) );
 
       m_panel.AdjustContainerTargetPosition( container );
+    }
+
+    /// <summary>The next update lays the viewport out even if nothing it looks at changed.</summary>
+    internal void Invalidate()
+    {
+      m_layoutKey = null;
     }
 
     internal bool IsContainerOutOfViewport( ListBoxContainer container, bool includePartiallyVisible )
