@@ -1,14 +1,4 @@
-// Stand-in: the WPF helpers of Xceed.Utils that 029 calls (deferred states, timers, drag and drop).
-using System;
-using System.Windows;
-using System.Windows.Threading;
-
-namespace Xceed.Utils.Wpf
-{
-
-
-}
-
+// Stand-in: namespaces 029 imports that hold none of the types it uses (each declared with an empty class).
 namespace Xceed.Utils.Reflection { internal static class Namespace { } }
 namespace Xceed.Utils.Debug { internal static class Namespace { } }
 namespace Xceed.Utils.Threading { internal static class Namespace { } }

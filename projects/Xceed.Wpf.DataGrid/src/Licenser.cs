@@ -1,5 +1,6 @@
 // The grid's licence holder, on the pattern of Xceed.Wpf.Controls.Licenser (013): LicenseKey creates a
-// DataGridLicense (066); DataGridControl's constructor calls VerifyLicense, which refuses without a valid key.
+// DataGridLicense (066); DataGridControl's constructor calls VerifyLicense, which refuses without a valid key
+// (a designer is let through).
 using System;
 using System.ComponentModel;
 using Xceed.Utils.Licensing;
@@ -9,18 +10,6 @@ namespace Xceed.Wpf.DataGrid
 {
   public static class Licenser
   {
-    static Licenser()
-    {
-      _licenseKey = string.Empty;
-
-      // In the designer the full unlock is set at type initialization, so VerifyLicense returns
-      // early there.
-      if( DesignerProperties.GetIsInDesignMode( DesignModeReferenceObject ) )
-      {
-        Unlock();
-      }
-    }
-
     public static string LicenseKey
     {
       get
@@ -46,34 +35,12 @@ namespace Xceed.Wpf.DataGrid
       }
     }
 
-    internal static XceedLicense License
-    {
-      get
-      {
-        return _license;
-      }
-    }
-
-    internal static void Unlock()
-    {
-      m_fullyUnlock = true;
-    }
-
-    internal static void UnlockInDesignMode()
-    {
-      if( LicenseManager.UsageMode == LicenseUsageMode.Designtime )
-      {
-        Unlock();
-      }
-    }
-
     /// <summary>
-    /// Returns at once when fully unlocked. Otherwise it creates the license once from an empty
-    /// key.
+    /// Returns at once in the designer. Otherwise it creates the license once from an empty key.
     /// </summary>
     internal static void VerifyLicense()
     {
-      if( m_fullyUnlock )
+      if( Licenser.IsInDesignMode() )
       {
         return;
       }
@@ -84,23 +51,13 @@ namespace Xceed.Wpf.DataGrid
       }
     }
 
-    /// <summary>
-    /// Any exception from verification is swallowed.
-    /// </summary>
-    internal static void VerifyLicenseSilently()
+    private static bool IsInDesignMode()
     {
-      try
-      {
-        VerifyLicense();
-      }
-      catch
-      {
-      }
+      return DesignerProperties.GetIsInDesignMode( DesignModeReferenceObject );
     }
 
     private static DependencyObject DesignModeReferenceObject = new DependencyObject();
     private static XceedLicense _license;
-    private static bool m_fullyUnlock;
-    private static string _licenseKey;
+    private static string _licenseKey = string.Empty;
   }
 }

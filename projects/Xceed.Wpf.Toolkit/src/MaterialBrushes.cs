@@ -24,7 +24,7 @@ namespace Xceed.Wpf.Toolkit.MaterialControls
       0xFF8BC34A, 0xFFCDDC39, 0xFFFFEB3B, 0xFFFFC107, 0xFFFF9800, 0xFFFF5722, 0xFF795548, 0xFF9E9E9E, 0xFF607D8B
     };
 
-    public static Color GetMaterialAccentColor( MaterialAccentEnum accent )
+    private static Color GetMaterialAccentColor( MaterialAccentEnum accent )
     {
       uint argb = AccentColors[ ( int )accent ];
       return Color.FromArgb( ( byte )( argb >> 24 ), ( byte )( argb >> 16 ), ( byte )( argb >> 8 ), ( byte )argb );
