@@ -131,14 +131,6 @@ namespace Xceed.Wpf.DataGrid
       set { m_currentColumn = value; this.OnPropertyChanged( "CurrentColumn" ); }
     }
 
-    public int CurrentItemIndex
-    {
-      get
-      {
-        return this.Items.IndexOf( m_currentItem );
-      }
-    }
-
     public object GetItemFromContainer( DependencyObject container )
     {
       var row = container as Row;

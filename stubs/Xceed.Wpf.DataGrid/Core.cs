@@ -245,9 +245,6 @@ namespace Xceed.Wpf.DataGrid
         element.BringIntoView();
     }
 
-    public bool ExpandGroup( CollectionViewGroup group ) { return false; }
-    public bool CollapseGroup( CollectionViewGroup group ) { return false; }
-
     // Shows the print preview of the grid in a window (029's PrintPreviewWindow).
     public void ShowPrintPreviewWindow()
     {

@@ -332,11 +332,6 @@ namespace Xceed.Wpf.DataGrid
       m_promise.TrySetResult( items );
     }
 
-    public void AbortQuery()
-    {
-      m_promise.TrySetCanceled();
-    }
-
     private readonly TaskCompletionSource<IList<object>> m_promise;
     private readonly CancellationToken m_cancelToken;
   }

@@ -15,18 +15,11 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid
   public abstract class PropertyItemBase : Control
   {
     public static readonly DependencyProperty DisplayNameProperty = DependencyProperty.Register( "DisplayName", typeof( string ), typeof( PropertyItemBase ) );
-    public static readonly DependencyProperty IsExpandedProperty = DependencyProperty.Register( "IsExpanded", typeof( bool ), typeof( PropertyItemBase ) );
 
     public string DisplayName
     {
       get { return ( string )this.GetValue( DisplayNameProperty ); }
       set { this.SetValue( DisplayNameProperty, value ); }
-    }
-
-    public bool IsExpanded
-    {
-      get { return ( bool )this.GetValue( IsExpandedProperty ); }
-      set { this.SetValue( IsExpandedProperty, value ); }
     }
   }
 

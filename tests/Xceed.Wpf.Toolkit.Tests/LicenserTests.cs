@@ -19,7 +19,6 @@ namespace Xceed.Wpf.Toolkit.Tests
 
       Assert.Throws<LicenseException>( () => Licenser.VerifyLicense() );
       Assert.Throws<LicenseException>( () => Licenser.VerifyLicense() );
-      Assert.Null( Licenser.License );
       Assert.Throws<ArgumentNullException>( () => Licenser.LicenseKey = null );
     }
   }

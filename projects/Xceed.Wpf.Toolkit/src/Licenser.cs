@@ -44,14 +44,6 @@ namespace Xceed.Wpf.Toolkit
       if( _license == null )
         _license = ToolkitLicense.CreateLicense( _licenseKey, typeof( Licenser ) );
     }
-
-    internal static XceedLicense License
-    {
-      get
-      {
-        return _license;
-      }
-    }
   }
 
   internal class ToolkitLicense : XceedLicense

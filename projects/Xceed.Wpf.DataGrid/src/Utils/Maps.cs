@@ -51,12 +51,6 @@ namespace Xceed.Utils.Collections
       return true;
     }
 
-    public bool RemoveValue( TValue value )
-    {
-      TKey key;
-      return m_keys.TryGetValue( value, out key ) && this.RemoveKey( key );
-    }
-
     private readonly Dictionary<TKey, TValue> m_values = new Dictionary<TKey, TValue>();
     private readonly Dictionary<TValue, TKey> m_keys = new Dictionary<TValue, TKey>();
   }
