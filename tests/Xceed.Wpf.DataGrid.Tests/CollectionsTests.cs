@@ -185,22 +185,6 @@ namespace Xceed.Wpf.DataGrid.Tests
     }
 
     [Fact]
-    public void HashedLinkedListFindsAndRemovesByValue()
-    {
-      var list = new HashedLinkedList<string>();
-      var b = list.AddLast( "b" );
-      list.AddFirst( "a" );
-      list.AddAfter( b, "c" );
-
-      Assert.Equal( new[] { "a", "b", "c" }, list );
-      Assert.Same( b, list.Find( "b" ) );
-      Assert.Throws<ArgumentException>( () => list.AddLast( "a" ) );
-      Assert.True( list.Remove( "b" ) );
-      Assert.Null( list.Find( "b" ) );
-      Assert.Equal( new[] { "a", "c" }, list );
-    }
-
-    [Fact]
     public void DistinctValuesKeepOneOfEachAndSort()
     {
       var values = new ObservableHashList { 3, 1, 3, null, 2, null };

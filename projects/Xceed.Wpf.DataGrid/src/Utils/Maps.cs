@@ -237,79 +237,18 @@ namespace Xceed.Utils.Collections
 
 namespace Xceed.Wpf.DataGrid
 {
-  // Linked list with a hash of its nodes: Find, Contains and Remove by value take constant time. Values are unique.
+  // Linked list with a hash of its nodes (values are unique): the columns of a row or merged header by visible
+  // position. The grid stand-in fills it with AddLast; nothing else in the folders adds to or reads it.
   public class HashedLinkedList<T> : IEnumerable<T>
   {
-    public int Count
-    {
-      get
-      {
-        return m_list.Count;
-      }
-    }
-
-    public LinkedListNode<T> First
-    {
-      get
-      {
-        return m_list.First;
-      }
-    }
-
-    public LinkedListNode<T> Last
-    {
-      get
-      {
-        return m_list.Last;
-      }
-    }
-
-    public LinkedListNode<T> AddFirst( T value )
-    {
-      return this.Register( m_list.AddFirst( this.EnsureNew( value ) ) );
-    }
-
     public LinkedListNode<T> AddLast( T value )
     {
-      return this.Register( m_list.AddLast( this.EnsureNew( value ) ) );
-    }
+      if( m_nodes.ContainsKey( value ) )
+        throw new ArgumentException( "The value is already in the list.", "value" );
 
-    public LinkedListNode<T> AddBefore( LinkedListNode<T> node, T value )
-    {
-      return this.Register( m_list.AddBefore( node, this.EnsureNew( value ) ) );
-    }
-
-    public LinkedListNode<T> AddAfter( LinkedListNode<T> node, T value )
-    {
-      return this.Register( m_list.AddAfter( node, this.EnsureNew( value ) ) );
-    }
-
-    public LinkedListNode<T> Find( T value )
-    {
-      LinkedListNode<T> node;
-      return m_nodes.TryGetValue( value, out node ) ? node : null;
-    }
-
-    public bool Contains( T value )
-    {
-      return m_nodes.ContainsKey( value );
-    }
-
-    public bool Remove( T value )
-    {
-      LinkedListNode<T> node;
-      if( !m_nodes.TryGetValue( value, out node ) )
-        return false;
-
-      m_nodes.Remove( value );
-      m_list.Remove( node );
-      return true;
-    }
-
-    public void Clear()
-    {
-      m_nodes.Clear();
-      m_list.Clear();
+      var node = m_list.AddLast( value );
+      m_nodes.Add( value, node );
+      return node;
     }
 
     public IEnumerator<T> GetEnumerator()
@@ -320,20 +259,6 @@ namespace Xceed.Wpf.DataGrid
     IEnumerator IEnumerable.GetEnumerator()
     {
       return this.GetEnumerator();
-    }
-
-    private T EnsureNew( T value )
-    {
-      if( m_nodes.ContainsKey( value ) )
-        throw new ArgumentException( "The value is already in the list.", "value" );
-
-      return value;
-    }
-
-    private LinkedListNode<T> Register( LinkedListNode<T> node )
-    {
-      m_nodes.Add( node.Value, node );
-      return node;
     }
 
     private readonly LinkedList<T> m_list = new LinkedList<T>();

@@ -17,7 +17,6 @@ namespace Xceed.Wpf.Toolkit.Chart
     public Area()
     {
       this.AxesGrid = new AxesGrid( this );
-      this.XAxis = new Axis();
       this.YAxis = new Axis();
       m_series.ListChanged += this.OnSeriesListChanged;
       this.SyncChildren();
@@ -47,14 +46,12 @@ namespace Xceed.Wpf.Toolkit.Chart
     }
 
     /// <summary>Whether the grid lines, ticks and value labels are shown (not for a doughnut).</summary>
-    public bool ShowAxesGrid
+    internal bool ShowAxesGrid
     {
       get { return m_series.All( s => s.Layout.LayoutType != PredefinedLayoutTypes.Doughnut ); }
     }
 
     public AxesGrid AxesGrid { get; private set; }
-
-    public Axis XAxis { get; private set; }
 
     public Axis YAxis { get; private set; }
 

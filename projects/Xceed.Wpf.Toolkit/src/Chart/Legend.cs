@@ -133,13 +133,7 @@ namespace Xceed.Wpf.Toolkit.Core
   {
     public VersionResourceDictionary( string assemblyName, string sourcePath )
     {
-      this.AssemblyName = assemblyName;
-      this.SourcePath = sourcePath;
       this.Source = new Uri( "/" + assemblyName + ";component/" + sourcePath, UriKind.Relative );
     }
-
-    public string AssemblyName { get; private set; }
-
-    public string SourcePath { get; private set; }
   }
 }
