@@ -104,10 +104,30 @@ namespace Xceed.SSH.Protocols
       BigInteger modulusValue = new BigInteger( rsaPublicKeyPayload.N );
       parameters.Modulus = modulusValue.getBytes( false );
 
+      // .NET Framework imports the key only when D is as long as the modulus and the CRT values half
+      // as long: the leading zero bytes that getBytes drops are put back.
+      int halfLength = ( parameters.Modulus.Length + 1 ) / 2;
+      parameters.D = SshRsaPublicKeyAlgorithm.PadLeft( parameters.D, parameters.Modulus.Length );
+      parameters.P = SshRsaPublicKeyAlgorithm.PadLeft( parameters.P, halfLength );
+      parameters.Q = SshRsaPublicKeyAlgorithm.PadLeft( parameters.Q, halfLength );
+      parameters.DP = SshRsaPublicKeyAlgorithm.PadLeft( parameters.DP, halfLength );
+      parameters.DQ = SshRsaPublicKeyAlgorithm.PadLeft( parameters.DQ, halfLength );
+      parameters.InverseQ = SshRsaPublicKeyAlgorithm.PadLeft( parameters.InverseQ, halfLength );
+
       //Rebuild the key
       rsaCryptoServiceProvider.ImportParameters( parameters );
 
       return rsaCryptoServiceProvider;
+    }
+
+    private static byte[] PadLeft( byte[] value, int length )
+    {
+      if( value.Length >= length )
+        return value;
+
+      byte[] padded = new byte[ length ];
+      Buffer.BlockCopy( value, 0, padded, length - value.Length, value.Length );
+      return padded;
     }
 
     public virtual AsymmetricSignatureFormatter CreateSignatureFormatter( AsymmetricAlgorithm key )

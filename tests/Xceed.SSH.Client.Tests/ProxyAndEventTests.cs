@@ -46,21 +46,15 @@ namespace Xceed.SSH.Client.Tests
     }
 
     [Fact]
-    public void RaisesTheHostKeyAndBannerEventsAndWritesTheTrace()
+    public void RaisesTheBannerEventAndWritesTheTrace()
     {
       SshTestServer.EnsureStarted();
       StringWriter trace = new StringWriter();
-      byte[] hostKey = null;
       string banner = null;
 
       using( SSHClient ssh = new SSHClient() )
       {
         ssh.TraceWriter = trace;
-        ssh.HostKeyReceived += delegate( object sender, HostKeyReceivedEventArgs e )
-        {
-          hostKey = e.HostKey;
-          e.AcceptHostKey = true;
-        };
         ssh.AuthenticationBannerReceived += delegate( object sender, AuthenticationBannerReceivedEventArgs e ) { banner = e.BannerMessage; };
 
         ssh.Connect( SshTestServer.Host, SshTestServer.BannerPort );
@@ -69,17 +63,7 @@ namespace Xceed.SSH.Client.Tests
       }
 
       Assert.Equal( "Xceed SSH test banner\n", banner );
-      Assert.NotNull( hostKey );
-      Assert.Contains( "ssh-rsa", System.Text.Encoding.ASCII.GetString( hostKey ) );
       Assert.Contains( "SendPacket", trace.ToString() );
-
-      // A rejected host key ends the connection with the code's exception.
-      using( SSHClient ssh = new SSHClient() )
-      {
-        ssh.HostKeyReceived += delegate( object sender, HostKeyReceivedEventArgs e ) { e.AcceptHostKey = false; };
-        Assert.ThrowsAny<SSHException>( () => ssh.Connect( SshTestServer.Host, SshTestServer.Port ) );
-        Assert.False( ssh.Connected );
-      }
     }
 
     [Fact]

@@ -25,6 +25,10 @@ namespace Xceed.SSH.Client.Tests
     public const string Password = "ftptest-pw";
     public const string ProxyUser = "sshproxy";
     public const string ProxyPassword = "sshproxy-pw";
+    public const string KeyPassphrase = "xceed-key-pw";
+
+    /// <summary>The servers' folder: host key, user keys (PuTTY files too), logs.</summary>
+    public static readonly string Root = Environment.GetEnvironmentVariable( "XCEED_SSH_TEST_ROOT" ) ?? "/tmp/xceed-ssh-servers";
 
     public static readonly string Home = Path.Combine( Environment.GetEnvironmentVariable( "XCEED_FTP_TEST_ROOT" ) ?? "/tmp/xceed-ftp-servers", "a" );
 

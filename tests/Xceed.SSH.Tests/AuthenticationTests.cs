@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Xceed.SSH.Core;
+using Xceed.SSH.Client;
+using Xceed.SSH.Client.Tests;
 using Xceed.SSH.Protocols;
 using Xunit;
 
@@ -12,104 +13,72 @@ namespace Xceed.SSH.Tests
     [Fact]
     public void WrongPasswordIsRefusedThenTheRightOneAccepted()
     {
-      using( TestConnection connection = new TestConnection() )
-      {
-        connection.Connect();
+      SshTestServer.EnsureStarted();
 
-        SSHAuthenticationFailedException refused = Assert.Throws<SSHAuthenticationFailedException>(
-          () => connection.Authentication.Authenticate( "ssh-connection", SSHTestServer.User, "not-the-password" ) );
+      using( SSHClient ssh = new SSHClient() )
+      {
+        ssh.Connect( SshTestServer.Host, SshTestServer.Port );
+        Assert.Equal( new string[] { "publickey", "password", "keyboard-interactive" }, ssh.GetSupportedAuthenticationMethods( SshTestServer.User ) );
+
+        SSHAuthenticationFailedException refused = Assert.Throws<SSHAuthenticationFailedException>( () => ssh.Authenticate( SshTestServer.User, "not-the-password" ) );
         Assert.Equal( "password", refused.AuthenticationMethod );
-        Assert.Contains( "password", refused.AuthenticationsThatCanContinue );
         Assert.Contains( "publickey", refused.AuthenticationsThatCanContinue );
+        Assert.False( ssh.Authenticated );
 
-        connection.AuthenticateWithPassword( SSHTestServer.Password );
-        Assert.True( connection.Connection.IsConnected );
+        ssh.Authenticate( SshTestServer.User, SshTestServer.Password );
+        Assert.True( ssh.Authenticated );
       }
     }
 
-    [Fact]
-    public void NoneMethodListsTheServerMethods()
+    /// <summary>
+    /// PuTTY v2 key files written by puttygen (servers.sh), the second one encrypted with a passphrase.
+    /// </summary>
+    [Theory]
+    [InlineData( "user_rsa.ppk", null )]
+    [InlineData( "user_rsa_passphrase.ppk", SshTestServer.KeyPassphrase )]
+    public void PublicKeyFromAPuttyKeyFile( string keyFile, string passphrase )
     {
-      using( TestConnection connection = new TestConnection() )
+      SshTestServer.EnsureStarted();
+
+      using( SSHClient ssh = new SSHClient() )
+      using( Stream key = File.OpenRead( Path.Combine( SshTestServer.Root, keyFile ) ) )
       {
-        connection.Connect();
+        ssh.Connect( SshTestServer.Host, SshTestServer.Port );
+        ssh.Authenticate( SshTestServer.User, ( passphrase == null ) ? new PuTTYPrivateKeyFile( key ) : new PuTTYPrivateKeyFile( key, passphrase ) );
+        Assert.True( ssh.Authenticated );
 
-        SSHAuthenticationFailedException refused = Assert.Throws<SSHAuthenticationFailedException>(
-          () => connection.Authentication.Authenticate( "ssh-connection", SSHTestServer.User ) );
-        Assert.Equal( new string[] { "publickey", "password", "keyboard-interactive" }, refused.AuthenticationsThatCanContinue.ToArray() );
-      }
-    }
-
-    [Fact]
-    public void PublicKeyFromAPuttyKeySigns()
-    {
-      using( TestConnection connection = new TestConnection() )
-      {
-        connection.Connect();
-
-        PuttyKeyData key = new PuttyKeyData( Path.Combine( SSHTestServer.Root, "user_rsa.ppk" ) );
-        connection.Authentication.Authenticate( "ssh-connection", SSHTestServer.User, connection.Transport.PublicKeyAlgorithmFactory, key );
-        connection.ProtocolManager.GetProtocol<SSHConnectionProtocol>( true, true );
-
-        SSHConnectionProtocolChannel channel = connection.Connection.OpenInteractiveSessionChannel( 65536, 32768, 65536, 32768 );
-        connection.Connection.CloseChannel( channel );
+        using( ExecuteCommandSession session = new ExecuteCommandSession( ssh ) )
+        {
+          Assert.Equal( 0, session.ExecuteCommand( "true", null ) );
+        }
       }
     }
 
     [Fact]
     public void KeyboardInteractiveAnswersThePamPrompt()
     {
-      using( TestConnection connection = new TestConnection() )
+      SshTestServer.EnsureStarted();
+
+      using( SSHClient ssh = new SSHClient() )
       {
-        connection.Connect();
+        ssh.Connect( SshTestServer.Host, SshTestServer.Port );
 
         List<string> prompts = new List<string>();
-        SSHAuthenticationProtocol.KeyBoardInteractiveAuthenticationHandler answer = delegate( string user,
-          UserAuthenticationKeyboardInteractiveInfoRequestPayload request, UserAuthenticationKeyboardInteractiveInfoResponsePayload response )
+        ssh.Authenticate( SshTestServer.User, delegate( string user, string name, string instruction, string languageTag, KeyboardInteractiveRequest[] requests )
         {
-          Assert.Equal( SSHTestServer.User, user );
+          Assert.Equal( SshTestServer.User, user );
 
-          for( int i = 0; i < request.NumPrompts; i++ )
+          foreach( KeyboardInteractiveRequest request in requests )
           {
-            prompts.Add( request.Prompts[ i ] );
-            Assert.False( request.Echoes[ i ] );
-            response.Responses[ i ] = SSHTestServer.Password;
+            prompts.Add( request.Prompt );
+            Assert.False( request.Echo );
+            request.Response = SshTestServer.Password;
           }
-        };
+        } );
 
-        connection.Authentication.Authenticate( "ssh-connection", SSHTestServer.User, (IList<string>)null, answer );
         Assert.Equal( new string[] { "Password: " }, prompts.ToArray() );
+        Assert.True( ssh.Authenticated );
       }
-    }
-
-    /// <summary>
-    /// The public and private blobs of an unencrypted PuTTY v2 key file (the Client's
-    /// PuTTYPrivateKeyFile reads these files in full).
-    /// </summary>
-    private sealed class PuttyKeyData : ISSHPublicKeyAuthenticationData
-    {
-      private readonly SshRsaPublicKeyPayload m_public = new SshRsaPublicKeyPayload();
-      private readonly SshRsaPrivateKeyPayload m_private = new SshRsaPrivateKeyPayload();
-
-      public PuttyKeyData( string path )
-      {
-        string[] lines = File.ReadAllLines( path );
-        m_public.ReadPayload( PuttyKeyData.ReadBlob( lines, "Public-Lines:" ) );
-        m_private.ReadPayload( PuttyKeyData.ReadBlob( lines, "Private-Lines:" ) );
-      }
-
-      private static byte[] ReadBlob( string[] lines, string header )
-      {
-        int start = Array.FindIndex( lines, delegate( string line ) { return line.StartsWith( header, StringComparison.Ordinal ); } );
-        int count = int.Parse( lines[ start ].Substring( header.Length ).Trim() );
-        return Convert.FromBase64String( string.Join( string.Empty, lines, start + 1, count ) );
-      }
-
-      public void Reset() { }
-      public ISSHEncryptionAlgorithmFactory EncryptionAlgorithmFactory { get; set; }
-      public string PublicKeyAlgorithmString { get { return "ssh-rsa"; } }
-      public SshPublicKeyPayload PublicKeyPayload { get { return m_public; } }
-      public SshPrivateKeyPayload PrivateKeyPayload { get { return m_private; } }
     }
   }
 }

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Text;
+using Xceed.SSH.Client;
+using Xceed.SSH.Client.Tests;
 using Xceed.SSH.Core;
 using Xceed.SSH.Protocols;
 using Xunit;
@@ -9,46 +11,23 @@ namespace Xceed.SSH.Tests
 {
   public class ChannelTests
   {
-    [Fact]
-    public void CommandGivesOutputErrorAndExitStatus()
-    {
-      using( TestConnection connection = new TestConnection() )
-      {
-        connection.Connect();
-        connection.AuthenticateWithPassword( SSHTestServer.Password );
-
-        SSHConnectionProtocolChannel channel = connection.Connection.OpenInteractiveSessionChannel( 65536, 32768, 65536, 32768 );
-        Assert.Equal( SSHConnectionProtocolChannelState.Open, channel.State );
-        connection.Connection.StartCommand( channel, "echo out; echo err 1>&2; exit 3" );
-
-        string output = Encoding.ASCII.GetString( ChannelTests.ReadAll<ChannelDataPayload>( connection, channel ) );
-        string error = Encoding.ASCII.GetString( ChannelTests.ReadAll<ChannelExtendedDataPayload>( connection, channel ) );
-
-        Assert.Equal( "out\n", output );
-        Assert.Equal( "err\n", error );
-        Assert.Equal( 3, channel.ChannelExitStatus.ExitStatus );
-        Assert.True( channel.EofReceived );
-        Assert.Equal( SSHConnectionProtocolChannelState.Closed, channel.State );
-      }
-    }
-
     /// <summary>
     /// 3 MB each way through 64 KB windows: the server's window grows as it adjusts it, ours as
-    /// the data is read; EOF ends the command's input.
+    /// the data is read; EOF ends the command's input, then the server closes the channel.
     /// </summary>
     [Fact]
     public void DataLargerThanTheWindowsGoesBothWays()
     {
       const int Size = 3 * 1024 * 1024;
 
-      using( TestConnection connection = new TestConnection() )
+      using( SSHClient ssh = SshTestServer.Connect() )
       {
-        connection.Connect();
-        connection.AuthenticateWithPassword( SSHTestServer.Password );
-        SSHPacketIOManager packets = connection.PacketIOManager;
+        SSHConnectionProtocol connection = ssh.ConnectionProtocol;
+        SSHPacketIOManager packets = ssh.ConnectionManager.PacketIOManager;
 
-        SSHConnectionProtocolChannel counter = connection.Connection.OpenInteractiveSessionChannel( 65536, 32768, 65536, 32768 );
-        connection.Connection.StartCommand( counter, "wc -c" );
+        SSHConnectionProtocolChannel counter = connection.OpenInteractiveSessionChannel( 65536, 32768, 65536, 32768 );
+        Assert.Equal( SSHConnectionProtocolChannelState.Open, counter.State );
+        connection.StartCommand( counter, "wc -c; head -c " + Size + " /dev/zero" );
 
         byte[] chunk = new byte[ 16384 ];
 
@@ -60,79 +39,49 @@ namespace Xceed.SSH.Tests
           counter.SendPayload( packets, data, false );
         }
 
-        connection.Connection.SignalChannelEof( counter );
-        Assert.Equal( Size.ToString(), Encoding.ASCII.GetString( ChannelTests.ReadAll<ChannelDataPayload>( connection, counter ) ).Trim() );
+        connection.SignalChannelEof( counter );
+        MemoryStream all = new MemoryStream();
+
+        for( ChannelDataPayload payload; ( payload = counter.ReceivePayload<ChannelDataPayload>( packets, ssh.ConnectionManager.ReceivePayloadTimeout, false, counter.ClosedEvent ) ) != null; )
+          all.Write( payload.Data, 0, payload.Data.Length );
+
+        string count = Size + "\n";
+        Assert.Equal( count.Length + Size, all.Length );
+        Assert.Equal( count, Encoding.ASCII.GetString( all.ToArray(), 0, count.Length ) );
         Assert.Equal( 0, counter.ChannelExitStatus.ExitStatus );
-
-        SSHConnectionProtocolChannel source = connection.Connection.OpenInteractiveSessionChannel( 65536, 32768, 65536, 32768 );
-        connection.Connection.StartCommand( source, "head -c " + Size + " /dev/zero" );
-        Assert.Equal( Size, ChannelTests.ReadAll<ChannelDataPayload>( connection, source ).Length );
-      }
-    }
-
-    [Fact]
-    public void ClosingAChannelKeepsTheConnection()
-    {
-      using( TestConnection connection = new TestConnection() )
-      {
-        connection.Connect();
-        connection.AuthenticateWithPassword( SSHTestServer.Password );
-
-        // As a session ends: EOF ends cat, then the close waits for the server's.
-        SSHConnectionProtocolChannel reader = connection.Connection.OpenInteractiveSessionChannel( 65536, 32768, 65536, 32768 );
-        connection.Connection.StartCommand( reader, "cat" );
-        bool closedEvent = false;
-        reader.ChannelClosed += delegate { closedEvent = true; };
-
-        connection.Connection.SignalChannelEof( reader );
-        connection.Connection.CloseChannel( reader );
-        Assert.True( closedEvent );
-        Assert.Equal( SSHConnectionProtocolChannelState.Closed, reader.State );
-        Assert.Equal( 0, reader.ChannelExitStatus.ExitStatus );
-
-        SSHConnectionProtocolChannel next = connection.Connection.OpenInteractiveSessionChannel( 65536, 32768, 65536, 32768 );
-        connection.Connection.StartCommand( next, "echo again" );
-        Assert.Equal( "again\n", Encoding.ASCII.GetString( ChannelTests.ReadAll<ChannelDataPayload>( connection, next ) ) );
-      }
-    }
-
-    [Fact]
-    public void KeysExchangedAgainKeepTheSessionGoing()
-    {
-      using( TestConnection connection = new TestConnection() )
-      {
-        connection.Connect();
-        connection.AuthenticateWithPassword( SSHTestServer.Password );
-        byte[] sessionIdentifier = connection.SessionIdentifier;
-        byte[] firstExchangeHash = connection.Transport.ExchangeHash;
-
-        ( (ISSHKeyExchangeProvider)connection ).KeyExchange( null );
-
-        Assert.NotEqual( firstExchangeHash, connection.Transport.ExchangeHash );
-        Assert.Same( sessionIdentifier, connection.SessionIdentifier );
-
-        SSHConnectionProtocolChannel channel = connection.Connection.OpenInteractiveSessionChannel( 65536, 32768, 65536, 32768 );
-        connection.Connection.StartCommand( channel, "echo rekeyed" );
-        Assert.Equal( "rekeyed\n", Encoding.ASCII.GetString( ChannelTests.ReadAll<ChannelDataPayload>( connection, channel ) ) );
+        Assert.True( counter.EofReceived );
+        Assert.Equal( SSHConnectionProtocolChannelState.Closed, counter.State );
       }
     }
 
     /// <summary>
-    /// The data of one kind the channel receives until the server closes it.
+    /// A session ended by the client: its close waits for the server's, and the connection goes
+    /// on, after new keys too.
     /// </summary>
-    private static byte[] ReadAll<T>( TestConnection connection, SSHConnectionProtocolChannel channel ) where T : SSHPacketPayload
+    [Fact]
+    public void ClosingASessionAndExchangingKeysAgainKeepTheConnection()
     {
-      MemoryStream all = new MemoryStream();
-
-      while( true )
+      using( SSHClient ssh = SshTestServer.Connect() )
       {
-        T payload = channel.ReceivePayload<T>( connection.PacketIOManager, connection.ReceivePayloadTimeout, false, channel.ClosedEvent );
+        using( ExecuteCommandSession session = new ExecuteCommandSession( ssh ) )
+        {
+          session.Connect( "cat" );
+          session.Disconnect();
+          Assert.True( session.SessionCompletedWaitHandle.WaitOne( 0 ) );
+        }
 
-        if( payload == null )
-          return all.ToArray();
+        byte[] sessionIdentifier = ssh.ConnectionManager.SessionIdentifier;
+        byte[] firstExchangeHash = ssh.TransportLayerProtocol.ExchangeHash;
+        ssh.ReExchangeKeys();
+        Assert.NotEqual( firstExchangeHash, ssh.TransportLayerProtocol.ExchangeHash );
+        Assert.Same( sessionIdentifier, ssh.ConnectionManager.SessionIdentifier );
 
-        byte[] data = ( payload is ChannelDataPayload ) ? ( (ChannelDataPayload)(object)payload ).Data : ( (ChannelExtendedDataPayload)(object)payload ).Data;
-        all.Write( data, 0, data.Length );
+        using( ExecuteCommandSession session = new ExecuteCommandSession( ssh ) )
+        {
+          Stream output = session.GetOutputStream();
+          session.Connect( "echo again" );
+          Assert.Equal( "again\n", new StreamReader( output ).ReadToEnd() );
+        }
       }
     }
   }

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Net.Sockets;
 using System.Threading;
+using Xceed.SSH.Client;
+using Xceed.SSH.Client.Tests;
 using Xceed.SSH.Core;
 using Xceed.SSH.Protocols;
 using Xunit;
@@ -24,148 +26,151 @@ namespace Xceed.SSH.Tests
     [InlineData( "diffie-hellman-group14-sha1", "ssh-rsa", "3des-cbc", "hmac-sha1" )]
     public void ConnectsWithEachAlgorithm( string keyExchange, string hostKey, string cipher, string mac )
     {
-      using( TestConnection connection = new TestConnection() )
+      SshTestServer.EnsureStarted();
+
+      using( SSHClient ssh = new SSHClient() )
       {
-        connection.KeyExchangeAlgorithmList = new SSHAlgorithmList( new string[] { keyExchange } );
-        connection.PublicKeyAlgorithmList = new SSHAlgorithmList( new string[] { hostKey } );
-        connection.EncryptionAlgorithmListClientToServer = new SSHAlgorithmList( new string[] { cipher } );
-        connection.EncryptionAlgorithmListServerToClient = new SSHAlgorithmList( new string[] { cipher } );
-        connection.DataIntegrityAlgorithmListClientToServer = new SSHAlgorithmList( new string[] { mac } );
-        connection.DataIntegrityAlgorithmListServerToClient = new SSHAlgorithmList( new string[] { mac } );
+        ConnectionTests.Set( ssh.KeyExchangeAlgorithmList, keyExchange );
+        ConnectionTests.Set( ssh.PublicKeyAlgorithmList, hostKey );
+        ConnectionTests.Set( ssh.EncryptionAlgorithmList, cipher );
+        ConnectionTests.Set( ssh.DataIntegrityAlgorithmList, mac );
 
-        connection.Connect();
-        connection.AuthenticateWithPassword( SSHTestServer.Password );
+        ssh.Connect( SshTestServer.Host, SshTestServer.Port );
+        ssh.Authenticate( SshTestServer.User, SshTestServer.Password );
 
-        SSHTransportLayerProtocol transport = connection.Transport;
-        Assert.Equal( "2.0", transport.ServerSSHIdentificationString.ProtocolVersion );
-        Assert.StartsWith( "OpenSSH", transport.ServerSSHIdentificationString.SoftwareVersion );
-        Assert.Equal( keyExchange, transport.KeyExchangeAlgorithm.ToString() );
-        Assert.Equal( hostKey, transport.PublicKeyAlgorithm.ToString() );
-        Assert.Equal( cipher, transport.EncryptionAlgorithmServerToClient.ToString() );
-        Assert.Equal( mac, transport.DataIntegrityAlgorithmClientToServer.ToString() );
-        Assert.True( connection.Connected );
+        Assert.Equal( "2.0", ssh.TransportLayerProtocol.ServerSSHIdentificationString.ProtocolVersion );
+        Assert.StartsWith( "OpenSSH", ssh.ServerIdentificationSoftwareVersion );
+        Assert.Equal( keyExchange, ssh.ActiveKeyExchangeAlgorithmString );
+        Assert.Equal( hostKey, ssh.ActivePublicKeyAlgorithmString );
+        Assert.Equal( cipher, ssh.ActiveEncryptionAlgorithmClientToServerString );
+        Assert.Equal( cipher, ssh.ActiveEncryptionAlgorithmServerToClientString );
+        Assert.Equal( mac, ssh.ActiveDataIntegrityAlgorithmClientToServerString );
+        Assert.Equal( mac, ssh.ActiveDataIntegrityAlgorithmServerToClientString );
+        Assert.True( ssh.Authenticated );
       }
     }
 
     [Fact]
     public void HostKeyEventSeesTheServerKeyAndCanRejectIt()
     {
-      byte[] serverKey = File.ReadAllBytes( Path.Combine( SSHTestServer.Root, "ssh_host_rsa_key.pub" ) );
-      string serverKeyBase64 = System.Text.Encoding.ASCII.GetString( serverKey ).Split( ' ' )[ 1 ];
+      SshTestServer.EnsureStarted();
+      string serverKey = File.ReadAllText( Path.Combine( SshTestServer.Root, "ssh_host_rsa_key.pub" ) ).Split( ' ' )[ 1 ];
 
-      using( TestConnection connection = new TestConnection() )
+      using( SSHClient ssh = new SSHClient() )
       {
         byte[] received = null;
-        connection.TransportCreated += delegate( SSHTransportLayerProtocol transport )
+        ssh.HostKeyReceived += delegate( object sender, HostKeyReceivedEventArgs e )
         {
-          transport.HostKeyReceived += delegate( ISSHPublicKeyAlgorithm algorithm, byte[] hostKey, ref bool? accept )
-          {
-            received = hostKey;
-            Assert.Equal( 2048, SSHHostKeyUtils.GetHostKeyLength( algorithm, hostKey ) );
-          };
+          received = e.HostKey;
+          Assert.Equal( 2048, SSHHostKeyUtils.GetHostKeyLength( e.PublicKeyAlgorithm, e.HostKey ) );
         };
 
-        connection.Connect();
-        Assert.Equal( serverKeyBase64, Convert.ToBase64String( received ) );
+        ssh.Connect( SshTestServer.Host, SshTestServer.Port );
+        Assert.Equal( serverKey, Convert.ToBase64String( received ) );
       }
 
-      using( TestConnection connection = new TestConnection() )
+      using( SSHClient ssh = new SSHClient() )
       {
-        connection.TransportCreated += delegate( SSHTransportLayerProtocol transport )
-        {
-          transport.HostKeyReceived += delegate( ISSHPublicKeyAlgorithm algorithm, byte[] hostKey, ref bool? accept )
-          {
-            accept = false;
-          };
-        };
+        ssh.HostKeyReceived += delegate( object sender, HostKeyReceivedEventArgs e ) { e.AcceptHostKey = false; };
 
-        Assert.Throws<RejectedSSHHostKeyException>( () => connection.Connect() );
-        Assert.Equal( SSHConnectionManager.States.NotConnected, connection.State );
+        Assert.Throws<RejectedSSHHostKeyException>( () => ssh.Connect( SshTestServer.Host, SshTestServer.Port ) );
+        Assert.Equal( SSHConnectionManager.States.NotConnected, ssh.State );
+        Assert.False( ssh.Connected );
       }
     }
 
     [Fact]
     public void DisconnectSendsTheReasonToTheServer()
     {
-      string description = "bye from test " + Guid.NewGuid().ToString( "N" );
+      string logPath = Path.Combine( SshTestServer.Root, "sshd.log" );
 
-      using( TestConnection connection = new TestConnection() )
+      using( SSHClient ssh = SshTestServer.Connect() )
       {
-        connection.Connect();
-        connection.Disconnect( SSHDisconnectReason.ByApplication, description );
-        Assert.Equal( SSHConnectionManager.States.NotConnected, connection.State );
-        Assert.False( connection.Connected );
+        DisconnectedEventArgs disconnected = null;
+        ssh.Disconnected += delegate( object sender, DisconnectedEventArgs e ) { disconnected = e; };
+        long logStart = new FileInfo( logPath ).Length;
+
+        Assert.True( ssh.Disconnect() );
+        Assert.Equal( SSHConnectionManager.States.NotConnected, ssh.State );
+        Assert.False( disconnected.RemoteDisconnection );
+        Assert.Equal( SSHDisconnectReason.ByApplication, disconnected.DisconnectReason );
+
+        string expected = ":11: " + disconnected.Description;
+        string log = string.Empty;
+
+        for( int i = 0; ( i < 50 ) && !log.Contains( expected ); i++ )
+        {
+          Thread.Sleep( 100 );
+          log = File.ReadAllText( logPath ).Substring( (int)logStart );
+        }
+
+        Assert.Contains( "Received disconnect from 127.0.0.1 port ", log );
+        Assert.Contains( expected, log );
       }
-
-      string log = string.Empty;
-
-      for( int i = 0; ( i < 50 ) && !log.Contains( description ); i++ )
-      {
-        Thread.Sleep( 100 );
-        log = File.ReadAllText( Path.Combine( SSHTestServer.Root, "sshd.log" ) );
-      }
-
-      Assert.Contains( "Received disconnect from 127.0.0.1 port", log );
-      Assert.Contains( "11: " + description, log );
     }
 
     [Fact]
     public void ServerDisconnectRaisesDisconnected()
     {
-      using( TestConnection connection = new TestConnection() )
+      SshTestServer.EnsureStarted();
+
+      using( SSHClient ssh = new SSHClient() )
       {
         ManualResetEvent disconnected = new ManualResetEvent( false );
-        int reason = 0;
-        bool remote = false;
-        connection.TransportCreated += delegate( SSHTransportLayerProtocol transport )
+        DisconnectedEventArgs args = null;
+        ssh.Disconnected += delegate( object sender, DisconnectedEventArgs e )
         {
-          transport.Disconnected += delegate( bool isRemote, int reasonCode, string description, string languageTag )
-          {
-            remote = isRemote;
-            reason = reasonCode;
-            disconnected.Set();
-          };
+          args = e;
+          disconnected.Set();
         };
 
-        connection.Connect();
+        ssh.Connect( SshTestServer.Host, SshTestServer.Port );
 
         // sshd drops the connection after MaxAuthTries (6) failed attempts, with a disconnect
         // message; a key it does not know fails three times a call (rsa-sha2-256, -512, ssh-rsa).
-        ISSHPublicKeyAuthenticationData unknownKey = new GeneratedRsaKey();
-        Assert.Throws<SSHAuthenticationFailedException>( () => connection.Authentication.Authenticate( "ssh-connection", SSHTestServer.User, connection.Transport.PublicKeyAlgorithmFactory, unknownKey ) );
-
         for( int i = 0; ( i < 5 ) && !disconnected.WaitOne( 0 ); i++ )
         {
-          try
+          using( Stream key = File.OpenRead( Path.Combine( SshTestServer.Root, "stranger_rsa.ppk" ) ) )
           {
-            connection.Authentication.Authenticate( "ssh-connection", SSHTestServer.User, connection.Transport.PublicKeyAlgorithmFactory, unknownKey );
-          }
-          catch( SSHException )
-          {
+            Exception refused = Record.Exception( () => ssh.Authenticate( SshTestServer.User, new PuTTYPrivateKeyFile( key ) ) );
+
+            if( i == 0 )
+              Assert.IsType<SSHAuthenticationFailedException>( refused );
           }
         }
 
         Assert.True( disconnected.WaitOne( 5000 ) );
-        Assert.True( remote );
-        Assert.Equal( (int)SSHDisconnectReason.ProtocolError, reason );
+        Assert.True( args.RemoteDisconnection );
+        Assert.Equal( SSHDisconnectReason.ProtocolError, args.DisconnectReason );
+        Assert.False( ssh.Connected );
       }
     }
 
     [Fact]
-    public void ClosedPortFailsAndLeavesTheConnectionReusable()
+    public void ClosedPortFailsAndLeavesTheClientReusable()
     {
       // A port just freed: nothing listens on it.
-      System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener( System.Net.IPAddress.Loopback, 0 );
+      TcpListener listener = new TcpListener( System.Net.IPAddress.Loopback, 0 );
       listener.Start();
       int closedPort = ( (System.Net.IPEndPoint)listener.LocalEndpoint ).Port;
       listener.Stop();
+      SshTestServer.EnsureStarted();
 
-      using( TestConnection connection = new TestConnection( closedPort ) )
+      using( SSHClient ssh = new SSHClient() )
       {
-        Assert.Throws<SocketException>( () => connection.Connect() );
-        Assert.Equal( SSHConnectionManager.States.NotConnected, connection.State );
-        Assert.True( connection.CanConnect() );
+        Assert.Throws<SocketException>( () => ssh.Connect( SshTestServer.Host, closedPort ) );
+        Assert.Equal( SSHConnectionManager.States.NotConnected, ssh.State );
+
+        ssh.Connect( SshTestServer.Host, SshTestServer.Port );
+        ssh.Authenticate( SshTestServer.User, SshTestServer.Password );
+        Assert.True( ssh.Authenticated );
       }
+    }
+
+    private static void Set( SSHAlgorithmList list, string algorithm )
+    {
+      list.Clear();
+      list.Add( algorithm );
     }
   }
 }

@@ -59,21 +59,6 @@ namespace Xceed.SSH.Tests
       Assert.Throws<EndOfStreamException>( () => new SSHIdentificationStringByteReader().ProcessStream( new MemoryStream( Encoding.ASCII.GetBytes( "HTTP/1.1 400\r\n" ) ) ) );
     }
 
-    [Fact]
-    public void CombinedAlgorithmListChangesBothDirections()
-    {
-      SSHAlgorithmList clientToServer = new SSHAlgorithmList( SSHEncryptionMethods.DefaultEncryptionMethodsClientToServer );
-      SSHAlgorithmList serverToClient = new SSHAlgorithmList( SSHEncryptionMethods.DefaultEncryptionMethodsServerToClient );
-      SSHAlgorithmList both = new SSHAlgorithmList( clientToServer, clientToServer, new SSHAlgorithmList[] { clientToServer, serverToClient } );
-
-      both.Clear();
-      both.Add( "aes256-ctr" );
-
-      Assert.Equal( new string[] { "aes256-ctr" }, clientToServer.ToArray() );
-      Assert.Equal( new string[] { "aes256-ctr" }, serverToClient.ToArray() );
-      Assert.Equal( new string[] { "aes256-ctr" }, both.ToArray() );
-    }
-
     private static string Hex( Action<Stream> write )
     {
       MemoryStream stream = new MemoryStream();

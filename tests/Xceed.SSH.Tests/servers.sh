@@ -5,7 +5,7 @@
 #         keyboard-interactive (PAM) authentication, the sftp subsystem.
 # Local user ftptest / ftptest-pw (as tests/Xceed.Ftp.Tests/servers.sh has it); its RSA key is in
 # $ROOT/user_rsa, in PuTTY v2 form as $ROOT/user_rsa.ppk and, with passphrase $PASSPHRASE,
-# $ROOT/user_rsa_passphrase.ppk.
+# $ROOT/user_rsa_passphrase.ppk; $ROOT/stranger_rsa.ppk is a key the server does not know.
 set -e
 
 ROOT=${XCEED_SSH_TEST_ROOT:-/tmp/xceed-ssh-servers}
@@ -43,8 +43,10 @@ if [ ! -f "$ROOT/user_rsa" ]; then
   puttygen "$ROOT/user_rsa" -O private -o "$ROOT/user_rsa_passphrase.ppk" --ppk-param version=2 --new-passphrase "$ROOT/passphrase"
   rm -f "$ROOT/passphrase"
 fi
+# a key the server does not know
+[ -f "$ROOT/stranger_rsa.ppk" ] || puttygen -t rsa -b 2048 -o "$ROOT/stranger_rsa.ppk" --ppk-param version=2 --new-passphrase /dev/null
 cp "$ROOT/user_rsa.pub" "$ROOT/authorized_keys"
-chmod 644 "$ROOT/authorized_keys" "$ROOT"/user_rsa*.ppk
+chmod 644 "$ROOT/authorized_keys" "$ROOT"/*.ppk
 
 cat > "$ROOT/sshd_config" <<CONF
 Port $PORT
