@@ -10,9 +10,9 @@ using Xunit;
 namespace Xceed.SSH.Client.Tests
 {
   /// <summary>
-  /// The sshd of tests/Xceed.SSH.Tests/servers.sh, its copy with a banner and the SOCKS5 and SOCKS4
-  /// proxies of servers.sh (started here when they are not running), with the FTP tests' user, whose home is
-  /// the SFTP folder.
+  /// The servers of tests/Xceed.SSH.Tests/servers.sh (started here when they are not running): the sshd,
+  /// its copy with a banner, the SOCKS5 and SOCKS4 proxies; the FTP tests' user, whose home is the SFTP
+  /// folder. The tests of Xceed.SSH.Tests and Xceed.SSH.Client.Tests share it.
   /// </summary>
   internal static class SshTestServer
   {

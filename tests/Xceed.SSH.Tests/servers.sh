@@ -1,8 +1,12 @@
 #!/bin/sh
-# Starts the SSH test server of tests/Xceed.SSH.Tests on 127.0.0.1 (idempotent; run as root).
-#   sshd  port 2223: Debian openssh-server, with the algorithms the SSH classes speak added back
-#         (group1/group14-sha1, CBC ciphers, hmac-*-96/md5, ssh-rsa), password, public key and
-#         keyboard-interactive (PAM) authentication, the sftp subsystem.
+# Starts the servers of tests/Xceed.SSH.Tests and tests/Xceed.SSH.Client.Tests on 127.0.0.1
+# (idempotent; run as root).
+#   sshd        port 2223: Debian openssh-server, with the algorithms the SSH classes speak added back
+#               (group1/group14-sha1, CBC ciphers, hmac-*-96/md5, ssh-rsa), password, public key and
+#               keyboard-interactive (PAM) authentication, the sftp subsystem.
+#   sshd        port 2225: the same server, with a banner before authentication
+#   microsocks  port 1080: SOCKS5 proxy, RFC 1929 login sshproxy / sshproxy-pw
+#   danted      port 1081: SOCKS4 proxy
 # Local user ftptest / ftptest-pw (as tests/Xceed.Ftp.Tests/servers.sh has it); its RSA key is in
 # $ROOT/user_rsa, in PuTTY v2 form as $ROOT/user_rsa.ppk and, with passphrase $PASSPHRASE,
 # $ROOT/user_rsa_passphrase.ppk; $ROOT/stranger_rsa.ppk is a key the server does not know.
@@ -14,11 +18,19 @@ USER_NAME=ftptest
 USER_PASSWORD=ftptest-pw
 PASSPHRASE=xceed-key-pw
 PORT=2223
+PROXY_USER=sshproxy
+PROXY_PASSWORD=sshproxy-pw
+
+port_open() {
+  python3 -c "import socket,sys; s=socket.socket(); s.settimeout(0.2); sys.exit(s.connect_ex(('127.0.0.1',$1)))"
+}
 
 need=""
 [ -x /usr/sbin/sshd ] || need="$need openssh-server"
 command -v ssh-keygen >/dev/null 2>&1 || need="$need openssh-client"
 command -v puttygen >/dev/null 2>&1 || need="$need putty-tools"
+command -v microsocks >/dev/null 2>&1 || need="$need microsocks"
+[ -x /usr/sbin/danted ] || need="$need dante-server"
 if [ -n "$need" ]; then
   export DEBIAN_FRONTEND=noninteractive
   apt-get update -qq >/dev/null
@@ -72,8 +84,39 @@ if ! { [ -f "$ROOT/sshd.pid" ] && kill -0 "$(cat "$ROOT/sshd.pid")" 2>/dev/null;
 fi
 
 i=0
-while [ $i -lt 50 ]; do
-  if python3 -c "import socket,sys; s=socket.socket(); s.settimeout(0.2); sys.exit(s.connect_ex(('127.0.0.1',$PORT)))" 2>/dev/null; then break; fi
-  i=$((i+1)); sleep 0.1
-done
-echo "SSH test server ready: ssh://$USER_NAME@127.0.0.1:$PORT; keys in $ROOT"
+while [ $i -lt 50 ] && ! port_open $PORT; do i=$((i+1)); sleep 0.1; done
+
+if ! port_open 1080; then
+  setsid microsocks -i 127.0.0.1 -p 1080 -u "$PROXY_USER" -P "$PROXY_PASSWORD" >"$ROOT/microsocks.log" 2>&1 < /dev/null &
+  echo $! > "$ROOT/microsocks.pid"
+  i=0
+  while [ $i -lt 50 ] && ! port_open 1080; do i=$((i+1)); sleep 0.1; done
+fi
+cat > "$ROOT/danted.conf" <<CONF
+logoutput: $ROOT/danted.log
+internal: 127.0.0.1 port = 1081
+external: 127.0.0.1
+socksmethod: none
+clientmethod: none
+user.privileged: root
+user.unprivileged: nobody
+client pass { from: 127.0.0.0/8 to: 0.0.0.0/0 }
+socks pass {
+  from: 127.0.0.0/8 to: 0.0.0.0/0
+  protocol: tcp
+  log: connect
+}
+CONF
+if ! port_open 1081; then
+  /usr/sbin/danted -D -f "$ROOT/danted.conf" -p "$ROOT/danted.pid"
+  i=0
+  while [ $i -lt 50 ] && ! port_open 1081; do i=$((i+1)); sleep 0.1; done
+fi
+
+printf 'Xceed SSH test banner\n' > "$ROOT/banner.txt"
+if ! { [ -f "$ROOT/sshd-banner.pid" ] && kill -0 "$(cat "$ROOT/sshd-banner.pid")" 2>/dev/null; }; then
+  /usr/sbin/sshd -f "$ROOT/sshd_config" -o Port=2225 -o Banner="$ROOT/banner.txt" -o PidFile="$ROOT/sshd-banner.pid" -E "$ROOT/sshd-banner.log"
+  i=0
+  while [ $i -lt 50 ] && ! port_open 2225; do i=$((i+1)); sleep 0.1; done
+fi
+echo "SSH test servers ready: ssh://$USER_NAME@127.0.0.1:$PORT (banner: 2225); keys in $ROOT; SOCKS5 proxy 127.0.0.1:1080 ($PROXY_USER), SOCKS4 proxy 127.0.0.1:1081"
