@@ -31,6 +31,7 @@ command -v ssh-keygen >/dev/null 2>&1 || need="$need openssh-client"
 command -v puttygen >/dev/null 2>&1 || need="$need putty-tools"
 command -v microsocks >/dev/null 2>&1 || need="$need microsocks"
 [ -x /usr/sbin/danted ] || need="$need dante-server"
+command -v python3 >/dev/null 2>&1 || need="$need python3"
 if [ -n "$need" ]; then
   export DEBIAN_FRONTEND=noninteractive
   apt-get update -qq >/dev/null
