@@ -31,7 +31,8 @@ namespace Xceed.SSH.Tests
     }
 
     /// <summary>
-    /// PuTTY v2 key files written by puttygen (servers.sh), the second one encrypted with a passphrase.
+    /// PuTTY v2 key files written by puttygen (servers.sh), the second one encrypted with a passphrase
+    /// (a wrong one fails the file's MAC).
     /// </summary>
     [Theory]
     [InlineData( "user_rsa.ppk", null )]
@@ -40,8 +41,16 @@ namespace Xceed.SSH.Tests
     {
       SshTestServer.EnsureStarted();
 
+      string path = Path.Combine( SshTestServer.Root, keyFile );
+
+      if( passphrase != null )
+      {
+        using( Stream key = File.OpenRead( path ) )
+          Assert.Throws<SSHIncorrectPasswordException>( () => new PuTTYPrivateKeyFile( key, "not-the-passphrase" ) );
+      }
+
       using( SSHClient ssh = new SSHClient() )
-      using( Stream key = File.OpenRead( Path.Combine( SshTestServer.Root, keyFile ) ) )
+      using( Stream key = File.OpenRead( path ) )
       {
         ssh.Connect( SshTestServer.Host, SshTestServer.Port );
         ssh.Authenticate( SshTestServer.User, ( passphrase == null ) ? new PuTTYPrivateKeyFile( key ) : new PuTTYPrivateKeyFile( key, passphrase ) );
