@@ -10,9 +10,9 @@ using Xunit;
 namespace Xceed.SSH.Client.Tests
 {
   /// <summary>
-  /// The sshd of tests/Xceed.SSH.Tests/servers.sh, its copy with a banner and the SOCKS5 and SOCKS4
-  /// proxies of servers.sh (started here when they are not running), with the FTP tests' user, whose home is
-  /// the SFTP folder.
+  /// The servers of tests/Xceed.SSH.Tests/servers.sh (started here when they are not running): the sshd,
+  /// its copy with a banner, the SOCKS5 and SOCKS4 proxies; the FTP tests' user, whose home is the SFTP
+  /// folder. The tests of Xceed.SSH.Tests and Xceed.SSH.Client.Tests share it.
   /// </summary>
   internal static class SshTestServer
   {
@@ -25,6 +25,10 @@ namespace Xceed.SSH.Client.Tests
     public const string Password = "ftptest-pw";
     public const string ProxyUser = "sshproxy";
     public const string ProxyPassword = "sshproxy-pw";
+    public const string KeyPassphrase = "xceed-key-pw";
+
+    /// <summary>The servers' folder: host key, user keys (PuTTY files too), logs.</summary>
+    public static readonly string Root = Environment.GetEnvironmentVariable( "XCEED_SSH_TEST_ROOT" ) ?? "/tmp/xceed-ssh-servers";
 
     public static readonly string Home = Path.Combine( Environment.GetEnvironmentVariable( "XCEED_FTP_TEST_ROOT" ) ?? "/tmp/xceed-ftp-servers", "a" );
 
