@@ -44,13 +44,7 @@ namespace Examples
           Console.WriteLine( "Wrote " + output + ": " + added.Count + " elements from " + html + "." );
           return 0;
         }
-        document.InsertParagraph( "Quarterly report" ).Heading( HeadingType.Heading1 );
-        document.InsertParagraph( "Sales by region:" );
-        var table = document.InsertTable( 3, 2 );
-        string[,] cells = { { "Region", "Sales" }, { "North", "120" }, { "South", "95" } };
-        for( int row = 0; row < 3; row++ )
-          for( int column = 0; column < 2; column++ )
-            table.Rows[ row ].Cells[ column ].Paragraphs[ 0 ].Append( cells[ row, column ] );
+        WriteReport( document );
         document.Save();
         Console.WriteLine( "Wrote " + output + ": " + document.Paragraphs.Count + " paragraphs, 1 table." );
         return 0;
@@ -60,6 +54,18 @@ namespace Examples
         Console.WriteLine( "Licence refused: " + exception.Message );
         return 1;
       }
+    }
+
+    /// <summary>A heading, a paragraph and a three-row table of sales by region (pdfcreator writes it too).</summary>
+    internal static void WriteReport( Document document )
+    {
+      document.InsertParagraph( "Quarterly report" ).Heading( HeadingType.Heading1 );
+      document.InsertParagraph( "Sales by region:" );
+      var table = document.InsertTable( 3, 2 );
+      string[,] cells = { { "Region", "Sales" }, { "North", "120" }, { "South", "95" } };
+      for( int row = 0; row < 3; row++ )
+        for( int column = 0; column < 2; column++ )
+          table.Rows[ row ].Cells[ column ].Paragraphs[ 0 ].Append( cells[ row, column ] );
     }
   }
 }

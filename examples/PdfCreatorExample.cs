@@ -6,7 +6,7 @@ using Xceed.PDFCreator.NET;
 namespace Examples
 {
   /// <summary>
-  /// Writes a PDF with a heading, two paragraphs and a three-row table through DocPDF.
+  /// Writes the docx example's report (a heading, a paragraph, a three-row table) and a paragraph with a bold run as PDF through DocPDF.
   ///   Examples.exe pdfcreator output.pdf [--license LICENSEKEY]
   /// </summary>
   public static class PdfCreatorExample
@@ -34,14 +34,8 @@ namespace Examples
           Xceed.PDFCreator.NET.Licenser.LicenseKey = key;
 
         var document = DocPDF.Create( output );
-        document.InsertParagraph( "Quarterly report" ).Heading( HeadingType.Heading1 );
+        DocxExample.WriteReport( document );
         document.InsertParagraph( "Sales rose in the North, " ).Append( "held steady", new Formatting { Bold = true } ).Append( " in the South." );
-        document.InsertParagraph( "Sales by region:" );
-        var table = document.InsertTable( 3, 2 );
-        string[,] cells = { { "Region", "Sales" }, { "North", "120" }, { "South", "95" } };
-        for( int row = 0; row < 3; row++ )
-          for( int column = 0; column < 2; column++ )
-            table.Rows[ row ].Cells[ column ].Paragraphs[ 0 ].Append( cells[ row, column ] );
         document.Save();
         Console.WriteLine( "Wrote " + output + ": " + document.Paragraphs.Count + " paragraphs, 1 table." );
         return 0;

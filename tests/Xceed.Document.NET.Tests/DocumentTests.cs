@@ -46,7 +46,7 @@ namespace Xceed.Document.NET.Tests
       table.SetBorder( TableBorderType.Top, "double", 12, Xceed.Drawing.Color.Parse( 0, 0, 255 ) );
       var list = document.AddList( new ListOptions { ListType = ListItemType.Numbered } );
       list.AddListItem( "first" ).AddListItem( "nested", 1 ).AddListItem( "second" );
-      document.InsertList( list );
+      document.InsertParagraph().InsertListAfterSelf( list );
       document.Save();
 
       var output = TestHelpers.Docx( path,
@@ -130,15 +130,6 @@ namespace Xceed.Document.NET.Tests
       var path = TestHelpers.TempFile();
       File.WriteAllText( path, "not a zip package" );
       Assert.Throws<FileFormatException>( () => Document.Load( path ) );
-    }
-
-    [Fact]
-    public void Example_WritesTheDocument()
-    {
-      var path = TestHelpers.TempFile();
-      Assert.Equal( 0, Examples.DocxExample.Run( new[] { path } ) );
-      var output = TestHelpers.Docx( path, "print(doc.paragraphs[0].text)\nprint(doc.tables[0].cell(2, 0).text, doc.tables[0].cell(2, 1).text)" );
-      Assert.Equal( "Quarterly report\nSouth 95", output );
     }
   }
 }

@@ -25,11 +25,6 @@ namespace Xceed.Document.NET
       }
     }
 
-    public List<Table> Tables
-    {
-      get { return this.Xml == null ? new List<Table>() : this.Xml.Descendants( Document.w + "tbl" ).Select( t => new Table( this.Document, t ) ).ToList(); }
-    }
-
     public Paragraph InsertParagraph()
     {
       return this.InsertParagraph( string.Empty );
@@ -435,12 +430,6 @@ namespace Xceed.Document.NET
     public double MarginRight { get { return this.GetTwips( "pgMar", "right", 1440 ) / 20d; } set { this.SetTwips( "pgMar", "right", value ); } }
     public double MarginTop { get { return this.GetTwips( "pgMar", "top", 1440 ) / 20d; } set { this.SetTwips( "pgMar", "top", value ); } }
     public double MarginBottom { get { return this.GetTwips( "pgMar", "bottom", 1440 ) / 20d; } set { this.SetTwips( "pgMar", "bottom", value ); } }
-
-    /// <summary>The default header, or null when the section has none.</summary>
-    public Header Header
-    {
-      get { return this.GetHeader( "default" ); }
-    }
 
     /// <summary>Gives the section a new, empty default header.</summary>
     public Header AddHeader()

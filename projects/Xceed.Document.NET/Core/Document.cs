@@ -131,17 +131,6 @@ namespace Xceed.Document.NET
       return document;
     }
 
-    /// <summary>Loads a .docx from a stream; Save writes back to it.</summary>
-    public static Document Load( Stream stream )
-    {
-      if( stream == null )
-        throw new ArgumentNullException( "stream" );
-      Document document = new Document( null, null );
-      document.Open( stream );
-      document._stream = stream;
-      return document;
-    }
-
     public virtual void Save( string password = "" )
     {
       if( !string.IsNullOrEmpty( _filename ) )
@@ -165,7 +154,7 @@ namespace Xceed.Document.NET
         _memoryStream.WriteTo( file );
     }
 
-    public void SaveAs( Stream stream )
+    private void SaveAs( Stream stream )
     {
       this.Flush();
       if( stream.CanSeek )
@@ -226,19 +215,11 @@ namespace Xceed.Document.NET
       this.CustomProperties[ property.Name ] = property;
     }
 
-    /// <summary>A new numbering instance for the options; its items are placed with InsertList.</summary>
+    /// <summary>A new numbering instance for the options; Paragraph.InsertListAfterSelf places its items.</summary>
     public List AddList( ListOptions listOptions )
     {
       var list = new List( this, listOptions ?? new ListOptions() );
       m_lists.Add( list );
-      return list;
-    }
-
-    /// <summary>Appends the list's items to the body.</summary>
-    public List InsertList( List list )
-    {
-      foreach( var item in list.Items )
-        this.AddToBody( item.Xml );
       return list;
     }
 

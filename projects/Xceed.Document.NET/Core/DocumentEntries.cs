@@ -67,12 +67,6 @@ namespace Xceed.Document.NET
       return new HtmlConverter( this, options ).ConvertToHtml();
     }
 
-    /// <summary>Writes the document as an HTML file.</summary>
-    public void ConvertToHtml( string filePath, HtmlConversionOptions options = null )
-    {
-      new HtmlConverter( this, options ).Convert( filePath );
-    }
-
     /// <summary>Splits the document into new documents, one a piece, as the options say.</summary>
     public List<Document> Split( SplitOptions options )
     {

@@ -100,13 +100,12 @@ namespace Xceed.Document.NET
       var format = config?.NumberingFormat ?? ( bulleted ? NumberingFormat.bullet : NumberingFormat.decimalNormal );
       var text = config?.NumberingLevelText ?? ( format == NumberingFormat.bullet ? new[] { "\u2022", "o", "\u25AA" }[ level % 3 ] : "%" + ( level + 1 ) + "." );
       var left = config?.Indentation != null ? ( int )( config.Indentation.Left * 20 ) : 720 * ( level + 1 );
-      var hanging = config?.Indentation != null ? ( int )( config.Indentation.Hanging * 20 ) : 360;
       var lvl = new XElement( Document.w + "lvl", new XAttribute( Document.w + "ilvl", level ),
         config == null || config.StartNumber.HasValue ? new XElement( Document.w + "start", new XAttribute( Document.w + "val", config?.StartNumber ?? 1 ) ) : null,
         new XElement( Document.w + "numFmt", new XAttribute( Document.w + "val", format == NumberingFormat.decimalNormal ? "decimal" : format.ToString() ) ),
         new XElement( Document.w + "lvlText", new XAttribute( Document.w + "val", text ) ),
         new XElement( Document.w + "lvlJc", new XAttribute( Document.w + "val", "left" ) ),
-        new XElement( Document.w + "pPr", new XElement( Document.w + "ind", new XAttribute( Document.w + "left", left ), new XAttribute( Document.w + "hanging", hanging ) ) ) );
+        new XElement( Document.w + "pPr", new XElement( Document.w + "ind", new XAttribute( Document.w + "left", left ), new XAttribute( Document.w + "hanging", 360 ) ) ) );
       if( config?.Formatting != null )
         lvl.Add( new XElement( config.Formatting.Xml ) );
       else if( format == NumberingFormat.bullet )
@@ -136,6 +135,5 @@ namespace Xceed.Document.NET
   public class Indentation
   {
     public float Left { get; set; }
-    public float Hanging { get; set; } = 18f;
   }
 }
