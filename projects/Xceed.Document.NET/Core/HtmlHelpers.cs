@@ -276,7 +276,6 @@ namespace Xceed.Document.NET
       paragraph.AppendPicture( image, width, height );
     }
 
-    /// <summary>An a tag as a w:hyperlink to its href, with the tag's text.</summary>
     /// <summary>A plain attribute's value: the parser keeps it under the key "value".</summary>
     internal static string GetAttributeValue( HtmlTag tag, string name )
     {
@@ -288,6 +287,7 @@ namespace Xceed.Document.NET
       return null;
     }
 
+    /// <summary>An a tag as a w:hyperlink to its href, with the tag's text.</summary>
     internal static void InsertLinkInParagraph( Paragraph paragraph, HtmlTag tag )
     {
       var href = HTMLHelperFunctions.GetAttributeValue( tag, "href" );

@@ -39,11 +39,6 @@ namespace Xceed.Document.NET
       if( _license == null )
         _license = DocumentNETLicense.CreateLicense( string.Empty, typeof( Licenser ) );
     }
-
-    internal static XceedLicense License
-    {
-      get { return _license; }
-    }
   }
 
   internal class DocumentNETLicense : XceedLicense
