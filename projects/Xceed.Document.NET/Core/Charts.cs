@@ -103,7 +103,7 @@ namespace Xceed.Document.NET
       }
     }
 
-    public List<BaseSeries> Series
+    internal List<BaseSeries> Series
     {
       get
       {

@@ -32,14 +32,9 @@ namespace Xceed.Document.NET
 
     public Paragraph InsertParagraph( string text )
     {
-      return this.InsertParagraph( text, null );
-    }
-
-    public Paragraph InsertParagraph( string text, Formatting formatting )
-    {
       var paragraph = new Paragraph( this.Document, new XElement( Document.w + "p" ), 0 ) { PackagePart = this.PackagePart };
       if( !string.IsNullOrEmpty( text ) )
-        paragraph.Append( text, formatting );
+        paragraph.Append( text );
       return this.InsertParagraph( paragraph );
     }
 
