@@ -66,12 +66,7 @@ namespace Xceed.Document.NET
 
     internal Paragraph( Document document, XElement xml, int startIndex, ContainerType parentContainerType = ContainerType.None ) : base( document, xml )
     {
-      this.StartIndex = startIndex;
-      this.ParentContainer = parentContainerType;
     }
-
-    internal int StartIndex { get; private set; }
-    internal ContainerType ParentContainer { get; private set; }
 
     /// <summary>The text of the runs: w:t as is, w:tab as a tab, w:br and w:cr as a line break.</summary>
     public string Text
@@ -408,7 +403,7 @@ namespace Xceed.Document.NET
 
     public override List<Paragraph> Paragraphs
     {
-      get { return this.Xml.Elements( Document.w + "p" ).Select( p => new Paragraph( this.Document, p, 0, ContainerType.Cell ) ).ToList(); }
+      get { return this.Xml.Elements( Document.w + "p" ).Select( p => new Paragraph( this.Document, p, 0 ) ).ToList(); }
     }
   }
 
