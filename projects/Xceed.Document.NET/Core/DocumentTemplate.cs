@@ -3,7 +3,7 @@ using System.Xml.Linq;
 
 namespace Xceed.Document.NET
 {
-  /// <summary>The parts of a new, blank document: A4-free Letter page, one empty paragraph, the built-in styles the code names.</summary>
+  /// <summary>The parts of a new, blank document: a Letter page, an empty body, the built-in styles the code names.</summary>
   internal static class DocumentTemplate
   {
     private static XNamespace w { get { return Document.w; } }
