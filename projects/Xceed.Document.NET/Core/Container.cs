@@ -25,11 +25,6 @@ namespace Xceed.Document.NET
       }
     }
 
-    public List<Table> Tables
-    {
-      get { return this.Xml == null ? new List<Table>() : this.Xml.Descendants( Document.w + "tbl" ).Select( t => new Table( this.Document, t ) ).ToList(); }
-    }
-
     public Paragraph InsertParagraph()
     {
       return this.InsertParagraph( string.Empty );
@@ -37,14 +32,9 @@ namespace Xceed.Document.NET
 
     public Paragraph InsertParagraph( string text )
     {
-      return this.InsertParagraph( text, null );
-    }
-
-    public Paragraph InsertParagraph( string text, Formatting formatting )
-    {
       var paragraph = new Paragraph( this.Document, new XElement( Document.w + "p" ), 0 ) { PackagePart = this.PackagePart };
       if( !string.IsNullOrEmpty( text ) )
-        paragraph.Append( text, formatting );
+        paragraph.Append( text );
       return this.InsertParagraph( paragraph );
     }
 
@@ -76,12 +66,7 @@ namespace Xceed.Document.NET
 
     internal Paragraph( Document document, XElement xml, int startIndex, ContainerType parentContainerType = ContainerType.None ) : base( document, xml )
     {
-      this.StartIndex = startIndex;
-      this.ParentContainer = parentContainerType;
     }
-
-    internal int StartIndex { get; private set; }
-    internal ContainerType ParentContainer { get; private set; }
 
     /// <summary>The text of the runs: w:t as is, w:tab as a tab, w:br and w:cr as a line break.</summary>
     public string Text
@@ -418,7 +403,7 @@ namespace Xceed.Document.NET
 
     public override List<Paragraph> Paragraphs
     {
-      get { return this.Xml.Elements( Document.w + "p" ).Select( p => new Paragraph( this.Document, p, 0, ContainerType.Cell ) ).ToList(); }
+      get { return this.Xml.Elements( Document.w + "p" ).Select( p => new Paragraph( this.Document, p, 0 ) ).ToList(); }
     }
   }
 
@@ -435,12 +420,6 @@ namespace Xceed.Document.NET
     public double MarginRight { get { return this.GetTwips( "pgMar", "right", 1440 ) / 20d; } set { this.SetTwips( "pgMar", "right", value ); } }
     public double MarginTop { get { return this.GetTwips( "pgMar", "top", 1440 ) / 20d; } set { this.SetTwips( "pgMar", "top", value ); } }
     public double MarginBottom { get { return this.GetTwips( "pgMar", "bottom", 1440 ) / 20d; } set { this.SetTwips( "pgMar", "bottom", value ); } }
-
-    /// <summary>The default header, or null when the section has none.</summary>
-    public Header Header
-    {
-      get { return this.GetHeader( "default" ); }
-    }
 
     /// <summary>Gives the section a new, empty default header.</summary>
     public Header AddHeader()
