@@ -382,6 +382,9 @@ namespace Xceed.Wpf.DataGrid
 
     public DataGridVirtualizingCollectionViewGroupBase Parent { get; private set; }
 
+    // The group's value (its name) as a query's group path gives it.
+    public object Value { get { return this.Name; } }
+
     internal abstract IEnumerable<object> GetLeafItems();
 
     internal abstract void CommitAll();

@@ -113,6 +113,10 @@ namespace Xceed.Wpf.DataGrid.Views
   {
   }
 
+  public class CardView : UIViewBase
+  {
+  }
+
   public class PrintTableView : PrintViewBase
   {
     public int FixedColumnCount { get; set; }

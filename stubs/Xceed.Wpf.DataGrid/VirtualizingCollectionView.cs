@@ -252,13 +252,13 @@ namespace Xceed.Wpf.DataGrid
     internal DataGridVirtualizingQueryEventArgs( DataGridVirtualizingCollectionView collectionView, DataGridVirtualizingCollectionViewGroup group )
     {
       this.CollectionView = collectionView;
-      this.GroupPath = ( group != null ) ? group.GetGroupPath().Cast<CollectionViewGroup>().ToList().AsReadOnly() : new List<CollectionViewGroup>().AsReadOnly();
+      this.GroupPath = ( group != null ) ? group.GetGroupPath().Cast<DataGridVirtualizingCollectionViewGroupBase>().ToList().AsReadOnly() : new List<DataGridVirtualizingCollectionViewGroupBase>().AsReadOnly();
     }
 
     public DataGridVirtualizingCollectionView CollectionView { get; private set; }
 
     // The groups from the top level down to the queried one (empty when ungrouped).
-    public ReadOnlyCollection<CollectionViewGroup> GroupPath { get; private set; }
+    public ReadOnlyCollection<DataGridVirtualizingCollectionViewGroupBase> GroupPath { get; private set; }
   }
 
   public class QueryItemCountEventArgs : DataGridVirtualizingQueryEventArgs
