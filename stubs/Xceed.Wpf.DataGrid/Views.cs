@@ -25,7 +25,35 @@ namespace Xceed.Wpf.DataGrid.Views
 
     internal void SetParentDataGridControl( DataGridControl dataGridControl )
     {
+      var oldGrid = this.ParentDataGridControl;
+      if( ( oldGrid != null ) && ( this.Theme != null ) )
+        oldGrid.Resources.MergedDictionaries.Remove( this.Theme.Resources );
+
       this.ParentDataGridControl = dataGridControl;
+      this.ApplyTheme( null, this.Theme );
+    }
+
+    // The view's theme: its resources are merged into the grid's, replacing the previous theme's.
+    public static readonly DependencyProperty ThemeProperty = DependencyProperty.Register( "Theme", typeof( Theme ), typeof( ViewBase ),
+      new PropertyMetadata( null, ( d, e ) => ( ( ViewBase )d ).ApplyTheme( ( Theme )e.OldValue, ( Theme )e.NewValue ) ) );
+
+    public Theme Theme
+    {
+      get { return ( Theme )GetValue( ThemeProperty ); }
+      set { SetValue( ThemeProperty, value ); }
+    }
+
+    private void ApplyTheme( Theme oldTheme, Theme newTheme )
+    {
+      var grid = this.ParentDataGridControl;
+      if( grid == null )
+        return;
+
+      if( oldTheme != null )
+        grid.Resources.MergedDictionaries.Remove( oldTheme.Resources );
+
+      if( ( newTheme != null ) && !grid.Resources.MergedDictionaries.Contains( newTheme.Resources ) )
+        grid.Resources.MergedDictionaries.Add( newTheme.Resources );
     }
 
     // The default style key of element under view: its style is keyed ThemeKey(view type, element type) (the
@@ -114,6 +142,27 @@ namespace Xceed.Wpf.DataGrid.Views
   }
 
   public class CardView : UIViewBase
+  {
+  }
+
+  // A grid theme: a dictionary of ThemeKey-keyed styles that the view merges into its grid.
+  public abstract class Theme : DependencyObject
+  {
+    protected Theme()
+      : this( new ResourceDictionary() )
+    {
+    }
+
+    protected Theme( ResourceDictionary resources )
+    {
+      this.Resources = resources;
+    }
+
+    public ResourceDictionary Resources { get; private set; }
+  }
+
+  // The grid's Windows 7 theme: its styles are Generic.xaml's (an empty dictionary of its own).
+  public class Windows7Theme : Theme
   {
   }
 

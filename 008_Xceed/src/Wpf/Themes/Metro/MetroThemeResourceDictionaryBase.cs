@@ -199,12 +199,22 @@ namespace Xceed.Wpf.Themes.Metro
 
 		protected virtual List<Type> GetInitialImplicitTypes()
 		{
-			return new List<Type>() { typeof( ImplicitStyles ) };
+			return new List<Type>() { this.GetInitialImplicitType() };
 		}
 
 		protected virtual List<Type> GetInitialExplicitTypes()
 		{
-			return new List<Type>() { typeof( ExplicitStyles ) };
+			return new List<Type>() { this.GetInitialExplicitType() };
+		}
+
+		protected virtual Type GetInitialImplicitType()
+		{
+			return typeof( ImplicitStyles );
+		}
+
+		protected virtual Type GetInitialExplicitType()
+		{
+			return typeof( ExplicitStyles );
 		}
 
 		protected virtual void AddMiscStyles()
