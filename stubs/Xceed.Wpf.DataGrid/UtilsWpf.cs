@@ -18,3 +18,4 @@ namespace Xceed.Wpf.DataGrid.ValidationRules { internal static class Namespace {
 namespace Xceed.Wpf.DataGrid.MarkupExtensions { internal static class Namespace { } }
 namespace Xceed.Wpf.DataGrid.Atomic { internal static class Namespace { } }
 
+namespace Xceed.Wpf.DataGrid.FilterControls { internal static class Namespace { } }
