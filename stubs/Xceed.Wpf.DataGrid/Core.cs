@@ -23,7 +23,7 @@ using Xceed.Wpf.DataGrid.Views;
 
 namespace Xceed.Wpf.DataGrid
 {
-  public class DataGridControl : ItemsControl, INotifyPropertyChanged
+  public partial class DataGridControl : ItemsControl, INotifyPropertyChanged
   {
     public event PropertyChangedEventHandler PropertyChanged;
 

@@ -19,7 +19,7 @@ using Xceed.Wpf.DataGrid.Views;
 
 namespace Xceed.Wpf.DataGrid
 {
-  public abstract class ColumnBase : DependencyObject, INotifyPropertyChanged
+  public abstract partial class ColumnBase : DependencyObject, INotifyPropertyChanged
   {
     public static readonly DependencyProperty CellEditorProperty = DependencyProperty.Register( "CellEditor", typeof( CellEditor ), typeof( ColumnBase ) );
     public static readonly DependencyProperty CellEditorSelectorProperty = DependencyProperty.Register( "CellEditorSelector", typeof( CellEditorSelector ), typeof( ColumnBase ) );
@@ -182,7 +182,7 @@ namespace Xceed.Wpf.DataGrid
 
   }
 
-  public class MergedColumn : ColumnBase
+  public partial class MergedColumn : ColumnBase
   {
     public ColumnCollection ChildColumns { get; } = new ColumnCollection( null, null );
     public bool HasFixedWidth { get; set; }
@@ -323,7 +323,7 @@ namespace Xceed.Wpf.DataGrid
     private int m_deferCount;
   }
 
-  public class Cell : ContentControl, IWeakEventListener
+  public partial class Cell : ContentControl, IWeakEventListener
   {
     internal const string FieldNamePropertyName = "FieldName";
 
@@ -456,7 +456,7 @@ namespace Xceed.Wpf.DataGrid
   {
   }
 
-  public class ColumnManagerCell : Cell
+  public partial class ColumnManagerCell : Cell
   {
     internal DragSourceManagerBase DragSourceManager { get; set; }
     internal bool IsBeingDragged { get; set; }
@@ -559,7 +559,7 @@ namespace Xceed.Wpf.DataGrid
     public abstract CellEditor SelectCellEditor( ColumnBase column, object item );
   }
 
-  public class Row : Control
+  public partial class Row : Control
   {
     static Row()
     {
@@ -678,7 +678,7 @@ namespace Xceed.Wpf.DataGrid
   {
   }
 
-  public class ColumnManagerRow : Row
+  public partial class ColumnManagerRow : Row
   {
     public static readonly DependencyProperty AllowAutoFilterProperty = DependencyProperty.Register( "AllowAutoFilter", typeof( bool ), typeof( ColumnManagerRow ), new FrameworkPropertyMetadata( true ) );
     public static readonly DependencyProperty AllowSortProperty = DependencyProperty.Register( "AllowSort", typeof( bool ), typeof( ColumnManagerRow ), new FrameworkPropertyMetadata( true ) );
@@ -710,7 +710,7 @@ namespace Xceed.Wpf.DataGrid
     }
   }
 
-  public class GroupHeaderControl : ContentControl, INotifyPropertyChanged
+  public partial class GroupHeaderControl : ContentControl, INotifyPropertyChanged
   {
     public event PropertyChangedEventHandler PropertyChanged;
 
@@ -738,7 +738,7 @@ namespace Xceed.Wpf.DataGrid
     internal Type VisualRootElementType { get { return ( this.ContentTemplate != null && this.ContentTemplate.VisualTree != null ) ? this.ContentTemplate.VisualTree.Type : null; } }
   }
 
-  public class DetailConfiguration : DependencyObject
+  public partial class DetailConfiguration : DependencyObject
   {
     public string RelationName { get; set; }
     public object Title { get; set; }
@@ -770,7 +770,7 @@ namespace Xceed.Wpf.DataGrid
   {
   }
 
-  public class ForeignKeyConfiguration : DependencyObject
+  public partial class ForeignKeyConfiguration : DependencyObject
   {
     public bool? UseDefaultFilterCriterion { get; set; }
     public IValueConverter ForeignKeyValueConverter { get; set; }

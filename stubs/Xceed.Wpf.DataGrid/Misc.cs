@@ -79,7 +79,7 @@ namespace Xceed.Wpf.DataGrid
     }
   }
 
-  public class StatCell : Cell
+  public partial class StatCell : Cell
   {
     public static readonly DependencyProperty ResultPropertyNameProperty = DependencyProperty.Register( "ResultPropertyName", typeof( string ), typeof( StatCell ) );
 
@@ -112,7 +112,7 @@ namespace Xceed.Wpf.DataGrid
     }
   }
 
-  public class FilterRow : Row
+  public partial class FilterRow : Row
   {
     public static readonly DependencyProperty ClearFilterButtonVisibilityProperty = DependencyProperty.Register( "ClearFilterButtonVisibility", typeof( ClearFilterButtonVisibility ), typeof( FilterRow ),
       new FrameworkPropertyMetadata( ClearFilterButtonVisibility.Visible, FrameworkPropertyMetadataOptions.Inherits ) );
@@ -132,13 +132,13 @@ namespace Xceed.Wpf.DataGrid
 
   }
 
-  public class InsertionRow : DataRow
+  public partial class InsertionRow : DataRow
   {
   }
 
   // The list of a column's distinct values (AutoFilterColumn, of the grid's collection view) whose selected ones
   // are the auto-filter values of that field; its commands select all or none.
-  public class AutoFilterControl : ListBox
+  public partial class AutoFilterControl : ListBox
   {
     public static readonly RoutedCommand SelectAllAutoFilterValues = new RoutedCommand( "SelectAllAutoFilterValues", typeof( AutoFilterControl ) );
     public static readonly RoutedCommand ClearAutoFilterValues = new RoutedCommand( "ClearAutoFilterValues", typeof( AutoFilterControl ) );
@@ -500,7 +500,7 @@ namespace Xceed.Wpf.DataGrid
     protected virtual void OnRecyclingCandidatesCleaned( IList<DependencyObject> recyclingCandidates ) { }
   }
 
-  public class DataGridVirtualizingPanel : Panel
+  public partial class DataGridVirtualizingPanel : Panel
   {
   }
 
@@ -546,11 +546,11 @@ namespace Xceed.Wpf.DataGrid
 
 namespace Xceed.Wpf.DataGrid
 {
-  public class DefaultDetailConfiguration : DependencyObject
+  public partial class DefaultDetailConfiguration : DependencyObject
   {
   }
 
-  public class GroupConfiguration : DependencyObject
+  public partial class GroupConfiguration : DependencyObject
   {
   }
 

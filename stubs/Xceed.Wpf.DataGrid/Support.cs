@@ -249,25 +249,20 @@ namespace Xceed.Wpf.DataGrid
     public string Text { get; set; }
   }
 
-  public class FixedCellPanel : Panel
-  {
-    internal double GetFixedWidth() { return 0d; }
-  }
-
   public class DataGridScrollViewer : ScrollViewer
   {
     internal double SynchronizedScrollViewersWidth { get { return this.ExtentWidth; } }
   }
 
-  public class GroupByControl : ItemsControl
+  public partial class GroupByControl : ItemsControl
   {
   }
 
-  public class HierarchicalGroupByControl : ItemsControl
+  public partial class HierarchicalGroupByControl : ItemsControl
   {
   }
 
-  public class GroupNavigationControl : ItemsControl
+  public partial class GroupNavigationControl : ItemsControl
   {
   }
 

@@ -14,7 +14,7 @@ using System.Windows.Media.Animation;
 
 namespace Xceed.Wpf.DataGrid.Views
 {
-  public abstract class ViewBase : Animatable
+  public abstract partial class ViewBase : Animatable
   {
     public ObservableCollection<DataTemplate> Headers { get; } = new ObservableCollection<DataTemplate>();
     public ObservableCollection<DataTemplate> Footers { get; } = new ObservableCollection<DataTemplate>();
@@ -70,7 +70,7 @@ namespace Xceed.Wpf.DataGrid.Views
     }
   }
 
-  public abstract class UIViewBase : ViewBase
+  public abstract partial class UIViewBase : ViewBase
   {
     public static readonly DependencyProperty AdvancedFilterModeProperty = DependencyProperty.RegisterAttached( "AdvancedFilterMode", typeof( AdvancedFilterMode ), typeof( UIViewBase ),
       new FrameworkPropertyMetadata( AdvancedFilterMode.WithAutoFilter ) );
@@ -90,7 +90,7 @@ namespace Xceed.Wpf.DataGrid.Views
 
   }
 
-  public class TableView : UIViewBase, INotifyPropertyChanged
+  public partial class TableView : UIViewBase, INotifyPropertyChanged
   {
     public static readonly DependencyProperty AllowCellSpanningProperty = DependencyProperty.Register( "AllowCellSpanning", typeof( bool ), typeof( TableView ) );
     public static readonly DependencyProperty FixedColumnCountProperty = DependencyProperty.Register( "FixedColumnCount", typeof( int ), typeof( TableView ) );
@@ -137,11 +137,11 @@ namespace Xceed.Wpf.DataGrid.Views
 
   }
 
-  public class TableflowView : TableView
+  public partial class TableflowView : TableView
   {
   }
 
-  public class CardView : UIViewBase
+  public partial class CardView : UIViewBase
   {
   }
 
@@ -166,7 +166,7 @@ namespace Xceed.Wpf.DataGrid.Views
   {
   }
 
-  public class PrintTableView : PrintViewBase
+  public partial class PrintTableView : PrintViewBase
   {
     public int FixedColumnCount { get; set; }
 
@@ -193,7 +193,7 @@ namespace Xceed.Wpf.DataGrid.Views
   }
 
   // A decorator measuring its child but reporting no size of its own; RealDesiredSize is the child's.
-  public class PassiveLayoutDecorator : Decorator
+  public partial class PassiveLayoutDecorator : Decorator
   {
     internal Size RealDesiredSize { get; private set; }
 

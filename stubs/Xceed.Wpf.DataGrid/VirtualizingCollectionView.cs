@@ -17,7 +17,7 @@ using Xceed.Utils.Collections;
 
 namespace Xceed.Wpf.DataGrid
 {
-  public class DataGridVirtualizingCollectionViewSource : CollectionViewSource
+  public partial class DataGridVirtualizingCollectionViewSource : DataGridVirtualizingCollectionViewSourceBase
   {
     public event EventHandler<QueryItemCountEventArgs> QueryItemCount;
     public event EventHandler<QueryItemsEventArgs> QueryItems;
