@@ -459,6 +459,24 @@ namespace Xceed.Wpf.DataGrid
   public partial class ColumnManagerCell : Cell
   {
     internal DragSourceManagerBase DragSourceManager { get; set; }
+
+    protected internal override void PrepareDefaultStyleKey( ViewBase view )
+    {
+      ViewBase.SetDefaultStyleKey( this, view, typeof( ColumnManagerCell ), DefaultStyleKeyProperty );
+    }
+
+    // The cell shows its column's title, and hands the column's filter context down to the
+    // ColumnFilterControlToggleButton of its template (the attached property inherits).
+    protected internal override void PrepareContainer( DataGridContext dataGridContext, object item )
+    {
+      base.PrepareContainer( dataGridContext, item );
+
+      var column = this.ParentColumn;
+      this.Content = ( column != null ) ? column.Title : null;
+
+      if( column != null && ColumnFilterControl.GetColumnFilterContext( this )?.Column != column )
+        ColumnFilterControl.SetColumnFilterContext( this, new ColumnFilterContext { Column = column, DataGridContext = dataGridContext } );
+    }
     internal bool IsBeingDragged { get; set; }
 
     // Sets the column's width (within its bounds).

@@ -135,18 +135,3 @@ namespace Xceed.Wpf.DataGrid
     IBinaryTree<MergedColumnEditorDataItem> Tree { get; }
   }
 }
-
-namespace Xceed.Wpf.DataGrid.Automation
-{
-  internal interface IDataRowAutomationPeer
-  {
-    object Item { get; }
-    bool IsSelected { get; set; }
-    int ItemIndex { get; set; }
-  }
-
-  internal interface IContextualAutomationPeer
-  {
-    void SetDataGridContextPeer( DataGridContextAutomationPeer dataGridContextPeer );
-  }
-}
