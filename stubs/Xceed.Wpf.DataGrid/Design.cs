@@ -807,21 +807,6 @@ namespace Xceed.Wpf.DataGrid.Converters
   public partial class TypeToVisibilityConverter : DependencyObject { }
 }
 
-namespace Xceed.Wpf.DataGrid.FilterCriteria
-{
-  public partial class NotFilterCriterion : FilterCriterion
-  {
-    public FilterCriterion FilterCriterion { get { return ( FilterCriterion )GetValue( FilterCriterionProperty ); } set { SetValue( FilterCriterionProperty, value ); } }
-    public override bool IsMatch( object value ) { return ( this.FilterCriterion == null ) || !this.FilterCriterion.IsMatch( value ); }
-    public override string ToExpression( System.Globalization.CultureInfo culture ) { return "NOT " + ( ( this.FilterCriterion != null ) ? this.FilterCriterion.ToExpression( culture ) : string.Empty ); }
-  }
-
-  partial class NotFilterCriterion
-  {
-    public static readonly DependencyProperty FilterCriterionProperty = DependencyProperty.Register( "FilterCriterion", typeof( object ), typeof( NotFilterCriterion ) );
-  }
-}
-
 namespace Xceed.Wpf.DataGrid.Print
 {
   public partial class PrintVirtualizingStackPanel : DataGridVirtualizingPanel { }

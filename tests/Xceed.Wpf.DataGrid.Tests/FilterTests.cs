@@ -88,6 +88,18 @@ namespace Xceed.Wpf.DataGrid.Tests
       Assert.True( textAgain.IsMatch( "they say \"hi\" and go" ) );
     }
 
+    // (Mono's WindowsBase calls no property changed callbacks and refuses a null value, so the passing on of
+    // changes is not run here and the criterion is cleared.)
+    [Fact]
+    public void NotCriterionInvertsItsCriterion()
+    {
+      var not = new NotFilterCriterion { FilterCriterion = new GreaterThanFilterCriterion( 5 ) };
+      Assert.Equal( new[] { 3, 4, 5 }, new[] { 3, 4, 5, 6 }.Where( v => not.IsMatch( v ) ).ToArray() );
+
+      not.ClearValue( NotFilterCriterion.FilterCriterionProperty );
+      Assert.True( not.IsMatch( 6 ) );
+    }
+
     [Fact]
     public void EmptyCriterionObjectMatchesNothing()
     {

@@ -88,6 +88,47 @@ namespace Xceed.Wpf.DataGrid.FilterCriteria
     }
   }
 
+  // The opposite of another criterion (a value matches when the other does not; with none, every value matches).
+  // The parser has no negation, so the expression is only written.
+  public class NotFilterCriterion : FilterCriterion
+  {
+    public static readonly DependencyProperty FilterCriterionProperty = DependencyProperty.Register( "FilterCriterion", typeof( FilterCriterion ),
+      typeof( NotFilterCriterion ), new PropertyMetadata( null, OnFilterCriterionChanged ) );
+
+    public FilterCriterion FilterCriterion
+    {
+      get { return ( FilterCriterion )GetValue( FilterCriterionProperty ); }
+      set { SetValue( FilterCriterionProperty, value ); }
+    }
+
+    public override bool IsMatch( object value )
+    {
+      return ( this.FilterCriterion == null ) || !this.FilterCriterion.IsMatch( value );
+    }
+
+    public override string ToExpression( CultureInfo culture )
+    {
+      return "NOT (" + ( ( this.FilterCriterion != null ) ? this.FilterCriterion.ToExpression( culture ) : string.Empty ) + ")";
+    }
+
+    private static void OnFilterCriterionChanged( DependencyObject sender, DependencyPropertyChangedEventArgs e )
+    {
+      var criterion = ( NotFilterCriterion )sender;
+      if( e.OldValue != null )
+        ( ( FilterCriterion )e.OldValue ).CriterionChanged -= criterion.OnInnerCriterionChanged;
+
+      if( e.NewValue != null )
+        ( ( FilterCriterion )e.NewValue ).CriterionChanged += criterion.OnInnerCriterionChanged;
+
+      criterion.RaiseCriterionChanged();
+    }
+
+    private void OnInnerCriterionChanged( object sender, EventArgs e )
+    {
+      this.RaiseCriterionChanged();
+    }
+  }
+
   // A criterion on one Value.
   public abstract class RelationalFilterCriterion : FilterCriterion
   {
