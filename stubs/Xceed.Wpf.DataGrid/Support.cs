@@ -249,25 +249,20 @@ namespace Xceed.Wpf.DataGrid
     public string Text { get; set; }
   }
 
-  public class FixedCellPanel : Panel
-  {
-    internal double GetFixedWidth() { return 0d; }
-  }
-
   public class DataGridScrollViewer : ScrollViewer
   {
     internal double SynchronizedScrollViewersWidth { get { return this.ExtentWidth; } }
   }
 
-  public class GroupByControl : ItemsControl
+  public partial class GroupByControl : ItemsControl
   {
   }
 
-  public class HierarchicalGroupByControl : ItemsControl
+  public partial class HierarchicalGroupByControl : ItemsControl
   {
   }
 
-  public class GroupNavigationControl : ItemsControl
+  public partial class GroupNavigationControl : ItemsControl
   {
   }
 
@@ -443,36 +438,5 @@ namespace Xceed.Wpf.DataGrid.Export
     public Column SourceColumn { get; private set; }
     public string FieldName { get { return this.SourceColumn.FieldName; } }
     public object Title { get { return this.SourceColumn.Title; } }
-  }
-}
-
-namespace Xceed.Wpf.DataGrid.Automation
-{
-  public static class AutomationQueryEvents
-  {
-    public static readonly RoutedEvent QueryNameForGroupEvent = Register( "QueryNameForGroup", typeof( RoutedEventHandler ) );
-    public static readonly RoutedEvent QueryNameForDetailEvent = Register( "QueryNameForDetail", typeof( RoutedEventHandler ) );
-    public static readonly RoutedEvent QueryItemTypeForGroupEvent = Register( "QueryItemTypeForGroup", typeof( RoutedEventHandler ) );
-    public static readonly RoutedEvent QueryItemTypeForDetailEvent = Register( "QueryItemTypeForDetail", typeof( RoutedEventHandler ) );
-    public static readonly RoutedEvent QueryItemStatusForGroupEvent = Register( "QueryItemStatusForGroup", typeof( RoutedEventHandler ) );
-    public static readonly RoutedEvent QueryItemStatusForDetailEvent = Register( "QueryItemStatusForDetail", typeof( RoutedEventHandler ) );
-    public static readonly RoutedEvent QueryHelpTextForGroupEvent = Register( "QueryHelpTextForGroup", typeof( RoutedEventHandler ) );
-    public static readonly RoutedEvent QueryHelpTextForDetailEvent = Register( "QueryHelpTextForDetail", typeof( RoutedEventHandler ) );
-    public static readonly RoutedEvent QueryAutomationIdForGroupEvent = Register( "QueryAutomationIdForGroup", typeof( RoutedEventHandler ) );
-    public static readonly RoutedEvent QueryAutomationIdForDetailEvent = Register( "QueryAutomationIdForDetail", typeof( RoutedEventHandler ) );
-
-    private static RoutedEvent Register( string name, Type handlerType )
-    {
-      return EventManager.RegisterRoutedEvent( name, RoutingStrategy.Bubble, handlerType, typeof( AutomationQueryEvents ) );
-    }
-  }
-
-  // Peer of a data row container given directly (no item peer).
-  internal static class DataRowContainerAutomationPeer
-  {
-    internal static AutomationPeer CreatePeerForContainer( FrameworkElement container )
-    {
-      return ( container != null ) ? UIElementAutomationPeer.CreatePeerForElement( container ) : null;
-    }
   }
 }

@@ -14,7 +14,7 @@ using System.Windows.Media.Animation;
 
 namespace Xceed.Wpf.DataGrid.Views
 {
-  public abstract class ViewBase : Animatable
+  public abstract partial class ViewBase : Animatable
   {
     public ObservableCollection<DataTemplate> Headers { get; } = new ObservableCollection<DataTemplate>();
     public ObservableCollection<DataTemplate> Footers { get; } = new ObservableCollection<DataTemplate>();
@@ -25,7 +25,35 @@ namespace Xceed.Wpf.DataGrid.Views
 
     internal void SetParentDataGridControl( DataGridControl dataGridControl )
     {
+      var oldGrid = this.ParentDataGridControl;
+      if( ( oldGrid != null ) && ( this.Theme != null ) )
+        oldGrid.Resources.MergedDictionaries.Remove( this.Theme.Resources );
+
       this.ParentDataGridControl = dataGridControl;
+      this.ApplyTheme( null, this.Theme );
+    }
+
+    // The view's theme: its resources are merged into the grid's, replacing the previous theme's.
+    public static readonly DependencyProperty ThemeProperty = DependencyProperty.Register( "Theme", typeof( Theme ), typeof( ViewBase ),
+      new PropertyMetadata( null, ( d, e ) => ( ( ViewBase )d ).ApplyTheme( ( Theme )e.OldValue, ( Theme )e.NewValue ) ) );
+
+    public Theme Theme
+    {
+      get { return ( Theme )GetValue( ThemeProperty ); }
+      set { SetValue( ThemeProperty, value ); }
+    }
+
+    private void ApplyTheme( Theme oldTheme, Theme newTheme )
+    {
+      var grid = this.ParentDataGridControl;
+      if( grid == null )
+        return;
+
+      if( oldTheme != null )
+        grid.Resources.MergedDictionaries.Remove( oldTheme.Resources );
+
+      if( ( newTheme != null ) && !grid.Resources.MergedDictionaries.Contains( newTheme.Resources ) )
+        grid.Resources.MergedDictionaries.Add( newTheme.Resources );
     }
 
     // The default style key of element under view: its style is keyed ThemeKey(view type, element type) (the
@@ -42,7 +70,7 @@ namespace Xceed.Wpf.DataGrid.Views
     }
   }
 
-  public abstract class UIViewBase : ViewBase
+  public abstract partial class UIViewBase : ViewBase
   {
     public static readonly DependencyProperty AdvancedFilterModeProperty = DependencyProperty.RegisterAttached( "AdvancedFilterMode", typeof( AdvancedFilterMode ), typeof( UIViewBase ),
       new FrameworkPropertyMetadata( AdvancedFilterMode.WithAutoFilter ) );
@@ -62,7 +90,7 @@ namespace Xceed.Wpf.DataGrid.Views
 
   }
 
-  public class TableView : UIViewBase, INotifyPropertyChanged
+  public partial class TableView : UIViewBase, INotifyPropertyChanged
   {
     public static readonly DependencyProperty AllowCellSpanningProperty = DependencyProperty.Register( "AllowCellSpanning", typeof( bool ), typeof( TableView ) );
     public static readonly DependencyProperty FixedColumnCountProperty = DependencyProperty.Register( "FixedColumnCount", typeof( int ), typeof( TableView ) );
@@ -109,11 +137,36 @@ namespace Xceed.Wpf.DataGrid.Views
 
   }
 
-  public class TableflowView : TableView
+  public partial class TableflowView : TableView
   {
   }
 
-  public class PrintTableView : PrintViewBase
+  public partial class CardView : UIViewBase
+  {
+  }
+
+  // A grid theme: a dictionary of ThemeKey-keyed styles that the view merges into its grid.
+  public abstract class Theme : DependencyObject
+  {
+    protected Theme()
+      : this( new ResourceDictionary() )
+    {
+    }
+
+    protected Theme( ResourceDictionary resources )
+    {
+      this.Resources = resources;
+    }
+
+    public ResourceDictionary Resources { get; private set; }
+  }
+
+  // The grid's Windows 7 theme: its styles are Generic.xaml's (an empty dictionary of its own).
+  public class Windows7Theme : Theme
+  {
+  }
+
+  public partial class PrintTableView : PrintViewBase
   {
     public int FixedColumnCount { get; set; }
 
@@ -140,7 +193,7 @@ namespace Xceed.Wpf.DataGrid.Views
   }
 
   // A decorator measuring its child but reporting no size of its own; RealDesiredSize is the child's.
-  public class PassiveLayoutDecorator : Decorator
+  public partial class PassiveLayoutDecorator : Decorator
   {
     internal Size RealDesiredSize { get; private set; }
 
