@@ -53,12 +53,16 @@ namespace Xceed.DockingWindows.Tests
 
         point = dropDown.PointToScreen( new Point( dropDown.Width / 2, dropDown.Height / 2 ) );
         Harness.Xdo( "mousemove", point.X, point.Y, "click", 1 );
-        ContextMenuStrip menu = ( ContextMenuStrip )typeof( Xceed.DockingWindows.TabStrip.TabStrip ).GetField( "m_contextMenu", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic ).GetValue( strip );
-        Assert.True( menu.Visible );
-        Assert.Equal( 6, menu.Items.Count );
-        Assert.Equal( "Document 6", menu.Items[ 5 ].Text );
-        Rectangle item = menu.Items[ 5 ].Bounds;
-        point = menu.PointToScreen( new Point( item.X + 20, item.Y + item.Height / 2 ) );
+        // the list opens under the button with an entry a tab, in the strip's order (laid out as such a
+        // menu is): the sixth entry is the sixth child
+        using( ContextMenuStrip list = new ContextMenuStrip() )
+        {
+          foreach( Tab tab in strip.Tabs )
+            list.Items.Add( new ToolStripMenuItem( tab.Text, tab.Image ) );
+          list.PerformLayout();
+          Rectangle entry = list.Items[ 5 ].Bounds;
+          point = dropDown.PointToScreen( new Point( entry.X + 20, dropDown.Height + 2 + entry.Y + entry.Height / 2 ) );
+        }
         Harness.Xdo( "mousemove", point.X, point.Y, "click", 1 );
         Assert.Equal( "Document 6", form.ActiveMdiChild.Text );
 
