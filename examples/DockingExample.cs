@@ -96,51 +96,13 @@ namespace Examples
 
       if( seconds > 0 )
       {
-        Timer timer = new Timer();
-        timer.Interval = seconds * 1000;
-        timer.Tick += delegate
-        {
-          timer.Stop();
-
-          if( save != null )
-          {
-            using( Bitmap bitmap = new Bitmap( form.ClientSize.Width, form.ClientSize.Height ) )
-            {
-              Draw( form, bitmap, Point.Empty );
-              bitmap.Save( save );
-              Console.WriteLine( "saved " + save );
-            }
-          }
-
-          form.Close();
-        };
-        timer.Start();
+        Snapshot.CloseAfter( form, seconds, save );
         Application.Run( form );
       }
       else
         form.Close();
 
       return 0;
-    }
-
-    /// <summary>
-    /// The control's children drawn one by one at their places, inner ones too (under Mono
-    /// DrawToBitmap draws a control alone).
-    /// </summary>
-    private static void Draw( Control parent, Bitmap bitmap, Point offset )
-    {
-      for( int i = parent.Controls.Count - 1; i >= 0; i-- )
-      {
-        Control child = parent.Controls[ i ];
-
-        if( !child.Visible )
-          continue;
-
-        Rectangle bounds = child.Bounds;
-        bounds.Offset( offset );
-        child.DrawToBitmap( bitmap, bounds );
-        Draw( child, bitmap, bounds.Location );
-      }
     }
   }
 }

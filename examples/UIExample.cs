@@ -52,26 +52,7 @@ namespace Examples
       }
 
       if( seconds > 0 )
-      {
-        Timer timer = new Timer();
-        timer.Interval = seconds * 1000;
-        timer.Tick += delegate
-        {
-          timer.Stop();
-          if( save != null )
-          {
-            using( Bitmap bitmap = new Bitmap( form.ClientSize.Width, form.ClientSize.Height ) )
-            {
-              foreach( Control control in form.Controls )
-                control.DrawToBitmap( bitmap, control.Bounds );
-              bitmap.Save( save );
-              Console.WriteLine( "saved " + save );
-            }
-          }
-          form.Close();
-        };
-        timer.Start();
-      }
+        Snapshot.CloseAfter( form, seconds, save );
 
       Application.Run( form );
       return 0;

@@ -17,12 +17,7 @@ namespace Xceed.DockingWindows.Tests
     public static void Unlock()
     {
       Licenser.Unlock();
-
-      if( !s_listening )
-      {
-        Application.ThreadException += delegate( object sender, System.Threading.ThreadExceptionEventArgs e ) { s_error = e.Exception; };
-        s_listening = true;
-      }
+      Xceed.Tests.Desktop.Listen();
     }
 
     /// <summary>
@@ -85,7 +80,7 @@ namespace Xceed.DockingWindows.Tests
     {
       Bitmap bitmap = new Bitmap( control.ClientSize.Width, control.ClientSize.Height );
       control.DrawToBitmap( bitmap, new Rectangle( Point.Empty, control.ClientSize ) );
-      DrawChildren( control, bitmap, Point.Empty );
+      Examples.Snapshot.Draw( control, bitmap, Point.Empty );
 
       string folder = Environment.GetEnvironmentVariable( "DOCKING_TESTS_PNG" );
 
@@ -95,51 +90,16 @@ namespace Xceed.DockingWindows.Tests
       return bitmap;
     }
 
-    private static void DrawChildren( Control parent, Bitmap bitmap, Point offset )
-    {
-      for( int i = parent.Controls.Count - 1; i >= 0; i-- )
-      {
-        Control child = parent.Controls[ i ];
-
-        if( !child.Visible )
-          continue;
-
-        Rectangle bounds = child.Bounds;
-        bounds.Offset( offset );
-        child.DrawToBitmap( bitmap, bounds );
-        DrawChildren( child, bitmap, bounds.Location );
-      }
-    }
-
     public static void Pump()
     {
-      for( int i = 0; i < 5; i++ )
-        Application.DoEvents();
-
-      Exception error = s_error;
-      s_error = null;
-
-      if( error != null )
-        throw new InvalidOperationException( "The message loop raised an exception.", error );
+      Xceed.Tests.Desktop.Pump();
     }
 
     public static void Xdo( params object[] arguments )
     {
-      using( System.Diagnostics.Process process = System.Diagnostics.Process.Start( new System.Diagnostics.ProcessStartInfo( "xdotool", string.Join( " ", Array.ConvertAll( arguments, a => a.ToString() ) ) ) { UseShellExecute = false } ) )
-      {
-        while( !process.WaitForExit( 20 ) )
-          Pump();
-      }
-
-      for( int i = 0; i < 10; i++ )
-      {
-        System.Threading.Thread.Sleep( 20 );
-        Pump();
-      }
+      Xceed.Tests.Desktop.Xdo( arguments );
     }
 
-    private static bool s_listening;
-    private static Exception s_error;
     private static int s_saved;
   }
 }

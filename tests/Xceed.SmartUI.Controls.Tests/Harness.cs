@@ -12,17 +12,9 @@ namespace Xceed.SmartUI.Controls.Tests
   /// <summary>Shows SmartControls on a form, drives the real X pointer and keyboard (xdotool) and draws controls to bitmaps.</summary>
   internal static class Harness
   {
-    private static bool s_listening;
-    private static Exception s_error;
-
     public static Form Show( params Control[] controls )
     {
-      if( !s_listening )
-      {
-        // An exception in an event handler of the message loop fails the test at the next Pump.
-        Application.ThreadException += delegate( object sender, System.Threading.ThreadExceptionEventArgs e ) { s_error = e.Exception; };
-        s_listening = true;
-      }
+      Xceed.Tests.Desktop.Listen();
       Form form = new Form();
       form.StartPosition = FormStartPosition.Manual;
       form.Location = new Point( 10, 10 );
@@ -54,26 +46,12 @@ namespace Xceed.SmartUI.Controls.Tests
 
     public static void Pump()
     {
-      for( int i = 0; i < 5; i++ )
-        Application.DoEvents();
-      Exception error = s_error;
-      s_error = null;
-      if( error != null )
-        throw new InvalidOperationException( "The message loop raised an exception.", error );
+      Xceed.Tests.Desktop.Pump();
     }
 
     public static void XDo( params object[] arguments )
     {
-      using( System.Diagnostics.Process process = System.Diagnostics.Process.Start( new System.Diagnostics.ProcessStartInfo( "xdotool", string.Join( " ", Array.ConvertAll( arguments, a => a.ToString() ) ) ) { UseShellExecute = false } ) )
-      {
-        while( !process.WaitForExit( 20 ) )
-          Pump();
-      }
-      for( int i = 0; i < 10; i++ )
-      {
-        System.Threading.Thread.Sleep( 20 );
-        Pump();
-      }
+      Xceed.Tests.Desktop.Xdo( arguments );
     }
 
     /// <summary>Clicks the middle of an item with the real pointer.</summary>
