@@ -190,20 +190,9 @@ namespace Xceed.DockingWindows
   }
 
   /// <summary>
-  /// Stand-in: the new position of a splitter between docked windows.
+  /// Stand-in: the arguments of 076's SplitterMovedEventHandler (nothing raises it here).
   /// </summary>
   internal class SplitterMovedEventArgs : EventArgs
   {
-    public SplitterMovedEventArgs( int splitPosition )
-    {
-      m_splitPosition = splitPosition;
-    }
-
-    public int SplitPosition
-    {
-      get { return m_splitPosition; }
-    }
-
-    private int m_splitPosition;
   }
 }

@@ -106,14 +106,6 @@ namespace Xceed.DockingWindows.TabStrip
       }
     }
 
-    protected bool IsHot
-    {
-      get
-      {
-        return m_hot;
-      }
-    }
-
     public int GetExpandedLength()
     {
       int length = ( 2 * c_padding ) + this.GetImageLength();

@@ -307,17 +307,6 @@ namespace Xceed.DockingWindows.TabbedMdi
       return m_manager.TabGroups[ index ];
     }
 
-    internal MdiChildTab GetTab( Form form )
-    {
-      foreach( MdiChildTab tab in m_tabStrip.Tabs )
-      {
-        if( tab.MdiChild == form )
-          return tab;
-      }
-
-      return null;
-    }
-
     private int TabStripHeight
     {
       get

@@ -37,17 +37,6 @@ namespace Xceed.DockingWindows.TabbedMdi
       }
     }
 
-    /// <summary>
-    /// The menu last shown (tab menu or drag menu).
-    /// </summary>
-    internal ContextMenuStrip Menu
-    {
-      get
-      {
-        return m_menu;
-      }
-    }
-
     protected override void OnSelectedTabChanged( EventArgs e )
     {
       MdiChildTab tab = this.SelectedTab as MdiChildTab;

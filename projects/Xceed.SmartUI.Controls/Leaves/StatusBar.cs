@@ -55,12 +55,6 @@ namespace Xceed.SmartUI.Controls.StatusBar
       }
     }
 
-    /// <summary>Reads the key state again (the panel does after each key press).</summary>
-    public void UpdateKeyState()
-    {
-      this.SetKeyState( this.ReadKeyState( false ) );
-    }
-
     internal void SetKeyState( bool value )
     {
       if( m_keyState != value )
