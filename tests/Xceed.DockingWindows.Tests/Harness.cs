@@ -73,20 +73,13 @@ namespace Xceed.DockingWindows.Tests
 
     /// <summary>
     /// The control drawn by DrawToBitmap, its children (and an MDI client's child forms) drawn one
-    /// by one at their places: under Mono DrawToBitmap draws a control alone. With
-    /// DOCKING_TESTS_PNG set to a folder, the picture is saved there too.
+    /// by one at their places: under Mono DrawToBitmap draws a control alone.
     /// </summary>
     public static Bitmap Draw( Control control )
     {
       Bitmap bitmap = new Bitmap( control.ClientSize.Width, control.ClientSize.Height );
       control.DrawToBitmap( bitmap, new Rectangle( Point.Empty, control.ClientSize ) );
       Examples.Snapshot.Draw( control, bitmap, Point.Empty );
-
-      string folder = Environment.GetEnvironmentVariable( "DOCKING_TESTS_PNG" );
-
-      if( !string.IsNullOrEmpty( folder ) )
-        bitmap.Save( System.IO.Path.Combine( folder, control.GetType().Name + "-" + ( s_saved++ ) + ".png" ) );
-
       return bitmap;
     }
 
@@ -99,7 +92,5 @@ namespace Xceed.DockingWindows.Tests
     {
       Xceed.Tests.Desktop.Xdo( arguments );
     }
-
-    private static int s_saved;
   }
 }
