@@ -16,18 +16,8 @@ namespace Xceed.Editors.Tests
     public static void Unlock()
     {
       Licenser.Unlock();
-
-      if( !s_listening )
-      {
-        // An exception in an event handler of the message loop would otherwise only be reported
-        // by WinForms; here it fails the test at the next Pump.
-        Application.ThreadException += delegate( object sender, System.Threading.ThreadExceptionEventArgs e ) { s_error = e.Exception; };
-        s_listening = true;
-      }
+      Xceed.Tests.Desktop.Listen();
     }
-
-    private static bool s_listening;
-    private static Exception s_error;
 
     public static Form Show( params Control[] controls )
     {
@@ -54,14 +44,7 @@ namespace Xceed.Editors.Tests
 
     public static void Pump()
     {
-      for( int i = 0; i < 5; i++ )
-        Application.DoEvents();
-
-      Exception error = s_error;
-      s_error = null;
-
-      if( error != null )
-        throw new InvalidOperationException( "The message loop raised an exception.", error );
+      Xceed.Tests.Desktop.Pump();
     }
 
     /// <summary>
@@ -69,17 +52,7 @@ namespace Xceed.Editors.Tests
     /// </summary>
     public static void Mouse( params object[] arguments )
     {
-      using( System.Diagnostics.Process process = System.Diagnostics.Process.Start( new System.Diagnostics.ProcessStartInfo( "xdotool", string.Join( " ", Array.ConvertAll( arguments, a => a.ToString() ) ) ) { UseShellExecute = false } ) )
-      {
-        while( !process.WaitForExit( 20 ) )
-          Pump();
-      }
-
-      for( int i = 0; i < 10; i++ )
-      {
-        System.Threading.Thread.Sleep( 20 );
-        Pump();
-      }
+      Xceed.Tests.Desktop.Xdo( arguments );
     }
 
     /// <summary>

@@ -21,12 +21,7 @@ namespace Xceed.Grid.Samples.Tests
     {
       Xceed.Grid.Licenser.Unlock();
       Xceed.Editors.Licenser.Unlock();
-
-      if( !s_listening )
-      {
-        Application.ThreadException += delegate( object sender, System.Threading.ThreadExceptionEventArgs e ) { s_error = e.Exception; };
-        s_listening = true;
-      }
+      Xceed.Tests.Desktop.Listen();
     }
 
     /// <summary>
@@ -65,14 +60,7 @@ namespace Xceed.Grid.Samples.Tests
 
     public static void Pump()
     {
-      for( int i = 0; i < 5; i++ )
-        Application.DoEvents();
-
-      Exception error = s_error;
-      s_error = null;
-
-      if( error != null )
-        throw new InvalidOperationException( "The message loop raised an exception.", error );
+      Xceed.Tests.Desktop.Pump();
     }
 
     /// <summary>
@@ -80,17 +68,7 @@ namespace Xceed.Grid.Samples.Tests
     /// </summary>
     public static void Input( params object[] arguments )
     {
-      using( System.Diagnostics.Process process = System.Diagnostics.Process.Start( new System.Diagnostics.ProcessStartInfo( "xdotool", string.Join( " ", Array.ConvertAll( arguments, a => a.ToString() ) ) ) { UseShellExecute = false } ) )
-      {
-        while( !process.WaitForExit( 20 ) )
-          Pump();
-      }
-
-      for( int i = 0; i < 10; i++ )
-      {
-        System.Threading.Thread.Sleep( 20 );
-        Pump();
-      }
+      Xceed.Tests.Desktop.Xdo( arguments );
     }
 
     public static void MoveTo( Control control, Point point )
@@ -134,8 +112,5 @@ namespace Xceed.Grid.Samples.Tests
 
       return count;
     }
-
-    private static bool s_listening;
-    private static Exception s_error;
   }
 }

@@ -4,8 +4,8 @@ using System.Windows.Forms;
 namespace Xceed.Tests
 {
   /// <summary>
-  /// The message loop and the real X pointer and keyboard (xdotool) for the WinForms tests of SmartUI and
-  /// DockingWindows (linked into both).
+  /// The message loop and the real X pointer and keyboard (xdotool) for the WinForms tests (linked into the
+  /// grid samples', SmartUI's and DockingWindows' tests).
   /// </summary>
   internal static class Desktop
   {
