@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
+using Xceed.Utils.Collections;
 
 namespace Xceed.DockingWindows
 {
@@ -107,66 +108,47 @@ namespace Xceed.DockingWindows
   /// The items of a Ctrl+Tab list: CollectionChange when items come or go, ItemChange when one
   /// of them changes its text, image or font.
   /// </summary>
-  internal class CtrlTabItemCollection : IEnumerable
+  internal class CtrlTabItemCollection : ListBase
   {
-    public int Count
-    {
-      get
-      {
-        return m_items.Count;
-      }
-    }
-
     public CtrlTabListItem this[ int index ]
     {
       get
       {
-        return ( CtrlTabListItem )m_items[ index ];
+        return ( CtrlTabListItem )this.ListGetItem( index );
       }
     }
 
     public int Add( CtrlTabListItem item )
     {
-      if( item == null )
-        throw new ArgumentNullException( "item" );
-
-      int index = m_items.Add( item );
-      item.Changed += new EventHandler( this.OnItemChanged );
-      this.OnCollectionChange();
-      return index;
-    }
-
-    public void Remove( CtrlTabListItem item )
-    {
-      if( !m_items.Contains( item ) )
-        return;
-
-      m_items.Remove( item );
-      item.Changed -= new EventHandler( this.OnItemChanged );
-      this.OnCollectionChange();
+      return this.ListAdd( item );
     }
 
     public void Clear()
     {
-      foreach( CtrlTabListItem item in m_items )
+      foreach( CtrlTabListItem item in this )
         item.Changed -= new EventHandler( this.OnItemChanged );
 
-      m_items.Clear();
-      this.OnCollectionChange();
+      this.ListClear();
     }
 
     public int IndexOf( CtrlTabListItem item )
     {
-      return m_items.IndexOf( item );
-    }
-
-    public IEnumerator GetEnumerator()
-    {
-      return m_items.GetEnumerator();
+      return this.ListIndexOf( item );
     }
 
     public event EventHandler CollectionChange;
     public event EventHandler ItemChange;
+
+    protected override void OnInsertComplete( int index, object value )
+    {
+      ( ( CtrlTabListItem )value ).Changed += new EventHandler( this.OnItemChanged );
+      this.OnCollectionChange();
+    }
+
+    protected override void OnClearComplete()
+    {
+      this.OnCollectionChange();
+    }
 
     private void OnCollectionChange()
     {
@@ -179,8 +161,6 @@ namespace Xceed.DockingWindows
       if( this.ItemChange != null )
         this.ItemChange( sender, e );
     }
-
-    private ArrayList m_items = new ArrayList();
   }
 
   /// <summary>
