@@ -17,12 +17,7 @@ namespace Xceed.DockingWindows.Tests
     public static void Unlock()
     {
       Licenser.Unlock();
-
-      if( !s_listening )
-      {
-        Application.ThreadException += delegate( object sender, System.Threading.ThreadExceptionEventArgs e ) { s_error = e.Exception; };
-        s_listening = true;
-      }
+      Xceed.Tests.Desktop.Listen();
     }
 
     /// <summary>
@@ -78,68 +73,24 @@ namespace Xceed.DockingWindows.Tests
 
     /// <summary>
     /// The control drawn by DrawToBitmap, its children (and an MDI client's child forms) drawn one
-    /// by one at their places: under Mono DrawToBitmap draws a control alone. With
-    /// DOCKING_TESTS_PNG set to a folder, the picture is saved there too.
+    /// by one at their places: under Mono DrawToBitmap draws a control alone.
     /// </summary>
     public static Bitmap Draw( Control control )
     {
       Bitmap bitmap = new Bitmap( control.ClientSize.Width, control.ClientSize.Height );
       control.DrawToBitmap( bitmap, new Rectangle( Point.Empty, control.ClientSize ) );
-      DrawChildren( control, bitmap, Point.Empty );
-
-      string folder = Environment.GetEnvironmentVariable( "DOCKING_TESTS_PNG" );
-
-      if( !string.IsNullOrEmpty( folder ) )
-        bitmap.Save( System.IO.Path.Combine( folder, control.GetType().Name + "-" + ( s_saved++ ) + ".png" ) );
-
+      Examples.Snapshot.Draw( control, bitmap, Point.Empty );
       return bitmap;
-    }
-
-    private static void DrawChildren( Control parent, Bitmap bitmap, Point offset )
-    {
-      for( int i = parent.Controls.Count - 1; i >= 0; i-- )
-      {
-        Control child = parent.Controls[ i ];
-
-        if( !child.Visible )
-          continue;
-
-        Rectangle bounds = child.Bounds;
-        bounds.Offset( offset );
-        child.DrawToBitmap( bitmap, bounds );
-        DrawChildren( child, bitmap, bounds.Location );
-      }
     }
 
     public static void Pump()
     {
-      for( int i = 0; i < 5; i++ )
-        Application.DoEvents();
-
-      Exception error = s_error;
-      s_error = null;
-
-      if( error != null )
-        throw new InvalidOperationException( "The message loop raised an exception.", error );
+      Xceed.Tests.Desktop.Pump();
     }
 
     public static void Xdo( params object[] arguments )
     {
-      using( System.Diagnostics.Process process = System.Diagnostics.Process.Start( new System.Diagnostics.ProcessStartInfo( "xdotool", string.Join( " ", Array.ConvertAll( arguments, a => a.ToString() ) ) ) { UseShellExecute = false } ) )
-      {
-        while( !process.WaitForExit( 20 ) )
-          Pump();
-      }
-
-      for( int i = 0; i < 10; i++ )
-      {
-        System.Threading.Thread.Sleep( 20 );
-        Pump();
-      }
+      Xceed.Tests.Desktop.Xdo( arguments );
     }
-
-    private static bool s_listening;
-    private static Exception s_error;
-    private static int s_saved;
   }
 }
