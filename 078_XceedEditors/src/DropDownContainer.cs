@@ -445,6 +445,12 @@ namespace Xceed.Editors
         Marshal.StructureToPtr( new User32.RECT(){ left = prefRectangle.Left, top = prefRectangle.Top, right = prefRectangle.Right, bottom = prefRectangle.Bottom }, m.LParam, true );
         m.Result = new IntPtr( 1 );
       }
+      else if( ( m.Msg >= 0x100 ) && ( m.Msg <= 0x109 ) && ( this.AllowFocus == false ) && ( this.BoundControl is WinTextBoxBase ) )
+      {
+        // Mono focuses a form it shows: the keys of a popup that takes no focus go on to its
+        // editor, which keeps them on Windows.
+        m.Result = Messages.SendMessage( this.BoundControl.Handle, ( uint )m.Msg, m.WParam, m.LParam );
+      }
       else
       {
         base.WndProc( ref m );
