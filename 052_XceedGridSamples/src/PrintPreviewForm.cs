@@ -91,19 +91,20 @@ namespace Xceed.Grid.Samples
 
     /// <summary>
     /// Mono reports a Zoom of 0 while the control fits the page to its window (AutoZoom): the
-    /// fitted zoom is then worked out from the page's size on the screen.
+    /// fitted zoom is then the one Mono shows. It fits the page's image (one pixel a hundredth of
+    /// an inch of the paper) inside an 8-pixel padding, Columns pages wide and Rows + 1 high.
     /// </summary>
     private double ShownZoom()
     {
       if( !m_previewControl.AutoZoom || ( m_previewControl.Zoom > 0 ) )
         return m_previewControl.Zoom;
 
-      Rectangle page = m_document.DefaultPageSettings.Bounds;
-      using( Graphics graphics = m_previewControl.CreateGraphics() )
-      {
-        return Math.Min( m_previewControl.ClientSize.Width / ( page.Width * graphics.DpiX / 100d ),
-                         m_previewControl.ClientSize.Height / ( page.Height * graphics.DpiY / 100d ) );
-      }
+      const int padding = 8;
+      PaperSize paper = m_document.DefaultPageSettings.PaperSize;
+      Size client = m_previewControl.ClientSize;
+      int width = ( client.Width - ( m_previewControl.Columns + 1 ) * padding ) / m_previewControl.Columns;
+      int height = ( client.Height - ( m_previewControl.Rows + 2 ) * padding ) / ( m_previewControl.Rows + 1 );
+      return Math.Min( ( double )width / paper.Width, ( double )height / paper.Height );
     }
 
     private void btnPrevious_Click( object sender, EventArgs e )

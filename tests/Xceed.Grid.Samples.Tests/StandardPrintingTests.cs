@@ -97,14 +97,16 @@ namespace Xceed.Grid.Samples.Tests
 
             previewControl = Harness.FindFirst<PrintPreviewControl>( preview );
             Assert.IsAssignableFrom<GridPrintDocument>( previewControl.Document );
+            // The zoom shown, fitted to the window: the page's width on the screen over its paper's.
+            zoom = ( double )StandardPrintingTests.ShownPageWidth( previewControl ) / previewControl.Document.DefaultPageSettings.PaperSize.Width;
             DialogScript.ClickButton( preview, "Zoom in" );
             return true;
           },
           () =>
           {
-            // The preview zooms in from the page fitted to its window, then out again.
+            // The preview zooms in one step from the page fitted to its window, then out again.
+            Assert.Equal( zoom * 1.25, previewControl.Zoom, 2 );
             zoom = previewControl.Zoom;
-            Assert.True( zoom > 0.2, "zoom " + zoom );
             DialogScript.ClickButton( preview, "Zoom out" );
             return true;
           },
@@ -128,6 +130,33 @@ namespace Xceed.Grid.Samples.Tests
 
         string text = DialogScript.WaitForPrintedText( printed, "Beverages" );
         Assert.Contains( "Seafood", text );
+      }
+    }
+
+    /// <summary>
+    /// The width in pixels of the white page that the preview control shows.
+    /// </summary>
+    private static int ShownPageWidth( Control control )
+    {
+      using( Bitmap bitmap = new Bitmap( control.Width, control.Height ) )
+      {
+        control.DrawToBitmap( bitmap, new Rectangle( Point.Empty, control.Size ) );
+        int left = -1, right = -1;
+
+        for( int x = 0; x < bitmap.Width; x++ )
+        {
+          for( int y = 0; y < bitmap.Height; y++ )
+          {
+            if( bitmap.GetPixel( x, y ).ToArgb() == Color.White.ToArgb() )
+            {
+              left = ( left < 0 ) ? x : left;
+              right = x;
+              break;
+            }
+          }
+        }
+
+        return right - left + 1;
       }
     }
 
