@@ -65,6 +65,9 @@ namespace Xceed.Editors
       this.Dock = DockStyle.Fill;
       this.AutoSize = false;
       this.BorderStyle = BorderStyle.None;
+      // Mono's TextBox constructor sets the window colour through BackColor: no colour was set on
+      // this area, which follows its editor's.
+      m_flags[ MASK_BackColorExplicitelySet ] = false;
     }
 
     [Obsolete( "The TextBoxArea( WinTextBoxBase ) constructor is obsolete and has been replaced by the TextBoxArea() constructor." )]

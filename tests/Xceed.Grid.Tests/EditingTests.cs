@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Drawing;
 using System.Windows.Forms;
 using Xceed.Editors;
 using Xceed.Grid;
@@ -13,6 +14,27 @@ namespace Xceed.Grid.Tests
     private static Control EditorControl( GridControl grid )
     {
       return grid.RootGrid.CellEditorManagerCore.FocusedEditor.Control;
+    }
+
+    /// <summary>
+    /// The pixels a control shows on the screen.
+    /// </summary>
+    private static Color[] ScreenPixels( Control control )
+    {
+      Rectangle bounds = control.RectangleToScreen( control.ClientRectangle );
+
+      using( Bitmap bitmap = new Bitmap( bounds.Width, bounds.Height ) )
+      {
+        using( Graphics graphics = Graphics.FromImage( bitmap ) )
+          graphics.CopyFromScreen( bounds.Location, Point.Empty, bounds.Size );
+
+        Color[] pixels = new Color[ bitmap.Width * bitmap.Height ];
+
+        for( int i = 0; i < pixels.Length; i++ )
+          pixels[ i ] = bitmap.GetPixel( i % bitmap.Width, i / bitmap.Width );
+
+        return pixels;
+      }
     }
 
     [Fact]
@@ -113,6 +135,13 @@ namespace Xceed.Grid.Tests
         form.Input( "key F2" );
         Assert.True( name.IsBeingEdited );
         form.Input( "type X" );
+        // The editor of the selected row shows the typed text in the row's colours: light text
+        // on the selection colour.
+        Assert.True( row.IsSelected );
+        WinTextBox textBox = ( WinTextBox )EditorControl( grid );
+        Color[] shown = EditingTests.ScreenPixels( textBox.TextBoxArea );
+        Assert.True( Array.FindAll( shown, c => c.ToArgb() == textBox.BackColor.ToArgb() ).Length > shown.Length / 2, "the editor shows no selection colour" );
+        Assert.Contains( shown, c => c.GetBrightness() > 0.9f );
         form.Input( "key Return" );
         Assert.False( name.IsBeingEdited );
         Assert.Equal( "ChangX", name.Value );
