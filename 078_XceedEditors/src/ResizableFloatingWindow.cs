@@ -953,7 +953,8 @@ namespace Xceed.Editors
 		internal ResizableFloatingWindow( Control parentControl, Size initialClientSize, bool allowFocus )
 		{
 			m_parentControl = parentControl;
-			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
+			// Mono draws a tool window's caption and frame itself, whatever its ControlBox and Text.
+			this.FormBorderStyle = User32.IsUnix ? System.Windows.Forms.FormBorderStyle.None : System.Windows.Forms.FormBorderStyle.FixedToolWindow;
 
 			m_ownerTopMost = false;
 			

@@ -39,10 +39,9 @@ namespace Xceed.Editors.Tests
         NumericTests.Click( calculator, CalculatorFunctions.Three );
         NumericTests.Click( calculator, CalculatorFunctions.Equal );
         Assert.Equal( 36m, box.Value );
+        Assert.True( calculator.Visible );
 
         // Keys typed while it is open reach it (Mono focuses the drop-down, which hands them on).
-        box.DroppedDown = true;
-        Harness.Pump();
         Harness.Mouse( "type", "--delay", "15", "'+4='" );
         Assert.True( calculator.Visible );
         Assert.Equal( 40m, box.Value );
