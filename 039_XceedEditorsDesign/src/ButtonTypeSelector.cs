@@ -562,7 +562,7 @@ namespace Xceed.Editors.Design
 
 			DataRow dataRow = m_gridImages.DataRows.AddNew();
 			// A null image marks the user row. The selection handlers map it to
-			// ButtonImageType.None.
+			// ButtonImageType.User.
 			dataRow.Cells[ "Image" ].Value = null;
 			dataRow.Cells[ "Description" ].Value = "User (Image property)";
 			dataRow.EndEdit();
@@ -706,7 +706,7 @@ namespace Xceed.Editors.Design
 					{
 						if( (string)dataRow.Cells[ "Description" ].Value == type.BackgroundImageType.ToString()
 							|| ( dataRow.Cells[ "Image" ].Value == null
-							     && type.BackgroundImageType == ButtonBackgroundImageType.None ) )
+							     && type.BackgroundImageType == ButtonBackgroundImageType.User ) )
 						{
 							// Selecting only when the row changes avoids redundant selection
 							// events. Each of those events rebuilds the preview type and re-syncs
@@ -727,10 +727,10 @@ namespace Xceed.Editors.Design
 					{
 						// Matching relies on the description minus spaces equalling the enum name.
 						// For example, "Horizontal Chevron" matches HorizontalChevron. The
-						// null-image user row stands for None.
+						// null-image user row stands for User.
 						if( ((string)dataRow.Cells[ "Description" ].Value).Replace( " ", string.Empty ) == type.ImageType.ToString()
 							|| ( dataRow.Cells[ "Image" ].Value == null
-							     && type.ImageType == ButtonImageType.None ) )
+							     && type.ImageType == ButtonImageType.User ) )
 						{
 							if( this.m_gridImages.CurrentRow != dataRow )
 							{
@@ -755,7 +755,7 @@ namespace Xceed.Editors.Design
 				if( row.Cells[ "Image" ].Value == null )
 				{
 					// Only the glyph is reset; the current background is kept.
-					this.winButtonPreview.ButtonType = new ButtonType( this.winButtonPreview.ButtonType.BackgroundImageType, ButtonImageType.None );
+					this.winButtonPreview.ButtonType = new ButtonType( this.winButtonPreview.ButtonType.BackgroundImageType, ButtonImageType.User );
 					return;
 				}
 
@@ -774,7 +774,7 @@ namespace Xceed.Editors.Design
 				if( row.Cells[ "Image" ].Value == null )
 				{
 					// Only the background is reset; the current glyph is kept.
-					this.winButtonPreview.ButtonType = new ButtonType( ButtonBackgroundImageType.None, this.winButtonPreview.ButtonType.ImageType );
+					this.winButtonPreview.ButtonType = new ButtonType( ButtonBackgroundImageType.User, this.winButtonPreview.ButtonType.ImageType );
 					return;
 				}
 
@@ -893,12 +893,12 @@ namespace Xceed.Editors.Design
 		{
 			return new ArrayList() 
 			{
-				new ButtonType( ButtonBackgroundImageType.Standard, ButtonImageType.None ),
+				new ButtonType( ButtonBackgroundImageType.Standard, ButtonImageType.User ),
 				new ButtonType( ButtonBackgroundImageType.Standard, ButtonImageType.Check ),
 				new ButtonType( ButtonBackgroundImageType.Close, ButtonImageType.Close ),
-				new ButtonType( ButtonBackgroundImageType.None, ButtonImageType.Collapse ),
+				new ButtonType( ButtonBackgroundImageType.User, ButtonImageType.Collapse ),
 				new ButtonType( ButtonBackgroundImageType.Chevron, ButtonImageType.DiagonalPin ),
-				new ButtonType( ButtonBackgroundImageType.None, ButtonImageType.Expand ),
+				new ButtonType( ButtonBackgroundImageType.User, ButtonImageType.Expand ),
 				new ButtonType( ButtonBackgroundImageType.Chevron, ButtonImageType.HorizontalChevron ),
 				new ButtonType( ButtonBackgroundImageType.Help, ButtonImageType.Help ),
 				new ButtonType( ButtonBackgroundImageType.Chevron, ButtonImageType.HorizontalPin ),
@@ -1010,7 +1010,7 @@ namespace Xceed.Editors.Design
 			{
 				if( (string)dataRow.Cells[ "Description" ].Value == m_buttonType.BackgroundImageType.ToString()
 					|| ( dataRow.Cells[ "Image" ].Value == null
-					&& m_buttonType.BackgroundImageType == ButtonBackgroundImageType.None ) )
+					&& m_buttonType.BackgroundImageType == ButtonBackgroundImageType.User ) )
 				{
 					if( this.m_gridBackgrounds.CurrentRow != dataRow )
 					{
@@ -1028,7 +1028,7 @@ namespace Xceed.Editors.Design
 			{
 				if( ((string)dataRow.Cells[ "Description" ].Value).Replace( " ", string.Empty ) == m_buttonType.ImageType.ToString()
 					|| ( dataRow.Cells[ "Image" ].Value == null
-					&& m_buttonType.ImageType == ButtonImageType.None ) )
+					&& m_buttonType.ImageType == ButtonImageType.User ) )
 				{
 					if( this.m_gridImages.CurrentRow != dataRow )
 					{

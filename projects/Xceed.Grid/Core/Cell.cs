@@ -720,6 +720,15 @@ namespace Xceed.Grid
       }
     }
 
+    public int GetFittedHeight( AutoHeightMode mode )
+    {
+      using( Bitmap bitmap = new Bitmap( 1, 1 ) )
+      using( Graphics graphics = Graphics.FromImage( bitmap ) )
+      {
+        return this.GetFittedDisplayHeight( mode, ( this.ParentColumn == null ) ? 0 : this.ParentColumn.Width, graphics, false );
+      }
+    }
+
     #endregion
 
     #region Editing

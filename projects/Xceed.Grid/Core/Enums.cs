@@ -13,6 +13,7 @@ namespace Xceed.Grid
     Editor = 3,
     EditControl = Editor,
     VisibleAndInvisibleCells = 4,
+    GrowOnly = 5,
   }
 
   /// <summary>
@@ -175,6 +176,7 @@ namespace Xceed.Grid
     Rightmost,
     PageLeft,
     PageRight,
+    None,
   }
 
   public enum VerticalDirection

@@ -5,7 +5,7 @@ namespace Xceed.Editors.Design
 {
     class ItemsSelectorGridControl : GridControl
     {
-        public ItemsSelectorGridControl() : base( typeof( ItemsSelectorGridControl ) )
+        public ItemsSelectorGridControl() : base( typeof( ItemsSelectorGridControl ), new RowSelectorPane(), new FixedColumnSplitter() )
         {
         }
 

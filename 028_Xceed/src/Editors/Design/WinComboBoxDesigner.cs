@@ -113,7 +113,7 @@ namespace Xceed.Editors.Design
 			// never ends up holding two.
 			if (null != combo.DropDownButton)
 			{
-				ButtonCollection sideButtons = (combo.SideButtons);
+				WinButtonCollection sideButtons = (combo.SideButtons);
 				if (sideButtons.Contains(combo.DropDownButton))
 					sideButtons.Remove(combo.DropDownButton);
 			}
