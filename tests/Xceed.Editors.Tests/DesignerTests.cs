@@ -107,6 +107,75 @@ namespace Xceed.Editors.Tests
       TypeDescriptor.AddAttributes( typeof( WinButton ), new DesignerAttribute( typeof( MonoWinButtonDesigner ), typeof( IDesigner ) ) );
     }
 
+    [Fact]
+    public void D1_ButtonDesignerChangesTheButtonTypeThroughItsDialog()
+    {
+      using( DesignSurface surface = NewSurface() )
+      {
+        IDesignerHost host = ( IDesignerHost )surface.GetService( typeof( IDesignerHost ) );
+        WinButton button = ( WinButton )host.CreateComponent( typeof( WinButton ) );
+        ( ( Form )host.RootComponent ).Controls.Add( button );
+        ComponentDesigner designer = ( ComponentDesigner )host.GetDesigner( button );
+        ArrayList changed = Changes( surface );
+
+        Answer( dialog =>
+        {
+          if( !( dialog is ButtonTypeSelector ) )
+            return false;
+
+          // The user picks the "Combo" background and the "Check" image in the dialog's two grids, then OK.
+          Select( dialog, "Combo" );
+          Select( dialog, "Check" );
+          Control ok = Find( dialog, control => control is WinButton && control.Text == "OK" );
+          System.Drawing.Point point = ok.PointToScreen( new System.Drawing.Point( ok.Width / 2, ok.Height / 2 ) );
+          Harness.Mouse( "mousemove", point.X, point.Y, "click", 1 );
+          return true;
+        }, () => Verb( designer.Verbs, "Change Type..." ).Invoke() );
+
+        Assert.Equal( new ButtonType( ButtonBackgroundImageType.Combo, ButtonImageType.Check ), button.ButtonType );
+        Assert.Contains( "ButtonType", changed.ToArray() );
+      }
+    }
+
+    private static void Select( Control dialog, string description )
+    {
+      foreach( Control control in Controls( dialog ) )
+      {
+        Xceed.Grid.GridControl grid = control as Xceed.Grid.GridControl;
+        if( grid == null )
+          continue;
+
+        foreach( Xceed.Grid.DataRow row in grid.DataRows )
+        {
+          if( description.Equals( row.Cells[ "Description" ].Value ) )
+          {
+            grid.SelectedRows.Clear();
+            grid.SelectedRows.Add( row );
+            return;
+          }
+        }
+      }
+
+      throw new Xunit.Sdk.XunitException( "no row " + description );
+    }
+
+    private static Control Find( Control parent, Predicate<Control> match )
+    {
+      return Controls( parent ).Find( match );
+    }
+
+    private static System.Collections.Generic.List<Control> Controls( Control parent )
+    {
+      System.Collections.Generic.List<Control> all = new System.Collections.Generic.List<Control>();
+      foreach( Control child in parent.Controls )
+      {
+        all.Add( child );
+        all.AddRange( Controls( child ) );
+      }
+
+      return all;
+    }
+
     private static DesignSurface NewSurface()
     {
       Harness.Unlock();
@@ -177,6 +246,9 @@ namespace Xceed.Editors.Tests
             if( before.Contains( open ) || !open.Visible )
               continue;
 
+            // Stopped while answering: the answer may pump messages (a click).
+            timer.Stop();
+
             try
             {
               // Unanswered after 10 s: the window is closed, so the test fails instead of hanging.
@@ -185,16 +257,18 @@ namespace Xceed.Editors.Tests
               else if( answer( open ) )
                 answered = true;
               else
+              {
+                timer.Start();
                 continue;
-
-              timer.Stop();
+              }
             }
             catch( Exception error )
             {
               failure = error;
-              timer.Stop();
               open.Close();
             }
+
+            return;
           }
         };
 

@@ -23,8 +23,8 @@ namespace Xceed.Grid.Design.Tests
 
       foreach( string typeName in AttributeNameTests.GetDesignTypeNames() )
       {
-        // The combo box editor's items editor needs the items dialogs of the editors' design
-        // assembly, which stay out of the build (Xceed.Editors.Design).
+        // The combo box editor's items editor is built in the editors' design assembly (with its
+        // items dialog, for a WinComboBox), not in the grid design assembly this name gives.
         if( typeName.StartsWith( "Xceed.Editors.Design.ItemsUIEditor," ) )
           continue;
 
