@@ -1,7 +1,8 @@
 // Stand-in: the grid types and dependency properties that Xceed.Wpf.DataGrid.Design's (068) attribute table names
 // beyond what 029 calls (views and surfaces, panels, group-by and navigation parts, collection view sources,
-// descriptions, converters), generated one-liners: each type with its base, each property registered under its
-// name so that the designer can attach attributes to it. Plain: nothing here lays out or converts.
+// descriptions, converters), one-liners kept by hand (each name is one the table uses): each type with its base,
+// each property registered under its name so that the designer can attach attributes to it. Plain: nothing here
+// lays out or converts.
 using System;
 using System.ComponentModel;
 using System.Windows;

@@ -307,6 +307,8 @@ namespace Xceed.Wpf.ListBox
 
     internal event EventHandler<CachedSizeChangedEventArgs> CachedSizeChanged;
 
+    // 017's ItemContainerStyleChangedManager and ContentTemplateChangedManager listen to these; the stand-in's
+    // configurations hold no container style or content template of their own, so they are not raised.
     internal event EventHandler ContainerStyleChanged;
 
     internal event EventHandler ContentTemplateChanged;
@@ -339,18 +341,6 @@ namespace Xceed.Wpf.ListBox
       container.AbsoluteElementWidth = container.ActualElementWidth = m_cachedSize.Width;
       container.AbsoluteElementHeight = container.ActualElementHeight = m_cachedSize.Height;
       return container;
-    }
-
-    internal void OnContainerStyleChanged()
-    {
-      if( this.ContainerStyleChanged != null )
-        this.ContainerStyleChanged( this, EventArgs.Empty );
-    }
-
-    internal void OnContentTemplateChanged()
-    {
-      if( this.ContentTemplateChanged != null )
-        this.ContentTemplateChanged( this, EventArgs.Empty );
     }
   }
 

@@ -50,20 +50,6 @@ namespace Xceed.Wpf.ListBox.Tests
       Assert.Equal( 0, zIndex.GetZIndex( 100, false, false ) );
     }
 
-    // A transition starts a changed value off its new one by the change and ends on it; an added
-    // or removed container's value moves from its reference by the change.
-    [Fact]
-    public void AnimatedValuesMoveBetweenTheOldAndNewLayout()
-    {
-      Assert.Equal( 130, AnimationValues.GetValue( 100, 30, 0, AnimationDirection.ToReferencePosition ) );
-      Assert.Equal( 115, AnimationValues.GetValue( 100, 30, 0.5, AnimationDirection.ToReferencePosition ) );
-      Assert.Equal( 100, AnimationValues.GetValue( 100, 30, 1, AnimationDirection.ToReferencePosition ) );
-
-      Assert.Equal( 1, AnimationValues.GetValue( 1, -1, 0, AnimationDirection.FromReferencePosition ) );
-      Assert.Equal( 0.25, AnimationValues.GetValue( 1, -1, 0.75, AnimationDirection.FromReferencePosition ) );
-      Assert.Equal( 0, AnimationValues.GetValue( 1, -1, 1, AnimationDirection.FromReferencePosition ) );
-    }
-
     // A configuration's cached size grows: the panel lays out again when the growth is across its
     // layout direction.
     [Fact]

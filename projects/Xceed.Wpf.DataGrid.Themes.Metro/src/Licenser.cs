@@ -1,7 +1,6 @@
 // The licence holder of the grid's Metro theme, on the pattern of Xceed.Wpf.DataGrid.Licenser: LicenseKey creates a
 // DataGridLicense (066); the theme's LicenseKey setter calls VerifyLicense, which refuses without a valid key.
 using System;
-using System.ComponentModel;
 using Xceed.Utils.Licensing;
 
 namespace Xceed.Wpf.DataGrid.Themes.Metro
@@ -45,25 +44,9 @@ namespace Xceed.Wpf.DataGrid.Themes.Metro
       }
     }
 
-    internal static XceedLicense License
-    {
-      get
-      {
-        return _license;
-      }
-    }
-
     internal static void Unlock()
     {
       m_fullyUnlock = true;
-    }
-
-    internal static void UnlockInDesignMode()
-    {
-      if( LicenseManager.UsageMode == LicenseUsageMode.Designtime )
-      {
-        Unlock();
-      }
     }
 
     /// <summary>
@@ -80,20 +63,6 @@ namespace Xceed.Wpf.DataGrid.Themes.Metro
       if( _license == null )
       {
         _license = DataGridLicense.CreateLicense( string.Empty, typeof( Licenser ) );
-      }
-    }
-
-    /// <summary>
-    /// Any exception from verification is swallowed.
-    /// </summary>
-    internal static void VerifyLicenseSilently()
-    {
-      try
-      {
-        VerifyLicense();
-      }
-      catch
-      {
       }
     }
 

@@ -38,23 +38,12 @@ namespace Xceed.Wpf.ListBox
 
     protected abstract void Apply( double progress );
 
-    internal static double GetValue( double reference, double change, double progress, AnimationDirection direction )
-    {
-      return AnimationValues.GetValue( reference, change, progress, direction );
-    }
-  }
-
-  /// <summary>
-  /// The value of an animated layout value at a point of its transition (kept free of WPF types).
-  /// ToReferencePosition follows TransitionAnimation.ComputeLayoutInfoValue: the whole change at
-  /// the start, none at the end.
-  /// </summary>
-  internal static class AnimationValues
-  {
+    // ToReferencePosition: the whole change at the start, none at the end (TransitionAnimation's rule); else the
+    // value moves from the reference by the change.
     internal static double GetValue( double reference, double change, double progress, AnimationDirection direction )
     {
       if( direction == AnimationDirection.ToReferencePosition )
-        return reference + change + ( progress * -change );
+        return reference + TransitionAnimation.ComputeLayoutInfoValue( progress, change );
 
       return reference + ( change * progress );
     }

@@ -80,13 +80,7 @@ namespace Microsoft.Windows.Design.Metadata
       m_attributes = attributes;
     }
 
-    public IEnumerable<Type> AttributedTypes { get { return m_attributes.Keys; } }
-
-    public IEnumerable<Attribute> GetCustomAttributes( Type type )
-    {
-      return this.GetCustomAttributes( type, string.Empty );
-    }
-
+    // What a designer host reads: the attributes added for a type (memberName empty) or one of its members.
     public IEnumerable<Attribute> GetCustomAttributes( Type ownerType, string memberName )
     {
       Dictionary<string, IEnumerable<Attribute>> members;
