@@ -298,34 +298,25 @@ namespace Xceed.Wpf.ListBox
   public class ListBoxContainerConfigurationBase
   {
     private readonly Type m_containerType;
-    private Size m_cachedSize = new Size( 100, 24 );
+    private readonly Size m_cachedSize = new Size( 100, 24 );
 
     internal ListBoxContainerConfigurationBase( Type containerType )
     {
       m_containerType = containerType;
     }
 
+    // 017's CachedSizeChangedManager, ItemContainerStyleChangedManager and ContentTemplateChangedManager listen to
+    // these; the stand-in's configurations keep one size and hold no container style or content template of their
+    // own, so they are not raised.
     internal event EventHandler<CachedSizeChangedEventArgs> CachedSizeChanged;
 
-    // 017's ItemContainerStyleChangedManager and ContentTemplateChangedManager listen to these; the stand-in's
-    // configurations hold no container style or content template of their own, so they are not raised.
     internal event EventHandler ContainerStyleChanged;
 
     internal event EventHandler ContentTemplateChanged;
 
     internal Size CachedSize
     {
-      get
-      {
-        return m_cachedSize;
-      }
-      set
-      {
-        Size oldSize = m_cachedSize;
-        m_cachedSize = value;
-        if( oldSize != value && this.CachedSizeChanged != null )
-          this.CachedSizeChanged( this, new CachedSizeChangedEventArgs( oldSize, value ) );
-      }
+      get { return m_cachedSize; }
     }
 
     internal Size PrepareSize

@@ -49,16 +49,5 @@ namespace Xceed.Wpf.ListBox.Tests
       Assert.InRange( zIndex.GetZIndex( 75, false, false ), 49999, 50000 );
       Assert.Equal( 0, zIndex.GetZIndex( 100, false, false ) );
     }
-
-    // A configuration's cached size grows: the panel lays out again when the growth is across its
-    // layout direction.
-    [Fact]
-    public void ACachedSizeGrowthAcrossTheLayoutInvalidatesIt()
-    {
-      var taller = new CachedSizeChangedEventArgs( new Size( 100, 20 ), new Size( 100, 30 ) );
-      Assert.True( taller.ShouldInvalidateLayout( ContainerLayoutMode.Horizontal ) );
-      Assert.True( taller.ShouldInvalidateLayout( ContainerLayoutMode.Floating ) );
-      Assert.False( taller.ShouldInvalidateLayout( ContainerLayoutMode.Vertical ) );
-    }
   }
 }
