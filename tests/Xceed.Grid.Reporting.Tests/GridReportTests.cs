@@ -102,10 +102,10 @@ namespace Xceed.Grid.Reporting.Tests
         int pageCount = controller.GetPreviewPageInfo().Length;
         Assert.True( pageCount > 1, pageCount + " page(s)" );
 
-        string[] before = TestHelper.PrintedPdfs();
+        string[] before = Xceed.Tests.PrintQueue.PrintedPdfs();
         report.Print( new PrinterSettings(), false );
 
-        string pdf = TestHelper.WaitForPrintedPdf( before, "Product 149" );
+        string pdf = Xceed.Tests.PrintQueue.WaitForPrintedPdf( before, "Product 149" );
         string text = TestHelper.PdfText( pdf );
         Assert.Equal( pageCount, text.Split( '\f' ).Length - 1 );
         Assert.Contains( "Product list", text );

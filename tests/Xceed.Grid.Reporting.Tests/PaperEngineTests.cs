@@ -446,11 +446,11 @@ namespace Xceed.Grid.Reporting.Tests
       // 120 lines of 0.2 inch need three pages of the default paper.
       Assert.Equal( 3, previewController.GetPreviewPageInfo().Length );
 
-      string[] before = TestHelper.PrintedPdfs();
+      string[] before = Xceed.Tests.PrintQueue.PrintedPdfs();
       ReportPrintDocument document = new ReportPrintDocument( CreateLinesReport( 120 ), null );
       document.Print();
 
-      string pdf = TestHelper.WaitForPrintedPdf( before, "Line 119" );
+      string pdf = Xceed.Tests.PrintQueue.WaitForPrintedPdf( before, "Line 119" );
       string text = TestHelper.PdfText( pdf );
       Assert.Contains( "Line 0", text );
       Assert.Contains( "Line 119", text );
