@@ -350,11 +350,6 @@ namespace Xceed.Wpf.DataGrid.Automation
       m_propertyManager.InvalidateChildrenCache();
     }
 
-    internal void ScheduleRefreshPeer()
-    {
-      m_propertyManager.InvalidatePeer();
-    }
-
     public event PropertyChangedEventHandler PropertyChanged;
 
     protected virtual void OnPropertyChanged( string propertyName )
