@@ -7,24 +7,6 @@ using Xceed.SSH.Core;
 
 namespace Xceed.SSH.Protocols
 {
-  public enum MessageCode : byte
-  {
-    SSH_MSG_GLOBAL_REQUEST = 80,
-    SSH_MSG_REQUEST_SUCCESS = 81,
-    SSH_MSG_REQUEST_FAILURE = 82,
-    SSH_MSG_CHANNEL_OPEN = 90,
-    SSH_MSG_CHANNEL_OPEN_CONFIRMATION = 91,
-    SSH_MSG_CHANNEL_OPEN_FAILURE = 92,
-    SSH_MSG_CHANNEL_WINDOW_ADJUST = 93,
-    SSH_MSG_CHANNEL_DATA = 94,
-    SSH_MSG_CHANNEL_EXTENDED_DATA = 95,
-    SSH_MSG_CHANNEL_EOF = 96,
-    SSH_MSG_CHANNEL_CLOSE = 97,
-    SSH_MSG_CHANNEL_REQUEST = 98,
-    SSH_MSG_CHANNEL_SUCCESS = 99,
-    SSH_MSG_CHANNEL_FAILURE = 100
-  }
-
   /// <summary>
   /// The connection protocol of RFC 4254: session channels, their windows, requests and close.
   /// </summary>
