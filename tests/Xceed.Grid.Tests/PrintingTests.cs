@@ -23,8 +23,9 @@ namespace Xceed.Grid.Tests
       {
         GridControl grid = form.Grid;
         System.Data.DataTable table = GridForm.CreateProducts();
-        // Other jobs may print on the same queue: this one's PDF is known by a name of its own.
-        string marker = "Printed" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 );
+        // Other jobs may print on the same queue: this one's PDF is known by a name of its own, in digits
+        // (letters such as "ff" print as one ligature, which the PDF's text no longer holds).
+        string marker = "Printed" + new Random().Next( 10000000, 100000000 );
         table.Rows.Add( 7, marker, "Produce", 1234.5m );
         grid.DataSource = table;
         grid.FixedHeaderRows.Add( new ColumnManagerRow() );
