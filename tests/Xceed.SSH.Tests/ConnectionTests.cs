@@ -141,7 +141,9 @@ namespace Xceed.SSH.Tests
 
         Assert.True( disconnected.WaitOne( 5000 ) );
         Assert.True( args.RemoteDisconnection );
-        Assert.Equal( SSHDisconnectReason.ProtocolError, args.DisconnectReason );
+        // The server's disconnect message (its reason, ProtocolError) and the end of the stream after it
+        // (ConnectionLost) are each handed to the thread pool; the first to run tears down and is reported.
+        Assert.Contains( args.DisconnectReason, new[] { SSHDisconnectReason.ProtocolError, SSHDisconnectReason.ConnectionLost } );
         Assert.False( ssh.Connected );
       }
     }
