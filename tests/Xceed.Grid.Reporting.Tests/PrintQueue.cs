@@ -6,7 +6,7 @@ using System.IO;
 namespace Xceed.Tests
 {
   /// <summary>
-  /// The CUPS "PDF" queue the printing tests print to (linked into the grid's tests too).
+  /// The CUPS "PDF" queue the printing tests print to (linked into the grid's and the grid samples' tests too).
   /// </summary>
   internal static class PrintQueue
   {

@@ -66,7 +66,7 @@ namespace Xceed.Grid.Samples.Tests
 
       using( Form form = Harness.Show( demo ) )
       {
-        DateTime printed = DateTime.Now;
+        string[] printed = Xceed.Tests.PrintQueue.PrintedPdfs();
         GenerateReportForm reportForm = null;
 
         DialogScript script = new DialogScript(
@@ -99,7 +99,7 @@ namespace Xceed.Grid.Samples.Tests
 
         script.Click( Harness.Find<WinButton>( demo, "butGenerateReport" ) );
 
-        string text = DialogScript.WaitForPrintedText( printed, "CONFIDENTIAL" );
+        string text = DialogScript.PdfText( Xceed.Tests.PrintQueue.WaitForPrintedPdf( printed, "CONFIDENTIAL" ) );
         Assert.Contains( "Page 1 of ", text );
         Assert.Contains( ( string )northwind.Tables[ "Products" ].Rows[ 0 ][ "ProductName" ], text );
         Assert.Contains( "Total:", text );
@@ -121,7 +121,7 @@ namespace Xceed.Grid.Samples.Tests
       using( Form form = Harness.Show( demo ) )
       {
         GridControl grid = Harness.Find<GridControl>( demo, "gridControl1" );
-        DateTime printed = DateTime.Now;
+        string[] printed = Xceed.Tests.PrintQueue.PrintedPdfs();
         int pageCount = 0;
 
         DialogScript script = new DialogScript(
@@ -149,7 +149,7 @@ namespace Xceed.Grid.Samples.Tests
 
         script.Click( Harness.Find<WinButton>( demo, "butGenerateCodeReport" ) );
 
-        string text = DialogScript.WaitForPrintedText( printed, "Product pricing and stock report" );
+        string text = DialogScript.PdfText( Xceed.Tests.PrintQueue.WaitForPrintedPdf( printed, "Product pricing and stock report" ) );
         Assert.True( pageCount > 1 );
         Assert.Equal( pageCount, text.Split( '\f' ).Length - 1 );
         Assert.Contains( "Page : 001", text );

@@ -35,7 +35,7 @@ namespace Xceed.Grid.Samples.Tests
 
       using( Form form = Harness.Show( demo ) )
       {
-        DateTime printed = DateTime.Now;
+        string[] printed = Xceed.Tests.PrintQueue.PrintedPdfs();
         PrintPreviewDialog preview = null;
         int pageCount = 0;
 
@@ -63,7 +63,7 @@ namespace Xceed.Grid.Samples.Tests
 
         script.Click( Harness.Find<WinButton>( demo, "btnPrintPreview" ) );
 
-        string text = DialogScript.WaitForPrintedText( printed, "Beverages" );
+        string text = DialogScript.PdfText( Xceed.Tests.PrintQueue.WaitForPrintedPdf( printed, "Beverages" ) );
         Assert.True( pageCount > 0 );
         Assert.Equal( pageCount, text.Split( '\f' ).Length - 1 );
         Assert.Contains( "Condiments", text );
@@ -83,7 +83,7 @@ namespace Xceed.Grid.Samples.Tests
 
       using( Form form = Harness.Show( demo ) )
       {
-        DateTime printed = DateTime.Now;
+        string[] printed = Xceed.Tests.PrintQueue.PrintedPdfs();
         Form preview = null;
         PrintPreviewControl previewControl = null;
         double zoom = 0;
@@ -128,7 +128,7 @@ namespace Xceed.Grid.Samples.Tests
 
         script.Click( Harness.Find<WinButton>( demo, "btnPrintCustomPreview" ) );
 
-        string text = DialogScript.WaitForPrintedText( printed, "Beverages" );
+        string text = DialogScript.PdfText( Xceed.Tests.PrintQueue.WaitForPrintedPdf( printed, "Beverages" ) );
         Assert.Contains( "Seafood", text );
       }
     }
@@ -412,38 +412,6 @@ namespace Xceed.Grid.Samples.Tests
       }
 
       return null;
-    }
-
-    /// <summary>
-    /// The text (pdftotext) of the PDF the CUPS "PDF" queue (cups-pdf; see
-    /// tests/Xceed.Grid.Reporting.Tests/printer.sh) wrote for a job printed after the given time;
-    /// Mono gives every job the same title, so the job is told by the text it holds.
-    /// </summary>
-    public static string WaitForPrintedText( DateTime printedAfter, string holding )
-    {
-      string folder = "/var/spool/cups-pdf/" + System.Environment.UserName;
-      DateTime limit = DateTime.Now.AddSeconds( 60 );
-
-      while( DateTime.Now < limit )
-      {
-        System.Threading.Thread.Sleep( 1000 );
-
-        if( !Directory.Exists( folder ) )
-          continue;
-
-        foreach( string file in Directory.GetFiles( folder, "*.pdf" ) )
-        {
-          FileInfo info = new FileInfo( file );
-          if( info.LastWriteTime < printedAfter.AddSeconds( -1 ) || info.Length == 0 )
-            continue;
-
-          string text = PdfText( file );
-          if( text.Contains( holding ) )
-            return text;
-        }
-      }
-
-      throw new TimeoutException( "No PDF holding \"" + holding + "\" came out of the CUPS PDF printer in " + folder + " (run printer.sh)." );
     }
 
     public static string Run( string program, string arguments )
