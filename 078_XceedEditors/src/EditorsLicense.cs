@@ -48,6 +48,26 @@ namespace Xceed.Editors
     }
 
     /// <summary>
+    /// The latest editors version among AllowedVersions, which the license analyser is started with.
+    /// </summary>
+    public static XceedLicense.ProductVersion LatestVersionStatic
+    {
+      get
+      {
+        XceedLicense.ProductVersion latest = null;
+
+        foreach( XceedLicense.ProductVersion productVersion in new EditorsLicense().AllowedVersions )
+        {
+          if( ( productVersion.Product == LicenseProduct.XceedEditorsNET )
+            && ( ( latest == null ) || ( productVersion.MaxVersion.CompareTo( latest.MaxVersion ) > 0 ) ) )
+            latest = productVersion;
+        }
+
+        return latest;
+      }
+    }
+
+    /// <summary>
     /// The licenser type that the base class uses to look up and validate the key.
     /// </summary>
     protected override Type LicenseeType

@@ -186,7 +186,7 @@ namespace Xceed.Workbooks.NET.Formulas
 					if ( cell.Value == null )
 						continue;
 
-					if ( cell.DataType == DataType.Numeric )
+					if ( cell.DataType == DataType.Number )
 						returnValue.Add( Convert.ToDouble( cell.Value ) * invertSignMultiplier );
 					else if ( cell.DataType == DataType.DateTime )
 						returnValue.Add( ( ( DateTime )cell.Value ).ToOADate( ) * invertSignMultiplier );
