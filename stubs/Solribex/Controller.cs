@@ -138,7 +138,7 @@ namespace Solribex.Controller
       if( item == null || this.Items.Contains( item ) )
         return false;
       this.Items.Add( item );
-      this.SetChanged( "Items" );
+      this.SetChanged( "ItemAdded" );
       return true;
     }
 
@@ -152,6 +152,7 @@ namespace Solribex.Controller
       if( index < 0 )
         return false;
       this.Items[ index ] = item;
+      this.SetChanged( "ItemUpdated" );
       this.OnCancelOrConfirmEditModel( item );
       return true;
     }
@@ -161,7 +162,7 @@ namespace Solribex.Controller
       TModel item = Unwrap( model );
       bool removed = ( item != null ) && this.Items.Remove( item );
       if( removed )
-        this.SetChanged( "Items" );
+        this.SetChanged( "ItemRemoved" );
       return removed;
     }
 
@@ -171,9 +172,38 @@ namespace Solribex.Controller
       return ( ( wrapper != null ) ? wrapper.ModelInstance : model ) as TModel;
     }
 
+    /// <summary>A provider over the items as they are at each read, so a reloaded grid shows added, changed and removed items.</summary>
     public override IItemsProviderBase GetItemsProvider()
     {
-      return new ItemsProvider<EditableItemWrapper<TModel>>() { Items = this.Items.Select( model => new EditableItemWrapper<TModel>( model ) ).ToList() };
+      return new LiveItemsProvider( this.Items );
+    }
+
+    /// <summary>Wraps the model info's items at each read, keeping the wrapper of an item that is still there.</summary>
+    private class LiveItemsProvider : ItemsProvider<EditableItemWrapper<TModel>>
+    {
+      private readonly IList<TModel> m_models;
+
+      public LiveItemsProvider( IList<TModel> models )
+      {
+        m_models = models;
+      }
+
+      private void Refresh()
+      {
+        this.Items = m_models.Select( model => _items.FirstOrDefault( wrapper => object.ReferenceEquals( wrapper.ModelInstance, model ) ) ?? new EditableItemWrapper<TModel>( model ) ).ToList();
+      }
+
+      protected override IEnumerable<EditableItemWrapper<TModel>> Query()
+      {
+        this.Refresh();
+        return base.Query();
+      }
+
+      public override System.Collections.IEnumerable Distinct( string propertyName, Type foreignType, Type unitType )
+      {
+        this.Refresh();
+        return base.Distinct( propertyName, foreignType, unitType );
+      }
     }
   }
 

@@ -220,8 +220,7 @@ namespace Solribex.SOA.Search
 
     public bool IsMatch( object model )
     {
-      PropertyInfo property = model.GetType().GetProperty( this.PropertyName );
-      object value = ( property == null ) ? null : property.GetValue( model, null );
+      object value = Solribex.VirtualizingCollection.ItemsProvider<object>.GetPropertyValue( model, this.PropertyName );
       if( this.Operator == MatchOperator.IsNull )
         return value == null;
       return object.Equals( value, this.Value ) || ( value != null && this.Value != null && value.ToString() == this.Value.ToString() );
