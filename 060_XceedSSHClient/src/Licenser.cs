@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using Xceed.FileSystem;
 using Xceed.SSH.Core;
 using Xceed.SSH.Protocols;
@@ -52,6 +53,14 @@ namespace Xceed.SSH.Client
 
     internal static void VerifyLicense()
     {
+      if( LicenseList.Count == 0 )
+      {
+        if( LicenseManager.UsageMode != LicenseUsageMode.Designtime )
+        {
+          // We are in Runtime and the Add LicenseKey.
+          CreateNewLicense( string.Empty );
+        }
+      }
     }
 
     private static void CreateNewLicense( string licenseKey )

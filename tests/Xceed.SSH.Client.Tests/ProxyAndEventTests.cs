@@ -67,11 +67,28 @@ namespace Xceed.SSH.Client.Tests
     }
 
     [Fact]
-    public void TheLicenseKeyIsRefusedAndTheJobsRunWithoutOne()
+    public void TheLicenseKeyIsRefusedAndTheSessionsStopWithoutALicence()
     {
       Assert.Throws<LicenseException>( () => Licenser.LicenseKey = "any key" );
       Assert.Equal( string.Empty, Licenser.LicenseKey );
       Assert.Throws<LicenseException>( () => Xceed.SSH.SFtp.Licenser.LicenseKey = "any key" );
+
+      using( SSHClient ssh = SshTestServer.Connect() )
+      using( ExecuteCommandSession session = new ExecuteCommandSession( ssh ) )
+      {
+        LicenseManager.CurrentContext = new LicenseContext();
+
+        try
+        {
+          // At run time, with no licence in the list, the check registers the empty key, which is refused.
+          Assert.Throws<LicenseException>( () => session.Connect( "true" ) );
+          Assert.Throws<LicenseException>( () => new SFtpSession( ssh ) );
+        }
+        finally
+        {
+          SshTestServer.DesignTime();
+        }
+      }
     }
   }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Net.Sockets;
@@ -35,18 +36,33 @@ namespace Xceed.SSH.Client.Tests
     private static readonly object s_lock = new object();
     private static bool s_started;
 
+    /// <summary>
+    /// Starts the servers if needed and makes the client's licence check pass at design time.
+    /// </summary>
     public static void EnsureStarted()
     {
       lock( s_lock )
       {
-        if( s_started )
-          return;
+        if( !s_started )
+        {
+          if( !IsListening( Port ) || !IsListening( BannerPort ) || !IsListening( ProxyPort ) || !IsListening( Socks4ProxyPort ) )
+            RunScript( "servers.sh" );
 
-        if( !IsListening( Port ) || !IsListening( BannerPort ) || !IsListening( ProxyPort ) || !IsListening( Socks4ProxyPort ) )
-          RunScript( "servers.sh" );
+          s_started = true;
+        }
 
-        s_started = true;
+        DesignTime();
       }
+    }
+
+    /// <summary>
+    /// Makes LicenseManager.UsageMode report Designtime: the client's VerifyLicense() then skips
+    /// the empty-key registration.
+    /// </summary>
+    public static void DesignTime()
+    {
+      if( LicenseManager.UsageMode != LicenseUsageMode.Designtime )
+        LicenseManager.CurrentContext = new DesignTimeContext();
     }
 
     /// <summary>A client connected and authenticated by password.</summary>
@@ -114,6 +130,17 @@ namespace Xceed.SSH.Client.Tests
       catch( SocketException )
       {
         return false;
+      }
+    }
+
+    private class DesignTimeContext : LicenseContext
+    {
+      public override LicenseUsageMode UsageMode
+      {
+        get
+        {
+          return LicenseUsageMode.Designtime;
+        }
       }
     }
   }
