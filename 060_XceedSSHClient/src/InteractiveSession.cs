@@ -665,7 +665,7 @@ namespace Xceed.SSH.Client
 			dataPacket.RecipientChannel = this.ChannelInternal.RecipientChannel;
 			dataPacket.SetData( buffer, offset, count );
 
-			// Each call becomes one channel data payload; count is not split here against the
+			// Each call becomes one channel data payload, which SendPayload sends in pieces of the
 			// remote packet size.
 			this.TraceWriterInternal.WriteLine( "InteractiveSession.WriteData( {1} bytes #{0} )", this.ChannelInternal.RecipientChannel, count );
 			this.ChannelInternal.SendPayload( this.PacketIOManagerInternal, dataPacket, true );

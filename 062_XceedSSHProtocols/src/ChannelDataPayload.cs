@@ -8,6 +8,8 @@ namespace Xceed.SSH.Protocols
 		private byte[] m_data;
 		private int m_offset;
 		private int m_count;
+		// Where the data given to SetData starts: SetDataWindow's offset counts from there.
+		private int m_start;
 
 		public ChannelDataPayload()
 		{
@@ -51,12 +53,12 @@ namespace Xceed.SSH.Protocols
 		{
 			if( count < 0 )
 			{
-				m_offset = 0;
+				m_offset = m_start = 0;
 				m_count = m_data.Length;
 			}
 			else
 			{
-				m_offset = offset;
+				m_offset = m_start + offset;
 				m_count = count;
 			}
 		}
@@ -64,8 +66,9 @@ namespace Xceed.SSH.Protocols
 		public void SetData( byte[] data, int offset, int count )
 		{
 			m_data = data;
+			m_start = offset;
 
-			SetDataWindow( offset, count );
+			SetDataWindow( 0, count );
 		}
 
 		public byte[] Data

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Security.Cryptography;
 using System.Text;
 using Xunit;
 
@@ -57,6 +58,33 @@ namespace Xceed.SSH.Client.Tests
         Assert.Null( output.ReadLine() );
         Assert.True( session.SessionCompletedWaitHandle.WaitOne( 20000 ) );
         Assert.Equal( 5, session.ExitStatus );
+      }
+    }
+
+    /// <summary>
+    /// A write from inside a buffer, then Stream.CopyTo's 80 KB writes, each more than the server
+    /// takes in one packet (32 KB): every byte reaches the command, which hashes the 3 MB.
+    /// </summary>
+    [Fact]
+    public void EveryByteWrittenToTheInputReachesTheCommand()
+    {
+      const int Size = 3 * 1024 * 1024;
+      byte[] data = new byte[ Size ];
+      new Random( 11 ).NextBytes( data );
+      string hash = BitConverter.ToString( SHA256.Create().ComputeHash( data ) ).Replace( "-", string.Empty ).ToLowerInvariant();
+
+      using( SSHClient ssh = SshTestServer.Connect() )
+      using( ExecuteCommandSession session = new ExecuteCommandSession( ssh ) )
+      {
+        Stream output = session.GetOutputStream();
+        session.Connect( "head -c " + Size + " | sha256sum" );
+        Stream input = session.GetInputStream();
+        input.Write( data, 0, 1 );
+        input.Write( data, 1, 40000 );
+        new MemoryStream( data, 40001, Size - 40001 ).CopyTo( input );
+
+        Assert.True( session.SessionCompletedWaitHandle.WaitOne( 30000 ) );
+        Assert.Equal( hash + "  -\n", new StreamReader( output ).ReadToEnd() );
       }
     }
   }

@@ -423,21 +423,33 @@ namespace Xceed.SSH.Protocols
     }
 
     /// <summary>
-    /// Sends a payload on this channel; a data payload first waits until the server's window
-    /// holds it (RFC 4254 section 5.2).
+    /// Sends a payload on this channel; a data payload goes in pieces of at most the server's
+    /// maximum packet size, each first waiting until the server's window holds it (RFC 4254
+    /// section 5.2).
     /// </summary>
     public int SendPayload( SSHPacketIOManager packetIOManager, SSHPacketPayload payload, bool trace )
     {
       ISSHConnectionProtocolChannelWindowDataConsumer consumer = payload as ISSHConnectionProtocolChannelWindowDataConsumer;
 
-      if( consumer != null )
+      if( consumer == null )
+        return packetIOManager.SendPayload( payload, trace );
+
+      int consumption = consumer.ComputeWindowDataConsumption();
+      int pieceSize = (int)Math.Max( 1, Math.Min( consumption, this.MaximumRemotePacketLength - consumer.GetPacketOverhead() ) );
+      int timeout = packetIOManager.ConnectionManager.ReceivePayloadTimeout;
+      int sent = 0;
+      int offset = 0;
+
+      do
       {
-        int consumption = consumer.ComputeWindowDataConsumption();
-        int timeout = packetIOManager.ConnectionManager.ReceivePayloadTimeout;
+        int count = Math.Min( pieceSize, consumption - offset );
+
+        if( count < consumption )
+          consumer.SetDataWindow( offset, count );
 
         lock( m_windowLock )
         {
-          while( m_remoteWindow < consumption )
+          while( m_remoteWindow < count )
           {
             if( this.State == SSHConnectionProtocolChannelState.Closed )
               throw new SSHConnectionProtocolException( "Channel {0} is closed.", this );
@@ -446,11 +458,15 @@ namespace Xceed.SSH.Protocols
               throw new SSHTimeoutException( timeout, "SSHConnectionProtocolChannel.SendPayload()", "window adjustment" );
           }
 
-          m_remoteWindow -= consumption;
+          m_remoteWindow -= count;
         }
-      }
 
-      return packetIOManager.SendPayload( payload, trace );
+        sent += packetIOManager.SendPayload( payload, trace );
+        offset += count;
+      }
+      while( offset < consumption );
+
+      return sent;
     }
 
     /// <summary>
