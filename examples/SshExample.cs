@@ -1,5 +1,7 @@
 using System;
+using System.ComponentModel;
 using System.IO;
+using System.Net.Sockets;
 using System.Text;
 using Xceed.SSH.Client;
 using Xceed.SSH.Core;
@@ -65,7 +67,12 @@ namespace Examples
           }
         }
       }
-      catch( SSHException exception )
+      catch( LicenseException exception )
+      {
+        Console.Error.WriteLine( "Licence: " + exception.Message );
+        return 1;
+      }
+      catch( Exception exception ) when( ( exception is SSHException ) || ( exception is SocketException ) )
       {
         Console.Error.WriteLine( "SSH error: " + exception.Message );
         return 1;
