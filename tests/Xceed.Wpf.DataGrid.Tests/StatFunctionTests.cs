@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection.Metadata;
+using System.Reflection.PortableExecutable;
 using Xceed.Wpf.DataGrid.Stats;
 using Xunit;
 
@@ -81,6 +84,31 @@ namespace Xceed.Wpf.DataGrid.Tests
       Assert.True( new SumFunction( "a", "X" ).IsEquivalent( new SumFunction( "b", "X" ) ) );
       Assert.False( new SumFunction( "a", "X" ).IsEquivalent( new AverageFunction( "a", "X" ) ) );
       Assert.NotEmpty( new StandardDeviationFunction( "sd", "X" ).PrerequisiteFunctions );
+    }
+
+    [Fact]
+    public void StatRowTemplatesHaveAPrefixForTheGridNamespace()
+    {
+      // StatRowTemplateBuilder.CreateTemplate writes StatRow and StatCell with the assembly's XmlnsPrefix and
+      // parses them back with it. Read from the metadata: the assembly's ThemeInfo is of PresentationFramework,
+      // which Mono lacks, so its attributes can't be made here.
+      using( var pe = new PEReader( File.OpenRead( typeof( StatFunction ).Assembly.Location ) ) )
+      {
+        var reader = pe.GetMetadataReader();
+        var prefixes = reader.GetAssemblyDefinition().GetCustomAttributes().Select( reader.GetCustomAttribute )
+          .Where( a => a.Constructor.Kind == HandleKind.MemberReference
+            && reader.GetString( reader.GetTypeReference( ( TypeReferenceHandle )reader.GetMemberReference( ( MemberReferenceHandle )a.Constructor ).Parent ).Name ) == "XmlnsPrefixAttribute" )
+          .Select( a =>
+          {
+            var blob = reader.GetBlobReader( a.Value );
+            blob.ReadUInt16();
+            return new[] { blob.ReadSerializedString(), blob.ReadSerializedString() };
+          } ).ToList();
+
+        var prefix = Assert.Single( prefixes );
+        Assert.Equal( "http://schemas.xceed.com/wpf/xaml/datagrid", prefix[ 0 ] );
+        Assert.False( string.IsNullOrEmpty( prefix[ 1 ] ) );
+      }
     }
   }
 }

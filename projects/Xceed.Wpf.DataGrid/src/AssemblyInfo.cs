@@ -7,3 +7,5 @@ using System.Windows.Markup;
 // The grid's XAML namespace (the sample page and ThemeExplorer name it).
 [assembly: XmlnsDefinition( "http://schemas.xceed.com/wpf/xaml/datagrid", "Xceed.Wpf.DataGrid" )]
 [assembly: XmlnsDefinition( "http://schemas.xceed.com/wpf/xaml/datagrid", "Xceed.Wpf.DataGrid.Views" )]
+// Its prefix: StatRowTemplateBuilder writes and parses its StatRow templates with it.
+[assembly: XmlnsPrefix( "http://schemas.xceed.com/wpf/xaml/datagrid", "dg" )]
