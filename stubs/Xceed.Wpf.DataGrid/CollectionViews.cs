@@ -527,11 +527,11 @@ namespace Xceed.Wpf.DataGrid
 
   internal abstract partial class VirtualPageManager
   {
-    // Runs a query on the thread pool (now, or first when urgent).
+    // Runs a query on the scheduler the manager was made with (its dispatcher's), as ExecuteQuery does.
     private void QueueQuery( Task task, bool urgent )
     {
       if( task.Status == TaskStatus.Created )
-        task.Start( TaskScheduler.Default );
+        task.Start( m_taskScheduler );
     }
   }
 }
