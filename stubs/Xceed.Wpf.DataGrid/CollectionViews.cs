@@ -124,6 +124,15 @@ namespace Xceed.Wpf.DataGrid
     private FilterCriteriaMode m_filterCriteriaMode = FilterCriteriaMode.And;
   }
 
+  // A source declared in XAML: its view is a DataGridCollectionView over the source.
+  public partial class DataGridCollectionViewSource
+  {
+    static DataGridCollectionViewSource()
+    {
+      CollectionViewTypeProperty.OverrideMetadata( typeof( DataGridCollectionViewSource ), new FrameworkPropertyMetadata( typeof( DataGridCollectionView ) ) );
+    }
+  }
+
   public sealed class DistinctValuesDictionary
   {
     internal DistinctValuesDictionary( DataGridCollectionViewBase collectionView )

@@ -149,6 +149,15 @@ namespace Xceed.Wpf.DataGrid
       typeof( DataGridContext ), typeof( DataGridControl ), new FrameworkPropertyMetadata( null, FrameworkPropertyMetadataOptions.Inherits ) );
     public static readonly DependencyProperty DataGridContextProperty = DataGridContextPropertyKey.DependencyProperty;
 
+    // Styled by its own type (Generic.xaml's template holds the header and footer panels); a source that is not
+    // a collection view is viewed through a DataGridCollectionView, whose item properties filter it.
+    static DataGridControl()
+    {
+      DefaultStyleKeyProperty.OverrideMetadata( typeof( DataGridControl ), new FrameworkPropertyMetadata( typeof( DataGridControl ) ) );
+      ItemsSourceProperty.OverrideMetadata( typeof( DataGridControl ), new FrameworkPropertyMetadata( null,
+        ( d, value ) => ( value == null || value is ICollectionView ) ? value : new DataGridCollectionView( ( IEnumerable )value ) ) );
+    }
+
     public DataGridControl()
     {
       Licenser.VerifyLicense();
@@ -319,7 +328,46 @@ namespace Xceed.Wpf.DataGrid
       if( view != null )
         view.SetParentDataGridControl( grid );
 
+      foreach( var templates in GetHeadersFooters( e.OldValue as ViewBase ) )
+        templates.CollectionChanged -= grid.OnHeadersFootersChanged;
+
+      foreach( var templates in GetHeadersFooters( view ) )
+        templates.CollectionChanged += grid.OnHeadersFootersChanged;
+
+      grid.OnHeadersFootersChanged( null, null );
       grid.ViewChanged?.Invoke( grid, EventArgs.Empty );
+    }
+
+    public override void OnApplyTemplate()
+    {
+      base.OnApplyTemplate();
+      this.ScrollViewer = this.GetTemplateChild( "PART_ScrollViewer" ) as ScrollViewer;
+      this.FixedHeadersHostPanel = this.GetTemplateChild( "PART_FixedHeadersHostPanel" ) as Panel;
+      this.FixedFootersHostPanel = this.GetTemplateChild( "PART_FixedFootersHostPanel" ) as Panel;
+      this.OnHeadersFootersChanged( null, null );
+    }
+
+    // The view's fixed headers, headers, footers and fixed footers, in that order.
+    private static IEnumerable<ObservableCollection<DataTemplate>> GetHeadersFooters( ViewBase view )
+    {
+      return ( view == null ) ? Enumerable.Empty<ObservableCollection<DataTemplate>>() : new[] { view.FixedHeaders, view.Headers, view.Footers, view.FixedFooters };
+    }
+
+    // Each template of the view's headers and footers is shown by a HeaderFooterItem in its panel of the grid's
+    // template (which prepares the row the template makes).
+    private void OnHeadersFootersChanged( object sender, NotifyCollectionChangedEventArgs e )
+    {
+      var panels = new[] { this.FixedHeadersHostPanel, this.GetTemplateChild( "PART_HeadersHostPanel" ) as Panel, this.GetTemplateChild( "PART_FootersHostPanel" ) as Panel, this.FixedFootersHostPanel };
+      var templates = GetHeadersFooters( this.View ).ToList();
+      for( int i = 0; i < panels.Length; i++ )
+      {
+        if( panels[ i ] == null )
+          continue;
+
+        panels[ i ].Children.Clear();
+        foreach( var template in ( i < templates.Count ) ? templates[ i ] : Enumerable.Empty<DataTemplate>() )
+          panels[ i ].Children.Add( new HeaderFooterItem { ContentTemplate = template } );
+      }
     }
 
     internal event EventHandler ViewChanged;

@@ -577,6 +577,7 @@ namespace Xceed.Wpf.DataGrid
     public abstract CellEditor SelectCellEditor( ColumnBase column, object item );
   }
 
+  [System.Windows.Markup.ContentProperty( "Cells" )]
   public partial class Row : Control
   {
     static Row()
@@ -647,12 +648,14 @@ namespace Xceed.Wpf.DataGrid
       return cell != null;
     }
 
+    // The cells set in the row's template are kept for their columns; the others are made.
     protected virtual void SynchronizeActualAndTemplateCells( DataGridContext dataGridContext, ColumnCollection columns, bool hasVirtualizingCellsHost )
     {
+      var templateCells = m_templateCells ?? ( m_templateCells = this.Cells.ToList() );
       this.Cells.Clear();
-      foreach( var column in columns.Where( c => c.Visible ) )
+      foreach( var column in ( ( IEnumerable<ColumnBase> )columns ?? Enumerable.Empty<ColumnBase>() ).Where( c => c.Visible ) )
       {
-        var cell = this.CreateCell( column );
+        var cell = templateCells.FirstOrDefault( c => c.FieldName == column.FieldName ) ?? this.CreateCell( column );
         if( !this.IsValidCellType( cell ) )
           continue;
 
@@ -671,6 +674,8 @@ namespace Xceed.Wpf.DataGrid
 
       return list;
     }
+
+    private List<Cell> m_templateCells;
   }
 
   public class CellCollection : Collection<Cell>
@@ -751,6 +756,16 @@ namespace Xceed.Wpf.DataGrid
 
   public class HeaderFooterItem : ContentPresenter
   {
+    // The row its template made is prepared for the grid's context, its template standing for its item.
+    public override void OnApplyTemplate()
+    {
+      base.OnApplyTemplate();
+      var row = this.Container as Row;
+      var dataGridContext = DataGridControl.GetDataGridContext( this );
+      if( row != null && dataGridContext != null )
+        row.PrepareContainerForItem( dataGridContext, this.ContentTemplate );
+    }
+
     // The element the template made, and its type.
     public DependencyObject Container { get { return ( System.Windows.Media.VisualTreeHelper.GetChildrenCount( this ) > 0 ) ? System.Windows.Media.VisualTreeHelper.GetChild( this, 0 ) : null; } }
     internal Type VisualRootElementType { get { return ( this.ContentTemplate != null && this.ContentTemplate.VisualTree != null ) ? this.ContentTemplate.VisualTree.Type : null; } }

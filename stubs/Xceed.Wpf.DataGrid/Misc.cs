@@ -110,6 +110,14 @@ namespace Xceed.Wpf.DataGrid
       get { return GetValue( ResultConverterParameterProperty ); }
       set { SetValue( ResultConverterParameterProperty, value ); }
     }
+
+    // The cell shows its statistic over the grid's view (none without a result name).
+    protected internal override void PrepareContainer( DataGridContext dataGridContext, object item )
+    {
+      base.PrepareContainer( dataGridContext, item );
+      var collectionView = dataGridContext.ItemsSourceCollection as DataGridCollectionView;
+      this.Content = ( collectionView != null && !string.IsNullOrEmpty( this.ResultPropertyName ) ) ? collectionView.GetStatFunctionResult( this.ResultPropertyName ) : null;
+    }
   }
 
   public partial class FilterRow : Row
@@ -128,6 +136,11 @@ namespace Xceed.Wpf.DataGrid
     internal void InvalidateRequerySuggested()
     {
       System.Windows.Input.CommandManager.InvalidateRequerySuggested();
+    }
+
+    protected override Cell CreateCell( ColumnBase column )
+    {
+      return new FilterCell();
     }
 
   }
