@@ -124,6 +124,15 @@ namespace Xceed.Wpf.DataGrid
     private FilterCriteriaMode m_filterCriteriaMode = FilterCriteriaMode.And;
   }
 
+  // A source declared in XAML: its view is a DataGridCollectionView over the source.
+  public partial class DataGridCollectionViewSource
+  {
+    static DataGridCollectionViewSource()
+    {
+      CollectionViewTypeProperty.OverrideMetadata( typeof( DataGridCollectionViewSource ), new FrameworkPropertyMetadata( typeof( DataGridCollectionView ) ) );
+    }
+  }
+
   public sealed class DistinctValuesDictionary
   {
     internal DistinctValuesDictionary( DataGridCollectionViewBase collectionView )
@@ -527,11 +536,11 @@ namespace Xceed.Wpf.DataGrid
 
   internal abstract partial class VirtualPageManager
   {
-    // Runs a query on the thread pool (now, or first when urgent).
+    // Runs a query on the scheduler the manager was made with (its dispatcher's), as ExecuteQuery does.
     private void QueueQuery( Task task, bool urgent )
     {
       if( task.Status == TaskStatus.Created )
-        task.Start( TaskScheduler.Default );
+        task.Start( m_taskScheduler );
     }
   }
 }
