@@ -186,7 +186,8 @@ namespace Xceed.SmartUI
       }
     }
 
-    public Rectangle DisplayRectangle
+    /// <summary>The part of Bounds that shows the item (all of it, unless the item keeps room of its own).</summary>
+    public virtual Rectangle DisplayRectangle
     {
       get { return this.Bounds; }
     }

@@ -43,6 +43,10 @@ namespace Xceed.SmartUI.Controls.Tests
         Assert.True( newItem.ParentSmartControl.PointToScreen( Point.Empty ).Y == menuBar.PointToScreen( new Point( 0, file.Bounds.Bottom ) ).Y, "line 43" );
         Assert.False( separator.CanBeSelected, "line 44" );
 
+        // the pointer over Recent opens its sub-menu; a click on Recent leaves it open
+        Harness.Click( recent );
+        Assert.True( recent.IsDropDownOpen, "click on Recent" );
+
         // the keyboard moves past the separator; the sub-menu opens to the right
         newItem.Select();
         Harness.Pump();

@@ -25,10 +25,12 @@ namespace Xceed.SmartUI.Controls.Tests
 
       using( Form form = Harness.Show( tree ) )
       {
-        // collapsed: the children take no room; expanded: they show indented under their node
+        // collapsed: the children take no room; the box at the left of a top-level node expands it: they
+        // show indented under their node
         Assert.Equal( 0, reports.Bounds.Height );
-        documents.Expanded = true;
-        Harness.Pump();
+        Rectangle row = documents.Bounds;
+        Harness.Click( tree, new Point( row.Left + 8, row.Top + row.Height / 2 ) );
+        Assert.True( documents.Expanded, "top-level box" );
         Assert.True( reports.Bounds.Top >= documents.Bounds.Bottom, "below" );
         Assert.True( reports.Bounds.Left > documents.Bounds.Left, "indented" );
 
@@ -50,7 +52,11 @@ namespace Xceed.SmartUI.Controls.Tests
         Harness.Click( tree, new Point( bounds.Left - 8, bounds.Top + bounds.Height / 2 ) );
         Assert.False( reports.Expanded, "minus" );
         using( Bitmap bitmap = Harness.Draw( tree ) )
+        {
           Assert.True( Harness.Inked( bitmap, new Rectangle( bounds.Left - 12, bounds.Top, 10, bounds.Height ) ) > 5, "box drawn" );
+          Assert.True( Harness.Inked( bitmap, new Rectangle( row.Left + 1, row.Top, 16, row.Height ) ) > 5, "top-level box drawn" );
+          Assert.Equal( 0, Harness.Inked( bitmap, new Rectangle( music.Bounds.Left + 1, music.Bounds.Top, 16, music.Bounds.Height ) ) );
+        }
 
         // a collapsed node takes the selection from its hidden child
         year.Selected = true;

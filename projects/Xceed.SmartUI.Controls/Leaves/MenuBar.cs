@@ -222,6 +222,13 @@ namespace Xceed.SmartUI.Controls.MenuBar
       base.OnKeyDown( e );
     }
 
+    /// <summary>A click opens the sub-menu and leaves it open (the pointer over the entry has often opened it already).</summary>
+    protected override void OnClick( SmartItemClickEventArgs e )
+    {
+      if( !this.IsDropDownOpen )
+        base.OnClick( e );
+    }
+
     /// <summary>A menu entry with an arrow at its right.</summary>
     protected override void PaintForeground( SmartItemPaintEventArgs e )
     {

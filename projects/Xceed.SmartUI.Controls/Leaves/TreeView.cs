@@ -84,6 +84,23 @@ namespace Xceed.SmartUI.Controls.TreeView
       get { return this.RootSmartControl as SmartTreeView; }
     }
 
+    /// <summary>A top-level node shows itself right of the room of its plus/minus box, where the tree's click toggles it (a sub-node's box is in its parent's indent).</summary>
+    public override Rectangle DisplayRectangle
+    {
+      get
+      {
+        Rectangle bounds = base.DisplayRectangle;
+        int box = this.BoxRoom;
+        return new Rectangle( bounds.X + box, bounds.Y, Math.Max( 0, bounds.Width - box ), bounds.Height );
+      }
+    }
+
+    /// <summary>The width of the tree's toggle zone for a top-level node, else 0.</summary>
+    private int BoxRoom
+    {
+      get { return ( this.ParentItem != null || this.TreeView == null ) ? 0 : ( this.ImageSize.Width == 0 ? 16 : this.ImageSize.Width ) + 3; }
+    }
+
     protected override void OnMouseEnter( EventArgs e )
     {
       this.Invalidate();
@@ -124,12 +141,15 @@ namespace Xceed.SmartUI.Controls.TreeView
     {
       Size text = Size.Ceiling( SmartPaint.MeasureString( graphics, this.Text, font, format ) );
       int imageWidth = this.HasImage ? this.ImageSize.Width + 3 : 0;
-      return new Size( imageWidth + text.Width + 4, Math.Max( text.Height, this.ImageSize.Height ) + 2 );
+      return new Size( this.BoxRoom + imageWidth + text.Width + 4, Math.Max( text.Height, this.ImageSize.Height ) + 2 );
     }
 
     protected override void PaintForeground( SmartItemPaintEventArgs e )
     {
-      this.PaintNode( e.SmartPaint, e.Bounds );
+      int box = this.BoxRoom;
+      if( box > 0 )
+        PaintBox( e.Graphics, this, e.Bounds.X + box / 2, e.Bounds.Y + e.Bounds.Height / 2 );
+      this.PaintNode( e.SmartPaint, new Rectangle( e.Bounds.X + box, e.Bounds.Y, e.Bounds.Width - box, e.Bounds.Height ) );
     }
 
     /// <summary>The image, then the text, highlighted when selected and underlined when hot-tracked.</summary>
@@ -195,17 +215,23 @@ namespace Xceed.SmartUI.Controls.TreeView
             int bottom = ( i + 1 < visible.Count ) ? visible[ i + 1 ].Bounds.Y + visible[ i + 1 ].Bounds.Height / 2 : middle;
             e.Graphics.DrawLine( pen, lineX, bounds.Y, lineX, bottom );
           }
-          if( treeView.ShowPlusMinus && child.Items.Count > 0 && child is IExpandable )
-          {
-            Rectangle box = new Rectangle( lineX - 4, middle - 4, 8, 8 );
-            e.Graphics.FillRectangle( SystemBrushes.Window, box );
-            e.Graphics.DrawRectangle( SystemPens.ControlDark, box );
-            e.Graphics.DrawLine( SystemPens.ControlText, box.X + 2, middle, box.Right - 2, middle );
-            if( !( (IExpandable)child ).Expanded )
-              e.Graphics.DrawLine( SystemPens.ControlText, lineX, box.Y + 2, lineX, box.Bottom - 2 );
-          }
+          PaintBox( e.Graphics, child, lineX, middle );
         }
       }
+    }
+
+    /// <summary>The plus/minus box of a node that has sub-nodes, centred on x, middle.</summary>
+    private static void PaintBox( Graphics graphics, SmartItem node, int x, int middle )
+    {
+      SmartTreeView treeView = node.RootSmartControl as SmartTreeView;
+      if( treeView == null || !treeView.ShowPlusMinus || node.Items.Count == 0 || !( node is IExpandable ) )
+        return;
+      Rectangle box = new Rectangle( x - 4, middle - 4, 8, 8 );
+      graphics.FillRectangle( SystemBrushes.Window, box );
+      graphics.DrawRectangle( SystemPens.ControlDark, box );
+      graphics.DrawLine( SystemPens.ControlText, box.X + 2, middle, box.Right - 2, middle );
+      if( !( (IExpandable)node ).Expanded )
+        graphics.DrawLine( SystemPens.ControlText, x, box.Y + 2, x, box.Bottom - 2 );
     }
   }
 }
