@@ -79,8 +79,10 @@ namespace Xceed.DockingWindows.Tests
         Assert.Equal( manager.MdiClient.Width, second.Bounds.Right );
         Assert.Equal( new[] { "adding 1", "added 1" }, events );
 
-        // the form of the new group lies right of the splitter, under its own strip
+        // the form of the new group lies right of the splitter, under its own strip, inside the client's
+        // edge (Mono keeps a 2-pixel one): no scroll bars come
         Form third = second.MdiForms[ 0 ];
+        Assert.True( third.Right <= manager.MdiClient.ClientSize.Width && third.Bottom <= manager.MdiClient.ClientSize.Height, "inside the edge" );
         Assert.Equal( second.Bounds.Left + TabbedMdiTabGroup.SplitterSize, third.Left );
         Assert.Equal( second.TabStrip.Bottom - manager.MdiClient.Top, third.Top );
 
@@ -122,6 +124,7 @@ namespace Xceed.DockingWindows.Tests
         Assert.Equal( 0, second.Bounds.Left );
         Assert.Equal( manager.MdiClient.Width, second.Bounds.Width );
         Assert.Equal( 0, third.Left );
+        Assert.True( third.Right <= manager.MdiClient.ClientSize.Width, "one group inside the edge" );
       }
       finally
       {

@@ -334,6 +334,9 @@ namespace Xceed.DockingWindows.TabbedMdi
         }
       }
 
+      // The manager sizes the groups by the client's bounds; the strip and forms stay inside its edge.
+      content.Intersect( m_manager.MdiClient.ClientRectangle );
+
       if( content.Width < 0 )
         content.Width = 0;
 
