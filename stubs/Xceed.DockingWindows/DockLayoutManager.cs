@@ -35,6 +35,7 @@ namespace Xceed.DockingWindows
       m_autoHideFrameAppearance = new AutoHideFrameAppearance( this );
       m_root = new DockLayoutGroup( this );
       m_contextMenu = new ContextMenuStrip();
+      m_contextMenu.Opening += new CancelEventHandler( this.OnContextMenuOpening );
       this.AddMenuItem( "&Floating", ToolWindowState.Floating );
       this.AddMenuItem( "Doc&kable", ToolWindowState.Docked );
       this.AddMenuItem( "&Auto Hide", ToolWindowState.AutoHide );
@@ -493,11 +494,26 @@ namespace Xceed.DockingWindows
     }
 
     /// <summary>
+    /// Keeps the tab strip the menu opens on: Mono leaves SourceControl null for a menu shown by Show( control, point ),
+    /// so the strip under the mouse is taken.
+    /// </summary>
+    private void OnContextMenuOpening( object sender, CancelEventArgs e )
+    {
+      m_menuSource = m_contextMenu.SourceControl;
+
+      foreach( DockedWindow dockedWindow in m_dockedWindows )
+      {
+        if( ( m_menuSource == null ) && dockedWindow.TabStrip.Visible && dockedWindow.TabStrip.RectangleToScreen( dockedWindow.TabStrip.ClientRectangle ).Contains( Control.MousePosition ) )
+          m_menuSource = dockedWindow.TabStrip;
+      }
+    }
+
+    /// <summary>
     /// The context menu of a docked window's tab strip sets the state of that window's group.
     /// </summary>
     private void OnContextMenuItemClick( object sender, EventArgs e )
     {
-      Control source = m_contextMenu.SourceControl;
+      Control source = m_menuSource;
       DockedWindow dockedWindow = ( source == null ) ? null : source.Parent as DockedWindow;
 
       if( dockedWindow != null )
@@ -523,6 +539,7 @@ namespace Xceed.DockingWindows
     private DockingStyle m_style = DockingStyle.VS2003;
     private bool m_allowFloating = true;
     private ContextMenuStrip m_contextMenu;
+    private Control m_menuSource;
     private ToolWindowCollection m_toolWindows;
     private AutoHideFrameAppearance m_autoHideFrameAppearance;
     private AutoHideMessageFilter m_messageFilter;

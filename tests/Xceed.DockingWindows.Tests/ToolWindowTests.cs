@@ -72,8 +72,12 @@ namespace Xceed.DockingWindows.Tests
         Harness.Xdo( "keyup", "ctrl" );
         Assert.Same( properties, group.SelectedToolWindow );
 
-        group.State = ToolWindowState.Floating;
-        Harness.Pump();
+        // the Floating item of the tab's menu (a right click on the tab) floats the group
+        point = Harness.TabCenter( strip.Tabs[ 0 ] );
+        Harness.Xdo( "mousemove", point.X, point.Y, "click", 3 );
+        Rectangle item = manager.ContextMenu.Items[ 0 ].Bounds;
+        point = manager.ContextMenu.PointToScreen( new Point( item.X + 20, item.Y + item.Height / 2 ) );
+        Harness.Xdo( "mousemove", point.X, point.Y, "click", 1 );
         Assert.Equal( ToolWindowState.Floating, properties.State );
         Assert.True( solution.FloatingWindow.Visible );
 
