@@ -25,8 +25,10 @@ namespace Xceed.Document.NET
   {
     internal static void ConvertToPdfInternal( Document document, string fileName, string password )
     {
-      using( var file = new FileStream( fileName, FileMode.Create, FileAccess.Write ) )
-        ConvertToPdfInternal( document, file, password );
+      // Made in memory first, so a refusal (such as Xceed.Pdf's licence) leaves no file.
+      var memory = new MemoryStream();
+      ConvertToPdfInternal( document, memory, password );
+      File.WriteAllBytes( fileName, memory.ToArray() );
     }
 
     /// <summary>Writes the document as PDF to the stream; a password is not supported and is ignored.</summary>

@@ -35,6 +35,19 @@ namespace Xceed.Document.NET.Tests
     }
 
     [Fact]
+    public void Job2_InlineTagInListItem_NestedList_AndTableAcrossTheTextWidth()
+    {
+      var path = TestHelpers.TempFile();
+      var document = Document.Create( path );
+      document.Sections[ 0 ].PageWidth = 419.5; // A5: 5510 twips between the margins
+      document.InsertHtml( "<ul><li><b>bold</b> item</li><li>outer<ul><li>inner one</li><li>inner two</li></ul></li><li>last</li></ul><table><tr><td>a</td><td>b</td></tr></table>" );
+      document.Save();
+
+      Assert.Equal( "bold item|0\nouter|0\ninner one|1\ninner two|1\nlast|0\n5510", TestHelpers.Docx( path,
+        "for p in doc.paragraphs: print(p.text + '|' + str(p._p.pPr.numPr.ilvl.val))\nprint(sum(int(w) for w in doc.tables[0]._tbl.xpath('w:tblGrid/w:gridCol/@w:w')))" ) );
+    }
+
+    [Fact]
     public void Job2_EmptyHtml_AddsNothing()
     {
       var document = Document.Create( TestHelpers.TempFile() );

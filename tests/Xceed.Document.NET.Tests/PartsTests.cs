@@ -80,8 +80,10 @@ namespace Xceed.Document.NET.Tests
       var path = TestHelpers.TempFile();
       var document = Document.Create( path );
       var date = new DateTime( 2024, 5, 1, 10, 0, 0, DateTimeKind.Utc );
-      var comment = document.InsertParagraph( "Commented text" ).AddComment( "Please check", "Ann Lee", date );
+      var paragraph = document.InsertParagraph( "Commented text" );
+      var comment = paragraph.AddComment( "Please check", "Ann Lee", date );
       var reply = comment.AddReply( "Checked", "Bob Ray", date.AddHours( 1 ) );
+      Assert.Equal( new[] { "Please check", "Checked" }, paragraph.Comments.Select( c => c.Text ).ToArray() );
       comment.Like( "Carl Day" );
       comment.Resolved = true;
       document.Save();
@@ -155,6 +157,17 @@ namespace Xceed.Document.NET.Tests
       var again = new SignatureLine( loaded, loaded.Xml.Descendants( V + "shape" ).Single().Parent.Parent );
       Assert.Equal( "jane@example.com", again.SignerEmail );
       Assert.Equal( line.Id, again.Id );
+    }
+
+    [Fact]
+    public void TwoSignatureLines_HaveDifferentShapeIds()
+    {
+      var document = Document.Create( TestHelpers.TempFile() );
+      var paragraph = document.InsertParagraph( "Sign here: " );
+      paragraph.InsertSignatureLine( new SignatureLineOptions { Signer = "Jane Doe" } );
+      paragraph.InsertSignatureLine( new SignatureLineOptions { Signer = "John Roe" } );
+      var ids = document.Xml.Descendants( V + "shape" ).Select( s => s.Attribute( "id" ).Value ).ToArray();
+      Assert.Equal( 2, ids.Distinct().Count() );
     }
 
     [Fact]

@@ -43,6 +43,22 @@ namespace Xceed.Document.NET.Tests
     }
 
     [Fact]
+    public void Job3_SplitPieces_KeepTheHeaderPicturesAndLinks()
+    {
+      // Made and split unsaved; the header, picture and link come before the numbering part.
+      var document = ThreeChapters();
+      document.Sections[ 0 ].AddHeader().InsertParagraph( "Company header" );
+      document.InsertParagraph( "Logo " ).AppendPicture( document.AddImage( new MemoryStream( HelperFunctions.BlankPng ) ), 20, 20 );
+      document.InsertHtml( "<p><a href=\"https://example.com/\">Site</a></p><ol><li>Point</li></ol>" );
+      var piece = Path.Combine( Path.GetDirectoryName( TestHelpers.TempFile() ), "piece.docx" );
+      document.Split( new HeadingSplitOptions() )[ 2 ].SaveAs( piece );
+
+      Assert.Equal( "Company header|Chapter Three|image/png|https://example.com/", TestHelpers.Docx( piece,
+        "print(doc.sections[0].header.paragraphs[0].text + '|' + doc.paragraphs[0].text + '|' + doc.part.related_parts[doc.inline_shapes[0]._inline.xpath('.//a:blip/@r:embed')[0]].content_type" +
+        " + '|' + doc.part.rels[doc.element.body.xpath('.//w:hyperlink/@r:id')[0]].target_ref)" ) );
+    }
+
+    [Fact]
     public void Split_ByPageBreakSectionAndBookmark_CutsWhereEachMarkIs()
     {
       var document = Document.Create( TestHelpers.TempFile() );

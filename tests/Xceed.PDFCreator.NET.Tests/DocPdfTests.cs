@@ -53,5 +53,15 @@ namespace Xceed.PDFCreator.NET.Tests
       Assert.Matches( @"South\s+95", text );
       Assert.True( text.IndexOf( "Sales by region:" ) < text.IndexOf( "Region" ) );
     }
+
+    [Fact]
+    public void Job4_PdfLicenceRefused_LeavesNoFile()
+    {
+      typeof( Xceed.Pdf.Licenser ).GetField( "_license", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static ).SetValue( null, null );
+      var path = Path.Combine( Path.GetTempPath(), "pdfcreatortests_" + Guid.NewGuid().ToString( "N" ) + ".pdf" );
+
+      Assert.Equal( 1, Examples.PdfCreatorExample.Run( new[] { path } ) );
+      Assert.False( File.Exists( path ) );
+    }
   }
 }

@@ -63,6 +63,8 @@ namespace Xceed.Document.NET
   public class Paragraph : DocumentElement
   {
     private List<Comment> m_comments;
+    /// <summary>Lists inserted after this item while it is not yet in a body; the HTML import places them.</summary>
+    internal readonly List<List> ListsAfter = new List<List>();
 
     internal Paragraph( Document document, XElement xml, int startIndex, ContainerType parentContainerType = ContainerType.None ) : base( document, xml )
     {
@@ -176,6 +178,11 @@ namespace Xceed.Document.NET
     /// <summary>Inserts the list's items after this paragraph.</summary>
     public List InsertListAfterSelf( List list )
     {
+      if( this.Xml.Parent == null )
+      {
+        this.ListsAfter.Add( list );
+        return list;
+      }
       XElement previous = this.Xml;
       foreach( var item in list.Items )
       {
@@ -281,7 +288,8 @@ namespace Xceed.Document.NET
       this.Document.GetCommentsIds().AddCommentElement( comment );
       this.Document.GetCommentsExtensible().AddCommentElement( comment );
       this.Document.GetPeople().AddPerson( comment.Person );
-      this.Comments.Add( comment );
+      // A list already read takes it; otherwise the getter finds it by its range start.
+      m_comments?.Add( comment );
       return comment;
     }
 
@@ -292,7 +300,8 @@ namespace Xceed.Document.NET
         throw new ArgumentNullException( "options" );
       var image = this.Document.AddImage( new System.IO.MemoryStream( HelperFunctions.BlankPng ), ".png" );
       var id = Guid.NewGuid();
-      var shapeId = "_x0000_i" + ( 1025 + HelperFunctions.GetNextDocPrId( this.Document ) );
+      // Signature lines add VML shapes but no wp:docPr, so the shapes already there count too.
+      var shapeId = "_x0000_i" + ( 1025 + HelperFunctions.GetNextDocPrId( this.Document ) + this.Document._mainDoc.Descendants( Document.v + "shape" ).Count() );
       var pict = new XElement( Document.w + "pict",
         new XElement( Document.v + "shapetype", new XAttribute( "id", "_x0000_t75" ), new XAttribute( "coordsize", "21600,21600" ), new XAttribute( Document.o + "spt", "75" ),
           new XAttribute( Document.o + "preferrelative", "t" ), new XAttribute( "path", "m@4@5l@4@11@9@11@9@5xe" ), new XAttribute( "filled", "f" ), new XAttribute( "stroked", "f" ),

@@ -409,7 +409,7 @@ namespace Xceed.Document.NET
       var part = _package.CreatePart( uri, contentType, CompressionOption.Normal );
       using( var partStream = part.GetStream( FileMode.Create, FileAccess.Write ) )
         stream.CopyTo( partStream );
-      var relationship = this.PackagePart.CreateRelationship( new Uri( "media/image" + index + "." + extension, UriKind.Relative ), TargetMode.Internal, RelTypeBase + "image" );
+      var relationship = this.PackagePart.CreateRelationship( new Uri( "media/image" + index + "." + extension, UriKind.Relative ), TargetMode.Internal, RelTypeBase + "image", HelperFunctions.NewRelationshipId() );
       return new Image( relationship ) { FileName = fileName ?? Path.GetFileName( uri.OriginalString ) };
     }
 
@@ -419,7 +419,7 @@ namespace Xceed.Document.NET
       while( _package.PartExists( new Uri( "/word/header" + index + ".xml", UriKind.Relative ) ) )
         index++;
       var part = _package.CreatePart( new Uri( "/word/header" + index + ".xml", UriKind.Relative ), ContentTypeBase + "header+xml", CompressionOption.Normal );
-      var relationship = this.PackagePart.CreateRelationship( new Uri( "header" + index + ".xml", UriKind.Relative ), TargetMode.Internal, RelTypeBase + "header" );
+      var relationship = this.PackagePart.CreateRelationship( new Uri( "header" + index + ".xml", UriKind.Relative ), TargetMode.Internal, RelTypeBase + "header", HelperFunctions.NewRelationshipId() );
       var xml = new XDocument( new XElement( w + "hdr", DocumentTemplate.RootNamespaces() ) );
       var header = new Header( this, xml.Root, part, relationship.Id );
       m_headers.Add( header );

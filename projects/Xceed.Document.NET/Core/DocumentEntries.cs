@@ -70,6 +70,7 @@ namespace Xceed.Document.NET
     /// <summary>Splits the document into new documents, one a piece, as the options say.</summary>
     public List<Document> Split( SplitOptions options )
     {
+      this.Flush();
       return new DocumentSplitter( this, options ).Split();
     }
 

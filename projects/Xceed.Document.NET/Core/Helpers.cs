@@ -33,6 +33,16 @@ namespace Xceed.Document.NET
       Document.WritePart( part, new XDocument( new XElement( Document.rel + "Relationships" ) ) );
     }
 
+    /// <summary>
+    /// A relationship id unique across the package's parts ("R" and 16 hex digits, as .NET makes
+    /// them). Mono numbers ids per part (Re0, Re1...), so the pieces Split makes, which keep the
+    /// source's ids, would find them already taken by their own parts.
+    /// </summary>
+    internal static string NewRelationshipId()
+    {
+      return "R" + Guid.NewGuid().ToString( "N" ).Substring( 0, 16 );
+    }
+
     /// <summary>The id of the part's relationship to the target, created when there is none.</summary>
     internal static string GetOrGenerateRel( Uri target, PackagePart part, TargetMode targetMode, string relationshipType )
     {

@@ -51,7 +51,8 @@ namespace Xceed.Document.NET
 
     /// <summary>
     /// The tag's properties: the style sheet's for its name, classes and id, then its own style
-    /// attribute; sorted into its inherited and non-inherited maps. Null when it has none.
+    /// attribute; sorted into its inherited and non-inherited maps (both set, empty when it has
+    /// none). Null when it has none.
     /// </summary>
     internal static Dictionary<string, string> BuildElementProperties( HtmlTag tag )
     {
@@ -75,11 +76,9 @@ namespace Xceed.Document.NET
         if( map != null && map.TryGetValue( "style", out style ) )
           UpdateAttributesProperties( properties, style );
       }
-      if( properties.Count == 0 )
-        return null;
       tag.InheritedAttributesProperties = properties.Where( p => tag.IsInheritedProperty( p.Key ) ).ToDictionary( p => p.Key, p => p.Value );
       tag.NonInheritedAttributesProperties = properties.Where( p => !tag.IsInheritedProperty( p.Key ) ).ToDictionary( p => p.Key, p => p.Value );
-      return properties;
+      return properties.Count == 0 ? null : properties;
     }
 
     internal static void UpdateAttributesProperties( Dictionary<string, string> target, Dictionary<string, string> source )
@@ -298,7 +297,7 @@ namespace Xceed.Document.NET
         return;
       }
       var part = paragraph.PackagePart ?? paragraph.Document.PackagePart;
-      var id = part.CreateRelationship( new Uri( href, UriKind.RelativeOrAbsolute ), TargetMode.External, Document.RelTypeBase + "hyperlink" ).Id;
+      var id = part.CreateRelationship( new Uri( href, UriKind.RelativeOrAbsolute ), TargetMode.External, Document.RelTypeBase + "hyperlink", HelperFunctions.NewRelationshipId() ).Id;
       paragraph.Xml.Add( new XElement( Document.w + "hyperlink", new XAttribute( Document.r + "id", id ),
         new XElement( Document.w + "r", new XElement( Document.w + "rPr", new XElement( Document.w + "color", new XAttribute( Document.w + "val", "0563C1" ) ),
           new XElement( Document.w + "u", new XAttribute( Document.w + "val", "single" ) ) ),

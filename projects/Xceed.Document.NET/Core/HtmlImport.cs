@@ -51,12 +51,22 @@ namespace Xceed.Document.NET
       var list = element as List;
       if( list != null )
       {
-        foreach( var item in list.Items )
-          container.AppendElement( item.Xml );
+        AppendListItems( container, list );
         inserted.Add( list );
       }
       else if( element is Paragraph )
         inserted.Add( container.InsertParagraph( MarkFormatting( ( Paragraph )element ) ) );
+    }
+
+    /// <summary>The list's items in order, each followed by the items of the lists nested in it.</summary>
+    private static void AppendListItems( Container container, List list )
+    {
+      foreach( var item in list.Items )
+      {
+        container.AppendElement( item.Xml );
+        foreach( var nested in item.ListsAfter )
+          AppendListItems( container, nested );
+      }
     }
 
     /// <summary>The default run formatting CreateParagraph gives a paragraph becomes its mark's (pPr/rPr).</summary>
@@ -81,6 +91,7 @@ namespace Xceed.Document.NET
       var table = container.InsertTable( rows.Count, System.Math.Max( columnCount, 1 ) );
       var structure = new ParsedTableStructure();
       var converter = HtmlTableUnitConverter.CreateInstance();
+      converter.SetPageWidthFromDocument( document );
       structure.AnalyzeTable( tableTag, rows, converter );
       table.ApplyComputedDimensions( structure, converter );
       for( int row = 0; row < rows.Count; row++ )
