@@ -135,6 +135,16 @@ namespace Xceed.Grid.Tests
     }
 
     /// <summary>
+    /// A header dragged with the real mouse onto another; Mono's drag takes a few moves to reach its target.
+    /// </summary>
+    public void DragHeader( VisualGridElement header, VisualGridElement target )
+    {
+      Point from = this.Grid.PointToScreen( GridForm.Center( header ) );
+      Point to = this.Grid.PointToScreen( GridForm.Center( target ) );
+      this.Input( string.Format( "mousemove {0} {1} mousedown 1 sleep 0.2 mousemove {2} {1} sleep 0.2 mousemove {3} {1} sleep 0.2 mousemove {4} {1} sleep 0.2 mousemove {5} {1} sleep 0.2 mouseup 1", from.X, from.Y, from.X - 20, from.X - 40, to.X + 10, to.X ) );
+    }
+
+    /// <summary>
     /// A key pressed in the grid, as the keyboard gives it.
     /// </summary>
     public void Key( Keys keyData )

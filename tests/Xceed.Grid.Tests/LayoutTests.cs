@@ -52,6 +52,24 @@ namespace Xceed.Grid.Tests
     }
 
     [Fact]
+    public void ClickOnTheScrollBarOnlyScrolls()
+    {
+      using( GridForm form = new GridForm( 300, 200 ) )
+      {
+        GridControl grid = form.Grid;
+        grid.DataSource = GridForm.CreateNumbers( 40, 3 );
+        grid.CurrentCell = grid.DataRows[ 0 ].Cells[ "C0" ];
+        form.Paint().Dispose();
+
+        // The down arrow of the vertical scroll bar, above the last column's cells.
+        Control bar = grid.ScrollManager.VerticalScrollBar;
+        form.ClickAt( grid.PointToClient( bar.PointToScreen( new Point( bar.Width / 2, bar.Height - 5 ) ) ) );
+        Assert.Same( grid.DataRows[ 1 ], grid.FirstVisibleRow );
+        Assert.Same( grid.DataRows[ 0 ].Cells[ "C0" ], grid.CurrentCell );
+      }
+    }
+
+    [Fact]
     public void NavigatesWithKeysAndFindsElementsAtPoints()
     {
       using( GridForm form = new GridForm( 400, 200 ) )
@@ -143,6 +161,29 @@ namespace Xceed.Grid.Tests
         Assert.Equal( minimum, other.Height );
         other.FitHeightToEditors = true;
         Assert.True( other.Height >= 40 );
+      }
+    }
+
+    [Fact]
+    public void HeaderDragLeavesTheMouseToTheNextClick()
+    {
+      using( GridForm form = new GridForm( 500, 250 ) )
+      {
+        GridControl grid = form.Grid;
+        ColumnManagerRow headers = new ColumnManagerRow();
+        grid.FixedHeaderRows.Add( headers );
+        grid.DataSource = GridForm.CreateProducts();
+        form.Paint().Dispose();
+
+        // A header dragged with the real mouse onto another moves its column there.
+        form.DragHeader( headers.Cells[ "UnitPrice" ], headers.Cells[ "ProductID" ] );
+        Assert.Equal( 0, grid.Columns[ "UnitPrice" ].VisibleIndex );
+
+        // A second drag straight after it starts, and so does the click after that.
+        form.DragHeader( headers.Cells[ "Category" ], headers.Cells[ "UnitPrice" ] );
+        Assert.Equal( 0, grid.Columns[ "Category" ].VisibleIndex );
+        form.ClickAt( GridForm.Center( grid.DataRows[ 3 ].Cells[ "Category" ] ) );
+        Assert.Same( grid.DataRows[ 3 ].Cells[ "Category" ], grid.CurrentCell );
       }
     }
 

@@ -18,6 +18,8 @@ namespace Xceed.Grid
 
       Control control = Control.FromChildHandle( hWnd );
       ArrayList grids = new ArrayList();
+      // A click on a grid's own scroll bar only scrolls: it is not forwarded to that grid.
+      GridControl scrolled = ( control is Xceed.Grid.Controls.WinScrollBar ) ? control.Parent as GridControl : null;
 
       for( ; control != null; control = control.Parent )
       {
@@ -25,7 +27,7 @@ namespace Xceed.Grid
 
         // The grid's own window gets its mouse messages directly; only those of its child
         // windows (editors) are forwarded.
-        if( ( grid != null ) && ( grid != exclude ) && ( grid.Handle != hWnd ) )
+        if( ( grid != null ) && ( grid != exclude ) && ( grid != scrolled ) && ( grid.Handle != hWnd ) )
           grids.Add( grid );
       }
 

@@ -373,6 +373,8 @@ namespace Xceed.Grid
       }
       finally
       {
+        // The drag took the button release, so the capture the press gave the element ends here.
+        this.CurrentCapture = null;
         m_dragDropGridElement = null;
         m_lastDragOverTarget = null;
       }
