@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Net.Sockets;
@@ -72,18 +71,8 @@ namespace Xceed.Ftp.Tests
           s_started = true;
         }
 
-        DesignTime();
+        Xceed.Tests.DesignTimeLicence.Enter();
       }
-    }
-
-    /// <summary>
-    /// Makes LicenseManager.UsageMode report Designtime: the engine's VerifyLicense() then skips
-    /// the empty-key registration.
-    /// </summary>
-    public static void DesignTime()
-    {
-      if( LicenseManager.UsageMode != LicenseUsageMode.Designtime )
-        LicenseManager.CurrentContext = new DesignTimeContext();
     }
 
     /// <summary>
@@ -213,16 +202,5 @@ namespace Xceed.Ftp.Tests
 
     private static object s_lock = new object();
     private static bool s_started;
-
-    private class DesignTimeContext : LicenseContext
-    {
-      public override LicenseUsageMode UsageMode
-      {
-        get
-        {
-          return LicenseUsageMode.Designtime;
-        }
-      }
-    }
   }
 }

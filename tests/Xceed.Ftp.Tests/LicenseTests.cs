@@ -29,7 +29,7 @@ namespace Xceed.Ftp.Tests
       }
       finally
       {
-        FtpTestServer.DesignTime();
+        Xceed.Tests.DesignTimeLicence.Enter();
         FtpTestServer.RegisterFeatureLicense();
       }
     }

@@ -136,7 +136,7 @@ namespace Xceed.Ftp.Tests
 
     private static FtpClient NewClient()
     {
-      FtpTestServer.DesignTime();
+      Xceed.Tests.DesignTimeLicence.Enter();
       return new FtpClient();
     }
   }

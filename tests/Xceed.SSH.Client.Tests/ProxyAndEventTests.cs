@@ -86,7 +86,7 @@ namespace Xceed.SSH.Client.Tests
         }
         finally
         {
-          SshTestServer.DesignTime();
+          Xceed.Tests.DesignTimeLicence.Enter();
         }
       }
     }

@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Net.Sockets;
@@ -51,18 +50,8 @@ namespace Xceed.SSH.Client.Tests
           s_started = true;
         }
 
-        DesignTime();
+        Xceed.Tests.DesignTimeLicence.Enter();
       }
-    }
-
-    /// <summary>
-    /// Makes LicenseManager.UsageMode report Designtime: the client's VerifyLicense() then skips
-    /// the empty-key registration.
-    /// </summary>
-    public static void DesignTime()
-    {
-      if( LicenseManager.UsageMode != LicenseUsageMode.Designtime )
-        LicenseManager.CurrentContext = new DesignTimeContext();
     }
 
     /// <summary>A client connected and authenticated by password.</summary>
@@ -130,17 +119,6 @@ namespace Xceed.SSH.Client.Tests
       catch( SocketException )
       {
         return false;
-      }
-    }
-
-    private class DesignTimeContext : LicenseContext
-    {
-      public override LicenseUsageMode UsageMode
-      {
-        get
-        {
-          return LicenseUsageMode.Designtime;
-        }
       }
     }
   }
