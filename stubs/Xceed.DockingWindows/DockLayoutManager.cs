@@ -500,11 +500,16 @@ namespace Xceed.DockingWindows
     private void OnContextMenuOpening( object sender, CancelEventArgs e )
     {
       m_menuSource = m_contextMenu.SourceControl;
+      if( m_menuSource != null )
+        return;
 
       foreach( DockedWindow dockedWindow in m_dockedWindows )
       {
-        if( ( m_menuSource == null ) && dockedWindow.TabStrip.Visible && dockedWindow.TabStrip.RectangleToScreen( dockedWindow.TabStrip.ClientRectangle ).Contains( Control.MousePosition ) )
+        if( dockedWindow.TabStrip.Visible && dockedWindow.TabStrip.RectangleToScreen( dockedWindow.TabStrip.ClientRectangle ).Contains( Control.MousePosition ) )
+        {
           m_menuSource = dockedWindow.TabStrip;
+          return;
+        }
       }
     }
 
