@@ -29,7 +29,7 @@ namespace Xceed.UI.Adaptive
 			{
 				case PlatformID.Win32NT:
 				{
-					// Majors above 5 are not matched and stay Windows95.
+					// Majors above 5 are reported as WindowsXP, the newest known identifier.
 					switch( majorVersion )
 					{
 						case 3:
@@ -45,6 +45,12 @@ namespace Xceed.UI.Adaptive
 								OS = SystemInfo.OSIdentifier.Windows2000;
 							}
 							else
+							{
+								OS = SystemInfo.OSIdentifier.WindowsXP;
+							}
+							break;
+						default:
+							if( majorVersion > 5 )
 							{
 								OS = SystemInfo.OSIdentifier.WindowsXP;
 							}
