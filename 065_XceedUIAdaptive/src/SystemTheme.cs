@@ -475,9 +475,8 @@ namespace Xceed.UI.Adaptive
     private static string ReadBufferValue( string stringBuffer, string section, string paramName )
     {
       int sectionStart = stringBuffer.IndexOf( "[" + section + "]" );
-      // The test is > 0, not >= 0, so a section header at the very start of the buffer is treated
-      // as not found.
-      if( sectionStart > 0 )
+      // A section header at the very start of the buffer is found as well.
+      if( sectionStart >= 0 )
       {
         // This skips "[" + section + "]", which is section.Length + 2 chars, so the scan starts
         // right after the header.
@@ -572,16 +571,16 @@ namespace Xceed.UI.Adaptive
           case BackgroundType.ImageFile:
             if( Bitmap == null )
             {
-              // With DPI scaling, the highest image whose threshold the current DPI strictly
-              // exceeds wins. Image3 is checked before Image2, and Image1 is the default. Example:
-              // MinDpi2 120 at 120 dpi still uses Image1.
+              // With DPI scaling, the highest image whose threshold the current DPI reaches
+              // wins. Image3 is checked before Image2, and Image1 is the default. Example:
+              // MinDpi2 120 at 120 dpi uses Image2.
               if( this.TrueSizeScalingType == TrueSizeScalingStyle.Dpi )
               {
                 Bitmap = this.Image1;
                 int currentDpi = SystemTheme.GetScreenDepth();
-                if( this.MinDpi3 > 0 && currentDpi > this.MinDpi3 && this.Image3 != null )
+                if( this.MinDpi3 > 0 && currentDpi >= this.MinDpi3 && this.Image3 != null )
                   Bitmap = this.Image3;
-                else if( this.MinDpi2 > 0 && currentDpi > this.MinDpi2 && this.Image2 != null )
+                else if( this.MinDpi2 > 0 && currentDpi >= this.MinDpi2 && this.Image2 != null )
                   Bitmap = this.Image2;
               }
               else

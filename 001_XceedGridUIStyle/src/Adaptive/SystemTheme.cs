@@ -187,20 +187,20 @@ namespace Xceed.Grid.UIStyle.Adaptive
 						if( Bitmap == null )
 						{
 							// With DPI scaling, the highest image whose threshold the current DPI
-							// is above is chosen: Image3 first, then Image2, with Image1 as the
-							// fallback. The comparison is strict, so a DPI of exactly 120 with
-							// MinDpi2 = 120 keeps Image1.
+							// reaches is chosen: Image3 first, then Image2, with Image1 as the
+							// fallback. The comparison is inclusive, so a DPI of exactly 120 with
+							// MinDpi2 = 120 selects Image2.
 							if( this.TrueSizeScalingType == TrueSizeScalingStyle.Dpi )
 							{
 								Bitmap = Image1;
 
 								int dpiLevel = SystemTheme.GetScreenDepth();
 
-								if( ( MinDpi3 > 0 ) && ( dpiLevel > MinDpi3 ) && ( Image3 != null ) )
+								if( ( MinDpi3 > 0 ) && ( dpiLevel >= MinDpi3 ) && ( Image3 != null ) )
 								{
 									Bitmap = Image3;
 								}
-								else if( ( MinDpi2 > 0 ) && ( dpiLevel > MinDpi2 ) && ( Image2 != null ) )
+								else if( ( MinDpi2 > 0 ) && ( dpiLevel >= MinDpi2 ) && ( Image2 != null ) )
 								{
 									Bitmap = Image2;
 								}
@@ -858,9 +858,8 @@ namespace Xceed.Grid.UIStyle.Adaptive
 		{
 			int sectionIndex = stringBuffer.IndexOf( "[" + section + "]" );
 
-			// The test is greater than zero, so a section header at the very start of the buffer
-			// is treated as not found.
-			if( sectionIndex > 0 )
+			// A section header at the very start of the buffer is found as well.
+			if( sectionIndex >= 0 )
 			{
 				// Skips the brackets and the section name so the scan starts right after the
 				// header; the section ends at the next '[' or at the end of the buffer.
@@ -941,7 +940,7 @@ namespace Xceed.Grid.UIStyle.Adaptive
 						else
 						{
 							Byte[] resData = new Byte[ secTextResSize ];
-							SystemTheme.CopyMemory( resData, secTextResIntPtr.ToInt32(), secTextResSize );
+							Marshal.Copy( secTextResIntPtr, resData, 0, secTextResSize );
 
 							StringBuilder encodeTest = null;
 
