@@ -38,7 +38,15 @@ namespace Xceed.UI.Classic
 
 			// The one-pixel offset moves the mark inside the box's top-left edge. Its size is the
 			// bitmap's own, so it is not scaled to fit the box.
-			DrawBitmap( bitmap, checkBoxRectangle.Left + 1, checkBoxRectangle.Top + 1, graphics, opacity );
+			try
+			{
+				DrawBitmap( bitmap, checkBoxRectangle.Left + 1, checkBoxRectangle.Top + 1, graphics, opacity );
+			}
+			finally
+			{
+				if( bitmap != checkBitmap )
+					bitmap.Dispose();
+			}
 		}
 
 		/// <summary>
