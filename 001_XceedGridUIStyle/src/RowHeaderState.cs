@@ -57,7 +57,7 @@ namespace Xceed.UI
 
 		/// <summary>
 		/// The sub-states occupy disjoint bit ranges (UI 0x000F, selection 0x0070, position
-		/// 0x0F80), so OR-ing them loses nothing; e.g. Over|Current|First = 4|0x20|0x80 = 0xA4.
+		/// 0x1F80), so OR-ing them loses nothing; e.g. Over|Current|First = 4|0x20|0x80 = 0xA4.
 		/// </summary>
 		public static int SubStatesToState( SubStateUI stateUI, SubStateSelection stateSelection, SubStatePosition statePosition )
 		{
@@ -131,10 +131,10 @@ namespace Xceed.UI
 		private const int UI_FILTER = 0x000F;
 		private const int SELECTION_FILTER = 0x0070;
 		/// <summary>
-		/// This mask covers 0x0080 to 0x0800 only, so LastAloneDown (0x1000) is dropped when
-		/// unpacking.
+		/// This mask covers 0x0080 to 0x1000, so every position value, LastAloneDown (0x1000)
+		/// included, is kept when unpacking.
 		/// </summary>
-		private const int POSITION_FILTER = 0x0F80;
+		private const int POSITION_FILTER = 0x1F80;
 
 		private SubStateUI m_UI;
 		private SubStateSelection m_selection;
