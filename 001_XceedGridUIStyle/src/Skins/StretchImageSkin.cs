@@ -78,7 +78,7 @@ namespace Xceed.UI.Skins
 
       Graphics newGraphics = Graphics.FromImage( tmpBitmap );
       // With unequal margins the strips differ in size; e.g. top 3, bottom 5 on a 20-high bitmap
-      // gives change 2, so the old top strip goes to y 17 and the old bottom strip to y 2.
+      // gives change 2, so the old top strip goes to y 17 and the old bottom strip to y 0.
       int dimensionChangeX = destinationRectangle.Width - sourceRectangle.Width;
       int dimensionChangeY = destinationRectangle.Height - sourceRectangle.Height;
       Rectangle targetRectangle = new Rectangle(
@@ -87,8 +87,8 @@ namespace Xceed.UI.Skins
         sourceRectangle.Width,
         sourceRectangle.Height );
       Rectangle changedDestinationRectangle = new Rectangle(
-        sourceRectangle.X + dimensionChangeX,
-        sourceRectangle.Y + dimensionChangeY,
+        sourceRectangle.X,
+        sourceRectangle.Y,
         destinationRectangle.Width,
         destinationRectangle.Height );
 

@@ -209,7 +209,7 @@ namespace Xceed.UI.Skins
       int factorY = secondRect.Height - firstRect.Height;
 
       Rectangle firstRectFactorized = new Rectangle( secondRect.X + factorX, secondRect.Y + factorY, firstRect.Width, firstRect.Height );
-      Rectangle secondRectFactorized = new Rectangle( firstRect.X + factorX, firstRect.Y + factorY, secondRect.Width, secondRect.Height );
+      Rectangle secondRectFactorized = new Rectangle( firstRect.X, firstRect.Y, secondRect.Width, secondRect.Height );
 
       // The whole original is copied first, so every area outside the two bands keeps its pixels.
       g.DrawImage( SkinBitmap, new Rectangle( new Point( 0, 0 ), SkinBitmap.Size ) );
