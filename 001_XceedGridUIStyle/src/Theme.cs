@@ -1652,11 +1652,12 @@ namespace Xceed.UI
       }
 
       // Shifts both the text and the glyph by one pixel when the header is pressed, giving a
-      // sunken look. An empty glyph rectangle only moves its location and stays empty.
+      // sunken look. An empty glyph rectangle is not moved, so it stays empty.
       if( state.UI == SortedColumnHeaderState.SubStateUI.Down )
       {
         textClientRectangle.Offset( 1, 1 );
-        glyphRectangle.Offset( 1, 1 );
+        if( !glyphRectangle.IsEmpty )
+          glyphRectangle.Offset( 1, 1 );
       }
     }
 
