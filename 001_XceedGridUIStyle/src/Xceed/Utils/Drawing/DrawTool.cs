@@ -123,9 +123,9 @@ namespace Xceed.Utils.Drawing
             }
             finally
             {
-                // GetDCEx was given the desktop window, and this release passes a null window
+                // GetDCEx was given the desktop window, and this release passes the same window
                 // handle. The finally block ensures the DC is released even if drawing throws.
-                User32.ReleaseDC( IntPtr.Zero, deviceContext );
+                User32.ReleaseDC( desktopWindow, deviceContext );
             }
         }
 
@@ -289,9 +289,8 @@ namespace Xceed.Utils.Drawing
             Color insideRightBottomColor,
             double opacity )
         {
-            // These colours already carry opacity-scaled alpha, and the call then passes opacity
-            // again. Each colour is scaled a second time in DrawSolidBorder: with 0.5, alpha 255
-            // becomes 127, then 63.
+            // These colours already carry opacity-scaled alpha, so the call passes 1.0 and
+            // DrawSolidBorder keeps them as they are: with 0.5, alpha 255 becomes 127.
             DrawThreeDimensionalBorder( graphics, new Rectangle(
                 topLeft.X,
                 topLeft.Y,
@@ -309,7 +308,7 @@ namespace Xceed.Utils.Drawing
                 Color.FromArgb(
                 ( int )( insideRightBottomColor.A * opacity ),
                 graphics.GetNearestColor( insideRightBottomColor ) ),
-                opacity );
+                1.0 );
         }
 
         public static void DrawThreeDimensionalBorder(
@@ -591,14 +590,16 @@ namespace Xceed.Utils.Drawing
                     case ImageStyle.Tile:
                         // Tile and Align draw from a Bitmap copy of the image rather than the
                         // image itself.
+                        using( Bitmap tileBitmap = new Bitmap( backGroundImage ) )
                         DrawTileImage( graphics,
                             new Rectangle( 0, 0, backGroundImage.Width, backGroundImage.Height ), rectangle,
-                            new Bitmap( backGroundImage ), enabled, opacity );
+                            tileBitmap, enabled, opacity );
                         break;
 
                     case ImageStyle.Align:
+                        using( Bitmap alignBitmap = new Bitmap( backGroundImage ) )
                         DrawTrueImage( graphics, rectangle,
-                            new Bitmap( backGroundImage ),
+                            alignBitmap,
                             backGroundImageAlignment, enabled, opacity );
                         break;
                 }

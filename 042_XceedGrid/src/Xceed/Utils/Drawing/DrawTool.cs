@@ -108,7 +108,7 @@ namespace Xceed.Utils.Drawing
       {
         // The DC is always released, even when drawing throws, so the shared cache DC is not
         // leaked.
-        User32.ReleaseDC( IntPtr.Zero, hdc );
+        User32.ReleaseDC( hwnd, hdc );
       }
     }
 
@@ -254,7 +254,7 @@ namespace Xceed.Utils.Drawing
         Color.FromArgb( ( int )( leftTopColor.A * opacity ), DrawTool.GetNearestColor( graphics, leftTopColor ) ),
         Color.FromArgb( ( int )( rightBottomColor.A * opacity ), DrawTool.GetNearestColor( graphics, rightBottomColor ) ),
         Color.FromArgb( ( int )( insideLeftTopColor.A * opacity ), DrawTool.GetNearestColor( graphics, insideLeftTopColor ) ),
-        Color.FromArgb( ( int )( insideRightBottomColor.A * opacity ), DrawTool.GetNearestColor( graphics, insideRightBottomColor ) ), opacity );
+        Color.FromArgb( ( int )( insideRightBottomColor.A * opacity ), DrawTool.GetNearestColor( graphics, insideRightBottomColor ) ), 1 );
     }
 
     /// <summary>
