@@ -78,8 +78,8 @@ namespace Xceed.Utils.Drawing
         // A single Read call is used and its return value is not checked.
         stream.Read( fontData, 0, bufferLength );
 
-        // AddMemoryFont needs an unmanaged pointer. The block is freed in finally even if the add
-        // throws.
+        // AddMemoryFont needs an unmanaged pointer. The block stays allocated for the life of the
+        // collection and is freed only if the add throws.
         IntPtr unmanagedPointer = System.Runtime.InteropServices.Marshal.AllocHGlobal( bufferLength );
 
         try
@@ -91,9 +91,10 @@ namespace Xceed.Utils.Drawing
             _fontCollection.AddMemoryFont( unmanagedPointer, bufferLength );
           }
         }
-        finally
+        catch
         {
           System.Runtime.InteropServices.Marshal.FreeHGlobal( unmanagedPointer );
+          throw;
         }
       }
     }

@@ -89,7 +89,8 @@ namespace Xceed.Utils.Drawing
 
                 IntPtr unmanagedPtr = Marshal.AllocHGlobal( fontDataSize );
 
-                // The finally block frees the unmanaged block even when AddMemoryFont throws.
+                // The unmanaged block stays allocated for the life of the collection, which reads
+                // the font from it; it is freed only when AddMemoryFont throws.
                 try
                 {
                     Marshal.Copy( fontData, 0, unmanagedPtr, fontDataSize );
@@ -99,9 +100,10 @@ namespace Xceed.Utils.Drawing
                         _fontCollection.AddMemoryFont( unmanagedPtr, fontDataSize );
                     }
                 }
-                finally
+                catch
                 {
                     Marshal.FreeHGlobal( unmanagedPtr );
+                    throw;
                 }
             }
         }
