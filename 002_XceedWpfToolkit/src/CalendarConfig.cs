@@ -436,10 +436,8 @@ namespace Xceed.Wpf.Toolkit
     {
       if( this.BlackoutDates != null )
         return this.BlackoutDates.FirstOrDefault( x =>
-            this.Calendar.DisplayDate.Month >= x.Start.Month &&
-            this.Calendar.DisplayDate.Month <= x.End.Month &&
-            this.Calendar.DisplayDate.Year >= x.Start.Year &&
-            this.Calendar.DisplayDate.Year <= x.End.Year ) != null;
+            ( this.Calendar.DisplayDate.Year * 12 ) + this.Calendar.DisplayDate.Month >= ( x.Start.Year * 12 ) + x.Start.Month &&
+            ( this.Calendar.DisplayDate.Year * 12 ) + this.Calendar.DisplayDate.Month <= ( x.End.Year * 12 ) + x.End.Month ) != null;
 
       return false;
     }
@@ -632,10 +630,8 @@ namespace Xceed.Wpf.Toolkit
         if( this.BlackoutDates != null )
         {
           foreach( CalendarDateRange calendarDateRange in this.BlackoutDates.Where( x =>
-            this.Calendar.DisplayDate.Month >= x.Start.Month &&
-            this.Calendar.DisplayDate.Month <= x.End.Month &&
-            this.Calendar.DisplayDate.Year >= x.Start.Year &&
-            this.Calendar.DisplayDate.Year <= x.End.Year ) )
+            ( this.Calendar.DisplayDate.Year * 12 ) + this.Calendar.DisplayDate.Month >= ( x.Start.Year * 12 ) + x.Start.Month &&
+            ( this.Calendar.DisplayDate.Year * 12 ) + this.Calendar.DisplayDate.Month <= ( x.End.Year * 12 ) + x.End.Month ) )
           {
             if( UpdateBlackoutBitArrayCore( calendarDateRange, true ) )
             {
@@ -685,9 +681,9 @@ namespace Xceed.Wpf.Toolkit
     {
       var monthDays = DateTime.DaysInMonth( this.Calendar.DisplayDate.Year, this.Calendar.DisplayDate.Month );
 
-      // Month and year are compared separately, not as one combined date. A range counts only if
+      // Month and year are compared together as one combined month count. A range counts only if
       // its start month is at or before the shown month and its end month is at or after it.
-      if( ( range.Start.Month <= this.Calendar.DisplayDate.Month ) && ( range.Start.Year <= this.Calendar.DisplayDate.Year ) && ( range.End.Month >= this.Calendar.DisplayDate.Month ) && ( range.End.Year >= this.Calendar.DisplayDate.Year ) )
+      if( ( ( range.Start.Year * 12 ) + range.Start.Month <= ( this.Calendar.DisplayDate.Year * 12 ) + this.Calendar.DisplayDate.Month ) && ( ( range.End.Year * 12 ) + range.End.Month >= ( this.Calendar.DisplayDate.Year * 12 ) + this.Calendar.DisplayDate.Month ) )
       {
         // The range is clipped to the shown month. It starts at its own day only when it begins in
         // this month, otherwise at day 1. For example, a range from the 20th of last month to the
@@ -861,10 +857,13 @@ namespace Xceed.Wpf.Toolkit
 
     private void HighlightedDates_CollectionChanged( object sender, NotifyCollectionChangedEventArgs e )
     {
-      // Any Reset here clears the highlights and does not refill them from the list.
+      // Any Reset here clears the highlights and then refills them from the list.
       if( e.Action == NotifyCollectionChangedAction.Reset )
       {
-        if( ResetHighlightedBitArray() )
+        var hasResetBitArray = this.ResetHighlightedBitArray();
+        var hasUpdatedBitArray = this.UpdateHighlightedBitArray();
+
+        if( hasResetBitArray || hasUpdatedBitArray )
           this.OnHighlightedChanged();
       }
       else if( this.UpdateHighlightedBitArray( e.OldItems, e.NewItems ) )
