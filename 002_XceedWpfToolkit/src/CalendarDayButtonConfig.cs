@@ -163,6 +163,7 @@ namespace Xceed.Wpf.Toolkit
         {
             if( oldValue != null )
             {
+                RemoveHandlers( oldValue );
                 oldValue.Loaded -= Button_Loaded;
                 oldValue.Unloaded -= Button_Unloaded;
             }
@@ -202,8 +203,12 @@ namespace Xceed.Wpf.Toolkit
                 _calendarConfig.CalendarDisplayDateChanged += CalendarConfig_CalendarDisplayDateChanged;
                 _calendarConfig.TodayDateChanged += CalendarConfig_TodayDateChanged;
             }
-            // The button events are hooked even when no config was found, but the Update methods
+            // The button events are hooked only when a config was found, because the Update methods
             // called below dereference _calendarConfig unconditionally.
+            if( _calendarConfig == null )
+            {
+                return;
+            }
             button.MouseEnter += Button_MouseEnter;
             button.MouseLeave += Button_MouseLeave;
 
