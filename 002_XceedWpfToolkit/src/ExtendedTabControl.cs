@@ -611,6 +611,9 @@ namespace Xceed.Wpf.Toolkit
 
       private void ExtendedTabControl_SelectionChanged( object sender, SelectionChangedEventArgs e )
       {
+        if( e.OriginalSource != _extendedTabControl )
+          return;
+
         // Only the first added item is used; an empty AddedItems clears the displayed content.
         object selectedItem = ( ( e.AddedItems != null ) && ( e.AddedItems.Count > 0 ) ) ? e.AddedItems[ 0 ] : null;
 

@@ -66,6 +66,9 @@ namespace Xceed.Wpf.Toolkit
 
       private void ExtendedTabControl_SelectionChanged( object sender, SelectionChangedEventArgs e )
       {
+        if( e.OriginalSource != _extendedTabControl )
+          return;
+
         var selectedItem = ( e.AddedItems != null ) && ( e.AddedItems.Count > 0 ) ? e.AddedItems[ 0 ] : null;
         UpdateSelectedTabItemCacheContent( selectedItem );
       }
