@@ -63,9 +63,9 @@ namespace Xceed.Wpf.Toolkit
         bool isLargeArc = sweepAngle > 180;
 
 
-        // For a closed small slice the figure starts at the centre and this line reaches the rim
+        // For a closed slice the figure starts at the centre and this line reaches the rim
         // first, giving a wedge.
-        if (!isLargeArc && this.IsClosed)
+        if (this.IsClosed)
           segments.Add(new LineSegment(p0, true));
 
         segments.Add(new ArcSegment()
@@ -76,9 +76,9 @@ namespace Xceed.Wpf.Toolkit
           SweepDirection = this.SweepDirection
         });
 
-        // A large arc always starts at p0, so closing it joins the two ends with a chord rather
-        // than through the centre.
-        return new PathGeometry(new PathFigureCollection() { new PathFigure(isLargeArc ? p0 : this.IsClosed ? RectHelper.Center(_rect) : p0, segments, this.IsClosed) });
+        // A closed figure starts at the centre, so closing it returns through the centre; an open
+        // arc starts at p0.
+        return new PathGeometry(new PathFigureCollection() { new PathFigure(this.IsClosed ? RectHelper.Center(_rect) : p0, segments, this.IsClosed) });
       }
     }
 
