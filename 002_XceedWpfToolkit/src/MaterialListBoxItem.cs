@@ -359,9 +359,9 @@ namespace Xceed.Wpf.Toolkit
 
     private void MaterialListBoxItem_Loaded( object sender, RoutedEventArgs e )
     {
-      if( IsSelected )
+      if( IsSelected && GetIsInkEffectActive() )
       {
-        // An item already selected when it loads shows its ripple at full size with no animation.
+        // An item already selected when it loads, with the ink effect active, shows its ripple at full size with no animation.
         StartEllipseAnimation( 0.0 );
       }
     }
