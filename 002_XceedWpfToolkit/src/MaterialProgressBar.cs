@@ -10,6 +10,7 @@ namespace Xceed.Wpf.Toolkit
     public class MaterialProgressBar: MaterialProgressBarBase
     {
         private Rectangle _indicator;
+        private bool _isAnimating;
         private const string PART_Indicator = "PART_Indicator";
 
         static MaterialProgressBar()
@@ -64,7 +65,7 @@ namespace Xceed.Wpf.Toolkit
             animation.KeyFrames.Add( frame2 );
 
 
-            Storyboard.SetTarget( animation, _indicator );
+            Storyboard.SetTargetName( animation, PART_Indicator );
             Storyboard.SetTargetProperty( animation, new PropertyPath( "(0).(1)", RenderTransformProperty, ScaleTransform.ScaleXProperty ) );
             // Frozen once set up; the storyboard still holds its targets.
             animation.Freeze();
@@ -79,7 +80,7 @@ namespace Xceed.Wpf.Toolkit
                 To = new Point( 1d, 0d ),
                 SpeedRatio = IndeterminateIndicatorSpeedRatio
             };
-            Storyboard.SetTarget( secondAnimation, _indicator );
+            Storyboard.SetTargetName( secondAnimation, PART_Indicator );
             Storyboard.SetTargetProperty( secondAnimation, new PropertyPath( RenderTransformOriginProperty ) );
             secondAnimation.Freeze();
 
@@ -87,14 +88,27 @@ namespace Xceed.Wpf.Toolkit
             // Each finished cycle starts a new one, so the loop runs from Loaded onward and reads
             // the current length and speed settings each time.
             storyBoard.Completed += IndeterminateProgressBar_Completed;
-            storyBoard.Begin( this );
+            // Stop, not HoldEnd: once the loop ends, the indicator returns to its own scale and origin.
+            storyBoard.FillBehavior = FillBehavior.Stop;
+            storyBoard.Begin( this, Template );
+            _isAnimating = true;
+        }
+
+        /// <summary>
+        /// Switching back to indeterminate while loaded starts the loop again, since it ends once
+        /// the bar is determinate.
+        /// </summary>
+        protected override void OnPropertyChanged( DependencyPropertyChangedEventArgs e )
+        {
+            base.OnPropertyChanged( e );
+            if( ( e.Property == IsIndeterminateProperty ) && IsIndeterminate && IsLoaded && !_isAnimating )
+                AnimateIndeterminateProgressBar();
         }
 
         private void MaterialProgressBar_Loaded( object sender, RoutedEventArgs e )
         {
-            // The loop is only started on load; switching to indeterminate later does not start it
-            // here.
-            if( IsIndeterminate )
+            // The loop is started on load, or when the loaded bar becomes indeterminate.
+            if( IsIndeterminate && !_isAnimating )
             {
                 AnimateIndeterminateProgressBar();
             }
@@ -102,7 +116,9 @@ namespace Xceed.Wpf.Toolkit
 
         private void IndeterminateProgressBar_Completed( object sender, EventArgs e )
         {
-            AnimateIndeterminateProgressBar();
+            _isAnimating = false;
+            if( IsIndeterminate && IsLoaded )
+                AnimateIndeterminateProgressBar();
         }
 
         #endregion
