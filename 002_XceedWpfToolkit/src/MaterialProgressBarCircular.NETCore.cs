@@ -44,7 +44,10 @@ namespace Xceed.Wpf.Toolkit
     {
       // Restarts the spin so the new SpeedRatio takes effect, since the running animation is
       // frozen.
-      this.AnimateIndeterminateProgressBarRotation();
+      if( this.IsIndeterminate )
+      {
+        this.AnimateIndeterminateProgressBarRotation();
+      }
     }
 
     public static readonly DependencyProperty ThicknessProperty =
