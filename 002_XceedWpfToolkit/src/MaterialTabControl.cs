@@ -300,9 +300,11 @@ namespace Xceed.Wpf.Toolkit
             // Equal indices count as sliding right, so the position-first step below is skipped.
             bool isSlidingRight = SelectedIndex >= lastSelectedIndex;
 
-            // Assumes the selected container is realized; a null container here would throw in the
-            // neighbouring-tab branches and in the final size animation.
+            // A cleared selection or a selected container that is not realized yet leaves the bar
+            // where it is.
             var selectedTabItem = ItemContainerGenerator.ContainerFromItem( SelectedItem ) as MaterialTabItem;
+            if( selectedTabItem == null )
+                return;
             // When moving right this sums the tabs from the old one up to the new one, excluding
             // the new one; when moving left it sums from the old one down to the new one,
             // excluding the new one. Example: tabs 80, 100, 120 wide, going from index 0 to 2
