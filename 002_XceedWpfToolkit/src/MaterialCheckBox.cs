@@ -39,7 +39,7 @@ namespace Xceed.Wpf.Toolkit
 
 		public static readonly DependencyProperty CornerRadiusProperty = DependencyProperty.Register(
 			"CornerRadius", typeof(CornerRadius), typeof(MaterialCheckBox),
-			new UIPropertyMetadata(null));
+			new UIPropertyMetadata(default(CornerRadius)));
 
 		/// <summary>
 		/// Gets or sets the <see cref="CornerRadius"/> that determines the corners of the checkbox.

@@ -29,7 +29,7 @@ namespace Xceed.Wpf.Toolkit
         private const string PART_HeaderGrid = "PART_HeaderGrid";
 
         public static readonly DependencyProperty CornerRadiusProperty =
-            DependencyProperty.Register("CornerRadius", typeof(CornerRadius), typeof(MaterialTabItem), new UIPropertyMetadata(null));
+            DependencyProperty.Register("CornerRadius", typeof(CornerRadius), typeof(MaterialTabItem), new UIPropertyMetadata(default(CornerRadius)));
 
         public static readonly DependencyProperty InkEffectBrushProperty =
             MaterialButton.InkEffectBrushProperty.AddOwner(typeof(MaterialTabItem), new UIPropertyMetadata(null));
