@@ -43,13 +43,13 @@ namespace Xceed.Wpf.Toolkit
     /// CornerRadiusProperty
     /// </summary>
     public static readonly DependencyProperty CornerRadiusProperty =
-      DependencyProperty.Register( "CornerRadius", typeof( CornerRadius ), typeof( MaterialToast ), new UIPropertyMetadata( null ) );
+      DependencyProperty.Register( "CornerRadius", typeof( CornerRadius ), typeof( MaterialToast ), new UIPropertyMetadata( default( CornerRadius ) ) );
 
     /// <summary>
     /// DisplayTimeProperty
     /// </summary>
     public static readonly DependencyProperty DisplayTimeProperty =
-      DependencyProperty.Register( "DisplayTime", typeof( TimeSpan ), typeof( MaterialToast ), new UIPropertyMetadata( null ) );
+      DependencyProperty.Register( "DisplayTime", typeof( TimeSpan ), typeof( MaterialToast ), new UIPropertyMetadata( default( TimeSpan ) ) );
 
     /// <summary>
     /// IsCloseButtonVisibleProperty
