@@ -1067,10 +1067,10 @@ namespace Xceed.Wpf.Toolkit
         {
           for( int i = oldValue; i < newValue; i++ )
           {
-            // Every new calendar gets the same monthID, namely the old count plus one, so the
-            // display range of all added calendars is computed as if for that position.
+            // Each new calendar gets the monthID of its own position, so its display range is
+            // computed for that position.
             // RefreshDisplayedMonths in PositionCalendars then assigns the actual months.
-            this.CreateCalendar( this.MonthCount - ( newValue - oldValue ) + 1 );
+            this.CreateCalendar( i + 1 );
           }
         }
         else
@@ -2350,9 +2350,10 @@ namespace Xceed.Wpf.Toolkit
         {
           if( clearDraggingDates )
           {
-            // Only DraggingDates is cleared here, not datesCollection, so dates gathered before
-            // the blackout are still added at the end.
+            // Both DraggingDates and datesCollection are cleared here, so only dates gathered
+            // after the blackout are added at the end.
             this.DraggingDates.Clear();
+            datesCollection.Clear();
             clearDraggingDates = false;
           }
 
