@@ -493,7 +493,7 @@ namespace Xceed.Wpf.Toolkit.Panels
           Size stackConstraint = ( ( stack.IsAutoSizedStack ) ? new Size( Double.PositiveInfinity, Double.PositiveInfinity ) : ( ( isHorizontal ) ? new Size( stack.Length, Double.PositiveInfinity ) : new Size( Double.PositiveInfinity, stack.Length ) ) );
           //For Auto-sized stacks, we want the stack to be able to resize itself to fit its content.
 
-          int firstElementIndex = CoerceOffsetToInteger( sd.ScrollOffset, ( stack.Elements.Count - 1 ) );
+          int firstElementIndex = CoerceOffsetToInteger( sd.ScrollOffset, stack.Elements.Count );
           int firstFullyVisibleElementIndex = -1;
           double tailViewport = ( isHorizontal ) ? constraint.Height : constraint.Width;
           stack.DesiredExtent = 0;
