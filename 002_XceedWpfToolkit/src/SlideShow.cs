@@ -589,6 +589,11 @@ namespace Xceed.Wpf.Toolkit
 
       // The storyboard resolves PART_PresentationArea by name within the control's scope, so this
       // name must match the template part.
+      if( _presentationArea == null )
+      {
+        this.StoryboardCompleted();
+        return;
+      }
       story.Begin( _presentationArea );
     }
 
