@@ -859,8 +859,8 @@ namespace Xceed.Wpf.Toolkit
     /// </summary>
     private void ThumbButton_DragCompleted( object sender, DragCompletedEventArgs e )
     {
-      // Only the distance is used, not the direction. Dragging against the already-reached end is
-      // clamped in DragDelta, so any real movement is toward the other state.
+      // The mouse distance only tells a click from a drag. For a drag, the thumb's clamped distance
+      // from its current state's offset is used, so only movement toward the other state counts.
       double horizontalChange = Math.Abs( e.HorizontalChange );
       // The track length is the distance the thumb can travel: the width minus the thumb and both
       // borders. For example, 100 - 24 - 1 - 1 = 74.
@@ -874,6 +874,9 @@ namespace Xceed.Wpf.Toolkit
         this.IsChecked = !this.IsChecked;
         return;
       }
+
+      if( this._innerContent != null && this._thumbContent != null )
+        horizontalChange = Math.Abs( Canvas.GetLeft( this._thumbContent ) - ( this.IsChecked ? _thumbCheckedLeft : _thumbUncheckedLeft ) );
 
       //check for max boundries (left/right)
       if( horizontalChange > wholeLenghtMinusThumb )
