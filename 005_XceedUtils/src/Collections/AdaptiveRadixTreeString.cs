@@ -925,6 +925,8 @@ namespace Xceed.Utils.Collections
 				if( nbRemaining != Math.Min( MAX_PREFIX_LEN, n.partial_len ) )
 					return null;
 				depth = depth + n.partial_len;
+				if( depth > ComputeKeyByteLength( key ) )
+					return null;
 			}
 
 			// Find child node
@@ -1230,6 +1232,8 @@ namespace Xceed.Utils.Collections
 					if( prefix_len != Math.Min( MAX_PREFIX_LEN, curNode.partial_len ) )
 						return default( ValueType );
 					depth += curNode.partial_len;
+					if( depth > ComputeKeyByteLength( key ) )
+						return default( ValueType );
 				}
 
 				// Recursively search
@@ -1379,9 +1383,10 @@ namespace Xceed.Utils.Collections
 
 				// Bail if the prefix does not match
 				art_node curNode = ( art_node )n;
-				// depth counts key bytes, so key_len is compared in the same unit. Once the whole
+				// depth counts key bytes and key_len counts characters, so key_len is doubled to
+				// compare in the same unit. Once the whole
 				// prefix is used up, every leaf below matches if the minimum one does.
-				if( depth == key_len )
+				if( depth == key_len * 2 )
 				{
 					art_leaf leaf = minimum( curNode );
 					if( leaf_prefix_matches( leaf, key, key_len ) == 0 )
@@ -1402,7 +1407,7 @@ namespace Xceed.Utils.Collections
 						return 0;
 
 					// If we've matched the prefix, iterate on this node
-					else if( depth + prefix_len == key_len )
+					else if( depth + prefix_len == key_len * 2 )
 						return recursive_iter( curNode, cb, userData );
 					depth += curNode.partial_len;
 				}
@@ -1470,7 +1475,7 @@ namespace Xceed.Utils.Collections
 			var oldValue = art_insert( key, value );
 			// The same default-value rule applies. Replacing an entry whose old value was the
 			// default is not reported as a duplicate.
-			if( oldValue != null )
+			if( !EqualityComparer<ValueType>.Default.Equals( oldValue, default( ValueType ) ) )
 				throw new ArgumentException( "An element with the same key already exists in the IDictionary." );
 		}
 
@@ -1751,6 +1756,8 @@ namespace Xceed.Utils.Collections
 			public Boolean MoveNext( )
 			{
 				m_currentLeaf = m_tree.TreeTraversalGetNextLeaf( m_traversalStack );
+				if( m_traversalStack == null )
+					m_traversalStack = new Stack<TreeTraversalPosition>( );
 				return ( m_currentLeaf != null );
 			}
 

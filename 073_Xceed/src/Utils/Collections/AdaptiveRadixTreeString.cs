@@ -535,6 +535,8 @@ namespace Xceed.Utils.Collections
           // Depth advances by the full prefix length, including bytes that were not checked,
           // because the node represents all of them.
           depth += an.partial_len;
+          if( depth > ComputeKeyByteLength( key ) )
+            return ( default( ValueType ) );
         }
 
         // Recursively search if found
@@ -1185,6 +1187,8 @@ namespace Xceed.Utils.Collections
         if( prefix_len != Math.Min( MAX_PREFIX_LEN, n.partial_len ) )
           return ( null );
         depth += n.partial_len;
+        if( depth > ComputeKeyByteLength( key ) )
+          return ( null );
       }
 
       // Find child node
@@ -1413,9 +1417,9 @@ namespace Xceed.Utils.Collections
         // if it is a node
         art_node an = ( art_node )n;
 
-        // depth counts tree bytes while key_len is given by the caller, so the two match only when
-        // key_len is in byte units.
-        if( depth == key_len )
+        // depth counts tree bytes and key_len counts characters, so key_len is doubled to compare
+        // in the same unit.
+        if( depth == key_len * 2 )
         {
           // the user requested prefix is longer, or equal to, the current key
           // if we can't complete the prefix match, then we bail out
@@ -1452,7 +1456,7 @@ namespace Xceed.Utils.Collections
 
           // if we have compared the full key, then we know that any child will match
           // this is since normally a nodes prefix contains those characters, but in the case of sprouting nodes, there are no prefix chars
-          if( ( depth + prefix_diff ) == key_len )
+          if( ( depth + prefix_diff ) == key_len * 2 )
             return recursive_iter( an, cb, userData );
 
           // so we are not full matched yet, skip ahead past the prefix
@@ -1525,7 +1529,7 @@ namespace Xceed.Utils.Collections
       // The insert runs before the duplicate check, so the old value is already overwritten when
       // the exception is thrown.
       ValueType existingValue = art_insert( key, value );
-      if( existingValue != null )
+      if( !EqualityComparer<ValueType>.Default.Equals( existingValue, default( ValueType ) ) )
         throw new ArgumentException( "An element with the same key already exists in the IDictionary." );
     }
 
@@ -1779,6 +1783,8 @@ namespace Xceed.Utils.Collections
       public bool MoveNext()
       {
         m_currentLeaf = m_tree.TreeTraversalGetNextLeaf( m_traversalStack );
+        if( m_traversalStack == null )
+          m_traversalStack = new Stack<TreeTraversalPosition>();
         return ( m_currentLeaf != null );
       }
 
