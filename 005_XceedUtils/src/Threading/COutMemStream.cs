@@ -43,7 +43,11 @@ namespace Xceed.Utils.Threading
     public override void Write( byte[] data, int offset, int size )
     {
       ISequentialWriteStream iwrite = this;
-      iwrite.Write( data, offset, size );
+      int written = iwrite.Write( data, offset, size );
+      if( written < size && !_realStreamMode )
+      {
+        throw new IOException( "Writing was stopped with result 0x" + StopWriteResult.ToString( "X8" ) + "." );
+      }
     }
 
     public override bool CanRead
