@@ -257,13 +257,16 @@ namespace Xceed.Utils.Threading
                       item.Setup( null );
 
                       Exception exception = null;
+                      bool processed = false;
                       try
                       {
                         item.Process( out exception );
+                        processed = true;
                       }
                       finally
                       {
-                        item.Complete( exception == null, exception );
+                        if( processed )
+                          item.Complete( exception == null, exception );
                       }
 
                       repeat = false;
@@ -367,7 +370,8 @@ namespace Xceed.Utils.Threading
 
           // Results buffered earlier are written first; the list is assumed ordered by update
           // index.
-          if( blocks.Count > 0 )
+          if( blocks.Count > 0
+            && ( threadIndices.Count == 0 || refs.RefsIndexes[0] < threads.List[threadIndices[0]].UpdateIndex ) )
           {
             blocks2 = blocks[0];
             blockIndex = refs.RefsIndexes[0];

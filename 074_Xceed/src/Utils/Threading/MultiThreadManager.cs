@@ -337,13 +337,16 @@ namespace Xceed.Utils.Threading
                       {
                         item.Setup( null );
                         Exception ex = null;
+                        bool processed = false;
                         try
                         {
                           item.Process( out ex );
+                          processed = true;
                         }
                         finally
                         {
-                          item.Complete( ex == null, ex );
+                          if( processed )
+                            item.Complete( ex == null, ex );
                         }
 
                         try_again = false;
@@ -638,12 +641,13 @@ namespace Xceed.Utils.Threading
     }
 
     /// <summary>
-    /// Writes one buffered result only if it is defined and no lead thread is writing directly.
-    /// Returns whether it was written and freed.
+    /// Writes one buffered result only if it is defined, no lead thread is writing directly and no
+    /// older item is still running. Returns whether it was written and freed.
     /// </summary>
     private bool WriteBufferedCompletedItem( CMemBlocks2 memRef, UInt64 memRefIndexNumber )
     {
-      bool written = ( ( memRef != null ) && memRef.Defined && !this.leadThreadDirectWrite );
+      bool written = ( ( memRef != null ) && memRef.Defined && !this.leadThreadDirectWrite
+        && ( ( threadIndices.Count == 0 ) || ( memRefIndexNumber < threads.List[ threadIndices[ 0 ] ].UpdateIndex ) ) );
       if( written )
       {
         this.refs.Refs.Remove( memRefIndexNumber );
