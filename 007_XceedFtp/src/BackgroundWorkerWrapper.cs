@@ -71,6 +71,7 @@ namespace Xceed.Ftp
       lock( m_lock )
       {
         m_arguments = parameters;
+        m_cancelled = false;
 
         // The thread reference is replaced without checking IsBusy, so a second call while one is
         // running loses track of the first thread.
