@@ -56,7 +56,7 @@ namespace Xceed.Ftp.Engine
 				commandChannel.SendBytes( new byte[] { 0xFF, 0xF4 } );
 
 				// Send the DATA MARK part of the Telnet command.
-				commandChannel.SendBytes( new byte[] { 0xF2 } );
+				commandChannel.SendBytes( new byte[] { 0xFF, 0xF2 } );
 			}
 
 			// Send the actual ABORT command.
