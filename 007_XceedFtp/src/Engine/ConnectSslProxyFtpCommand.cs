@@ -100,6 +100,8 @@ namespace Xceed.Ftp.Engine
 
         if( asyncResult != null )
           asyncResult.Complete( exc, null );
+        else
+          throw;
       }
       catch( SocketException exc )
       {
@@ -107,6 +109,8 @@ namespace Xceed.Ftp.Engine
 
         if( asyncResult != null )
           asyncResult.Complete( new FtpIOException( "An I/O error occurred while connecting to remote FTP server.", exc ), null );
+        else
+          throw new FtpIOException( "An I/O error occurred while connecting to remote FTP server.", exc );
       }
       catch( Exception exc )
       {
@@ -114,6 +118,8 @@ namespace Xceed.Ftp.Engine
 
         if( asyncResult != null )
           asyncResult.Complete( new FtpInternalException( "An unexpected error occurred while connecting to remote FTP server.", exc ), null );
+        else
+          throw new FtpInternalException( "An unexpected error occurred while connecting to remote FTP server.", exc );
       }
     }
   }
