@@ -66,14 +66,14 @@ namespace Xceed.Ftp.Engine
 
       /// <summary>
       /// Returns the text before the first CR and drops it from the cache, plus a following LF if
-      /// one is already present. Returns null while no CR has arrived, so a partial line stays
-      /// cached until more bytes come in.
+      /// one is already present. Returns null while no CR has arrived, or while the CR is the last
+      /// cached character, so a partial line stays cached until more bytes come in.
       /// </summary>
       public string ReadLine()
       {
         string receivedString = m_cache.ToString();
         int cLF = receivedString.IndexOf( '\r' );
-        if( cLF == -1 )
+        if( ( cLF == -1 ) || ( cLF == receivedString.Length - 1 ) )
           return null;
 
         try
@@ -82,8 +82,7 @@ namespace Xceed.Ftp.Engine
         }
         finally
         {
-          // A lone CR at the end of the cache is consumed without its LF. If the LF arrives in the
-          // next read, it is left at the start of the following line.
+          // A CR at the end of the cache is kept until the next read, so its LF is consumed with it.
           if( ( receivedString.Length > ( cLF + 1 ) ) && ( receivedString[ cLF + 1 ] == '\n' ) )
             cLF++;
           m_cache.Remove( 0, cLF + 1 );
@@ -138,6 +137,7 @@ namespace Xceed.Ftp.Engine
 
     private FtpReply m_incompleteReply;
     private BackgroundWorkerWrapper m_asyncConnectBackgroundWorker;
+    private FtpAsyncResult m_asyncConnectResult;
     private ReceiveReplyOperation m_receiveReplyOperation;
     private Queue<FtpReply> m_queuedReplies;
 
@@ -226,8 +226,8 @@ namespace Xceed.Ftp.Engine
     /// Created lazily, one step at a time. First a NetworkStream is opened, using the engine's
     /// default timeout capped at Int32.MaxValue ms; for example, an infinite TimeSpan becomes
     /// Int32.MaxValue. Then, if protocols are enabled and the stream is not yet TLS, it is wrapped
-    /// in SslStream and authenticated against the cached server IP. The IP is used rather than
-    /// OriginalHostName. Revocation is not checked.
+    /// in SslStream and authenticated against OriginalHostName, or the cached server IP when no
+    /// host name is set. Revocation is not checked.
     /// </summary>
     public Stream CommandChannelStream
     {
@@ -286,7 +286,7 @@ namespace Xceed.Ftp.Engine
               clientCertificateCollection = new X509CertificateCollection( new X509Certificate[] { m_clientCertificate } );
 
             sslStream.AuthenticateAsClient(
-              this.CachedServerAddress.Address.ToString(),
+              String.IsNullOrEmpty( m_hostName ) ? this.CachedServerAddress.Address.ToString() : m_hostName,
               clientCertificateCollection,
               this.EnabledCommandChannelSecurityProtocols,
               false );
@@ -407,6 +407,11 @@ namespace Xceed.Ftp.Engine
         {
           if( socket != null )
           {
+            lock( m_lock )
+            {
+              if( m_socket == socket )
+                m_socket = null;
+            }
             socket.Close();
             socket = null;
           }
@@ -420,14 +425,16 @@ namespace Xceed.Ftp.Engine
 
     public IAsyncResult BeginConnect( IPEndPoint localAddress, IPEndPoint remoteAddress, AsyncCallback callback, object state )
     {
+      FtpAsyncResult asyncResult = new FtpAsyncResult( this, callback, state );
       lock( m_lock )
       {
+        m_asyncConnectResult = asyncResult;
         m_asyncConnectBackgroundWorker = new BackgroundWorkerWrapper();
         m_asyncConnectBackgroundWorker.DoWork += this.AsyncConnectBackgroundWorker_DoWork;
         m_asyncConnectBackgroundWorker.RunWorkerCompleted += this.AsyncConnectBackgroundWorker_RunWorkerCompleted;
         m_asyncConnectBackgroundWorker.RunWorkerAsync( new ConnectState( localAddress, remoteAddress ) );
       }
-      return new FtpAsyncResult( this, callback, state );
+      return asyncResult;
     }
 
     public byte[] EndConnect( IAsyncResult asyncResult )
@@ -468,7 +475,14 @@ namespace Xceed.Ftp.Engine
         // assigning a new Stream value to our outter variable, which makes it impossible
         // to destroy the object properly. That's why sslStream is a duplicate of the outter
         // stream object reference, that's intended to do a proper destroy call later on.
-        Stream stream = this.CommandChannelStream;
+        Stream stream = null;
+        try
+        {
+          stream = this.CommandChannelStream;
+        }
+        catch
+        {
+        }
         Stream sslStream = null;
 
         lock( m_lock )
@@ -1099,12 +1113,16 @@ namespace Xceed.Ftp.Engine
     }
 
     /// <summary>
-    /// asyncResult is never assigned here, so the completion calls are skipped. This handler only
-    /// disposes the worker.
+    /// Completes the async result stored by BeginConnect, then disposes the worker.
     /// </summary>
     private void AsyncConnectBackgroundWorker_RunWorkerCompleted( object sender, RunWorkerCompletedEventArgs e )
     {
       FtpAsyncResult asyncResult = null;
+      lock( m_lock )
+      {
+        asyncResult = m_asyncConnectResult;
+        m_asyncConnectResult = null;
+      }
       try
       {
         Exception error = e.Error;
