@@ -58,13 +58,19 @@ namespace Xceed.Ftp.Engine
         m_keepAliveHandle = ThreadPool.RegisterWaitForSingleObject( this.AsyncResult.AsyncWaitHandle, OnKeepAliveInterval, null, keepAliveInterval, false );
       }
 
-      FtpReply reply = this.EndReceiveReply( asyncResult );
-
-      // Unregistered right after the reply so no keep-alive is sent once the command is finished.
-      if( m_keepAliveHandle != null )
+      FtpReply reply;
+      try
       {
-        m_keepAliveHandle.Unregister( null );
-        m_keepAliveHandle = null;
+        reply = this.EndReceiveReply( asyncResult );
+      }
+      finally
+      {
+        // Unregistered right after the reply so no keep-alive is sent once the command is finished.
+        if( m_keepAliveHandle != null )
+        {
+          m_keepAliveHandle.Unregister( null );
+          m_keepAliveHandle = null;
+        }
       }
 
       return reply;
