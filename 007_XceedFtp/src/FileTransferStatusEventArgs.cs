@@ -422,6 +422,8 @@ namespace Xceed.Ftp
       m_filesTransferred++;
       m_filesPercent = -1;
       m_bytesCompleted = true;
+      m_bytesPercent = -1;
+      m_allBytesPercent = -1;
     }
 
     #endregion FilesTransferred Method Group
@@ -445,6 +447,8 @@ namespace Xceed.Ftp
       m_filesSkipped++;
       m_filesPercent = -1;
       m_bytesCompleted = true;
+      m_bytesPercent = -1;
+      m_allBytesPercent = -1;
     }
 
     #endregion FilesSkipped Method Group
