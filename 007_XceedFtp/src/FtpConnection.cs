@@ -347,9 +347,10 @@ namespace Xceed.Ftp
       if( string.IsNullOrEmpty( m_hostName ) )
         m_hostName = client.HostName;
 
-      m_serverAddress = client.ServerAddress;
       if( m_serverAddress != null )
-        m_port = m_serverAddress.Port;
+        m_serverAddress = client.ServerAddress;
+      if( client.ServerAddress != null )
+        m_port = client.ServerAddress.Port;
     }
 
     private FtpClient CreateConnection()
