@@ -385,11 +385,9 @@ namespace Xceed.FileSystem
         if( childItemPair != null )
         {
           lastChildItemPair = childItemPair;
-          // The pair passed to ListMoveToCore is the one taken after lastChildItemPair, so it may
-          // be null when the queue is spent.
-          childItemPair = session.GetNextItemPair( true );
+          // The pair passed to ListMoveToCore is the one just taken, kept as lastChildItemPair.
 
-          this.ListMoveToCore( session, childItemPair, replaceExistingFiles );
+          this.ListMoveToCore( session, lastChildItemPair, replaceExistingFiles );
         }
       }
       while( childItemPair != null );
