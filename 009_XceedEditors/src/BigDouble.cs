@@ -43,7 +43,7 @@ namespace Xceed.Editors
         if( a > b )
           return a;
         else
-          return b;
+          return new BigDouble( -b.Significant, b.Exponent );
       }
 
       //we rectify the one with the smallest exponent to the biggest exponent's one.
@@ -249,12 +249,16 @@ namespace Xceed.Editors
       {
         specialNumberNoExp = specialNumberNoExp.Remove( specialNumberNoExp.Length - nfi.PositiveSign.Length, nfi.PositiveSign.Length );
         specialNumberNoExp = specialNumberNoExp.Insert( 0, nfi.PositiveSign );
+        if( decPos != -1 )
+          decPos += nfi.PositiveSign.Length;
       }
       // if it is ended by the negative sign string, we remove the string and insert it at the beginning of the string.
       else if( specialNumberNoExp.EndsWith( nfi.NegativeSign ) )
       {
         specialNumberNoExp = specialNumberNoExp.Remove( specialNumberNoExp.Length - nfi.NegativeSign.Length, nfi.NegativeSign.Length );
         specialNumberNoExp = specialNumberNoExp.Insert( 0, nfi.NegativeSign );
+        if( decPos != -1 )
+          decPos += nfi.NegativeSign.Length;
       }
 
 
@@ -360,13 +364,17 @@ namespace Xceed.Editors
       if( exp == 0 )
         return this.Significant.ToString( provider );
 
+      // The digits below are placed for a positive value; a negative one gets its sign in front.
+      if( this.Significant < 0 )
+        return NumberFormatInfo.GetInstance( provider ).NegativeSign + new BigDouble( -this.Significant, exp ).ToCompleteString( provider );
+
       string str = Significant.ToString( provider );
       string dec = NumberFormatInfo.GetInstance( provider ).NumberDecimalSeparator;
 
       StringBuilder result = new StringBuilder( str, str.Length );
 
       if( str.IndexOf( dec ) != -1 )
-        result.Remove( 1, dec.Length );
+        result.Remove( str.IndexOf( dec ), dec.Length );
 
       // A positive exponent needs exp + 1 integer digits: 1.23 with exponent 4 gives "123" padded
       // to "12300"; 1.2345 with exponent 2 gives "123.45".
