@@ -265,17 +265,18 @@ namespace Xceed.Editors
 			
 			set
 			{
+				// Assigning the image already stored as the override changes nothing.
+				if( this.IsPropertyDefined( CalculatorButtonAppearance.ImagePropertyKey )
+					&& object.Equals( value, this.GetPropertyValue( CalculatorButtonAppearance.ImagePropertyKey ) ) )
+					return;
+
 				// The default is the button's current image, so assigning the image the button
-				// already shows counts as a reset and is not stored.
+				// already shows, without an override, counts as a reset and is not stored.
 				if( value == this.DefaultImage )
 				{
 					this.ResetImage();
 					return;
 				}
-
-				// A null image reaches here and throws when the button's image is not null.
-				if( value.Equals( this.GetPropertyValue( CalculatorButtonAppearance.ImagePropertyKey ) ) )
-					return;
 
 				this.Properties[ CalculatorButtonAppearance.ImagePropertyKey ] = value;
 
@@ -378,15 +379,16 @@ namespace Xceed.Editors
 			
 			set
 			{
+				// Assigning the image already stored as the override changes nothing.
+				if( this.IsPropertyDefined( CalculatorButtonAppearance.BackgroundImagePropertyKey )
+					&& object.Equals( value, this.GetPropertyValue( CalculatorButtonAppearance.BackgroundImagePropertyKey ) ) )
+					return;
+
 				if( value == this.DefaultBackgroundImage )
 				{
 					this.ResetBackgroundImage();
 					return;
 				}
-
-				// A null image reaches here and throws when the button has a background image.
-				if( value.Equals( this.GetPropertyValue( CalculatorButtonAppearance.BackgroundImagePropertyKey ) ) )
-					return;
 
 				this.Properties[ CalculatorButtonAppearance.BackgroundImagePropertyKey ] = value;
 				m_parentWinCalculatorButton.BackgroundImage = value;
@@ -541,14 +543,14 @@ namespace Xceed.Editors
 			
 			set
 			{
+				if( value.Equals( this.GetPropertyValue( CalculatorButtonAppearance.ButtonTypePropertyKey ) ) )
+					return;
+
 				if( value == this.DefaultButtonType )
 				{
 					this.ResetButtonType();
 					return;
 				}
-
-				if( value.Equals( this.GetPropertyValue( CalculatorButtonAppearance.ButtonTypePropertyKey ) ) )
-					return;
 
 				this.Properties[ CalculatorButtonAppearance.ButtonTypePropertyKey ] = value;
 
@@ -558,7 +560,7 @@ namespace Xceed.Editors
 
 		/// <summary>
 		/// Reads the live button's type, so an assigned type equal to what the button already shows
-		/// is treated as a reset.
+		/// is treated as a reset unless it matches the stored override.
 		/// </summary>
 		internal ButtonType DefaultButtonType
 		{
