@@ -310,11 +310,11 @@ namespace Xceed.Editors
 				// side, so 5 + x acts as 5x.
 				if( m_incomplete.Count > 0 )
 				{
-					Expression inc = (Expression)RemoveLast( m_incomplete );
+					Expression inc = (Expression)m_incomplete[ m_incomplete.Count - 1 ];
 					
 					if( inc is BinaryOperator )
 					{
-						BinaryOperator oper = (BinaryOperator)inc;
+						BinaryOperator oper = (BinaryOperator)RemoveLast( m_incomplete );
 						
 						binary.SetLeftOperand( oper.LeftOperand );
 						
