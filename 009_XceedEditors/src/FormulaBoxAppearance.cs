@@ -116,11 +116,12 @@ namespace Xceed.Editors
     public void ResetHorizontalAlignment()
     {
       // Does nothing unless a value was stored, so calling reset repeatedly triggers no extra
-      // layouts. Unlike ResetBackColor and ResetForeColor, it does not set TextAlign back on the
+      // layouts. Like ResetBackColor and ResetForeColor, it sets TextAlign back on the
       // text box.
       if( this.IsPropertyDefined( HorizontalAlignmentPropertyKey ) )
       {
         this.RemovePropertyValue( HorizontalAlignmentPropertyKey );
+        this.m_parentWinCalculator.FormulaTextBox.TextBoxArea.TextAlign = this.DefaultHorizontalAlignment;
 
         // Apply the new Aligment.
         this.m_parentWinCalculator.PerformLayout();
