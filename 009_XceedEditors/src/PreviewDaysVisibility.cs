@@ -11,6 +11,6 @@ namespace Xceed.Editors
     None     = 0x00000000,
     Previous = 0x00000001,
     Next     = 0x00000002,
-    Both     = 0x00000001,
+    Both     = 0x00000003,
   }
 }
