@@ -323,7 +323,7 @@ namespace Xceed.Editors
 				}
 			}
 
-			if( clientDay != null )
+			if( clientDay != null && e.Button != MouseButtons.Left )
 				m_winCalendar.OnDayMouseUp( new DayMouseEventArgs( clientDay.Value, e ) );
 
 			base.OnMouseUp( e );
