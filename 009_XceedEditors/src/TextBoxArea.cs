@@ -1506,7 +1506,7 @@ namespace Xceed.Editors
         try
         {
           string rawText = this.ParseFromEditText( this.Text );
-          this.ValidateText( rawText, true );
+          this.ValidateText( this.Text, true );
 
           this.SetRawTextCore( rawText );
         }
@@ -1546,7 +1546,7 @@ namespace Xceed.Editors
     /// </summary>
     protected override void OnParentBackColorChanged( EventArgs e )
     {
-      if( !m_flags[ MASK_BackColorExplicitelySet ] )
+      if( !m_flags[ MASK_BackColorExplicitelySet ] && ( this.ParentWinTextBox != null ) )
       {
         if( this.ParentWinTextBox.ShouldSerializeBackColor() ||
             ( this.ParentWinTextBox.BackColor != SystemColors.Window ) )

@@ -1356,7 +1356,7 @@ namespace Xceed.Editors
         try
         {
           string text = this.ParseFromEditText( base.Text );
-          this.ValidateText( text, true );
+          this.ValidateText( base.Text, true );
           this.SetRawTextCore( text );
         }
         catch
@@ -1388,7 +1388,7 @@ namespace Xceed.Editors
       // A colour set on this area wins. Otherwise it follows the parent only when the parent's
       // colour is non-default. With the parent at the default window colour it stays Empty, so the
       // base control's ambient colour applies.
-      if( m_flags[ MASK_BackColorExplicitelySet ] == false )
+      if( m_flags[ MASK_BackColorExplicitelySet ] == false && this.ParentWinTextBox != null )
       {
         if( this.ParentWinTextBox.ShouldSerializeBackColor() == true
             || this.ParentWinTextBox.BackColor != SystemColors.Window )
