@@ -84,7 +84,7 @@ namespace Xceed.Editors.Win32
                   // from its native parent.
                   Form ownerForm = ownerControl.FindForm();
 
-                  if( mouseOnForm == null || ownerForm != mouseOnForm || !IsChildDropDown( ownerControl.FindForm(), mouseOnForm ) )
+                  if( mouseOnForm == null || ownerForm == mouseOnForm || !IsChildDropDown( ownerControl.FindForm(), mouseOnForm ) )
                   {
                     droppableControl.DroppedDown = false;
                   }

@@ -62,11 +62,10 @@ namespace Xceed.Editors.Win32
 							}
 							else
 							{
-								// For a window with no .NET control, the drop-down stays open only
-								// when the form found through the parent window is the drop-down's
-								// own form.
+								// For a window with no .NET control, the same rule applies to the
+								// form found through the parent window.
 								Form dropdownForm = dropDownControl.FindForm();
-								if( target == null || dropdownForm != target || IsChildDropDown( dropDownControl.FindForm(), target ) == false )
+								if( target == null || dropdownForm == target || IsChildDropDown( dropDownControl.FindForm(), target ) == false )
 								{
 									dropDownTarget.DroppedDown = false;
 								}
