@@ -76,9 +76,11 @@ namespace Xceed.Editors
 				if( button != null )
 				{
 					ArrayList buttons = this.ButtonList;
+					int childIndex = this.m_parentPanel.Controls.GetChildIndex( buttons[ index ] as WinButton );
 					this.m_parentPanel.Controls.Remove( buttons[ index ] as WinButton );
 
 					this.m_parentPanel.Controls.Add( button );
+					this.m_parentPanel.Controls.SetChildIndex( button, childIndex );
 					this.m_parentPanel.Invalidate();
 				}
 			}
@@ -137,9 +139,11 @@ namespace Xceed.Editors
 					ArrayList buttons = this.ButtonList;
 					// Reading buttons[index] throws ArgumentOutOfRangeException before anything is
 					// removed when the index is outside the snapshot.
+					int childIndex = this.m_parentPanel.Controls.GetChildIndex( buttons[ index ] as WinButton );
 					this.m_parentPanel.Controls.Remove( buttons[ index ] as WinButton );
 
 					this.m_parentPanel.Controls.Add( button );
+					this.m_parentPanel.Controls.SetChildIndex( button, childIndex );
 					this.m_parentPanel.Invalidate();
 				}
 			}
@@ -182,7 +186,10 @@ namespace Xceed.Editors
 				if( ( button.Dock == DockStyle.None ) || ( button.Dock == DockStyle.Fill ) )
 					button.Dock = DockStyle.Right;
 
+				ArrayList buttons = this.ButtonList;
 				this.m_parentPanel.Controls.Add( button );
+				if( ( index >= 0 ) && ( index < buttons.Count ) )
+					this.m_parentPanel.Controls.SetChildIndex( button, this.m_parentPanel.Controls.GetChildIndex( buttons[ index ] as WinButton ) );
 				this.m_parentPanel.Invalidate();
 			}
 		}

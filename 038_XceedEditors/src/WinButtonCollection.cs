@@ -58,12 +58,14 @@ namespace Xceed.Editors
         WinButton replaceButton = value as WinButton;
 
         // A value that is not a WinButton is ignored without error. The old button is looked up by
-        // its index among WinButtons, and Controls.Add then appends the new button to the panel.
+        // its index among WinButtons, and the new button takes its place in the panel.
         if( replaceButton != null )
         {
           ArrayList temp = this.ButtonList;
+          int childIndex = m_parentPanel.Controls.GetChildIndex( temp[ index ] as WinButton );
           m_parentPanel.Controls.Remove( temp[ index ] as WinButton );
           m_parentPanel.Controls.Add( replaceButton );
+          m_parentPanel.Controls.SetChildIndex( replaceButton, childIndex );
           m_parentPanel.Invalidate();
         }
       }
@@ -113,8 +115,10 @@ namespace Xceed.Editors
         if( replaceButton != null )
         {
           ArrayList temp = this.ButtonList;
+          int childIndex = m_parentPanel.Controls.GetChildIndex( temp[ index ] as WinButton );
           m_parentPanel.Controls.Remove( temp[ index ] as WinButton );
           m_parentPanel.Controls.Add( replaceButton );
+          m_parentPanel.Controls.SetChildIndex( replaceButton, childIndex );
           m_parentPanel.Invalidate();
         }
       }
@@ -158,6 +162,8 @@ namespace Xceed.Editors
             button.Dock = DockStyle.Left;
 
           m_parentPanel.Controls.Add( button );
+          if( index >= 0 && index < temp.Count )
+            m_parentPanel.Controls.SetChildIndex( button, m_parentPanel.Controls.GetChildIndex( temp[ index ] as WinButton ) );
           m_parentPanel.Invalidate();
         }
       }
