@@ -268,7 +268,6 @@ namespace Xceed.Editors
 						this.CheckState = CheckState.Unchecked;
 					}
 
-					this.OnCheckedChanged( EventArgs.Empty );
 					this.Invalidate();
 				}
 			}

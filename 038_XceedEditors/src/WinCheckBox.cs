@@ -344,8 +344,6 @@ namespace Xceed.Editors
             this.CheckState = CheckState.Unchecked;
           }
 
-          this.OnCheckedChanged( EventArgs.Empty );
-
           this.Invalidate();
         }
       }
