@@ -209,6 +209,18 @@ namespace Xceed.Editors
       }
     }
 
+    /// <summary>
+    /// Always returns the stored sort index, even after attachment, unlike SortIndex, which
+    /// reads the grid column.
+    /// </summary>
+    internal int InternalSortIndex
+    {
+      get
+      {
+        return m_sortIndex;
+      }
+    }
+
     public ColumnSortDirection SortDirection
     {
       get
@@ -509,8 +521,8 @@ namespace Xceed.Editors
   }
 
   /// <summary>
-  /// Orders ColumnInfo objects by sort direction only, in descending enum order. SortIndex plays no
-  /// part, and columns with the same direction compare equal.
+  /// Orders ColumnInfo objects by ascending stored SortIndex; InitializeColumns sorts them once
+  /// attached, when SortIndex reads the grid column's instead.
   /// </summary>
   internal class ColumnSortedIndexComparer : IComparer
   {
@@ -523,7 +535,7 @@ namespace Xceed.Editors
       ColumnInfo col1 = x as ColumnInfo;
       ColumnInfo col2 = y as ColumnInfo;
 
-      int order = (int)col2.SortDirection - (int)col1.SortDirection;
+      int order = col1.InternalSortIndex.CompareTo( col2.InternalSortIndex );
 
       return order; 
     }
