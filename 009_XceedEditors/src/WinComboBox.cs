@@ -168,7 +168,7 @@ public partial class WinComboBox : Xceed.Editors.WinTextBox, ISupportInitialize
 
 			foreach( ComboBoxItem comboBoxItem in this.Items )
 			{
-				if( comboBoxItem.Values[ columnIndex ].Equals( value ) )
+				if( ( comboBoxItem.Values[ columnIndex ] != null ) && comboBoxItem.Values[ columnIndex ].Equals( value ) )
 				{
 					// This is the grid row index, not necessarily the position in Items.
 					return comboBoxItem.DataRow.Index;
@@ -192,7 +192,7 @@ public partial class WinComboBox : Xceed.Editors.WinTextBox, ISupportInitialize
 				for( int i = startIndex; i < items.Count; i++ )
 				{
 					ComboBoxItem item = items[ i ];
-					if( item.Values[ columnIndex ].Equals( value ) )
+					if( ( item.Values[ columnIndex ] != null ) && item.Values[ columnIndex ].Equals( value ) )
 					{
 						return item.DataRow.Index;
 					}
