@@ -145,11 +145,16 @@ namespace Xceed.Editors
 
         if( item.m_values == m_values ) 
         {
-          return true;
+          return ( m_values != null ) || ( item.DataRow == this.DataRow );
         }
 
         // Reached when one item is attached to a row and the other is not. A null array on either
-        // side throws here.
+        // side returns false.
+        if( ( m_values == null ) || ( item.m_values == null ) )
+        {
+          return false;
+        }
+
         int m_valuesLength = m_values.Length;
 
         if( m_valuesLength == item.m_values.Length )
@@ -715,23 +720,23 @@ namespace Xceed.Editors
       {
         IList intializationItemList = BatchInitialisationItemList;
 
-        // Copies positions index up to the smaller of the array length and the count, and each
-        // item is written at its own position, not shifted by index.
-        int maxIndex = Math.Min( array.Length, intializationItemList.Count );
+        // Copies items from the start of the list into the array beginning at index, up to the
+        // smaller of the room left in the array and the count.
+        int maxIndex = Math.Min( array.Length - index, intializationItemList.Count );
 
-        for ( int i = index; i < maxIndex; i++ )
+        for ( int i = 0; i < maxIndex; i++ )
         {
-          array.SetValue( intializationItemList[ i ], i );
+          array.SetValue( intializationItemList[ i ], index + i );
         }
       }
       else
       {
-        int maxIndex = Math.Min( array.Length, m_comboBox.DropDownControl.DataRows.Count );
+        int maxIndex = Math.Min( array.Length - index, m_comboBox.DropDownControl.DataRows.Count );
 
-        for ( int i = index; i < maxIndex; i++ )
+        for ( int i = 0; i < maxIndex; i++ )
         {
           array.SetValue
-		   (new ComboBoxItem( m_comboBox.DropDownControl.DataRows[ i ] ), i );
+		   (new ComboBoxItem( m_comboBox.DropDownControl.DataRows[ i ] ), index + i );
         }
       }
     }
@@ -783,9 +788,9 @@ namespace Xceed.Editors
         get
         {
           ComboBoxItem item = (( IList )m_list)[ m_currentIndex ] as ComboBoxItem;
-          // Rewraps only the DataRow. In batch mode cached items have no row, so Current yields an
-          // item with no values.
-          return new ComboBoxItem( item.DataRow );
+          // Rewraps the DataRow when there is one. In batch mode cached items have no row, so they
+          // are returned as they are.
+          return ( item.DataRow != null ) ? new ComboBoxItem( item.DataRow ) : item;
         }
       }
 
