@@ -416,7 +416,7 @@ namespace Xceed.Editors{
           {
             m_dropDownContainer =
               new DropDownContainer( this,
-              this.DropDownSize,
+              control.Size,
               this.DropDownAllowFocus );
             m_dropDownContainer.SetDropDownControlToDefault( control );
           }

@@ -417,7 +417,7 @@ namespace Xceed.Editors
 
           if( dropDownControl != null )
           {
-            m_dropDownContainer = new DropDownContainer( this, this.DropDownSize, this.DropDownAllowFocus );
+            m_dropDownContainer = new DropDownContainer( this, dropDownControl.Size, this.DropDownAllowFocus );
             m_dropDownContainer.SetDropDownControlToDefault( dropDownControl );
           }
 
