@@ -883,7 +883,14 @@ namespace Xceed.Editors
         case 0x0A8: //WM_NCMBUTTONUP
         case 0x0A9: //WM_NCMBUTTONDBLCLK
           Cursor.Current = this.Cursor;
-          // Turn the non-client mouse button message into its client-area equivalent.
+          // Turn the non-client mouse button message into its client-area equivalent, with client
+          // coordinates and key-state flags in place of screen coordinates and the hit-test code.
+          {
+            long packedPoint = mesg.LParam.ToInt64();
+            Point clientPoint = this.PointToClient( new Point( ( short )( packedPoint & 0xFFFF ), ( short )( ( packedPoint >> 16 ) & 0xFFFF ) ) );
+            mesg.LParam = ( IntPtr )( ( clientPoint.Y << 16 ) | ( clientPoint.X & 0xFFFF ) );
+            mesg.WParam = GetMouseKeyFlags();
+          }
           mesg.Msg += 0x160;
           break;
 
@@ -912,6 +919,23 @@ namespace Xceed.Editors
       }
 
       base.WndProc( ref mesg );
+    }
+
+    private static IntPtr GetMouseKeyFlags()
+    {
+      int flags = 0;
+      MouseButtons buttons = Control.MouseButtons;
+      Keys modifiers = Control.ModifierKeys;
+
+      if( ( buttons & MouseButtons.Left ) != 0 ) flags |= 0x0001; //MK_LBUTTON
+      if( ( buttons & MouseButtons.Right ) != 0 ) flags |= 0x0002; //MK_RBUTTON
+      if( ( modifiers & Keys.Shift ) != 0 ) flags |= 0x0004; //MK_SHIFT
+      if( ( modifiers & Keys.Control ) != 0 ) flags |= 0x0008; //MK_CONTROL
+      if( ( buttons & MouseButtons.Middle ) != 0 ) flags |= 0x0010; //MK_MBUTTON
+      if( ( buttons & MouseButtons.XButton1 ) != 0 ) flags |= 0x0020; //MK_XBUTTON1
+      if( ( buttons & MouseButtons.XButton2 ) != 0 ) flags |= 0x0040; //MK_XBUTTON2
+
+      return ( IntPtr )flags;
     }
 
     #endregion WndProc Method

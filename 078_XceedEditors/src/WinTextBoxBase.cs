@@ -822,7 +822,14 @@ namespace Xceed.Editors
           Cursor.Current = this.Cursor;
           // Window messages 0xA1 through 0xA9 are the non-client mouse messages. Adding 0x160 maps
           // each to its client-area counterpart, for example 0xA1 + 0x160 = 0x201. The base
-          // handler then treats a click on the border like a click inside the control.
+          // handler then treats a click on the border like a click inside the control, so the
+          // screen point and hit-test code become a client point and key-state flags.
+          {
+            long packedPoint = (long)mesg.LParam;
+            Point clientPoint = this.PointToClient( new Point( (short)( packedPoint & 0xFFFF ), (short)( ( packedPoint >> 16 ) & 0xFFFF ) ) );
+            mesg.LParam = (IntPtr)( ( clientPoint.Y << 16 ) | ( clientPoint.X & 0xFFFF ) );
+            mesg.WParam = GetMouseKeyFlags();
+          }
           mesg.Msg += 0x0160; // <-- WM_MOUSEMOVE, WM_LBUTTONDOWN, WM_LBUTTONUP, ...
           break;
 
@@ -875,6 +882,23 @@ namespace Xceed.Editors
       }
 
       base.WndProc( ref mesg );
+    }
+
+    private static IntPtr GetMouseKeyFlags()
+    {
+      int flags = 0;
+      MouseButtons buttons = Control.MouseButtons;
+      Keys modifiers = Control.ModifierKeys;
+
+      if( ( buttons & MouseButtons.Left ) != 0 ) flags |= 0x0001; //MK_LBUTTON
+      if( ( buttons & MouseButtons.Right ) != 0 ) flags |= 0x0002; //MK_RBUTTON
+      if( ( modifiers & Keys.Shift ) != 0 ) flags |= 0x0004; //MK_SHIFT
+      if( ( modifiers & Keys.Control ) != 0 ) flags |= 0x0008; //MK_CONTROL
+      if( ( buttons & MouseButtons.Middle ) != 0 ) flags |= 0x0010; //MK_MBUTTON
+      if( ( buttons & MouseButtons.XButton1 ) != 0 ) flags |= 0x0020; //MK_XBUTTON1
+      if( ( buttons & MouseButtons.XButton2 ) != 0 ) flags |= 0x0040; //MK_XBUTTON2
+
+      return (IntPtr)flags;
     }
 
     protected virtual void PaintBorders( PaintEventArgs e )
