@@ -34,7 +34,11 @@ namespace Xceed.Wpf.AvalonDock.Utility
 		{
 			// ListCollectionView throws InvalidOperationException from Refresh while an edit or
 			// add is pending, so that transaction is ended first.
-			if (IsEditingItem || IsAddingNew)
+			if (IsAddingNew)
+			{
+				this.CommitNew();
+			}
+			if (IsEditingItem)
 			{
 				this.CommitEdit();
 				this.CancelEdit();
@@ -47,7 +51,11 @@ namespace Xceed.Wpf.AvalonDock.Utility
 		public override IDisposable DeferRefresh()
 		{
 			// Same guard as Refresh; DeferRefresh also throws during a pending edit or add.
-			if (IsEditingItem || IsAddingNew)
+			if (IsAddingNew)
+			{
+				this.CommitNew();
+			}
+			if (IsEditingItem)
 			{
 				this.CommitEdit();
 				this.CancelEdit();
