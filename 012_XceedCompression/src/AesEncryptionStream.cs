@@ -125,13 +125,10 @@ namespace Xceed.Compression
             passwordEncoding = Encoding.UTF8;
             byte[] passwordBytes = passwordEncoding.GetBytes( password );
 
-            // If writing and we have no record manager, compute a new random salt value.
+            // If writing, compute a new random salt value.
             if( writing == true )
             {
-                if( rfc2898DeriveBytesManager != null )
-                    recordFound = rfc2898DeriveBytesManager.FindRfc2898DeriveBytesData( passwordBytes, saltLength, out record );
-                else
-                    record = new Rfc2898DeriveBytesRecord( passwordBytes, saltLength );
+                record = new Rfc2898DeriveBytesRecord( passwordBytes, saltLength );
             }
 
             // Write or read salt.
@@ -459,7 +456,8 @@ namespace Xceed.Compression
                         m_hmacSha1.Dispose();
                     }
 
-                    m_innerStream.Close();
+                    if( m_transient == false )
+                        m_innerStream.Close();
                     m_rijndael.Dispose();
                 }
 
