@@ -113,7 +113,10 @@ namespace Xceed.Compression
             m_outputStream.SetLength( temp - Int32.MaxValue );
           }
           else
+          {
             compressedSize = (int)temp;
+            m_outputStream.SetLength( 0 );
+          }
         }
       }
 			catch( CompressionException )
