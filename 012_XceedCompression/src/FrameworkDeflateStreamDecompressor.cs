@@ -205,9 +205,8 @@ namespace Xceed.Compression
 				if( decompressedSize > 0 )
 					decompressed = decompressedBuffer;
 
-        // This resets remaining to zero, overwriting the value set above before the method
-        // returns.
-        remaining = 0;
+        // Reports the bytes left unconsumed in the pipe once the worker is done, as set above.
+        remaining = completed ? m_pipeStream.Count : 0;
       }
       catch( CompressionException )
       {
