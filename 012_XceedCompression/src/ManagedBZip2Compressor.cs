@@ -174,9 +174,9 @@ namespace Xceed.Compression
 
 						result = BZLib.BZ2_bzCompress( ref m_bzstream, action );
 
-						// Output is full while input remains, so the buffer grows by 64 KB and the
-						// engine is called again.
-						if( ( m_bzstream.avail_out == 0 ) && ( m_bzstream.avail_in != 0 ) )
+						// Output is full while input remains or a flush is still in progress, so the
+						// buffer grows by 64 KB and the engine is called again.
+						if( ( m_bzstream.avail_out == 0 ) && ( ( m_bzstream.avail_in != 0 ) || ( result == BZLib.BZReturnValue.BZ_FLUSH_OK ) ) )
 						{
 							compressedSize += 65536;
 							if( m_compressionBuffer.Length < compressedSize )
