@@ -96,7 +96,7 @@ namespace Xceed.Compression
 			modelOrder = ( byte )( ( num & 15 ) + 1 );
 			allocatorSize = num >> 4;
 			num = stream.ReadByte();
-			allocatorSize = ( ( num << 4 ) | allocatorSize ) + 1;
+			allocatorSize = ( ( ( num & 15 ) << 4 ) | allocatorSize ) + 1;
 			method = ( ModelRestorationMethod )( num >> 4 );
 			return ( num >= 0 );
 		}
