@@ -127,7 +127,7 @@ namespace Xceed.Wpf.Controls
 
     private void UpdateDateOuput()
     {
-      // Only all three fields empty clears the date; if just one is empty, it parses as 0 below.
+      // Only all three fields empty clears the date; if just one is empty, no new date is produced below.
       if( string.IsNullOrEmpty( this.Year ) && string.IsNullOrEmpty( this.Month ) && string.IsNullOrEmpty( this.Day ) )
       {
         this.DateOutput = null;
@@ -135,9 +135,11 @@ namespace Xceed.Wpf.Controls
       }
 
       // TryParse leaves 0 for text that is not a number, and 0 is rejected as a month or day, so
-      // the catch keeps the previous DateOutput and the typed text stays as it is.
+      // the catch keeps the previous DateOutput and the typed text stays as it is. A year that is
+      // not a number keeps the previous DateOutput the same way.
       int intYear;
-      int.TryParse( this.Year, out intYear );
+      if( !int.TryParse( this.Year, out intYear ) )
+        return;
       int intMonth;
       int.TryParse( this.Month, out intMonth );
       int intDay;
