@@ -182,6 +182,12 @@ namespace Xceed.Wpf.Controls
       {
         InternalDateComponent nextFormat = GetNextDateComponent( ref shortDatePattern );
         UIElement nextElement = GetNextElement( nextFormat, childenUIElementsList );
+        if( nextElement == null && shortDatePattern.Length == 0 )
+        {
+          // Children left unmatched once the pattern is used up are placed at the end.
+          nextElement = childenUIElementsList[ 0 ];
+          childenUIElementsList.RemoveAt( 0 );
+        }
         if( nextElement != null )
         {
           // Cleared on every placed element so that after reordering only the one set after the
@@ -224,7 +230,7 @@ namespace Xceed.Wpf.Controls
         return;
 
       // Entry lands on the first focusable element in date order, not in child order.
-      if( e.OriginalSource != m_firstFocusable )
+      if( m_firstFocusable != null && e.OriginalSource != m_firstFocusable )
       {
         e.Handled = true;
         m_firstFocusable.Focus();
@@ -270,6 +276,7 @@ namespace Xceed.Wpf.Controls
         }
       }
 
+      format = format.Substring( 1 );
       return InternalDateComponent.Unknown;
     }
 
