@@ -584,10 +584,8 @@ namespace Xceed.Wpf.Controls
       if( nextYear > DateTime.MaxValue.Year )
         nextYear = DateTime.MinValue.Year;
 
-      // If the new year cannot hold the current day (29 February in a non-leap year), the setter
-      // leaves the date unchanged; the clamps below then compare against the old year's values.
-      this.SelectedYear = nextYear;
-
+      // The month and day are clamped to the new year's limits first (29 February becomes 28
+      // February for a non-leap year), so the year setter receives a valid date.
       int nextYearMaxMonth = cal.GetMonthsInYear( nextYear );
       if( this.SelectedMonth > nextYearMaxMonth )
         this.SelectedMonth = nextYearMaxMonth;
@@ -595,6 +593,8 @@ namespace Xceed.Wpf.Controls
       int nextYearMaxDay = cal.GetDaysInMonth( nextYear, this.SelectedMonth.Value );
       if( this.SelectedDay > nextYearMaxDay )
         this.SelectedDay = nextYearMaxDay;
+
+      this.SelectedYear = nextYear;
     }
 
     private void OnNextMonth( object sender, ExecutedRoutedEventArgs e )
@@ -620,8 +620,11 @@ namespace Xceed.Wpf.Controls
       }
       else
       {
-        // Setting the month before clamping the day can fail silently, for example going from 31
-        // January to February; the day clamp below then checks against the unchanged date.
+        // The day is clamped to the next month's length before the month is set, for example
+        // going from 31 January to February.
+        int nextMonthMaxDay = cal.GetDaysInMonth( this.SelectedYear.Value, this.SelectedMonth.Value + 1 );
+        if( this.SelectedDay > nextMonthMaxDay )
+          this.SelectedDay = nextMonthMaxDay;
         this.SelectedMonth = this.SelectedMonth + 1;
       }
       maxDay = cal.GetDaysInMonth( this.SelectedYear.Value, this.SelectedMonth.Value );
@@ -676,8 +679,6 @@ namespace Xceed.Wpf.Controls
       if( previousYear < DateTime.MinValue.Year )
         previousYear = DateTime.MaxValue.Year;
 
-      this.SelectedYear = previousYear;
-
       int previousYearMaxMonth = cal.GetMonthsInYear( previousYear );
       if( this.SelectedMonth > previousYearMaxMonth )
         this.SelectedMonth = previousYearMaxMonth;
@@ -685,6 +686,8 @@ namespace Xceed.Wpf.Controls
       int previousYearMaxDay = cal.GetDaysInMonth( previousYear, this.SelectedMonth.Value );
       if( this.SelectedDay > previousYearMaxDay )
         this.SelectedDay = previousYearMaxDay;
+
+      this.SelectedYear = previousYear;
     }
 
     private void OnPreviousMonth( object sender, ExecutedRoutedEventArgs e )
@@ -708,6 +711,9 @@ namespace Xceed.Wpf.Controls
       }
       else
       {
+        int previousMonthMaxDay = cal.GetDaysInMonth( this.SelectedYear.Value, this.SelectedMonth.Value - 1 );
+        if( this.SelectedDay > previousMonthMaxDay )
+          this.SelectedDay = previousMonthMaxDay;
         this.SelectedMonth = this.SelectedMonth - 1;
       }
       maxDay = cal.GetDaysInMonth( this.SelectedYear.Value, this.SelectedMonth.Value );
@@ -759,6 +765,13 @@ namespace Xceed.Wpf.Controls
         this.SelectedDate = DateTime.MinValue.Date;
       }
 
+      if( this.SelectedMonth <= newYearMaxMonth )
+      {
+        int sameMonthMaxDay = cal.GetDaysInMonth( newYear, this.SelectedMonth.Value );
+        if( this.SelectedDay > sameMonthMaxDay )
+          this.SelectedDay = sameMonthMaxDay;
+      }
+
       this.SelectedYear = newYear;
 
       if( this.SelectedMonth > newYearMaxMonth )
@@ -781,11 +794,11 @@ namespace Xceed.Wpf.Controls
         this.SelectedDate = DateTime.MinValue.Date;
       }
 
-      this.SelectedMonth = newMonth;
-
       maxDay = cal.GetDaysInMonth( this.SelectedYear.Value, newMonth );
       if( this.SelectedDay > maxDay )
         this.SelectedDay = maxDay;
+
+      this.SelectedMonth = newMonth;
     }
 
     private void OnChangeDay( object sender, ExecutedRoutedEventArgs e )
