@@ -326,6 +326,10 @@ namespace Xceed.Wpf.Controls
       int startPosition = e.StartPosition;
       e.AutoCompleteStartPosition = mtp.FindNonEditPositionFrom(startPosition, false) + 1;
       int endPosition = mtp.FindNonEditPositionFrom(startPosition, true);
+      if (endPosition == -1)
+      {
+        endPosition = mtp.Length;
+      }
       bool textAdded = false;
 
       // If this is the year part, manipulate it in a smart way... the other parts we just pad.
@@ -523,7 +527,7 @@ namespace Xceed.Wpf.Controls
               formatSpecifier.Append( currentChar );
               formatSpecifierPosition++;
 
-              int nextPosition = formatSpecifierPosition + 1;
+              int nextPosition = formatSpecifierPosition;
               if( nextPosition >= activeFormatSpecifierLength )
                 continue;
 
@@ -532,7 +536,7 @@ namespace Xceed.Wpf.Controls
               formatSpecifierPosition = nextPosition + 1;
 
               mask.Append( '\\' );
-              mask.Append( currentChar );
+              mask.Append( escapedChar );
             }
             continue;
 
