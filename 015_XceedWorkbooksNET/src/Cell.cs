@@ -43,11 +43,10 @@ namespace Xceed.Workbooks.NET
 
                 m_value = value;
 
-                // Type-dependent work only runs when the type changes. Setting a second string
-                // over an existing string keeps the old SharedStringId, so the new text gets no
-                // shared-string entry.
+                // Type-dependent work runs when the type changes, and always for text, whose
+                // shared-string entry depends on the content.
                 DataType valueType = HelperFunctions.GetValueType(value);
-                if(valueType != DataType)
+                if(valueType != DataType || valueType == DataType.Text)
                 {
                     DataType = valueType;
                     // Reset first; only text values get a real shared string id below.
