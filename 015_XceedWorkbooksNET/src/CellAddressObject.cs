@@ -54,7 +54,7 @@ namespace Xceed.Workbooks.NET
             }
             int rowId;
             // No digits, or digits past int range, fail here.
-            if(!int.TryParse(rowIdString, out rowId))
+            if(!int.TryParse(rowIdString, out rowId) || rowId < 1)
                 return null;
             if(!string.IsNullOrEmpty(columnIdString))
             {
