@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 
 namespace Xceed.Workbooks.NET
@@ -87,18 +88,18 @@ namespace Xceed.Workbooks.NET
 
     internal void Write( XmlWriter writer )
     {
-      // Values are written with the current culture's ToString, while Read parses them back as
-      // whole integers.
-      writer.WriteAttributeString( "x", m_x.ToString() );
-      writer.WriteAttributeString( "y", m_y.ToString() );
+      // Values are written as whole EMU with the invariant culture, as the file stores integers
+      // (a float's own ToString gives "1.09728E+07" from 10972800), and Read parses them back the
+      // same way.
+      writer.WriteAttributeString( "x", Math.Round( m_x ).ToString( CultureInfo.InvariantCulture ) );
+      writer.WriteAttributeString( "y", Math.Round( m_y ).ToString( CultureInfo.InvariantCulture ) );
     }
 
     internal void Read( XmlReader reader )
     {
-      // Read writes straight to the fields, so it skips the range checks in the setters; any
-      // fraction in the attribute makes Convert.ToInt32 throw.
-      m_x = Convert.ToInt32( reader.GetAttribute( "x" ) );
-      m_y = Convert.ToInt32( reader.GetAttribute( "y" ) );
+      // Read writes straight to the fields, so it skips the range checks in the setters.
+      m_x = Convert.ToSingle( reader.GetAttribute( "x" ), CultureInfo.InvariantCulture );
+      m_y = Convert.ToSingle( reader.GetAttribute( "y" ), CultureInfo.InvariantCulture );
     }
 
     //Clone Methods

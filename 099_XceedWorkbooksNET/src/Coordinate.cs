@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 
 namespace Xceed.Workbooks.NET
@@ -65,22 +66,22 @@ namespace Xceed.Workbooks.NET
 
 		/// <summary>
 		/// Writes the raw values as the "x" and "y" attributes of the element that is currently
-		/// open.
+		/// open, as whole EMU with the invariant culture, since the file stores integers (a float's
+		/// own ToString gives "1.09728E+07" from 10972800).
 		/// </summary>
 		internal void Write( XmlWriter writer )
 		{
-			writer.WriteAttributeString( "x", m_x.ToString( ) );
-			writer.WriteAttributeString( "y", m_y.ToString( ) );
+			writer.WriteAttributeString( "x", Math.Round( m_x ).ToString( CultureInfo.InvariantCulture ) );
+			writer.WriteAttributeString( "y", Math.Round( m_y ).ToString( CultureInfo.InvariantCulture ) );
 		}
 
 		/// <summary>
-		/// Reads the attributes without the range check, and Convert.ToInt32 throws when an
-		/// attribute is not a whole number.
+		/// Reads the attributes without the range check, with the invariant culture as Write uses.
 		/// </summary>
 		internal void Read( XmlReader reader )
 		{
-			m_x = Convert.ToInt32( reader.GetAttribute( "x" ) );
-			m_y = Convert.ToInt32( reader.GetAttribute( "y" ) );
+			m_x = Convert.ToSingle( reader.GetAttribute( "x" ), CultureInfo.InvariantCulture );
+			m_y = Convert.ToSingle( reader.GetAttribute( "y" ), CultureInfo.InvariantCulture );
 		}
 
 		/// <summary>
