@@ -65,7 +65,7 @@ namespace Xceed.Workbooks.NET
 
       // Only flags set to false are written, as "0"; true is left implicit, and the clientData
       // element is always emitted.
-      if( IsEmpty() == false )
+      if( IsEmpty() == true )
       {
         if( LocksWithSheet != true )
           xmlWriter.WriteAttributeString( "fLocksWithSheet", "0" );
