@@ -163,15 +163,15 @@ namespace Xceed.Workbooks.NET
 
     internal DrawingPosition Clone()
     {
-      // Because ColumnOffSet and RowOffSet return converted values, the clone stores the converted
-      // numbers as raw EMU.
+      // Because ColumnOffSet and RowOffSet return converted values, the clone copies the raw EMU
+      // fields directly.
       DrawingPosition copy = new DrawingPosition()
       {
         ColumnId = this.ColumnId,
-        ColumnOffSet = this.ColumnOffSet,
+        m_colOffSet = this.m_colOffSet,
         DistanceMesureUnit = this.DistanceMesureUnit,
         RowId = this.RowId,
-        RowOffSet = this.RowOffSet
+        m_rowOffSet = this.m_rowOffSet
       };
 
       return copy;

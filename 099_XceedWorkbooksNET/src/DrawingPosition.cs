@@ -165,18 +165,17 @@ namespace Xceed.Workbooks.NET
 		}
 
 		/// <summary>
-		/// Offsets are copied through the converting getter, so the copy holds converted values
-		/// rather than the raw ones.
+		/// Offsets are copied from the raw EMU fields, not through the converting getter.
 		/// </summary>
 		internal DrawingPosition Clone( )
 		{
 			return new DrawingPosition( )
 			{
 				ColumnId = this.ColumnId,
-				ColumnOffSet = this.ColumnOffSet,
+				m_colOffSet = this.m_colOffSet,
 				DistanceMesureUnit = this.DistanceMesureUnit,
 				RowId = this.RowId,
-				RowOffSet = this.RowOffSet,
+				m_rowOffSet = this.m_rowOffSet,
 			};
 		}
 	}
