@@ -173,9 +173,9 @@ namespace Xceed.Workbooks.NET
               // val.
               if( ++colorIndex == themeIndex )
               {
-                string colorValue = xmlReader.GetAttribute( "val" );
+                string colorValue = ( xmlReader.LocalName == "sysClr" ) ? xmlReader.GetAttribute( "lastClr" ) : xmlReader.GetAttribute( "val" );
                 if( !string.IsNullOrEmpty( colorValue ) )
-                  return Color.FromArgb( int.Parse( colorValue, NumberStyles.HexNumber ) );
+                  return Color.FromArgb( 255, Color.FromArgb( int.Parse( colorValue, NumberStyles.HexNumber ) ) );
               }
             }
           }
