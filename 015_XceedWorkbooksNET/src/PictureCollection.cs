@@ -121,13 +121,13 @@ namespace Xceed.Workbooks.NET
       if( cellAddress == null || cellAddress2 == null )
         throw new Exception( "The cell address you gave is invalid." );
 
-      // If either coordinate is out of order, the two corners are swapped as a whole, so one axis
-      // can stay reversed and then fail the equality check below.
+      // If either coordinate is out of order, the rows and the columns are each put in order
+      // separately, so that the first corner is the top-left one.
       if( ( cellAddress.ColumnId >= cellAddress2.ColumnId ) || ( cellAddress.RowId >= cellAddress2.RowId ) )
       {
         CellAddressObject temp = cellAddress;
-        cellAddress = cellAddress2;
-        cellAddress2 = temp;
+        cellAddress = CellAddressObject.Create( HelperFunctions.CreateCellAddress( Math.Min( temp.RowId, cellAddress2.RowId ), Math.Min( temp.ColumnId, cellAddress2.ColumnId ) ) );
+        cellAddress2 = CellAddressObject.Create( HelperFunctions.CreateCellAddress( Math.Max( temp.RowId, cellAddress2.RowId ), Math.Max( temp.ColumnId, cellAddress2.ColumnId ) ) );
       }
 
       if( ( cellAddress.ColumnId == cellAddress2.ColumnId ) || ( cellAddress.RowId == cellAddress2.RowId ) )
