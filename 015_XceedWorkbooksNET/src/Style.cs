@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text;
 
 namespace Xceed.Workbooks.NET
 {
@@ -211,10 +212,10 @@ namespace Xceed.Workbooks.NET
 
       if( !string.IsNullOrEmpty( CustomFormat ) )
       {
-        // Any of these letters in the custom code, in either case, counts as a date format. This
-        // is a plain letter test, so a quoted literal containing "d" also matches.
+        // Any of these letters in the custom code, in either case, counts as a date format. Quoted
+        // literals, escaped characters and bracketed sections other than elapsed time are ignored.
         char[] dateTimeValues = new char[] { 'y', 'm', 'd', 'h', 's' };
-        if( CustomFormat.ToLower().Any( c => dateTimeValues.Contains( c ) ) )
+        if( RemoveLiteralText( CustomFormat ).ToLower().Any( c => dateTimeValues.Contains( c ) ) )
         {
           return DataType.DateTime;
         }
@@ -278,6 +279,37 @@ namespace Xceed.Workbooks.NET
     private static bool IsPredefinedDateFormatNumberId( int numberToTest )
     {
       return ( numberToTest >= 14 && numberToTest <= 22 ) || ( numberToTest >= 45 && numberToTest <= 47 );
+    }
+
+    private static string RemoveLiteralText( string format )
+    {
+      var result = new StringBuilder();
+      for( int i = 0; i < format.Length; i++ )
+      {
+        char c = format[ i ];
+        if( c == '"' )
+        {
+          int end = format.IndexOf( '"', i + 1 );
+          i = ( end < 0 ) ? format.Length : end;
+        }
+        else if( c == '\\' || c == '_' || c == '*' )
+        {
+          i++;
+        }
+        else if( c == '[' && format.IndexOf( ']', i + 1 ) >= 0 )
+        {
+          int end = format.IndexOf( ']', i + 1 );
+          string section = format.Substring( i + 1, end - i - 1 );
+          if( section.Length > 0 && section.ToLower().All( ch => ch == 'h' || ch == 'm' || ch == 's' ) )
+            result.Append( section );
+          i = end;
+        }
+        else
+        {
+          result.Append( c );
+        }
+      }
+      return result.ToString();
     }
 
     private static bool IsPredefinedTimeSpanFormatNumberId( int numberToTest )

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Xml.Linq;
 
 namespace Xceed.Workbooks.NET
@@ -377,11 +378,11 @@ namespace Xceed.Workbooks.NET
 
       if( !string.IsNullOrEmpty( style.CustomFormat ) )
       {
-        // Any of these letters in a custom format means a date, so e.g. "hh" or "ss" inside a
-        // quoted text literal also yields DateTime.
+        // Any of these letters in a custom format means a date. Quoted literals, escaped
+        // characters and bracketed sections other than elapsed time are ignored.
         char[] dateTimeValues = new char[] { 'y', 'm', 'd', 'h', 's' };
 
-        if( style.CustomFormat.ToLower().Any( c => dateTimeValues.Contains( c ) ) )
+        if( RemoveLiteralText( style.CustomFormat ).ToLower().Any( c => dateTimeValues.Contains( c ) ) )
           return DataType.DateTime;
       }
 
@@ -659,6 +660,37 @@ namespace Xceed.Workbooks.NET
     {
       return ( ( numberToTest >= 14 && numberToTest <= 22 ) ||
           ( numberToTest >= 45 && numberToTest <= 47 ) );
+    }
+
+    private static string RemoveLiteralText( string format )
+    {
+      var result = new StringBuilder();
+      for( int i = 0; i < format.Length; i++ )
+      {
+        char c = format[ i ];
+        if( c == '"' )
+        {
+          int end = format.IndexOf( '"', i + 1 );
+          i = ( end < 0 ) ? format.Length : end;
+        }
+        else if( c == '\\' || c == '_' || c == '*' )
+        {
+          i++;
+        }
+        else if( c == '[' && format.IndexOf( ']', i + 1 ) >= 0 )
+        {
+          int end = format.IndexOf( ']', i + 1 );
+          string section = format.Substring( i + 1, end - i - 1 );
+          if( section.Length > 0 && section.ToLower().All( ch => ch == 'h' || ch == 'm' || ch == 's' ) )
+            result.Append( section );
+          i = end;
+        }
+        else
+        {
+          result.Append( c );
+        }
+      }
+      return result.ToString();
     }
 
     /// <summary>
