@@ -200,7 +200,7 @@ namespace Xceed.Workbooks.NET
 
       // InitTable creates a new AutoFilter, so the filter button setting is saved here and
       // restored afterwards.
-      bool showFilterButton = AutoFilter.ShowFilterButton;
+      bool? showFilterButton = ( AutoFilter != null ) ? AutoFilter.ShowFilterButton : (bool?)null;
 
       var tableColumns = new TableColumnCollection( Worksheet );
       if( ShowTotalRow )
@@ -217,7 +217,10 @@ namespace Xceed.Workbooks.NET
 
       InitTable( startRowId, startColumnId, endRowId, endColumnId );
 
-      AutoFilter.ShowFilterButton = showFilterButton;
+      if( showFilterButton.HasValue )
+      {
+        AutoFilter.ShowFilterButton = showFilterButton.Value;
+      }
 
       if( ShowTotalRow )
       {
@@ -421,7 +424,8 @@ namespace Xceed.Workbooks.NET
       string name = xmlReader.GetAttribute( "name" );
       if( !string.IsNullOrEmpty( name ) )
       {
-        Style = (TableStyle)Enum.Parse( typeof( TableStyle ), name );
+        TableStyle style;
+        Style = Enum.TryParse( name, out style ) ? style : DefaultTableStyle;
       }
 
       string highlightFirstColumn = xmlReader.GetAttribute( "showFirstColumn" );
