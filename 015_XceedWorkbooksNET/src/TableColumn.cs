@@ -85,7 +85,8 @@ namespace Xceed.Workbooks.NET
                     _totalRowFormula = value;
                     // A stored formula is kept even while another function is active, but it
                     // reaches the cell only under CustomFormula.
-                    EndCell.Formula = _totalRowFunction == TotalRowFunction.CustomFormula ? _totalRowFormula : string.Empty;
+                    if( _totalRowFunction == TotalRowFunction.CustomFormula )
+                        EndCell.Formula = _totalRowFormula;
                 }
             }
         }
@@ -223,6 +224,7 @@ namespace Xceed.Workbooks.NET
                     return TotalRowFunction.Minimum;
                 // The reader and writer use the same spelling, so a value written here reads back
                 // to the same enum value.
+                case "stdDev":
                 case "sdtDev":
                     return TotalRowFunction.StandardDeviation;
                 case "sum":
@@ -254,7 +256,7 @@ namespace Xceed.Workbooks.NET
                 case TotalRowFunction.Minimum:
                     return "min";
                 case TotalRowFunction.StandardDeviation:
-                    return "sdtDev";
+                    return "stdDev";
                 case TotalRowFunction.Sum:
                     return "sum";
                 case TotalRowFunction.Variance:

@@ -107,8 +107,9 @@ namespace Xceed.Workbooks.NET
           m_totalRowFormula = value;
           m_isDirty = true;
           // The stored formula reaches the cell only while the function is CustomFormula;
-          // otherwise the cell formula is cleared.
-          this.EndCell.Formula = ( m_totalRowFunction == TotalRowFunction.CustomFormula ) ? m_totalRowFormula : string.Empty;
+          // otherwise the cell keeps the formula of the active function.
+          if( m_totalRowFunction == TotalRowFunction.CustomFormula )
+            this.EndCell.Formula = m_totalRowFormula;
         }
       }
     }
@@ -288,6 +289,7 @@ namespace Xceed.Workbooks.NET
           return Workbooks.NET.TotalRowFunction.Maximum;
         case "min":
           return Workbooks.NET.TotalRowFunction.Minimum;
+        case "stdDev":
         case "sdtDev":
           return Workbooks.NET.TotalRowFunction.StandardDeviation;
         case "sum":
@@ -318,7 +320,7 @@ namespace Xceed.Workbooks.NET
         case Workbooks.NET.TotalRowFunction.Minimum:
           return "min";
         case Workbooks.NET.TotalRowFunction.StandardDeviation:
-          return "sdtDev";
+          return "stdDev";
         case Workbooks.NET.TotalRowFunction.Sum:
           return "sum";
         case Workbooks.NET.TotalRowFunction.Variance:
