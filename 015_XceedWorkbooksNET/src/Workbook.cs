@@ -171,9 +171,9 @@ namespace Xceed.Workbooks.NET
     {
       if( HelperFunctions.IsPackageClosed( m_package ) )
       {
-        // A closed workbook is reloaded from the stream only if it has content, and from the
-        // filename otherwise.
-        var workbook = m_stream != null && m_stream.Length > 0 ? Workbook.Load( m_stream ) : Workbook.Load( m_filename );
+        // A closed workbook is reloaded from the filename when one is set, and from the stream
+        // otherwise.
+        var workbook = string.IsNullOrEmpty( m_filename ) ? Workbook.Load( m_stream ) : Workbook.Load( m_filename );
         workbook.SaveAs( stream );
         return;
       }
@@ -558,6 +558,10 @@ namespace Xceed.Workbooks.NET
           m_memoryStream.Flush();
           
           //do not dispose stream, end user owns it
+        }
+        else
+        {
+          m_memoryStream.WriteTo( m_stream );
         }
       }
     }

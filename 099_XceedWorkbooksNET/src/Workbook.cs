@@ -2102,13 +2102,18 @@ namespace Xceed.Workbooks.NET
       }
       else
       {
-        // Seekable streams are truncated and overwritten from the start with the whole package.
+        // Seekable streams are truncated and overwritten from the start with the whole package;
+        // forward-only streams get the package written at their current position.
         if( m_stream.CanSeek )
         {
           m_stream.SetLength( 0 );
           m_stream.Position = 0;
           m_memoryStream.WriteTo( m_stream );
           m_memoryStream.Flush();
+        }
+        else
+        {
+          m_memoryStream.WriteTo( m_stream );
         }
       }
     }
