@@ -173,7 +173,7 @@ namespace Xceed.Workbooks.NET
       // the user uses Add(“Sheet2”), Add(“Sheet3”), Add(“Sheet5”) then Add()
       // the result can be ["Sheet1", "Sheet2", "Sheet3", "Sheet5", "Sheet6"]
 
-      while( m_worksheets.Values.Any( ( worksheet ) => ( worksheet.Name == result ) ) )
+      while( m_worksheets.Values.Any( ( worksheet ) => ( string.Equals( worksheet.Name, result, StringComparison.OrdinalIgnoreCase ) ) ) )
         result = "Sheet" + ( ++count );
 
       return result;
