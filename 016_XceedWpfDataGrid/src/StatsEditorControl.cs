@@ -629,9 +629,10 @@ namespace Xceed.Wpf.DataGrid
       m_busyCount++;
 
       // The new entry is added and selected under the busy counter, so the selection change loads
-      // it without marking anything, and the fields are then enabled explicitly because a blank
-      // entry is neither editable nor new.
+      // it without writing back into it, and the fields are then enabled explicitly. The entry is
+      // marked as new so its fields stay editable when it is reselected.
       var item = new StatRowConfigItem();
+      item.IsNewStat = true;
       m_colCurrentStats.Add( item );
       m_currentStats.SelectedIndex = m_colCurrentStats.Count - 1;
       m_currentStats.Focus();
