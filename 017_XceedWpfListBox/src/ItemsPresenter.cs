@@ -44,11 +44,11 @@ namespace Xceed.Wpf.ListBox
       var parentObject = this.Parent as FrameworkElement;
       while( parentObject != null )
       {
-        // Assumes there is a logical parent here; an element that stops the climb with a null
-        // Parent would throw before reaching the check below.
-        parentObject = parentObject.Parent as FrameworkElement;
-        if( parentObject.Parent == null )
+        // Stops at the topmost FrameworkElement, whose logical parent is null or not a FrameworkElement.
+        var nextParent = parentObject.Parent as FrameworkElement;
+        if( nextParent == null )
           break;
+        parentObject = nextParent;
       }
 
       if( parentObject == null )
