@@ -30,7 +30,7 @@ namespace Xceed.Wpf.ListBox
       int index;
 
       // Driven by the first : No need to see what lays beyond.
-      for( index = 0; index != firstDataPathDepth; index++ )
+      for( index = 0; ( index != firstDataPathDepth ) && ( index != secondDataPath.Depth ); index++ )
       {
         // Items considered different are stopping any comparison.
         if( !firstDataPath[ index ].Equals( secondDataPath[ index ] ) )
