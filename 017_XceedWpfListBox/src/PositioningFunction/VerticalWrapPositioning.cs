@@ -141,7 +141,7 @@ namespace Xceed.Wpf.ListBox.PositioningFunction
           nbPerRow = ( int )Math.Floor( m_viewportWidth / containerItemWidth );
           nbPerRow = Math.Max( 1, nbPerRow );
         }
-        m_currentXBackward = ( ( nbPerRow - 1 ) * containerItemWidth );
+        m_currentXBackward = isGroupContainer ? 0 : ( ( nbPerRow - 1 ) * containerItemWidth );
 
         double containerItemHeight = m_cachedItemContainerSize.Height;
         // The row above is one item height higher, whatever the height of the containers in it.
