@@ -170,8 +170,8 @@ namespace Xceed.Wpf.ListBox
     }
 
     /// <summary>
-    /// When a row map exists, the current ItemOffset is returned and the index argument is not
-    /// used.
+    /// When a row map exists, the offset is the row of the given index rather than a scaled
+    /// estimate.
     /// </summary>
     internal override double GetItemOffsetFromDataSourceEnumeratorIndex( long index )
     {
@@ -181,7 +181,7 @@ namespace Xceed.Wpf.ListBox
         this.EnsureRowMap( itemConfig.PrepareSize );
         if( m_rowMap != null )
         {
-          return this.ItemOffset;
+          return m_rowMap.GetOffsetForDataIndex( index );
         }
       }
 
