@@ -427,11 +427,9 @@ namespace Xceed.Wpf.ListBox
         this.EnsureRowMap( panel, configuration.PrepareSize );
         if( m_rowMap != null )
         {
-          // In wrapped / forced-offset contexts, use the current scroll offset
-          // rather than a particular item inside the row.
-          return this.GetScrollOrientation() == Orientation.Vertical
-            ? panel.VerticalOffset
-            : panel.HorizontalOffset;
+          // In wrapped / forced-offset contexts, use the offset of the row
+          // that contains the requested item.
+          return m_rowMap.GetOffsetForDataIndex( index );
         }
       }
 
