@@ -210,7 +210,7 @@ namespace Xceed.SmartUI.Controls.OptionList
     [
     Category( "Behavior" ),
     MergableProperty( true ),
-    DefaultValue( false ),
+    DefaultValue( true ),
     Browsable( true ),
     Localizable( false ),
     Description( "Indicates if the node is part of a group." )
