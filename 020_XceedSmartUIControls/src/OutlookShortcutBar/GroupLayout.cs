@@ -17,9 +17,9 @@ namespace Xceed.SmartUI.Controls.OutlookShortcutBar
       Point location = Point.Empty;
 
       SmartItem parent = this.SmartItems.ParentItem;
-      // Text-left groups pack items flush left with a 1 pixel gap, others center each item with a
+      // Text-right groups pack items flush left with a 1 pixel gap, others center each item with a
       // 10 pixel gap.
-      if( parent is Group && ( ( Group ) parent ).TextPosition == TextPosition.Left )
+      if( parent is Group && ( ( Group ) parent ).TextPosition == TextPosition.Right )
       {
         foreach( SmartItem childItem in this.VisibleSmartItems )
         {
