@@ -68,11 +68,12 @@ namespace Xceed.SmartUI.Controls.StatusBar
       {
         if( this.Format != value )
         {
+          // The text is refreshed at once with the new format. A format DateTime rejects throws
+          // FormatException here, before it is stored.
+          string text = DateTime.Now.ToString( value, CultureInfo.CurrentCulture );
           this.SetPropertyValue( FormatPropertyKey, value );
           this.OnFormatChanged( EventArgs.Empty );
-          // The text is refreshed at once with the new format. A format DateTime rejects throws
-          // FormatException here.
-          base.Text = DateTime.Now.ToString( value, CultureInfo.CurrentCulture );
+          base.Text = text;
         }
       }
     }
