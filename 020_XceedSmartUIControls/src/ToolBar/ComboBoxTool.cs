@@ -541,7 +541,7 @@ namespace Xceed.SmartUI.Controls.ToolBar
 
       // The box is right-aligned and vertically centred within the bounds height.
       Rectangle comboBounds = new Rectangle( e.Bounds.Right - layoutSpace,
-                                             ( e.Bounds.Height - comboHeight ) / 2,
+                                             e.Bounds.Y + ( e.Bounds.Height - comboHeight ) / 2,
                                              layoutSpace, comboHeight );
 
       Rectangle arrowBounds = new Rectangle( comboBounds.Right - dropDownArrowWidth - 1, comboBounds.Top + 1,
@@ -637,7 +637,7 @@ namespace Xceed.SmartUI.Controls.ToolBar
         Color oldTextColor = e.SmartPaint.ForeColor;
 
         Rectangle comboBounds = new Rectangle( e.Bounds.Right - layoutSpace,
-                                               ( e.Bounds.Height - comboHeight ) / 2,
+                                               e.Bounds.Y + ( e.Bounds.Height - comboHeight ) / 2,
                                                layoutSpace, comboHeight );
 
         Rectangle arrowBounds = new Rectangle( comboBounds.Right - dropDownArrowWidth - OfficeXPComboBorders, comboBounds.Top + OfficeXPComboBorders,
@@ -803,7 +803,7 @@ namespace Xceed.SmartUI.Controls.ToolBar
         Color oldTextColor = e.SmartPaint.ForeColor;
 
         Rectangle comboBounds = new Rectangle( e.Bounds.Right - layoutSpace,
-                                               ( e.Bounds.Height - comboHeight ) / 2,
+                                               e.Bounds.Y + ( e.Bounds.Height - comboHeight ) / 2,
                                                layoutSpace, comboHeight );
 
         Rectangle arrowBounds = new Rectangle( comboBounds.Right - dropDownArrowWidth - Office2003ComboBorders, comboBounds.Top + Office2003ComboBorders,

@@ -226,8 +226,8 @@ namespace Xceed.SmartUI.Controls.ToolBar
       // the area of the textbox
       Rectangle textBoxArea = new Rectangle
         (
-        ( e.Bounds.Width - textBoxWidth ),
-        ( e.Bounds.Height - textBoxHeight ) / 2,
+        ( e.Bounds.Right - textBoxWidth ),
+        e.Bounds.Y + ( e.Bounds.Height - textBoxHeight ) / 2,
         textBoxWidth,
         textBoxHeight
         );
