@@ -415,7 +415,7 @@ namespace Xceed.SmartUI.Controls.ToolBar
       else
       {
         UIStyle.ThemePart leftPart = UIStyle.ThemePart.MixedToolLeftBackground;
-        UIStyle.ThemePart rightPart = UIStyle.ThemePart.BackgroundOpenedDropDownOffice2003;
+        UIStyle.ThemePart rightPart = UIStyle.ThemePart.MixedToolRightBackground;
 
         if( this.IsDropDownOpen )
         {
