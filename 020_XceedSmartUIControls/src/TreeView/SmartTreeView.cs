@@ -554,9 +554,9 @@ namespace Xceed.SmartUI.Controls.TreeView
             {
               // Go to the last oepned item
               SmartItem item = Items.GetLastItem( SmartItemState.Enabled );
-              // Descends through the last child at each level. Example: with top items A and B,
-              // B's last child B2, and B2's last child B2a, End targets B2a.
-              while( item != null && item.Items.Count > 0 )
+              // Descends through the last child at each expanded level. Example: with top items A and B,
+              // B's last child B2, and B2's last child B2a, both expanded, End targets B2a.
+              while( item != null && item.Items.Count > 0 && ( !( item is Node ) || ( (Node)item ).Expanded ) )
                 item = item.Items[item.Items.Count - 1];
 
               // Walks backward from that item to the nearest selectable one. If no item is
