@@ -340,6 +340,7 @@ namespace Xceed.Compression.Formats
       }
       catch ( Exception )
       {
+        throw;
       }
 
       if ( header == -1 )

@@ -739,7 +739,7 @@ namespace Xceed.Compression.Formats
             {
                 readByte = stream.ReadByte();
             }
-            catch { }
+            catch { throw; }
 
             if( readByte == -1 )
             {

@@ -270,10 +270,11 @@ namespace Xceed.Compression.Formats
       }
       catch
       {
+        throw;
       }
 
-      // An empty or unreadable inner stream is returned as is. No checksum stream is set up and
-      // the expected size stays 0.
+      // An empty inner stream is returned as is. No checksum stream is set up and the expected
+      // size stays 0.
       if( magic == -1 )
         return stream;
 
