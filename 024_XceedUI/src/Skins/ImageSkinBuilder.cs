@@ -39,7 +39,10 @@ namespace Xceed.UI.Skins
       {
         case "StretchGlyphSkin":
           margins = resourceSet.GetString( resourceKey + ".Margins" ).Split( new char[] { ',' } );
-          skinMargins = Margins.Empty;
+          skinMargins = new Margins( Convert.ToInt32( margins[0], CultureInfo.InvariantCulture ),
+                                      Convert.ToInt32( margins[1], CultureInfo.InvariantCulture ),
+                                      Convert.ToInt32( margins[2], CultureInfo.InvariantCulture ),
+                                      Convert.ToInt32( margins[3], CultureInfo.InvariantCulture ) );
           if( resourceSet.GetObject( resourceKey + ".Glyph" ) != null )
           {
             glyphBitmap = (Bitmap)( ( (Bitmap)resourceSet.GetObject( resourceKey + ".Glyph" ) ).Clone() );
