@@ -83,13 +83,13 @@ namespace Xceed.Wpf.Toolkit.Chart
     }
 
     /// <summary>
-    /// Index 0 is treated as the polyline and left out, so only the markers are returned.
+    /// When a polyline exists, index 0 is left out, so only the markers are returned.
     /// </summary>
     private ArrayList GetPrimitives( Series series )
     {
       ArrayList arrayList = new ArrayList();
       int primitivesCount = series.LayoutPrimitives.Count;
-      for(int i = 1; i < primitivesCount; ++i)
+      for(int i = primitivesCount > 1 ? 1 : 0; i < primitivesCount; ++i)
         arrayList.Add((object)series.LayoutPrimitives[i]);
       return arrayList;
     }
@@ -138,9 +138,9 @@ namespace Xceed.Wpf.Toolkit.Chart
       DataPoint sideBySideSeriesInfo = area.GetSideBySideSeriesInfo(series);
       if(count <= 0)
         return;
-      // Starting at 1 skips the polyline. Each point's range collapses to a single value at the
-      // slot center.
-      for(int index = 1; index < count; ++index)
+      // Starting at 1 skips the polyline when there is one. Each point's range collapses to a
+      // single value at the slot center.
+      for(int index = count > 1 ? 1 : 0; index < count; ++index)
       {
         ChartPrimitive layoutPrimitive = series.LayoutPrimitives[index];
         if(layoutPrimitive != null)
