@@ -23,6 +23,8 @@ namespace Xceed.Wpf.Toolkit.Controls
 				typeof(PHIObservableCollectionWpf<SmartItem>), typeof(SmartRecipeConfig),
 				new FrameworkPropertyMetadata());
 
+		private bool highlightUnregistered;
+
 		#region Constructors
 		public SmartRecipeConfig()
 		{
@@ -462,6 +464,12 @@ namespace Xceed.Wpf.Toolkit.Controls
 
 		private void Control_Loaded(object sender, RoutedEventArgs e)
 		{
+			if (highlightUnregistered)
+			{
+				RecipeView.RegisterHighlightSmartItemEvent(HighlightItem);
+				highlightUnregistered = false;
+			}
+
 			// A highlight raised before this list was loaded is held in LateHighlight, applied
 			// here, and then cleared so it runs only once.
 			if (Events.LateHighlight != null)
@@ -487,6 +495,7 @@ namespace Xceed.Wpf.Toolkit.Controls
 			// Only the highlight handler is unregistered here; the select and datagrid handlers
 			// stay registered.
 			RecipeView.UnregisterHighlightSmartItemEvent(HighlightItem);
+			highlightUnregistered = true;
 		}
 
 		#region icommand implementations
