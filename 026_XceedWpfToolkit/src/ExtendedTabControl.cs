@@ -990,9 +990,6 @@ namespace Xceed.Wpf.Toolkit
               item.Visibility = Visibility.Visible;
             }
 
-            if( i == 0 )
-              return;
-
             for( ; i >= 0; i-- )
             {
               allItems[ i ].Visibility = Visibility.Collapsed;
