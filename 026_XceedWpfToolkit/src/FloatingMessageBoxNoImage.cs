@@ -98,7 +98,7 @@ namespace Xceed.Wpf.Toolkit
     }
     
     /// <summary>
-    /// Hides the container rather than closing it; the flag makes a repeated call do nothing.
+    /// Closes the container; the flag makes a repeated call do nothing.
     /// </summary>
     public void Hide()
     {
@@ -106,7 +106,7 @@ namespace Xceed.Wpf.Toolkit
       if (!_bWindowIsShowing)
         return;
 
-      Container.Hide();
+      Container.Close();
 
       _bWindowIsShowing = false;
     }
