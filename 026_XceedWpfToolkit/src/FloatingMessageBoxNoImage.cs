@@ -82,18 +82,22 @@ namespace Xceed.Wpf.Toolkit
 
       imb.Visibility = System.Windows.Visibility.Visible;
       imb.CreateContainer();
-      if (bShowModal)
-        imb.Container.ShowDialog();
-      else
-        imb.Container.Show();
-      // X goes to Left and Y to Top, in device-independent units, after the container has been
+      // X goes to Left and Y to Top, in device-independent units, before the container is
       // shown.
       if (screenPos != null)
       {
+        imb.Container.WindowStartupLocation = WindowStartupLocation.Manual;
         imb.Container.Top = screenPos.Value.Y;
         imb.Container.Left = screenPos.Value.X;
       }
       imb._bWindowIsShowing = true;
+      if (bShowModal)
+      {
+        imb.Container.ShowDialog();
+        imb._bWindowIsShowing = false;
+      }
+      else
+        imb.Container.Show();
       return imb;
     }
     
