@@ -67,8 +67,8 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid.Converters
 
     public override string Description
     {
-      // Throws if the item at the index is null.
-      get { return _list[_index].ToString(); }
+      // A null item has no description.
+      get { return _list[_index]?.ToString(); }
     }
 
     public override object GetValue(object component)
@@ -89,8 +89,8 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid.Converters
 
     public override Type PropertyType
     {
-      // The type comes from the selected value, so a null value throws here.
-      get { return _displayItemSelector(_list[_index]).GetType(); }
+      // The type comes from the selected value; a null value is typed as object.
+      get { var value = _displayItemSelector(_list[_index]); return (value != null) ? value.GetType() : typeof(object); }
     }
 
     public override void ResetValue(object component)
