@@ -10,7 +10,7 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid.Implementation.Editors
 		{
 			// With an empty tag only the angle shows, e.g. "45". Otherwise the result is "45 + T1"
 			// for angle 45 and tag T1.
-			if (string.IsNullOrEmpty(values[1].ToString()))
+			if (values[1] == null || string.IsNullOrEmpty(values[1].ToString()))
 			{
 				return values[0].ToString();
 			}
