@@ -11,7 +11,7 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid.Implementation.Editors
 			// Only the first value is used; with none the cell stays empty.
 			if (values != null && values.Length != 0)
 			{
-				return values[0].ToString();
+				return values[0] != null ? values[0].ToString() : "";
 			}
 			return "";
 		}
