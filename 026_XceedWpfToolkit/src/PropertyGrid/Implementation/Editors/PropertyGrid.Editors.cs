@@ -90,7 +90,7 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid.Implementation.Editors
             {
                 // The strategy is compared to the localized on-demand text, so it must come from
                 // the same string table and culture; on-demand shows no instance count.
-                if (type.ToString() == ConfigSuite.Internationalization.StringTable.CacheWindows_OnDemand) return ConfigSuite.Internationalization.StringTable.CacheWindows_OnDemand;
+                if (type?.ToString() == ConfigSuite.Internationalization.StringTable.CacheWindows_OnDemand) return ConfigSuite.Internationalization.StringTable.CacheWindows_OnDemand;
                  
                 // The count is appended only when its control is shown; a Visibility value prints
                 // as "Visible", "Hidden" or "Collapsed". Example: pre-cached text plus " (3)" when
