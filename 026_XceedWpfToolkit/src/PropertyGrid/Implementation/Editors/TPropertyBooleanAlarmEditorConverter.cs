@@ -20,12 +20,11 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid.Implementation.Editors
                 if (isEnabled)
                     return "Enabled";
             }
-            else
-                if (bool.TryParse(values[1].ToString(), out isEnabled))
-                {
-                    if (isEnabled)
-                        return "Enabled";
-                }
+            if (bool.TryParse(values[1].ToString(), out isEnabled))
+            {
+                if (isEnabled)
+                    return "Enabled";
+            }
 
             // This is returned when no checked flag is true, including when neither parses as a
             // boolean.
