@@ -183,11 +183,13 @@ namespace Xceed.Wpf.Toolkit
       // must stay under ActualWidth + Left, the right edge's position: with Left 50 and width 300,
       // under 350.
       if( newWidth > this.MinWidth && newWidth < this.MaxWidth && ( newWidth < this.ActualWidth + this.Left ) )
+      {
         SetCurrentValue( WidthProperty, newWidth );
 
-      // Left moves by the same change as the pointer.
-      var newLeft = this.Left + e.HorizontalChange;
-      SetCurrentValue( WindowControl.LeftProperty, newLeft );
+        // Left moves by the same change as the pointer.
+        var newLeft = this.Left + e.HorizontalChange;
+        SetCurrentValue( WindowControl.LeftProperty, newLeft );
+      }
     }
 
     private void OnRightThumbDragDelta( object sender, DragDeltaEventArgs e )
@@ -214,10 +216,12 @@ namespace Xceed.Wpf.Toolkit
       // Both bounds are strict. The height must stay under ActualHeight + Top, the bottom edge's
       // position.
       if( newHeight > this.MinHeight && newHeight < this.MaxHeight && ( newHeight < this.ActualHeight + this.Top ) )
+      {
         SetCurrentValue( HeightProperty, newHeight );
 
-      var newTop = this.Top + e.VerticalChange;
-      SetCurrentValue( WindowControl.TopProperty, newTop );
+        var newTop = this.Top + e.VerticalChange;
+        SetCurrentValue( WindowControl.TopProperty, newTop );
+      }
     }
 
     private void OnBottomThumbDragDelta( object sender, DragDeltaEventArgs e )
