@@ -34,9 +34,10 @@ namespace Xceed.Wpf.Toolkit
             TimeSpan retMs = new TimeSpan();
             // The fraction is split off first so the rest can be checked as seconds,
             // minutes:seconds or a full time span, and it is added back in every case.
-            if (text.Contains("."))
+            int msDot = text.LastIndexOf('.');
+            if (msDot >= 0 && text.IndexOf(':', msDot) < 0)
             {
-                string[] arrMsDiv = text.Split('.');
+                string[] arrMsDiv = { text.Substring(0, msDot), text.Substring(msDot + 1) };
                 text = arrMsDiv[0];
                 // Only the first three fraction digits count, padded with zeros: ".5" becomes 500
                 // ms and ".1234" becomes 123 ms. A non-numeric fraction makes int.Parse throw
@@ -295,14 +296,14 @@ namespace Xceed.Wpf.Toolkit
                 else
                 {
                     // Each field is formatted through a DateTime built from the same tick count,
-                    // so "dd" gives the day of the month, one more than the day count. The string
+                    // except the day field, which is taken from the day count itself. The string
                     // round-trip assumes Value is set, which the caller checks.
                     var ts = TimeSpan.Parse(Value.ToString());
                     info.StartPosition = text.Length;
                     var dt = new DateTime(ts.Ticks);
                     info.Content = dt.ToString(info.Format);
                     if (info.Format == "dd")
-                        info.Content = Convert.ToInt32(info.Content).ToString();
+                        info.Content = ts.Days.ToString();
                     info.Length = info.Content.Length;
                     text += info.Content;
                 }
