@@ -16,6 +16,8 @@ namespace Xceed.Wpf.Toolkit.Utilities
     #region Additionnal Tooltip Properties
     public static readonly DependencyProperty AutoTooltipProperty = DependencyProperty.RegisterAttached( "AutoTooltip", typeof( Boolean ), typeof( InputBaseUtils ), new PropertyMetadata( false, OnAutoTooltipPropertyChanged ) );
 
+    private static readonly DependencyProperty AutoTooltipPendingProperty = DependencyProperty.RegisterAttached( "AutoTooltipPending", typeof( Boolean ), typeof( InputBaseUtils ), new PropertyMetadata( false ) );
+
     public static Boolean GetAutoTooltip( DependencyObject obj )
     {
       return ( Boolean )obj.GetValue( AutoTooltipProperty );
@@ -97,10 +99,16 @@ namespace Xceed.Wpf.Toolkit.Utilities
       {
         // The handler removes itself on first call, so each deferral runs at most once per pass; a
         // width still at zero defers again.
+        if( ( Boolean )inputBase.GetValue( AutoTooltipPendingProperty ) )
+        {
+          return;
+        }
+        inputBase.SetValue( AutoTooltipPendingProperty, true );
         EventHandler computeWhenReadyMethod = null;
         computeWhenReadyMethod = delegate( object ds, EventArgs de )
         {
             inputBase.LayoutUpdated -= computeWhenReadyMethod;
+          inputBase.ClearValue( AutoTooltipPendingProperty );
           ComputeAutoTooltip( inputBase );
         };
         inputBase.LayoutUpdated += computeWhenReadyMethod;

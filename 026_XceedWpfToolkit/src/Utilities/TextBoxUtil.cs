@@ -16,6 +16,8 @@ namespace Xceed.Wpf.Toolkit.Utilities
 
     public static readonly DependencyProperty AutoTooltipProperty = DependencyProperty.RegisterAttached( "AutoTooltip", typeof( Boolean ), typeof( TextBoxUtil ), new PropertyMetadata( false, OnAutoTooltipPropertyChanged ) );
 
+    private static readonly DependencyProperty AutoTooltipPendingProperty = DependencyProperty.RegisterAttached( "AutoTooltipPending", typeof( Boolean ), typeof( TextBoxUtil ), new PropertyMetadata( false ) );
+
     public static Boolean GetAutoTooltip( DependencyObject obj )
     {
       return ( Boolean )obj.GetValue( AutoTooltipProperty );
@@ -93,12 +95,18 @@ namespace Xceed.Wpf.Toolkit.Utilities
       }
       else
       {
-        // Self-removing one-shot handler; if the width is still 0 it re-subscribes for the next
-        // pass.
+        // Self-removing one-shot handler, one pending at a time; if the width is still 0 it
+        // re-subscribes for the next pass.
+        if( ( Boolean )textBox.GetValue( AutoTooltipPendingProperty ) )
+        {
+          return;
+        }
+        textBox.SetValue( AutoTooltipPendingProperty, true );
         EventHandler computeWhenReadyMethod = null;
         computeWhenReadyMethod = delegate( object ds, EventArgs de )
         {
           textBox.LayoutUpdated -= computeWhenReadyMethod;
+          textBox.ClearValue( AutoTooltipPendingProperty );
           ComputeAutoTooltip( textBox );
         };
         textBox.LayoutUpdated += computeWhenReadyMethod;
