@@ -67,6 +67,8 @@ namespace Xceed.Wpf.Toolkit.Utilities
       ComputeAutoTooltip( sender as TextBlock );
     }
 
+    private static readonly DependencyProperty PendingComputeProperty = DependencyProperty.RegisterAttached( "PendingCompute", typeof( EventHandler ), typeof( TextBlockUtils ), new PropertyMetadata( null ) );
+
     private static void ComputeAutoTooltip( TextBlock textBlock )
     {
       if( textBlock == null )
@@ -107,15 +109,21 @@ namespace Xceed.Wpf.Toolkit.Utilities
       }
       else
       {
+        EventHandler pendingMethod = textBlock.GetValue( PendingComputeProperty ) as EventHandler;
+        if( pendingMethod != null )
+        {
+          textBlock.LayoutUpdated -= pendingMethod;
+        }
         EventHandler computeWhenReadyMethod = null;
         computeWhenReadyMethod = delegate( object ds, EventArgs de )
         {
           textBlock.LayoutUpdated -= computeWhenReadyMethod;
+          textBlock.ClearValue( PendingComputeProperty );
           ComputeAutoTooltip( textBlock );
         };
-        // Removing first keeps the subscription count at one for this delegate; each call builds a
-        // new delegate, so earlier pending ones are not removed.
+        // The earlier pending delegate, if any, is removed above, so only one stays subscribed.
         textBlock.LayoutUpdated -= computeWhenReadyMethod;
+        textBlock.SetValue( PendingComputeProperty, computeWhenReadyMethod );
         textBlock.LayoutUpdated += computeWhenReadyMethod;
       }
     }
