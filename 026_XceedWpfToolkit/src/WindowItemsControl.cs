@@ -55,6 +55,9 @@ namespace Xceed.Wpf.Toolkit
       var childWindow = ( element as ResizableChildWindow );
       childWindow.PreviewMouseLeftButtonDown -= OnChildWindowPreviewMouseLeftButtonDown;
       childWindow.Closed -= OnChildWindowClosed;
+
+      DependencyPropertyDescriptor dpd = DependencyPropertyDescriptor.FromProperty( Panel.ZIndexProperty, typeof( ResizableChildWindow ) );
+      dpd.RemoveValueChanged( childWindow, new EventHandler( OnZIndexChanged ) );
     }
 
     private void OnChildWindowPreviewMouseLeftButtonDown( object sender, MouseButtonEventArgs e )
@@ -84,7 +87,7 @@ namespace Xceed.Wpf.Toolkit
       // generated container holds the data item as its Content.
       var window = this.ItemsSource as IList;
       if( window != null )
-        window.Remove( ( sender as ResizableChildWindow ).Content );
+        window.Remove( window.Contains( sender ) ? sender : ( sender as ResizableChildWindow ).Content );
     }
 
     /// <summary>
