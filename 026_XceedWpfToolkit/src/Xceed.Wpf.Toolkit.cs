@@ -478,9 +478,9 @@ namespace Xceed.Wpf.Toolkit
               //Create a new cell (spanning COLUMN)
               TableCell newCell = NewTableCell();
 
-              // Clamps the column index for rows that have fewer cells than the current row. The
-              // copied border and background come from the cell at that position.
-              int index = Math.Min(rowGroup.Rows[i].Cells.Count, currentCellIndex);
+              // Clamps the column index to the last cell for rows that have fewer cells than the
+              // current row. The copied border and background come from the cell at that position.
+              int index = Math.Min(rowGroup.Rows[i].Cells.Count - 1, currentCellIndex);
 
               var otherCell = rowGroup.Rows[i].Cells[index];
               newCell.BorderBrush = otherCell.BorderBrush;
@@ -502,7 +502,7 @@ namespace Xceed.Wpf.Toolkit
               }
 
               //Insert the new cell
-              rowGroup.Rows[i].Cells.Insert(index + (isInsertRight ? 1 : 0), newCell);
+              rowGroup.Rows[i].Cells.Insert(Math.Min(currentCellIndex + (isInsertRight ? 1 : 0), rowGroup.Rows[i].Cells.Count), newCell);
             }
           }
         }
