@@ -70,7 +70,7 @@ namespace Xceed.Samples.SnippetExplorer
       {
         lock( m_lock )
         {
-          if( m_stream.Position < m_stream.Length )
+          if( ( m_stream.Position < m_stream.Length ) || ( m_reader.Peek() != -1 ) )
           {
             int result = m_reader.Read();
             if( result == -1 )
