@@ -31,6 +31,10 @@ namespace Xceed.Wpf.DataGrid
     {
       base.OnPropertyChanged( e );
       this.PropertyChanged?.Invoke( this, new PropertyChangedEventArgs( e.Property.Name ) );
+
+      // SelectionModeToUse follows SelectionMode; its listeners (the context's automation peer) ask for it by name.
+      if( e.Property == SelectionModeProperty )
+        this.PropertyChanged?.Invoke( this, new PropertyChangedEventArgs( nameof( this.SelectionModeToUse ) ) );
     }
 
     // A grid laid out by view (the printing copy of a grid).

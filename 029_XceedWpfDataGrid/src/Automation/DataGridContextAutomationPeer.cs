@@ -337,7 +337,7 @@ namespace Xceed.Wpf.DataGrid.Automation
           string propertyName = ( e as PropertyChangedEventArgs ).PropertyName;
           // A null or empty property name means every property changed, so the selection mode is
           // re-read.
-          if( string.IsNullOrEmpty( propertyName ) || propertyName == DataGridControl.SelectionModeProperty.Name )
+          if( string.IsNullOrEmpty( propertyName ) || propertyName == nameof( DataGridControl.SelectionModeToUse ) )
           {
             this.RefreshCanSelectMultiple();
           }
