@@ -434,7 +434,7 @@ namespace Xceed.Wpf.DataGrid.Automation
         var index = new GeneratorNodeHelper( groupGeneratorNode, 0, 0 );
         index.ReverseCalculateIndex();
 
-        i = index.SourceDataIndex + 1;
+        i = index.SourceDataIndex;
       }
 
       var dataGridContextPeer = this.DataGridContextPeer;
