@@ -29,11 +29,14 @@ namespace Xceed.Wpf.DataGrid.Automation
 			// The header's Group can be replaced, so changes to it must refresh the id and
 			// expansion state.
 			PropertyChangedEventManager.AddListener( owner, this, nameof( GroupHeaderControl.Group ) );
+			AttachGroup( owner.Group );
 		}
 
 		#endregion
 
 		#region Private Properties
+
+		private Group m_group;
 
 		private Group Group
 		{
@@ -189,6 +192,7 @@ namespace Xceed.Wpf.DataGrid.Automation
 			// An empty property name means all properties may have changed.
 			if( string.IsNullOrEmpty( property ) || ( property == nameof( GroupHeaderControl.Group ) ) )
 			{
+				AttachGroup( owner.Group );
 				RefreshAutomationId();
 				RefreshExpansionState();
 				this.RefreshPeer();
@@ -217,6 +221,24 @@ namespace Xceed.Wpf.DataGrid.Automation
 		private void RefreshExpansionState()
 		{
 			ExpansionState = GetGroupExpansionState( Group );
+		}
+
+		private void AttachGroup( Group group )
+		{
+			if( m_group == group )
+				return;
+
+			if( m_group != null )
+			{
+				PropertyChangedEventManager.RemoveListener( m_group, this, string.Empty );
+			}
+
+			m_group = group;
+
+			if( m_group != null )
+			{
+				PropertyChangedEventManager.AddListener( m_group, this, string.Empty );
+			}
 		}
 
 		#region IExpandCollapseProvider Members
