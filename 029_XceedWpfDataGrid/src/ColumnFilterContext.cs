@@ -858,6 +858,12 @@ namespace Xceed.Wpf.DataGrid
       {
         this.UpdateIsAdvancedFilteringEnabled();
       }
+
+      if( ( string.IsNullOrEmpty( propertyName ) ) || ( propertyName == "FieldName" ) )
+      {
+        this.UpdateItemProperty( this.CollectionView, this.Column );
+        this.UpdateAutoFilterValues( this.CollectionView, this.ItemProperty, this.Column );
+      }
     }
 
     private void OnItemPropertyPropertyChanged( object sender, PropertyChangedEventArgs e )
