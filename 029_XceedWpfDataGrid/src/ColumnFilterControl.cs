@@ -746,7 +746,7 @@ namespace Xceed.Wpf.DataGrid
         this.UpdateAllowAutoFilter();
       }
 
-      if( string.IsNullOrEmpty( propertyName ) || propertyName == ColumnFilterContext.AllowAdvancedFilterProperty.Name )
+      if( string.IsNullOrEmpty( propertyName ) || propertyName == ColumnFilterContext.AllowAdvancedFilterProperty.Name || propertyName == ColumnFilterContext.IsAutoFilteringEnabledProperty.Name )
       {
         this.UpdateAllowAdvancedFilter();
       }
