@@ -173,14 +173,6 @@ namespace Xceed.Wpf.DataGrid
 
     private void DataGridItemProperty_FilterCriterionChanged( object sender, EventArgs e )
     {
-      DataGridControl dataGridControl = DataGridControl.GetDataGridContext( this ).DataGridControl;
-      Visual itemsHost = dataGridControl.ItemsHost;
-
-      // Notifications are ignored when this cell sits under the grid's items host. Only cells
-      // outside it react to criterion changes here.
-      if( itemsHost.IsAncestorOf( this ) )
-        return;
-
       // Updating the FilterCriterion of the DataGridItemPropert sub-property of the
       // DataGridItemProperties collection could make us think we need to update the
       // DataContext of the current FilterEditor. In our case, we don't, since we take
