@@ -362,7 +362,8 @@ namespace Xceed.Wpf.DataGrid
     private void OnCancelChangesExecuted( object sender, ExecutedRoutedEventArgs e )
     {
       e.Handled = true;
-      // Cancel only closes; the working copy is reset the next time FilterCriterion changes.
+      // Cancel resets the working copy to the committed criterion, then closes.
+      this.EditingFilterCriterion = this.FilterCriterion;
       this.Close();
     }
 
