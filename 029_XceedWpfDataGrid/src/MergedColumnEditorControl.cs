@@ -2345,12 +2345,12 @@ namespace Xceed.Wpf.DataGrid
     }
 
     /// <summary>
-    /// No e.Handled check is made here. The sender must be the ListBox, because the binding on this
+    /// No e.Handled check is made here. The template's ListBox is used, because the binding on this
     /// control gives this as the sender.
     /// </summary>
     private void OnCancelEditFromListBox( object sender, ExecutedRoutedEventArgs e )
     {
-      ListBox listBox = sender as ListBox;
+      ListBox listBox = m_listBox;
 
       if( listBox == null )
         return;
