@@ -58,8 +58,10 @@ namespace Xceed.Wpf.DataGrid
 			if( value == null )
 				return null;
 
-			// Only nodes this tree type made are returned; other node types give null.
-			return value.Node as TreeNode;
+			// Only nodes this tree made are returned; other nodes give null.
+			var node = value.Node as TreeNode;
+
+			return ( ( node != null ) && ( node.Tree == this ) ) ? node : null;
 		}
 
 		protected override void EnsureValue( MergedColumnEditorDataItem value )
@@ -74,7 +76,7 @@ namespace Xceed.Wpf.DataGrid
 		{
 			base.EnsureNewValue( value );
 
-			var currentNode = this.FindNode( value );
+			var currentNode = ( value != null ) ? value.Node as TreeNode : null;
 			// An item may sit in one tree at a time; it must be removed from its old tree before
 			// being added to a new one.
 			if( currentNode != null )
@@ -86,7 +88,18 @@ namespace Xceed.Wpf.DataGrid
 			internal TreeNode( MergedColumnEditorTree owner, MergedColumnEditorDataItem value )
 				: base( owner, value )
 			{
+				m_tree = owner;
 			}
+
+			internal MergedColumnEditorTree Tree
+			{
+				get
+				{
+					return m_tree;
+				}
+			}
+
+			private readonly MergedColumnEditorTree m_tree;
 
 			#region Children Property
 
