@@ -70,6 +70,9 @@ namespace Xceed.Wpf.DataGrid.Print
         if( ticket != null )
         {
           var pageMediaSize = ticket.PageMediaSize;
+          if( pageMediaSize == null )
+            return Size.Empty;
+
           // A dimension the ticket does not specify becomes 0, so callers can get a size with a
           // zero width or height rather than Size.Empty.
           return new Size( pageMediaSize.Width ?? 0, pageMediaSize.Height ?? 0 );
