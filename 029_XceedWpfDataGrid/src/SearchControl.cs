@@ -405,6 +405,9 @@ namespace Xceed.Wpf.DataGrid
       // enabled as soon as text exists. Null or empty text counts as no search text.
       this.SetHasSearchText( hasSearchText );
 
+      if( m_dataGridControl == null )
+        return;
+
       m_dataGridControl.SearchingManager.StartOrRestartSearch( text, hasSearchText );
     }
   }
