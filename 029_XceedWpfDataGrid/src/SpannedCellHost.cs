@@ -171,8 +171,8 @@ namespace Xceed.Wpf.DataGrid
       }
 
       SpannedCell target = proxy.Target;
-      // A span is shown only when at least two fragments are visible; otherwise it is collapsed.
-      if (reference != null && count > 1)
+      // A span is shown only when at least one fragment is visible; otherwise it is collapsed.
+      if (reference != null && count > 0)
       {
         GeneralTransform visual = reference.TransformToVisual(m_canvas);
         Rect area = visual.TransformBounds(childrenArea);
