@@ -473,6 +473,7 @@ namespace Xceed.Wpf.DataGrid
           if( statFunction.IsEquivalent( addedStatFunction ) )
           {
             alreadyAvailable = true;
+            statCell.ResultPropertyName = resultPropertyName;
             break;
           }
 

@@ -271,6 +271,7 @@ namespace Xceed.Wpf.DataGrid
           if( existingFunction.IsEquivalent( statFunction ) )
           {
             isEquivalentFunctionFound = true;
+            statCell.ResultPropertyName = resultPropertyName;
             break;
           }
           else
@@ -283,8 +284,8 @@ namespace Xceed.Wpf.DataGrid
           }
         }
 
-        // When an equivalent function exists, nothing is added and the cell keeps the name it
-        // already had. Only an addition marks the collection as changed.
+        // When an equivalent function exists, nothing is added and the cell takes that function's
+        // name. Only an addition marks the collection as changed.
         if( !isEquivalentFunctionFound )
         {
           statFunctions.Add( statFunction );
