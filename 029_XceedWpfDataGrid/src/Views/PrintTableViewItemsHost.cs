@@ -374,12 +374,12 @@ namespace Xceed.Wpf.DataGrid.Views
         return m_lastGeneratedPage;
 
       // The cached page is reused only when nothing is forced, the start row matches and the
-      // stored viewport height differs from the new one by at least 1. The measured containers
+      // stored viewport height differs from the new one by less than 1. The measured containers
       // stay valid in that case, so nothing is regenerated.
       if( !forceMeasure
         && m_lastGeneratedPage != TableViewPage.Empty
         && m_lastGeneratedPage.InnerPage.Start == startAt
-        && Math.Abs( m_lastGeneratedPage.ViewportHeight - availableHeight ) >= 1d
+        && Math.Abs( m_lastGeneratedPage.ViewportHeight - availableHeight ) < 1d
       )
         return m_lastGeneratedPage;
 
