@@ -2252,11 +2252,11 @@ namespace Xceed.Wpf.DataGrid
           VirtualPage page = entry.Item;
           pages.Add(page);
 
-          floatFirstIndex = Math.Min(page.StartIndex, floatFirstIndex);
-          // floatLastIndex is an exclusive end (StartIndex + Size), so the span built below is one
+          floatFirstIndex = Math.Min(groupOffset + page.StartIndex, floatFirstIndex);
+          // floatLastIndex is a global exclusive end (group offset + StartIndex + Size), so the span built below is one
           // item wider than the pages. For example, pages covering 0 to 399 give the area (0,
           // 401).
-          floatLastIndex = Math.Max(page.StartIndex + page.Size, floatLastIndex);
+          floatLastIndex = Math.Max(groupOffset + page.StartIndex + page.Size, floatLastIndex);
 
           for(int i = 0; i < page.Size; i++)
           {
@@ -3150,8 +3150,8 @@ namespace Xceed.Wpf.DataGrid
           new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
       }
 
-      // The parent's total is updated after every child count is known.
-      this.UpdateLeafCount(this.GetParentGroupState(state));
+      // The group's own total, then its parents' totals, are updated after every child count is known.
+      this.UpdateLeafCount(state);
 
       this.ScheduleUpdateFloatingItems();
     }
