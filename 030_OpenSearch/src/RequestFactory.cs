@@ -22,7 +22,7 @@ namespace OpenSearch
 
         public RequestFactory(string osddPath)
         {
-            using (FileStream fs = new FileStream(osddPath, FileMode.Open))
+            using (FileStream fs = new FileStream(osddPath, FileMode.Open, FileAccess.Read))
             {
                 osdd = new OpenSearchDescriptionDocument(fs);
 
