@@ -145,8 +145,7 @@ namespace Solribex.Desktop.Controls
             }
         }
         /// <summary>
-        /// Uses the same match test as IsNotUpdateForeignChildrenEventHandlerRegistered: the same
-        /// Target and the same ToString text.
+        /// Matches a registered handler by the same Target and the same ToString text.
         /// </summary>
         public void UnregisterOnOnUpdateForeignChildren(UpdateForeignChildrenEventHandler handler)
         {
@@ -167,7 +166,7 @@ namespace Solribex.Desktop.Controls
             {
                 foreach (UpdateForeignChildrenEventHandler temp in UpdateForeignChildrenEvent.GetInvocationList())
                 {
-                    if (temp.ToString() == handler.ToString() && temp.Target == handler.Target)
+                    if (temp.Method == handler.Method && temp.Target == handler.Target)
                     {
                         return false;
                     }
