@@ -49,7 +49,7 @@ namespace Solribex.Desktop.Controls
                 {
                     oDataGridPopupFilter.ModelsFilters.Filters.Add(oDataGridPopupFilter.ColumnHeader, new List<CheckedListItem>());
                 }
-                if (oDataGridPopupFilter.VirtualItems != null)
+                if (oDataGridPopupFilter.VirtualItems != null && !String.IsNullOrEmpty(oDataGridPopupFilter.ColumnHeader))
                 {
                     IVirtualizingCollection oItems = oDataGridPopupFilter.VirtualItems;
 
@@ -130,7 +130,7 @@ namespace Solribex.Desktop.Controls
                         oItemDistincted = (oItems.ItemsProvider).Distinct(oDataGridPopupFilter.ColumnHeader, oDataGridPopupFilter.ForeignType, oDataGridPopupFilter.UnitType);
                     }
 
-                    foreach (Tuple<string, string> item in oItemDistincted)
+                    foreach (Tuple<object, string> item in oItemDistincted)
                     {
                         CheckedListItem oCheckedListItem = new CheckedListItem(oDataGridPopupFilter.SelectedModelInfo, oDataGridPopupFilter.ColumnHeader, (object)item.Item1, item.Item2, false);
                         oCheckedListItem.RegisterOnPropertyChanged(oDataGridPopupFilter.PopupFilter_PropertyChanged);
@@ -477,10 +477,9 @@ namespace Solribex.Desktop.Controls
             {
                 if (VirtualItems.ItemsProvider is IBaseItemsProvider)
                 {
-                    // Only columns with at least one checked item are visited. Inside such a
-                    // column, unchecked items are passed with false, which removes their criteria.
-                    // A column whose items are all unchecked is skipped entirely.
-                    var oActiveFilters = ModelsFilters.Filters.Where(oPair => oPair.Value.Where(oItem => oItem.IsChecked).Count() > 0);
+                    // Every column is visited. Unchecked items are passed with false, which
+                    // removes their criteria, so a column with no checked item is cleared.
+                    var oActiveFilters = ModelsFilters.Filters;
                     Boolean needRefreshItems = false;
                     foreach (var oItemsFilters in oActiveFilters)
                     {
