@@ -38,7 +38,7 @@ namespace Solribex.Desktop.View.Converter
 
             // Sorted by ToString, so new entries are appended in that order after any existing
             // ones.
-            ObservableCollection<object> lItems = new ObservableCollection<object>((from oItem in (ObservableCollection<object>)value
+            ObservableCollection<object> lItems = value == null ? null : new ObservableCollection<object>((from oItem in (ObservableCollection<object>)value
                                                                                     orderby oItem.ToString()
                                                                                     select oItem)
                                                                                    );
