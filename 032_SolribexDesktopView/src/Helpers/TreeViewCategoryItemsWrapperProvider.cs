@@ -20,7 +20,6 @@ namespace Solribex.Desktop.View.Helpers
         {
             if (this._items == null || this._items.Count == 0)
             {
-                yield return new List<TreeViewCategory>();
                 yield break;
             }
 
