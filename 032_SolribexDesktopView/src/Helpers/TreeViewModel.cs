@@ -71,6 +71,7 @@ namespace Solribex.Desktop.View.Helpers
             {
                 ((IDisposable)this._oClonedModelInstance).Dispose();
                 this._oClonedModelInstance = null;
+                this._bIsCloned = false;
             }
         }
         #endregion CloneCacheManager<T> Method Members Implementation
