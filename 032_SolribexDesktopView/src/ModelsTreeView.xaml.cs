@@ -280,7 +280,7 @@ namespace Solribex.Desktop.View
 			{
 				var oTreeViewItem = Controls.Helpers.VisualHelpers.FindParent<TreeViewItem>(sender as FrameworkElement);
 
-				if (oTreeViewItem.DataContext is TreeViewModelInfo)
+				if (oTreeViewItem != null && oTreeViewItem.DataContext is TreeViewModelInfo)
 				{
 					if (!oTreeViewItem.IsSelected)
 					{
