@@ -79,7 +79,7 @@ namespace Solribex.Desktop.View
                 // The type name follows the same rewrite. Model name "Order" gives
                 // "Solribex.Desktop.ViewModel.P1.OrderFieldViewModel". Replace rewrites every
                 // ".View" in the string, including one at the start of the model name.
-                string sViewModelTypeName = String.Format("{0}.{1}FieldViewModel", this.GetType().Namespace, (selectedModelInfo).ModelName).Replace(".View", String.Format(".ViewModel.{0}", PROJECT_NAME));
+                string sViewModelTypeName = String.Format("{0}.{1}FieldViewModel", this.GetType().Namespace, selectedModelInfo != null ? selectedModelInfo.ModelName : String.Empty).Replace(".View", String.Format(".ViewModel.{0}", PROJECT_NAME));
                 Type oType = oAssembly.GetType(sViewModelTypeName);
 
                 if (oType == null)
