@@ -97,7 +97,7 @@ namespace Solribex.Desktop.View
                 // Same rewrite for the type: model name "Order" gives
                 // "Solribex.Desktop.ViewModel.P1.OrderGridViewModel". Replace rewrites every
                 // ".View" in the string, including one at the start of the model name.
-                string sViewModelTypeName = string.Format("{0}.{1}GridViewModel", this.GetType().Namespace, (selectedModelInfo).ModelName).Replace(".View", string.Format(".ViewModel.{0}", PROJECT_NAME));
+                string sViewModelTypeName = string.Format("{0}.{1}GridViewModel", this.GetType().Namespace, selectedModelInfo == null ? string.Empty : selectedModelInfo.ModelName).Replace(".View", string.Format(".ViewModel.{0}", PROJECT_NAME));
                 System.Type oType = oAssembly.GetType(sViewModelTypeName);
 
                 if (oType == null)
