@@ -377,10 +377,8 @@ namespace Solribex.Desktop.ViewModel
 		{
 			// The wrapper type is looked up by name in a separate assembly, built from the wrapper
 			// interface's namespace plus ".GIC" and the model name. If that type cannot be found,
-			// the generic EditableItemWrapper is used instead. The cast in this line needs
-			// SelectedModelInfo to be set first, so the parameterless constructor reaches it with
-			// a null SelectedModelInfo.
-			Type desiredType = Type.GetType(string.Format("{0}.GIC.{1}ItemWrapper, {0}.GIC", typeof(Solribex.Controller.IEditableItemWrapper).Namespace, ((Controller.ModelInfo<TModel, TModelKey>)SelectedModelInfo).ModelName));
+			// or SelectedModelInfo is not set yet, the generic EditableItemWrapper is used instead.
+			Type desiredType = SelectedModelInfo == null ? null : Type.GetType(string.Format("{0}.GIC.{1}ItemWrapper, {0}.GIC", typeof(Solribex.Controller.IEditableItemWrapper).Namespace, ((Controller.ModelInfo<TModel, TModelKey>)SelectedModelInfo).ModelName));
 			if (desiredType == null)
 				SelectedModel = new Controller.EditableItemWrapper<TModel>(selectedModel ?? new TModel());
 			else
@@ -389,7 +387,7 @@ namespace Solribex.Desktop.ViewModel
 
 		protected virtual void CreateItemWrapper(TModel selectedModel, bool isNew, bool isEdit)
 		{
-			Type desiredType = Type.GetType(string.Format("{0}.GIC.{1}ItemWrapper, {0}.GIC", typeof(Solribex.Controller.IEditableItemWrapper).Namespace, ((Controller.ModelInfo<TModel, TModelKey>)SelectedModelInfo).ModelName));
+			Type desiredType = SelectedModelInfo == null ? null : Type.GetType(string.Format("{0}.GIC.{1}ItemWrapper, {0}.GIC", typeof(Solribex.Controller.IEditableItemWrapper).Namespace, ((Controller.ModelInfo<TModel, TModelKey>)SelectedModelInfo).ModelName));
 			if (desiredType == null)
 				SelectedModel = new Controller.EditableItemWrapper<TModel>(selectedModel ?? new TModel());
 			else
@@ -503,17 +501,15 @@ namespace Solribex.Desktop.ViewModel
 					// instance is replaced below in either case.
 					if (MessageBox.Show(StringTable.Insert_Success, Solribex.Internationalization.StringTable.InsertButton_ToolTip, MessageBoxButton.YesNo, MessageBoxImage.Information) == MessageBoxResult.Yes)
 						CleanForm();
+					// After a successful insert the clone is discarded and the form gets a fresh TModel.
+					this.EditableModel.DisposeClone();
+					this.EditableModel.ModelInstance = new TModel();
 				}
 				else
 				{
 					MessageBox.Show(StringTable.Insert_Fail, Internationalization.StringTable.InsertButton_ToolTip, MessageBoxButton.OK, MessageBoxImage.Information);
 				}
 			}
-			// This cleanup runs whether validation, insert or both failed, so the clone is
-			// discarded and the form gets a fresh TModel on every click, including after a
-			// rejected save.
-			this.EditableModel.DisposeClone();
-			this.EditableModel.ModelInstance = new TModel();
 			this.UpdateLayout();
 		}
 		#endregion
