@@ -267,8 +267,7 @@ namespace Solribex.Desktop.ViewModel
             if (oModelProperties.Count() == 0)
                 return;
 
-            // dUnitTypesAndReferences maps a unit type to the single picker for it. Dictionary.Add
-            // throws if two associated properties in the form share the same UnitType.
+            // dUnitTypesAndReferences maps a unit type to the first picker built for it.
             Dictionary<Type, TitledForeignKeyComboBox>                                              dUnitTypesAndReferences     = new Dictionary<Type, TitledForeignKeyComboBox>();
             // dUpdatedDependencies maps a type to the pickers whose choices must be refreshed when
             // a picker for that type changes selection.
@@ -398,7 +397,8 @@ namespace Solribex.Desktop.ViewModel
 
                                 dDependencies[oAssociationPropertyColumn.ForeignType].Add(new KeyValuePair<ModelInfo, String>(unitTypeModelInfo, oModelProperty.Property.Name));
 
-                                dUnitTypesAndReferences.Add(oAssociationPropertyColumn.UnitType, oComboBox as TitledForeignKeyComboBox);
+                                if (!dUnitTypesAndReferences.ContainsKey(oAssociationPropertyColumn.UnitType))
+                                    dUnitTypesAndReferences.Add(oAssociationPropertyColumn.UnitType, oComboBox as TitledForeignKeyComboBox);
 
                                 List<PropertyInfoAndAttribute<AssociationAttribute>>    lAssociationsFromForeignType = AttributeExplorer.QueryPropertiesByTarget<AssociationAttribute>(oAssociationPropertyColumn.UnitType, ModelInfo.DeviceTarget).ToList();
 
@@ -555,6 +555,13 @@ namespace Solribex.Desktop.ViewModel
                     {
                         // A control with no SizeAttribute takes the full width and moves layout to
                         // the next row.
+                        if (iColumn > 0)
+                        {
+                            oFieldGrid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, GridUnitType.Auto) });
+                            iRow++;
+                            iColumn = 0;
+                        }
+
                         Grid.SetRow(oComboBox, iRow);
                         Grid.SetColumn(oComboBox, iColumn);
                         Grid.SetColumnSpan(oComboBox, Constants.GRID_COLUMNSCOUNT);
@@ -563,10 +570,10 @@ namespace Solribex.Desktop.ViewModel
 
                     oFieldGrid.Children.Add(oComboBox);
 
-                    if (!_lGridChildren[oFieldCategory].ContainsKey(iRow))
-                        _lGridChildren[oFieldCategory].Add(iRow, new List<Control>());
+                    if (!_lGridChildren[oFieldCategory].ContainsKey(Grid.GetRow(oComboBox)))
+                        _lGridChildren[oFieldCategory].Add(Grid.GetRow(oComboBox), new List<Control>());
 
-                    _lGridChildren[oFieldCategory][iRow].Add(oComboBox);
+                    _lGridChildren[oFieldCategory][Grid.GetRow(oComboBox)].Add(oComboBox);
 
                     // This is set only when a category's loop reaches its last property. If every
                     // category ends in a skipped property, the layout and dependency pass below
