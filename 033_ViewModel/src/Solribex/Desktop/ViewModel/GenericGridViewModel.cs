@@ -1224,6 +1224,13 @@ namespace Solribex.Desktop.ViewModel
                     {
                         if (oItem.IsLoaded)
                         {
+                            lock (_lModelAssociationConverter)
+                            {
+                                foreach (var oAssociationConverter in _lModelAssociationConverter)
+                                {
+                                    oAssociationConverter.Init(oItem.OriginalInstance);
+                                }
+                            }
                             Interlocked.Decrement(ref _countItemsLoaded);
                         }
                         else
