@@ -298,9 +298,9 @@ namespace Solribex.Desktop.ViewModel
 
             set
             {
-                // SelectedModel must be non-null here or this throws; the assignment and
-                // notification run only when the value compares equal to the current model.
-                if (SelectedModel.Equals(value))
+                // The assignment and notification run only when the value differs from the
+                // current model.
+                if (!Equals(SelectedModel, value))
                 {
                     SelectedModel = value;
                     SetChanged("SelectedItem");
@@ -538,9 +538,9 @@ namespace Solribex.Desktop.ViewModel
         /// <param name="e">The MouseButton event.</param>
         public override void Insert_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            // Insert needs no selected row, yet SelectedModel itself must be non-null for
-            // ShowButtons.
-            SelectedModel.ShowButtons();
+            // Insert needs no selected row; ShowButtons runs only when SelectedModel is set.
+            if (SelectedModel != null)
+                SelectedModel.ShowButtons();
 
             // A fresh TModel from its parameterless constructor is sent, never the selected row.
             OnGenericGridViewModelInsert(SelectedModelInfo, Activator.CreateInstance<TModel>(), EnumViewModelActionType.Insert);
