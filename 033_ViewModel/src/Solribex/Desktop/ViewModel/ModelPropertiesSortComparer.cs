@@ -15,22 +15,22 @@ namespace Solribex.Desktop.ViewModel
             var tTempX = AttributeExplorer.QueryFirstOrNull<AssociationAttribute>(x.Property);
             var tTempY = AttributeExplorer.QueryFirstOrNull<AssociationAttribute>(y.Property);
 
-            if (x.Attribute.PrimaryKey && tTempX == null)
+            if (x.Attribute.PrimaryKey && tTempX == null && !(y.Attribute.PrimaryKey && tTempY == null))
                 return -1;
 
-            if (y.Attribute.PrimaryKey && tTempY == null)
+            if (y.Attribute.PrimaryKey && tTempY == null && !(x.Attribute.PrimaryKey && tTempX == null))
                 return 1;
 
-            if (x.Attribute.PrimaryKey)
+            if (x.Attribute.PrimaryKey && !y.Attribute.PrimaryKey)
                 return -1;
 
-            if (y.Attribute.PrimaryKey)
+            if (y.Attribute.PrimaryKey && !x.Attribute.PrimaryKey)
                 return 1;
 
-            if (tTempX != null)
+            if (tTempX != null && tTempY == null)
                 return -1;
 
-            if (tTempY != null)
+            if (tTempY != null && tTempX == null)
                 return 1;
 
             // Ordinal-culture comparison of names is not used, so ties sort by the current
