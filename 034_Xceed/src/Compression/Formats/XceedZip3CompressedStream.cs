@@ -5,7 +5,7 @@ namespace Xceed.Compression.Formats
   using Xceed.Utils.Streams;
 
   /// <summary>
-  /// The stream starts with a 3-byte header for sizes under 126, or a 9-byte header otherwise. Each
+  /// The stream starts with a 3-byte header for sizes 1 to 125, or a 9-byte header otherwise. Each
   /// carries the method, a checksum and the size. Output is held in memory until dispose because
   /// the header needs the final checksum and size.
   /// </summary>
@@ -375,7 +375,7 @@ namespace Xceed.Compression.Formats
 
       uint checksum = (uint)m_checksumStream.Checksum;
 
-      // Sizes below 126 use the 3-byte form. Size 5 with Deflated gives a first byte of 5 << 1 | 1
+      // Sizes 1 to 125 use the 3-byte form. Size 5 with Deflated gives a first byte of 5 << 1 | 1
       // = 11; the largest is 125 << 1 | 1 = 251.
       if( IsSmallHeader( m_uncompressedSize ) )
       {
@@ -438,7 +438,7 @@ namespace Xceed.Compression.Formats
     /// </summary>
     private static bool IsSmallHeader( ulong uncompressedSize )
     {
-      return ( uncompressedSize < 126 );
+      return ( uncompressedSize > 0 && uncompressedSize < 126 );
     }
 
     private static bool IsSmallHeader( int magic )
