@@ -143,9 +143,7 @@ namespace Xceed.Compression
 
       decompressed = null;
       remaining = 0;
-      // endOfData is reset and set again only from this decompressor's own state, so the caller's
-      // value is not seen in the test below.
-      endOfData = false;
+      // endOfData keeps the caller's value, so the test below sees whether the input has ended.
 
       try
       {
@@ -242,8 +240,8 @@ namespace Xceed.Compression
               }
               else
               {
-                this.m_outputStream.Position = 0;
-                this.m_outputStream.SetLength( 0 );
+                // A new stream keeps the returned buffer apart from later output of the thread.
+                this.m_outputStream = new MemoryStream();
               }
 
             }
