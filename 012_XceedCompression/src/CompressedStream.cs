@@ -95,8 +95,8 @@ namespace Xceed.Compression
       m_delayedInitialization = true;
 
       // With a zlib checksum the data must always go through an engine, so the pass-through
-      // shortcut is only taken without one.
-      if( !zlibCheckSum )
+      // shortcut is only taken without one, or for Stored (no engine) flagged on the level only.
+      if( !zlibCheckSum || ( !m_useZlibHeaders && ( method == CompressionMethod.Stored ) ) )
       {
         // no need for back latching of the stream
         if( !WillUseCompression( ref method, ref level ) )

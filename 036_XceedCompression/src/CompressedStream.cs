@@ -41,8 +41,8 @@ namespace Xceed.Compression
 
       // Check if CompressionLevel Note: Is a ExtendedCompressionLevel
       bool useZlibHeaders = m_useZlibHeaders;
-      // The level flag only blocks the Stored shortcut below. Unlike the method flag, it does not
-      // set m_useZlibHeaders, so the codecs never see it.
+      // The level flag only blocks the Stored shortcut below, for methods other than Stored. Unlike
+      // the method flag, it does not set m_useZlibHeaders, so the codecs never see it.
       if( ((int)level) > 127 )
       {
         useZlibHeaders = true;
@@ -60,7 +60,7 @@ namespace Xceed.Compression
 
       // Store as non compressed stream if the option is set to NoCompression or
       // we are trying to compress a stream with Zlib headers
-      if( !useZlibHeaders )
+      if( !useZlibHeaders || ( !m_useZlibHeaders && ( method == CompressionMethod.Stored ) ) )
         m_noCompression = ( CompressedStream.WillUseCompression( ref method, ref level ) == false );
     }
 
