@@ -143,9 +143,10 @@ namespace Xceed.Compression
           }
           else
           {
-            // m_outputStream is never emptied, so each returned chunk also contains every byte
-            // returned before it.
+            // Copy the returned bytes and empty m_outputStream so the next chunk holds only new bytes.
+            compressed = m_outputStream.ToArray();
             result = (int)lengthOfOutputStream;
+            m_outputStream.SetLength(0);
           }
         }
       }
