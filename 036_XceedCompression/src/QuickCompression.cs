@@ -113,7 +113,7 @@ namespace Xceed.Compression
           byte[] compressedDeflate64;
 
           Compressor deflate64Compressor = new ManagedDeflate64Compressor((int)level);
-          int compressedDeflate64Size = deflate64Compressor.Compress(buffer, offset, count, true, out compressedDeflate64);
+          int compressedDeflate64Size = compressedSize = deflate64Compressor.Compress(buffer, offset, count, true, out compressedDeflate64);
 
           // This case and the ones after it copy the result down to its exact size before
           // returning.
@@ -134,7 +134,7 @@ namespace Xceed.Compression
           // BWT and BZip2 build the same compressor type and differ only in this char argument.
           // Decompression must pass the same value.
           Compressor bwtCompressor = new ManagedBZip2Compressor((int)level, '\x01');
-          int compressedBWTSize = bwtCompressor.Compress(buffer, offset, count, true, out compressedBWT);
+          int compressedBWTSize = compressedSize = bwtCompressor.Compress(buffer, offset, count, true, out compressedBWT);
 
           if (compressedBWTSize < compressedBWT.Length)
           {
@@ -151,7 +151,7 @@ namespace Xceed.Compression
           byte[] compressedBzip2;
 
           Compressor bzip2Compressor = new ManagedBZip2Compressor((int)level, '\x00');
-          int compressedBzip2Size = bzip2Compressor.Compress(buffer, offset, count, true, out compressedBzip2);
+          int compressedBzip2Size = compressedSize = bzip2Compressor.Compress(buffer, offset, count, true, out compressedBzip2);
 
           if (compressedBzip2Size < compressedBzip2.Length)
           {
@@ -185,6 +185,7 @@ namespace Xceed.Compression
             // the written data; the resize cuts it to length.
             compressedBytes = compressedStream.GetBuffer();
             Array.Resize(ref compressedBytes, (int)length);
+            compressedSize = (int)length;
           }
 
           return compressedBytes;
@@ -193,7 +194,7 @@ namespace Xceed.Compression
 
           byte[] compressedLzma;
           Compressor lzmaCompressor = CompressorFactory.CreateLzmaCompressor(level);
-          int compressedLzmaSize = lzmaCompressor.Compress(buffer, offset, count, true, out compressedLzma);
+          int compressedLzmaSize = compressedSize = lzmaCompressor.Compress(buffer, offset, count, true, out compressedLzma);
 
           if (compressedLzmaSize < compressedLzma.Length)
           {
@@ -210,6 +211,7 @@ namespace Xceed.Compression
           // Stored always returns a new copy and never the caller's array; a count of zero gives
           // an empty array.
           byte[] storedBytes = new byte[count];
+          compressedSize = count;
           Array.Copy(buffer, offset, storedBytes, 0, count);
           return storedBytes;
 
