@@ -72,12 +72,15 @@ namespace Xceed.Document.NET
                 if (dataXml != null)
                 {
                     // Builds a new wrapper around the found children, so the dimensions are shared
-                    // with the document but _strDim and _numDim stay null in this path.
+                    // with the document; _strDim and _numDim are taken from it below.
                     ExternalXml = new XElement(Document.cx + "data",
                         new XAttribute("id", _dataId),
                         dataXml.Elements());
                 }
             }
+
+            _strDim = ExternalXml?.Element(Document.cx + "strDim") ?? new XElement(Document.cx + "strDim", new XAttribute("type", "cat"));
+            _numDim = ExternalXml?.Element(Document.cx + "numDim") ?? new XElement(Document.cx + "numDim", new XAttribute("type", "val"));
         }
 
         private void InitializeDimensions()
