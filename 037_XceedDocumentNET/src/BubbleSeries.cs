@@ -54,7 +54,7 @@ namespace Xceed.Document.NET
 
 				_numCacheX.Add(formatPtCount);
 				_numCacheX.Add(
-						new XElement(XName.Get("ptCount", Document.c.NamespaceName), new XAttribute(XName.Get("val", Document.c.NamespaceName), value.Count))
+						new XElement(XName.Get("ptCount", Document.c.NamespaceName), new XAttribute(XName.Get("val"), value.Count))
 					);
 				int num = 0;
 				foreach (object item in value)
@@ -110,7 +110,7 @@ namespace Xceed.Document.NET
 				_numCacheY.Add(formatPtCount);
 				_numCacheY.Add(
 						new XElement(XName.Get("ptCount", Document.c.NamespaceName), new XAttribute(
-							XName.Get("val", Document.c.NamespaceName), value.Count))
+							XName.Get("val"), value.Count))
 					);
 				int num = 0;
 				foreach (object item in value)
@@ -162,7 +162,7 @@ namespace Xceed.Document.NET
 				_numCacheBubbleSize.Add(formatPtCount);
 				_numCacheBubbleSize.Add(
 						new XElement(XName.Get("ptCount", Document.c.NamespaceName), new XAttribute(
-							XName.Get("val", Document.c.NamespaceName), value.Count))
+							XName.Get("val"), value.Count))
 					);
 				int num = 0;
 				foreach (object item in value)

@@ -45,7 +45,7 @@ namespace Xceed.Document.NET
         {
           XElement newFormatCode = formatCode ?? new XElement( XName.Get( "formatCode", Document.DrawingNamespace.NamespaceName ), "General" );
           _numCacheX.Add( newFormatCode );
-          _numCacheX.Add( new XElement( XName.Get( "ptCount", Document.DrawingNamespace.NamespaceName ), new XAttribute( XName.Get( "val", Document.DrawingNamespace.NamespaceName ), value.Count ) ) );
+          _numCacheX.Add( new XElement( XName.Get( "ptCount", Document.DrawingNamespace.NamespaceName ), new XAttribute( XName.Get( "val" ), value.Count ) ) );
 
           int idx = 0;
 
@@ -92,7 +92,7 @@ namespace Xceed.Document.NET
         {
           XElement newFormatCode = formatCode ?? new XElement( XName.Get( "formatCode", Document.DrawingNamespace.NamespaceName ), "General" );
           _numCacheY.Add( newFormatCode );
-          _numCacheY.Add( new XElement( XName.Get( "ptCount", Document.DrawingNamespace.NamespaceName ), new XAttribute( XName.Get( "val", Document.DrawingNamespace.NamespaceName ), value.Count ) ) );
+          _numCacheY.Add( new XElement( XName.Get( "ptCount", Document.DrawingNamespace.NamespaceName ), new XAttribute( XName.Get( "val" ), value.Count ) ) );
 
           int idx = 0;
 
