@@ -92,7 +92,7 @@ namespace Xceed.Document.NET
                 if (spPrElement == null && value.HasValue)
                 {
                     // create the spPr element
-                    this.Xml.Add(new XElement(XName.Get("spPr", Document.mainChartNs.NamespaceName)));
+                    this.InsertBefore(new XElement(XName.Get("spPr", Document.mainChartNs.NamespaceName)), "txPr", "extLst");
                     spPrElement = this.Xml.Element(XName.Get("spPr", Document.mainChartNs.NamespaceName));
                 }
 
@@ -155,7 +155,7 @@ namespace Xceed.Document.NET
                 if (spPrElement == null && value.HasValue)
                 {
                     // create the spPr element
-                    this.Xml.Add(new XElement(XName.Get("spPr", Document.mainChartNs.NamespaceName)));
+                    this.InsertBefore(new XElement(XName.Get("spPr", Document.mainChartNs.NamespaceName)), "txPr", "extLst");
                     spPrElement = this.Xml.Element(XName.Get("spPr", Document.mainChartNs.NamespaceName));
                 }
 
@@ -221,9 +221,8 @@ namespace Xceed.Document.NET
                     // create the overlay element
                     overlayElement = new XElement(XName.Get("overlay", Document.mainChartNs.NamespaceName));
                     overlayElement.SetAttributeValue("val", value.Value ? "1" : "0");
-                    // A new overlay element is appended at the end of the title, after spPr or
-                    // txPr if present.
-                    this.Xml.Add(overlayElement);
+                    // A new overlay element is placed before spPr, txPr or extLst if present.
+                    this.InsertBefore(overlayElement, "spPr", "txPr", "extLst");
                 }
                 else if (overlayElement != null)
                 {
@@ -353,6 +352,21 @@ namespace Xceed.Document.NET
             {
                 blipFill.Remove();
             }
+        }
+
+        private void InsertBefore(XElement element, params string[] followingNames)
+        {
+            foreach (var name in followingNames)
+            {
+                var next = this.Xml.Element(XName.Get(name, Document.mainChartNs.NamespaceName));
+                if (next != null)
+                {
+                    next.AddBeforeSelf(element);
+                    return;
+                }
+            }
+
+            this.Xml.Add(element);
         }
     }
 }
