@@ -42,7 +42,7 @@ namespace Xceed.Document.NET
 
     /// <summary>
     /// Does nothing if the comment has no commentEx entry. Otherwise it sets done on the comment's
-    /// own entry, then on the first related thread entry it finds, and stops there.
+    /// own entry, then on every related thread entry it finds.
     /// </summary>
     internal void Resolve(Comment comment, int value)
     {
@@ -62,7 +62,7 @@ namespace Xceed.Document.NET
           && element.Attribute(Document.w15 + "paraIdParent").Value == comment.ParaId))))
         {
           element.SetAttributeValue(Document.w15 + "done", value.ToString());
-          return;
+          continue;
         }
       }
     }
