@@ -219,8 +219,9 @@ namespace Xceed.Document.NET
     /// </summary>
     public void SetManualPosition( double x, double y )
     {
-      // A second call adds another layout element; any earlier layout child is left in place.
+      // A second call replaces any earlier layout child.
       SwitchToGroupBranch();
+      Xml.Element( XName.Get( "layout", _ns.NamespaceName ) )?.Remove();
       var inv = CultureInfo.InvariantCulture;
       var layout = new XElement( XName.Get( "layout", _ns.NamespaceName ),
           new XElement( XName.Get( "manualLayout", _ns.NamespaceName ),
