@@ -60,11 +60,25 @@ namespace Xceed.Document.NET
                 this._marker = value;
 
                 // A picture marker is kept only in _marker and is not written into dPt here.
-                if (!IsPicture()) {
-                    // add marker to the end of the dPt element
-                    Xml.Add(value.Xml);
+                if (value is not null && !IsPicture()) {
+                    InsertMarkerXml(value.Xml);
                 }
             }
+        }
+
+        // add marker before the elements that the schema places after it
+        private void InsertMarkerXml(XElement markerXml)
+        {
+            var chartNs = Document.mainChartNs.NamespaceName;
+            var nextElement = this.Xml.Element(XName.Get("bubble3D", chartNs))
+                ?? this.Xml.Element(XName.Get("explosion", chartNs))
+                ?? this.Xml.Element(XName.Get("spPr", chartNs))
+                ?? this.Xml.Element(XName.Get("pictureOptions", chartNs))
+                ?? this.Xml.Element(XName.Get("extLst", chartNs));
+            if (nextElement != null)
+                nextElement.AddBeforeSelf(markerXml);
+            else
+                Xml.Add(markerXml);
         }
 
         public Color? Color
@@ -152,9 +166,10 @@ namespace Xceed.Document.NET
         {
             if (this.Marker is not null)
             {
-                // Appends without checking for an existing marker element, so calling it twice
-                // duplicates the marker.
-                this.Xml.Add(this.Marker.Xml);
+                // A marker element that the Marker setter already placed is kept, so the marker is
+                // never duplicated; a picture marker is placed in schema order.
+                if (this.Xml.Element(XName.Get("marker", Document.mainChartNs.NamespaceName)) is null)
+                    InsertMarkerXml(this.Marker.Xml);
                 return true;
             }
 
