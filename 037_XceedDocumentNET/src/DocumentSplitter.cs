@@ -822,9 +822,9 @@ namespace Xceed.Document.NET
         {
             if (originalDoc.Comments != null && originalDoc.Comments.Count > 0)
             {
-                var commentsStart = sectionContent.Descendants(Document.w + "commentRangeStart").ToList();
-                var commentsEnd = sectionContent.Descendants(Document.w + "commentRangeEnd").ToList();
-                var commentsReferences = sectionContent.Descendants(Document.w + "commentReference").ToList();
+                var commentsStart = newDoc._mainDoc.Root.Descendants(Document.w + "commentRangeStart").ToList();
+                var commentsEnd = newDoc._mainDoc.Root.Descendants(Document.w + "commentRangeEnd").ToList();
+                var commentsReferences = newDoc._mainDoc.Root.Descendants(Document.w + "commentReference").ToList();
                 try
                 {
                     // Comment ids are taken as the contiguous range between the first and last
