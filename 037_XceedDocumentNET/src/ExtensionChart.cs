@@ -75,9 +75,7 @@ namespace Xceed.Document.NET
         {
             int chartIndex = this._chartIndex;
             Uri uri = new Uri(string.Format("/word/charts/_rels/chartEx{0}.xml.rels", (object)chartIndex), UriKind.Relative);
-            // The part is created before any of the checks below. Any early return therefore
-            // leaves an existing rels part that has no content written to it.
-            PackagePart part = this.Document._package.CreatePart(uri, "application/vnd.openxmlformats-package.relationships+xml", CompressionOption.Normal);
+            // The part is created only after the checks below, right before its content is written.
             PackagePart mainDocumentPart = HelperFunctions.GetMainDocumentPart(this.Document._package);
             if (mainDocumentPart == null)
                 return;
@@ -87,17 +85,20 @@ namespace Xceed.Document.NET
             Uri source = new Uri("/word/settings.xml", UriKind.Relative);
             Uri uri2 = new Uri("/word/webSettings.xml", UriKind.Relative);
             // The Id values for the two new relationships are the Ids that the main document part
-            // uses for settings.xml and webSettings.xml. Both must be found, or nothing is
-            // written.
+            // uses for settings.xml and webSettings.xml, when both are found.
             string relationshipIdByTargetUri1 = GetRelationshipIdByTargetUri(relationships, source);
             string relationshipIdByTargetUri2 = GetRelationshipIdByTargetUri(relationships, uri2);
-            // An empty Id from either lookup stops the write, because a Relationship element needs
-            // a non-empty Id.
+            // An empty Id from either lookup makes both Ids fall back to local values, because a
+            // Relationship element needs a non-empty Id.
             if (string.IsNullOrEmpty(relationshipIdByTargetUri1) || string.IsNullOrEmpty(relationshipIdByTargetUri2))
-                return;
+            {
+                relationshipIdByTargetUri1 = "rId1";
+                relationshipIdByTargetUri2 = "rId2";
+            }
             // Placeholders {0} and {2} take the Ids, and {1} and {3} take the chart index. Index 3
             // gives the targets "colors3.xml" and "style3.xml".
             string content = string.Format("<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"?>\r\n                                            <Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\">\r\n                                                <Relationship Id=\"{0}\" Type=\"http://schemas.microsoft.com/office/2011/relationships/chartColorStyle\" Target=\"colors{1}.xml\"/>\r\n                                                <Relationship Id=\"{2}\" Type=\"http://schemas.microsoft.com/office/2011/relationships/chartStyle\" Target=\"style{3}.xml\"/>\r\n                                            </Relationships>", (object)relationshipIdByTargetUri1, (object)chartIndex, (object)relationshipIdByTargetUri2, (object)chartIndex);
+            PackagePart part = this.Document._package.CreatePart(uri, "application/vnd.openxmlformats-package.relationships+xml", CompressionOption.Normal);
             using (StreamWriter streamWriter = new StreamWriter((Stream)new PackagePartStream(part.GetStream())))
                 streamWriter.Write(content);
         }
@@ -518,12 +519,12 @@ namespace Xceed.Document.NET
                 XElement xelement1 = targetSeriesElement.Element(XName.Get("layoutPr", ExtensionChart.CxNs));
                 if (xelement1 == null)
                 {
-                    // A new layoutPr goes before dataId, or at the end of the series when there is
+                    // A new layoutPr goes after dataId, or at the end of the series when there is
                     // no dataId.
                     xelement1 = new XElement(XName.Get("layoutPr", ExtensionChart.CxNs));
                     XElement xelement2 = targetSeriesElement.Element(XName.Get("dataId", ExtensionChart.CxNs));
                     if (xelement2 != null)
-                        xelement2.AddBeforeSelf((object)xelement1);
+                        xelement2.AddAfterSelf((object)xelement1);
                     else
                         targetSeriesElement.Add((object)xelement1);
                 }
