@@ -79,6 +79,13 @@ namespace Xceed.Document.NET
           return;
         }
         var vis = EnsureChild( "visibility" );
+        // The object the getter returns is built on this same element, so its flags are copied
+        // before the old attributes are cleared.
+        value = new DataLabelVisibility( new XElement( vis.Name ) )
+        {
+          SeriesName = value.SeriesName, CategoryName = value.CategoryName, Value = value.Value, ConnectorLines = value.ConnectorLines,
+          MeanLine = value.MeanLine, MeanMarker = value.MeanMarker, NonOutliers = value.NonOutliers, Outliers = value.Outliers
+        };
         // Old attributes are cleared first; flags left null are then omitted, not written as "0".
         vis.RemoveAttributes();
         SetBoolAttribute( vis, "seriesName", value.SeriesName );
@@ -373,6 +380,9 @@ namespace Xceed.Document.NET
           return;
         }
         var vis = EnsureChild( "visibility" );
+        // The object the getter returns is built on this same element, so its flags are copied
+        // before the old attributes are cleared.
+        value = new DataLabelVisibility( new XElement( vis.Name ) ) { SeriesName = value.SeriesName, CategoryName = value.CategoryName, Value = value.Value };
         // Only the series name, category name and value flags are written; other flags on the
         // object are dropped.
         vis.RemoveAttributes();
