@@ -137,8 +137,9 @@ namespace Xceed.Document.NET
           break;
 
         case "dl":
-          // A dl only changes the list type. Its children are never inserted here.
+          // A dl becomes a bulleted list whose terms and definitions are inserted as items.
           list.ListOptions.ListType = ListItemType.Bulleted;
+          InsertListItems( htmlTag, level, list, levelsConfigs );
           break;
 
         default:
@@ -197,9 +198,12 @@ namespace Xceed.Document.NET
         { level, levelConfig }
       };
 
-      // Dictionary.Add throws if this NumId already has an entry. That happens when a tag sets
+      // When this NumId already has an entry, the level config is merged into it. That happens when a tag sets
       // both list-style and list-style-type, or when a second call is made for the same list.
-      levelsConfigs.Add( list.NumId, levelConfigDict );
+      if( levelsConfigs.TryGetValue( list.NumId, out Dictionary<int, ListLevelConfig> existingDict ) )
+        existingDict[ level ] = levelConfig;
+      else
+        levelsConfigs.Add( list.NumId, levelConfigDict );
     }
 
     private static void SetListItemsDefaultMargins( ListOptions listOptions )
@@ -283,16 +287,16 @@ namespace Xceed.Document.NET
         if( !( itemNode is HtmlTag itemTag ) )
           continue;
 
-        // Only li and dt children become items. Text and other tags directly under the list are
+        // Only li, dt and dd children become items. Text and other tags directly under the list are
         // skipped.
-        if( itemTag.TagName != "li" && itemTag.TagName != "dt" )
+        if( itemTag.TagName != "li" && itemTag.TagName != "dt" && itemTag.TagName != "dd" )
           continue;
 
         CSSManager.BuildElementProperties( itemTag );
 
         // The first child fills the paragraph the list was created with, and each later one adds a
-        // new item. When child 0 is text or a non-item tag, the first li still adds an item,
-        // leaving the initial paragraph empty.
+        // new item. When child 0 is text or a non-item tag, the first li calls AddListItem, which
+        // writes into the initial paragraph while that one is still empty.
         Paragraph current = ( i == 0 ) ? list.Items.LastOrDefault() : list.AddListItem( "", level ).Items.LastOrDefault();
         if( current != null )
           ParseLiNode( itemNode, current, list, levelsConfigs, level );
