@@ -769,8 +769,9 @@ namespace Xceed.Document.NET
 
                 if (lastChild != null)
                 {
-                  // The cast assumes that every hyperlink child before the tab is a SemanticRun.
-                  lastChild.Runs.Add((SemanticRun)linkChild);
+                  // Only SemanticRun children are added to Runs; every child is kept in Children.
+                  if (linkChild is SemanticRun childRun)
+                    lastChild.Runs.Add(childRun);
                   lastChild.Children.Add(linkChild);
                 }
               }
@@ -1096,6 +1097,8 @@ namespace Xceed.Document.NET
                        !string.IsNullOrEmpty(run.FontFamily) ||
                        !string.IsNullOrEmpty(run.Color) ||
                        !string.IsNullOrEmpty(run.HighlightColor) ||
+                       !string.IsNullOrEmpty(run.ShadingColor) ||
+                       run.Border != null ||
                        !string.IsNullOrEmpty(run.StyleId) ||
                        run.IsRtl;
 
@@ -1186,7 +1189,8 @@ namespace Xceed.Document.NET
         if (!string.IsNullOrEmpty(run.FontFamily))
         {
           // Quote font family name and add generic fallback
-          string escapedFamily = run.FontFamily;
+          string escapedFamily = run.FontFamily.Replace("\\", "\\\\").Replace("'", "\\'")
+              .Replace("\r", "\\D ").Replace("\n", "\\A ");
           var generic = HtmlConverterHelpers.GetGenericFontFallback(run.FontFamily);
           styles["font-family"] = "'" + escapedFamily + "', " + generic;
         }
