@@ -392,7 +392,10 @@ namespace Xceed.Document.NET
 			AppendIndent();
 			_output.Append( "<!--" );
 			// Changing "--" to "- -" stops the text from ending the comment early.
-			_output.Append( comment.Text.Replace( "--", "- -" ) ); // Escape double dashes
+			string commentText = comment.Text;
+			while( commentText.Contains( "--" ) )
+				commentText = commentText.Replace( "--", "- -" );
+			_output.Append( commentText ); // Escape double dashes
 			_output.Append( "-->" );
 			AppendNewline();
 		}
@@ -455,16 +458,21 @@ namespace Xceed.Document.NET
 					case '"':
 						escaped.Append( "&quot;" );
 						break;
-					// With no strategy check, a non-breaking space always becomes "&nbsp;", even
-					// in XML mode.
+					// A non-breaking space becomes "&nbsp;", or a numeric reference in XML mode.
 					case '\u00A0': // Non-breaking space
-						escaped.Append( "&nbsp;" );
+						escaped.Append( _strategy.RequiresXmlWellFormedness ? "&#xA0;" : "&nbsp;" );
 						break;
 					default:
 						// For XML well-formedness, encode non-ASCII characters
 						if( _strategy.RequiresXmlWellFormedness && c > 127 )
 						{
-							escaped.Append( string.Format( CultureInfo.InvariantCulture, "&#x{0:X};", (int)c ) );
+							int codePoint = c;
+							if( char.IsHighSurrogate( c ) && i + 1 < text.Length && char.IsLowSurrogate( text[ i + 1 ] ) )
+							{
+								codePoint = char.ConvertToUtf32( c, text[ i + 1 ] );
+								i++;
+							}
+							escaped.Append( string.Format( CultureInfo.InvariantCulture, "&#x{0:X};", codePoint ) );
 						}
 						else
 						{
