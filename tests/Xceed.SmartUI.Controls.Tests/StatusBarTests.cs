@@ -60,5 +60,18 @@ namespace Xceed.SmartUI.Controls.Tests
         Assert.False( caps.KeyState, "caps" );
       }
     }
+
+    // A format that date formatting rejects is refused and the panel keeps the format it had, so
+    // its timer goes on ticking.
+    [Fact]
+    public void S6_DateTimePanelRefusesABadFormat()
+    {
+      using( DateTimePanel clock = new DateTimePanel() )
+      {
+        clock.Format = "yyyy";
+        Assert.Throws<FormatException>( () => clock.Format = "q" );
+        Assert.Equal( "yyyy", clock.Format );
+      }
+    }
   }
 }

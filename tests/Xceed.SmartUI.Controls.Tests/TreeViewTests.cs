@@ -68,6 +68,27 @@ namespace Xceed.SmartUI.Controls.Tests
       }
     }
 
+    // End selects the last node shown: a collapsed last node, not a child hidden under it.
+    [Fact]
+    public void S4_EndStopsAtACollapsedLastNode()
+    {
+      SmartTreeView tree = new SmartTreeView();
+      tree.Dock = DockStyle.Fill;
+      Node music = new Node( "Music" );
+      Node documents = new Node( "Documents" );
+      documents.Items.Add( new Node( "Letters" ) );
+      tree.Items.AddRange( new SmartItem[] { music, documents } );
+
+      using( Form form = Harness.Show( tree ) )
+      {
+        tree.Focus();
+        music.Selected = true;
+        Harness.Pump();
+        Harness.Key( "End" );
+        Assert.Same( documents, tree.SelectedItem );
+      }
+    }
+
     [Fact]
     public void S5_OptionListChecksBoxesAndKeepsOneRadioButtonOfAGroup()
     {

@@ -225,6 +225,33 @@ namespace Xceed.UI.Tests
       Assert.True( Pixels.Differences( scrollBar, PaintPart( theme, "scrollbar", "arrow" ) ) > 0 );
     }
 
+    // A pressed column header that is not sorted has no glyph: it paints its border alone.
+    [Fact]
+    public void PressedUnsortedColumnHeaderPaints()
+    {
+      Theme theme = ThemeCache.WindowsClassic;
+      SortedColumnHeaderState state = new SortedColumnHeaderState();
+      state.UI = SortedColumnHeaderState.SubStateUI.Down;
+      Rectangle header = new Rectangle( 0, 0, 80, 20 );
+      Rectangle text, glyph;
+      theme.CalculateColumnHeaderRectangles( header, state, RightToLeft.No, 9, out text, out glyph );
+      Bitmap painted = Pixels.Draw( g => theme.PaintColumnHeader( g, header, state, 1d, text, glyph ), 80, 20 );
+      Assert.True( Pixels.Painted( painted ) > 0 );
+    }
+
+    // A row header state packs its three sub-states in one int and unpacks each of them back.
+    [Fact]
+    public void RowHeaderStateUnpacksEveryPosition()
+    {
+      foreach( RowHeaderState.SubStatePosition position in Enum.GetValues( typeof( RowHeaderState.SubStatePosition ) ) )
+      {
+        int state = RowHeaderState.SubStatesToState( RowHeaderState.SubStateUI.Down, RowHeaderState.SubStateSelection.Current, position );
+        Assert.Equal( position, RowHeaderState.StateToSubStatePosition( state ) );
+        Assert.Equal( RowHeaderState.SubStateUI.Down, RowHeaderState.StateToSubStateUI( state ) );
+        Assert.Equal( RowHeaderState.SubStateSelection.Current, RowHeaderState.StateToSubStateSelection( state ) );
+      }
+    }
+
     private static Bitmap PaintPart( Theme theme, string part, string state )
     {
       switch( part )
