@@ -58,5 +58,57 @@ namespace Xceed.Editors.Tests
         Assert.Equal( 7m, Run( calculator, CalculatorFunctions.Seven, CalculatorFunctions.Equal ) );
       }
     }
+
+    [Fact]
+    public void E6_OperatorRightAfterAnOpenParenthesisIsRefusedAndTheParenthesisKept()
+    {
+      Harness.Unlock();
+      WinCalculator calculator = new WinCalculator();
+
+      using( Form form = Harness.Show( calculator ) )
+      {
+        calculator.ExecuteFunction( CalculatorFunctions.One );
+        calculator.ExecuteFunction( CalculatorFunctions.Add );
+        calculator.ExecuteFunction( CalculatorFunctions.OpenParenthesis );
+        Assert.Throws<NotSupportedException>( () => calculator.ExecuteFunction( CalculatorFunctions.Add ) );
+
+        // The parenthesis is still open: 1 + ( 2 ) x 3 = 7
+        Assert.Equal( 7m, Run( calculator, CalculatorFunctions.Two, CalculatorFunctions.CloseParenthesis,
+          CalculatorFunctions.Multiply, CalculatorFunctions.Three, CalculatorFunctions.Equal ) );
+      }
+    }
+
+    [Fact]
+    public void E6_BigNumbersSubtractAndParseATrailingSign()
+    {
+      System.Globalization.CultureInfo invariant = System.Globalization.CultureInfo.InvariantCulture;
+
+      // 1 - 1E40 is -1E40, not 1E40.
+      BigDouble difference = BigDouble.Parse( "1", invariant ) - BigDouble.Parse( "1E40", invariant );
+      Assert.Equal( "-1E+40", difference.ToString( invariant ) );
+
+      // "1.5-" is -1.5, not -0.15.
+      Assert.Equal( "-1.5", BigDouble.Parse( "1.5-", invariant ).ToString( invariant ) );
+    }
+
+    [Fact]
+    public void E6_ButtonImageStaysWhenAssignedAgainAndClearsWithNoImage()
+    {
+      Harness.Unlock();
+      WinCalculator calculator = new WinCalculator();
+
+      using( Form form = Harness.Show( calculator ) )
+      using( System.Drawing.Bitmap image = new System.Drawing.Bitmap( 8, 8 ) )
+      {
+        CalculatorButtonAppearance appearance = calculator.ButtonStyles[ CalculatorFunctions.Seven ].Appearance;
+
+        appearance.Image = image;
+        appearance.Image = image;
+        Assert.Same( image, appearance.Image );
+
+        appearance.Image = null;
+        Assert.Null( appearance.Image );
+      }
+    }
   }
 }

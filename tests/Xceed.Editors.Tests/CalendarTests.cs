@@ -53,5 +53,27 @@ namespace Xceed.Editors.Tests
         Assert.Equal( new DateTime( 2024, 5, 1 ), calendar.FirstMonth );
       }
     }
+
+    [Fact]
+    public void E5_ClickOnADayRaisesDayMouseUpOnce()
+    {
+      Harness.Unlock();
+      WinCalendar calendar = new WinCalendar( true, true );
+      calendar.Size = new Size( 220, 200 );
+      calendar.FirstMonth = new DateTime( 2024, 3, 1 );
+
+      using( Form form = Harness.Show( calendar ) )
+      {
+        int ups = 0;
+        calendar.DayMouseUp += delegate { ups++; };
+
+        Rectangle day = calendar.GetDayRectangle( new DateTime( 2024, 3, 20 ) );
+        Point point = calendar.PointToScreen( new Point( day.X + ( day.Width / 2 ), day.Y + ( day.Height / 2 ) ) );
+        Harness.Mouse( "mousemove", point.X, point.Y, "click", 1 );
+
+        Assert.Equal( new DateTime( 2024, 3, 20 ), calendar.SelectedDate );
+        Assert.Equal( 1, ups );
+      }
+    }
   }
 }

@@ -75,5 +75,29 @@ namespace Xceed.Editors.Tests
         Assert.Equal( 1, combo.SelectedValue );
       }
     }
+
+    [Fact]
+    public void E7_ComboBoxFindSkipsItemsWithNoValueAndSortsColumnsBySortIndex()
+    {
+      Harness.Unlock();
+      WinComboBox combo = new WinComboBox();
+      combo.Width = 200;
+      ( ( System.ComponentModel.ISupportInitialize )combo ).BeginInit();
+      combo.Columns.Add( new ColumnInfo( "Name", typeof( string ), 100, 1, ColumnSortDirection.Ascending ) );
+      combo.Columns.Add( new ColumnInfo( "Code", typeof( int ), 100, 0, ColumnSortDirection.Descending ) );
+      combo.Items.Add( new ComboBoxItem( new object[] { "Apple", null } ) );
+      combo.Items.Add( new ComboBoxItem( new object[] { "Banana", 2 } ) );
+      ( ( System.ComponentModel.ISupportInitialize )combo ).EndInit();
+
+      using( Form form = Harness.Show( combo ) )
+      {
+        // Code (sort index 0) sorts first, then Name.
+        Assert.Equal( "Code", combo.DropDownControl.SortedColumns[ 0 ].FieldName );
+
+        int banana = combo.Find( "Banana", 0, "Name", WinComboBox.SearchPattern.StartsWith, CompareType.ExactMatch );
+        Assert.Equal( banana, combo.Find( 2, "Code" ) );
+        Assert.Equal( banana, combo.Find( 2, 0, "Code" ) );
+      }
+    }
   }
 }

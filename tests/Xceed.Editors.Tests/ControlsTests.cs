@@ -150,5 +150,41 @@ namespace Xceed.Editors.Tests
         Assert.Equal( 0, vertical.Value );
       }
     }
+
+    [Fact]
+    public void E9_CheckBoxRaisesCheckedChangedOncePerChange()
+    {
+      Harness.Unlock();
+      WinCheckBox box = new WinCheckBox( "Check" );
+
+      int changes = 0;
+      box.CheckedChanged += delegate { changes++; };
+
+      box.Checked = true;
+      Assert.Equal( 1, changes );
+      box.Checked = false;
+      Assert.Equal( 2, changes );
+    }
+
+    private class DefaultDropDownPanel : WinPanel
+    {
+      protected override Control CreateDefaultDropDownControl()
+      {
+        Label label = new Label();
+        label.Size = new Size( 100, 40 );
+        return label;
+      }
+    }
+
+    [Fact]
+    public void E10_PanelCreatesItsDefaultDropDownControl()
+    {
+      Harness.Unlock();
+      DefaultDropDownPanel panel = new DefaultDropDownPanel();
+
+      Control control = panel.DropDownControl;
+      Assert.IsType<Label>( control );
+      Assert.Equal( new Size( 102, 42 ), panel.DropDownSize );
+    }
   }
 }

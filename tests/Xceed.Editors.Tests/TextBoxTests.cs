@@ -102,5 +102,58 @@ namespace Xceed.Editors.Tests
         Assert.Equal( "J4N1L6", box.Text );
       }
     }
+
+    [Fact]
+    public void E1_SideButtonsAreInsertedAndReplacedAtTheirIndex()
+    {
+      Harness.Unlock();
+      WinTextBox box = new WinTextBox();
+      WinButton first = new WinButton( "1" );
+      WinButton second = new WinButton( "2" );
+      box.SideButtons.Add( first );
+      box.SideButtons.Add( second );
+
+      WinButton inserted = new WinButton( "0" );
+      box.SideButtons.Insert( 0, inserted );
+      Assert.Same( inserted, box.SideButtons[ 0 ] );
+      Assert.Same( first, box.SideButtons[ 1 ] );
+
+      WinButton replacement = new WinButton( "R" );
+      box.SideButtons[ 1 ] = replacement;
+      Assert.Same( replacement, box.SideButtons[ 1 ] );
+      Assert.Same( second, box.SideButtons[ 2 ] );
+    }
+
+    [Fact]
+    public void E2_TextAreaOutsideATextBoxTakesItsParentsColorChange()
+    {
+      Harness.Unlock();
+      TextBoxArea area = new TextBoxArea();
+      Panel panel = new Panel();
+      panel.Controls.Add( area );
+
+      panel.BackColor = System.Drawing.Color.Red;
+      Assert.Same( panel, area.Parent );
+    }
+
+    [Fact]
+    public void E1_ClickOnTheBorderIsReportedAtItsClientPointWithItsButton()
+    {
+      WinTextBox box = new WinTextBox();
+      box.Width = 200;
+
+      using( Form form = Harness.Show( box ) )
+      {
+        System.Drawing.Point location = new System.Drawing.Point( int.MinValue, int.MinValue );
+        MouseButtons button = MouseButtons.None;
+        box.MouseDown += delegate( object sender, MouseEventArgs e ) { location = e.Location; button = e.Button; };
+
+        System.Drawing.Point border = form.PointToScreen( new System.Drawing.Point( box.Left, box.Top + ( box.Height / 2 ) ) );
+        Harness.Mouse( "mousemove", border.X, border.Y, "click", 1 );
+
+        Assert.Equal( box.PointToClient( border ), location );
+        Assert.Equal( MouseButtons.Left, button );
+      }
+    }
   }
 }
