@@ -230,5 +230,25 @@ namespace Xceed.Compression.Tests
       Assert.Equal( data.Length, restored.Length );
       Assert.Equal( data, restored.ToArray() );
     }
+
+    [Fact]
+    public void FrameworkDeflateHandsOutEachChunkOnce()
+    {
+      // Random data in several Compress calls, so the compressor hands out more than one chunk.
+      byte[] data = new byte[ 200000 ];
+      new Random( 7 ).NextBytes( data );
+      Compressor compressor = CompressedStream.CreateDeflateCompressor( CompressionLevel.Normal, DeflateImplementation.DotNetFramework, null, false, false, null, null );
+      MemoryStream output = new MemoryStream();
+
+      for( int offset = 0; offset < data.Length; offset += 7001 )
+      {
+        int count = Math.Min( 7001, data.Length - offset );
+        byte[] compressed;
+        int length = compressor.Compress( data, offset, count, offset + count == data.Length, out compressed );
+        output.Write( compressed ?? new byte[ 0 ], 0, length );
+      }
+
+      Assert.Equal( data, Read( output.ToArray(), CompressionMethod.Deflated ) );
+    }
   }
 }

@@ -84,6 +84,32 @@ namespace Xceed.Compression.Tests
       Assert.ThrowsAny<Exception>( () => Decrypt( cipher, "secret", strength ) );
     }
 
+    [Fact]
+    public void AesEntriesSharingAKeyCacheGetTheirOwnSaltAndLeaveATransientInnerStreamOpen()
+    {
+      // One derived-key cache for several entries with the same password, as the zip writer does.
+      Rfc2898DeriveBytesManager keys = new Rfc2898DeriveBytesManager();
+      byte[] data = TestData.Text( 1000 );
+      byte[][] cipher = new byte[ 2 ][];
+
+      for( int i = 0; i < 2; i++ )
+      {
+        MemoryStream encrypted = new MemoryStream();
+
+        using( AesEncryptionStream stream = new AesEncryptionStream( encrypted, keys, "secret", 256, true ) )
+        {
+          stream.Transient = true;
+          stream.Write( ( byte[] )data.Clone(), 0, data.Length );
+        }
+
+        Assert.True( encrypted.CanWrite );
+        cipher[ i ] = encrypted.ToArray();
+      }
+
+      Assert.NotEqual( Slice( cipher[ 0 ], 0, 16 ), Slice( cipher[ 1 ], 0, 16 ) );
+      Assert.Equal( data, Decrypt( cipher[ 1 ], "secret", 256 ) );
+    }
+
     private static byte[] Decrypt( byte[] cipher, string password, int strength )
     {
       MemoryStream output = new MemoryStream();

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using Xunit;
 
 namespace Xceed.Ftp.Tests
@@ -74,6 +76,47 @@ namespace Xceed.Ftp.Tests
       }
 
       Assert.Throws<FtpInvalidStateException>( () => busy.GetFolderContents() );
+    }
+
+    [Fact]
+    public void AGreetingWhoseLineEndArrivesInTwoReadsLeavesTheNextReplyIntact()
+    {
+      FtpTestServer.EnsureStarted();
+
+      // A scripted server that sends the greeting's CR and LF in two writes.
+      TcpListener server = new TcpListener( IPAddress.Loopback, 0 );
+      server.Start();
+      Thread script = new Thread( () =>
+      {
+        using( TcpClient peer = server.AcceptTcpClient() )
+        {
+          NetworkStream stream = peer.GetStream();
+          StreamReader reader = new StreamReader( stream, Encoding.ASCII );
+          Action<string> send = text => { byte[] bytes = Encoding.ASCII.GetBytes( text ); stream.Write( bytes, 0, bytes.Length ); stream.Flush(); };
+          send( "220 ready\r" );
+          Thread.Sleep( 300 );
+          send( "\n" );
+          string line;
+
+          while( ( line = reader.ReadLine() ) != null )
+            send( line.StartsWith( "USER" ) ? "331 password\r\n" : line.StartsWith( "PASS" ) ? "230 in\r\n" : "221 bye\r\n" );
+        }
+      } );
+      script.IsBackground = true;
+      script.Start();
+
+      try
+      {
+        FtpClient client = new FtpClient();
+        client.Timeout = 5;
+        client.Connect( FtpTestServer.Host, ( ( IPEndPoint )server.LocalEndpoint ).Port );
+        client.Login( "user", "secret" );
+        client.Disconnect();
+      }
+      finally
+      {
+        server.Stop();
+      }
     }
 
     [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -93,6 +94,28 @@ namespace Xceed.Ftp.Tests
       Assert.Equal( new[] { "two.txt" }, Directory.GetFiles( serverFolder ).Select( Path.GetFileName ).ToArray() );
 
       Assert.Throws<QuickFtpException>( () => QuickFtp.Download( FtpTestServer.Host, FtpTestServer.Port, FtpTestServer.User, "wrong", back, false, true, "/quick/*.txt" ) );
+      Directory.Delete( local, true );
+    }
+
+    [Fact]
+    public void MultipleItemListFolderMovesEveryItem()
+    {
+      FtpTestServer.RegisterFeatureLicense();
+      string local = FtpTestServer.CreateTempFolder();
+      string target = Path.Combine( local, "target" );
+      Directory.CreateDirectory( target );
+      List<FileSystemItem> items = new List<FileSystemItem>();
+
+      foreach( string name in new[] { "one.txt", "two.txt", "three.txt" } )
+      {
+        File.WriteAllText( Path.Combine( local, name ), name );
+        items.Add( new DiskFile( Path.Combine( local, name ) ) );
+      }
+
+      new MultipleItemListFolder( items, false ).MoveFilesTo( new DiskFolder( target ), false, true );
+
+      Assert.Equal( new[] { "one.txt", "three.txt", "two.txt" }, Directory.GetFiles( target ).Select( Path.GetFileName ).OrderBy( n => n ).ToArray() );
+      Assert.Empty( Directory.GetFiles( local ) );
       Directory.Delete( local, true );
     }
   }

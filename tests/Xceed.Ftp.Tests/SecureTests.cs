@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using Xceed.FileSystem;
 using Xunit;
 
 namespace Xceed.Ftp.Tests
@@ -59,6 +60,29 @@ namespace Xceed.Ftp.Tests
       implicitClient.ChangeCurrentFolder( "/secure" );
       Assert.Contains( "secret.txt", implicitClient.GetRawFolderContents( null, true ) );
       implicitClient.Disconnect();
+    }
+
+    [Fact]
+    public void ImplicitFtpsConnectionOpensASecondClientOverTls()
+    {
+      FtpTestServer.EnsureStarted();
+      FtpTestServer.RegisterFeatureLicense();
+      string serverFolder = FtpTestServer.CreateServerFolder( FtpTestServer.FolderA, "implicit-pool" );
+      File.WriteAllText( Path.Combine( serverFolder, "one.txt" ), "one" );
+
+      using( FtpConnection connection = new FtpConnection( FtpTestServer.Host, FtpTestServer.ImplicitPort, FtpTestServer.User, FtpTestServer.Password,
+        AuthenticationMethod.Tls12, VerificationFlags.None, null, DataChannelProtection.Private, true ) )
+      {
+        connection.Timeout = 10;
+        connection.CertificateReceived += delegate( object sender, CertificateReceivedEventArgs e ) { e.Action = VerificationAction.Accept; };
+        FtpFolder folder = new FtpFolder( connection, "/implicit-pool" );
+
+        // The open upload holds the first client, so the listing needs a second one.
+        using( Stream upload = folder.GetFile( "two.txt" ).CreateWrite() )
+        {
+          Assert.Contains( folder.GetFiles( false ), f => f.Name == "one.txt" );
+        }
+      }
     }
   }
 }

@@ -314,4 +314,27 @@ namespace Xceed.Zip.Tests
       }
     }
   }
+
+  public class RadixTreeTests
+  {
+    /// <summary>
+    /// 073's case-insensitive string dictionary (built into Xceed.Zip): a value-type Add, a lookup
+    /// of a key shorter than a long shared prefix, and a one-entry enumeration.
+    /// </summary>
+    [Fact]
+    public void StringTreeAddsLooksUpAndEnumerates()
+    {
+      IDictionary<string, int> tree = new Xceed.Utils.Collections.AdaptiveRadixTreeString<int>( StringComparer.OrdinalIgnoreCase );
+      tree.Add( "alpha", 1 );
+
+      Assert.Equal( 1, tree.Take( 3 ).Count() );
+      Assert.Equal( 1, tree[ "ALPHA" ] );
+
+      tree = new Xceed.Utils.Collections.AdaptiveRadixTreeString<int>( StringComparer.OrdinalIgnoreCase );
+      tree.Add( "long-shared-prefix-1", 2 );
+      tree.Add( "long-shared-prefix-2", 3 );
+      Assert.False( tree.ContainsKey( "long-" ) );
+      Assert.Equal( 3, tree[ "Long-Shared-Prefix-2" ] );
+    }
+  }
 }
