@@ -85,6 +85,26 @@ namespace Xceed.Document.NET.Tests
     }
 
     [Fact]
+    public void BubbleSeries_ValuesAndAColouredPointMarker_KeepTheSchemaForm()
+    {
+      var path = TestHelpers.TempFile();
+      var document = Document.Create( path );
+      var chart = document.AddChart<BubbleChart>();
+      var series = ( BubbleSeries )MakeSeries( chart, "first", 1 );
+      series.XValues = new[] { 5.0, 6.0 };
+      series.DataPoints[ 0 ].Color = Xceed.Drawing.Color.Parse( 255, 0, 0 );
+      series.DataPoints[ 0 ].Marker = new Marker();
+      chart.AddSeries( series );
+      document.InsertChart( chart );
+      document.Save();
+
+      // The point count is a plain val attribute, and the point holds one marker, before spPr.
+      var ser = TestHelpers.Part( path, "word/charts/chart1.xml" ).Root.Descendants( C + "ser" ).Single();
+      Assert.Equal( "2", ( string )ser.Element( C + "xVal" ).Descendants( C + "ptCount" ).Single().Attribute( "val" ) );
+      Assert.Equal( new[] { "idx", "marker", "spPr" }, ser.Element( C + "dPt" ).Elements().Select( e => e.Name.LocalName ) );
+    }
+
+    [Fact]
     public void ChartTitleLegendAndGridLines_AreWrittenInTheChartPart()
     {
       var path = TestHelpers.TempFile();

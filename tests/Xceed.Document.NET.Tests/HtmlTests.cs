@@ -48,6 +48,19 @@ namespace Xceed.Document.NET.Tests
     }
 
     [Fact]
+    public void Job2_DefinitionList_AndAListWithTwoListStyles_AreImported()
+    {
+      var path = TestHelpers.TempFile();
+      var document = Document.Create( path );
+      document.InsertHtml( "<ul style=\"list-style: square; list-style-type: circle\">\n  <li>first</li>\n  <li>second</li>\n</ul><dl><dt>term</dt><dd>meaning</dd></dl>" );
+      document.Save();
+
+      // The list that sets list-style and list-style-type imports, and the terms and definitions
+      // of the dl are kept.
+      Assert.Equal( "first|second|term|meaning", TestHelpers.Docx( path, "print('|'.join(p.text for p in doc.paragraphs))" ) );
+    }
+
+    [Fact]
     public void Job2_EmptyHtml_AddsNothing()
     {
       var document = Document.Create( TestHelpers.TempFile() );
@@ -71,6 +84,17 @@ namespace Xceed.Document.NET.Tests
       Assert.Contains( "xmlns=\"http://www.w3.org/1999/xhtml\"", xhtml );
       Assert.Contains( "XHTML", xhtml );
       System.Xml.Linq.XDocument.Parse( xhtml.Substring( xhtml.IndexOf( "<html" ) ) );
+    }
+
+    [Fact]
+    public void Job2_Xhtml_WithNoBreakSpaceAndEmoji_IsWellFormedXml()
+    {
+      var document = Document.Create( TestHelpers.TempFile() );
+      document.InsertParagraph( "100\u00A0km \U0001F600" );
+
+      var xhtml = document.ConvertToHtml( new HtmlConversionOptions { DoctypeStrategy = HtmlDoctypeStrategyFactory.Create( HtmlDoctypeType.Xhtml11 ) } );
+      var root = System.Xml.Linq.XDocument.Parse( xhtml.Substring( xhtml.IndexOf( "<html" ) ) ).Root;
+      Assert.Contains( "100\u00A0km \U0001F600", root.Value );
     }
   }
 }

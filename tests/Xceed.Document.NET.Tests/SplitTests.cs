@@ -79,6 +79,23 @@ namespace Xceed.Document.NET.Tests
     }
 
     [Fact]
+    public void Job3_SplitPieces_NumberTheirCommentsFromZero_AndLeaveTheSourceAlone()
+    {
+      var document = ThreeChapters();
+      var date = new DateTime( 2024, 5, 1, 10, 0, 0, DateTimeKind.Utc );
+      document.Paragraphs[ 1 ].AddComment( "On one", "Ann Lee", date );
+      document.Paragraphs[ 3 ].AddComment( "On two", "Ann Lee", date );
+      var piece = Path.Combine( Path.GetDirectoryName( TestHelpers.TempFile() ), "piece.docx" );
+      document.Split( new HeadingSplitOptions() )[ 1 ].SaveAs( piece );
+
+      XNamespace w = TestHelpers.W;
+      var comment = TestHelpers.Part( piece, "word/comments.xml" ).Root.Elements( w + "comment" ).Single();
+      Assert.Equal( "0|On two", comment.Attribute( w + "id" ).Value + "|" + string.Concat( comment.Descendants( w + "t" ).Select( t => t.Value ) ) );
+      Assert.Equal( "0", TestHelpers.Part( piece, "word/document.xml" ).Root.Descendants( w + "commentRangeStart" ).Single().Attribute( w + "id" ).Value );
+      Assert.Equal( new[] { "0", "1" }, document._mainDoc.Descendants( w + "commentRangeStart" ).Select( e => e.Attribute( w + "id" ).Value ).ToArray() );
+    }
+
+    [Fact]
     public void Job3_SplitWithNoMatchingHeading_GivesTheWholeDocument()
     {
       var pieces = ThreeChapters().Split( new HeadingSplitOptions { SpecificHeadingLevels = new System.Collections.Generic.List<int> { 2 } } );

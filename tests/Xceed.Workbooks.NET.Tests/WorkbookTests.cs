@@ -49,6 +49,25 @@ namespace Xceed.Workbooks.NET.Tests
     }
   
 
+    private class ForwardOnlyStream : MemoryStream
+    {
+      public override bool CanSeek { get { return false; } }
+    }
+
+    [Fact]
+    public void Job01_SaveAs_ForwardOnlyStream_WritesTheWorkbook()
+    {
+      var output = new ForwardOnlyStream();
+      using( var workbook = Workbook.Create( TestHelpers.TempFile() ) )
+      {
+        workbook.Worksheets[ 0 ].Cells[ "A1" ].Value = "Streamed";
+        workbook.SaveAs( output );
+      }
+
+      using( var loaded = Workbook.Load( new MemoryStream( output.ToArray() ) ) )
+        Assert.Equal( "Streamed", loaded.Worksheets[ 0 ].Cells[ "A1" ].Value );
+    }
+
     [Fact]
     public void Job02_Worksheets_AddRenameMoveDelete()
     {
@@ -359,6 +378,74 @@ namespace Xceed.Workbooks.NET.Tests
       Assert.Equal( "A1:B4|2|edited", TestHelpers.Openpyxl( path + ".2.xlsx", "ws = wb.active\nprint(ws.tables['Sales'].ref + '|' + str(len(ws._images)) + '|' + ws['A10'].value)" ) );
     }
   
+
+    [Fact]
+    public void Job08_CustomTableStyle_StdDevTotal_AndNumberFormatsWithWords_Load()
+    {
+      var path = TestHelpers.TempFile();
+      using( var workbook = Workbook.Create( path ) )
+      {
+        var cells = workbook.Worksheets[ 0 ].Cells;
+        cells[ "A1" ].Value = "Name";
+        cells[ "B1" ].Value = "Amount";
+        cells[ "A2" ].Value = "x";
+        cells[ "B2" ].Value = 10;
+        workbook.Worksheets[ 0 ].Tables.Add( "Sales", "A1", "B2", TableStyle.TableStyleMedium2 ).ShowTotalRow = true;
+        cells[ "D1" ].Value = 1.5;
+        cells[ "D1" ].Style.CustomFormat = "[Red]0.00";
+        cells[ "D2" ].Value = 3;
+        cells[ "D2" ].Style.CustomFormat = "0 \"days\"";
+        workbook.Save();
+      }
+      // The table as another program writes it: a table style of its own and the standard stdDev
+      // spelling.
+      using( var zip = System.IO.Compression.ZipFile.Open( path, System.IO.Compression.ZipArchiveMode.Update ) )
+      {
+        using( var stream = System.Linq.Enumerable.Single( zip.Entries, e => e.FullName.StartsWith( "xl/tables/" ) ).Open() )
+        {
+          var xml = new StreamReader( stream ).ReadToEnd();
+          stream.SetLength( 0 );
+          using( var writer = new StreamWriter( stream ) )
+            writer.Write( xml.Replace( "TableStyleMedium2", "MyOwnStyle" ).Replace( "name=\"Amount\"", "name=\"Amount\" totalsRowFunction=\"stdDev\"" ) );
+        }
+      }
+
+      using( var loaded = Workbook.Load( path ) )
+      {
+        var worksheet = loaded.Worksheets[ 0 ];
+        Assert.Equal( TotalRowFunction.StandardDeviation, worksheet.Tables[ 0 ].Columns[ "Amount" ].TotalRowFunction );
+        Assert.Equal( 1.5, worksheet.Cells[ "D1" ].Value );
+        Assert.Equal( 3d, Convert.ToDouble( worksheet.Cells[ "D2" ].Value ) );
+        loaded.SaveAs( path + ".2.xlsx" );
+      }
+      Assert.Equal( "stdDev|1.5", TestHelpers.Openpyxl( path + ".2.xlsx", "ws = wb.active\nprint(ws.tables['Sales'].tableColumns[1].totalsRowFunction + '|' + str(ws['D1'].value))" ) );
+    }
+
+    [Fact]
+    public void Job08_PicturePositions_SurviveSaveAndLoad()
+    {
+      var path = TestHelpers.TempFile();
+      var imagePath = Path.Combine( Path.GetDirectoryName( path ), "red.png" );
+      using( var bitmap = new System.Drawing.Bitmap( 40, 20 ) )
+        bitmap.Save( imagePath, System.Drawing.Imaging.ImageFormat.Png );
+      TestHelpers.Python( path, "from openpyxl.drawing.image import Image\n" +
+        "from openpyxl.drawing.spreadsheet_drawing import TwoCellAnchor, AnchorMarker\n" +
+        "wb = openpyxl.Workbook(); ws = wb.active; img = Image(sys.argv[1].replace('book.xlsx', 'red.png'))\n" +
+        "img.anchor = TwoCellAnchor(_from=AnchorMarker(col=3, colOff=304800, row=5, rowOff=190500), to=AnchorMarker(col=5, row=8))\n" +
+        "ws.add_image(img); wb.save(sys.argv[1])" );
+
+      // The offsets of a loaded two-cell picture, and a picture placed 12 inches from the left,
+      // are written back as they were and read again.
+      using( var loaded = Workbook.Load( path ) )
+      {
+        loaded.Worksheets[ 0 ].Pictures.Add( imagePath ).AbsolutePosition = new Position( 12, 1 );
+        loaded.SaveAs( path + ".2.xlsx" );
+      }
+      using( var reloaded = Workbook.Load( path + ".2.xlsx" ) )
+        Assert.Equal( 12d, System.Linq.Enumerable.Single( reloaded.Worksheets[ 0 ].Pictures, p => p.AnchorType == Anchor.AbsoluteAnchor ).AbsolutePosition.X, 3 );
+      Assert.Equal( "10972800|304800,190500", TestHelpers.Openpyxl( path + ".2.xlsx", "anchors = [i.anchor for i in wb.active._images]\n" +
+        "print('|'.join(sorted(str(a.pos.x) if hasattr(a, 'pos') else '%d,%d' % (a._from.colOff, a._from.rowOff) for a in anchors)))" ) );
+    }
 
     [Fact]
     public void Job09_DataValidation_Notes_Comments()
