@@ -95,5 +95,17 @@ namespace Xceed.Wpf.Toolkit.Tests
       Assert.False( TimeSpanExt.ExtTryParse( "1:75" ) );
       Assert.False( TimeSpanExt.ExtTryParse( "1:2:3:4" ) );
     }
+
+    // OnTextChanged gives the parsed value back as TimeSpan.ToString(), which has a day prefix from one day up.
+    [Fact]
+    public void TimeTextWithDayPrefixParses()
+    {
+      TimeSpan value;
+
+      Assert.True( TimeSpanExt.ExtTryParse( "1.02:03:04", out value ) );
+      Assert.Equal( new TimeSpan( 1, 2, 3, 4 ), value );
+      Assert.True( TimeSpanExt.ExtTryParse( "1.02:03:04.5000000", out value ) );
+      Assert.Equal( new TimeSpan( 1, 2, 3, 4, 500 ), value );
+    }
   }
 }
