@@ -32,6 +32,26 @@ namespace Xceed.Wpf.ListBox.Tests
       Assert.InRange( tops.Count, 3, 4 );
     }
 
+    // WrapPanel scrolled up: a group header placed backward takes a row of its own at the left, and the item
+    // before it goes to the row above.
+    [Fact]
+    public void VerticalWrapPositioningPlacesABackwardGroupHeaderOnItsOwnRow()
+    {
+      PositioningFunctionBase positioning = new VerticalWrapPositioning();
+      var itemSize = new Size( 120, 40 );
+      positioning.UpdateEffectiveViewportSizeInPixels( new Size( 500, 400 ) );
+      positioning.PrepareLayoutPass( 0, itemSize, new Size( 500, 40 ) );
+
+      Point header, item;
+      double proportion, inViewport, angle;
+      int percentage;
+      positioning.PlaceContainerBackward( new Size( 500, 40 ), true, out header, out proportion, out inViewport, out percentage, out angle );
+      positioning.PlaceContainerBackward( itemSize, false, out item, out proportion, out inViewport, out percentage, out angle );
+
+      Assert.Equal( 0, header.X );
+      Assert.True( item.Y < header.Y );
+    }
+
     // PathPanel's z-index: linear between the stops around the item's place on the path.
     [Fact]
     public void ZIndexIsInterpolatedBetweenTheStops()
