@@ -88,6 +88,29 @@ namespace OpenSearch.Tests
     }
 
     [Fact]
+    public void ADescriptionOpenForReadingElsewhereLoads()
+    {
+      string path = Path.GetTempFileName();
+      try
+      {
+        File.WriteAllText( path, Description );
+
+        // Another reader holds the file, sharing it for reading only.
+        using( new FileStream( path, FileMode.Open, FileAccess.Read, FileShare.Read ) )
+        {
+          var factory = new RequestFactory( path );
+          factory.SubstituteSearchTermInTemplate( "cats" );
+
+          Assert.Equal( "http://example.com/search?q=cats&format=atom", factory.GetBestTemplateMatch().AbsoluteUri );
+        }
+      }
+      finally
+      {
+        File.Delete( path );
+      }
+    }
+
+    [Fact]
     public void AtomFeedIsParsed()
     {
       var response = new Response( new MemoryStream( System.Text.Encoding.UTF8.GetBytes( Atom ) ) );

@@ -53,6 +53,43 @@ namespace SnippetExplorer.Tests
     }
 
     [Fact]
+    public void KeysTypedBeforeTheSnippetReadsAreAllRead()
+    {
+      using( Form form = new Form() )
+      {
+        ListBox list = new ListBox();
+        form.Controls.Add( list );
+        form.Show();
+
+        using( ListTextReader reader = new ListTextReader( list ) )
+        {
+          // Two keys arrive before the snippet reads the first one.
+          Press( list, 'a' );
+          Press( list, 'b' );
+
+          string read = string.Empty;
+          System.Threading.Thread snippet = new System.Threading.Thread( () => { read += ( char )reader.Read(); read += ( char )reader.Read(); } );
+          snippet.Start();
+          bool done = snippet.Join( 3000 );
+          if( !done )
+          {
+            // A third key releases a reader still waiting for the second.
+            Press( list, 'c' );
+            snippet.Join();
+          }
+
+          Assert.True( done, "The second key was read only after a third one." );
+          Assert.Equal( "ab", read );
+        }
+      }
+    }
+
+    private static void Press( Control control, char key )
+    {
+      typeof( Control ).GetMethod( "OnKeyPress", BindingFlags.Instance | BindingFlags.NonPublic ).Invoke( control, new object[] { new KeyPressEventArgs( key ) } );
+    }
+
+    [Fact]
     public void TheShippedLibrarySnippetsRunAndPrintToTheResultsList()
     {
       List<string> results;

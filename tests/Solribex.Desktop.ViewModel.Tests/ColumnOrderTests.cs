@@ -30,5 +30,21 @@ namespace Solribex.Desktop.ViewModel.Tests
 
       Assert.Equal( new[] { "Id", "ShopId", "CustomerId", "Amount", "Zone" }, properties.Select( p => p.Property.Name ).ToArray() );
     }
+
+    private class OrderLine
+    {
+      [Column] public string Product { get; set; }
+      [Column( PrimaryKey = true )] public int OrderId { get; set; }
+      [Column( PrimaryKey = true )] public int LineNo { get; set; }
+    }
+
+    [Fact]
+    public void TwoPlainKeysComeFirstByName()
+    {
+      List<PropertyInfoAndAttribute<ColumnAttribute>> properties = AttributeExplorer.QueryProperties<ColumnAttribute>( typeof( OrderLine ) ).ToList();
+      properties.Sort( new ModelPropertiesSortComparer() );
+
+      Assert.Equal( new[] { "LineNo", "OrderId", "Product" }, properties.Select( p => p.Property.Name ).ToArray() );
+    }
   }
 }
