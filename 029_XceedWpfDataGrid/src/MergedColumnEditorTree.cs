@@ -88,18 +88,7 @@ namespace Xceed.Wpf.DataGrid
 			internal TreeNode( MergedColumnEditorTree owner, MergedColumnEditorDataItem value )
 				: base( owner, value )
 			{
-				m_tree = owner;
 			}
-
-			internal MergedColumnEditorTree Tree
-			{
-				get
-				{
-					return m_tree;
-				}
-			}
-
-			private readonly MergedColumnEditorTree m_tree;
 
 			#region Children Property
 
