@@ -158,7 +158,7 @@ namespace Xceed.Document.NET
                         // position it ends up in.
                         result.Add(validTag);
                     }
-                    else if (htmlTag.Children.Count == 0)
+                    else if (htmlTag.Children == null || htmlTag.Children.Count == 0)
                     {
                         // If there are no inline content and no children, add the original empty tag
                         result.Add(htmlTag);
@@ -180,6 +180,7 @@ namespace Xceed.Document.NET
                             .Where(x => x != null)
                             .ToList()
                     };
+                    result.Add(newTag);
                 }
             }
             else if (node is HtmlText htmlText)
@@ -187,8 +188,7 @@ namespace Xceed.Document.NET
                 result.Add(htmlText);
             }
 
-            // For an inline tag the list stays empty, because the rebuilt tag is never added to
-            // it.
+            // For an inline tag the list holds the rebuilt tag.
             return result;
         }
 
@@ -295,7 +295,7 @@ namespace Xceed.Document.NET
                         validTag.NonInheritedAttributes = htmlTag.NonInheritedAttributes != null ? new Dictionary<string, Dictionary<string, string>>(htmlTag.NonInheritedAttributes) : null;
                         result.Add(validTag);
                     }
-                    else if (htmlTag.Children.Count == 0)
+                    else if (htmlTag.Children == null || htmlTag.Children.Count == 0)
                     {
                         // If there are no inline content and no children, add the original empty tag
                         result.Add(htmlTag);
@@ -315,6 +315,7 @@ namespace Xceed.Document.NET
                             .Where(x => x != null)
                             .ToList()
                     };
+                    result.Add(newTag);
                 }
             }
             else if (node is HtmlText htmlText)
