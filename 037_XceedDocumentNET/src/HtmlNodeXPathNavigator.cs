@@ -100,7 +100,8 @@ namespace Xceed.Document.NET
         {
             get
             {
-                if (_currentNode is HtmlTag tag)
+                var node = _childIndex >= 0 && _childIndex < _children.Count ? _children[_childIndex] : _currentNode;
+                if (node is HtmlTag tag)
                 {
                     // A tag with no children counts as empty unless HasClosing is true.
                     return tag.Children.Count == 0 && (tag.HasClosing == false || tag.HasClosing == null);
@@ -113,7 +114,8 @@ namespace Xceed.Document.NET
         {
             get
             {
-                if (_currentNode is HtmlTag tag)
+                var node = _childIndex >= 0 && _childIndex < _children.Count ? _children[_childIndex] : _currentNode;
+                if (node is HtmlTag tag)
                 {
                     return tag.TagName ?? string.Empty;
                 }
@@ -179,7 +181,9 @@ namespace Xceed.Document.NET
             }
         }
 
-        public override bool HasChildren => _children.Count > 0;
+        public override bool HasChildren => _childIndex >= 0 && _childIndex < _children.Count
+            ? _children[_childIndex] is HtmlTag childTag && childTag.Children.Count > 0
+            : _children.Count > 0;
 
         public override bool HasAttributes => _attributes.Count > 0;
 
@@ -209,7 +213,7 @@ namespace Xceed.Document.NET
 
         public override bool MoveToFirstChild()
         {
-            if (_children.Count > 0)
+            if (_childIndex < 0 && _children.Count > 0)
             {
                 _childIndex = 0;
                 _attributeIndex = -1;
