@@ -610,7 +610,7 @@ namespace Xceed.Document.NET
                     case "cr": textParts.Add("\n"); break;
                     // The non-breaking hyphen is U+2011.
                     case "noBreakHyphen": textParts.Add("‑"); break;
-                    case "softHyphen": textParts.Add("\n"); break;
+                    case "softHyphen": textParts.Add("\u00AD"); break;
                     case "sym":
                         string font = (string)child.Attribute(w + "font");
                         string charCode = (string)child.Attribute(w + "char");
