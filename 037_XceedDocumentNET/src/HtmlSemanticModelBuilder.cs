@@ -411,8 +411,9 @@ namespace Xceed.Document.NET
                 }
 
                 var bidi = pPr.Element(w + "bidi");
-                // A bidi element's presence sets RTL here, as it does at section level.
-                para.IsRtl = bidi != null;
+                // A bidi element sets RTL unless its val turns it off.
+                string bidiVal = (string)bidi?.Attribute(w + "val");
+                para.IsRtl = bidi != null && (bidiVal == null || bidiVal == "1" || bidiVal == "true");
 
                 var pBdr = pPr.Element(w + "pBdr");
                 if (pBdr != null)
@@ -795,7 +796,8 @@ namespace Xceed.Document.NET
             }
 
             var rtl = rPr.Element(w + "rtl");
-            run.IsRtl = rtl != null;
+            string rtlVal = (string)rtl?.Attribute(w + "val");
+            run.IsRtl = rtl != null && (rtlVal == null || rtlVal == "1" || rtlVal == "true");
 
             var bdr = rPr.Element(w + "bdr");
             if (bdr != null)

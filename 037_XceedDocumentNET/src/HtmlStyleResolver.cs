@@ -763,7 +763,9 @@ namespace Xceed.Document.NET
             }
 
             // Right-to-left: w:bidi
-            if (pPr.Element(Document.w + "bidi") != null)
+            var bidiElement = pPr.Element(Document.w + "bidi");
+            var bidiVal = (string)bidiElement?.Attribute(Document.w + "val");
+            if (bidiElement != null && (bidiVal == null || bidiVal == "1" || bidiVal == "true"))
                 css["direction"] = "rtl";
         }
 
@@ -971,7 +973,9 @@ namespace Xceed.Document.NET
             }
 
             // Right-to-left: w:rtl
-            if (rPr.Element(Document.w + "rtl") != null)
+            var rtlElement = rPr.Element(Document.w + "rtl");
+            var rtlVal = (string)rtlElement?.Attribute(Document.w + "val");
+            if (rtlElement != null && (rtlVal == null || rtlVal == "1" || rtlVal == "true"))
             {
                 css["direction"] = "rtl";
                 // bidi-override forces the characters into right-to-left order, not just the base
