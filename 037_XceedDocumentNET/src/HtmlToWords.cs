@@ -27,7 +27,7 @@ namespace Xceed.Document.NET
         );
 
         private static readonly Lazy<Regex> HtmlTagAttributeRegex = new Lazy<Regex>(() =>
-            new Regex(@"([\w-]+)\s*=\s*(?:('[^']*'|""[^""]*"")|(\S+))",
+            new Regex(@"([\w-]+)\s*=\s*(?:('[^']*'|""[^""]*"")|([^\s>]+))",
             RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled | RegexOptions.Singleline)
         );
 
@@ -595,11 +595,11 @@ namespace Xceed.Document.NET
 
                 if (preTagMatches != null && preTagMatches.Count > 0)
                 {
-                    foreach (Match preTagMatch in preTagMatches)
+                    for (var i = 0; i < preTagMatches.Count; i++)
                     {
                         // pre contents are swapped for a placeholder so the comment stripping and
                         // whitespace collapsing below leave them untouched.
-                        cleanHtml = cleanHtml.Replace(preTagMatch.Value, "##PRE_TAG_PLACEHOLDER##");
+                        cleanHtml = cleanHtml.Replace(preTagMatches[i].Value, "##PRE_TAG_PLACEHOLDER_" + i + "##");
                     }
                 }
 
@@ -611,9 +611,9 @@ namespace Xceed.Document.NET
                 // joins wrapped text lines with a single space.
                 cleanHtml = HtmlInnerContentsCleanUpRegex.Value.Replace(cleanHtml, " ").Trim();
 
-                foreach (Match preTagMatch in preTagMatches)
+                for (var i = preTagMatches.Count - 1; i >= 0; i--)
                 {
-                    cleanHtml = cleanHtml.Replace("##PRE_TAG_PLACEHOLDER##", preTagMatch.Value);
+                    cleanHtml = cleanHtml.Replace("##PRE_TAG_PLACEHOLDER_" + i + "##", preTagMatches[i].Value);
                 }
 
                 return cleanHtml;
@@ -988,17 +988,17 @@ namespace Xceed.Document.NET
                                 }
                             }
                             var firstElement = domElementList[0];
-                            // Lists starting with a text token are skipped here, so loose text is
-                            // never grouped.
-                            if (!string.IsNullOrEmpty(firstElement))
+                            // Lists starting with a whitespace-only text token are skipped here;
+                            // other loose text is grouped with the inline run.
+                            if (!string.IsNullOrWhiteSpace(firstElement))
                             {
                                 var tagName = HTMLHelperFunctions.GetTagName(firstElement);
-                                if (!string.IsNullOrEmpty(tagName))
+                                if (!string.IsNullOrEmpty(tagName) || !HTMLHelperFunctions.IsTag(firstElement))
                                 {
                                     // Runs of adjacent inline elements and text-free inline tags
                                     // are collected into one list so they become a single
                                     // paragraph. A block element ends the current run.
-                                    if (!HTMLHelperFunctions.IsBlockElement(tagName))
+                                    if (!HTMLHelperFunctions.IsTag(firstElement) || !HTMLHelperFunctions.IsBlockElement(tagName))
                                     {
                                         inlineList.AddRange(domElementList);
                                     }
@@ -1017,14 +1017,13 @@ namespace Xceed.Document.NET
                         }
                     }
 
-                    // The grouped lists replace the originals only when no group was built or no
-                    // inline run is pending. Otherwise the ungrouped lists are kept as they were,
-                    // and the pending run is not added.
-                    if (domElementsListsGrouped.Count <= 0 || inlineList.Count <= 0)
+                    // The grouped lists replace the originals, with any pending inline run added
+                    // at the end.
+                    if (inlineList.Count > 0)
                     {
                         domElementsListsGrouped.Add(inlineList);
-                        domElementsLists = domElementsListsGrouped;
                     }
+                    domElementsLists = domElementsListsGrouped;
 
                     for (int i = 0; i < domElementsLists.Count; i++)
                     {
@@ -1077,8 +1076,12 @@ namespace Xceed.Document.NET
                     {
                         var key = match.Groups[1]?.Value?.ToLower();
                         // Quoted values come from group 2 and unquoted ones from group 3. Both are
-                        // lower-cased, so attribute values such as URLs lose their case.
-                        var value = match.Groups[2].Success && !string.IsNullOrEmpty(match.Groups[2].Value) ? match.Groups[2].Value.ToLower() : match.Groups[3].Value.ToLower();
+                        // lower-cased, except href and src values, which keep their case.
+                        var value = match.Groups[2].Success && !string.IsNullOrEmpty(match.Groups[2].Value) ? match.Groups[2].Value : match.Groups[3].Value;
+                        if (key != "href" && key != "src")
+                        {
+                            value = value.ToLower();
+                        }
 
                         if (!string.IsNullOrEmpty(key) && !string.IsNullOrEmpty(value))
                         {
@@ -1287,6 +1290,13 @@ namespace Xceed.Document.NET
                                 domElementsList = domElementsList.GetRange(1, domElementsList.Count - 2);
                             }
                         }
+                    }
+                    else
+                    {
+                        // A list that starts with text gets a paragraph as its root, so the text
+                        // becomes its child.
+                        parent = new HtmlTag("p", new Dictionary<string, Dictionary<string, string>>(), null);
+                        parent.Children = new List<HtmlNode>();
                     }
                 }
 
