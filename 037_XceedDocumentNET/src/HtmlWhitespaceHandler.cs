@@ -173,6 +173,10 @@ namespace Xceed.Document.NET {
                     {
                         // No text token before
                         int k = result.Count - 1;
+                        if (k < 0)
+                        {
+                            result.Add(normalizedText);
+                        }
                         var lastElementToken = "";
 
                         // The same backward walk as for whitespace, but here the current text is
