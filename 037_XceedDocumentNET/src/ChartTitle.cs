@@ -145,9 +145,12 @@ namespace Xceed.Document.NET
                 }
 
                 var srgbClrElement = solidFillElement.Element(XName.Get("srgbClr", Document.drawingNs.NamespaceName));
-                // When srgbClr is missing (for example a schemeClr fill), null is passed to
-                // Color.Parse rather than returning early as SolidFill does.
-                return Color.Parse(srgbClrElement?.GetAttribute(XName.Get("val"), "")?.Replace("#", ""));
+                if (srgbClrElement == null)
+                {
+                    return null;
+                }
+
+                return Color.Parse(srgbClrElement.GetAttribute(XName.Get("val"), "")?.Replace("#", ""));
             }
             set
             {

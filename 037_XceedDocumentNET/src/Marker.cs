@@ -135,8 +135,13 @@ namespace Xceed.Document.NET
                 if (solidFill == null)
                     return null;                   
 
-                // Expects srgbClr inside solidFill; a leading '#' is stripped before parsing.
-                return Color.Parse(solidFill.Element(XName.Get("srgbClr", Document.a.NamespaceName)).GetAttribute(XName.Get("val"), "").Replace("#", ""));
+                // Reads srgbClr inside solidFill, giving null for other colour kinds; a leading
+                // '#' is stripped before parsing.
+                var srgbClr = solidFill.Element(XName.Get("srgbClr", Document.a.NamespaceName));
+                if (srgbClr == null)
+                    return null;
+
+                return Color.Parse(srgbClr.GetAttribute(XName.Get("val"), "").Replace("#", ""));
             }
 
             set
@@ -269,7 +274,11 @@ namespace Xceed.Document.NET
                 if (solidFill == null)
                     return null;
 
-                return Color.Parse(solidFill.Element(XName.Get("srgbClr", Document.a.NamespaceName)).GetAttribute(XName.Get("val"), "").Replace("#",""));
+                var srgbClr = solidFill.Element(XName.Get("srgbClr", Document.a.NamespaceName));
+                if (srgbClr == null)
+                    return null;
+
+                return Color.Parse(srgbClr.GetAttribute(XName.Get("val"), "").Replace("#",""));
             }
 
             set
