@@ -83,8 +83,8 @@ namespace Xceed.Document.NET
 
           // Expects the "S::email::id" form. Empty pieces are dropped, giving [S, email, id], so
           // Email is index 1 and Id is index 2. A person element without a userId leaves UserId
-          // null, and Split then throws.
-          var splitWords = p.UserId.Split(':')?.Where(word => !string.IsNullOrEmpty(word))?.ToList();
+          // null, and Email and Id are then left unset.
+          var splitWords = p.UserId?.Split(':')?.Where(word => !string.IsNullOrEmpty(word))?.ToList();
           if (splitWords != null)
           {
             p.Email = splitWords.ElementAtOrDefault(1);
