@@ -217,8 +217,8 @@ namespace Xceed.Document.NET
         Scale = this.Scale,
         ImageRef = this.ImageRef,
         m_sectionScope = this.m_sectionScope,
-        Stream = this.Stream,
         ImagePath = this.ImagePath,
+        Stream = this.Stream,
         Image = this.Image,
       };
       // The clone starts with the same sections as the original.
@@ -227,13 +227,13 @@ namespace Xceed.Document.NET
     }
 
     /// <summary>
-    /// Only the run at the header's first sdt, sdtPr, sdtContent, p, r path is searched, and true
+    /// Only the run at the header's first sdt, sdtContent, p, r path is searched, and true
     /// is returned after removing the first drawing whose embedded image id belongs to this
     /// watermark.
     /// </summary>
     internal override bool RemoveInHeader(XElement header)
     {
-      XElement run = header.Element(Document.w + "sdt")?.Element(Document.w + "sdtPr")?.Element(Document.w + "sdtContent")?.Element(Document.w + "p")?.Element(Document.w + "r");
+      XElement run = header.Element(Document.w + "sdt")?.Element(Document.w + "sdtContent")?.Element(Document.w + "p")?.Element(Document.w + "r");
 
       if (run == null)
       {
