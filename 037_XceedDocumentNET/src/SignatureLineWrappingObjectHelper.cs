@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 
@@ -32,11 +33,11 @@ namespace Xceed.Document.NET
       else
       {
         // With no alignment chosen, the position is absolute. The offset becomes margin-left in
-        // points, for example 12.5 gives "margin-left:12.5pt". ToString follows the current
-        // culture, so the decimal separator can differ.
+        // points, for example 12.5 gives "margin-left:12.5pt". ToString uses the invariant
+        // culture, so the decimal separator is always a period.
         AddToStyle( "mso-position-horizontal", "absolute" );
         AddToStyle( "mso-position-horizontal-relative", this.GetHorizontalRelativeFrom() );
-        AddToStyle( "margin-left", this.HorizontalOffset.ToString() + "pt" );
+        AddToStyle( "margin-left", this.HorizontalOffset.ToString( CultureInfo.InvariantCulture ) + "pt" );
       }
     }
 
@@ -55,7 +56,7 @@ namespace Xceed.Document.NET
         AddToStyle( "mso-position-vertical", "absolute" );
         AddToStyle( "mso-position-vertical-relative", this.GetVerticalRelativeFrom() );
         // Same as the horizontal case, with VerticalOffset written as margin-top in points.
-        AddToStyle( "margin-top", this.VerticalOffset.ToString() + "pt" );
+        AddToStyle( "margin-top", this.VerticalOffset.ToString( CultureInfo.InvariantCulture ) + "pt" );
       }
     }
 
@@ -329,15 +330,15 @@ namespace Xceed.Document.NET
       {
         // Top and bottom distances are written only for square and top-and-bottom styles. Tight
         // and through use the polygon instead.
-        this.AddToStyle( "mso-wrap-distance-top", this.DistanceFromTextTop.ToString() + "pt" );
-        this.AddToStyle( "mso-wrap-distance-bottom", this.DistanceFromTextBottom.ToString() + "pt" );
+        this.AddToStyle( "mso-wrap-distance-top", this.DistanceFromTextTop.ToString( CultureInfo.InvariantCulture ) + "pt" );
+        this.AddToStyle( "mso-wrap-distance-bottom", this.DistanceFromTextBottom.ToString( CultureInfo.InvariantCulture ) + "pt" );
       }
 
       // Left and right distances are written for every remaining style except top-and-bottom.
       if( this.WrapStyle != WrapStyle.WrapTopAndBottom )
       {
-        this.AddToStyle( "mso-wrap-distance-left", this.DistanceFromTextLeft.ToString() + "pt" );
-        this.AddToStyle( "mso-wrap-distance-right", this.DistanceFromTextRight.ToString() + "pt" );
+        this.AddToStyle( "mso-wrap-distance-left", this.DistanceFromTextLeft.ToString( CultureInfo.InvariantCulture ) + "pt" );
+        this.AddToStyle( "mso-wrap-distance-right", this.DistanceFromTextRight.ToString( CultureInfo.InvariantCulture ) + "pt" );
       }
     }
 
