@@ -297,7 +297,7 @@ namespace Xceed.Document.NET
                     // Create spPr and ln, if missing.
                     var newSpPr = new XElement(Document.cx + "spPr",
                         new XElement(Document.a + "ln", new XAttribute("w", widthEmu.ToString(CultureInfo.InvariantCulture))));
-                    Xml.Add(newSpPr);
+                    AddSpPr(newSpPr);
                 }
             }
         }
@@ -344,6 +344,13 @@ namespace Xceed.Document.NET
                 // Create a new spPr element.
                 XElement spPr = new XElement(Document.cx + "spPr");
 
+                // Append the new color.
+                XElement solidFill = new XElement(Document.a + "solidFill",
+                    new XElement(Document.a + "srgbClr",
+                        new XAttribute("val", value.ToHex())));
+                // The solid fill goes before ln, as the schema requires.
+                spPr.Add(solidFill);
+
                 // Reapply the width, if it was set.
                 if (!string.IsNullOrEmpty(currentWidth))
                 {
@@ -352,15 +359,22 @@ namespace Xceed.Document.NET
                     spPr.Add(ln);
                 }
 
-                // Append the new color.
-                XElement solidFill = new XElement(Document.a + "solidFill",
-                    new XElement(Document.a + "srgbClr",
-                        new XAttribute("val", value.ToHex())));
-                // The solid fill goes after ln, preserving the ln-then-fill child order.
-                spPr.Add(solidFill);
-
                 // Add the new spPr back to the series XML.
-                Xml.Add(spPr);
+                AddSpPr(spPr);
+            }
+        }
+
+        // 'spPr' has to come right after the 'tx' element, ahead of the dataId and layoutPr.
+        private void AddSpPr(XElement spPr)
+        {
+            var tx = Xml.Element(Document.cx + "tx");
+            if (tx != null)
+            {
+                tx.AddAfterSelf(spPr);
+            }
+            else
+            {
+                Xml.AddFirst(spPr);
             }
         }
 

@@ -74,25 +74,18 @@ namespace Xceed.Document.NET
                     }
                     else
                     {
-                        // A new ln element is made to hold the first existing child and replaces
-                        // the whole spPr, which puts ln ahead of that child. Only the first child
-                        // is carried into the new spPr.
-                        XElement firstChild = spPr.Elements().FirstOrDefault();
-                        if (firstChild != null)
+                        // A new ln element is placed after any transform, geometry and fill
+                        // children and before the rest, so every existing child is kept.
+                        XElement next = spPr.Elements().FirstOrDefault(e => e.Name.LocalName != "xfrm"
+                            && !e.Name.LocalName.EndsWith("Geom") && !e.Name.LocalName.EndsWith("Fill"));
+                        XElement newLn = new XElement(Document.a + "ln", new XAttribute("w", size.ToString(CultureInfo.InvariantCulture)));
+                        if (next != null)
                         {
-                            var updated = new XElement(
-                                Document.a + "ln", new XAttribute("w", size.ToString(CultureInfo.InvariantCulture)),
-                                firstChild);
-
-                            var insert = new XElement(Document.cx + "spPr", updated);
-
-                            spPr.AddAfterSelf(insert);
-
-                            spPr.Remove();
+                            next.AddBeforeSelf(newLn);
                         }
                         else
                         {
-                            spPr.Add(new XElement(Document.a + "ln", new XAttribute("w", size.ToString(CultureInfo.InvariantCulture))));
+                            spPr.Add(newLn);
                         }
                     }
                 }
@@ -101,7 +94,16 @@ namespace Xceed.Document.NET
                     XElement newspPr = new XElement(Document.cx + "spPr",
                         new XElement(Document.a + "ln", new XAttribute("w", size.ToString(CultureInfo.InvariantCulture)))
                     );
-                    Xml.Add(newspPr);
+                    // 'spPr' has to be added after the 'tx' element.
+                    XElement tx = Xml.Element(Document.cx + "tx");
+                    if (tx != null)
+                    {
+                        tx.AddAfterSelf(newspPr);
+                    }
+                    else
+                    {
+                        Xml.AddFirst(newspPr);
+                    }
                 }
             }
         }
@@ -154,18 +156,17 @@ namespace Xceed.Document.NET
 
                 XElement newspPr = new XElement(Document.cx + "spPr");
 
-                // ln is added before solidFill so the line width keeps its earlier position inside
-                // the rebuilt spPr.
+                XElement solideFill = new XElement(Document.a + "solidFill", new XElement(Document.a + "srgbClr", new XAttribute("val", value.ToHex())));
+
+                newspPr.Add(solideFill);
+
+                // ln is added after solidFill, as the schema requires inside the rebuilt spPr.
                 if (!string.IsNullOrEmpty(width))
                 {
                     XElement ln = new XElement(Document.a + "ln", new XAttribute("w", width));
 
                     newspPr.Add(ln);
                 }
-
-                XElement solideFill = new XElement(Document.a + "solidFill", new XElement(Document.a + "srgbClr", new XAttribute("val", value.ToHex())));
-
-                newspPr.Add(solideFill);
 
                 // 'spPr' has to be added after the 'tx' element.
                 XElement tx = Xml.Element(Document.cx + "tx");
@@ -175,7 +176,7 @@ namespace Xceed.Document.NET
                 }
                 else
                 {
-                    Xml.Add(newspPr);
+                    Xml.AddFirst(newspPr);
                 }
             }
         }
@@ -310,10 +311,10 @@ namespace Xceed.Document.NET
                                     // For each leaf, the categories are collected from every level
                                     // with the same idx. Empty or missing points are skipped, so
                                     // shallower branches get shorter arrays.
-                                    point.Categories = catLevels
+                                    point.Categories = catLevels.AsEnumerable().Reverse()
                                         .Select(level => level.Elements(Document.cx + "pt")
                                             .FirstOrDefault(pt => (string)pt.Attribute("idx") == i.ToString())?.Value)
-                                        .Where(c => c != null)
+                                        .Where(c => !string.IsNullOrEmpty(c))
                                         .ToArray();
 
                                     var sizeElement = numLevel?.Elements(Document.cx + "pt")
@@ -398,7 +399,15 @@ namespace Xceed.Document.NET
                     
                     if (value.Xml != null)
                     {
-                        Xml?.Add(value.Xml);
+                        XElement dataId = Xml?.Element(Document.cx + "dataId");
+                        if (dataId != null)
+                        {
+                            dataId.AddBeforeSelf(value.Xml);
+                        }
+                        else
+                        {
+                            Xml?.Add(value.Xml);
+                        }
                     }
                 }
                 else
@@ -496,6 +505,8 @@ namespace Xceed.Document.NET
             // are left as they were.
             if (!levelsSizes.Any(n => !n.HasValue))
             {
+                this._strDim.Elements().Remove();
+                this._numDim.Elements().Remove();
                 this.CreateSunburstCatLevels(this._strDim, levelsSizes, totalLevels, levels);
                 this.CreateSunburstSizesLevels(_numDim, levelsSizes);
             }
