@@ -365,6 +365,7 @@ namespace Xceed.Document.NET
                         case "dbl": return UnderlineType.Double;
                         case "heavy": return UnderlineType.Heavy;
                         case "dotted": return UnderlineType.Dotted;
+                        case "dash": return UnderlineType.Dashed;
                         case "dashed": return UnderlineType.Dashed;
                         case "dotDash": return UnderlineType.DotDash;
                         case "dotDotDash": return UnderlineType.DotDotDash;
@@ -387,7 +388,7 @@ namespace Xceed.Document.NET
                         case UnderlineType.Double: valStr = "dbl"; break;
                         case UnderlineType.Heavy: valStr = "heavy"; break;
                         case UnderlineType.Dotted: valStr = "dotted"; break;
-                        case UnderlineType.Dashed: valStr = "dashed"; break;
+                        case UnderlineType.Dashed: valStr = "dash"; break;
                         case UnderlineType.DotDash: valStr = "dotDash"; break;
                         case UnderlineType.DotDotDash: valStr = "dotDotDash"; break;
                         case UnderlineType.Wavy: valStr = "wavy"; break;
