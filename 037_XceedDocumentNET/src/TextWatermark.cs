@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Xceed.Document.NET;
@@ -138,7 +139,7 @@ namespace Xceed.Document.NET
       string opacity = (string)shape.Element(Document.v + "fill")?.Attribute("opacity");
       // Only an explicit opacity of exactly 1 clears SemiTransparent; a missing fill element keeps
       // the default of true.
-      if ( opacity != null && Single.Parse(opacity) == 1f )
+      if ( opacity != null && Single.Parse(opacity, CultureInfo.InvariantCulture) == 1f )
         wm.m_semiTransparent = false;
 
       // Values read from the file must not count as edits, so the modified flags are cleared last.
@@ -190,7 +191,7 @@ namespace Xceed.Document.NET
                                                                  new XAttribute("id", id),
                                                                  new XAttribute(XName.Get("spid", "urn:schemas-microsoft-com:office:office"), "_x0000_s1025"),
                                                                  new XAttribute("type", "#_x0000_t136"),
-                                                                 new XAttribute("style", "position:absolute;margin-left:0;margin-top:0;width:" + width.ToString("F1") + "pt;height:" + height.ToString("F1") + "pt;" +
+                                                                 new XAttribute("style", "position:absolute;margin-left:0;margin-top:0;width:" + width.ToString("F1", CultureInfo.InvariantCulture) + "pt;height:" + height.ToString("F1", CultureInfo.InvariantCulture) + "pt;" +
                                                                                          (Diagonal ? "rotation:315;" : "") + "z-index:-251657216;mso-position-horizontal:center;" +
                                                                                          "mso-position-horizontal-relative:margin;mso-position-vertical:center;mso-position-vertical-relative:margin"),
                                                                  new XAttribute(XName.Get("allowincell", "urn:schemas-microsoft-com:office:office"), "f"),
@@ -227,8 +228,8 @@ namespace Xceed.Document.NET
       string style = shape.Attribute("style")?.Value;
       // The width and height values are replaced in place. Each pattern needs a trailing ';', so a
       // value at the very end of the style is left unchanged.
-      style = Regex.Replace(style, @"width:[^;]+;", $"width:{width:F1}pt;");
-      style = Regex.Replace(style, @"height:[^;]+;", $"height:{height:F1}pt;");
+      style = Regex.Replace(style, @"width:[^;]+;", "width:" + width.ToString("F1", CultureInfo.InvariantCulture) + "pt;");
+      style = Regex.Replace(style, @"height:[^;]+;", "height:" + height.ToString("F1", CultureInfo.InvariantCulture) + "pt;");
       // Any old rotation is removed first, so toggling Diagonal never leaves a duplicate or stale
       // rotation behind.
       style = Regex.Replace(style, @"rotation:\d+;", "", RegexOptions.IgnoreCase);
