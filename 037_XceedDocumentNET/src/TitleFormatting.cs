@@ -244,8 +244,8 @@ namespace Xceed.Document.NET
                         }
 
                         // Elements are placed with AddFirst, so whichever is added last comes
-                        // first in the output. The final order is solidFill, highlight, uFill,
-                        // uLnTx, uFillTx, then latin and cs. Changing the order of these blocks
+                        // first in the output, except uFill, which goes after uLnTx. The final order
+                        // is solidFill, highlight, uLnTx, uFill or uFillTx, then latin and cs. Changing the order of these blocks
                         // changes the order of the child elements.
                         _rPr.AddFirst(new XElement(XName.Get("uFillTx", Document.a.NamespaceName)));
                     }
@@ -286,10 +286,15 @@ namespace Xceed.Document.NET
                         _rPr.SetAttributeValue(XName.Get("u"), _underlineStyle.ToString());
                     }
 
-                    _rPr.AddFirst(new XElement(XName.Get("uFill", Document.a.NamespaceName),
+                    var uFill = new XElement(XName.Get("uFill", Document.a.NamespaceName),
                         new XElement(XName.Get("solidFill", Document.a.NamespaceName),
                             new XElement(XName.Get("srgbClr", Document.a.NamespaceName),
-                                new XAttribute(XName.Get("val"), ((Color)_underlineColor).ToHex())))));
+                                new XAttribute(XName.Get("val"), ((Color)_underlineColor).ToHex()))));
+                    var uLnTx = _rPr.Element(XName.Get("uLnTx", Document.a.NamespaceName));
+                    if (uLnTx != null)
+                        uLnTx.AddAfterSelf(uFill);
+                    else
+                        _rPr.AddFirst(uFill);
                 }
 
                 if (_strikethrough != null)
