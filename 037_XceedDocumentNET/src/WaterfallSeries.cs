@@ -74,7 +74,7 @@ namespace Xceed.Document.NET
 				{
 					var newSpPr = new XElement(Document.cx + "spPr",
 						new XElement(Document.a + "ln", new XAttribute("w", widthEMU.ToString(CultureInfo.InvariantCulture))));
-					Xml.Add(newSpPr);
+					AddSpPr(newSpPr);
 				}
 			}
 		}
@@ -125,17 +125,17 @@ namespace Xceed.Document.NET
 				// Create new spPr with fill
 				var newSpPr = new XElement(Document.cx + "spPr");
 
+				var solidFill = new XElement(Document.a + "solidFill",
+					new XElement(Document.a + "srgbClr", new XAttribute("val", value.ToHex())));
+				newSpPr.Add(solidFill);
+
 				if (!string.IsNullOrEmpty(lnWidth))
 				{
 					var ln = new XElement(Document.a + "ln", new XAttribute("w", lnWidth));
 					newSpPr.Add(ln);
 				}
 
-				var solidFill = new XElement(Document.a + "solidFill",
-					new XElement(Document.a + "srgbClr", new XAttribute("val", value.ToHex())));
-				newSpPr.Add(solidFill);
-
-				Xml.Add(newSpPr);
+				AddSpPr(newSpPr);
 			}
 		}
 
@@ -332,6 +332,7 @@ namespace Xceed.Document.NET
 
 		internal WaterfallSeries(XElement xml) : base(xml)
 		{
+			InitializeDimensions();
 			SetXml(xml);
 
 			var dataIdElement = xml.Element(Document.cx + "dataId");
@@ -358,7 +359,23 @@ namespace Xceed.Document.NET
 					ExternalXml = new XElement(Document.cx + "data",
 						new XAttribute("id", _dataId),
 						dataElement.Elements());
+					_strDim = ExternalXml.Element(Document.cx + "strDim") ?? _strDim;
+					_numDim = ExternalXml.Element(Document.cx + "numDim") ?? _numDim;
 				}
+			}
+		}
+
+		// 'spPr' has to come right after the 'tx' element, ahead of the labels and the dataId.
+		private void AddSpPr(XElement spPr)
+		{
+			var tx = Xml.Element(Document.cx + "tx");
+			if (tx != null)
+			{
+				tx.AddAfterSelf(spPr);
+			}
+			else
+			{
+				Xml.AddFirst(spPr);
 			}
 		}
 
