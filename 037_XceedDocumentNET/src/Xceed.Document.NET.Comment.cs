@@ -351,9 +351,8 @@ public class Comment : Container
         // Only the first text node is taken, so a comment spread over several runs loads with just
         // its first piece of text.
         m_text = xml.Descendants(Document.w + "t")?.FirstOrDefault()?.Value ?? string.Empty;
-        // The date attribute is dereferenced directly, so a comment element without w:date throws;
-        // an unparsable date leaves m_date at its default.
-        if (DateTime.TryParse(xml.Attribute(Document.w + "date").Value, out var result4))
+        // A missing or unparsable date attribute leaves m_date at its default.
+        if (DateTime.TryParse(xml.Attribute(Document.w + "date")?.Value, out var result4))
         {
             m_date = result4;
         }
@@ -378,7 +377,7 @@ public class Comment : Container
             if (xElement == null)
             {
                 xElement = new XElement(new XElement(XName.Get("rsids", Document.w.NamespaceName)));
-                settings.Add(xElement);
+                settings.Root.Add(xElement);
             }
 
             if (!xElement.Elements(XName.Get("rsid", Document.w.NamespaceName)).Any((XElement e) => (string)e.Attribute(XName.Get("val", Document.w.NamespaceName)) == Rsid))
