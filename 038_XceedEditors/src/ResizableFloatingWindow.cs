@@ -454,7 +454,7 @@ namespace Xceed.Editors
 
                         if( allowFocus )
                         {
-                            short hitTestCode = unchecked( ( short )( ( ( long )( m.LParam ) & 0xFF00 ) >> 16 ) );
+                            short hitTestCode = unchecked( ( short )( ( long )( m.LParam ) & 0xFFFF ) );
 
                             switch( m_gripLocation )
                             {
@@ -465,7 +465,7 @@ namespace Xceed.Editors
                                     allowFocus = ( hitTestCode != Win32Constants.HTBOTTOMLEFT );
                                     break;
                                 case GripLocation.TopLeft:
-                                    allowFocus = ( hitTestCode != Win32Constants.HTBOTTOMLEFT );
+                                    allowFocus = ( hitTestCode != Win32Constants.HTTOPLEFT );
                                     break;
                                 case GripLocation.TopRight:
                                     allowFocus = ( hitTestCode != Win32Constants.HTTOPRIGHT );
