@@ -824,9 +824,9 @@ namespace Xceed.Editors
 
           if( specifier == null || specifier == string.Empty )
           {
-            // Assigning EditFormatSpecifier here runs its whole setter, including rebuilding the
-            // mask. The local specifier keeps its empty value for the mask built just below.
-            this.EditFormatSpecifier = DateMaskInfo.GetShortDateFormatSpecifier( defaultEditFormatProvider );
+            // With no edit specifier set, the mask uses the short date pattern of the default
+            // provider.
+            specifier = DateMaskInfo.GetShortDateFormatSpecifier( defaultEditFormatProvider );
           }
 
           newDateMaskInfo = new DateMaskInfo( defaultEditFormatProvider, specifier );
