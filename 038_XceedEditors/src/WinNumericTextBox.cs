@@ -1069,14 +1069,14 @@ namespace Xceed.Editors
         }
 
         // If necessary, synch the MinValue to the new MaxValue
-        if( this.CompareObjects( value, this.MinValue ) == -1 )
+        if( this.CompareObjects( value, this.MinValue ) < 0 )
           this.MinValue = value;
 
         // If Value is not NullValue and is above the new MaxValue,
         // change Value to the new MaxValue.
         object currentText = this.Value;
         if( ( this.CompareObjects( currentText, this.NullValue ) != 0 )
-        && ( this.CompareObjects( value, currentText ) == -1 ) )
+        && ( this.CompareObjects( value, currentText ) < 0 ) )
         {
           this.Value = value;
         }
@@ -1181,7 +1181,7 @@ namespace Xceed.Editors
         }
 
         // If necessary, synch the MaxValue to the new MinValue
-        if( this.CompareObjects( value, this.MaxValue ) == 1 )
+        if( this.CompareObjects( value, this.MaxValue ) > 0 )
           this.MaxValue = value;
 
         // If Value is not NullValue and is below the new MinValue,
@@ -1189,7 +1189,7 @@ namespace Xceed.Editors
         object currentText = this.Value;
 
         if( ( this.CompareObjects( currentText, this.NullValue ) != 0 )
-        && ( this.CompareObjects( value, currentText ) == 1 ) )
+        && ( this.CompareObjects( value, currentText ) > 0 ) )
         {
           this.Value = value;
         }
@@ -1538,10 +1538,10 @@ namespace Xceed.Editors
 
           if( this.CompareObjects( value, nullValue ) != 0 )
           {
-            if( this.CompareObjects( value, this.MinValue ) == -1 )
+            if( this.CompareObjects( value, this.MinValue ) < 0 )
               throw new ArgumentOutOfRangeException( "Value", value.ToString(), "Value must be greater than or equal to MinValue." );
 
-            if( this.CompareObjects( value, this.MaxValue ) == 1 )
+            if( this.CompareObjects( value, this.MaxValue ) > 0 )
               throw new ArgumentOutOfRangeException( "Value", value.ToString(), "Value must be less than or equal to MaxValue." );
           }
 
@@ -1878,7 +1878,8 @@ namespace Xceed.Editors
       base.DropDownButton_MouseDown( sender, e );
     }
 
-    // Returns: -1 if val1 is less than val2; 1 if val1 is greater than val2; 0 if val1 equals val2.
+    // Returns: a negative number if val1 is less than val2; a positive number if val1 is greater
+    // than val2; 0 if val1 equals val2.
     internal int CompareObjects( object val1, object val2 )
     {
       // Null sorts below every value, and two nulls are equal. This lets a null NullValue take
@@ -1910,8 +1911,8 @@ namespace Xceed.Editors
         throw new ArgumentException( "Value comparison failed.", e );
       }
 
-      // CompareTo on the built-in numeric types may return any sign-bearing number. Callers that
-      // test for exactly -1 or 1 rely on the DataType's own implementation.
+      // CompareTo on the built-in numeric types may return any sign-bearing number, so callers
+      // test the sign only.
       return ( ( IComparable )val1 ).CompareTo( val2 );
     }
 
@@ -2164,7 +2165,12 @@ namespace Xceed.Editors
       else
       {
         if( e.DesiredType == typeof( string ) )
-          e.Value = this.DisplayNullText;
+        {
+          NumberFormatInfo info = this.ActiveEditFormatProvider;
+
+          if( this.GetValueAsString( e.Value, string.Empty, info ) == this.GetValueAsString( this.NullValue, string.Empty, info ) )
+            e.Value = this.DisplayNullText;
+        }
       }
     }
 
