@@ -363,7 +363,7 @@ namespace Xceed.Editors
           {
             // The container is built here with the control's size and focus settings, then given
             // the default control.
-            m_dropDownContainer = new DropDownContainer( this, DropDownSize, DropDownAllowFocus );
+            m_dropDownContainer = new DropDownContainer( this, dropDownControl.Size, DropDownAllowFocus );
             m_dropDownContainer.SetDropDownControlToDefault( dropDownControl );
           }
           return dropDownControl;
