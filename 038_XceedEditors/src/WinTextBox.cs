@@ -97,8 +97,8 @@ public class WinTextBox : WinTextBoxBase, ISupportDropDown, ISupportInitialize, 
       // A value equal to the default is never stored, so a null entry means the default button is
       // in effect.
       object value = this.GetPropertyValue( DropDownButtonPropertyKey );
-      // Use the default button if one isn't defined or if the button is different from the DefaultButton.
-      if( value != this.DefaultDropDownButton )
+      // Use the default button if one isn't defined.
+      if( value != null )
         return (value as WinButton);
       else
         return this.DefaultDropDownButton;

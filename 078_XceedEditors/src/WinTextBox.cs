@@ -96,7 +96,7 @@ namespace Xceed.Editors
       get
       {
         object propertyValue = this.GetPropertyValue( DropDownButtonPropertyKey );
-        if( propertyValue != this.DefaultDropDownButton )
+        if( propertyValue != null )
           return ( WinButton )propertyValue;
         else
           return this.DefaultDropDownButton;
