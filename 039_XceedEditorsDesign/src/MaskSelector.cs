@@ -745,9 +745,9 @@ internal class MaskSelector : System.Windows.Forms.Form
 					maskKey = Registry.CurrentUser.OpenSubKey( RegistryDesignerPreconfiguredMaskPath, true );
 					if( maskKey != null )
 					{
-						// DeleteValue throws when no value has this name. The button is enabled
-						// only while the text matches a listed entry.
-						maskKey.DeleteValue( this.cbxMaskName.Text );
+						// A missing value is ignored, since a listed entry may not be saved yet.
+						// The button is enabled only while the text matches a listed entry.
+						maskKey.DeleteValue( this.cbxMaskName.Text, false );
 					}
 				}
 				finally
@@ -824,6 +824,7 @@ internal class MaskSelector : System.Windows.Forms.Form
 										}
 										else
 										{
+											maskToAdd = new PreconfiguredMask();
 											break; //keep the existing entry
 										}
 									}
