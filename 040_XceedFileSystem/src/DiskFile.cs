@@ -277,7 +277,8 @@ namespace Xceed.FileSystem
 							// Retrying after a rewrite that changed nothing would raise the same
 							// exception again, and the loop continues only as long as this handler
 							// keeps choosing Retry.
-							e.Action = ItemExceptionAction.Retry;
+							if( e.Path != p )
+								e.Action = ItemExceptionAction.Retry;
 						}
 						else if( ( ex is PathTooLongException ) || ( ex is ArgumentException ) )
 						{

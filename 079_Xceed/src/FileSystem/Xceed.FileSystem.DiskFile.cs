@@ -421,8 +421,10 @@ namespace Xceed.FileSystem
 								e.Path = fileName.Replace( ":", "_" );
 							}
 
-							// if no exception thrown, then we were successful
-							e.Action = ItemExceptionAction.Retry;
+							// if no exception thrown, then we were successful; a rewrite that changed
+							// nothing would fail the same way again, so it is not retried
+							if( e.Path != fileName )
+								e.Action = ItemExceptionAction.Retry;
 						}
 						else if( !( ex1 is PathTooLongException ) && !( ex1 is ArgumentException ) )
 						{
