@@ -115,6 +115,7 @@ public class IsolatedFile : AbstractFile
 
           m_fullName = destinationFile.FullName;
           m_name = destinationFile.Name;
+          this.RefreshSize();
         }
         catch( Exception ex )
         {
