@@ -1247,8 +1247,8 @@ namespace Xceed.FileSystem
                 try
                 {
                     // As in MemoryFile, a name clash on a folder that does not exist repoints this
-                    // instance instead of failing. Here the lookup is GetFolder on the handler
-                    // itself, not on its parent.
+                    // instance instead of failing. Here the lookup is GetFolder on the handler's
+                    // parent.
                     handler.Name = value;
                 }
                 catch (ItemAlreadyExistsException)
@@ -1256,7 +1256,7 @@ namespace Xceed.FileSystem
                     if (handler.Exists)
                         throw;
 
-                    handler = handler.GetFolder(value);
+                    handler = handler.Parent.GetFolder(value);
                 }
 
                 m_folderName = handler.FullName.Substring(this.m_root.FullName.Length);
