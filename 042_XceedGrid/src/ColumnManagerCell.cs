@@ -577,6 +577,7 @@ namespace Xceed.Grid
             // the preview line starts under the cursor.
             if( bounds.Right - 1 > clipRight )
             {
+             this.m_startingLine = mousePoint.X;
              m_lineDifference = 0;
             }
             else
