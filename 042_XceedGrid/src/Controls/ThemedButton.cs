@@ -72,6 +72,9 @@ namespace Xceed.Grid.Controls
       // Update paints synchronously, so the pressed state is on screen before the timer starts.
       this.Update();
 
+      if( m_timer != null )
+        m_timer.Dispose();
+
       m_timer = new Timer();
       m_timer.Tick += new EventHandler( this.Push );
       m_timer.Start();
