@@ -568,19 +568,19 @@ namespace Xceed.Grid.Editors
       Point location = parentForm.PointToClient( m_calculator.Parent.PointToScreen( m_calculator.Location ) );
 
       // X positioning.
-      if( ( location.X + this.Width ) > parentForm.Width )
+      if( ( location.X + this.Width ) > parentForm.ClientSize.Width )
       {
         // Shift the panel left so its right edge does not pass the form's width.
-        location.X = parentForm.Width - this.Width;
+        location.X = parentForm.ClientSize.Width - this.Width;
       }
 
       // Y positioning.
-      if( ( location.Y + ( (Control)m_calculator ).Height + this.Height ) > parentForm.Height )
+      if( ( location.Y + ( (Control)m_calculator ).Height + this.Height ) > parentForm.ClientSize.Height )
       {
         // There is no room below the editor. Take whichever side has more space: form height 300,
         // editor at Y 250 and 20 high, so 250 above versus 30 below, and the panel goes above at Y
         // 130.
-        if( location.Y > parentForm.Height - ( (Control)m_calculator ).Height - location.Y )
+        if( location.Y > parentForm.ClientSize.Height - ( (Control)m_calculator ).Height - location.Y )
         {
           // Calculator displayed on top.
           location.Y -= this.Height;
