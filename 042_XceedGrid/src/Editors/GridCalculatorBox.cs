@@ -619,22 +619,6 @@ namespace Xceed.Grid.Editors
       }
     }
 
-    private char DecimalSeparator
-    {
-      get
-      {
-        // Falls back to '.' if the culture separator string is empty.
-        try
-        {
-          return CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[ 0 ];
-        }
-        catch
-        {
-          return '.';
-        }
-      }
-    }
-
     /// <summary>
     /// Handles one calculator key. Each operator first pushes any partial number, so for "12+3="
     /// the 12 is pushed before the +, and the 3 before evaluation.
@@ -721,14 +705,14 @@ namespace Xceed.Grid.Editors
 
             // Only one separator is allowed per number. A leading separator becomes "0" plus the
             // separator.
-            if( m_number.IndexOf( this.DecimalSeparator ) == -1 )
+            if( m_number.IndexOf( '.' ) == -1 )
             {
               if( !m_numberInProgress )
                 m_number = "0";
 
-              // The current culture separator is added here, but CompleteNumber and Value parse
+              // The invariant separator is added here, since CompleteNumber and Value parse
               // with the invariant culture.
-              m_number += this.DecimalSeparator;
+              m_number += '.';
               m_numberInProgress = true;
             }
             m_editorTouched = true;
