@@ -112,7 +112,7 @@ namespace Xceed.Grid.Editors
       // The image is looked up with the raw cell value, while the text comes from the matching
       // bound item's display member when one exists.
       Image imgToDisplay = this.GetImageToDisplay( cell.Value );
-      string text = this.GetTextToPaint( cell );
+      string text = ( this.DisplayStyle == Xceed.Grid.Editors.DisplayStyle.Image ) ? String.Empty : this.GetTextToPaint( cell );
 
       StatelessVisualGridElementStyle style = e.DisplayVisualStyle;
 
@@ -565,7 +565,7 @@ namespace Xceed.Grid.Editors
 
       static private readonly Keys[] DropDownActivationKeys = new Keys[]
       {
-        Keys.A | Keys.Alt,
+        Keys.F4,
         Keys.Up | Keys.Alt,
         Keys.Down | Keys.Alt
       };
