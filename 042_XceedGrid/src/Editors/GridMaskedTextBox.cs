@@ -373,6 +373,7 @@ namespace Xceed.Grid.Editors
         catch
         {
           m_mask = oldMask;
+          m_casedMask = oldMask.StartsWith(">") || oldMask.StartsWith("<");
           throw;
         }
         finally
@@ -648,6 +649,7 @@ namespace Xceed.Grid.Editors
       if( cleanMask.Trim() == String.Empty )
       {
         base.Cut();
+        this.RawText = this.Text;
         return;
       }
 
@@ -670,6 +672,7 @@ namespace Xceed.Grid.Editors
       if( cleanMask.Trim() == string.Empty )
       {
         base.Paste();
+        this.RawText = this.Text;
         return;
       }
 
