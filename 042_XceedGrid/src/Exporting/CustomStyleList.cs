@@ -4,7 +4,7 @@ using System.Collections;
 namespace Xceed.Grid.Exporting
 {
   /// <summary>
-  /// A list of custom Excel styles. Each style gets an ID of "cs" plus the count after insertion,
+  /// A list of custom Excel styles. Each style gets an ID of "cs" plus the count after insertion (or the next free number),
   /// and its ID is cleared when it is removed. No changes are allowed while an export is running.
   /// </summary>
   public class CustomStyleList : CollectionBase
@@ -48,11 +48,18 @@ namespace Xceed.Grid.Exporting
 
     /// <summary>
     /// The ID comes from the count, not the index. For example, the third style added gets "cs3".
-    /// After a removal, a later insert can reuse an ID that is already taken.
+    /// After a removal, a later insert moves on to the next number that no other style holds.
     /// </summary>
     protected override void OnInsertComplete(int index, object value)
     {
-      ( ( ExcelStyle )value ).SetID( "cs" + this.Count.ToString() );
+      ( ( ExcelStyle )value ).SetID( string.Empty );
+
+      int number = this.Count;
+
+      while( this.IndexOf( "cs" + number.ToString() ) != -1 )
+        number++;
+
+      ( ( ExcelStyle )value ).SetID( "cs" + number.ToString() );
 
       base.OnInsertComplete (index, value);
     }
