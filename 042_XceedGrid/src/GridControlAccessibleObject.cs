@@ -193,7 +193,7 @@ namespace Xceed.Grid
         // The scroll bar's Controls index is offset by the counts of every list, so the last list
         // is used as the starting point for the loop below.
         containingList = rootGrid.GetLastList( false, true );
-        index = this.Owner.Controls.IndexOf( scrollBar );
+        index = this.Owner.Controls.IndexOf( scrollBar ) + ( ( containingList != null ) ? containingList.Count : 0 );
       }
       else
       {
