@@ -318,7 +318,7 @@ namespace Xceed.Editors
                         i -= 120;
                         base.SelectAll();
                     }
-                    while (i < 0)
+                    while ((e.Delta < 0) && (i < 0))
                     {
                         this.m_comboBox.DropDownControl.MoveCurrentRow(VerticalDirection.Down, GridSection.Current);
                         i += 120;
@@ -337,7 +337,7 @@ namespace Xceed.Editors
                         this.m_comboBox.DropDownControl.Scroll(ScrollDirection.LineUp);
                         delta -= 120;
                     }
-                    while (delta < 0)
+                    while ((e.Delta < 0) && (delta < 0))
                     {
                         this.m_comboBox.DropDownControl.Scroll(ScrollDirection.LineDown);
                         delta += 120;

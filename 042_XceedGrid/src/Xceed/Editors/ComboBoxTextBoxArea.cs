@@ -285,7 +285,7 @@ namespace Xceed.Editors
 
                // Each 120 units of delta is one notch; a delta of 240 moves two rows, and any
                // remainder under 120 is ignored.
-               for( ; i > 0; i -= 120 )
+               for( ; i >= 120; i -= 120 )
                {
                   // SCR_9062 : add null checking
                   if( grid.CurrentRow == null )
@@ -303,7 +303,7 @@ namespace Xceed.Editors
                   this.SelectAll();
                }
 
-               for( ; i < 0; i += 120 )
+               for( ; i <= -120; i += 120 )
                {
                   // SCR_9062 : add null checking
                   if( grid.CurrentRow == null )
@@ -326,12 +326,12 @@ namespace Xceed.Editors
             {
                int i = e.Delta;
 
-               for( ; i > 0; i -= 120 )
+               for( ; i >= 120; i -= 120 )
                {
                   grid.Scroll( ScrollDirection.Up );
                }
 
-               for( ; i < 0; i += 120 )
+               for( ; i <= -120; i += 120 )
                {
                   grid.Scroll( ScrollDirection.Down );
                }
