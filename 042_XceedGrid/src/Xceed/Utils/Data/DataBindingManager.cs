@@ -741,7 +741,7 @@ namespace Xceed.Utils.Data
             {
                 case ArrayType.JaggedArray:
                 {
-                    fieldCount = ( ( Array )dataList[ 0 ] ).GetLength( 0 );
+                    fieldCount = ( ( dataList.Count > 0 ) && ( dataList[ 0 ] != null ) ) ? ( ( Array )dataList[ 0 ] ).GetLength( 0 ) : 0;
                     break;
                 }
 
@@ -770,7 +770,7 @@ namespace Xceed.Utils.Data
                 {
                     Array dataArray = ( dataList as Array );
                     // Every column of a jagged array gets the element type of the first row.
-                    Type elementType = dataList[ 0 ].GetType().GetElementType();
+                    Type elementType = ( fieldCount > 0 ) ? dataList[ 0 ].GetType().GetElementType() : null;
 
                     for( int i = 0; i < fieldCount; i++ )
                     {
