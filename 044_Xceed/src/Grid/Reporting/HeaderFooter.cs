@@ -1075,7 +1075,7 @@ namespace Xceed.Grid.Reporting
      return;
 
     // Validate value
-    if( m_maxHeight < -1 )
+    if( value < -1 )
      throw new System.ArgumentOutOfRangeException( "MaxHeight", value, "MaxHeight must be greater than or equal to -1." );
 
     m_maxHeight = value;
