@@ -1512,6 +1512,7 @@ namespace Xceed.Grid.Reporting
       private void AddCellRow( ElementCollection elements, CellRow cellRow )
       {
          Collections.ColumnList collist = ( ( GridElement )cellRow ).ParentGrid.Columns;
+         int firstCellIndex = elements.Count;
          Cell cell = null;
          int nbCols = collist.Count;
 
@@ -1587,7 +1588,7 @@ namespace Xceed.Grid.Reporting
                if( val != null )
                   visible = ( val == PropertyManager.TrueValue );
 
-               elements.Add( CreateCell( cell, cellRow, visible, ( elements.Count == 0 ) ) );
+               elements.Add( CreateCell( cell, cellRow, visible, ( elements.Count == firstCellIndex ) ) );
             }
          }
 
