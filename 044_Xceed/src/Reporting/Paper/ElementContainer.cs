@@ -162,10 +162,10 @@ namespace Xceed.Reporting.Paper
 		}
 
 		/// <summary>
-		/// The DefaultValue attribute says OnSetup, but Initialize sets EveryPage, so a designer
-		/// comparing against the attribute will treat the real default as changed.
+		/// The DefaultValue attribute matches the EveryPage value that Initialize sets, so a
+		/// designer comparing against the attribute sees the real default.
 		/// </summary>
-		[DefaultValue( ExpressionSchedule.OnSetup )]
+		[DefaultValue( ExpressionSchedule.EveryPage )]
 		[EditorBrowsable( EditorBrowsableState.Never )]
 		public ExpressionSchedule SizeLimitsExpressionSchedule
 		{
