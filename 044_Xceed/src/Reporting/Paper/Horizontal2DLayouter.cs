@@ -54,7 +54,8 @@ internal class Horizontal2DLayouter : VerticalLayouter, I2DLayouter
 		{
 			// EndIndex of the last row is the master list index of the last item that was placed;
 			// every source item past it did not fit.
-			int lastIndex = (masterListWrapper.LastEnumeratorCreated.LastUsedSubList).EndIndex;
+			SubList lastSubList = masterListWrapper.LastEnumeratorCreated.LastUsedSubList;
+			int lastIndex = ( lastSubList != null ) ? lastSubList.EndIndex : -1;
 
 			// Walks backwards so each RemoveAt leaves the indexes still to visit unchanged. If
 			// lastIndex is -1 (last row empty), every item is cut off.
@@ -122,8 +123,8 @@ internal class Horizontal2DLayouter : VerticalLayouter, I2DLayouter
 
 		public void Reset()
 		{
-			// Restarting rows also restarts the source enumeration, so items are pulled again from
-			// the start of the master list's source.
+			// Restarting rows keeps the source enumeration already open, so items already in the
+			// master list are not pulled again.
 			this.MasterList.Reset();
 
 			if( this.Groups.Count > 0 )
@@ -292,8 +293,11 @@ internal class Horizontal2DLayouter : VerticalLayouter, I2DLayouter
 		{
 			if( Enumerable != null )
 			{
-				EnumeratorInternal = Enumerable.GetEnumerator();
-				EnumeratorInternal.Reset();
+				if( EnumeratorInternal == null )
+				{
+					EnumeratorInternal = Enumerable.GetEnumerator();
+					EnumeratorInternal.Reset();
+				}
 			}
 			else
 			{
@@ -656,7 +660,8 @@ internal class Horizontal2DLayouter : VerticalLayouter, I2DLayouter
 
 				// Non-growing enumerators ignore the per-row limit, since they only revisit items
 				// already in the row. A negative limit means no limit.
-				if( ! CanGrow || nMaxIndexedWithPrimaryAxis < 0 || SubList.Count < nMaxIndexedWithPrimaryAxis )
+				if( ! CanGrow || CurrentIndexInternal + 1 <= SubList.EndIndex ||
+					nMaxIndexedWithPrimaryAxis < 0 || SubList.Count < nMaxIndexedWithPrimaryAxis )
 				{
 					int nNextIndex = CurrentIndexInternal + 1;
 
