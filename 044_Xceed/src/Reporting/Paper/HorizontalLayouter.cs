@@ -713,7 +713,7 @@ namespace Xceed.Reporting.Paper
             else if( ( newTotalSize > minmax.MaxSize.Width ) && ( overflow == minmax.MaxSize.Width ) )
             {
 
-              totalSpaceUsed -= step;
+              totalSpaceUsed += step;
               areaResults.RemainingSpace = ( newTotalSize - overflow );
 
               //allocate all the remaining sizes to the max list
@@ -904,7 +904,7 @@ namespace Xceed.Reporting.Paper
       }
       while( !( deltaSpace < GroupLayouter.Zero ) && stepSize != deltaSpace );
 
-      // Success means the shared space was used up to within GroupLayouter.Zero.
+      // Success means the space was not overspent.
       bool controlSucceess = deltaSpace >= GroupLayouter.Zero;
       passSpaceUsed = ( totalSpaceUsed + passSpaceUsed );
       unassignedSpace = ( space - passSpaceUsed );
@@ -1198,7 +1198,7 @@ namespace Xceed.Reporting.Paper
 
             // The spacing and the child's limits are added again, so LayoutSizeLimits matches what
             // was actually placed, including any cut.
-            control.LayoutSizeLimits.Add( spacingValue, 0 );
+            control.LayoutSizeLimits.Add( isXasc ? spacingValue : -spacingValue, 0 );
             MergeSizeLimits( control.LayoutSizeLimits, innerSizeLimits );
 
             //move the point to the next area or to the header / footer
