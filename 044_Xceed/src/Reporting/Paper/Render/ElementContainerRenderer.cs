@@ -61,7 +61,7 @@ namespace Xceed.Reporting.Paper.Render
 
         Axis layouterDimension = this.LayoutableInternal.Area.Layouter.ToAxis();
 
-        baseOnPartialChildrenSizeLimitsPosted = false;
+        baseOnPartialChildrenSizeLimitsPosted = true;
 
         if( layouterDimension == Axis.Horizontal )
         {
