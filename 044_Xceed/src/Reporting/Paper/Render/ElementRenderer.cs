@@ -320,12 +320,12 @@ namespace Xceed.Reporting.Paper.Render
 		}
 
 		/// <summary>
-		/// Only the first renderer reported for the current RepeatWithElement is kept. Later
-		/// changes are ignored while RepeatWith is non-null, and oldRenderer is not consulted.
+		/// The latest renderer reported for the current RepeatWithElement is kept, replacing any
+		/// earlier one, and oldRenderer is not consulted.
 		/// </summary>
 		void RendererDictionary.IRendererChangedEventHandler.RendererChanged( RendererDictionary sender, Element key, ElementRenderer oldRenderer, ElementRenderer newRenderer )
 		{
-			if( key == this.RepeatWithElement && this.RepeatWith == null )
+			if( key == this.RepeatWithElement )
 				this.RepeatWith = newRenderer;
 		}
 
