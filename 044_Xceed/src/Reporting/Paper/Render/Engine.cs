@@ -644,7 +644,7 @@ namespace Xceed.Reporting.Paper.Render
 				}
 			}
 
-			return true;
+			return fit;
 		}
 
 		/// <summary>
