@@ -443,6 +443,8 @@ namespace Xceed.Reporting.Paper.Render
     {
       base.Render( environment );
       System.Drawing.Image srcImage = this.SystemImage;
+      if( srcImage == null )
+        return false;
       RectangleF destRect = ( RectangleF )this.ResultsInternal.Bounds;
       PointF[] destPoints = new PointF[ 3 ];
       Graphics graphics = environment.Graphics;
@@ -501,7 +503,9 @@ namespace Xceed.Reporting.Paper.Render
       // rejects that value.
       if( Limits.IsSizeInvalid( this.ImageWidth ) )
       {
-        if( !this.IgnoreWidthPPI )
+        if( systemImage == null )
+          result = 0;
+        else if( !this.IgnoreWidthPPI )
         {
           double horizontalResolution = systemImage.HorizontalResolution;
           // The pixel count is converted to hundredths of an inch using the image's DPI, then
@@ -525,7 +529,9 @@ namespace Xceed.Reporting.Paper.Render
 
       if( Limits.IsSizeInvalid( this.ImageHeight ) )
       {
-        if( !this.IgnoreHeightPPI )
+        if( systemImage == null )
+          result = 0;
+        else if( !this.IgnoreHeightPPI )
         {
           double verticalResolution = systemImage.VerticalResolution;
           // The same conversion is applied vertically. Example: 150 px at 72 DPI gives 208.33333.

@@ -212,6 +212,8 @@ namespace Xceed.Reporting.Paper.Render
       base.Render( environment );
 
       System.Drawing.Image systemImage = this.SystemImage;
+      if( systemImage == null )
+        return false;
       // The bounds come from layout, so GetMinMax must already have set ImageSizeAfterAspectRatio,
       // which PrepareImageCoordinates reads when aspect ratio is preserved.
       RectangleF bounds = (RectangleF)this.ResultsInternal.Bounds;
@@ -285,7 +287,9 @@ namespace Xceed.Reporting.Paper.Render
       // path.
       if( Limits.IsSizeInvalid( this.ImageWidth ) )
       {
-        if( !this.IgnoreWidthPPI )
+        if( systemImage == null )
+          effectiveImageWidth = 0;
+        else if( !this.IgnoreWidthPPI )
         {
           double horizontalResolution = systemImage.HorizontalResolution;
           // Pixels divided by dots per inch, times 100, gives hundredths of an inch. For example,
@@ -317,7 +321,9 @@ namespace Xceed.Reporting.Paper.Render
       // vertical resolution.
       if( Limits.IsSizeInvalid( this.ImageHeight ) )
       {
-        if( !this.IgnoreHeightPPI )
+        if( systemImage == null )
+          effectiveImageHeight = 0;
+        else if( !this.IgnoreHeightPPI )
         {
           double verticalResolution = systemImage.VerticalResolution;
           effectiveImageHeight = systemImage.Size.Height * 100.0 / verticalResolution;
