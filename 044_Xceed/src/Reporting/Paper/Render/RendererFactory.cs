@@ -104,10 +104,11 @@ namespace Xceed.Reporting.Paper.Render
 				// note: in case a property of the element used to initialiaze the
 				// renderer is bound to an expression, it must be evaluated to get
 				// its value, thus it's actually updated in OnCreation schedule.
-				Engine.EvaluateRendererExpressions( ExpressionSchedule.OnCreation, renderer, environment );
+				if( renderer != null )
+					Engine.EvaluateRendererExpressions( ExpressionSchedule.OnCreation, renderer, environment );
 
-				// Renderer is dereferenced here before its null check on the next line.
-				borders = renderer.Borders;
+				// Renderer may be null here, so its borders are read only when it exists.
+				borders = ( renderer != null ) ? renderer.Borders : null;
 				if( renderer != null && borders != null && borders.Count > 0 )
 				{
 					borders = element.TriggerCreatingBorderRenderers( renderer, environment );
