@@ -121,7 +121,7 @@ namespace Xceed.Reporting.Paper.Render
       // Looping continues while any child is still unfinished; otherwise it continues only if the
       // loop condition still holds, so more repetitions can go on the next page.
       bool loop = this.EffectiveSetOfRenderers.EndRender( environment, ref inconclusive );
-      if( !loop )
+      if( !loop && !this.MaxRepetitionsReached )
         loop = this.For.EvaluateCondition( this, environment );
 
       // The primary-axis position reached in the results is copied back to the area, so the next
