@@ -102,6 +102,8 @@ namespace Xceed.Reporting.Paper.Render
         while( ( index >= 0 ) && ( comparer.Compare( item, this.List[ index ] ) < 0 ) )
           index--;
 
+        index++;
+
         if( index < 0 )
           index = 0;
 
