@@ -356,7 +356,7 @@ namespace Xceed.Reporting.Paper
       {
         bool returnValue = true;
         bool restart = false;
-        int firstSequence = m_sequenceIndex;
+        int firstSequence = ( m_sequenceIndex < 0 ) ? Sequences.Count - 1 : m_sequenceIndex;
         do
         {
           // While the current sequence's enumerator still yields, the loop ends with true.
