@@ -227,7 +227,7 @@ namespace Xceed.Reporting.Paper
         if( valueOverStep )
         {
           double correction = ( value - m_from ) % m_step;
-          if( correction != 0 )
+          if( correction > 0 )
           {
             value -= correction;
             value += m_step;
