@@ -932,9 +932,12 @@ namespace Xceed.Reporting.Paper
 
         //NOTE we are not limiting the amount of undistributed space since we return what type of space it is there is undistributed space
         double unassignedSpace = space;
+        bool adjusted;
 
         do
         {
+          adjusted = false;
+
           // A negative leftover shrinks children, ordered by ascending delta. A positive leftover
           // grows them, ordered by descending delta.
           if( space < 0 )
@@ -1015,10 +1018,11 @@ namespace Xceed.Reporting.Paper
               }
 
               areaResults.Bounds.Width = ( float )width;
+              adjusted = true;
             }
           }
         }
-        while( distributeAllSpace );
+        while( distributeAllSpace && adjusted );
         return unassignedSpace;
       }
     }

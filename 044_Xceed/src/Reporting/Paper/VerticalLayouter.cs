@@ -632,7 +632,7 @@ namespace Xceed.Reporting.Paper
           }
           else if( height > hdmax && height2 == hdmax )
           {
-            delta -= localPassDelta;
+            delta += localPassDelta;
 
             results.RemainingSpace = ( height - height2 );
 
@@ -839,12 +839,15 @@ namespace Xceed.Reporting.Paper
       AreaResults results;
       MinMax minmax;
       double delta;
+      bool adjusted;
 
       count = layoutables.Count;
       delta = space;
 
       do
       {
+        adjusted = false;
+
         if( space < 0 )
           InsertionSort.Sort( (System.Collections.IList)layoutables, RemainderDeltaAscendingOrder );
         else
@@ -918,9 +921,10 @@ namespace Xceed.Reporting.Paper
             }
 
             results.Bounds.Height = availableSpace;
+            adjusted = true;
           }
         }
-      } while( distributeAllSpace );
+      } while( distributeAllSpace && adjusted );
 
       return delta;
     }
@@ -1078,7 +1082,7 @@ namespace Xceed.Reporting.Paper
           neededSpace.Height = Math.Max( areaResults.NeededSpace.Height, neededSpace.Height );
         }
 
-        control.LayoutSizeLimits.Add( (double)0, currentSpacing );
+        control.LayoutSizeLimits.Add( (double)0, topToBottom ? currentSpacing : -currentSpacing );
         this.MergeSizeLimits( control.LayoutSizeLimits, sizeLimits );
 
         if( topToBottom )
