@@ -883,7 +883,7 @@ namespace Xceed.Reporting.Paper  // From file: 'Paper\Render\ExpressionTypes.cs'
           {
             // GetOrdinal on a data reader throws IndexOutOfRangeException for an unknown name, so
             // fieldIndex keeps its negative value and the name is reported as bad.
-            fieldIndex = reader.GetOrdinal( fieldName );
+            fieldIndex = ( fieldName != null ) ? reader.GetOrdinal( fieldName ) : -1;
           }
           catch( IndexOutOfRangeException )
           {
