@@ -432,14 +432,14 @@ namespace Xceed.Grid.Samples
 
 				// Determine the correct plus/minus visibility according
 				// to whether the collapsed detail grids will have data or not.
-				Xceed.Grid.ShowPlusMinus detailGridParentHasPlusMinus = Xceed.Grid.ShowPlusMinus.True;
+				Xceed.Grid.ShowPlusMinus detailGridParentHasPlusMinus = Xceed.Grid.ShowPlusMinus.False;
 
 				foreach( DetailGrid detailGridCollapsed in detailGrid.ParentDataRow.DetailGrids )
 				{
 					// One non-empty detail grid is enough to decide, so the loop stops there.
 					if( detailGridCollapsed.DataRows.Count > 0 )
 					{
-						detailGridParentHasPlusMinus = Xceed.Grid.ShowPlusMinus.False;
+						detailGridParentHasPlusMinus = Xceed.Grid.ShowPlusMinus.True;
 						break;
 					}
 				}//foreach
