@@ -667,8 +667,6 @@ namespace Xceed.Grid.Samples
             {
                this.ShowHideGroupMargin( group.Groups, visible );
             }
-
-            break;
          }
       }
 
