@@ -64,8 +64,8 @@ namespace Xceed.Grid.Design
       Version osVersion = Environment.Version;
 
       // On runtime 2 or later the DataSource property takes the attributes declared on
-      // IListSource; earlier runtimes get an explicit DataSourceConverter built for the running
-      // version.
+      // IListSource; earlier runtimes get an explicit DataSourceConverter from the loaded
+      // System.Design assembly.
       if( osVersion.Major >= 2 )
       {
         // We reuse the attributes declared on IListSource.
@@ -86,8 +86,8 @@ namespace Xceed.Grid.Design
       {
         Attribute dataSourceConverterAttr =
           new TypeConverterAttribute(
-          "System.Windows.Forms.Design.DataSourceConverter, System.Design, Version=" +
-          osVersion.ToString() + ", Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a" );
+          "System.Windows.Forms.Design.DataSourceConverter, " +
+          typeof( ComponentDesigner ).Assembly.FullName );
 
         properties[ "DataSource" ] = TypeDescriptor.CreateProperty(
           typeof( DetailGrid ), ( PropertyDescriptor )properties[ "DataSource" ], dataSourceConverterAttr );

@@ -216,7 +216,7 @@ namespace Xceed.Grid.Design
 			Version version = System.Environment.Version;
 			// On runtime 2 and later, DataSource takes the attributes declared on IListSource.
 			// Older runtimes get DataSourceConverter instead, loaded from the System.Design
-			// assembly whose version matches the running runtime.
+			// assembly that ComponentDesigner comes from.
 			if( version.Major >= 2 )
 			{
 				Attribute[] dataSourceAttrib;
@@ -233,7 +233,7 @@ namespace Xceed.Grid.Design
 			else
 			{
         Attribute dataSourceAttrib = new TypeConverterAttribute(
-          String.Format( @"System.Windows.Forms.Design.DataSourceConverter, System.Design, Version={0}, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a", version.ToString() ) );
+          "System.Windows.Forms.Design.DataSourceConverter, " + typeof( ComponentDesigner ).Assembly.FullName );
 				properties[ "DataSource" ] = 
 					TypeDescriptor.CreateProperty( typeof( GridControl ),
 					( PropertyDescriptor )properties[ "DataSource" ], dataSourceAttrib );
