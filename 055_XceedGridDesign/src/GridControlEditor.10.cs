@@ -300,7 +300,7 @@ namespace Xceed.Grid.Design
         // handled when it is set.
         this.DetailGridChangedWithApplyToDesignerFalse( ( DetailGrid )e.Component, ( DetailGrid )templateEditor, e );
       }
-      else if( ( e.Component is ColumnManagerCell ) && ( e.Member.Name == "Value" ) )
+      else if( ( e.Component is ColumnManagerCell ) && ( e.Member != null ) && ( e.Member.Name == "Value" ) )
       {
         this.ColumnManagerCellValueChanged( ( ColumnManagerCell )e.Component, ( ColumnManagerCell )templateEditor, ( ColumnManagerCell )builtEditor, e );
       }
@@ -494,8 +494,10 @@ namespace Xceed.Grid.Design
     {
       if( TypeDescriptor.GetProperties( persistedCell )[ "Value" ].ShouldSerializeValue( persistedCell ) )
       {
-        templateCell.Value = e.NewValue;
-        builtCell.Value = e.NewValue;
+        if( templateCell != null )
+          templateCell.Value = e.NewValue;
+        if( builtCell != null )
+          builtCell.Value = e.NewValue;
       }
       else if( persistedCell.ParentColumn != null )
       {
@@ -599,7 +601,8 @@ namespace Xceed.Grid.Design
       else if( e.Member.Name == "DataRowTemplate" && this.m_inRowDeletion == false && this.m_addingFromVerb == 0 )
       {
         this.UpdateDataRowComponent( persistedDetailGridTemplate, ideDetailGridTemplate, false );
-        this.SubscribeToRowEvents( ideDetailGridTemplate.DataRowTemplate, true );
+        if( ideDetailGridTemplate != null )
+          this.SubscribeToRowEvents( ideDetailGridTemplate.DataRowTemplate, true );
 
         // Full rebuild
         this.Build( true );
