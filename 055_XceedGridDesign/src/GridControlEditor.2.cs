@@ -477,6 +477,9 @@ namespace Xceed.Grid.Design
 			// insertAt 3 records the group at 3. After the removal that group sits at 2, so the
 			// moved group is inserted at 2, just before it.
 			Group groupBeforeControl = null;
+			// Dropping a group on its own position keeps the group that already follows it.
+			if( insertAt == index )
+				insertAt++;
 			if( insertAt < ideDetailGrid.GroupTemplates.Count )
 				groupBeforeControl = ideDetailGrid.GroupTemplates[ insertAt ];
 
