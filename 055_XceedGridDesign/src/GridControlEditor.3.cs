@@ -1002,9 +1002,8 @@ namespace Xceed.Grid.Design
          {
             ( ( DetailGrid )ideSelectedComponent ).DataRowTemplateStyles.Add( persistedDataRowStyle );
 
-            // This always adds the preview copy to the master control's list, even when the style
-            // belongs to a detail grid.
-            this.AddDataRowStyleEditor( -1, persistedDataRowStyle );
+            // The preview copy goes to the preview detail grid matching the selected detail grid.
+            this.AddDataRowStyleEditor( this.GetTemplateEditorOf( ( DetailGrid )ideSelectedComponent ) as DetailGrid, -1, persistedDataRowStyle );
 
             this.Build( true );
          }
