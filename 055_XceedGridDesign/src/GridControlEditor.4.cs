@@ -66,8 +66,8 @@ namespace Xceed.Grid.Design
         isAddingToBottom = false;
         Row destinationRow = ( Row )destinationContainer;
 
-        // For a row outside any group, the index is looked up for the row being added, not for the
-        // selected row. It stays -1 unless that row is already in that list.
+        // For a row outside any group, the index is taken from the selected row, so the new row
+        // lands right after it.
         if( destinationRow.ParentGroup == null )
         {
           switch( destinationRow.Location )
@@ -75,17 +75,17 @@ namespace Xceed.Grid.Design
             case RowLocation.FixedFooter:
               isAddingToFixed = true;
               isAddingToBottom = true;
-              containerIndex = ( ( ( GridElement )destinationRow ).GridControl.FixedFooterRows.IndexOf( persistedRow ) );
+              containerIndex = ( ( ( GridElement )destinationRow ).GridControl.FixedFooterRows.IndexOf( destinationRow ) );
               break;
 
             case RowLocation.FixedHeader:
               isAddingToFixed = true;
               isAddingToBottom = false;
-              containerIndex = ( ( ( GridElement )destinationRow ).GridControl.FixedHeaderRows.IndexOf( persistedRow ) );
+              containerIndex = ( ( ( GridElement )destinationRow ).GridControl.FixedHeaderRows.IndexOf( destinationRow ) );
               break;
 
             case RowLocation.GroupFooter:
-              containerIndex = ( ( ( GroupBase )( ( GridElement )destinationRow ).ParentGrid ).FooterRows.IndexOf( persistedRow ) );
+              containerIndex = ( ( ( GroupBase )( ( GridElement )destinationRow ).ParentGrid ).FooterRows.IndexOf( destinationRow ) );
               isAddingToFixed = false;
               isAddingToBottom = true;
               break;
@@ -93,7 +93,7 @@ namespace Xceed.Grid.Design
             case RowLocation.GroupHeader:
               isAddingToFixed = false;
               isAddingToBottom = false;
-              containerIndex = ( ( ( GroupBase )( ( GridElement )destinationRow ).ParentGrid ).HeaderRows.IndexOf( persistedRow ) );
+              containerIndex = ( ( ( GroupBase )( ( GridElement )destinationRow ).ParentGrid ).HeaderRows.IndexOf( destinationRow ) );
               break;
           }
 
@@ -189,7 +189,7 @@ namespace Xceed.Grid.Design
             break;
 
           case RowLocation.GroupFooter:
-            containerIndex = persistedRow.ParentGroup.FooterRows.IndexOf( persistedRow );
+            containerIndex = ( ( persistedRow.ParentGroup != null ) ? persistedRow.ParentGroup.FooterRows : ( ( GroupBase )( ( GridElement )persistedRow ).ParentGrid ).FooterRows ).IndexOf( persistedRow );
             isAddingToFixed = false;
             isAddingToBottom = true;
             break;
@@ -197,7 +197,7 @@ namespace Xceed.Grid.Design
           case RowLocation.GroupHeader:
             isAddingToFixed = false;
             isAddingToBottom = false;
-            containerIndex = persistedRow.ParentGroup.HeaderRows.IndexOf( persistedRow );
+            containerIndex = ( ( persistedRow.ParentGroup != null ) ? persistedRow.ParentGroup.HeaderRows : ( ( GroupBase )( ( GridElement )persistedRow ).ParentGrid ).HeaderRows ).IndexOf( persistedRow );
             break;
         }
       }
