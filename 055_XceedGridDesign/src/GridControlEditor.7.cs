@@ -261,8 +261,8 @@ namespace Xceed.Grid.Design
 					   destinationComponent, destinationParentPropDesc );
 
 					// do the actual data switching
-					persistedDestinationRowList.Insert( index, sourceRowEditor );
-					builtDestinationRowList.Insert( index, persistedSourceRow );
+					persistedDestinationRowList.Insert( index, persistedSourceRow );
+					builtDestinationRowList.Insert( index, sourceRowEditor );
 
 					this.ComponentChangeService.OnComponentChanged(
 					   destinationComponent, destinationParentPropDesc, null, null );
