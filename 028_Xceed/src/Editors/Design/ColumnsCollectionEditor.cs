@@ -88,8 +88,7 @@ namespace Xceed.Editors.Design
         Control childControl = m_form.Controls[ i ];
         if( childControl is Button )
         {
-          if( childControl.Name == "upButton" || childControl.Name == "downButton" ||
-            childControl.Name == "addButton" || childControl.Name == "removeButton" )
+          if( childControl.Name == "upButton" || childControl.Name == "downButton" )
           {
             m_form.Controls.Remove( childControl );
             continue;

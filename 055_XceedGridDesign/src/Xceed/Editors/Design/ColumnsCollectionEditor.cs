@@ -85,12 +85,10 @@ namespace Xceed.Editors.Design
 
         if( control is Button )
         {
-          // Buttons are found by the names the base form gives them. The reorder, add and remove
-          // actions are taken away.
+          // Buttons are found by the names the base form gives them. The reorder actions are
+          // taken away.
           if( ( control.Name == "upButton" )
-             || ( control.Name == "downButton" )
-             || ( control.Name == "addButton" )
-             || ( control.Name == "removeButton" ) )
+             || ( control.Name == "downButton" ) )
           {
             m_form.Controls.Remove( control );
           }
