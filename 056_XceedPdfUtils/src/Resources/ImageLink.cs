@@ -149,7 +149,7 @@ namespace Xceed.Pdf.Utils.Resources
 			// A GrowCapacity of zero doubles the capacity; any other value adds that fixed number
 			// of slots.
 			if( _growCapacity == 0 )
-				_capacity = _capacity + _capacity;
+				_capacity = ( _capacity == 0 ) ? 1 : _capacity + _capacity;
 			else
 				_capacity += _growCapacity;
 
