@@ -138,7 +138,7 @@ namespace Xceed.Pdf.Layout
       else
         graphics.DrawImage(image, _compressor, left, top, width, height, _transparentColor);
 
-      Block.DrawBorders( graphics, left, top, _width, _height, _borders );
+      Block.DrawBorders( graphics, viewPosition.X, viewPosition.Y, _width, _height, _borders );
       graphics.RestoreClip();
       graphics.State = savedState;
     }

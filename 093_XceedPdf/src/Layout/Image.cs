@@ -156,7 +156,7 @@ namespace Xceed.Pdf.Layout
 			else
 				graphics.DrawImage(image, _compressor, x, y, width, height, _transparentColor);
 
-			DrawBorders(graphics, x, y, _width, _height, _borders);
+			DrawBorders(graphics, location.X, location.Y, _width, _height, _borders);
 
 			graphics.RestoreClip();
 
