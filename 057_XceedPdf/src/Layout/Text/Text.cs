@@ -1290,7 +1290,7 @@ namespace Xceed.Pdf.Layout.Text
                     {
                         case HorizontalAlignment.Right:
                             {
-                                tabWidth = tabSeparator.IsAbsoluteTab ? ( width - x - unitWidth ) : Math.Max( 0, absoluteCurrentPosition - x - unitWidth );
+                                tabWidth = tabSeparator.IsAbsoluteTab ? Math.Max( 0, width - x - unitWidth ) : Math.Max( 0, absoluteCurrentPosition - x - unitWidth );
                                 break;
                             }
                         case HorizontalAlignment.Center:
@@ -1380,7 +1380,7 @@ namespace Xceed.Pdf.Layout.Text
 
             if( _heightIsFixed )
             {
-                float height = _height + ( _borders.Top.Width / 2 ) + _borders.Top.Distance + ( _borders.Bottom.Width / 2 ) + _borders.Bottom.Distance + _paddings.Top + _paddings.Bottom;
+                float height = _height - ( _borders.Top.Width / 2 ) - _borders.Top.Distance - ( _borders.Bottom.Width / 2 ) - _borders.Bottom.Distance - _paddings.Top - _paddings.Bottom;
 
                 switch( _verticalAlignment )
                 {

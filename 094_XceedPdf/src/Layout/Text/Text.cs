@@ -1330,7 +1330,7 @@ namespace Xceed.Pdf.Layout.Text
                         switch(tabPosition.Alignment)
                         {
                             case HorizontalAlignment.Right:
-                                tabWidth = tabSeparator.IsAbsoluteTab ? (width - x - estimatedTextWidth) : Math.Max(0, tabPositionValue - x - estimatedTextWidth);
+                                tabWidth = tabSeparator.IsAbsoluteTab ? Math.Max(0, width - x - estimatedTextWidth) : Math.Max(0, tabPositionValue - x - estimatedTextWidth);
                                 break;
 
                             case HorizontalAlignment.Center:
@@ -1423,10 +1423,10 @@ namespace Xceed.Pdf.Layout.Text
 
             if(_heightIsFixed)
             {
-                // The height used here adds the borders and paddings to _height a second time, so
-                // Middle and Bottom take them into account when working out the offset.
-                var height = _height + _borders.Top.Width / 2f + _borders.Top.Distance + _borders.Bottom.Width / 2f +
-                             _borders.Bottom.Distance + _paddings.Top + _paddings.Bottom;
+                // The inner height: _height less the borders and paddings, which the draw offset
+                // already adds above the lines.
+                var height = _height - _borders.Top.Width / 2f - _borders.Top.Distance - _borders.Bottom.Width / 2f -
+                             _borders.Bottom.Distance - _paddings.Top - _paddings.Bottom;
 
                 switch(_verticalAlignment)
                 {
