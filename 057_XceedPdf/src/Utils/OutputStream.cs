@@ -147,6 +147,13 @@ namespace Xceed.Pdf.Utils
           					if( b == '\\' )
             					_buffer[ _size++ ] = ( byte )'\\';
 
+          					// A carriage return is written as the two-byte escape \r.
+          					if( b == '\r' )
+          					{
+            					_buffer[ _size++ ] = ( byte )'\\';
+            					b = ( byte )'r';
+          					}
+
           					_buffer[ _size++ ] = b;
           					break;
         				}

@@ -111,8 +111,8 @@ namespace Xceed.Pdf.Utils
 					return;
 				}
                 
-				// Parentheses and backslash are preceded by a backslash; all other bytes pass
-				// through unchanged.
+				// Parentheses and backslash are preceded by a backslash, and a carriage return
+				// becomes \r; all other bytes pass through unchanged.
 				case StreamFormat.Escape:
 				{
 					if ( b == ( byte ) '(' ) 
@@ -123,6 +123,13 @@ namespace Xceed.Pdf.Utils
 
 					if ( b == ( byte ) '\\' ) 
 						_buffer[ _size++ ] = ( byte ) '\\';
+
+					// A carriage return is written as the two-byte escape \r.
+					if ( b == ( byte ) '\r' )
+					{
+						_buffer[ _size++ ] = ( byte ) '\\';
+						b = ( byte ) 'r';
+					}
 
 					_buffer[ _size++ ] = b;
 					return;

@@ -111,7 +111,7 @@ namespace Xceed.Pdf.Utils
                     _stream.WriteByte(hex2);
                     break;
                 case StreamFormat.Escape:
-                    // '(', ')' and '\' are the only bytes escaped, which keeps a literal string
+                    // '(', ')', '\' and CR are the bytes escaped, which keeps a literal string
                     // balanced and unterminated early; other bytes pass through unchanged.
                     if (b == (byte)'(') {
                         _stream.WriteByte((byte)'\\');
@@ -121,6 +121,11 @@ namespace Xceed.Pdf.Utils
                     }
                     if (b == (byte)'\\') {
                         _stream.WriteByte((byte)'\\');
+                    }
+                    // A carriage return is written as the two-byte escape \r.
+                    if (b == (byte)'\r') {
+                        _stream.WriteByte((byte)'\\');
+                        b = (byte)'r';
                     }
                     _stream.WriteByte(b);
                     break;
