@@ -361,6 +361,8 @@ namespace Xceed.SSH.Client
 				// Drops anything left in the queues, including a null end marker from an earlier
 				// channel close.
 				this.ClearReceivedData();
+				// A channel closed by an earlier run no longer counts as the session's end.
+				this.ChannelClosedEvent.Reset();
 
 				// The handlers are removed in OnChannelClosed, so every channel opened here must
 				// eventually close or they stay registered.
@@ -874,11 +876,14 @@ namespace Xceed.SSH.Client
 
 			public override void Close()
 			{
-				this.InteractiveSessionInternal.OutputStreamInternal = null;
+				if( this.InteractiveSessionInternal != null )
+				{
+					this.InteractiveSessionInternal.OutputStreamInternal = null;
 
-				// After this, arriving output is no longer queued, although packets already in the
-				// queue remain.
-				this.InteractiveSessionInternal.IgnoreOutputDataInternal = true;
+					// After this, arriving output is no longer queued, although packets already in the
+					// queue remain.
+					this.InteractiveSessionInternal.IgnoreOutputDataInternal = true;
+				}
 
 				base.Close();
 			}
@@ -898,8 +903,11 @@ namespace Xceed.SSH.Client
 
 			public override void Close()
 			{
-				this.InteractiveSessionInternal.ErrorStreamInternal = null;
-				this.InteractiveSessionInternal.IgnoreErrorDataInternal = true;
+				if( this.InteractiveSessionInternal != null )
+				{
+					this.InteractiveSessionInternal.ErrorStreamInternal = null;
+					this.InteractiveSessionInternal.IgnoreErrorDataInternal = true;
+				}
 
 				base.Close();
 			}
@@ -934,7 +942,8 @@ namespace Xceed.SSH.Client
 
 			public override void Close()
 			{
-				InteractiveSessionInternal.InputStreamInternal = null;
+				if( InteractiveSessionInternal != null )
+					InteractiveSessionInternal.InputStreamInternal = null;
 
 				base.Close();
 				this.InteractiveSessionInternal = null;
@@ -1025,6 +1034,7 @@ namespace Xceed.SSH.Client
 		protected string CommandInternal;
 		private bool m_connected;
 		private int m_timeout;
+		private SSHClient m_sshClient;
 		public event EventHandler CommandCompleted;
 
 		public ExecuteCommandSession( SSHClient sshClient )
@@ -1044,6 +1054,7 @@ namespace Xceed.SSH.Client
 			this.m_timeout = DefaultTimeout;
 
 			SSHClientInternal = sshClient;
+			m_sshClient = sshClient;
 
 			if( !string.IsNullOrEmpty( command ) )
 			{
@@ -1106,7 +1117,7 @@ namespace Xceed.SSH.Client
 			// after a disconnect.
 			if( this.ChannelInternal == null )
 			{
-				this.ConnectChannel( this.SSHClientInternal );
+				this.ConnectChannel( this.SSHClientInternal ?? this.m_sshClient );
 			}
 
 			this.PassEnvironmentVariable( environmentVariables );
