@@ -97,6 +97,9 @@ namespace Xceed.SSH.Client
       // read-ahead window. Negative values become large uints when cast and are then capped.
       set
       {
+        if( value == 0 )
+          throw new ArgumentOutOfRangeException( "value" );
+
         var newSize = ( uint )value;
         if( newSize > m_readBufferTargetSize )
           newSize = m_readBufferTargetSize;
