@@ -56,7 +56,7 @@ namespace Xceed.SSH.Client
 
     public override void Close()
     {
-      if( m_ownHandle )
+      if( m_ownHandle && SFtpClientInternal != null )
       {
         SFtpClientInternal.CloseHandle( HandleInternal );
         HandleInternal = null;
@@ -162,9 +162,8 @@ namespace Xceed.SSH.Client
       {
         if( offset < 0 )
         {
-          // Unsigned arithmetic: moving before offset 0 wraps to a huge value, which the clamp
-          // below turns into the file length.
-          dest = currentCurrentOffset - (ulong)-offset;
+          // Moving before offset 0 stops at the beginning of the stream.
+          dest = ( (ulong)-offset > currentCurrentOffset ) ? 0 : currentCurrentOffset - (ulong)-offset;
         }
         else
         {
@@ -175,7 +174,7 @@ namespace Xceed.SSH.Client
       {
         if( offset < 0 )
         {
-          dest = currentOffset - (ulong)-offset;
+          dest = ( (ulong)-offset > currentOffset ) ? 0 : currentOffset - (ulong)-offset;
         }
         else
         {
