@@ -21,8 +21,7 @@ namespace Xceed.SSH.Core
         SSHDataIntegrityMethods.HmacSHA225696DataIntegrity,
         SSHDataIntegrityMethods.HmacSHA2512DataIntegrity,
         SSHDataIntegrityMethods.HmacMD5DataIntegrity,
-        SSHDataIntegrityMethods.HmacMD596DataIntegrity,
-        SSHDataIntegrityMethods.NoDataIntegrity
+        SSHDataIntegrityMethods.HmacMD596DataIntegrity
       };
     public static readonly string[] DefaultDataIntegrityMethodsServerToClient = new string[]
       {
@@ -32,8 +31,7 @@ namespace Xceed.SSH.Core
         SSHDataIntegrityMethods.HmacSHA225696DataIntegrity,
         SSHDataIntegrityMethods.HmacSHA2512DataIntegrity,
         SSHDataIntegrityMethods.HmacMD5DataIntegrity,
-        SSHDataIntegrityMethods.HmacMD596DataIntegrity,
-        SSHDataIntegrityMethods.NoDataIntegrity
+        SSHDataIntegrityMethods.HmacMD596DataIntegrity
       };
   }
 }
