@@ -37,8 +37,7 @@ namespace Xceed.SSH.Core
 				SSHEncryptionMethods.TripleDesCtrEncryption,
 				SSHEncryptionMethods.ArcFour256Encryption,
 				SSHEncryptionMethods.ArcFour128Encryption,
-				SSHEncryptionMethods.ArcFourEncryption,
-				SSHEncryptionMethods.NoEncryption
+				SSHEncryptionMethods.ArcFourEncryption
       };
 
     public static readonly string[] DefaultEncryptionMethodsServerToClient = new string[]
@@ -57,8 +56,7 @@ namespace Xceed.SSH.Core
 				SSHEncryptionMethods.TripleDesCtrEncryption,
 				SSHEncryptionMethods.ArcFour256Encryption,
 				SSHEncryptionMethods.ArcFour128Encryption,
-				SSHEncryptionMethods.ArcFourEncryption,
-				SSHEncryptionMethods.NoEncryption
+				SSHEncryptionMethods.ArcFourEncryption
 		};
 	}
 }
