@@ -121,6 +121,7 @@ namespace Xceed.SSH.Core
 
       // Starting the reading thread
       m_endThreadEvent = new ManualResetEvent( false );
+      m_abortingReadThread = false;
 
       // A read thread that is still alive is reused, but the streams and the end event above are
       // replaced on every connect.
@@ -330,10 +331,10 @@ namespace Xceed.SSH.Core
       }
       catch( System.Exception ex3 )
       {
-        // Other exceptions are stored and traced along with their inner chain, but no
-        // end-of-stream marker is queued. A reader waiting on an empty queue is not woken by this
-        // path.
+        // Other exceptions are stored and traced along with their inner chain, and an
+        // end-of-stream marker is queued so a reader waiting on an empty queue is woken.
         this.m_readThreadException = ex3;
+        this.OnEndOfStream();
 
         string message = string.Format("-->{0}: {1}\n{2}",
           ex3.GetType().Name, ex3.Message, ex3.StackTrace);
