@@ -958,6 +958,12 @@ namespace Xceed.SSH.Core
 					}
 					finally
 					{
+						if (packetSelectorNode != null)
+						{
+							this.ReleasePacketSelectorNode(packetSelectorNode);
+							packetSelectorNode = null;
+						}
+
 						asyncOperation.OperationCompleted();
 					}
 				});
