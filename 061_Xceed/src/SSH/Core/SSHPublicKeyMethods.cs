@@ -34,9 +34,7 @@ namespace Xceed.SSH.Core
         SshEcDsaSecP256K1PublicKeyAlgorithm,
         SshEcDsaNistP256PublicKeyAlgorithm,
         SshRsaSha512PublicKeyAlgorithm,
-        SshRsaSha256PublicKeyAlgorithm,
-        SshDssPublicKeyAlgorithm,
-        SshRsaPublicKeyAlgorithm
+        SshRsaSha256PublicKeyAlgorithm
       };
   }
 }
