@@ -76,12 +76,17 @@ namespace Xceed.Tar.Streaming
             // Bytes consumed from the source by this attempt. They are subtracted from the item's
             // block span when the data is skipped.
             long readSize = 0;
+            long dataStart = source.Position;
 
             do
             {
                 retryRequested = false;
                 // A retry may run with a name changed by the path-exception handler.
                 name = newName;
+
+                if( source.Position != dataStart )
+                    source.Seek( dataStart - source.Position, System.IO.SeekOrigin.Current );
+
                 readSize = 0;
 
                 handler.AddReference();
@@ -389,8 +394,7 @@ namespace Xceed.Tar.Streaming
                     // box to the user allowing him to choose another action to execute.
                     ItemExceptionAction action = eventsSession.OnException( e );
 
-                    // A retry restarts the loop, but bytes already read from the source are not
-                    // re-read.
+                    // A retry restarts the loop from the start of the item's data.
                     if( action == ItemExceptionAction.Abort )
                     {
                         throw;
@@ -406,6 +410,8 @@ namespace Xceed.Tar.Streaming
                 }
             }
             while( retryRequested );
+
+            readSize = source.Position - dataStart;
 
 
             // Align the packet block on its (512 byte size) block boundary
