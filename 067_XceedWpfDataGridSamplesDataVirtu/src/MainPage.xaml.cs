@@ -112,7 +112,7 @@ namespace Xceed.Wpf.DataGrid.Samples.DataVirtualization
           {
             // Walks down from the top even key. With a count of 10 and start 0 it yields 8, 6, and
             // so on.
-            Int32 invertedStartIndex = ( m_itemCount - ( ( dataVirtualizationParams.AsyncQueryInfo.StartIndex + 1 ) * 2 ) );
+            Int32 invertedStartIndex = ( ( ( m_itemCount / 2 ) * 2 ) - ( ( dataVirtualizationParams.AsyncQueryInfo.StartIndex + 1 ) * 2 ) );
             Int32 invertedEndIndex = ( invertedStartIndex - ( dataVirtualizationParams.AsyncQueryInfo.RequestedItemCount * 2 ) ) + 2;
             for( Int32 x = invertedStartIndex; x >= invertedEndIndex; x -= 2 )
             {
@@ -138,7 +138,7 @@ namespace Xceed.Wpf.DataGrid.Samples.DataVirtualization
           else //isGroupPathPrincipalColumnNamePresent
           {
             // With a count of 10 and start 0, the walk yields 9, 7, and so on.
-            Int32 invertedStartIndex = ( m_itemCount - ( dataVirtualizationParams.AsyncQueryInfo.StartIndex * 2 ) ) - 1;
+            Int32 invertedStartIndex = ( ( ( m_itemCount / 2 ) * 2 ) - ( dataVirtualizationParams.AsyncQueryInfo.StartIndex * 2 ) ) - 1;
             Int32 invertedEndIndex = ( invertedStartIndex - ( dataVirtualizationParams.AsyncQueryInfo.RequestedItemCount * 2 ) ) + 2;
             for( Int32 x = invertedStartIndex; x >= invertedEndIndex; x = x - 2 )
             {
