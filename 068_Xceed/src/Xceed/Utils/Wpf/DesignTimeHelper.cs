@@ -188,6 +188,9 @@ namespace Xceed.Utils.Wpf
     /// </summary>
     private string ExtractHelpSummary( ref string errorLog, string memberName )
     {
+      if( m_XMLDocumentation == null )
+        return string.Empty;
+
       IEnumerable<XElement> topics = m_XMLDocumentation.Elements( "c" )
         .Where( topic => (string)topic.Attribute( "eid" ) == memberName && (string)topic.Attribute( "tid" ) == HelpTopicID );
 
