@@ -375,7 +375,9 @@ namespace Xceed.Tools.ResourceCenter
 			// Measure center content.
 			double min = Math.Min( availableSize.Width, availableSize.Height );
 			// The panel always asks for a square of the smaller available side. An infinite
-			// available size yields an infinite request.
+			// available size requests the smallest square that fits the ring around an empty center.
+			if( double.IsInfinity( min ) )
+				min = ( ( ItemSize == -1 ? m_largestChildSize : ItemSize ) + DistanceFromCenter + ( LassoMargin * 2 ) ) * 2;
 			Size sizeNeeded = new Size( min, min );
 			double centerSide = CalculateCenterSide( sizeNeeded );
 
