@@ -67,12 +67,14 @@ namespace Xceed.Zip.ReaderWriter
     {
       get
       {
-        // -1 means the total is unknown. The checked byte cast throws OverflowException above
-        // 255%, and a zero total divides by zero.
+        // -1 means the total is unknown. A zero total counts as complete, and the
+        // result never goes above 100.
         if( m_uncompressedSize == -1 )
           return -1;
+        else if( m_uncompressedSize == 0 )
+          return 100;
         else
-          return checked( (byte)( ( m_bytesProcessed * 100 ) / m_uncompressedSize ) );
+          return checked( (short)Math.Min( 100, ( m_bytesProcessed * 100 ) / m_uncompressedSize ) );
       }
     }
 
