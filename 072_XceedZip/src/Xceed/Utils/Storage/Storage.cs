@@ -415,9 +415,12 @@ namespace Xceed.Utils.Storage
         }
         catch( Exception ex )
         {
-          // readStream is still null when OnStorageFileOpened throws, so this Close call would
-          // itself throw a NullReferenceException.
-          readStream.Close();
+          // readStream is still null when OnStorageFileOpened throws, so the raw stream is closed
+          // instead.
+          if( readStream != null )
+            readStream.Close();
+          else if( stream != null )
+            stream.Close();
 
           throw new Exception( "Storage.OpenRead(): When attempting to prepare the opened stream for reading.", ex );
         }
@@ -524,9 +527,9 @@ namespace Xceed.Utils.Storage
 
               if( ( firstItem != null ) && ( (Object)firstItem != (Object)item ) )
               {
-                // A prefix entry may stay in place only if it is located after the current first
-                // entry. A prefix placed ahead of that entry requires a full rewrite.
-                m_canUpdateInPlace = ( location > firstItem.Location );
+                // A prefix entry may stay in place only if it is located before the current first
+                // entry. A prefix placed after that entry requires a full rewrite.
+                m_canUpdateInPlace = ( location < firstItem.Location );
               }
             }
 
