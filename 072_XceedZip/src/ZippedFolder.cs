@@ -240,10 +240,11 @@ namespace Xceed.Zip
       }
       set
       {
-        // Rejects undefined values before touching the item. Because Enum.IsDefined tests exact
-        // values, a combination of flags passes only if that combination is itself a defined
-        // member.
-        if( !Enum.IsDefined( typeof( ExtraHeaders ), value ) )
+        // Rejects undefined values before touching the item. Any combination of defined flags is
+        // accepted.
+        if( ( value & ( ExtraHeaders.Unicode | ExtraHeaders.FileTimes
+            | ExtraHeaders.ExtendedTimeStamp | ExtraHeaders.UTF8Filename
+            | ExtraHeaders.UTF8Comment ) ) != value )
           throw new ArgumentException( "Unknown extra header flag.", "ExtraHeaders" );
 
         using( ZipItemHandlerToken token = this.m_zipHandler.GetItemToken( this.m_fullName ) )
