@@ -74,6 +74,7 @@ namespace Xceed.Utils.Storage
       m_storage = storage;
 
       m_firstCommitDiskNumber = diskNumber;
+      m_currentDiskNumber = diskNumber;
 
       m_matchingFiles = new List<FilePair>();
 
