@@ -239,9 +239,9 @@ namespace Xceed.Utils.Threading
         numThreads = MultiThreadManager.MaxWaitObjects;
 
       // This runs after the upper caps, so a value of zero or less falls back to the processor
-      // count without being capped.
+      // count, itself capped at MaxThreads.
       if( numThreads < 1 )
-        numThreads = processors;
+        numThreads = Math.Min( processors, MultiThreadManager.MaxThreads );
 
       return numThreads;
     }
@@ -634,9 +634,10 @@ namespace Xceed.Utils.Threading
 
     private bool WriteBufferedCompletedItem( CMemBlocks2 memRef, UInt64 memRefIndexNumber )
     {
-      // A buffered result may be written only when it exists, has finished, and the lead thread is
-      // not streaming directly.
-      bool wroteBufferedCompletedItem = ( memRef != null && memRef.Defined == true && this.leadThreadDirectWrite == false );
+      // A buffered result may be written only when it exists, has finished, the lead thread is
+      // not streaming directly, and no earlier-submitted item is still running.
+      bool wroteBufferedCompletedItem = ( memRef != null && memRef.Defined == true && this.leadThreadDirectWrite == false
+        && ( this.threadIndices.Count == 0 || this.threads.List[ this.threadIndices[ 0 ] ].UpdateIndex > memRefIndexNumber ) );
 
       if( wroteBufferedCompletedItem == true )
       {
