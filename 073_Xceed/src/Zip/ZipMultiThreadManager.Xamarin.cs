@@ -251,13 +251,17 @@ namespace Xceed.Zip
         // true argument does not guarantee the items have finished when it returns.
         if( !waiting )
         {
-          m_multiThreadManager.ProcessItems( true );
-
-          lock( m_lock )
+          try
           {
-            // The flag is cleared only after the inner wait returns; if that wait throws, it stays
-            // set and later waiting calls return immediately.
-            m_waiting = false;
+            m_multiThreadManager.ProcessItems( true );
+          }
+          finally
+          {
+            lock( m_lock )
+            {
+              // The flag is cleared once the inner wait ends, whether it returns or throws.
+              m_waiting = false;
+            }
           }
         }
       }

@@ -157,12 +157,18 @@ namespace Xceed.Zip
 
         if( !isAlreadyWaiting )
         {
-          // The flag is set before this call and cleared after it; if this throws, m_waiting stays
-          // true and later waiting calls return immediately.
-          m_multiThreadManager.ProcessItems( true );
-          lock( m_lock )
+          // The flag is set before this call and cleared once it ends, whether it returns or
+          // throws.
+          try
           {
-            m_waiting = false;
+            m_multiThreadManager.ProcessItems( true );
+          }
+          finally
+          {
+            lock( m_lock )
+            {
+              m_waiting = false;
+            }
           }
         }
       }
