@@ -91,6 +91,7 @@ namespace Xceed.Utils.Storage
       FilePair pair = new FilePair( null, writingFile );
 
       this.m_matchingFiles.Add( pair );
+      m_currentDiskNumber = m_firstCommitDiskNumber;
       WritingFile = writingFile;
       m_currentStream = writingFile.OpenWrite( true, FileShare.None );
 
@@ -114,6 +115,7 @@ namespace Xceed.Utils.Storage
         // The list holds one entry per disk in order, so the first entry maps to the first commit
         // disk and each later entry to the next number.
         uint writingFileDiskNumber = m_firstCommitDiskNumber;
+        CommitFileException firstMoveFailure = null;
 
         foreach( FilePair pair in m_matchingFiles )
         {
@@ -139,9 +141,11 @@ namespace Xceed.Utils.Storage
 
             pair.WritingFile.MoveTo( temporaryEvents, tempItemExceptionAutoRetry, pair.MatchingFile, true );
           }
-          catch( CommitFileException )
+          catch( CommitFileException exception )
           {
             //most likely file locked, no retries left.
+            if( firstMoveFailure == null )
+              firstMoveFailure = exception;
           }
 
           // The disk number advances even when the move failed, keeping later segments matched to
@@ -150,6 +154,9 @@ namespace Xceed.Utils.Storage
         }
 
 
+
+        if( firstMoveFailure != null )
+          throw firstMoveFailure;
 
         OnSpannedCommitMoveWritingFilesCompleted( m_session, m_storage, m_matchingFiles );
       }
