@@ -490,13 +490,13 @@ namespace Xceed.Utils.Storage
             m_canUpdateInPlace &= (item.State != StorageItemState.NeedRepack);
 
             // A prefix item must come before the other items. Updating in place stays possible
-            // only if this item is the first item or sorts after it.
+            // only if this item is the first item or sorts before it.
             if (item.IsPrefixItem && m_canUpdateInPlace)
             {
               StorageItem firstItem = this.FirstItem;
 
               if ((firstItem != null) && (firstItem != item))
-                m_canUpdateInPlace = (location > firstItem.Location);
+                m_canUpdateInPlace = (location < firstItem.Location);
             }
 
             //can't update in-place if we have data or we are split/spanned
