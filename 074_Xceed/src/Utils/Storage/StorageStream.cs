@@ -203,7 +203,8 @@ namespace Xceed.Utils.Storage
       if( ( read == 0 ) &&
           ( count > 0 ) &&
           m_storage.HaveLastDiskNumber &&
-          ( m_storage.LastDiskNumber > 0 ) )
+          ( m_storage.LastDiskNumber > 0 ) &&
+          ( m_storage.CurrentDiskNumber < m_storage.LastDiskNumber ) )
       {
         this.ChangeDisk( m_storage.CurrentDiskNumber + 1, DiskRequiredReason.Reading );
 
