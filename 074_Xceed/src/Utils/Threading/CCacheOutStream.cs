@@ -97,6 +97,12 @@ namespace Xceed.Utils.Threading
       return MyWrite(kCacheBlockSize - ((UInt32)_cachedPos & (kCacheBlockSize - 1)));
     }
 
+    private static void CheckError(UInt32 error)
+    {
+      if (error != 0)
+        throw new IOException("Writing to the underlying stream failed with code " + error + ".");
+    }
+
     #region Dispose
     public void Dispose()
     {
@@ -152,7 +158,7 @@ namespace Xceed.Utils.Threading
         // A write before the cached range cannot be merged, so the cache is emptied first.
         if (_virtPos < _cachedPos)
         {
-          FlushCache();
+          CheckError(FlushCache());
         }
         else
         {
@@ -163,7 +169,7 @@ namespace Xceed.Utils.Threading
             // overwrite those bytes.
             if (virtOffset < _phySize)
             {
-              FlushCache();
+              CheckError(FlushCache());
             }
             else
               beginVirtPos = virtOffset;
@@ -189,7 +195,7 @@ namespace Xceed.Utils.Threading
             curSize = (UInt32)(_virtPos - virtOffset);
           if (curSize == 0) break;
           while (curSize > kCacheSize - _cachedSize)
-            MyWriteBlock();
+            CheckError(MyWriteBlock());
           Array.Clear(_cache, (Int32)startPos, (Int32)curSize);
           _cachedSize += curSize;
         }
@@ -209,7 +215,7 @@ namespace Xceed.Utils.Threading
       else
       {
         if (_cachedSize == kCacheSize)
-          MyWriteBlock();
+          CheckError(MyWriteBlock());
 
         UInt32 startPos = (UInt32)(_cachedPos) & kCacheMask;
         if (startPos > startPos1)
