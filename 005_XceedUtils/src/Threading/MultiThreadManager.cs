@@ -389,7 +389,8 @@ namespace Xceed.Utils.Threading
               using( Stream progressSpecOutStream = item.OpenPhysicalDestination() )
               {
                 ISequentialWriteStream writerSpecOutStream = new GenericSequentialWriteStream( progressSpecOutStream );
-                blocks2.WriteToStream( memManager, memManager.GetBlockSize(), writerSpecOutStream );
+                if( blocks2.WriteToStream( memManager, memManager.GetBlockSize(), writerSpecOutStream ) != 0 )
+                  throw new IOException( "Writing buffered blocks to the output stream failed." );
               }
             }
 

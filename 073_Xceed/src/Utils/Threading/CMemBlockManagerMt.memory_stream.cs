@@ -41,7 +41,9 @@ namespace Xceed.Utils.Threading
     {
       // Buffered data is written before real-stream mode is turned on, so the destination receives
       // the bytes in order.
-      this.Blocks.WriteToStream( this._memManager, this._memManager.GetBlockSize(), this.OutSeqStream );    
+      uint res = this.Blocks.WriteToStream( this._memManager, this._memManager.GetBlockSize(), this.OutSeqStream );
+      if( res != 0 )
+        throw new IOException( "Writing buffered blocks to the output stream failed with code " + res + "." );
       this.Blocks.Free( this._memManager );
       this.SetRealStreamMode();
     }

@@ -64,7 +64,9 @@ namespace Xceed.Utils.Threading
     /// </summary>
     public void WriteToRealStream()
     {
-      Blocks.WriteToStream(_memManager, _memManager.GetBlockSize(), OutSeqStream);
+      UInt32 res = Blocks.WriteToStream(_memManager, _memManager.GetBlockSize(), OutSeqStream);
+      if (res != 0)
+        throw new IOException("Writing buffered blocks to the output stream failed with code " + res + ".");
       Blocks.Free(_memManager);
       SetRealStreamMode();
     }

@@ -661,7 +661,8 @@ namespace Xceed.Utils.Threading
           {
             ISequentialWriteStream outStream = new GenericSequentialWriteStream( dest );
 
-            memRef.WriteToStream( this.memManager, this.memManager.GetBlockSize(), outStream );
+            if( memRef.WriteToStream( this.memManager, this.memManager.GetBlockSize(), outStream ) != 0 )
+              throw new IOException( "Writing buffered blocks to the output stream failed." );
           }
         }
 
