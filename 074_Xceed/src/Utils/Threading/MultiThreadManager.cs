@@ -235,21 +235,21 @@ namespace Xceed.Utils.Threading
     }
 
     /// <summary>
-    /// Values above MaxThreads are clamped; zero or negative falls back to the processor count,
-    /// which is not clamped.
+    /// Zero or negative falls back to the processor count; the result is then clamped to
+    /// MaxThreads.
     /// </summary>
     public static int ComputeEffectiveNumThreads( int numThreads )
     {
       int processorCount = Environment.ProcessorCount;
+
+      if( numThreads < 1 )
+        numThreads = processorCount;
 
       if( numThreads > MultiThreadManager.MaxThreads )
         numThreads = MultiThreadManager.MaxThreads;
 
       if( numThreads > MultiThreadManager.MaxWaitObjects )
         numThreads = MultiThreadManager.MaxWaitObjects;
-
-      if( numThreads < 1 )
-        numThreads = processorCount;
 
       return numThreads;
     }
