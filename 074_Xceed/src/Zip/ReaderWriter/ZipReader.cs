@@ -407,6 +407,10 @@ namespace Xceed.Zip.ReaderWriter
         // skip data descriptor if it exists 
         if( m_currentZipItemLocalHeader.IsFolder )
         {
+          // A folder's data is never read, so its start-of-data marker is released here.
+          m_slidingWindowStream.RemoveRelativePosition( m_startOfDataPosition );
+          m_startOfDataPosition = null;
+
           ZipSignatureType signatureType;
           object position = m_slidingWindowStream.AddRelativePosition();
           if( this.ReadSignature( out signatureType ) && ( signatureType == ZipSignatureType.DataDescriptor ) )
