@@ -58,10 +58,12 @@ namespace Xceed.Zip.ReaderWriter
             if( m_uncompressedSize == -1 )
                return -1;
 
-            // For example, 50 processed of 200 gives 25. The checked Byte cast throws
-            // OverflowException once the ratio passes 255. A total of 0 causes a
-            // DivideByZeroException because the division is on Int64.
-            return checked( (Byte)( ( m_bytesProcessed * 100 ) / m_uncompressedSize ) );
+            if( m_uncompressedSize == 0 )
+               return 100;
+
+            // For example, 50 processed of 200 gives 25; more bytes than the total give 100. A
+            // total of 0 is reported as fully processed above.
+            return checked( (Byte)Math.Min( 100, ( m_bytesProcessed * 100 ) / m_uncompressedSize ) );
          }
       }
 
