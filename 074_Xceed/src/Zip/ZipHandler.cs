@@ -996,7 +996,16 @@ namespace Xceed.Zip
 				mg_zipHandlerTable.Add( tableKey, newHandler );
 				// Refresh runs while the table lock is held, so a concurrent request for the same
 				// file waits until the directory has been read.
-				newHandler.Refresh( session ); // Reads the central directory
+				try
+				{
+					newHandler.Refresh( session ); // Reads the central directory
+				}
+				catch
+				{
+					mg_zipHandlerTable.Remove( tableKey );
+					newHandler.Dispose();
+					throw;
+				}
 				return newHandler;
 			}
 		}
@@ -1921,6 +1930,7 @@ namespace Xceed.Zip
 								try
 								{
 									currentFile.Name = newFile.Name;
+									action = ItemExceptionAction.Ignore;
 								}
 								catch( Exception exception )
 								{
