@@ -1379,11 +1379,11 @@ namespace Xceed.Zip
         throw new ArgumentNullException( "endHeader" );
 
       int size = 0;
-      // The central record is written before the disk number is read, so a record that crosses
+      // The disk number is read before the central record is written, so a record that crosses
       // onto a new span is counted on the disk where it ends.
-      long offset = m_header.WriteCentralHeader( stream, out size );
-
       uint currentDisk = storage.CurrentDiskNumber;
+
+      long offset = m_header.WriteCentralHeader( stream, out size );
 
       // If this is the first Central Header being added, set the offset
       // and disk number accordingly.

@@ -993,11 +993,11 @@ namespace Xceed.Zip
 
       int headerSize = 0;
 
-      long headerOffset = m_header.WriteCentralHeader( stream, out headerSize );
-
-      // diskNumber is read just before the comparison below, so that test is always false as
-      // written.
+      // diskNumber is read before the header is written, so a switch to a new disk while writing
+      // it is detected below.
       uint diskNumber = storage.CurrentDiskNumber;
+
+      long headerOffset = m_header.WriteCentralHeader( stream, out headerSize );
 
       // The first central header sets the directory's offset and its starting disk.
       if( endHeader.CentralHeadersTotal == 0 )
