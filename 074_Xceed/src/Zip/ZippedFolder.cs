@@ -333,9 +333,8 @@ namespace Xceed.Zip
         {
           using( ZipItemHandlerToken token = m_zipHandler.GetItemToken( m_fullName ) )
           {
-            // A persistent flag maps to Implicit. Setting anything other than Explicit sets the
-            // flag.
-            return ( token.ItemHandler.FolderPersistent ? FolderPersistence.Implicit : FolderPersistence.Explicit );
+            // A persistent flag maps to Explicit. Setting Explicit sets the flag.
+            return ( token.ItemHandler.FolderPersistent ? FolderPersistence.Explicit : FolderPersistence.Implicit );
           }
         }
         catch( Exception exception )
@@ -352,7 +351,7 @@ namespace Xceed.Zip
         {
           using( ZipItemHandlerToken token = m_zipHandler.GetItemToken( m_fullName ) )
           {
-            token.ItemHandler.FolderPersistent = ( value != FolderPersistence.Explicit );
+            token.ItemHandler.FolderPersistent = ( value == FolderPersistence.Explicit );
           }
         }
         catch( Exception exception )
