@@ -132,6 +132,7 @@ namespace Xceed.Compression
           else
           {
             compressedCount = (int)outputLength;
+            m_outputStream.SetLength( 0 );
           }
         }
       }
