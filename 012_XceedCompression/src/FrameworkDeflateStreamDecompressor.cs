@@ -144,7 +144,10 @@ namespace Xceed.Compression
         // If the worker has already finished, the new input is not written, and endOfData is
         // forced to true for the caller.
         if( !endOfData && completed )
+        {
           endOfData = true;
+          remaining = count;
+        }
         else
         {
           if( count > 0 )
@@ -204,9 +207,6 @@ namespace Xceed.Compression
 
 				if( decompressedSize > 0 )
 					decompressed = decompressedBuffer;
-
-        // Reports the bytes left unconsumed in the pipe once the worker is done, as set above.
-        remaining = completed ? m_pipeStream.Count : 0;
       }
       catch( CompressionException )
       {

@@ -174,6 +174,7 @@ namespace Xceed.Compression
         {
           // The background decompressor is done: report the end of the data.
           endOfData = true;
+          remaining = count;
         }
         else
         {
@@ -207,8 +208,7 @@ namespace Xceed.Compression
           if( ex != null )
             throw new CompressionException( "An exception was thrown in the framework decompresser background thread. See the InnerException for details. ", ex );
 
-          // Input still in the pipe after completion belongs after the deflate data; this count is
-          // later set back to 0.
+          // Input still in the pipe after completion belongs after the deflate data.
           if( hasCompleted )
             remaining += this.m_pipeStream.Count;
         }
@@ -258,10 +258,6 @@ namespace Xceed.Compression
 
         if( result > 0 )
           decompressed = data;
-
-        // Always zero on return, so the caller's m_remainingOffset does not include unread pipe
-        // bytes.
-        remaining = 0;
       }
       catch( CompressionException )
       {

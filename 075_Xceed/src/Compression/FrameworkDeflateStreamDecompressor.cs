@@ -207,6 +207,7 @@ namespace Xceed.Compression
         if( !endOfData && completed )
         {
           endOfData = true;
+          remaining = count;
         }
         else
         {
@@ -294,8 +295,6 @@ namespace Xceed.Compression
         {
           decompressed = buffer2;
         }
-
-        remaining = 0;
       }
       catch( CompressionException )
       {
