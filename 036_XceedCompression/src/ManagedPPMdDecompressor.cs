@@ -87,7 +87,7 @@ namespace Xceed.Compression
       allocatorSize = (int)(header >> 4);
       header = stream.ReadByte(); // second byte
 
-      allocatorSize = ((int)((uint)header << 4) | (int)(allocatorSize)) + 1;
+      allocatorSize = ((int)((uint)(header & 0xf) << 4) | (int)(allocatorSize)) + 1;
       method = (Xceed.Compression.PPMd.ModelRestorationMethod)(header >> 4);
 
       // Only the second read is tested; false means it returned -1 at end of stream.

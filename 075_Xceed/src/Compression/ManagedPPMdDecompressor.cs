@@ -72,7 +72,7 @@ namespace Xceed.Compression
       // Read the second byte to get the allocator size and model restoration method
       firstByte = stream.ReadByte( );
 
-      allocatorSize = ( ( ( firstByte << 4 ) | allocatorSize ) + 1 );
+      allocatorSize = ( ( ( ( firstByte & 0xF ) << 4 ) | allocatorSize ) + 1 );
 
       method = (ModelRestorationMethod)( firstByte >> 4 );
 
