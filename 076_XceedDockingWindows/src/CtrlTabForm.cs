@@ -178,7 +178,7 @@ namespace Xceed.DockingWindows
 
 		private void SetListFocus()
 		{
-			if(ShowMdiList)
+			if(ShowMdiList && m_mdiList.Items.Count > 0)
 			{
 				m_mdiList.Focus();
 				SetSelectDefaultItem(m_mdiList);
