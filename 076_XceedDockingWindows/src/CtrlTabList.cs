@@ -153,7 +153,7 @@ namespace Xceed.DockingWindows
 		{
 			int selectedItemIndex = Items.IndexOf( m_selectedItem ); 
 			// A null or removed selection leaves the scroll position as it is.
-			if( selectedItemIndex == -1 )
+			if( selectedItemIndex == -1 || m_visibleItemCount <= 0 )
 			{
 				return;
 			}
@@ -394,7 +394,7 @@ namespace Xceed.DockingWindows
 			// on one item activates it.
 			if(SelectedItem != null)
 			{
-				if(SelectedItem.Bounds.Contains(e.Location))
+				if(GetItemAtPoint(e.Location) == SelectedItem)
 				{
 					OnItemClick();
 				}
