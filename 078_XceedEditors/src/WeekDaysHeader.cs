@@ -38,6 +38,7 @@ namespace Xceed.Editors
 
 			m_firstDayOfWeek = template.m_firstDayOfWeek;
 			m_maxDayNameChars = template.m_maxDayNameChars;
+			m_defaultDayNamesMode = template.m_defaultDayNamesMode;
 		}
 
 		#region Public properties and methods
