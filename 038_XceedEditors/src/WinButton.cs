@@ -2617,7 +2617,7 @@ namespace Xceed.Editors
           rectangle.Left + this.Margins.Left,
           rectangle.Top + this.Margins.Top,
           rectangle.Width - this.Margins.Right - this.Margins.Left,
-          rectangle.Bottom - this.Margins.Bottom - this.Margins.Top );
+          rectangle.Height - this.Margins.Bottom - this.Margins.Top );
       }
 
       try

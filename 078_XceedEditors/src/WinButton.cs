@@ -2682,7 +2682,7 @@ namespace Xceed.Editors
         textRect = new Rectangle( textRect.Left + this.Margins.Left,
                                   textRect.Top + this.Margins.Top,
                                   textRect.Width - this.Margins.Right - this.Margins.Left,
-                                  textRect.Bottom - this.Margins.Bottom - this.Margins.Top );
+                                  textRect.Height - this.Margins.Bottom - this.Margins.Top );
       }
 
       try
