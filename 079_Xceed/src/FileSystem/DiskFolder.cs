@@ -1199,16 +1199,22 @@ namespace Xceed.FileSystem
         throw new FileSystemException( "The file could not be deleted because it is currently in use.", this, inner );
       }
 
-      // After deletion, the local dates and attributes are cached with defaults and marked known,
+      // After deletion, the dates and attributes are cached with defaults and marked known,
       // so reading them does not touch the missing folder.
       m_creationTime = DateTime.MinValue;
       m_knowsCreationTime = true;
+      m_creationTimeUtc = DateTime.MinValue;
+      m_knowsCreationTimeUtc = true;
 
       m_lastAccessTime = DateTime.MinValue;
       m_knowsLastAccessTime = true;
+      m_lastAccessTimeUtc = DateTime.MinValue;
+      m_knowsLastAccessTimeUtc = true;
 
       m_lastWriteTime = DateTime.MinValue;
       m_knowsLastWriteTime = true;
+      m_lastWriteTimeUtc = DateTime.MinValue;
+      m_knowsLastWriteTimeUtc = true;
 
       m_attributes = FileAttributes.Directory | FileAttributes.Normal;
       m_knowsAttributes = true;
@@ -1306,7 +1312,7 @@ namespace Xceed.FileSystem
     #region protected override void DoRefresh( FileSystemEventsSession session )
 
     /// <summary>
-    /// The next read of attributes or local dates goes back to disk.
+    /// The next read of attributes or dates goes back to disk.
     /// </summary>
     protected override void DoRefresh( FileSystemEventsSession session )
     {
@@ -1315,6 +1321,9 @@ namespace Xceed.FileSystem
       m_knowsCreationTime = false;
       m_knowsLastWriteTime = false;
       m_knowsLastAccessTime = false;
+      m_knowsCreationTimeUtc = false;
+      m_knowsLastWriteTimeUtc = false;
+      m_knowsLastAccessTimeUtc = false;
     }
 
     #endregion protected override void DoRefresh( FileSystemEventsSession session )

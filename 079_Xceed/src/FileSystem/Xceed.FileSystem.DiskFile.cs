@@ -1363,14 +1363,20 @@ namespace Xceed.FileSystem
 			}
 
 			// After a delete, MinValue dates and Normal attributes are cached as known, so reads
-			// skip the disk and DoCreate does not reapply these local dates. Size stays unknown,
+			// skip the disk and DoCreate does not reapply these dates. Size stays unknown,
 			// so the next Size read throws ItemDoesNotExistException.
 			this.m_creationTime = DateTime.MinValue;
 			this.m_knowsCreationTime = true;
+			this.m_creationTimeUtc = DateTime.MinValue;
+			this.m_knowsCreationTimeUtc = true;
 			this.m_lastAccessTime = DateTime.MinValue;
 			this.m_knowsLastAccessTime = true;
+			this.m_lastAccessTimeUtc = DateTime.MinValue;
+			this.m_knowsLastAccessTimeUtc = true;
 			this.m_lastWriteTime = DateTime.MinValue;
 			this.m_knowsLastWriteTime = true;
+			this.m_lastWriteTimeUtc = DateTime.MinValue;
+			this.m_knowsLastWriteTimeUtc = true;
 			this.m_attributes = FileAttributes.Normal;
 			this.m_knowsAttributes = true;
 			this.m_size = 0;
