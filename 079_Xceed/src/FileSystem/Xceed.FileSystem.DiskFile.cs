@@ -1319,11 +1319,13 @@ namespace Xceed.FileSystem
 			//no reason to refresh anything.
 			//We rely on System.IO.FileInfo/DirectoryInfo that does it all for us.
 			this.m_knowsAttributes = false;
-			// Only local dates, attributes and size are marked unknown. The UTC date flags are
-			// left as they are.
+			// Local and UTC dates, attributes and size are marked unknown.
 			this.m_knowsCreationTime = false;
 			this.m_knowsLastWriteTime = false;
 			this.m_knowsLastAccessTime = false;
+			this.m_knowsCreationTimeUtc = false;
+			this.m_knowsLastWriteTimeUtc = false;
+			this.m_knowsLastAccessTimeUtc = false;
 			this.m_knowsSize = false;
 		}
 
@@ -1864,8 +1866,9 @@ namespace Xceed.FileSystem
 				lastAccessDateTime = null;
 			}
 
-			// There is no Refresh before Exists. The cache below is updated even when the file is
-			// missing.
+			// Exists is read after Refresh, so a file created since the last check is seen. The
+			// cache below is updated even when the file is missing.
+			this.m_info.Refresh();
 			if( this.m_info.Exists )
 			{
 				try
