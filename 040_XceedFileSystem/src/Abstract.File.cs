@@ -468,10 +468,12 @@ namespace Xceed.FileSystem
       this.DoCopyToSetup( session, destination, replaceExistingFiles, null, out sourceStream, out destinationFile, out destinationStream, out created, out buffer, out bufferOffset, out bufferSize );
 
       Exception exception;
+      bool loopEnded = false;
 
       try
       {
         this.DoCopyToLoop( session, destination, replaceExistingFiles, sourceStream, destinationFile, destinationStream, created, buffer, bufferOffset, bufferSize, null, true, out exception, null );
+        loopEnded = true;
       }
       finally
       {
@@ -480,6 +482,11 @@ namespace Xceed.FileSystem
 
         if( destinationStream != null )
           destinationStream.Close();
+
+        // When the loop throws, a destination created by this copy is removed before the
+        // exception leaves this method.
+        if( loopEnded == false )
+          this.DoCopyToComplete( session, destination, replaceExistingFiles, destinationFile, created, false, null );
       }
 
       // The streams are closed before completion, so a failed copy can delete the destination

@@ -353,10 +353,12 @@ namespace Xceed.FileSystem
       DoCopyToSetup( session, destination, replaceExistingFiles, null, out sourceStream, out destinationPublic, out destinationStream, out created, out buffer, out bufferOffset, out bufferSize );
 
       Exception exception;
+      bool loopEnded = false;
       try
       {
         // do the nominal loop
         DoCopyToLoop( session, destination, replaceExistingFiles, sourceStream, destinationPublic, destinationStream, created, buffer, bufferOffset, bufferSize, null, true, out exception, null );
+        loopEnded = true;
       }
       finally
       {
@@ -366,6 +368,11 @@ namespace Xceed.FileSystem
           sourceStream.Close();
         if( destinationStream != null )
           destinationStream.Close();
+
+        // When the loop throws, a destination created by this copy is removed before the
+        // exception leaves this method.
+        if( loopEnded == false )
+          DoCopyToComplete( session, destination, replaceExistingFiles, destinationPublic, created, false, null );
       }
 
       // cleanup.
