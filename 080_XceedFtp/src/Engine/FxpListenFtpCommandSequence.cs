@@ -13,6 +13,7 @@ namespace Xceed.Ftp.Engine
     protected FxpListenFtpCommandSequence( FxpListenFtpCommandSequence template )
       : base( template )
     {
+      m_passiveCommand = ( FxpPassiveFtpCommand )this.FindCommand( typeof( FxpPassiveFtpCommand ) );
     }
 
     #region Public Properties
