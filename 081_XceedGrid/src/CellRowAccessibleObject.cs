@@ -51,7 +51,12 @@ namespace Xceed.Grid
       // index above 0 is only in range when columns were counted.
       index--;
 
-      return cellRow.Cells[ grid.Columns.GetColumnAtVisibleIndex( index ).FieldName ].AccessibilityObject;
+      Column column = grid.Columns.GetColumnAtVisibleIndex( index );
+
+      if( column == null )
+        return null;
+
+      return cellRow.Cells[ column.FieldName ].AccessibilityObject;
     }
 
     /// <summary>
