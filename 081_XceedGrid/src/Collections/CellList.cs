@@ -491,11 +491,13 @@ namespace Xceed.Grid.Collections
       // Therefore, we reset the matching information to indicate that we no longer match to Columns.
       m_matchWithColumn = false;
 
-      // The loop runs backward over the indexer, which may create missing cells; it detaches every
-      // cell before the base clear.
+      // The loop runs backward over the raw items, skipping collected cells; it detaches every
+      // live cell before the base clear.
       for( int i = this.Count - 1; i >= 0; --i )
       {
-        Cell cell = this[ i ];
+        Cell cell = this.GetRawItem( i ) as Cell;
+        if( cell == null )
+          continue;
         cell.SetParentColumn( null );
         cell.SetParentRow( null );
       }
@@ -603,14 +605,18 @@ namespace Xceed.Grid.Collections
       bool isWeakRef;
       Cell cell = this.GetRawItem( oldIndex, out isWeakRef ) as Cell;
 
+      int count = this.Count;
+
       // Remove the Cell to move.
       this.ArrayRemoveAt( oldIndex );
 
+      int insertIndex = Math.Min( newIndex, count - 1 );
+
       // Insert the Cell at its new position.
       if( ( cell != null ) && ( isWeakRef != false ) )
-        this.ArrayInsert( newIndex, new WeakReference( cell ) );
+        this.ArrayInsert( insertIndex, new WeakReference( cell ) );
       else
-        this.ArrayInsert( newIndex, cell );
+        this.ArrayInsert( insertIndex, cell );
 
       // A cell crossing the linked boundary moves the boundary by one. For example, with the
       // boundary at 2, Move(3, 0) raises it to 3.
