@@ -2842,6 +2842,9 @@ namespace Xceed.Grid
 
 					DetailGrid subGrid = ( detailGrids == null ) ? null : detailGrids[ ( int )detailGridIndex[ currentLevel ] ];
 
+					if( subGrid == null )
+						continue;
+
 					int rowWidth = this.GetFittedWidthOfSynchronizedDetail( columnIndex, subGrid, detailGridIndex, nextLevel, mode, graphics, printing );
 
 					maxWidth = System.Math.Max( maxWidth, rowWidth );
