@@ -33,6 +33,13 @@ namespace Xceed.Grid.Editors.Expressions
 				throw new ArgumentOutOfRangeException( "operand", operand, "The operand must be a whole number greater than or equal to 0." );
 			}
 
+			// Above 170 the product overflows to infinity, so deep recursion is not needed; this also
+			// covers infinity and operands too large to step down by one in double precision.
+			if( operand > 170 )
+			{
+				return double.PositiveInfinity;
+			}
+
 			// Both 0! and 1! are 1, which ends the recursion; for example 4 gives 4 * 3 * 2 * 1 =
 			// 24.
 			if( operand <= 1 )
