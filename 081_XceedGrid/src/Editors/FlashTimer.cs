@@ -21,6 +21,13 @@ namespace Xceed.Grid.Editors
 		static protected void OnTimer( object data )
 		{
 			FlashTimerData timerData = ( FlashTimerData )data;
+
+			if( timerData.Control.InvokeRequired )
+			{
+				timerData.Control.BeginInvoke( new TimerCallback( FlashTimer.OnTimer ), new object[] { data } );
+				return;
+			}
+
 			// Restores only while the flashing colour is still set, so a background changed
 			// elsewhere during the flash is kept.
 			if( timerData.Control.BackColor == timerData.FlashingColor )
