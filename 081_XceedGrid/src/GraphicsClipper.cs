@@ -45,7 +45,7 @@ namespace Xceed.Grid
 
         private void Dispose( bool disposing )
         {
-            if( m_graphics != null )
+            if( disposing && m_graphics != null )
             {
                 try
                 {
