@@ -1057,7 +1057,7 @@ namespace Xceed.Grid
 						// If the manifest resource is missing, the cache stays null and the lookup
 						// is repeated on every call; callers must accept a null default icon.
 						if( stream != null )
-							GridControl.m_defaultErrorIcon = new Icon( stream, AutomaticScrollZone, AutomaticScrollZone );
+							GridControl.m_defaultErrorIcon = new Icon( stream, SystemInformation.SmallIconSize );
 					}
 				}
 

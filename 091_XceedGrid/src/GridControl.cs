@@ -756,7 +756,7 @@ namespace Xceed.Grid
 					using( Stream iconStream = GridControl.GridControlType.Assembly.GetManifestResourceStream( "Xceed.Grid.Bitmaps.Error.ico" ) )
 					{
 						if( iconStream != null )
-							m_defaultErrorIcon = new Icon( iconStream, GridControl.AutomaticScrollZone, GridControl.AutomaticScrollZone );
+							m_defaultErrorIcon = new Icon( iconStream, SystemInformation.SmallIconSize );
 					}
 				}
 
