@@ -814,11 +814,9 @@ namespace Xceed.Grid
       }
     }
 
-    /// <summary>
-    /// Unlike the other ShouldSerialize methods, this one is internal and not hidden from the
-    /// designer.
-    /// </summary>
-    internal bool ShouldSerializeOverrideUIStyle()
+    [Browsable( false )]
+    [EditorBrowsable( EditorBrowsableState.Never )]
+    public bool ShouldSerializeOverrideUIStyle()
     {
       return Properties.Contains( OverrideUIStylePropertyKey );
     }

@@ -1042,7 +1042,9 @@ namespace Xceed.Grid
          }
       }
 
-      internal bool ShouldSerializeOverrideUIStyle()
+      [Browsable( false )]
+      [EditorBrowsable( EditorBrowsableState.Never )]
+      public bool ShouldSerializeOverrideUIStyle()
       {
          return this.Properties.Contains( OverrideUIStylePropertyKey );
       }

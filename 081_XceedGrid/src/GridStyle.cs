@@ -192,7 +192,9 @@ namespace Xceed.Grid
       }
     }
 
-    internal bool ShouldSerializeClipCurrentCellSelection()
+    [EditorBrowsable( EditorBrowsableState.Never )]
+    [Browsable( false )]
+    public bool ShouldSerializeClipCurrentCellSelection()
     {
       return this.Properties.Contains( GridStyle.ClipCurrentCellSelectionPropertyKey );
     }
@@ -252,7 +254,9 @@ namespace Xceed.Grid
       }
     }
 
-    internal bool ShouldSerializeShowFocusRectangle()
+    [EditorBrowsable( EditorBrowsableState.Never )]
+    [Browsable( false )]
+    public bool ShouldSerializeShowFocusRectangle()
     {
       return this.Properties.Contains( GridStyle.ShowFocusRectanglePropertyKey );
     }

@@ -748,11 +748,8 @@ namespace Xceed.Grid
 			}
 		}
 
-		/// <summary>
-		/// Internal, unlike the other ShouldSerialize methods. It has the same meaning as
-		/// IsOverrideUIStyleDefined.
-		/// </summary>
-		internal bool ShouldSerializeOverrideUIStyle()
+		[EditorBrowsable( EditorBrowsableState.Never ), Browsable( false )]
+		public bool ShouldSerializeOverrideUIStyle()
 		{
 			return this.Properties.Contains( GridElementStyle.OverrideUIStylePropertyKey );
 		}
