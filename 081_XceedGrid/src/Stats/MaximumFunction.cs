@@ -41,11 +41,11 @@ namespace Xceed.Grid.Stats
         }
         else if( m_dataComparer != null )
         {
-          // The comparer path compares and stores the unconverted value, while the first value
-          // stored is the converted one.
-          if( m_dataComparer.Compare( value, m_max ) > 0 )
+          // The comparer path compares and stores the converted value, like the first value
+          // stored.
+          if( m_dataComparer.Compare( newValue, m_max ) > 0 )
           {
-            m_max = value;
+            m_max = newValue;
           }
         }
         else
