@@ -278,6 +278,8 @@ namespace Xceed.Grid.Viewers
       if( this.IsPropertyDefined( ValueMemberPropertyKey ) )
       {
         this.RemovePropertyValue( ValueMemberPropertyKey );
+        if( m_dataBindingManager != null )
+          this.DataBindingManager_DataChanged( m_dataBindingManager, new DataChangedEventArgs( DataChangeType.Reset, -1, -1 ) );
         this.OnValueMemberChanged( EventArgs.Empty );
       }
     }
@@ -910,10 +912,8 @@ namespace Xceed.Grid.Viewers
 			{
 				// A stored string is returned at once; only a miss goes on to format and store the
 				// text.
-				result = m_displayTextDictionary[ keyValue ] as string;
-
-				if( result != null )
-					return result;
+				if( m_displayTextDictionary.Contains( keyValue ) )
+					return m_displayTextDictionary[ keyValue ] as string;
 			}
 
 			// The display value doesn't exist yet, so create it now...
