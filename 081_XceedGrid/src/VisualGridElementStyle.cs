@@ -36,7 +36,7 @@ namespace Xceed.Grid
       // copy reads as undefined and its getter builds a fresh default instead of sharing one with
       // the source.
       if( visualGridElementStyle.ShouldSerializeHotVisualStyle() )
-        this.HotVisualStyle = ( StatelessVisualGridElementStyle )visualGridElementStyle.HotVisualStyle.Clone();
+        this.Properties[VisualGridElementStyle.HotVisualStylePropertyKey] = ( StatelessVisualGridElementStyle )visualGridElementStyle.HotVisualStyle.Clone();
       else
         this.Properties.Remove( VisualGridElementStyle.HotVisualStylePropertyKey );
     }
