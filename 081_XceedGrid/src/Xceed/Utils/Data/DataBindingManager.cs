@@ -892,9 +892,9 @@ namespace Xceed.Utils.Data
       switch( dataSourceArrayType )
       {
         case ArrayType.JaggedArray:
-          // The column count comes from the first inner array, so an empty jagged array throws
-          // here and rows are assumed uniform.
-          numFields = ( ( Array )dataList[ 0 ] ).GetLength( 0 );
+          // The column count comes from the first inner array, so an empty jagged array has no
+          // columns and rows are assumed uniform.
+          numFields = ( dataList.Count > 0 ) ? ( ( Array )dataList[ 0 ] ).GetLength( 0 ) : 0;
           break;
         case ArrayType.SystemTypeArray:
           numFields = 1;
@@ -918,7 +918,7 @@ namespace Xceed.Utils.Data
         case ArrayType.JaggedArray:
           Array arrayListAsArray = dataList as Array;
           // Every column of a jagged array takes the first inner array's element type.
-          Type dataType = dataList[ 0 ].GetType().GetElementType();
+          Type dataType = ( dataList.Count > 0 ) ? dataList[ 0 ].GetType().GetElementType() : null;
 
           for( int i = 0; i < numFields; i++ )
           {
