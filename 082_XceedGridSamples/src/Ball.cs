@@ -248,8 +248,9 @@ namespace Xceed.Grid.Samples
       System.IO.Stream resourceStream = typeof( Arkanoid ).Assembly.GetManifestResourceStream( resourceName );
 
       using( resourceStream )
+      using( Bitmap loadedBitmap = new Bitmap( resourceStream ) )
       {
-        m_ballResources.Add( resourceKey, new Bitmap( resourceStream ) );
+        m_ballResources.Add( resourceKey, new Bitmap( loadedBitmap ) );
       }
     }
 

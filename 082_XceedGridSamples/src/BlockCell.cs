@@ -263,8 +263,9 @@ namespace Xceed.Grid.Samples
       System.IO.Stream resourceStream = typeof( Arkanoid ).Assembly.GetManifestResourceStream( resourceName );
 
       using( resourceStream )
+      using( Bitmap loadedBitmap = new Bitmap( resourceStream ) )
       {
-        m_blockResources.Add( resourceKey, new Bitmap( resourceStream ) );
+        m_blockResources.Add( resourceKey, new Bitmap( loadedBitmap ) );
       }
     }
 
