@@ -963,6 +963,8 @@ namespace Xceed.Grid.Samples
     private void MoveLevelDown()
     {
       System.Windows.Forms.TreeNode currentNode = this.trvLevelEditor.SelectedNode;
+      if( currentNode == null )
+        return;
       System.Windows.Forms.TreeNode nextNode = currentNode.NextNode;
       System.Windows.Forms.TreeNode tempNode = ( System.Windows.Forms.TreeNode )currentNode.Clone();
 
@@ -993,6 +995,8 @@ namespace Xceed.Grid.Samples
     private void MoveLevelUp()
     {
       System.Windows.Forms.TreeNode currentNode = this.trvLevelEditor.SelectedNode;
+      if( currentNode == null )
+        return;
       System.Windows.Forms.TreeNode prevNode = currentNode.PrevNode;
       System.Windows.Forms.TreeNode tempNode = ( System.Windows.Forms.TreeNode )currentNode.Clone();
 
@@ -1048,6 +1052,10 @@ namespace Xceed.Grid.Samples
     /// </summary>
     private void RemoveLevel()
     {
+      System.Windows.Forms.TreeNode currentNode = this.trvLevelEditor.SelectedNode;
+      if( currentNode == null )
+        return;
+
       DialogResult dialogResult = MessageBox.Show(
         this,
         "Are you sure you want to remove the selected level?",
@@ -1057,7 +1065,6 @@ namespace Xceed.Grid.Samples
 
       if ( dialogResult == DialogResult.Yes )
       {
-        System.Windows.Forms.TreeNode currentNode = this.trvLevelEditor.SelectedNode;
         FileInfo fileInfo = new System.IO.FileInfo( currentNode.Tag + "\\" + currentNode.Text );
         fileInfo.Delete();
         this.trvLevelEditor.Nodes.Remove( currentNode );
