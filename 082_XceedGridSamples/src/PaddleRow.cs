@@ -173,7 +173,10 @@ namespace Xceed.Grid.Samples
     {
       using( System.IO.Stream stream = typeof( Arkanoid ).Assembly.GetManifestResourceStream( resourceName ) )
       {
-        m_paddleResources.Add( resourceKey, new Bitmap( stream ) );
+        using( Bitmap source = new Bitmap( stream ) )
+        {
+          m_paddleResources.Add( resourceKey, new Bitmap( source ) );
+        }
       }
     }
 
