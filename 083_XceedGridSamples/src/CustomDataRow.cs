@@ -18,6 +18,10 @@ namespace Xceed.Grid.Samples
     protected internal CustomDataRow( DataRow template )
       : base ( template )
     {
+      CustomDataRow customTemplate = template as CustomDataRow;
+
+      if( customTemplate != null )
+        m_customUI = customTemplate.m_customUI;
     }
 
     protected override Row CreateInstance()
