@@ -340,7 +340,7 @@ namespace Xceed.Grid.Samples
               }
 
               pos = paintRect.Location;
-              pos.Y = m_position.Y;
+              pos.Y = paintRect.Y + m_position.Y;
 
               break;
 
@@ -354,7 +354,7 @@ namespace Xceed.Grid.Samples
               }
 
               pos = paintRect.Location;
-              pos.Y = m_position.Y;
+              pos.Y = paintRect.Y + m_position.Y;
               break;
           }
 
@@ -373,6 +373,8 @@ namespace Xceed.Grid.Samples
 
     protected override void PaintBackground( GridPaintEventArgs e )
     {
+      base.PaintBackground( e );
+
       if( m_customUI.CheckHeaderFooterRows.Checked )
       {
         Rectangle cellPaintRect = e.DisplayRectangle;
@@ -380,8 +382,6 @@ namespace Xceed.Grid.Samples
         // The header image is stretched over the whole row.
         e.Graphics.DrawImage( StaticImages.HeaderImage, cellPaintRect );
       }
-
-      base.PaintBackground( e );
     }
 
     protected override Row CreateInstance()
