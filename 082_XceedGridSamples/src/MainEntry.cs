@@ -5,7 +5,7 @@ namespace Xceed.Grid.Samples
 {
   public class MainEntry
   {
-    [MTAThread]
+    [STAThread]
     [LoaderOptimization( LoaderOptimization.SingleDomain )]
     static void Main()
     {

@@ -12,7 +12,7 @@ namespace Xceed.Grid.Samples
   /// </summary>
   public class MainEntry
   {
-    [ System.MTAThread,
+    [ System.STAThread,
       LoaderOptimization( LoaderOptimization.SingleDomain ) ]
     private static void Main() 
     {

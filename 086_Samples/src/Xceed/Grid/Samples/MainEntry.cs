@@ -9,7 +9,7 @@ namespace Xceed.Grid.Samples
   public class MainEntry
   {
     [LoaderOptimization( LoaderOptimization.SingleDomain )]
-    [MTAThread]
+    [STAThread]
     static void Main()
     {
       // The licence key must be set before any grid is created in StartDemo.
