@@ -8,7 +8,7 @@ namespace Xceed.Grid.Samples
 	public class MainEntry
 	{
 		[ LoaderOptimization( LoaderOptimization.SingleDomain ) ]
-		[ MTAThread ]
+		[ STAThread ]
 		static void Main()
 		{
 			// Set before StartDemo, so the key is in place before any grid control is created.
