@@ -8,7 +8,7 @@ namespace Xceed.Grid.Samples
 	public class MainEntry
 	{
 
-		[MTAThread]
+		[STAThread]
 		[LoaderOptimization( LoaderOptimization.SingleDomain )]
 
 
