@@ -740,7 +740,7 @@ namespace Xceed.Grid.Samples
 						}
 						else if (dataCell.ParentColumn.DataType == typeof(System.Double))
 						{
-							dataCell.Value = Convert.ToDouble((Double.PositiveInfinity * m_random.NextDouble() + System.Double.MinValue));
+							dataCell.Value = Convert.ToDouble(((2.0 * m_random.NextDouble() - 1.0) * System.Double.MaxValue));
 						}
 						else if (dataCell.ParentColumn.DataType == typeof(System.Int16))
 						{
