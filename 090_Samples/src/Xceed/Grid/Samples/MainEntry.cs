@@ -6,7 +6,7 @@ namespace Xceed.Grid.Samples
 {
    public class MainEntry
    {
-      [MTAThread]
+      [STAThread]
       [LoaderOptimizationAttribute( LoaderOptimization.SingleDomain )]
       static void Main()
       {
