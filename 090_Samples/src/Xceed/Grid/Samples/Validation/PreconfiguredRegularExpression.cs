@@ -16,7 +16,7 @@ namespace Xceed.Grid.Samples.Validation
     /// attribute rather than an element.
     /// </summary>
     [Serializable]
-    internal class PreconfiguredRegularExpression
+    public class PreconfiguredRegularExpression
     {
         // Private members
 
