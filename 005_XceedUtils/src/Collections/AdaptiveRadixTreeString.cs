@@ -1207,6 +1207,13 @@ namespace Xceed.Utils.Collections
 		 */
 		public ValueType art_search( string key )
 		{
+			art_leaf l = search_leaf( key );
+			return ( l != null ) ? l.value : default( ValueType );
+		}
+
+		// Returns the leaf holding the key, or null if not found
+		private art_leaf search_leaf( string key )
+		{
 			Item n = root;
 			Int32 prefix_len, depth = 0;
 
@@ -1219,9 +1226,9 @@ namespace Xceed.Utils.Collections
 					art_leaf l = LEAF_RAW( n );
 					if( leaf_matches( l, key, depth ) == 0 )
 					{
-						return l.value;
+						return l;
 					}
-					return default( ValueType );
+					return null;
 				}
 
 				// Bail if the prefix does not match
@@ -1230,10 +1237,10 @@ namespace Xceed.Utils.Collections
 				{
 					prefix_len = check_prefix( curNode, key, depth );
 					if( prefix_len != Math.Min( MAX_PREFIX_LEN, curNode.partial_len ) )
-						return default( ValueType );
+						return null;
 					depth += curNode.partial_len;
 					if( depth > ComputeKeyByteLength( key ) )
-						return default( ValueType );
+						return null;
 				}
 
 				// Recursively search
@@ -1243,7 +1250,7 @@ namespace Xceed.Utils.Collections
 
 				depth++;
 			}
-			return default( ValueType );
+			return null;
 		}
 
 		/**
@@ -1448,12 +1455,11 @@ namespace Xceed.Utils.Collections
 			{
 				if( key == null )
 					throw new ArgumentNullException( "key" );
-				var value = art_search( key );
-				// A value equal to default(ValueType) cannot be told apart from a missing key, so
-				// storing such a value makes the key look absent.
-				if( EqualityComparer<ValueType>.Default.Equals( value, default( ValueType ) ) )
+				var leaf = search_leaf( key );
+				// A key that is not present throws; a stored default value is returned like any other.
+				if( leaf == null )
 					throw new KeyNotFoundException( key );
-				return value;
+				return leaf.value;
 			}
 			set
 			{
@@ -1472,29 +1478,29 @@ namespace Xceed.Utils.Collections
 				throw new ArgumentNullException( "key" );
 			if( m_readOnly )
 				throw new NotSupportedException( "The IDictionary is read-only." );
-			var oldValue = art_insert( key, value );
-			// The same default-value rule applies. Replacing an entry whose old value was the
-			// default is not reported as a duplicate.
-			if( !EqualityComparer<ValueType>.Default.Equals( oldValue, default( ValueType ) ) )
+			// The duplicate check runs before the insert, so an existing value is left untouched.
+			if( search_leaf( key ) != null )
 				throw new ArgumentException( "An element with the same key already exists in the IDictionary." );
+			art_insert( key, value );
 		}
 
 		bool IDictionary<string, ValueType>.ContainsKey( string key )
 		{
-			var value = art_search( key );
-			return !EqualityComparer<ValueType>.Default.Equals( value, default( ValueType ) );
+			return search_leaf( key ) != null;
 		}
 
 		bool IDictionary<string, ValueType>.Remove( string key )
 		{
-			var value = art_delete( key );
-			return !EqualityComparer<ValueType>.Default.Equals( value, default( ValueType ) );
+			var oldSize = size;
+			art_delete( key );
+			return size != oldSize;
 		}
 
 		bool IDictionary<string, ValueType>.TryGetValue( string key, out ValueType value )
 		{
-			value = art_search( key );
-			return !EqualityComparer<ValueType>.Default.Equals( value, default( ValueType ) );
+			var leaf = search_leaf( key );
+			value = ( leaf != null ) ? leaf.value : default( ValueType );
+			return leaf != null;
 		}
 
 		#endregion IDictionary implementation
@@ -1570,8 +1576,9 @@ namespace Xceed.Utils.Collections
 
 		bool ICollection<KeyValuePair<string, ValueType>>.Remove( KeyValuePair<string, ValueType> item )
 		{
-			var value = art_delete( item.Key );
-			return !EqualityComparer<ValueType>.Default.Equals( value, default( ValueType ) );
+			var oldSize = size;
+			art_delete( item.Key );
+			return size != oldSize;
 		}
 
 		#endregion ICollection Remove

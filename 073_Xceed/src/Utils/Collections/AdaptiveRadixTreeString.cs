@@ -502,6 +502,13 @@ namespace Xceed.Utils.Collections
     // Returns the default value if not found
     public ValueType art_search( string key )
     {
+      art_leaf lf = search_leaf( key );
+      return ( ( lf != null ) ? lf.value : default( ValueType ) );
+    }
+
+    // Returns the leaf holding the key, or null if not found
+    private art_leaf search_leaf( string key )
+    {
 
       Item child;
       Item n = this.root;
@@ -517,9 +524,9 @@ namespace Xceed.Utils.Collections
           // Check if the expanded path matches
 
           if( leaf_matches( lf, key, depth ) == 0 )
-            return ( lf.value );
+            return ( lf );
 
-          return ( default( ValueType ) );
+          return ( null );
         }
 
         // if it is a node
@@ -531,23 +538,23 @@ namespace Xceed.Utils.Collections
           // Only the first MAX_PREFIX_LEN prefix bytes are stored; longer prefixes are skipped
           // optimistically, and the leaf comparison at the end confirms the match.
           if( prefix_len != Math.Min( MAX_PREFIX_LEN, an.partial_len ) )
-            return ( default( ValueType ) );
+            return ( null );
           // Depth advances by the full prefix length, including bytes that were not checked,
           // because the node represents all of them.
           depth += an.partial_len;
           if( depth > ComputeKeyByteLength( key ) )
-            return ( default( ValueType ) );
+            return ( null );
         }
 
         // Recursively search if found
         byte b = this.GetKeyByte( key, depth );
         child = find_child( an, b );
-        // A missing child ends the loop and the search returns the default value.
+        // A missing child ends the loop and the search returns null.
         n = ( child != null ) ? child : null;
         depth++;
       }
 
-      return ( default( ValueType ) );
+      return ( null );
     }
 
     private art_leaf minimum( Item n )
@@ -1496,14 +1503,13 @@ namespace Xceed.Utils.Collections
         if( key == null )
           throw new ArgumentNullException( "key" );
 
-        ValueType existingValue = art_search( key );
+        art_leaf leaf = search_leaf( key );
 
-        // A stored value equal to default(ValueType) cannot be told apart from a missing key, so
-        // it throws as if absent. The same holds for ContainsKey, TryGetValue and Remove.
-        if( EqualityComparer<ValueType>.Default.Equals( existingValue, default( ValueType ) ) )
+        // A key that is not present throws; a stored default value is returned like any other.
+        if( leaf == null )
           throw new KeyNotFoundException( key );
 
-        return ( existingValue );
+        return ( leaf.value );
       }
       set
       {
@@ -1526,29 +1532,30 @@ namespace Xceed.Utils.Collections
       if( m_readOnly )
         throw new NotSupportedException( "The IDictionary is read-only." );
 
-      // The insert runs before the duplicate check, so the old value is already overwritten when
-      // the exception is thrown.
-      ValueType existingValue = art_insert( key, value );
-      if( !EqualityComparer<ValueType>.Default.Equals( existingValue, default( ValueType ) ) )
+      // The duplicate check runs before the insert, so an existing value is left untouched.
+      if( search_leaf( key ) != null )
         throw new ArgumentException( "An element with the same key already exists in the IDictionary." );
+
+      art_insert( key, value );
     }
 
     bool IDictionary<string, ValueType>.ContainsKey( string key )
     {
-      ValueType value = art_search( key );
-      return !EqualityComparer<ValueType>.Default.Equals( value, default( ValueType ) );
+      return ( search_leaf( key ) != null );
     }
 
     bool IDictionary<string, ValueType>.Remove( string key )
     {
-      ValueType value = art_delete( key );
-      return !EqualityComparer<ValueType>.Default.Equals( value, default( ValueType ) );
+      ulong oldSize = this.size;
+      art_delete( key );
+      return ( this.size != oldSize );
     }
 
     bool IDictionary<string, ValueType>.TryGetValue( string key, out ValueType value )
     {
-      value = art_search( key );
-      return !EqualityComparer<ValueType>.Default.Equals( value, default( ValueType ) );
+      art_leaf leaf = search_leaf( key );
+      value = ( leaf != null ) ? leaf.value : default( ValueType );
+      return ( leaf != null );
     }
 
     int System.Collections.Generic.ICollection<KeyValuePair<string, ValueType>>.Count
@@ -1602,8 +1609,9 @@ namespace Xceed.Utils.Collections
 
     bool System.Collections.Generic.ICollection<KeyValuePair<string, ValueType>>.Remove( KeyValuePair<string, ValueType> item )
     {
-      ValueType value = art_delete( item.Key );
-      return !EqualityComparer<ValueType>.Default.Equals( value, default( ValueType ) );
+      ulong oldSize = this.size;
+      art_delete( item.Key );
+      return ( this.size != oldSize );
     }
 
     private KeyCollection m_keyCollection;
