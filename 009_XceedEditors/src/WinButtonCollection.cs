@@ -111,7 +111,7 @@ namespace Xceed.Editors
 		{
 			get
 			{
-				return true;
+				return this;
 			}
 		}
 

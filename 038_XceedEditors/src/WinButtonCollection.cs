@@ -93,7 +93,7 @@ namespace Xceed.Editors
     {
       get
       {
-        return true;
+        return this;
       }
     }
 
