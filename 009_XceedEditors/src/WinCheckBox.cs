@@ -118,9 +118,6 @@ namespace Xceed.Editors
 				if( value != m_checkState )
 				{
 					m_checkState = value;
-					// CheckStateChanged is raised before m_checked is updated, so its handlers
-					// still read the previous Checked value.
-					this.OnCheckStateChanged( EventArgs.Empty );
 
 					if( value == CheckState.Indeterminate || value == CheckState.Checked )
 					{
@@ -130,6 +127,8 @@ namespace Xceed.Editors
 					{
 						m_checked = false;
 					}
+
+					this.OnCheckStateChanged( EventArgs.Empty );
 
 					// Indeterminate counts as Checked, so moving into it raises no CheckedChanged
 					// even when Checked goes from false to true.

@@ -176,8 +176,6 @@ namespace Xceed.Editors
           // CheckState already see the new value.
           m_checkState = value;
 
-          this.OnCheckStateChanged( EventArgs.Empty );
-
           // Indeterminate counts as checked, so Checked reads true for both Checked and
           // Indeterminate.
           if( ( value == CheckState.Checked )
@@ -189,6 +187,8 @@ namespace Xceed.Editors
           {
             m_checked = false;
           }
+
+          this.OnCheckStateChanged( EventArgs.Empty );
 
           // CheckedChanged is skipped for a move into Indeterminate. For example, Checked to
           // Indeterminate leaves Checked true, and no CheckedChanged is raised.
