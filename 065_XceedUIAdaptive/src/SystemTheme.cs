@@ -687,7 +687,10 @@ namespace Xceed.UI.Adaptive
                 }
               }
               else
+              {
                 bitmap2 = Bitmap;
+                bitmap3 = GlyphImage;
+              }
 
               Bitmap outBitmap = null;
 
@@ -756,8 +759,8 @@ namespace Xceed.UI.Adaptive
               else
                 bitmap2 = outBitmap;
 
-              // The glyph is only ever cropped when ImageCount > 1, so with a single-frame image
-              // bitmap3 stays null. A glyph skin then writes a null ".Glyph" entry.
+              // The glyph is only ever cropped when ImageCount > 1. With a single-frame image
+              // bitmap3 is the glyph image itself, and it stays null only without a glyph image.
               if( bitmap3 != null && this.GlyphTransparent )
               {
                 if( TransparentColor != Color.Empty )

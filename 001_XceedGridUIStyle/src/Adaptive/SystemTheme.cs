@@ -299,6 +299,7 @@ namespace Xceed.Grid.UIStyle.Adaptive
 						else
 						{
 							newNormalBitmap = Bitmap;
+							newGlyphBitmap = GlyphImage;
 						}
 
 						Bitmap convertedBitmap = null;
