@@ -61,6 +61,21 @@ namespace Xceed.Document.NET.Tests
     }
 
     [Fact]
+    public void LooseText_SeveralPreBlocks_AndALinkWithCapitals_AreImportedAsWritten()
+    {
+      var path = TestHelpers.TempFile();
+      var document = Document.Create( path );
+      document.InsertHtml( "<p>one</p>loose text<p>two</p>" );
+      document.InsertHtml( "<pre>first  pre</pre>\n<pre>second  pre</pre>" );
+      document.InsertHtml( "<p><a href=\"https://example.com/Docs/Report.PDF\">report</a></p>" );
+      document.Save();
+
+      Assert.Equal( "one|loose text|two|first  pre|second  pre|report", string.Join( "|", document.Paragraphs.Select( p => p.Text ) ) );
+      Assert.Equal( "https://example.com/Docs/Report.PDF", TestHelpers.Docx( path,
+        "print(doc.part.rels[doc.paragraphs[-1]._p.xpath('.//w:hyperlink/@r:id')[0]].target_ref)" ) );
+    }
+
+    [Fact]
     public void Job2_EmptyHtml_AddsNothing()
     {
       var document = Document.Create( TestHelpers.TempFile() );
@@ -84,6 +99,21 @@ namespace Xceed.Document.NET.Tests
       Assert.Contains( "xmlns=\"http://www.w3.org/1999/xhtml\"", xhtml );
       Assert.Contains( "XHTML", xhtml );
       System.Xml.Linq.XDocument.Parse( xhtml.Substring( xhtml.IndexOf( "<html" ) ) );
+    }
+
+    [Fact]
+    public void Html_BidiAndRtlTurnedOff_AndASoftHyphen_StayLeftToRightInOneWord()
+    {
+      var document = Document.Create( TestHelpers.TempFile() );
+      var paragraph = document.InsertParagraph( "" );
+      paragraph.Xml.AddFirst( new System.Xml.Linq.XElement( TestHelpers.W + "pPr", new System.Xml.Linq.XElement( TestHelpers.W + "bidi", new System.Xml.Linq.XAttribute( TestHelpers.W + "val", "0" ) ) ) );
+      paragraph.Xml.Add( new System.Xml.Linq.XElement( TestHelpers.W + "r",
+        new System.Xml.Linq.XElement( TestHelpers.W + "rPr", new System.Xml.Linq.XElement( TestHelpers.W + "rtl", new System.Xml.Linq.XAttribute( TestHelpers.W + "val", "0" ) ) ),
+        new System.Xml.Linq.XElement( TestHelpers.W + "t", "hyphen" ), new System.Xml.Linq.XElement( TestHelpers.W + "softHyphen" ), new System.Xml.Linq.XElement( TestHelpers.W + "t", "ation" ) ) );
+
+      var html = document.ConvertToHtml( new HtmlConversionOptions { DoctypeStrategy = HtmlDoctypeStrategyFactory.Create( HtmlDoctypeType.Html5 ) } );
+      Assert.Contains( "hyphen\u00ADation", html );
+      Assert.DoesNotContain( "rtl", html );
     }
 
     [Fact]
