@@ -56,6 +56,32 @@ namespace Xceed.Document.NET.Tests
     }
 
     [Fact]
+    public void TextWatermark_WithACommaDecimalCulture_IsWrittenAndReplacedWithPoints()
+    {
+      var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+      System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo( "de-DE" );
+      try
+      {
+        var path = TestHelpers.TempFile();
+        var document = Document.Create( path );
+        document.AddWatermark( new TextWatermark { Text = "DRAFT" } );
+        document.Save();
+        Assert.Contains( "width:468.0pt;height:280.8pt;", TestHelpers.Part( path, "word/header1.xml" ).Root.Descendants( V + "shape" ).Single().Attribute( "style" ).Value );
+
+        // Replacing it reads the semi-transparent watermark back.
+        var loaded = Document.Load( path );
+        loaded.AddWatermark( new TextWatermark { Text = "FINAL" } );
+        loaded.Save();
+        var strings = TestHelpers.Part( path, "word/header1.xml" ).Root.Descendants( V + "textpath" ).Select( t => t.Attribute( "string" ).Value );
+        Assert.Equal( new[] { "FINAL" }, strings.ToArray() );
+      }
+      finally
+      {
+        System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+      }
+    }
+
+    [Fact]
     public void WatermarkScope_ChoosesTheHeaders_AndSelectedSectionsOnly()
     {
       var path = TestHelpers.TempFile();
@@ -115,6 +141,39 @@ namespace Xceed.Document.NET.Tests
       loaded.Save();
       Assert.Equal( 3, TestHelpers.Part( path, "word/comments.xml" ).Root.Elements( TestHelpers.W + "comment" ).Count() );
       Assert.Equal( 4, TestHelpers.Part( path, "word/people.xml" ).Root.Elements( W15 + "person" ).Count() );
+    }
+
+    [Fact]
+    public void CommentWithoutDate_PersonWithoutUserId_AndSettingsWithoutRsids_StillLoadAndTakeComments()
+    {
+      var path = TestHelpers.TempFile();
+      var document = Document.Create( path );
+      document.InsertParagraph( "Commented text" ).AddComment( "Please check", "Ann Lee", DateTime.UtcNow );
+      document.Save();
+      // The date, the person's presence info and the rsids list are all optional in a document.
+      using( var zip = System.IO.Compression.ZipFile.Open( path, System.IO.Compression.ZipArchiveMode.Update ) )
+      {
+        foreach( var name in new[] { "word/comments.xml", "word/people.xml", "word/settings.xml" } )
+        {
+          var entry = zip.GetEntry( name );
+          XDocument xml;
+          using( var stream = entry.Open() )
+            xml = XDocument.Load( stream );
+          xml.Root.Descendants().Attributes( TestHelpers.W + "date" ).Remove();
+          xml.Root.Descendants( W15 + "presenceInfo" ).Remove();
+          xml.Root.Elements( TestHelpers.W + "rsids" ).Remove();
+          entry.Delete();
+          using( var stream = zip.CreateEntry( name ).Open() )
+            xml.Save( stream );
+        }
+      }
+
+      var loaded = Document.Load( path );
+      Assert.Equal( new[] { "Please check" }, loaded.Comments.Select( c => c.Text ).ToArray() );
+      loaded.InsertParagraph( "More text" ).AddComment( "Second", "Bob Ray", DateTime.UtcNow );
+      loaded.Save();
+      Assert.Equal( 2, TestHelpers.Part( path, "word/comments.xml" ).Root.Elements( TestHelpers.W + "comment" ).Count() );
+      Assert.Single( TestHelpers.Part( path, "word/settings.xml" ).Root.Elements( TestHelpers.W + "rsids" ) );
     }
 
     [Fact]
