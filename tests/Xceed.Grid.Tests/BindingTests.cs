@@ -61,6 +61,30 @@ namespace Xceed.Grid.Tests
       }
     }
 
+    /// <summary>
+    /// A jagged array takes its columns from its first row; with no row, or a null first row, it
+    /// binds as an empty grid.
+    /// </summary>
+    [Fact]
+    public void BindsAJaggedArrayWithNoRowsAsAnEmptyGrid()
+    {
+      using( GridForm form = new GridForm() )
+      {
+        GridControl grid = form.Grid;
+
+        grid.SetDataBinding( new int[ 0 ][], string.Empty );
+        Assert.Empty( grid.Columns );
+        Assert.Empty( grid.DataRows );
+
+        grid.SetDataBinding( new int[][] { null }, string.Empty );
+        Assert.Empty( grid.Columns );
+
+        grid.SetDataBinding( new int[][] { new int[] { 1, 2 }, new int[] { 3, 4 } }, string.Empty );
+        Assert.Equal( 2, grid.Columns.Count );
+        Assert.Equal( 4, grid.DataRows[ 1 ].Cells[ 1 ].Value );
+      }
+    }
+
     public class Item
     {
       public string Name { get; set; }
