@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Drawing;
 using System.IO;
 using Xceed.Grid;
 using Xceed.Grid.Exporting;
@@ -139,6 +140,33 @@ namespace Xceed.Grid.Tests
           "1=2|2=Produce",
           "2=ProductName|3=CategoryID",
           "2=Tofu|3=2" }, lines );
+      }
+    }
+
+    /// <summary>
+    /// A style added after a removal takes an ID no remaining style holds, so each ID still finds
+    /// its own style.
+    /// </summary>
+    [Fact]
+    public void CustomStylesKeepDistinctIdsAfterARemoval()
+    {
+      using( Font font = new Font( "DejaVu Sans", 9f ) )
+      {
+        ExcelExporter exporter = new ExcelExporter();
+        ExcelStyle red = new ExcelStyle( Color.Red, Color.Black, font, ContentAlignment.MiddleLeft );
+        ExcelStyle green = new ExcelStyle( Color.Green, Color.Black, font, ContentAlignment.MiddleLeft );
+        ExcelStyle blue = new ExcelStyle( Color.Blue, Color.Black, font, ContentAlignment.MiddleLeft );
+        ExcelStyle yellow = new ExcelStyle( Color.Yellow, Color.Black, font, ContentAlignment.MiddleLeft );
+
+        exporter.CustomStyles.Add( red );
+        exporter.CustomStyles.Add( green );
+        string blueID = exporter.CustomStyles.Add( blue );
+        exporter.CustomStyles.Remove( red.ID );
+
+        string yellowID = exporter.CustomStyles.Add( yellow );
+        Assert.NotEqual( blueID, yellowID );
+        Assert.Same( blue, exporter.CustomStyles[ blueID ] );
+        Assert.Same( yellow, exporter.CustomStyles[ yellowID ] );
       }
     }
   }
