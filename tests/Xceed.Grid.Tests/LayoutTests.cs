@@ -164,6 +164,35 @@ namespace Xceed.Grid.Tests
       }
     }
 
+    /// <summary>
+    /// A column running past the grid body is resized from its visible edge; a press and release
+    /// there without a move leaves its width as it was.
+    /// </summary>
+    [Fact]
+    public void PressOnTheClippedEdgeOfAColumnKeepsItsWidth()
+    {
+      using( GridForm form = new GridForm( 300, 200 ) )
+      {
+        GridControl grid = form.Grid;
+        ColumnManagerRow headers = new ColumnManagerRow();
+        grid.FixedHeaderRows.Add( headers );
+        grid.DataSource = GridForm.CreateProducts();
+        Column name = grid.Columns[ "ProductName" ];
+        name.Width = 1000;
+        form.Paint().Dispose();
+
+        Rectangle bounds = headers.Cells[ "ProductName" ].Bounds;
+        int clipRight = grid.PaintManager.GridBodyRectangle.Right - 1;
+        Assert.True( bounds.Right - 1 > clipRight );
+
+        Point edge = new Point( clipRight - 1, bounds.Top + bounds.Height / 2 );
+        grid.DoMouseMove( new MouseEventArgs( MouseButtons.None, 0, edge.X, edge.Y, 0 ) );
+        grid.DoMouseDown( new MouseEventArgs( MouseButtons.Left, 1, edge.X, edge.Y, 0 ) );
+        grid.DoMouseUp( new MouseEventArgs( MouseButtons.Left, 1, edge.X, edge.Y, 0 ) );
+        Assert.Equal( 1000, name.Width );
+      }
+    }
+
     [Fact]
     public void HeaderDragLeavesTheMouseToTheNextClick()
     {
