@@ -93,6 +93,50 @@ namespace Xceed.Grid.Tests
       }
     }
 
+    /// <summary>
+    /// Without a mask, a paste or cut through the context menu (no key follows it) still brings
+    /// the raw text, which is the edited value, up to date.
+    /// </summary>
+    [Fact]
+    public void MaskedTextBoxWithoutAMaskFollowsMenuPasteAndCut()
+    {
+      using( GridForm form = new GridForm() )
+      {
+        GridMaskedTextBox box = new GridMaskedTextBox();
+        form.Form.Controls.Add( box );
+        box.RawText = "ab";
+        box.SelectionStart = 2;
+
+        Clipboard.SetDataObject( "cd", true );
+        box.Paste();
+        Assert.Equal( "abcd", box.RawText );
+
+        box.SelectAll();
+        box.Cut();
+        Assert.Equal( string.Empty, box.RawText );
+      }
+    }
+
+    /// <summary>
+    /// A button pushed again before the first push has ended, as when calculator keys come
+    /// quickly, ends both pushes without an error.
+    /// </summary>
+    [Fact]
+    public void AButtonPushedTwiceQuicklyEndsWithoutAnError()
+    {
+      using( GridForm form = new GridForm() )
+      {
+        Xceed.Grid.Controls.ThemedButton button = new Xceed.Grid.Controls.ThemedButton();
+        form.Form.Controls.Add( button );
+        button.SimulatePush();
+        button.SimulatePush();
+
+        DateTime end = DateTime.Now.AddMilliseconds( 600 );
+        while( DateTime.Now < end )
+          form.DoEvents();
+      }
+    }
+
     [Fact]
     public void EditEventsTellOfEntriesLeavesAndValidationErrors()
     {
