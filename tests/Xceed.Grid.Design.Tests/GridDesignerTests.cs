@@ -36,6 +36,24 @@ namespace Xceed.Grid.Design.Tests
     }
   
     [Fact]
+    public void AGroupDroppedBackOnItsOwnPlaceStaysThere()
+    {
+      using( DesignHost design = new DesignHost() )
+      {
+        GridControl grid = design.AddGrid();
+        design.Verb( grid, "Add column (unbound)" ).Invoke();
+        design.Verb( grid, "Add group" ).Invoke();
+        design.Verb( grid, "Add group" ).Invoke();
+        Group first = grid.GroupTemplates[ 0 ];
+
+        GridControlEditor editor = ( GridControlEditor )AllEditors.Editors[ grid ];
+        editor.MoveGroup( grid.RowSelectorPane.ParentGrid, 0, 0 );
+        Assert.Same( first, grid.GroupTemplates[ 0 ] );
+        Assert.Equal( 2, grid.GroupTemplates.Count );
+      }
+    }
+
+    [Fact]
     public void NewGridGetsDefaultRowsAndTheAddRowMenuAddsARow()
     {
       using( DesignHost design = new DesignHost() )
