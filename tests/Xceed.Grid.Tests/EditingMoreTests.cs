@@ -137,6 +137,30 @@ namespace Xceed.Grid.Tests
       }
     }
 
+    /// <summary>
+    /// A decimal number typed in the calculator keeps its value where the culture writes decimals
+    /// with a comma.
+    /// </summary>
+    [Fact]
+    public void CalculatorReadsATypedDecimalUnderACommaCulture()
+    {
+      System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+      System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo( "de-DE" );
+
+      try
+      {
+        GridCalculatorBox calculator = new GridCalculatorBox();
+        calculator.SendKey( '1' );
+        calculator.SendKey( '.' );
+        calculator.SendKey( '5' );
+        Assert.Equal( 1.5, calculator.Value );
+      }
+      finally
+      {
+        System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+      }
+    }
+
     [Fact]
     public void EditEventsTellOfEntriesLeavesAndValidationErrors()
     {
