@@ -1,6 +1,8 @@
 using System;
 using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
+using System.Xml.Serialization;
 using Xceed.Grid;
 using Xunit;
 
@@ -105,6 +107,31 @@ namespace Xceed.Grid.Tests
           Assert.Equal( Color.FromArgb( 227, 239, 255 ).ToArgb(), bitmap.GetPixel( selector.Left + 2, selector.Bottom - 3 ).ToArgb() );
         }
       }
+    }
+
+    [Fact]
+    public void GridStyleSavedToXmlKeepsUnsetSettingsUnset()
+    {
+      GridStyle style = new GridStyle();
+      style.BorderStyle = BorderStyle.FixedSingle;
+
+      XmlSerializer serializer = new XmlSerializer( typeof( GridStyle ) );
+      StringWriter writer = new StringWriter();
+      serializer.Serialize( writer, style );
+      GridStyle loaded = ( GridStyle )serializer.Deserialize( new StringReader( writer.ToString() ) );
+
+      Assert.Equal( BorderStyle.FixedSingle, loaded.BorderStyle );
+      Assert.False( loaded.IsClipCurrentCellSelectionDefined );
+      Assert.False( loaded.IsShowFocusRectangleDefined );
+
+      style.ShowFocusRectangle = false;
+      writer = new StringWriter();
+      serializer.Serialize( writer, style );
+      loaded = ( GridStyle )serializer.Deserialize( new StringReader( writer.ToString() ) );
+
+      Assert.True( loaded.IsShowFocusRectangleDefined );
+      Assert.False( loaded.ShowFocusRectangle );
+      Assert.False( loaded.IsClipCurrentCellSelectionDefined );
     }
 
     private static int CountRed( Bitmap bitmap, Rectangle area )
