@@ -139,6 +139,29 @@ namespace Xceed.Grid.Tests
     }
 
     [Fact]
+    public void ComboViewerForgetsTheTextsOfAResetValueMember()
+    {
+      using( GridForm form = new GridForm( 600, 300 ) )
+      {
+        GridControl grid = form.Grid;
+        DataTable table = new DataTable( "Products" );
+        table.Columns.Add( "CategoryID", typeof( int ) );
+        table.Rows.Add( 2 );
+        grid.DataSource = table;
+
+        ComboBoxViewer viewer = new ComboBoxViewer( CreateCategories(), string.Empty, "CategoryID", "Picture", ImageArea.Left, new Size( 16, 16 ), "%CategoryName%" );
+        grid.Columns[ "CategoryID" ].CellViewerManager = viewer;
+        Cell cell = grid.DataRows[ 0 ].Cells[ "CategoryID" ];
+        Assert.Equal( "Condiments", viewer.GetText( cell.Value, cell ) );
+
+        // Without a value member no item matches the value any more.
+        viewer.ResetValueMember();
+        Assert.Equal( string.Empty, viewer.ValueMember );
+        Assert.Equal( string.Empty, viewer.GetText( cell.Value, cell ) );
+      }
+    }
+
+    [Fact]
     public void ImageCellsHaveTheImageViewerAndNoTextEditor()
     {
       using( GridForm form = new GridForm( 400, 300 ) )
