@@ -92,6 +92,35 @@ namespace Xceed.Grid.Samples.Tests
     }
 
     [Fact]
+    public void MasterDetail_TreeKeepsThePlusMinusOfAnExpandedFolderWithContents()
+    {
+      Harness.Unlock();
+      Control demo = MasterDetail::Xceed.Grid.Samples.DemoStarter.GetDemoControl( Harness.Northwind() );
+
+      using( Form form = Harness.Show( demo ) )
+      {
+        GridControl grid = Harness.Find<GridControl>( demo, "gridControl1" );
+        Harness.Find<WinComboBox>( demo, "winComboBoxMasterDetailStyle" ).SelectedIndex = 2;
+        Harness.Pump();
+
+        string root = Path.GetPathRoot( Path.GetTempPath() );
+        DataRow drive = null;
+
+        foreach( DataRow row in grid.DataRows )
+        {
+          if( ( string )row.Cells[ "Name" ].Value == root )
+            drive = row;
+        }
+
+        // The root holds folders, so once expanded it keeps its plus/minus to collapse again.
+        drive.DetailGrids[ 0 ].Collapsed = false;
+        Harness.Pump();
+        Assert.True( drive.DetailGrids[ 0 ].DataRows.Count > 0 );
+        Assert.Equal( ShowPlusMinus.True, drive.ShowPlusMinus );
+      }
+    }
+
+    [Fact]
     public void MasterDetail_TreeBrowsesFoldersAndFiles()
     {
       string folder = Path.Combine( Path.GetTempPath(), "MasterDetailTree" + Guid.NewGuid().ToString( "N" ) );
