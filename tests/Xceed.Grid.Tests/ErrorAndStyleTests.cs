@@ -123,6 +123,7 @@ namespace Xceed.Grid.Tests
       Assert.Equal( BorderStyle.FixedSingle, loaded.BorderStyle );
       Assert.False( loaded.IsClipCurrentCellSelectionDefined );
       Assert.False( loaded.IsShowFocusRectangleDefined );
+      Assert.False( loaded.IsOverrideUIStyleDefined );
 
       style.ShowFocusRectangle = false;
       writer = new StringWriter();
