@@ -291,6 +291,47 @@ namespace Xceed.Grid.Reporting.Tests
     }
 
     /// <summary>
+    /// A group whose spacing list holds no value is laid out with the default spacing (4 points
+    /// between vertical neighbours).
+    /// </summary>
+    [Fact]
+    public void LaysOutAGroupWithAnEmptySpacingList()
+    {
+      VerticalGroup root = new VerticalGroup( new SpacingList() );
+      for( int i = 0; i < 3; i++ )
+        root.Elements.Add( CreateLine( "Line " + i ) );
+
+      List<RenderedPage> pages = null;
+      System.Threading.Thread layout = new System.Threading.Thread( () => pages = RenderPages( new Report( new Page( root ) ), new Rectangle( 10, 10, 300, 200 ) ) );
+      layout.IsBackground = true;
+      layout.Start();
+
+      Assert.True( layout.Join( 30000 ), "the layout does not end" );
+      Assert.Single( pages );
+      Assert.Equal( new[] { "Line 0", "Line 1", "Line 2" }, pages[ 0 ].Texts );
+      Assert.Equal( 34.0, pages[ 0 ].LabelBounds[ 1 ].Y, 3 );
+    }
+
+    /// <summary>
+    /// An image element with no picture takes no room and draws nothing; the elements around it
+    /// are laid out as usual.
+    /// </summary>
+    [Fact]
+    public void LaysOutAnImageElementThatHasNoPicture()
+    {
+      VerticalGroup root = new VerticalGroup( new SpacingList( 0f ) );
+      root.Elements.Add( CreateLine( "Before" ) );
+      root.Elements.Add( new Xceed.Reporting.Paper.Image() );
+      root.Elements.Add( CreateLine( "After" ) );
+
+      List<RenderedPage> pages = RenderPages( new Report( new Page( root ) ), new Rectangle( 10, 10, 300, 200 ) );
+
+      Assert.Single( pages );
+      Assert.Equal( new[] { "Before", "After" }, pages[ 0 ].Texts );
+      Assert.Equal( 30.0, pages[ 0 ].LabelBounds[ 1 ].Y, 3 );
+    }
+
+    /// <summary>
     /// Rows of cells (a horizontal group per row, with a wrapping multi-line cell) share the page
     /// width side by side and go whole to the next page when they no longer fit.
     /// </summary>
@@ -415,6 +456,27 @@ namespace Xceed.Grid.Reporting.Tests
       }
 
       Assert.Equal( 50, new HashSet<string>( rows ).Count );
+    }
+
+    /// <summary>
+    /// A RepeatElement stops at its MaxRepetitions even though its loop could go on: no empty page
+    /// follows the last repetition.
+    /// </summary>
+    [Fact]
+    public void StopsRepeatingAnElementAtItsMaxRepetitions()
+    {
+      CounterForExpression counter = new CounterForExpression( 50 );
+      Label row = CreateLine( "row" );
+      row.TextExpression = new RepetitionText( counter );
+
+      RepeatElement repeat = new RepeatElement( 15, counter, row );
+      repeat.Spacing = new SpacingList( 0f );
+
+      List<RenderedPage> pages = RenderPages( new Report( new Page( new VerticalGroup( new SpacingList( 0f ), repeat ) ) ), new Rectangle( 10, 10, 300, 200 ) );
+
+      Assert.Equal( 2, pages.Count );
+      Assert.Equal( 10, pages[ 0 ].Texts.Count );
+      Assert.Equal( 5, pages[ 1 ].Texts.Count );
     }
 
     private static Report CreateLinesReport( int count )
