@@ -31,6 +31,27 @@ namespace Xceed.Zip.Tests
     }
 
     /// <summary>
+    /// A zip that could not be opened (no end header) opens once a valid zip has replaced it: the
+    /// failed open keeps no handler for the file.
+    /// </summary>
+    [Fact]
+    public void ZipOpensAfterAFailedOpenOfTheSameFile()
+    {
+      using( TempDir dir = new TempDir() )
+      {
+        string path = dir.Write( "later.zip", TestText.Make( 3000, 51 ) );
+        DiskFile file = new DiskFile( path );
+        Assert.NotNull( Record.Exception( () => new ZipArchive( file ) ) );
+
+        File.Delete( path );
+        dir.Write( "in/a.txt", "alpha" );
+        Tool.Run( "zip", "-q " + Tool.Quote( path ) + " a.txt", dir.Combine( "in" ) );
+
+        Assert.True( new ZipArchive( file ).GetFile( "a.txt" ).Exists );
+      }
+    }
+
+    /// <summary>
     /// The zip example, its licence refused (a new domain, where no test licence is registered),
     /// leaves no zip file behind.
     /// </summary>
