@@ -150,5 +150,56 @@ namespace Xceed.FileSystem.Tests
         Assert.True( File.Exists( temp.Combine( "bad_name.txt" ) ) );
       }
     }
+
+    [Fact]
+    public void UtcDatesAreReadAgainAfterARefreshAndNotStampedOnARecreatedItem()
+    {
+      using( TempFolder temp = new TempFolder() )
+      {
+        DateTime old = new DateTime( 2001, 2, 3, 4, 5, 6, DateTimeKind.Utc );
+        DateTime later = new DateTime( 2011, 2, 3, 4, 5, 6, DateTimeKind.Utc );
+        string filePath = temp.Write( "dir/a.txt", "a" );
+        string folderPath = temp.Combine( "dir" );
+        File.SetLastWriteTimeUtc( filePath, old );
+        Directory.SetLastWriteTimeUtc( folderPath, old );
+
+        DiskFile file = new DiskFile( filePath );
+        DiskFolder folder = new DiskFolder( folderPath );
+        Assert.Equal( old, file.LastWriteDateTimeUtc );
+        Assert.Equal( old, folder.LastWriteDateTimeUtc );
+
+        // changed on disk, then refreshed
+        File.SetLastWriteTimeUtc( filePath, later );
+        Directory.SetLastWriteTimeUtc( folderPath, later );
+        file.Refresh();
+        folder.Refresh();
+        Assert.Equal( later, file.LastWriteDateTimeUtc );
+        Assert.Equal( later, folder.LastWriteDateTimeUtc );
+
+        // deleted and created again: the new items keep the dates they are made with
+        file.Delete();
+        folder.Delete();
+        folder.Create();
+        file.Create();
+        Assert.NotEqual( later, Directory.GetLastWriteTimeUtc( folderPath ) );
+        Assert.NotEqual( later, File.GetLastWriteTimeUtc( filePath ) );
+      }
+    }
+
+    [Fact]
+    public void ACopyThatFailsPartWayRemovesTheDestinationItCreated()
+    {
+      using( TempFolder temp = new TempFolder() )
+      {
+        string sourcePath = temp.Combine( "big.bin" );
+        File.WriteAllBytes( sourcePath, new byte[ 300000 ] );
+
+        FileSystemEvents events = new FileSystemEvents();
+        events.ByteProgression += ( sender, e ) => { throw new InvalidOperationException( "stop" ); };
+
+        Assert.ThrowsAny<Exception>( () => new DiskFile( sourcePath ).CopyTo( events, null, new DiskFile( temp.Combine( "copy.bin" ) ), false ) );
+        Assert.False( File.Exists( temp.Combine( "copy.bin" ) ) );
+      }
+    }
   }
 }

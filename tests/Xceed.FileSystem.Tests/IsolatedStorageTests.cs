@@ -56,5 +56,28 @@ namespace Xceed.FileSystem.Tests
         Assert.False( store.Exists );
       }
     }
+
+    [Fact]
+    public void ARenamedIsolatedFileKeepsItsSize()
+    {
+      IsolatedFolder store = new IsolatedFolder( "xfs-" + Guid.NewGuid().ToString( "N" ) );
+      store.Create();
+
+      try
+      {
+        AbstractFile file = store.CreateFile( "a.txt", false );
+        using( StreamWriter writer = new StreamWriter( file.OpenWrite( true ) ) )
+          writer.Write( "isolated" );
+        file.Refresh();
+
+        file.Name = "b.txt";
+        Assert.Equal( "b.txt", file.Name );
+        Assert.Equal( 8, file.Size );
+      }
+      finally
+      {
+        store.Delete();
+      }
+    }
   }
 }

@@ -54,5 +54,20 @@ namespace Xceed.FileSystem.Tests
         Assert.Empty( memoryRoot.GetItems( true ) );
       }
     }
+
+    [Fact]
+    public void AMissingMemoryFolderRenamedToATakenNamePointsAtTheExistingSibling()
+    {
+      string drive = "Mem" + Guid.NewGuid().ToString( "N" );
+      MemoryFolder taken = new MemoryFolder( drive, "taken" );
+      taken.Create();
+
+      MemoryFolder missing = new MemoryFolder( drive, "missing" );
+      Assert.False( missing.Exists );
+
+      missing.Name = "taken";
+      Assert.Equal( taken.FullName, missing.FullName );
+      Assert.True( missing.Exists );
+    }
   }
 }
