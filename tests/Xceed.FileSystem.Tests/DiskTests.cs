@@ -195,7 +195,12 @@ namespace Xceed.FileSystem.Tests
         File.WriteAllBytes( sourcePath, new byte[ 300000 ] );
 
         FileSystemEvents events = new FileSystemEvents();
-        events.ByteProgression += ( sender, e ) => { throw new InvalidOperationException( "stop" ); };
+        // the first progress after some bytes were written stops the copy
+        events.ByteProgression += ( sender, e ) =>
+        {
+          if( e.CurrentFileBytes.Processed > 0 )
+            throw new InvalidOperationException( "stop" );
+        };
 
         Assert.ThrowsAny<Exception>( () => new DiskFile( sourcePath ).CopyTo( events, null, new DiskFile( temp.Combine( "copy.bin" ) ), false ) );
         Assert.False( File.Exists( temp.Combine( "copy.bin" ) ) );
