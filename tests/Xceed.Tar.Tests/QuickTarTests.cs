@@ -116,6 +116,36 @@ namespace Xceed.Tar.Tests
       }
     }
 
+    [Theory]
+    [InlineData( ItemExceptionAction.Retry )]
+    [InlineData( ItemExceptionAction.Ignore )]
+    public void AnItemThatFailsAfterItsDataWasReadIsRetriedOrSkippedWithoutHarmingTheOthers( ItemExceptionAction action )
+    {
+      using( TempDir dir = new TempDir() )
+      using( new TestLicense() )
+      {
+        string tar = MakeTar( dir, "gnu", 120 );
+
+        // The first progress report after some bytes were written fails once.
+        FileSystemEvents events = new FileSystemEvents();
+        bool failed = false;
+        events.ByteProgression += ( sender, e ) =>
+        {
+          if( !failed && ( e.CurrentFileBytes.Processed > 0 ) )
+          {
+            failed = true;
+            throw new IOException( "The disk is full." );
+          }
+        };
+        events.ItemException += ( sender, e ) => e.Action = action;
+
+        QuickTar.Untar( events, null, new DiskFile( tar ), new DiskFolder( dir.Combine( "out" ) ), true );
+
+        Assert.True( failed );
+        AssertSameTree( dir.Combine( "src" ), dir.Combine( "out" ) );
+      }
+    }
+
     [Fact]
     public void EntriesOutsideTheDestinationAndCorruptHeadersAreRefused()
     {
