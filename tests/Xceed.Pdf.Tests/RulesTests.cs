@@ -40,6 +40,22 @@ namespace Xceed.Pdf.Tests
     }
 
     [Fact]
+    public void ACarriageReturnInAStringIsReadBackAsACarriageReturn()
+    {
+      Document document = PdfTestHelper.NewDocument();
+
+      document.Info.Title = "one\rtwo";
+      document.Pages.Add();
+
+      string file = PdfTestHelper.TempFile( "cr.pdf" );
+
+      document.Generate( file );
+      PdfTestHelper.Check( file );
+      // qpdf reads an unescaped carriage return in a literal string as a line feed
+      Assert.Contains( "\"/Title\": \"u:one\\rtwo\"", PdfTestHelper.Tool( "qpdf", "--json \"" + file + "\"" ) );
+    }
+
+    [Fact]
     public void ManyCharactersBeyondAsciiSpreadOverSeveralEncodings()
     {
       Document document = PdfTestHelper.NewDocument();
