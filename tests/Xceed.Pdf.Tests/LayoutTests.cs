@@ -196,5 +196,28 @@ namespace Xceed.Pdf.Tests
       Assert.True( page.Is( 150, 52, 200, 200, 255, 30 ) || page.Is( 150, 53, 200, 200, 255, 30 ) ); // header background
       Assert.True( page.Is( 440, 350, 0, 160, 0 ) );                                               // shape rectangle
     }
+
+    [Fact]
+    public void AnAbsoluteRightTabBeforeTextWiderThanTheLineEndsItsLayout()
+    {
+      Document document = PdfTestHelper.NewDocument();
+      Graphics g = document.Pages.Add().Graphics;
+      Style style = BodyStyle();
+      Text text = new Text();
+
+      style.TabPositions.Add( new TabPosition { Alignment = HorizontalAlignment.Right, Value = 100 } );
+      text.AddContent( "a\vline of words much wider than the two hundred points of the block", style );
+
+      // The layout runs aside, so a search for a tab stop that never ends fails the test.
+      System.Threading.Tasks.Task layout = System.Threading.Tasks.Task.Run( () => Place( text, g, 50, 50, 200 ) );
+
+      Assert.True( layout.Wait( TimeSpan.FromSeconds( 30 ) ) );
+
+      string file = PdfTestHelper.TempFile( "tab.pdf" );
+
+      document.Generate( file );
+      PdfTestHelper.Check( file );
+      Assert.Contains( "two hundred points", PdfTestHelper.Text( file ) );
+    }
   }
 }
