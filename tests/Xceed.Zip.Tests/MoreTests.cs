@@ -336,5 +336,28 @@ namespace Xceed.Zip.Tests
       Assert.False( tree.ContainsKey( "long-" ) );
       Assert.Equal( 3, tree[ "Long-Shared-Prefix-2" ] );
     }
+
+    /// <summary>
+    /// A stored zero is found like any other value, and a duplicate Add keeps the first value.
+    /// </summary>
+    [Fact]
+    public void StringTreeKeepsADefaultValueAndRefusesADuplicate()
+    {
+      IDictionary<string, int> tree = new Xceed.Utils.Collections.AdaptiveRadixTreeString<int>( StringComparer.OrdinalIgnoreCase );
+      tree.Add( "zero", 0 );
+      tree.Add( "one", 1 );
+
+      int value;
+      Assert.Equal( 0, tree[ "ZERO" ] );
+      Assert.True( tree.ContainsKey( "zero" ) );
+      Assert.True( tree.TryGetValue( "zero", out value ) );
+
+      Assert.Throws<ArgumentException>( () => tree.Add( "one", 2 ) );
+      Assert.Equal( 1, tree[ "one" ] );
+
+      Assert.True( tree.Remove( "zero" ) );
+      Assert.False( tree.ContainsKey( "zero" ) );
+      Assert.False( tree.Remove( "zero" ) );
+    }
   }
 }
