@@ -214,6 +214,24 @@ namespace Xceed.Zip.Tests
     }
 
     /// <summary>
+    /// A zipped folder takes several extra headers at once.
+    /// </summary>
+    [Fact]
+    public void ZippedFolderTakesACombinationOfExtraHeaders()
+    {
+      using( TempDir dir = new TempDir() )
+      {
+        ZipArchive zip = new ZipArchive( new DiskFile( dir.Combine( "h.zip" ) ) );
+        ZippedFolder folder = ( ZippedFolder )zip.GetFolder( "docs" );
+        folder.Create();
+
+        folder.ExtraHeaders = ExtraHeaders.Unicode | ExtraHeaders.ExtendedTimeStamp;
+        Assert.Equal( ExtraHeaders.Unicode | ExtraHeaders.ExtendedTimeStamp, folder.ExtraHeaders & ( ExtraHeaders.Unicode | ExtraHeaders.ExtendedTimeStamp ) );
+        Assert.Throws<ArgumentException>( () => folder.ExtraHeaders = ( ExtraHeaders )0x100 );
+      }
+    }
+
+    /// <summary>
     /// Job 14: a zip held in a MemoryFile, written and read back.
     /// </summary>
     [Fact]
