@@ -38,6 +38,23 @@ namespace Xceed.SSH.Client.Tests
     }
 
     [Fact]
+    public void ASessionRunsAgainAfterItsDisconnect()
+    {
+      using( SSHClient ssh = SshTestServer.Connect() )
+      using( ExecuteCommandSession session = new ExecuteCommandSession( ssh ) )
+      {
+        Stream output = session.GetOutputStream();
+        Assert.Equal( 3, session.ExecuteCommand( "exit 3", null ) );
+        session.Disconnect();
+
+        // The disconnect closed the stream; its user closes it again.
+        output.Dispose();
+
+        Assert.Equal( 4, session.ExecuteCommand( "exit 4", null ) );
+      }
+    }
+
+    [Fact]
     public void AnInteractiveShellAnswersItsInput()
     {
       using( SSHClient ssh = SshTestServer.Connect() )

@@ -88,6 +88,31 @@ namespace Xceed.SSH.Client.Tests
     }
 
     [Fact]
+    public void AReadStreamSeekingBeforeItsStartStopsThereAndClosesTwice()
+    {
+      string serverFolder = SshTestServer.CreateServerFolder( "sftp-seek" );
+      File.WriteAllText( Path.Combine( serverFolder, "ten.txt" ), "0123456789" );
+      SshTestServer.Chmod( serverFolder );
+
+      using( SSHClient ssh = SshTestServer.Connect() )
+      {
+        SFtpClient sftp = new SFtpClient();
+        sftp.Connect( ssh );
+
+        Stream stream = sftp.OpenReadStream( serverFolder + "/ten.txt" );
+        Assert.Equal( 0, stream.Seek( -20, SeekOrigin.End ) );
+        stream.Seek( 4, SeekOrigin.Begin );
+        Assert.Equal( 0, stream.Seek( -6, SeekOrigin.Current ) );
+        Assert.Equal( "0123456789", new StreamReader( stream ).ReadToEnd() );
+
+        stream.Close();
+        stream.Dispose();
+
+        sftp.Disconnect();
+      }
+    }
+
+    [Fact]
     public void AMissingFileGivesTheStatusOfTheServer()
     {
       string serverFolder = SshTestServer.CreateServerFolder( "sftp-missing" );
