@@ -166,6 +166,21 @@ namespace Xceed.Editors.Tests
       Assert.Equal( 2, changes );
     }
 
+    [Fact]
+    public void CheckBoxHandlersOfCheckStateChangedReadTheNewChecked()
+    {
+      Harness.Unlock();
+      WinCheckBox box = new WinCheckBox( "Check" );
+
+      bool seen = false;
+      box.CheckStateChanged += delegate { seen = box.Checked; };
+
+      box.CheckState = CheckState.Checked;
+      Assert.True( seen );
+      box.CheckState = CheckState.Unchecked;
+      Assert.False( seen );
+    }
+
     private class DefaultDropDownPanel : WinPanel
     {
       protected override Control CreateDefaultDropDownControl()

@@ -51,6 +51,25 @@ namespace Xceed.Editors.Tests
       }
     }
 
+    [Fact]
+    public void AnInt16ValueOrLimitSeveralUnitsOutsideTheRangeIsHeldToIt()
+    {
+      Harness.Unlock();
+      WinNumericTextBox box = new WinNumericTextBox();
+      box.DataType = typeof( short );
+      box.MinValue = ( short )10;
+      box.MaxValue = ( short )20;
+
+      Assert.Throws<ArgumentOutOfRangeException>( () => box.Value = ( short )5 );
+      Assert.Throws<ArgumentOutOfRangeException>( () => box.Value = ( short )25 );
+
+      // A MaxValue below MinValue pulls MinValue down with it, and the reverse.
+      box.MaxValue = ( short )5;
+      Assert.Equal( ( short )5, box.MinValue );
+      box.MinValue = ( short )30;
+      Assert.Equal( ( short )30, box.MaxValue );
+    }
+
     /// <summary>
     /// Clicks the calculator's button of a function with the real mouse (its panel holds one
     /// button a function, in their order).
