@@ -79,6 +79,32 @@ namespace Xceed.Grid.Samples.Tests
       }
     }
 
+    // Picking Double adds a column filled with finite random values.
+    [Fact]
+    public void UnboundMode_FillsADoubleColumnWithFiniteValues()
+    {
+      Harness.Unlock();
+      Control demo = UnboundMode::Xceed.Grid.Samples.DemoStarter.GetDemoControl( Harness.Northwind() );
+
+      using( Form form = Harness.Show( demo ) )
+      {
+        GridControl grid = Harness.Find<GridControl>( demo, "gridControl1" );
+        WinButton plus = Harness.Find<WinButton>( demo, "btnPlus" );
+        plus.PerformClick();
+        Harness.Pump();
+        ( ( ListBox )plus.DropDownControl ).SelectedIndex = 5;
+        Harness.Pump();
+        Column added = grid.Columns[ "Column 5\nSystem.Double" ];
+        Assert.NotNull( added );
+
+        foreach( DataRow row in grid.DataRows )
+        {
+          double value = Assert.IsType<double>( row.Cells[ added.Index ].Value );
+          Assert.False( double.IsInfinity( value ) || double.IsNaN( value ), value.ToString() );
+        }
+      }
+    }
+
     [Fact]
     public void UnboundMode_MovesAndDeletesRows()
     {
