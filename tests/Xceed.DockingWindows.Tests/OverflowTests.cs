@@ -85,5 +85,25 @@ namespace Xceed.DockingWindows.Tests
         form.Close();
       }
     }
+
+    /// <summary>
+    /// A Ctrl+Tab list only two slots tall, both its scroll buttons shown once it scrolls: picking
+    /// an item below its window settles instead of scrolling back and forth for ever.
+    /// </summary>
+    [Fact]
+    public void TwoSlotCtrlTabListSelectsAnItemBelowItsWindow()
+    {
+      using( CtrlTabList list = new CtrlTabList() )
+      {
+        for( int i = 1; i <= 5; i++ )
+          list.Items.Add( new CtrlTabListItem( "Document " + i, null ) );
+
+        list.Height = 2 * ( CtrlTabList.c_defaultItemSize.Height + 3 );
+        list.SelectedItem = list.Items[ 3 ];
+
+        Assert.Same( list.Items[ 3 ], list.SelectedItem );
+        Assert.True( list.TopItemIndex > 0 );
+      }
+    }
   }
 }

@@ -172,5 +172,50 @@ namespace Xceed.DockingWindows.Tests
         form.Close();
       }
     }
+
+    /// <summary>
+    /// With the MDI column on but no MDI child open, Ctrl+Tab steps through the tool windows:
+    /// releasing Ctrl picks the second one.
+    /// </summary>
+    [Fact]
+    public void CtrlTabWithNoMdiChildPicksAToolWindow()
+    {
+      Harness.Unlock();
+      Form form = new Form();
+      form.StartPosition = FormStartPosition.Manual;
+      form.Location = new Point( 10, 10 );
+      form.ClientSize = new Size( 600, 400 );
+      form.Show();
+      Harness.Pump();
+
+      try
+      {
+        DockLayoutManager manager = new DockLayoutManager( form );
+        ToolWindow solution = new ToolWindow( "solution", "Solution" );
+        ToolWindow properties = new ToolWindow( "properties", "Properties" );
+        manager.ToolWindows.Add( solution );
+        manager.ToolWindows.Add( properties );
+        properties.ParentGroup.DockTo( solution, DockPosition.Group );
+        Harness.Pump();
+        ToolWindowGroup group = solution.ParentGroup;
+
+        // a click on Solution's tab selects it
+        Point point = Harness.TabCenter( ( ( DockedWindow )solution.Parent ).TabStrip.Tabs[ 0 ] );
+        Harness.Xdo( "mousemove", point.X, point.Y, "click", 1 );
+        Assert.Same( solution, group.SelectedToolWindow );
+
+        CtrlTabForm.Instanse.ShowMdiList = true;
+        Harness.Xdo( "keydown", "ctrl", "key", "Tab" );
+        Assert.Equal( 0, CtrlTabForm.Instanse.MdiList.Items.Count );
+        Assert.Equal( 2, CtrlTabForm.Instanse.DockingList.Items.Count );
+        Harness.Xdo( "keyup", "ctrl" );
+        Assert.Same( properties, group.SelectedToolWindow );
+      }
+      finally
+      {
+        CtrlTabForm.Instanse.ShowMdiList = false;
+        form.Close();
+      }
+    }
   }
 }
