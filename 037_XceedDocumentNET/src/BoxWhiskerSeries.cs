@@ -364,20 +364,6 @@ namespace Xceed.Document.NET
             }
         }
 
-        // 'spPr' has to come right after the 'tx' element, ahead of the dataId and layoutPr.
-        private void AddSpPr(XElement spPr)
-        {
-            var tx = Xml.Element(Document.cx + "tx");
-            if (tx != null)
-            {
-                tx.AddAfterSelf(spPr);
-            }
-            else
-            {
-                Xml.AddFirst(spPr);
-            }
-        }
-
         #endregion Styling Implementation
 
         #region New Box and Whisker Implementation

@@ -94,16 +94,7 @@ namespace Xceed.Document.NET
                     XElement newspPr = new XElement(Document.cx + "spPr",
                         new XElement(Document.a + "ln", new XAttribute("w", size.ToString(CultureInfo.InvariantCulture)))
                     );
-                    // 'spPr' has to be added after the 'tx' element.
-                    XElement tx = Xml.Element(Document.cx + "tx");
-                    if (tx != null)
-                    {
-                        tx.AddAfterSelf(newspPr);
-                    }
-                    else
-                    {
-                        Xml.AddFirst(newspPr);
-                    }
+                    AddSpPr(newspPr);
                 }
             }
         }
@@ -168,16 +159,7 @@ namespace Xceed.Document.NET
                     newspPr.Add(ln);
                 }
 
-                // 'spPr' has to be added after the 'tx' element.
-                XElement tx = Xml.Element(Document.cx + "tx");
-                if (tx != null)
-                {
-                    tx.AddAfterSelf(newspPr);
-                }
-                else
-                {
-                    Xml.AddFirst(newspPr);
-                }
+                AddSpPr(newspPr);
             }
         }
 

@@ -365,20 +365,6 @@ namespace Xceed.Document.NET
 			}
 		}
 
-		// 'spPr' has to come right after the 'tx' element, ahead of the labels and the dataId.
-		private void AddSpPr(XElement spPr)
-		{
-			var tx = Xml.Element(Document.cx + "tx");
-			if (tx != null)
-			{
-				tx.AddAfterSelf(spPr);
-			}
-			else
-			{
-				Xml.AddFirst(spPr);
-			}
-		}
-
 		private void InitializeDimensions()
 		{
 			_strDim = new XElement(Document.cx + "strDim", new XAttribute("type", "cat"));

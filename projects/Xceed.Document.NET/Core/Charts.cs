@@ -232,6 +232,16 @@ namespace Xceed.Document.NET
 
     internal void SetXml( XElement xml ) { this.Xml = xml; }
 
+    /// <summary>A cx:series takes its spPr right after its tx, or first without one, ahead of the labels, dataId and layoutPr.</summary>
+    protected void AddSpPr( XElement spPr )
+    {
+      var tx = this.Xml.Element( Document.cx + "tx" );
+      if( tx != null )
+        tx.AddAfterSelf( spPr );
+      else
+        this.Xml.AddFirst( spPr );
+    }
+
     public virtual float Width
     {
       get
