@@ -36,19 +36,34 @@ namespace Xceed.Grid.Reporting
     protected GridReportStyle( GridReportStyle gridReportStyle ) : base( gridReportStyle )
     {
 			// DataRows
-      m_dataRows = gridReportStyle.m_dataRows;
+      if( gridReportStyle.m_dataRows != null )
+      {
+        m_dataRows = new RowReportStyleList();
+        for( int i = 0; i < gridReportStyle.m_dataRows.Count; i++ )
+          m_dataRows.Add( gridReportStyle.m_dataRows[ i ] );
+      }
 
       // DetailGrids
-      m_detailGrids = gridReportStyle.m_detailGrids;
+      if( gridReportStyle.m_detailGrids != null )
+      {
+        m_detailGrids = new GridReportStyleList();
+        for( int i = 0; i < gridReportStyle.m_detailGrids.Count; i++ )
+          m_detailGrids.Add( gridReportStyle.m_detailGrids[ i ] );
+      }
 
       // GroupLevels
-      m_groupLevels = gridReportStyle.m_groupLevels;
+      if( gridReportStyle.m_groupLevels != null )
+      {
+        m_groupLevels = new GroupReportStyleList();
+        for( int i = 0; i < gridReportStyle.m_groupLevels.Count; i++ )
+          m_groupLevels.Add( gridReportStyle.m_groupLevels[ i ] );
+      }
     }
 
     public override object Clone()
     {
-      // Clone goes through the protected copy constructor, so the three style lists are shared
-      // between the original and the clone.
+      // Clone goes through the protected copy constructor, so the clone gets its own copies of
+      // the three style lists.
       return new GridReportStyle( this );
     }
 
