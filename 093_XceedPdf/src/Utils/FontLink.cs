@@ -204,7 +204,7 @@ namespace Xceed.Pdf.Utils {
       }
       while(this._size + len - i > this._capacity)
         Grow();
-      ShiftRight(index, len);
+      ShiftRight(index, len - i);
       for(; i < len; i++) {
         this._buffer[index] = buffer[i];
         index++;
@@ -505,7 +505,7 @@ namespace Xceed.Pdf.Utils {
       }
       while(this._size + len - i > this._capacity)
         Grow();
-      ShiftRight(index, len);
+      ShiftRight(index, len - i);
       for(; i < len; i++) {
         this._buffer[index] = buffer[i];
         index++;
@@ -742,7 +742,7 @@ namespace Xceed.Pdf.Utils {
       }
       while(this._size + len - i > this._capacity)
         Grow();
-      ShiftRight(index, len);
+      ShiftRight(index, len - i);
       for(; i < len; i++) {
         this._buffer[index] = buffer[i];
         index++;
