@@ -181,7 +181,7 @@ namespace Xceed.Pdf.Utils.Markup
 
       while ( _size+(docksEnd-end) > _capacity ) Grow();
 
-      ShiftRight( index, docksEnd );
+      ShiftRight( index, docksEnd-end );
 
       for ( ; end<docksEnd; end++ )
       {
