@@ -77,6 +77,8 @@ namespace Xceed.Pdf.Utils.Misc
 
         if ( dy < 0 )
           return -90f;
+
+        return 0f;
       }
 
       // Atan of |dy/dx| gives the angle in the first quadrant. The tests below move it into the

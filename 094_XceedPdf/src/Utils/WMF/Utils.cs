@@ -19,6 +19,9 @@ internal class Utils {
     if (x == 0.0F && y < 0.0F) {
       return -90.0F;
     }
+    if (x == 0.0F) {
+      return 0.0F;
+    }
     double angle = Math.Atan(Math.Abs(y / x));
     if (y > 0.0F && x < 0.0F) {
       angle = (double) Math.PI - angle;
