@@ -218,8 +218,8 @@ namespace Xceed.Pdf.Utils.Resources
     }
 
     /// <summary>
-    /// ShiftRight is given the source end position, not the count of items. With offset 0 the two
-    /// are the same.
+    /// ShiftRight is given the count of items copied from the source, not the source end position.
+    /// With offset 0 the two are the same.
     /// </summary>
     internal void Insert( FontLink[] buffer, int offset, int size, int index )
     {
@@ -236,7 +236,7 @@ namespace Xceed.Pdf.Utils.Resources
 
       while ( _size+(docksEnd-end) > _capacity ) Grow();
 
-      ShiftRight( index, docksEnd );
+      ShiftRight( index, docksEnd-end );
 
       for ( ; end<docksEnd; end++ )
       {
@@ -492,7 +492,7 @@ namespace Xceed.Pdf.Utils.Resources
 
       while ( _size+(docksEnd-end) > _capacity ) Grow();
 
-      ShiftRight( index, docksEnd );
+      ShiftRight( index, docksEnd-end );
 
       for ( ; end<docksEnd; end++ )
       {
