@@ -292,7 +292,7 @@ namespace Xceed.Pdf.Layout.Grid
           for( j = 0; j < jCount; ++j )
           {
             Cell cell = activeCells[j];
-            float cellBottom = cell.Top + cell.Spacings.Top + cell.Height + cell.Spacings.Bottom;
+            float cellBottom = cell.Top + cell.Height + cell.Spacings.Bottom;
 
             if( bottom < cellBottom )
               bottom = cellBottom;
@@ -304,7 +304,7 @@ namespace Xceed.Pdf.Layout.Grid
           Cell cell = activeCells[j];
 
           // Ending spans are stretched to reach the shared bottom line.
-          cell.Height = bottom - cell.Top - cell.Spacings.Top - cell.Spacings.Bottom;
+          cell.Height = bottom - cell.Top - cell.Spacings.Bottom;
           cell.Align();
         }
 
