@@ -233,7 +233,7 @@ namespace Xceed.Pdf.Layout.Shape.Commands
 				{
 					Grow ();
 				}
-				ShiftRight (index, iTo);
+				ShiftRight (index, iTo - idx);
 				for (; idx < iTo; ++idx)
 				{
 					_buffer[index] = buffer[idx];
