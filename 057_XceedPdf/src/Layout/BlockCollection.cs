@@ -67,13 +67,12 @@ namespace Xceed.Pdf.Layout
     #region Private methods
 
     /// <summary>
-    /// A GrowCapacity of 0 doubles the capacity; otherwise capacity grows by that fixed step. A
-    /// capacity of 0 with no step would never grow.
+    /// A GrowCapacity of 0 doubles the capacity; otherwise capacity grows by that fixed step.
     /// </summary>
     private void Grow()
     {
       if( _growCapacity == 0 )
-        _capacity += _capacity;
+        _capacity += Math.Max( _capacity, 1 );
       else
         _capacity += _growCapacity;
 

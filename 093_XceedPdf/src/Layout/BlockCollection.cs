@@ -75,7 +75,7 @@ internal BlockCollection(int capacity) {
 private void Grow() {
     // A GrowCapacity of 0 doubles the capacity; any other value adds that fixed step.
     if (_growCapacity==0)
-        _capacity+=_capacity;
+        _capacity+=Math.Max(_capacity,1);
     else
         _capacity+=_growCapacity;
 

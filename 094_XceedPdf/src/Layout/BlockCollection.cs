@@ -77,7 +77,7 @@ namespace Xceed.Pdf.Layout
         private void Grow()
         {
             if ( m_growCapacity == 0 )
-                m_capacity += m_capacity;
+                m_capacity += Math.Max( m_capacity, 1 );
             else
             {
                 m_capacity += m_growCapacity;

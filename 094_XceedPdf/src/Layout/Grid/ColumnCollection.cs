@@ -204,12 +204,12 @@ namespace Xceed.Pdf.Layout.Grid
 
     /// <summary>
     /// GrowCapacity of zero doubles the capacity, e.g. 10 becomes 20; otherwise it adds
-    /// GrowCapacity. A capacity of zero with GrowCapacity zero stays zero.
+    /// GrowCapacity.
     /// </summary>
     private void Grow()
     {
       if( _growCapacity == 0 )
-        _capacity += _capacity;
+        _capacity += System.Math.Max( _capacity, 1 );
       else
         _capacity += _growCapacity;
 

@@ -77,7 +77,7 @@ namespace Xceed.Pdf.Layout.Table
       // With GrowCapacity at zero the capacity doubles (10 becomes 20). Otherwise it grows by that
       // fixed step.
       if( _growCapacity == 0 )
-        _capacity += _capacity;
+        _capacity += System.Math.Max( _capacity, 1 );
       else
         _capacity += _growCapacity;
 

@@ -82,7 +82,7 @@ namespace Xceed.Pdf.Layout.Table
         {
             if( _growCapacity == 0 )
             {
-                _capacity += _capacity;
+                _capacity += Math.Max( _capacity, 1 );
             }
             else
             {
@@ -244,9 +244,8 @@ namespace Xceed.Pdf.Layout.Table
                     this.Grow();
                 }
 
-                // Rows are shifted by k, the end index of the copied range, not by its count. The
-                // two match only when offset is 0.
-                this.ShiftRight( index, k );
+                // Rows are shifted by k - i, the count of the copied range.
+                this.ShiftRight( index, k - i );
                 for( ; i < k; ++i )
                 {
                     _buffer[ index ] = buffer[ i ];

@@ -77,7 +77,7 @@ namespace Xceed.Pdf.Layout.Text.Atoms
       // With GrowCapacity at zero the capacity doubles (50 becomes 100). Otherwise it grows by
       // that fixed step.
       if( _growCapacity == 0 )
-        _capacity += _capacity;
+        _capacity += System.Math.Max( _capacity, 1 );
       else
         _capacity += _growCapacity;
 

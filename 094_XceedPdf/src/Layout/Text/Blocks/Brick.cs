@@ -76,13 +76,12 @@ namespace Xceed.Pdf.Layout.Text.Blocks
     }
 
     /// <summary>
-    /// Doubles the capacity when GrowCapacity is 0 and otherwise adds GrowCapacity; a capacity of 0
-    /// with a GrowCapacity of 0 never grows.
+    /// Doubles the capacity when GrowCapacity is 0 and otherwise adds GrowCapacity.
     /// </summary>
     void Grow()
     {
       if (m_growCapacity == 0)
-        m_capacity += m_capacity;
+        m_capacity += System.Math.Max(m_capacity, 1);
       else
         m_capacity += m_growCapacity;
 

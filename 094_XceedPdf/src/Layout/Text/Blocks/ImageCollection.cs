@@ -77,7 +77,7 @@ namespace Xceed.Pdf.Layout.Text.Blocks
       // With GrowCapacity at zero the capacity doubles (5 becomes 10, then 20). Otherwise it grows
       // by that fixed step each time.
       if( _growCapacity == 0 )
-        _capacity += _capacity;
+        _capacity += System.Math.Max( _capacity, 1 );
       else
         _capacity += _growCapacity;
 
