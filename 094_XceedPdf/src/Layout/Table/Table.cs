@@ -296,8 +296,8 @@ namespace Xceed.Pdf.Layout.Table
                 {
                     // This is a list of blocks.
                     var blocks = cell.Content?.Buffer?.Where( buffer => buffer != null );
-                    // A cell with no content makes blocks null, and Max then throws.
-                    cellHeight = Math.Max( cellHeight, blocks.Max( block => block.Height ) );
+                    // A cell with no content contributes no height.
+                    cellHeight = Math.Max( cellHeight, blocks?.Select( block => block.Height ).DefaultIfEmpty( 0f ).Max() ?? 0f );
                 }
 
                 return Math.Max( row.Height + borders, cellHeight + borders );
@@ -324,7 +324,7 @@ namespace Xceed.Pdf.Layout.Table
                     {
                         updateHeight = true;
 
-                        int endIndex = 0;
+                        int endIndex = i;
                         float substractHeight = GetRowHeight(currentRow);
                         float addHeight = GetRowHeight(currentRow, calculateContent: true);
 
@@ -388,7 +388,7 @@ namespace Xceed.Pdf.Layout.Table
                             // Update the height of all non-merged cell in the last row of the merge.
                             if( l != cellGridSpanOffset && cellToModify.VMerge == null )
                             {
-                                cellToModify.Height = substractHeight - cellToModify.Top;
+                                cellToModify.Height = cell.Top + substractHeight - cellToModify.Top;
                             }
                         }
 
@@ -399,7 +399,7 @@ namespace Xceed.Pdf.Layout.Table
                         {
                             // Every cell in every later row moves by the same offset, measured
                             // from the first cell of the row just after the merge.
-                            float offset = substractHeight - _rows[endIndex+1].Cells[0].Top;
+                            float offset = cell.Top + substractHeight - _rows[endIndex+1].Cells[0].Top;
 
                             for( int nextRowIndex = endIndex + 1; nextRowIndex < rowCount; ++nextRowIndex )
                             {
