@@ -220,7 +220,7 @@ namespace Xceed.Pdf.Layout.Text.Blocks
       while( _size + j - i > _capacity )
         Grow();
 
-      ShiftRight( index, j );
+      ShiftRight( index, j - i );
 
       for( ; i < j; i++ )
       {
