@@ -525,7 +525,7 @@ namespace Xceed.Pdf.Layout.Text
         line.Ascent = alignedAscent;
       if (line.Height < ascent)
         line.Height = ascent + descent;
-      if ((line.Ascent != alignedAscent) && ((line.Ascent + descent) > line.Height))
+      if ((line.Ascent + descent) > line.Height)
         line.Height = line.Ascent + descent;
 
       index = 0; size = images.Size;
