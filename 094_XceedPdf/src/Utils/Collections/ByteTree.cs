@@ -57,7 +57,10 @@ namespace Xceed.Pdf.Utils.Collections
                 {
                     ByteTree.NodeCollection nodeContent = previous[index2].Content;
                     for (int i = 0, s = nodeContent.Size; i < s; i++)
+                    {
                         current.Add(nodeContent[i]);
+                        nodeContent[i].Parent = nodeContent.Owner;
+                    }
 
                     index2++;
                 }

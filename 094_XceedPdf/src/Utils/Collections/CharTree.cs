@@ -136,7 +136,10 @@ namespace Xceed.Pdf.Utils.Collections
         {
           content = tmpCollection[ccpt].Content;
           for (int count = 0, size = content.Size; count < size; count++)
+          {
             returnCollection.Add(content[count]);
+            content[count].Parent = content.Owner;
+          }
 
           ccpt++;
         }
