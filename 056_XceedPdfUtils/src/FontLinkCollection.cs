@@ -16,10 +16,6 @@ namespace Xceed.Pdf.Utils
     public FontLinkCollection() : this( 10 )
     {}
 
-    /// <summary>
-    /// A capacity of zero never grows under the default doubling, so Add would then go out of
-    /// bounds.
-    /// </summary>
     public FontLinkCollection( int capacity )
     {
       _capacity = capacity;
@@ -73,7 +69,7 @@ namespace Xceed.Pdf.Utils
       // When GrowCapacity is 0 the capacity doubles; otherwise it grows by that fixed step, for
       // example 10 grows to 15 with a step of 5.
       if( _growCapacity == 0 ) 
-        _capacity += _capacity;
+        _capacity += Math.Max( _capacity, 1 );
       else 
         _capacity += _growCapacity;
 

@@ -24,7 +24,6 @@ namespace Xceed.Pdf
 		// Constructs object with specified data and capacity.
 		internal ExtGStateCollection(int capacity)
 		{
-			// A capacity of 0 with a GrowCapacity of 0 never grows, so Add would throw.
 			_capacity = capacity;
 			_growCapacity = 0;
 			_buffer = new ExtGState[capacity];
@@ -92,7 +91,7 @@ namespace Xceed.Pdf
 			if (_growCapacity == 0)
 			{
 				// Two fold growing.
-				_capacity += _capacity;
+				_capacity += Math.Max(_capacity, 1);
 			}
 			else
 			{

@@ -192,9 +192,7 @@ namespace Xceed.Pdf
 		{
 			if( _growCapacity == 0 )
 			{
-				// Doubling from a capacity of 0 stays 0, so a collection built with capacity 0 and
-				// GrowCapacity 0 cannot grow.
-				_capacity += _capacity;
+				_capacity += Math.Max( _capacity, 1 );
 			}
 			else
 			{

@@ -67,7 +67,7 @@ namespace Xceed.Pdf
     {
       // A GrowCapacity of zero means the capacity doubles; otherwise it grows by that fixed step.
       if( _growCapacity == 0 )
-        _capacity = _capacity + _capacity;
+        _capacity = _capacity + Math.Max( _capacity, 1 );
       else
         _capacity = _capacity + _growCapacity;
 

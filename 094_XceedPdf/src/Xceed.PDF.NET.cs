@@ -93,9 +93,8 @@ namespace Xceed.Pdf
     private void Grow()
     {
       if (_growCapacity == 0) {
-        // With no grow step set the capacity doubles, e.g. 10 becomes 20; a zero starting capacity
-        // would stay zero and Add would then fail.
-        _capacity = (_capacity << 1);
+        // With no grow step set the capacity doubles, e.g. 10 becomes 20.
+        _capacity = Math.Max(_capacity << 1, 1);
       }
       else {
         _capacity += _growCapacity;

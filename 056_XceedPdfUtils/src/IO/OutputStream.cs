@@ -45,7 +45,7 @@ namespace Xceed.Pdf.Utils.IO
 
 			if (_growCapacity == 0)
 			{
-				_capacity += _capacity;
+				_capacity += System.Math.Max(_capacity, 1);
 			}
 			else
 			{

@@ -83,7 +83,7 @@ namespace Xceed.Pdf.Utils
     {
       if( _growCapacity == 0 )
       {
-        _capacity += _capacity;
+        _capacity += Math.Max( _capacity, 1 );
       }
       else
       {

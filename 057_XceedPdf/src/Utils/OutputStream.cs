@@ -94,11 +94,11 @@ namespace Xceed.Pdf.Utils
     		#region private methods
 
     		/// <summary>
-    		/// Doubles the capacity, so a capacity of 0 never grows.
+    		/// Doubles the capacity; a capacity of 0 grows to 1.
     		/// </summary>
     		private void Grow( )
     		{
-      			_capacity = _capacity + _capacity;
+      			_capacity = _capacity + Math.Max(_capacity, 1);
 
       			byte[] buffer = new byte[ _capacity ];
 

@@ -114,7 +114,7 @@ namespace Xceed.Pdf.Utils {
 
     private void Grow() {
       if(this._growCapacity == 0)
-        this._capacity = this._capacity + this._capacity;
+        this._capacity = this._capacity + Math.Max(this._capacity, 1);
       else
         this._capacity = this._capacity + this._growCapacity;
       FontLink[] buffer = new FontLink[this._capacity];
@@ -415,7 +415,7 @@ namespace Xceed.Pdf.Utils {
 
     private void Grow() {
       if(this._growCapacity == 0)
-        this._capacity = this._capacity + this._capacity;
+        this._capacity = this._capacity + Math.Max(this._capacity, 1);
       else
         this._capacity = this._capacity + this._growCapacity;
       ImageLink[] buffer = new ImageLink[this._capacity];
@@ -622,7 +622,7 @@ namespace Xceed.Pdf.Utils {
     /// </summary>
     private void Grow() {
       if(this._growCapacity == 0)
-        this._capacity = this._capacity + this._capacity;
+        this._capacity = this._capacity + Math.Max(this._capacity, 1);
       else
         this._capacity = this._capacity + this._growCapacity;
       LocalFont[] buffer = new LocalFont[this._capacity];

@@ -206,7 +206,7 @@ namespace Xceed.Pdf.Atoms
     private void Grow()
     {
       if( _growCapacity == 0 )
-        _capacity += _capacity;
+        _capacity += System.Math.Max( _capacity, 1 );
       else
         _capacity += _growCapacity;
 

@@ -59,12 +59,12 @@ namespace Xceed.Pdf.Utils
 
 		/// <summary>
 		/// With GrowCapacity 0 the capacity doubles (10 becomes 20); otherwise it grows by that
-		/// fixed step. A zero starting capacity with GrowCapacity 0 never grows.
+		/// fixed step.
 		/// </summary>
 		private void Grow()
 		{
 			if ( _growCapacity == 0 )
-				_capacity = _capacity + _capacity;
+				_capacity = _capacity + System.Math.Max( _capacity, 1 );
 			else
 				_capacity = _capacity + _growCapacity;
 

@@ -82,7 +82,7 @@ namespace Xceed.Pdf.Utils
 		// Methods 
 		private void Grow()
 		{
-			_capacity = _capacity + _capacity;
+			_capacity = _capacity + Math.Max(_capacity, 1);
 			byte[] tmp = new byte[ _capacity ];
 
 			for ( int count = 0; count < _size; ++count )

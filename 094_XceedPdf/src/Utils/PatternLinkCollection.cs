@@ -57,13 +57,12 @@ namespace Xceed.Pdf.Utils
         }
 
         /// <summary>
-        /// With GrowCapacity 0 the capacity doubles, for example 10 to 20. A starting capacity of 0
-        /// would never grow under that rule.
+        /// With GrowCapacity 0 the capacity doubles, for example 10 to 20.
         /// </summary>
         private void Grow()
         {
             if (_growCapacity == 0) {
-                _capacity += _capacity;
+                _capacity += System.Math.Max(_capacity, 1);
             } else {
                 _capacity += _growCapacity;
             }

@@ -23,8 +23,6 @@ namespace Xceed.Pdf.Utils.Resources
 
         internal BrushLinkCollection(int capacity)
         {
-            // A capacity of zero makes doubling add nothing, so the Add loops need a nonzero
-            // capacity or a GrowCapacity.
             _capacity = capacity;
             _growCapacity = 0;
 
@@ -90,7 +88,7 @@ namespace Xceed.Pdf.Utils.Resources
             // From the default 10 this gives 20, then 40.
             if (_growCapacity == 0)
             {
-                _capacity += _capacity;
+                _capacity += Math.Max(_capacity, 1);
             }
             else
             {

@@ -12,9 +12,6 @@ namespace Xceed.Pdf.Utils.Resources
 		{
 		}
 
-		/// <summary>
-		/// Capacity must be above zero, because Grow doubles it when GrowCapacity is zero.
-		/// </summary>
 		internal BrushCollection( int capacity )
 		{
 			_capacity	= capacity;
@@ -74,7 +71,7 @@ namespace Xceed.Pdf.Utils.Resources
 		private	void	Grow()
 		{
 			if( _growCapacity == 0 )
-				_capacity += _capacity;
+				_capacity += Math.Max( _capacity, 1 );
 			else
 				_capacity += _growCapacity;
 			Xceed.Drawing.Brush[] tempBuffer = new Xceed.Drawing.Brush[ _capacity ];

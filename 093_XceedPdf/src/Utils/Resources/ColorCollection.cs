@@ -13,9 +13,6 @@ namespace Xceed.Pdf.Utils.Resources
 		{
 		}
 
-		/// <summary>
-		/// Capacity must be above zero, because Grow doubles it when GrowCapacity is zero.
-		/// </summary>
 		internal ColorCollection( int capacity )
 		{
 			_capacity	= capacity;
@@ -76,7 +73,7 @@ namespace Xceed.Pdf.Utils.Resources
 		private	void	Grow()
 		{
 			if( _growCapacity == 0 )
-				_capacity += _capacity;
+				_capacity += Math.Max( _capacity, 1 );
 			else
 				_capacity += _growCapacity;
 			Xceed.Drawing.Color[] tempBuffer = new Xceed.Drawing.Color[ _capacity ];

@@ -14,9 +14,6 @@ namespace Xceed.Pdf.Utils.Resources
 		{
 		}
 
-		/// <summary>
-		/// Capacity must be above zero, because Grow doubles it when GrowCapacity is zero.
-		/// </summary>
 		internal ColorLinkCollection( int capacity )
 		{
 			_capacity	= capacity;
@@ -73,7 +70,7 @@ namespace Xceed.Pdf.Utils.Resources
 		private	void	Grow()
 		{
 			if( _growCapacity == 0 )
-				_capacity += _capacity;
+				_capacity += Math.Max( _capacity, 1 );
 			else
 				_capacity += _growCapacity;
 			ColorLink[] tempBuffer = new ColorLink[ _capacity ];

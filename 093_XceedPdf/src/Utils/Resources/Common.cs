@@ -79,13 +79,12 @@ namespace Xceed.Pdf.Utils.Resources
     internal FontLink this[int index] { get { return _buffer[index]; } set { _buffer[index] = value; } }
 
     /// <summary>
-    /// Capacity doubles when GrowCapacity is 0, otherwise grows by that fixed step. A starting
-    /// capacity of 0 with GrowCapacity 0 never grows, so Add would index past the end.
+    /// Capacity doubles when GrowCapacity is 0, otherwise grows by that fixed step.
     /// </summary>
     private void Grow()
     {
       if ( _growCapacity == 0 )
-        _capacity += _capacity;
+        _capacity += Math.Max( _capacity, 1 );
       else
         _capacity += _growCapacity;
 
@@ -367,7 +366,7 @@ namespace Xceed.Pdf.Utils.Resources
     private void Grow()
     {
       if ( _growCapacity == 0 )
-        _capacity += _capacity;
+        _capacity += Math.Max( _capacity, 1 );
       else
         _capacity += _growCapacity;
 

@@ -87,7 +87,7 @@ namespace Xceed.Pdf.Utils.Collections
     {
       if (_growCapacity == 0)
       {
-        _capacity += _capacity;
+        _capacity += System.Math.Max(_capacity, 1);
       }
       else
       {

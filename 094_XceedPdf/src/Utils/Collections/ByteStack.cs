@@ -69,13 +69,12 @@ namespace Xceed.Pdf.Utils.Collections
 
         /// <summary>
         /// With GrowCapacity 0 the capacity doubles, for example 10, 20, 40; otherwise it grows by
-        /// the fixed step. A stack built with capacity 0 and step 0 would stay at 0 and fail on
-        /// Push.
+        /// the fixed step.
         /// </summary>
         private void Grow()
         {
             if (_growCapacity == 0)
-                _capacity += _capacity;  	// doubles the capacity
+                _capacity += Math.Max(_capacity, 1);  	// doubles the capacity
             else
                 _capacity += _growCapacity;
 

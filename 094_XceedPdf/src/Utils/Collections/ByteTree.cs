@@ -248,7 +248,7 @@ namespace Xceed.Pdf.Utils.Collections
             private void Grow()
             {
                 if (_growCapacity == 0)
-                    _capacity += _capacity;  	// doubles the capacity
+                    _capacity += Math.Max(_capacity, 1);  	// doubles the capacity
                 else
                     _capacity += _growCapacity;
 

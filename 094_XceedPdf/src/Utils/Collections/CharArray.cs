@@ -70,7 +70,7 @@ namespace Xceed.Pdf.Utils.Collections
         private void Grow()
         {
             if (_growCapacity == 0)
-                _capacity += _capacity;  	// doubles the capacity
+                _capacity += Math.Max(_capacity, 1);  	// doubles the capacity
             else
                 _capacity += _growCapacity;
 
@@ -149,8 +149,7 @@ namespace Xceed.Pdf.Utils.Collections
             if (s > offset + size)
                 s = offset + size;
 
-            // With a fixed step, growth repeats until the whole copy fits; doubling a capacity of
-            // 0 would never fit.
+            // With a fixed step or doubling, growth repeats until the whole copy fits.
             while (_size + s - i > _capacity)
                 Grow();
 

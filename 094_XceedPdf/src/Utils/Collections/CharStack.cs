@@ -58,13 +58,12 @@ namespace Xceed.Pdf.Utils.Collections
 
     #region Private methods ///////////////////////////////////////////
     /// <summary>
-    /// Doubles the capacity when GrowCapacity is 0, otherwise adds GrowCapacity. A starting
-    /// capacity of 0 with GrowCapacity 0 stays at 0, and Push then throws.
+    /// Doubles the capacity when GrowCapacity is 0, otherwise adds GrowCapacity.
     /// </summary>
     private void Grow()
     {
       if (_growCapacity == 0)
-        _capacity += _capacity ;
+        _capacity += Math.Max(_capacity, 1) ;
       else
         _capacity += _growCapacity;
 

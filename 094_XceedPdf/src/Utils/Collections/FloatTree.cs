@@ -176,7 +176,7 @@ namespace Xceed.Pdf.Utils.Collections {
 
 			private void Grow() {
 				if ( _growCapacity == 0 ) {
-					_capacity = _capacity * 2;
+					_capacity = System.Math.Max( _capacity * 2, 1 );
 				} else {
 					_capacity = _capacity + _growCapacity;
 				}

@@ -74,7 +74,7 @@ namespace Xceed.Pdf.Utils.Collections {
 
 		private void Grow() {
 			if ( _growCapacity == 0 ) {
-				_capacity = _capacity * 2;
+				_capacity = Math.Max( _capacity * 2, 1 );
 			} else {
 				_capacity = _capacity + _growCapacity;
 			}

@@ -37,7 +37,6 @@ namespace Xceed.Pdf.Utils.Collections
         {
             _capacity = capacity;
             _growCapacity = 0;
-            // The capacity must be above zero for Grow to add room, because doubling 0 stays 0.
             _buffer = new int[capacity];
             _size = 0;
         }
@@ -119,7 +118,7 @@ namespace Xceed.Pdf.Utils.Collections
         {
             if (_growCapacity == 0)
             {
-                _capacity += _capacity;
+                _capacity += Math.Max(_capacity, 1);
             }
             else
             {

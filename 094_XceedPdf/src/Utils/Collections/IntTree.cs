@@ -260,7 +260,7 @@ namespace Xceed.Pdf.Utils.Collections
                 {
                     // Growth rule: with GrowCapacity 0 the capacity doubles, so 10 becomes 20;
                     // otherwise GrowCapacity is added.
-                    _capacity += _capacity;
+                    _capacity += Math.Max(_capacity, 1);
                 }
                 else
                 {

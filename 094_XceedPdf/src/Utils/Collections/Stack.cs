@@ -36,7 +36,6 @@ namespace Xceed.Pdf.Utils.Collections
         {
             _capacity = capacity;
             _growCapacity = 0;
-            // The capacity must be above zero for the doubling in Grow to add room.
             _buffer = new object[capacity];
             _size = 0;
         }
@@ -93,7 +92,7 @@ namespace Xceed.Pdf.Utils.Collections
             // to it.
             if (_growCapacity == 0)
             {
-                _capacity += _capacity;
+                _capacity += Math.Max(_capacity, 1);
             }
             else
             {

@@ -545,7 +545,7 @@ namespace Xceed.Pdf.Utils.Collections
         private void Grow()
         {
             if ( m_growCapacity == 0 )
-                m_capacity += m_capacity;
+                m_capacity += Math.Max( m_capacity, 1 );
             else
             {
                 m_capacity += m_growCapacity;
@@ -783,7 +783,7 @@ namespace Xceed.Pdf.Utils.Collections
 			private void Grow()
 			{
 				if ( m_growCapacity == 0 )
-					m_capacity += m_capacity;
+					m_capacity += Math.Max( m_capacity, 1 );
 				else
 				{
 					m_capacity += m_growCapacity;
@@ -1133,7 +1133,7 @@ namespace Xceed.Pdf.Utils.Collections
             private void Grow()
             {
                 if (m_growCapacity == 0)
-                    m_capacity += m_capacity;
+                    m_capacity += Math.Max(m_capacity, 1);
                 else
                 {
                     m_capacity += m_growCapacity;

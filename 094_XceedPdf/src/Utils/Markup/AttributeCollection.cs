@@ -21,7 +21,6 @@ namespace Xceed.Pdf.Utils.Markup
 
     internal AttributeCollection( int capacity )
     {
-      // Must be positive, because doubling a capacity of 0 never grows the buffer.
       _capacity = capacity;
       _growCapacity = 0;
       _buffer = new Attribute[ capacity ];
@@ -80,7 +79,7 @@ namespace Xceed.Pdf.Utils.Markup
     {
       if( _growCapacity == 0 )
       {
-        _capacity += _capacity;
+        _capacity += Math.Max( _capacity, 1 );
       }
       else
       {

@@ -65,7 +65,7 @@ namespace Xceed.Pdf.Utils.Resources
 		{
 			// A grow step of zero doubles the capacity, so 10 becomes 20; otherwise GrowCapacity
 			// is added.
-			if( _growCapacity == 0 ) _capacity += _capacity;
+			if( _growCapacity == 0 ) _capacity += Math.Max( _capacity, 1 );
 			else _capacity += _growCapacity;
 
 			ColorLink[] newBuffer = new ColorLink[_capacity];

@@ -20,7 +20,6 @@ namespace Xceed.Pdf.Utils.Resources
 
     internal ImageLinkCollection( int capacity )
     {
-      // Must be positive, because doubling a capacity of 0 never grows the buffer.
       _capacity = capacity;
       _growCapacity = 0;
       _buffer = new ImageLink[ capacity ];
@@ -79,7 +78,7 @@ namespace Xceed.Pdf.Utils.Resources
     {
       if( _growCapacity == 0 )
       {
-        _capacity += _capacity;
+        _capacity += Math.Max( _capacity, 1 );
       }
       else
       {

@@ -83,11 +83,10 @@ namespace Xceed.Pdf.Utils.TrueType
 
     private void Grow()
     {
-      // A grow step of zero doubles the capacity; any other value adds that many slots. A capacity
-      // of zero with a zero step never grows.
+      // A grow step of zero doubles the capacity; any other value adds that many slots.
       if( _growCapacity == 0 )
       {
-        _capacity += _capacity;
+        _capacity += System.Math.Max( _capacity, 1 );
       }
       else
       {

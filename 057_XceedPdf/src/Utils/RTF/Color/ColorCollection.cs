@@ -21,8 +21,6 @@ namespace Xceed.Pdf.Utils.RTF.Color
 
         internal ColorCollection(int capacity)
         {
-            // A capacity of zero makes doubling in Grow add nothing, so the Add loops need a
-            // nonzero capacity or a GrowCapacity.
             _capacity = capacity;
             _growCapacity = 0;
 
@@ -88,7 +86,7 @@ namespace Xceed.Pdf.Utils.RTF.Color
             // From the default 10 this gives 20, then 40.
             if (_growCapacity == 0)
             {
-                _capacity += _capacity;
+                _capacity += Math.Max(_capacity, 1);
             }
             else
             {

@@ -31,8 +31,6 @@ namespace Xceed.Pdf.Utils.RTF.Font
 
         internal FontCollection(int capacity)
         {
-            // A capacity of zero makes doubling in Grow add nothing, so the Add loops need a
-            // nonzero capacity or a GrowCapacity to make progress.
             _capacity = capacity;
             _growCapacity = 0;
 
@@ -100,7 +98,7 @@ namespace Xceed.Pdf.Utils.RTF.Font
             // With the default capacity of 10, doubling gives 20, then 40, then 80.
             if (_growCapacity == 0)
             {
-                _capacity += _capacity;
+                _capacity += Math.Max(_capacity, 1);
             }
             else
             {

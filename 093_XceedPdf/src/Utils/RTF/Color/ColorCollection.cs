@@ -12,9 +12,6 @@ namespace Xceed.Pdf.Utils.RTF.Color
 		{
 		}
 
-		/// <summary>
-		/// Capacity must be above zero, because Grow doubles it when GrowCapacity is zero.
-		/// </summary>
 		internal ColorCollection( int capacity )
 		{
 			_capacity	= capacity;
@@ -69,7 +66,7 @@ namespace Xceed.Pdf.Utils.RTF.Color
 		private	void	Grow()
 		{
 			if( _growCapacity == 0 )
-				_capacity += _capacity;
+				_capacity += Math.Max( _capacity, 1 );
 			else
 				_capacity += _growCapacity;
 			Color[] tempBuffer = new Color[ _capacity ];

@@ -15,9 +15,6 @@ namespace Xceed.Pdf.Utils.RTF.Font
 		{
 		}
 
-		/// <summary>
-		/// Capacity must be above zero, because Grow doubles it when GrowCapacity is zero.
-		/// </summary>
 		internal FontCollection( int capacity )
 		{
 			_capacity	= capacity;
@@ -78,7 +75,7 @@ namespace Xceed.Pdf.Utils.RTF.Font
 		private	void	Grow()
 		{
 			if( _growCapacity == 0 )
-				_capacity += _capacity;
+				_capacity += Math.Max( _capacity, 1 );
 			else
 				_capacity += _growCapacity;
 			Font[] tempBuffer = new Font[ _capacity ];

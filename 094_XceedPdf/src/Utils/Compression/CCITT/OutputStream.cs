@@ -73,7 +73,7 @@ namespace Xceed.Pdf.Utils.Compression.CCITT
 
     private void Grow()
     {
-      _capacity += _capacity;
+      _capacity += System.Math.Max(_capacity, 1);
       System.Byte[] array = new System.Byte[_capacity];
       for (System.Int32 i = 0; i < _size; i++)
       {

@@ -66,7 +66,7 @@ namespace Xceed.Pdf.Utils.RTF.Font
 		{
 			// A grow step of zero doubles the capacity, so 10 becomes 20 then 40; otherwise it
 			// adds GrowCapacity each time.
-			if( _growCapacity == 0 ) _capacity += _capacity;
+			if( _growCapacity == 0 ) _capacity += Math.Max( _capacity, 1 );
 			else _capacity += _growCapacity;
 
 			Font[] newBuffer = new Font[_capacity];
