@@ -331,7 +331,8 @@ namespace Xceed.Pdf.Utils.Collections {
 		internal FloatTree.NodeCollection Scan( int level ) {
 			// Level 0 returns a collection holding only the root. A level deeper than the tree
 			// returns an empty collection. These temporary collections have a null Owner, and Add
-			// assigns that Owner to each collected node's Parent.
+			// assigns that Owner to each collected node's Parent, so each child's Parent is then
+			// set back to the Owner of the collection it came from.
 			FloatTree.NodeCollection current_content = new FloatTree.NodeCollection();
 			FloatTree.NodeCollection next_content = new FloatTree.NodeCollection();
 			next_content.Add( _root );
@@ -340,6 +341,7 @@ namespace Xceed.Pdf.Utils.Collections {
 					FloatTree.NodeCollection children = next_content[j].Content;
 					for ( int k = 0, size_k = children.Size; k < size_k; k++ ) {
 						current_content.Add( children[k] );
+						children[k].Parent = children.Owner;
 					}
 				}
 				// Each pass replaces the frontier with the children of all nodes at the previous
