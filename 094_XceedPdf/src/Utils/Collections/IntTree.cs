@@ -550,7 +550,10 @@ namespace Xceed.Pdf.Utils.Collections
                     int levelNodesSize = levelNodes.Size;
                     for (int levelNodesIndex = 0; levelNodesIndex < levelNodesSize; levelNodesIndex++)
                     {
-                        results.Add(levelNodes[levelNodesIndex]);
+                        Node scanned = levelNodes[levelNodesIndex];
+                        Node scannedParent = scanned.Parent;
+                        results.Add(scanned);
+                        scanned.Parent = scannedParent;
                     }
                 }
 
