@@ -40,7 +40,7 @@ namespace Xceed.Pdf.Utils.Collections
         {
             _capacity = capacity;
             _growCapacity = 0;
-            // The capacity must be above zero for the doubling growth to add room.
+            // A zero capacity grows to one on the first doubling growth.
             _buffer = new string[capacity];
             _size = 0;
         }
@@ -119,7 +119,7 @@ namespace Xceed.Pdf.Utils.Collections
             // added, for example 10 plus 5 gives 15.
             if (_growCapacity == 0)
             {
-                _capacity += _capacity;
+                _capacity += Math.Max(_capacity, 1);
             }
             else
             {
