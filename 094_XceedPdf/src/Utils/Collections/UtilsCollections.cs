@@ -925,7 +925,7 @@ namespace Xceed.Pdf.Utils.Collections
 			StringTree.NodeCollection outCollection = new StringTree.NodeCollection();
 			StringTree.NodeCollection workCollection = new StringTree.NodeCollection();
 			// Add sets Parent to the collection's owner, which is null for these scratch
-			// collections. This applies to the root here and to every gathered child below.
+			// collections. Gathered children below get their Parent restored after Add.
 			workCollection.Add( m_root );
 				
 			for (int scan = 0; scan < level; scan++)
@@ -940,7 +940,10 @@ namespace Xceed.Pdf.Utils.Collections
 					StringTree.NodeCollection content = workCollection[ scanItem ].Content;
 
 					for (int scanContent = 0, sizeContent = content.Size; scanContent < sizeContent; scanContent++)
+					{
 						outCollection.Add( content[ scanContent ] );
+						content[ scanContent ].Parent = content.Owner;
+					}
 
 					scanItem++;
 				}
@@ -1280,7 +1283,10 @@ namespace Xceed.Pdf.Utils.Collections
                     Tree.NodeCollection content = workCollection[scanItem].Content;
 
                     for (int scanContent = 0, sizeContent = content.Size; scanContent < sizeContent; scanContent++)
+                    {
                         outCollection.Add(content[scanContent]);
+                        content[scanContent].Parent = content.Owner;
+                    }
 
                     scanItem++;
                 }
