@@ -24,7 +24,7 @@ namespace Xceed.Pdf.Utils.Compression.CCITT
     private int Next( int offset, int bitOffset, int maxOffset)
     {
       int num = offset + (bitOffset >> 3);
-      int num2 = offset + (maxOffset >> 3);
+      int num2 = offset + ((maxOffset + 7) >> 3);
       int length = _buffer.Length;
       if (num >= length)
       {
