@@ -26,7 +26,7 @@ namespace Xceed.Pdf.Utils.RTF.Font
       _index = 0;
       _family = FontFamily.Default;
       _name = new StringBuffer( 35 );
-      _charset = Defs.FontCharset.EasternEuropean;
+      _charset = 0;
     }
 
     /// <summary>
