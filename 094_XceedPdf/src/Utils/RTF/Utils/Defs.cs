@@ -143,8 +143,8 @@ namespace Xceed.Pdf.Utils.RTF.Utils
       /// FI and LI are matched to Symbols by identifier, not by text, so check both tables before
       /// changing either pair.
       /// </summary>
-      internal const string FI = "li";
-      internal const string LI = "fi";
+      internal const string FI = "fi";
+      internal const string LI = "li";
       internal const string RI = "ri";
       internal const string ROW = "row";
       internal const string CELL = "cell";
@@ -441,10 +441,10 @@ namespace Xceed.Pdf.Utils.RTF.Utils
       /// These are fcharset parameter values read from font table entries. Font.Charset holds one
       /// of them, and the charset picks which code page is used to decode that font's 8-bit text.
       /// </summary>
-      internal const int Greek = 162;
-      internal const int Turkish = 163;
-      internal const int Hebrew = 178;
-      internal const int Arabic = 179;
+      internal const int Greek = 161;
+      internal const int Turkish = 162;
+      internal const int Hebrew = 177;
+      internal const int Arabic = 178;
       internal const int Baltic = 186;
       internal const int Russian = 204;
       internal const int EasternEuropean = 238;
