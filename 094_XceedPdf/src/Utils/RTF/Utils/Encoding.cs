@@ -14,7 +14,7 @@ namespace Xceed.Pdf.Utils.RTF.Utils
   {
     /// <summary>
     /// Cache from source character to converted character, so each distinct character is decoded
-    /// only once per instance.
+    /// only once per code page.
     /// </summary>
     private CharHash _hash;
     private int _codePage;
@@ -53,6 +53,10 @@ namespace Xceed.Pdf.Utils.RTF.Utils
 
       set
       {
+        if ( _codePage != value )
+        {
+          _hash = new CharHash( 50 );
+        }
         _codePage = value;
       }
     }
