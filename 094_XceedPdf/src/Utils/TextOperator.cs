@@ -263,7 +263,7 @@ namespace Xceed.Pdf.Utils
                             offsety /= _matrix.YScale;
                         }
 
-                        offsetx -= offsety * _matrix.Skew;
+                        offsetx -= (_matrix.XScale != 0f) ? offsety * _matrix.Skew / _matrix.XScale : offsety * _matrix.Skew;
                         int zx = Convert.ToInt32(offsetx * 1000f);
                         int zy = Convert.ToInt32(offsety * 1000f);
                         offsetx = zx / 1000f;
