@@ -590,7 +590,7 @@ namespace Xceed.Pdf.Utils.TrueType
       stream.Position = position;
 
       // Add the components of composite glyphs
-      for( int i = 0, count = glyphs.Size; i < count; i++ )
+      for( int i = 0; i < glyphs.Size; i++ )
       {
         glyphId = glyphs[ i ];
         if( !IsGlyphInRange( glyphId, position ) )
@@ -1592,8 +1592,8 @@ namespace Xceed.Pdf.Utils.TrueType
 
       int limit = buffer.Length;
       int length = _buffer.Length - _position;
-      if( limit > length )
-        limit = length;
+      if( limit > offset + length )
+        limit = offset + length;
       if( limit > offset + size )
         limit = offset + size;
 

@@ -102,8 +102,8 @@ namespace Xceed.Pdf.Utils.WMF
       int stop = buffer.Length;
 
       int length = _buffer.Length - _position;
-      if( stop > length )
-        stop = length;
+      if( stop > offset + length )
+        stop = offset + length;
 
       if( stop > ( offset + size ) )
         stop = offset + size;
