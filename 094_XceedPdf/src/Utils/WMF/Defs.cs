@@ -76,10 +76,10 @@ namespace Xceed.Pdf.Utils.WMF
 
     internal class FontCharset
     {
-      internal const int Greek = 162;
-      internal const int Turkish = 163;
-      internal const int Hebrew = 178;
-      internal const int Arabic = 179;
+      internal const int Greek = 161;
+      internal const int Turkish = 162;
+      internal const int Hebrew = 177;
+      internal const int Arabic = 178;
       internal const int Baltic = 186;
       internal const int Russian = 204;
       internal const int EasternEuropean = 238;
