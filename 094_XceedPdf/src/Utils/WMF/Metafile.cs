@@ -518,7 +518,7 @@ internal class Metafile {
           count = Math.Max(_states.Size - nSavedDC, 0);
         }
         if (count == 0) {
-          return;
+          break;
         }
         for (int i = 0; i < count; i++) {
           // RestoreState on the callback is paired with each pop, so the drawing state and the
@@ -735,14 +735,20 @@ internal class Metafile {
     _callback.SelectFont(font);
     int codePage = 0;
     switch (_state.Font.Charset) {
-    case 162 : // Turkish.
+    case 161 : // Greek.
       codePage = 1253; // Windows 1253 - Greek.
+      break;
+    case 162 : // Turkish.
+      codePage = 1254; // Windows 1254 - Turkish.
       break;
     case 163 : // Vietnamese.
       codePage = 1254; // Windows 1254 - Turkish.
       break;
+    case 177 : // Hebrew.
+      codePage = 1255; // Windows 1255 - Hebrew.
+      break;
     case 178 : // Arabic.
-      codePage = 862;
+      codePage = 1256; // Windows 1256 - Arabic.
       break;
     case 179 :
       codePage = 710;
@@ -754,7 +760,7 @@ internal class Metafile {
       codePage = 1251; // Windows 1251 - Cyrillic.
       break;
     case 238 : // Eastern European.
-      codePage = 1252;
+      codePage = 1250; // Windows 1250 - Central European.
       break;
     case 254 :
       codePage = 437; // PC 437 - OEM US.
