@@ -85,7 +85,7 @@ namespace Xceed.Pdf.Utils.Misc
       // quadrant set by the signs of dx and dy.
       double theta = Math.Atan(Math.Abs(dy/dx));
 
-      if ( (dy > 0) && (dx < 0) )
+      if ( (dy >= 0) && (dx < 0) )
         theta = Math.PI-theta;
 
       if ( (dy < 0) && (dx < 0) )

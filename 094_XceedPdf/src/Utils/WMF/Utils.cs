@@ -23,7 +23,7 @@ internal class Utils {
       return 0.0F;
     }
     double angle = Math.Atan(Math.Abs(y / x));
-    if (y > 0.0F && x < 0.0F) {
+    if (y >= 0.0F && x < 0.0F) {
       angle = (double) Math.PI - angle;
     }
     if (y < 0.0F && x < 0.0F) {
