@@ -683,8 +683,8 @@ namespace Xceed.Silverlight.Samples.SampleData
     }
 
     /// <summary>
-    /// ErrorsChanged fires only when the last message goes and the entry is dropped. Removing one
-    /// of several messages raises nothing.
+    /// ErrorsChanged fires whenever a message is actually removed; the entry is dropped with the
+    /// last message.
     /// </summary>
     void RemoveError( string propertyName, string error )
     {
@@ -692,10 +692,10 @@ namespace Xceed.Silverlight.Samples.SampleData
 
       if( this.m_fieldNameToErrors.TryGetValue( propertyName, out errors ) )
       {
-        errors.Remove( error );
-        if( errors.Count == 0 )
+        if( errors.Remove( error ) )
         {
-          this.m_fieldNameToErrors.Remove( propertyName );
+          if( errors.Count == 0 )
+            this.m_fieldNameToErrors.Remove( propertyName );
           this.RaiseErrorsChanged( propertyName );
         }
       }

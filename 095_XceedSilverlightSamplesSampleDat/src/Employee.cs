@@ -580,10 +580,10 @@ namespace Xceed.Silverlight.Samples.SampleData
 
       if( this.m_fieldNameToErrors.TryGetValue( propertyName, out errors ) )
       {
-        errors.Remove( error );
-        if( errors.Count == 0 )
+        if( errors.Remove( error ) )
         {
-          this.m_fieldNameToErrors.Remove( propertyName );
+          if( errors.Count == 0 )
+            this.m_fieldNameToErrors.Remove( propertyName );
           this.RaiseErrorsChanged( propertyName );
         }
       }
