@@ -541,7 +541,7 @@ namespace Xceed.Silverlight.Samples.SampleData
 
       for (int i = 0; i < orderCount; i++)
       {
-        shipIndex = i + shipperCount + 1;
+        shipIndex = (shipperCount > 0) ? i % shipperCount : 0;
         Order order = Order.CreateOrder(random, empIndex, custIndex, shipIndex);
         order.OrderID = i;
 
