@@ -49,11 +49,11 @@ namespace Xceed.Workbooks.NET
       // We loop in the ArrayList items to set their value in cells.
       foreach( object item in m_arrayList )
       {
-        // A null item throws here, because GetType is called on it.
-        Type itemType = item.GetType( );
+        // A null item has no type and is stored as a null value.
+        Type itemType = ( item != null ) ? item.GetType( ) : null;
         // Value types and strings are stored as-is; any other object is stored as its ToString
         // text.
-        bool isValueType = ( itemType.IsValueType || ( itemType == typeof( System.String ) ) );
+        bool isValueType = ( item == null ) || ( itemType.IsValueType || ( itemType == typeof( System.String ) ) );
 
         worksheet.Cells[ rowId, columnId ].Value = isValueType ? item : item.ToString( );
         nbRowSet++;

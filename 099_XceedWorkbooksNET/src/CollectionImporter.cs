@@ -102,11 +102,11 @@ namespace Xceed.Workbooks.NET
       // We loop in the collection items to set their value in cells.
       foreach( object item in this.m_collection )
       {
-        // A null element throws on GetType.
+        // A null element has no type and is stored as a null value.
         object element = this.GetItem( item );
 
-        Type type = element.GetType( );
-        isValueType = ( type.IsValueType || ( type == typeof( System.String ) ) );
+        Type type = ( element != null ) ? element.GetType( ) : null;
+        isValueType = ( element == null ) || ( type.IsValueType || ( type == typeof( System.String ) ) );
 
         if( isValueType )
         {
