@@ -344,8 +344,8 @@ namespace Xceed.Workbooks.NET
     internal uint SharedStringId { get; set; }
 
     /// <summary>
-    /// Any non-null value is turned into rich text, then the font is applied over
-    /// startingIndex/length. A null value throws.
+    /// A text value is turned into rich text, then the font is applied over
+    /// startingIndex/length. A null or non-text value throws.
     /// </summary>
     public FormattedTextList FormatText(Font newTextFont, int startingIndex, int length = 0)
     {
@@ -363,7 +363,7 @@ namespace Xceed.Workbooks.NET
         newValue = new FormattedTextList() { new FormattedText((m_value as Enum).ToString(), null) };
       else if(m_value is Guid)
         newValue = new FormattedTextList() { new FormattedText((m_value as Guid?).ToString(), null) };
-      else if(m_value != null)
+      else if(m_value is string)
         newValue = new FormattedTextList() { new FormattedText(m_value as string, null) };
       else
         throw new Exception("The given value in the cell " + Address + " must be of type Text to use this method.");
@@ -372,7 +372,7 @@ namespace Xceed.Workbooks.NET
       // other text.
       Value = newValue.FormatText(newTextFont, startingIndex, length);
       // Returns the new text value
-      return Value as FormattedTextList;
+      return m_value as FormattedTextList;
     }
 
     public void CopyAndPasteTo(Cell to, PasteOptions pasteOptions = PasteOptions.All, CopyOptions copyOptions = CopyOptions.Copy)
@@ -834,14 +834,15 @@ namespace Xceed.Workbooks.NET
         if(thisFormattedText.Text.Contains('\n'))
         {
           var lines = thisFormattedText.Text.Split('\n').ToList();
-          foreach(var line in lines)
+          for(int i = 0; i < lines.Count; i++)
           {
-            if(lines.IndexOf(line) < lines.Count() - 1)
+            var partHeight = Xceed.Drawing.Font.GetTextHeight(lines[i], font.Name, Convert.ToSingle(font.Size), int.MaxValue);
+            if(partHeight > maxHeight)
             {
-              if(allLinesHeight > maxHeight)
-              {
-                maxHeight = allLinesHeight;
-              }
+              maxHeight = partHeight;
+            }
+            if(i < lines.Count - 1)
+            {
               allLinesHeight += maxHeight;
               maxHeight = 0;
             }
