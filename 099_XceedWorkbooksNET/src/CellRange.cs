@@ -198,8 +198,8 @@ namespace Xceed.Workbooks.NET
 
       Worksheet newWorksheet = otherWorksheet ?? this.Worksheet;
 
-      // Cells are cloned first so that an overlapping destination cannot overwrite source cells
-      // before they are read.
+      // Cells are listed first; a plain paste orders them so that an overlapping destination cannot
+      // overwrite source cells before they are read.
       var copiedCells = this.CopyCells();
 
       // Offset from the range's top-left corner to the target: copying from B2 to D5 gives a row
@@ -211,13 +211,17 @@ namespace Xceed.Workbooks.NET
       {
         foreach( var element in copiedCells )
         {
-          // Transposing swaps each cell's row and column before the offset is added, so C2 maps to
-          // row 2+rowIncrement, column 1+columnIncrement.
-          this.Worksheet.Cells[ element.RowId, element.ColumnId ].CopyAndPasteTo( newWorksheet.Cells[ element.ColumnId + rowIncrement, element.RowId + columnIncrement ], pasteOptions, copyOption );
+          // Transposing swaps each cell's row and column offsets from the range's top-left corner, so
+          // in B2:D5, C2 maps to row rowId+1, column columnId.
+          this.Worksheet.Cells[ element.RowId, element.ColumnId ].CopyAndPasteTo( newWorksheet.Cells[ rowId + ( element.ColumnId - this.StartingElement.ColumnId ), columnId + ( element.RowId - this.StartingElement.RowId ) ], pasteOptions, copyOption );
         }
       }
       else
       {
+        // Pasting down or right in the same worksheet starts from the last cell.
+        if( ( newWorksheet == this.Worksheet ) && ( ( rowIncrement > 0 ) || ( ( rowIncrement == 0 ) && ( columnIncrement > 0 ) ) ) )
+          copiedCells.Reverse();
+
         foreach( var element in copiedCells )
         {
           this.Worksheet.Cells[ element.RowId, element.ColumnId ].CopyAndPasteTo( newWorksheet.Cells[ element.RowId + rowIncrement, element.ColumnId + columnIncrement ], pasteOptions, copyOption );
