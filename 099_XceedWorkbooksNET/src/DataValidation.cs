@@ -90,12 +90,11 @@ namespace Xceed.Workbooks.NET
 
 			set
 			{
-				// The value is only checked here, and the original unconverted object is what gets
-				// stored.
-				ValidateValueType( value );
+				// The value is converted here, and the converted object is what gets stored.
+				IComparable convertedValue = ValidateValueType( value );
 				if( ( ComparisonType == DataComparisonType.Between ) || ( ComparisonType == DataComparisonType.NotBetween ) )
 				{
-					m_minValue = value;
+					m_minValue = ( value != null ) ? convertedValue : null;
 				}
 				else if( value != null )
 				{
@@ -113,10 +112,10 @@ namespace Xceed.Workbooks.NET
 
 			set
 			{
-				ValidateValueType( value );
+				IComparable convertedValue = ValidateValueType( value );
 				if( ( ComparisonType == DataComparisonType.Between ) || ( ComparisonType == DataComparisonType.NotBetween ) )
 				{
-					m_maxValue = value;
+					m_maxValue = ( value != null ) ? convertedValue : null;
 				}
 				else if( value != null )
 				{
@@ -251,7 +250,7 @@ namespace Xceed.Workbooks.NET
 				xmlWriter.WriteAttributeString( "allowBlank", "1" );
 			}
 
-			if( InCellDropdown )
+			if( !InCellDropdown )
 			{
 				xmlWriter.WriteAttributeString( "showDropDown", "1" );
 			}
@@ -672,8 +671,14 @@ namespace Xceed.Workbooks.NET
 			{
 				result.Value = Value;
 			}
-			result.MinValue = MinValue;
-			result.MaxValue = MaxValue;
+			if( MinValue != null )
+			{
+				result.MinValue = MinValue;
+			}
+			if( MaxValue != null )
+			{
+				result.MaxValue = MaxValue;
+			}
 			result.IgnoreBlank = IgnoreBlank;
 			result.InCellDropdown = InCellDropdown;
 

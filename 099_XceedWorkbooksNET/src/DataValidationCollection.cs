@@ -165,7 +165,7 @@ namespace Xceed.Workbooks.NET
 					DataValidation dataValidation = new DataValidation( GetValidationType( type ), comparisonType )
 					{
 						IgnoreBlank = ( xmlReader.GetAttribute( "allowBlank" ) == "1" ) ? true : false,
-						InCellDropdown = ( xmlReader.GetAttribute( "showDropDown" ) == "1" ) ? true : false
+						InCellDropdown = ( xmlReader.GetAttribute( "showDropDown" ) == "1" ) ? false : true
 					};
 
 					string promptMessage = xmlReader.GetAttribute( "prompt" );
