@@ -40,8 +40,10 @@ namespace Xceed.Workbooks.NET
 			{
 				// When the rule's ranges become empty, it removes itself from this collection
 				// through this handler.
-				dataValidation.RangeBuilder.OnRangeEmptyEvent += RemoveEmptyDataValidation;
-				m_dataValidations.Add( dataValidation );
+				if( m_dataValidations.Add( dataValidation ) )
+				{
+					dataValidation.RangeBuilder.OnRangeEmptyEvent += RemoveEmptyDataValidation;
+				}
 				m_list = null;
 			}
 		}
@@ -138,7 +140,7 @@ namespace Xceed.Workbooks.NET
 		}
 
 		/// <summary>
-		/// The clones go straight into the set, so no empty-range handler is attached to them.
+		/// The clones are added through Add, so each gets the empty-range handler.
 		/// </summary>
 		internal DataValidationCollection Clone( Worksheet worksheet )
 		{
@@ -146,7 +148,7 @@ namespace Xceed.Workbooks.NET
 			foreach( DataValidation dataValidation in m_dataValidations )
 			{
 				DataValidation clone = dataValidation.Clone( );
-				result.m_dataValidations.Add( clone );
+				result.Add( clone );
 			}
 			return result;
 		}
@@ -189,7 +191,7 @@ namespace Xceed.Workbooks.NET
 					// Attributes must be read before this call, because Read moves the reader past
 					// the start element.
 					dataValidation.Read( xmlReader );
-					m_dataValidations.Add( dataValidation );
+					Add( dataValidation );
 				}
 
 				if( ( xmlReader.NodeType == XmlNodeType.EndElement ) && ( xmlReader.Name == "dataValidations" ) )
