@@ -38,7 +38,7 @@ namespace Xceed.Workbooks.NET
           }
         }
       }
-      else if( item is IEnumerable )
+      else if( item is IEnumerable && !( item is string ) )
       {
         foreach( object subItem in ( item as IEnumerable ) )
         {
