@@ -8,8 +8,8 @@ namespace Xceed.Workbooks.NET
     {
       TimeSpan timeSpanBetweenEpochAndDateTime = ( dateTime.Date - ExcelStartDate.Date );
       // Serial numbers count 1 January 1900 as day 1. For example, 2 January 1900 becomes 2. The
-      // extra leap day the spreadsheet assumes for 1900 is not added.
-      return (int)timeSpanBetweenEpochAndDateTime.TotalDays + 1;
+      // extra leap day the spreadsheet assumes for 1900 is added for dates from 1 March 1900.
+      return (int)timeSpanBetweenEpochAndDateTime.TotalDays + ( dateTime.Date >= new DateTime( 1900, 3, 1 ) ? 2 : 1 );
     }
 
     internal static double DateTimeToTimeExcel( DateTime dateTime )
@@ -21,7 +21,7 @@ namespace Xceed.Workbooks.NET
     internal static DateTime DateExcelToDateTime( int excelDate )
     {
       DateTime date = ExcelStartDate;
-      date = date.AddDays( excelDate - 1 );
+      date = date.AddDays( excelDate > 60 ? excelDate - 2 : excelDate - 1 );
       return date.Date;
     }
 
