@@ -260,11 +260,16 @@ namespace Xceed.Workbooks.NET
             string columnName = cellRef.Substring(start, end - start);
             try
             {
-              var tableColumn = Worksheet.Tables[tableName].Columns[columnName];
-              var cellRange = new CellRange(Worksheet, tableColumn.StartCell, tableColumn.EndCell);
-              // A table column reference such as Table[Col] gives a sequence of cell values, not
-              // object[,]. The operators therefore treat it as a scalar.
-              return cellRange.Elements.Select(cell => cell.Value);
+              var table = Worksheet.Tables[tableName];
+              var tableColumn = table.Columns[columnName];
+              // A table column reference such as Table[Col] gives a one-column object[,] of the
+              // column's data cells, without the header and total rows, so the operators treat it
+              // like a range.
+              int firstRowId = tableColumn.StartCell.RowId + 1;
+              var columnArray = new object[tableColumn.EndCell.RowId - (table.ShowTotalRow ? 1 : 0) - firstRowId + 1, 1];
+              for (int i = 0; i < columnArray.Length; i++)
+                columnArray[i, 0] = Worksheet.Cells[firstRowId + i, tableColumn.StartCell.ColumnId].Value;
+              return columnArray;
             }
             catch (Exception)
             {
@@ -420,11 +425,15 @@ namespace Xceed.Workbooks.NET
             return Math.Pow(Convert.ToDouble(leftValue), Convert.ToDouble(rightValue));
 
           case OperatorType.Equal:
-            // Equality uses object.Equals with no numeric conversion, so the double 1 and the int
-            // 1 do not compare as equal.
+            // Two numbers are compared as doubles, so the double 1 and the int 1 are equal. Other
+            // values use object.Equals.
+            if ((leftValue is double || leftValue is int) && (rightValue is double || rightValue is int))
+              return Convert.ToDouble(leftValue) == Convert.ToDouble(rightValue);
             return object.Equals(leftValue, rightValue);
 
           case OperatorType.NotEqual:
+            if ((leftValue is double || leftValue is int) && (rightValue is double || rightValue is int))
+              return Convert.ToDouble(leftValue) != Convert.ToDouble(rightValue);
             return !object.Equals(leftValue, rightValue);
 
           case OperatorType.GreaterThan:
@@ -617,6 +626,12 @@ namespace Xceed.Workbooks.NET
             throw new InvalidDataException("Multiple values with no operator inbetween " + TokenListToString(tokens));
           }
           // there are multiple operands without an operator
+          int tokenCount = tokens.Count;
+          RemoveParenthesis(tokens);
+          if (tokens.Count == tokenCount)
+          {
+            throw new InvalidDataException("Multiple values with no operator inbetween " + TokenListToString(tokens));
+          }
           return GetNodeInArithmeticExpression(tokens);
 
         }
@@ -779,11 +794,11 @@ namespace Xceed.Workbooks.NET
             if (parethesesCounter == 0)
             {
               // Operands are compared by OperatorType alone, since token.Type is always Operator
-              // here; the lowest enum value at depth zero wins, and on a tie the earlier token is
-              // kept. The tree is split on that token, so it becomes the root and is evaluated
+              // here; the lowest enum value at depth zero wins, and on a tie the later token is
+              // taken. The tree is split on that token, so it becomes the root and is evaluated
               // last.
               if (lastOperatorToken == null || token.Type < lastOperatorToken.Type ||
-                token.OperatorType < lastOperatorToken.OperatorType)
+                token.OperatorType <= lastOperatorToken.OperatorType)
               {
                 lastOperatorToken = token;
               }
