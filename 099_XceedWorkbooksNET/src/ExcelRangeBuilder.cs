@@ -55,7 +55,7 @@ namespace Xceed.Workbooks.NET
 
       // Extract Cells if needed
       if (m_cells != null)
-        ExtractCells(notation);
+        ExtractCells(end == null ? start.Address : start.Address + ":" + end.Address);
     }
 
     public List<string> GetNotations()
@@ -250,9 +250,8 @@ namespace Xceed.Workbooks.NET
       {
         for( int j = start.ColumnId; j <= end.ColumnId; j++ )
         {
-          // Only the result for the last cell is kept, so the return value reflects that cell
-          // alone.
-          effect = RemoveCell( CellHelper.ConvertNumberToLetter( j ) + ( ( i ) + 1 ).ToString(), false );
+          // The result tells whether any cell of the range was removed.
+          effect = RemoveCell( CellHelper.ConvertNumberToLetter( j ) + ( ( i ) + 1 ).ToString(), false ) || effect;
         }
       }
       return effect;
