@@ -170,16 +170,16 @@ namespace Xceed.Workbooks.NET
       }
 
       // Principal paid in a period is the drop in remaining balance: the balance after per - 1
-      // periods minus the balance after per periods.
+      // periods minus the balance after per periods, divided by (1 + rate) for start-of-period payments.
       double fvPreviousPeriod = Convert.ToDouble( Fv( new List<object>()
       {
         rate, per - 1, Pmt(new List<object>() { rate, nper, pv, fv, type }), pv, type
       } ) );
 
-      return fvPreviousPeriod - Convert.ToDouble( Fv( new List<object>()
+      return ( fvPreviousPeriod - Convert.ToDouble( Fv( new List<object>()
       {
         rate, per, Pmt(new List<object>() { rate, nper, pv, fv, type }), pv, type
-      } ) );
+      } ) ) ) / ( 1 + rate * type );
     }
 
     internal static object Ipmt( IList<object> values )
@@ -212,10 +212,10 @@ namespace Xceed.Workbooks.NET
         return 0;
       }
 
-      // Interest is the balance after per - 1 periods times the rate; its sign follows the sign of
-      // FV.
+      // Interest is the balance after per - 1 periods times the rate, divided by (1 + rate) for
+      // start-of-period payments; its sign follows the sign of FV.
       return Convert.ToDouble(Fv(new List<object>() { rate, per - 1, Pmt(new List<object>() { rate, nper, pv, fv, type })
-          , pv, type })) * rate;
+          , pv, type })) * rate / (1 + rate * type);
     }
 
     internal static object Pv( IList<object> values )
@@ -260,7 +260,7 @@ namespace Xceed.Workbooks.NET
       for (int i = 0; i < maxIter; i++)
       {
         double f = pmt * ((1 + r * type) / r) * (1 - Math.Pow(1 + r, -nper)) + pv + fv * Math.Pow(1 + r, -nper);
-        double df = -pmt * type / (r * r) * (1 - Math.Pow(1 + r, -nper)) + pmt * (1 + r * type) / (r * r) * (Math.Pow(1 + r, -nper) * nper) - fv * Math.Pow(1 + r, -nper) * nper / (1 + r);
+        double df = -pmt / (r * r) * (1 - Math.Pow(1 + r, -nper)) + pmt * (1 + r * type) / r * (Math.Pow(1 + r, -nper - 1) * nper) - fv * Math.Pow(1 + r, -nper) * nper / (1 + r);
 
         double rn = r - f / df;
         if (Math.Abs(rn - r) < tol)
