@@ -144,7 +144,7 @@ namespace Xceed.Workbooks.NET
               this.Font.Color = ColorHelper.ToColor( colorHex );
             break;
           case "sz":
-            this.Font.Size = Convert.ToInt32( xmlReader.GetAttribute( "val" ) );
+            this.Font.Size = XmlConvert.ToDouble( xmlReader.GetAttribute( "val" ) );
             break;
           case "t":
             this.Text = xmlReader.ReadElementContentAsString();
