@@ -139,10 +139,26 @@ namespace Xceed.Workbooks.NET.Formulas
 				if( value == null )
 					return "0"; 
 
-				return value.ToString( );
+				if( value is DateTime )
+					return ( ( DateTime )value ).ToOADate( ).ToString( );
+
+				return FormatCellNumber( value );
 			}
 
 			return token;
+		}
+
+		private static string FormatCellNumber( object value )
+		{
+			string text = value.ToString( );
+			if( !( value is double ) && !( value is float ) )
+				return text;
+
+			int exponentIndex = text.IndexOfAny( new char[ ] { 'E', 'e' } );
+			if( exponentIndex < 0 )
+				return text;
+
+			return "(" + text.Substring( 0, exponentIndex ) + "*10^" + text.Substring( exponentIndex + 1 ).TrimStart( '+' ) + ")";
 		}
 
 		/// <summary>
