@@ -43,10 +43,12 @@ namespace Xceed.Workbooks.NET
 			}
 			set
 			{
-				// A value already present is ignored, and the value being replaced stays in the
+				// A value already present is ignored, and the value being replaced leaves the
 				// hash set.
+				T oldValue = m_list[ index ];
 				if( m_hashSet.Add( value ) )
 				{
+					m_hashSet.Remove( oldValue );
 					m_list[ index ] = value;
 				}
 			}
