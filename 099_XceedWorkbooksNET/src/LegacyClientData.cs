@@ -55,7 +55,11 @@ namespace Xceed.Workbooks.NET
 
 				// The anchor is left column, offset, top row, offset, right column, offset, bottom
 				// row, offset. Sizes go to points and are divided by 0.75.
+				var sizeX = NotePart.Size.GetEmuX( );
+				var sizeY = NotePart.Size.GetEmuY( );
 				xmlWriter.WriteString( ( columnId + 1 ).ToString( ) + ", 0, " + rowId + ", 0, " + MinimizeOffset( ( columnId + 1 ), true ) + ", " + ( Math.Ceiling( HelperFunctions.ConvertToMeasure( NotePart.Size.GetEmuX( ), Units.Point ) / ( 0.75 ) ) ).ToString( ) + ", " + MinimizeOffset( rowId, false ) + ", " + Math.Round( HelperFunctions.ConvertToMeasure( NotePart.Size.GetEmuY( ), Units.Point ) / 0.75 ) );
+				NotePart.Size.SetEmuX( sizeX );
+				NotePart.Size.SetEmuY( sizeY );
 			}
 			//Comment
 			else
@@ -63,7 +67,7 @@ namespace Xceed.Workbooks.NET
 				columnId = CommentPart.CellReference.ColumnId;
 				rowId = CommentPart.CellReference.RowId;
 				// Comments use a fixed box placed one column to the right of the cell.
-				xmlWriter.WriteString( ( columnId + 1 ).ToString( ) + ", 12, " + rowId + ", 0, 3, 17, 4, 14 " );
+				xmlWriter.WriteString( ( columnId + 1 ).ToString( ) + ", 12, " + rowId + ", 0, " + ( columnId + 3 ) + ", 17, " + ( rowId + 4 ) + ", 14 " );
 			}
 
 			xmlWriter.WriteEndElement( );
