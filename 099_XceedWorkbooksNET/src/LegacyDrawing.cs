@@ -124,7 +124,7 @@ namespace Xceed.Workbooks.NET
 
     /// <summary>
     /// The shape id is the name plus a running number; the number grows on every add, so ids stay
-    /// distinct as long as nothing is removed.
+    /// distinct.
     /// </summary>
     internal void Add( Note note, string noteName )
     {
@@ -263,15 +263,15 @@ namespace Xceed.Workbooks.NET
           // Throws if the file names a cell that has no registered annotation.
           LegacyShape shape = this.m_listLegacyShapes[ cellAddress ];
 
-          if( !isLocked )
+          if( !isLocked && shape.NotePart != null )
             shape.NotePart.Protection.Locked = isLocked;
 
-          if( !isLockText )
+          if( !isLockText && shape.NotePart != null )
             shape.NotePart.Protection.LockText = isLockText;
 
           // Top vertical alignment alone leaves the alignment untouched; any horizontal value or
           // another vertical value is applied.
-          if( !string.IsNullOrEmpty( textAlignment ) || ( !string.IsNullOrEmpty( verticalAlignment ) && verticalAlignment != "Top" ) )
+          if( shape.NotePart != null && ( !string.IsNullOrEmpty( textAlignment ) || ( !string.IsNullOrEmpty( verticalAlignment ) && verticalAlignment != "Top" ) ) )
           {
             if( !string.IsNullOrEmpty( textAlignment ) )
             {
@@ -289,13 +289,13 @@ namespace Xceed.Workbooks.NET
 
           // A bracketed value is an indexed colour; index 80 is what Write emits for the default
           // background, so it leaves the colour unset.
-          if( fillColor != null && fillColor.Contains( "[" ) )
+          if( shape.NotePart != null && fillColor != null && fillColor.Contains( "[" ) )
           {
             string indexedColorValue = fillColor.Split( '[' )[ 1 ].Split( ']' )[ 0 ];
             if( indexedColorValue != "80" )
               shape.NotePart.BackgroundColor = ColorHelper.FromIndexedColor( int.Parse( indexedColorValue ) );
           }
-          else if( fillColor != null )
+          else if( shape.NotePart != null && fillColor != null )
           {
             // A six-digit hex value gets an opaque alpha prefix. The parse result is only used to
             // test for zero; the original string is what is converted.
@@ -306,8 +306,8 @@ namespace Xceed.Workbooks.NET
             }
             str = "#" + str;
             uint result = 0;
-            System.UInt32.TryParse( str.ToUpper(), System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out result );
-            if( result != 0x00 )
+            System.UInt32.TryParse( str.TrimStart( '#' ).ToUpper(), System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out result );
+            if( result != 0x00 && str.Length == 9 )
             {
               shape.NotePart.BackgroundColor = ColorHelper.ToColor( fillColor );
             }
@@ -326,7 +326,7 @@ namespace Xceed.Workbooks.NET
               shape.CommentPart.IsShown = true;
           }
 
-          if( isAutoFit )
+          if( isAutoFit && shape.NotePart != null )
             shape.NotePart.IsAutoFit = true;
         }
       }
@@ -352,12 +352,12 @@ namespace Xceed.Workbooks.NET
         if( a.AnnotationType == AnnotationType.Note )
         {
           Note n = (Note)a;
-          legacyDrawing.m_listLegacyShapes.Add( kvp.Key, new LegacyShape( annotations.Name + ( this.m_generatedElement++ ).ToString(), n ) );
+          legacyDrawing.m_listLegacyShapes.Add( kvp.Key, new LegacyShape( annotations.Name + ( legacyDrawing.m_generatedElement++ ).ToString(), n ) );
         }
         else
         {
           Comment c = (Comment)a;
-          legacyDrawing.m_listLegacyShapes.Add( kvp.Key, new LegacyShape( annotations.Name + ( this.m_generatedElement++ ).ToString(), c ) );
+          legacyDrawing.m_listLegacyShapes.Add( kvp.Key, new LegacyShape( annotations.Name + ( legacyDrawing.m_generatedElement++ ).ToString(), c ) );
         }
       }
       return legacyDrawing;
@@ -369,9 +369,10 @@ namespace Xceed.Workbooks.NET
         return;
 
       this.m_listLegacyShapes.Remove( annotation.CellReference.Address );
-      // Decrementing the counter can make the next Add reuse an id that is still held by another
-      // shape when the removed shape was not the newest.
-      this.m_generatedElement--;
+      // The counter is only reset once no shape remains, so the next Add never reuses an id that
+      // is still held by another shape.
+      if( this.m_listLegacyShapes.Count == 0 )
+        this.m_generatedElement = 0;
     }
 
     public IEnumerator<LegacyShape> GetEnumerator()
