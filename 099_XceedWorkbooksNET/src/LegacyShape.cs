@@ -1,5 +1,6 @@
 using System;
 using System.Xml;
+using System.Globalization;
 
 namespace Xceed.Workbooks.NET
 {
@@ -62,9 +63,9 @@ namespace Xceed.Workbooks.NET
       xmlWriter.WriteAttributeString(
         "style",
         "position:absolute;margin-left:57pt;margin-top:.6pt;width:" +
-        ( this.NotePart != null ? ( HelperFunctions.ConvertToMeasure( this.NotePart.Size.GetEmuX(), Units.Point ) ) : 100 ).ToString() +
+        ( this.NotePart != null ? ( HelperFunctions.ConvertToMeasure( this.NotePart.Size.GetEmuX(), Units.Point ) ) : 100 ).ToString( CultureInfo.InvariantCulture ) +
         "pt;height:" +
-        ( this.NotePart != null ? HelperFunctions.ConvertToMeasure( this.NotePart.Size.GetEmuY(), Units.Point ) : 60 ).ToString() +
+        ( this.NotePart != null ? HelperFunctions.ConvertToMeasure( this.NotePart.Size.GetEmuY(), Units.Point ) : 60 ).ToString( CultureInfo.InvariantCulture ) +
         "pt;" +
         ( this.NotePart != null ? this.NotePart.IsAutoFit == true ? "mso-wrap-style:square;" : "" : "" ) +
         "z-index:1;visibility:" +
