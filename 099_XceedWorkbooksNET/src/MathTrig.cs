@@ -111,14 +111,14 @@ namespace Xceed.Workbooks.NET
       Boolean isDateTime;
       List<double> doubleValues = MathTrig.CreateDoubleListFromValues( 
         values, out isDateTime );
-      // The first value is passed to Math.Atan2 as y and the second as x.
+      // The first value is passed to Math.Atan2 as x and the second as y.
       if( doubleValues.Count != 2 )
       {
         throw new InvalidDataException( 
           "ATAN2 function must have 2 number arguments." );
       }
 
-      return Math.Atan2( doubleValues[ 0 ], doubleValues[ 1 ] );
+      return Math.Atan2( doubleValues[ 1 ], doubleValues[ 0 ] );
     }
 
     internal static Object Cos( IList<object> values )
@@ -299,11 +299,17 @@ namespace Xceed.Workbooks.NET
       if( doubleValue % 2 == 0 )
       {
         // An even value is moved one step away from zero, so 4 becomes 5 and -4 becomes -5.
-        doubleValue += doubleValue > 0 ? 1 : -1;
+        doubleValue += doubleValue >= 0 ? 1 : -1;
       }
 
-      // Rounds the magnitude up and puts the sign back, so 2.5 becomes 3 and -2.5 becomes -3.
-      return Math.Ceiling( Math.Abs( doubleValue ) )
+      // Rounds the magnitude up to an odd number and puts the sign back, so 2.5 becomes 3 and
+      // -2.5 becomes -3.
+      var magnitude = Math.Ceiling( Math.Abs( doubleValue ) );
+      if( magnitude % 2 == 0 )
+      {
+        magnitude += 1;
+      }
+      return magnitude
         * ( doubleValue < 0 ? -1 : 1 );
     }
 
@@ -474,8 +480,8 @@ namespace Xceed.Workbooks.NET
           "QUOTIENT function's second argument must be different from 0." );
       }
 
-      // Floors the quotient rather than truncating it, so -7 and 2 give -4.
-      return Math.Floor( doubleValues[ 0 ] / doubleValues[ 1 ] );
+      // Truncates the quotient toward zero, so -7 and 2 give -3.
+      return Math.Truncate( doubleValues[ 0 ] / doubleValues[ 1 ] );
     }
 
     internal static Object Radians( IList<object> values )
@@ -534,17 +540,17 @@ namespace Xceed.Workbooks.NET
       if( doubleValues[ 1 ] < 0 )
       {
         // A negative digit count rounds to the left of the decimal point. For -2 the factor is
-        // 100, so 1234 becomes Math.Round(12.34) * 100 = 1200. Math.Round rounds midpoints to
-        // even, so 1250 gives 1200.
+        // 100, so 1234 becomes Math.Round(12.34) * 100 = 1200. Midpoints are rounded away from
+        // zero, so 1250 gives 1300.
         var factor = Math.Pow( 10, -doubleValues[ 1 ] );
-        result = Math.Round( doubleValues[ 0 ] / factor ) * factor;
+        result = Math.Round( doubleValues[ 0 ] / factor, MidpointRounding.AwayFromZero ) * factor;
       }
       else
       {
         // The digit count is converted to an int with rounding, so 1.6 means 2 digits. Math.Round
         // only accepts 0 to 15 digits.
         result = Math.Round( doubleValues[ 0 ],
-          Convert.ToInt32( doubleValues[ 1 ] ) );
+          Convert.ToInt32( doubleValues[ 1 ] ), MidpointRounding.AwayFromZero );
       }
 
       // A NaN result is reported as 0.
