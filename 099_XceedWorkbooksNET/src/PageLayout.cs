@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Xml;
 
 namespace Xceed.Workbooks.NET
@@ -12,8 +13,8 @@ namespace Xceed.Workbooks.NET
   public class PageLayout : WorksheetElement, IEquatable<PageLayout>
   {
     /// <summary>
-    /// These limits bound the ids accepted and written as the break "max" attribute; rows are
-    /// checked against MAX_ROW and columns against MAX_COLUMN.
+    /// These limits are written as the break "max" attribute; row ids are checked against
+    /// MAX_COLUMN and column ids against MAX_ROW.
     /// </summary>
     private const int MAX_ROW = 16383;
     private const int MIN_ROW = 1;
@@ -118,7 +119,7 @@ namespace Xceed.Workbooks.NET
     public void InsertPageBreakRow( int row )
     {
       // Negative or too large ids throw, but 0 is accepted and silently ignored by the next check.
-      if( row < 0 || row > MAX_ROW )
+      if( row < 0 || row > MAX_COLUMN )
         throw new InvalidDataException( "Page Break row is out of valid range " + row.ToString() );
 
       if( row < MIN_ROW )
@@ -129,7 +130,7 @@ namespace Xceed.Workbooks.NET
 
     public void InsertPageBreakColumn( int column )
     {
-      if( column < 0 || column > MAX_COLUMN )
+      if( column < 0 || column > MAX_ROW )
         throw new InvalidDataException( "Page Break column is out of valid range " + column.ToString() );
 
       if( column < MIN_COLUMN )
@@ -448,7 +449,7 @@ namespace Xceed.Workbooks.NET
 
     public bool Equals( PageLayout other )
     {
-      // GridLines is not compared here although GetHashCode includes it.
+      // Compares every print setting, the margins and the break sets.
       return ( ( other != null ) &&
                 ( other.Orientation == this.Orientation ) &&
                 ( other.PaperSize == this.PaperSize ) &&
@@ -461,6 +462,7 @@ namespace Xceed.Workbooks.NET
                 ( other.HorizontalCentered == this.HorizontalCentered ) &&
                 ( other.VerticalCentered == this.VerticalCentered ) &&
                 ( other.Headings == this.Headings ) &&
+                ( other.GridLines == this.GridLines ) &&
                 ( other.RowBreaks.Count == this.RowBreaks.Count ) &&
                 ( other.ColumnBreaks.Count == this.ColumnBreaks.Count ) &&
                 ( other.RowBreaks.SetEquals( this.RowBreaks ) == true ) &&
@@ -482,10 +484,9 @@ namespace Xceed.Workbooks.NET
       hash = ( hash * 31 ) + this.FitToPageHeight.GetHashCode();
       hash = ( hash * 31 ) + this.Scale.GetHashCode();
       hash = ( hash * 31 ) + this.Margins.GetHashCode();
-      // Hashes the set objects by reference, so two layouts that compare equal can give different
-      // hashes.
-      hash = ( hash * 31 ) + this.RowBreaks.GetHashCode();
-      hash = ( hash * 31 ) + this.ColumnBreaks.GetHashCode();
+      // Hashes the set contents independently of order, so equal sets give equal hashes.
+      hash = ( hash * 31 ) + this.RowBreaks.Aggregate( 0, ( a, v ) => a ^ v.GetHashCode() );
+      hash = ( hash * 31 ) + this.ColumnBreaks.Aggregate( 0, ( a, v ) => a ^ v.GetHashCode() );
       hash = ( hash * 31 ) + this.BlackAndWhite.GetHashCode();
       hash = ( hash * 31 ) + this.DraftQuality.GetHashCode();
       hash = ( hash * 31 ) + this.HorizontalCentered.GetHashCode();
