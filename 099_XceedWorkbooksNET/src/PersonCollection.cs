@@ -143,6 +143,9 @@ namespace Xceed.Workbooks.NET
         {
           case "person":
             {
+              if( xmlReader.NodeType != System.Xml.XmlNodeType.Element )
+                break;
+
               Person person = new Person();
               person.Name = xmlReader.GetAttribute( "displayName" );
               person.Id = xmlReader.GetAttribute( "id" );
