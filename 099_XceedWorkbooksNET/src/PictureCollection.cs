@@ -348,8 +348,8 @@ namespace Xceed.Workbooks.NET
           else if( picture.TwoCellAnchorBehavior == TwoCellAnchorBehavior.MoveAndResize )
           {
             // A move-and-resize picture whose start is at or after startRowId and whose end is
-            // before the band's last row is queued for removal, not adjusted.
-            if( anchorPosition.StartingElement.RowId >= startRowId && anchorPosition.EndingElement.RowId < startRowId - rowIncrement - 1 )
+            // at or before the band's last row is queued for removal, not adjusted.
+            if( anchorPosition.StartingElement.RowId >= startRowId && anchorPosition.EndingElement.RowId <= startRowId - rowIncrement - 1 )
             {
               picturesToDelete.Add( picture );
             }
@@ -358,9 +358,9 @@ namespace Xceed.Workbooks.NET
               newStartingElement = this.Worksheet.Cells[ Math.Min( Row.MaxRowCount - 1, startRowId - rowIncrement ), anchorPosition.StartingElement.ColumnId ];
             }
 
-            // If the end falls at or before the band's last row, the end snaps to the row before
+            // If the end falls inside the band, the end snaps to the row before
             // startRowId. Math.Max keeps it at row 0 when startRowId is 0.
-            if( picture.AnchorPosition.EndingElement.RowId <= startRowId - rowIncrement - 1 )
+            if( picture.AnchorPosition.EndingElement.RowId >= startRowId && picture.AnchorPosition.EndingElement.RowId <= startRowId - rowIncrement - 1 )
             {
               newEndingElement = this.Worksheet.Cells[ Math.Max( 0, startRowId - 1 ), anchorPosition.EndingElement.ColumnId ];
             }
@@ -439,7 +439,7 @@ namespace Xceed.Workbooks.NET
           }
           else if( picture.TwoCellAnchorBehavior == TwoCellAnchorBehavior.MoveAndResize )
           {
-            if( anchorPosition.StartingElement.ColumnId >= startColumnId && anchorPosition.EndingElement.ColumnId < startColumnId - columnIncrement - 1 )
+            if( anchorPosition.StartingElement.ColumnId >= startColumnId && anchorPosition.EndingElement.ColumnId <= startColumnId - columnIncrement - 1 )
             {
               picturesToDelete.Add( picture );
             }
@@ -448,9 +448,9 @@ namespace Xceed.Workbooks.NET
               newStartingElement = this.Worksheet.Cells[ anchorPosition.StartingElement.RowId, Math.Min( Column.MaxColumnCount - 1, startColumnId - columnIncrement ) ];
             }
 
-            // If the end falls at or before the band's last column, the end snaps to the column
+            // If the end falls inside the band, the end snaps to the column
             // before startColumnId, never below column 0.
-            if( picture.AnchorPosition.EndingElement.ColumnId <= startColumnId - columnIncrement - 1 )
+            if( picture.AnchorPosition.EndingElement.ColumnId >= startColumnId && picture.AnchorPosition.EndingElement.ColumnId <= startColumnId - columnIncrement - 1 )
             {
               newEndingElement = this.Worksheet.Cells[ anchorPosition.EndingElement.RowId, Math.Max( 0, startColumnId - 1 ) ];
             }
