@@ -103,9 +103,9 @@ namespace Xceed.Workbooks.NET
       {
         bool applyProp = false;
 
-        // Within a row range, a Left border belongs only to the first row and a Bottom border only
+        // Within a row range, a Top border belongs only to the first row and a Bottom border only
         // to the last row.
-        if( borderType == BorderType.Left && ( row.Id == this.StartingElement.Id ) )
+        if( borderType == BorderType.Top && ( row.Id == this.StartingElement.Id ) )
         {
           //only the first row
           applyProp = true;
