@@ -467,7 +467,7 @@ namespace Xceed.Workbooks.NET
         percentile = doubleValuesList[ doubleValuesList.Count - 1 ];
       else
       {
-        double calcul = ( nbK * ( nb_Values + 1 ) );
+        double calcul = ( nbK * ( nb_Values - 1 ) ) + 1;
         if( calcul == 1 )
           percentile = doubleValuesList[ 0 ];
         else if( calcul == nb_Values )
@@ -513,21 +513,21 @@ namespace Xceed.Workbooks.NET
       double nb_Values = doubleValuesList.Count;
 
       if( nbK == 0 )
-        percentileExc = doubleValuesList[ 0 ];
+        throw new InvalidDataException( "PERCENTILE.EXC must have a number greater than 0 and less than 1 as the second argument." );
       else if( nbK == 1 )
-        percentileExc = doubleValuesList[ doubleValuesList.Count - 1 ];
+        throw new InvalidDataException( "PERCENTILE.EXC must have a number greater than 0 and less than 1 as the second argument." );
       else
       {
-        double calcul = ( nbK * ( nb_Values - 1 ) );
-        if( calcul == 0 )
-          percentileExc = doubleValuesList[ 0 ];
+        double calcul = ( nbK * ( nb_Values + 1 ) );
+        if( calcul < 1 || calcul > nb_Values )
+          throw new InvalidDataException( "PERCENTILE.EXC second argument is out of range for the number of values." );
         else if( calcul == nb_Values )
           percentileExc = doubleValuesList[ doubleValuesList.Count - 1 ];
         else
         {
           int nbFloor = Convert.ToInt32( Math.Floor( calcul ) );
           int nbCeiling = Convert.ToInt32( Math.Ceiling( calcul ) );
-          percentileExc = doubleValuesList[ nbFloor ] + ( ( calcul - nbFloor ) * ( doubleValuesList[ nbCeiling ] - doubleValuesList[ nbFloor ] ) );
+          percentileExc = doubleValuesList[ nbFloor - 1 ] + ( ( calcul - nbFloor ) * ( doubleValuesList[ nbCeiling - 1 ] - doubleValuesList[ nbFloor - 1 ] ) );
         }
       }
 
@@ -569,7 +569,7 @@ namespace Xceed.Workbooks.NET
         percentileInc = doubleValuesList[ doubleValuesList.Count - 1 ];
       else
       {
-        double calcul = ( nbK * ( nb_Values + 1 ) );
+        double calcul = ( nbK * ( nb_Values - 1 ) ) + 1;
         if( calcul == 1 )
           percentileInc = doubleValuesList[ 0 ];
         else if( calcul == nb_Values )
