@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -92,7 +93,7 @@ namespace Xceed.Workbooks.NET
           {
             try
             {
-              result[row, col] = Convert.ToDouble(columns[col]);
+              result[row, col] = Convert.ToDouble(columns[col], CultureInfo.InvariantCulture);
             }
             catch (Exception)
             {
@@ -154,7 +155,7 @@ namespace Xceed.Workbooks.NET
           {
             try
             {
-              result[row, col] = Convert.ToDouble(rows[row][col]);
+              result[row, col] = Convert.ToDouble(rows[row][col], CultureInfo.InvariantCulture);
             }
             catch (Exception)
             {
@@ -582,14 +583,14 @@ namespace Xceed.Workbooks.NET
     {
       string tokensString = "";
       // Token values are joined with nothing between them, and trailing whitespace is trimmed.
-      tokens.ForEach(token => tokensString += token.Value.ToString());
+      tokens.ForEach(token => tokensString += Convert.ToString(token.Value, CultureInfo.InvariantCulture));
       return tokensString.TrimEnd();
     }
 
     internal string TokenListToString()
     {
       string tokensString = "";
-      m_tokenizer.Tokens.ForEach(token => tokensString += token.Value.ToString());
+      m_tokenizer.Tokens.ForEach(token => tokensString += Convert.ToString(token.Value, CultureInfo.InvariantCulture));
       return tokensString.TrimEnd();
     }
 

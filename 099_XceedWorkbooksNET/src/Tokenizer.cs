@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Xceed.Workbooks.NET.Parser;
@@ -215,6 +216,11 @@ namespace Xceed.Workbooks.NET
               AddValueToken( tokens, ref currentToken, ref isNegative );
               tokens.Add( new Token( TokenType.Operator, "/", false, OperatorType.Divide ) );
             }
+            else
+            {
+              tokens[ tokens.Count - 1 ] = new Token( TokenType.DateTime, tokens.Last().Value, isNegative );
+              isNegative = false;
+            }
             break;
           }
 
@@ -394,9 +400,13 @@ namespace Xceed.Workbooks.NET
       //This is a string. Find the whole thing
       currentToken = "";
       i++;
-      while( i < expression.Length && ( expression[ i ] != delimiter ) )
+      while( i < expression.Length && ( ( expression[ i ] != delimiter ) || ( i + 1 < expression.Length && expression[ i + 1 ] == delimiter ) ) )
       {
         currentToken += expression[ i ].ToString();
+        if( expression[ i ] == delimiter )
+        {
+          i++;
+        }
         i++;
       }
 
@@ -480,7 +490,7 @@ namespace Xceed.Workbooks.NET
         return false;
       }
 
-      var result = double.TryParse( currentToken, out newNumber );
+      var result = double.TryParse( currentToken, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out newNumber );
 
       return result;
     }
