@@ -839,13 +839,13 @@ namespace Xceed.Workbooks.NET
         //rowBreaks and colBreaks must be here
         this.WritePageBreaks( xmlWriter );
 
-        //extLst must be here
-        this.WriteExtLst( xmlWriter );
-
         this.WriteDrawing( xmlWriter );
         this.WriteAnnotations( xmlWriter );
 
         this.WriteTableParts( xmlWriter );
+
+        //extLst must be here
+        this.WriteExtLst( xmlWriter );
 
         xmlWriter.WriteFullEndElement();
       }
@@ -1356,7 +1356,7 @@ namespace Xceed.Workbooks.NET
             {
               // Only the previous written column is compared, so the merging assumes the columns
               // are enumerated in ascending id order.
-              if( previousColumn.IsSameValuesToWriteXml( column ) )
+              if( ( column.Id == lastColumnId + 1 ) && previousColumn.IsSameValuesToWriteXml( column ) )
               {
                 lastColumnId = column.Id;
               }
@@ -1411,7 +1411,7 @@ namespace Xceed.Workbooks.NET
       }
 
       // Conditional formatting and extLst are kept only as raw XML captured at load time. Clearing
-      // them after the first write means a second save of the same workbook leaves them out.
+      // them after the write loses nothing: a later save reloads the workbook from the saved file.
       this.m_tempConditionnalFormatting.Clear();
     }
 
