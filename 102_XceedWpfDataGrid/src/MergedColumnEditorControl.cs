@@ -2548,8 +2548,8 @@ namespace Xceed.Wpf.DataGrid
           }
 
           int count = m_mergedModelItemsList[ group.Level ].Count;
-          // Reads the item before last; a level with a single item would index -1.
-          if( m_mergedModelItemsList[ group.Level ][ count - 2 ].Equals( modelItem ) )
+          // Reads the item before last, only when the level holds at least two items.
+          if( count >= 2 && m_mergedModelItemsList[ group.Level ][ count - 2 ].Equals( modelItem ) )
           {
             //The item is before the last item in the list but the last item is the orphan line.
             var lastModelItem = m_mergedModelItemsList[ group.Level ].Last();
