@@ -382,9 +382,10 @@ namespace Xceed.Wpf.DataGrid.Print
 
           if( pageMediaSize != null && pageImgArea != null )
           {
-            // Every orientation other than Portrait, including an unset one, swaps width and
-            // height; a 816 x 1056 media size becomes a 1056 x 816 page.
-            if( printTicket.PageOrientation == PageOrientation.Portrait )
+            // Landscape and ReverseLandscape swap width and height; a 816 x 1056 media size
+            // becomes a 1056 x 816 page.
+            if( printTicket.PageOrientation != PageOrientation.Landscape
+                && printTicket.PageOrientation != PageOrientation.ReverseLandscape )
             {
               // A missing media dimension becomes 0 through GetValueOrDefault rather than failing.
               pageSize.Width = pageMediaSize.Width.GetValueOrDefault();
