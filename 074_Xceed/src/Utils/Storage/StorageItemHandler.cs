@@ -304,7 +304,7 @@ namespace Xceed.Utils.Storage
 
       if( storageStream == null )
       {
-        storageStream = key.Storage.OpenRead( session, this.Item, session );
+        storageStream = key.Storage.OpenRead( session, this.Item, context );
       }
       else
       {

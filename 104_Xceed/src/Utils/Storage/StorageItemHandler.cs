@@ -315,7 +315,7 @@ namespace Xceed.Utils.Storage
       this.OnPreparingStorageOpenRead( session, share, context );
 
       if( storageStream == null )
-        storageStream = location.Storage.OpenRead( session, this.Item, session );
+        storageStream = location.Storage.OpenRead( session, this.Item, context );
       else
         storageStream = new TransientStream( storageStream );
 
