@@ -341,7 +341,7 @@ namespace Xceed.Zip
         if( value.Length > 65535 )
           throw new ArgumentException( "The file comment can not exceed 65535 characters." );
 
-        this.m_fileCommentLength = checked( ( ushort )value.Length );
+        this.m_fileCommentLength = checked( ( ushort )System.Text.Encoding.Default.GetByteCount( value ) );
         this.m_fileComment = value;
       }
     }
