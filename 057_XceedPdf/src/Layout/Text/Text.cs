@@ -1297,7 +1297,7 @@ namespace Xceed.Pdf.Layout.Text
                             {
                                 if( tabSeparator.IsAbsoluteTab )
                                 {
-                                    tabWidth = ( width / 2 ) - x - ( unitWidth / 2 );
+                                    tabWidth = Math.Max( 0, ( width / 2 ) - x - ( unitWidth / 2 ) );
                                 }
                                 else
                                 {

@@ -1336,7 +1336,7 @@ namespace Xceed.Pdf.Layout.Text
                             case HorizontalAlignment.Center:
                                 if(tabSeparator.IsAbsoluteTab)
                                 {
-                                    tabWidth = width / 2 - x - estimatedTextWidth / 2;
+                                    tabWidth = Math.Max(0, width / 2 - x - estimatedTextWidth / 2);
                                 }
                                 else
                                 {
