@@ -244,9 +244,7 @@ namespace Xceed.Workbooks.NET
     }
 
     /// <summary>
-    /// The initializer runs after the constructor, so m_parentTable ends up as the source's parent
-    /// rather than the parentTable passed in. The function is set before the label so that the
-    /// label is written to EndCell.
+    /// The function is set before the label so that the label is written to EndCell.
     /// </summary>
     internal TableColumn Clone( Table parentTable, Cell cellStart, Cell cellEnd )
     {
@@ -254,8 +252,7 @@ namespace Xceed.Workbooks.NET
       {
         TotalRowFormula = this.TotalRowFormula,
         TotalRowFunction = this.TotalRowFunction,
-        TotalRowLabel = this.TotalRowLabel,
-        m_parentTable = this.ParentTable
+        TotalRowLabel = this.TotalRowLabel
       };
     }
 
