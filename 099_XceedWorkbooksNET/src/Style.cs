@@ -25,7 +25,7 @@ namespace Xceed.Workbooks.NET
       { 1, "0" },
       { 2, "0.00" },
       { 3, "#,##0" },
-      { 4, "#,##0" },
+      { 4, "#,##0.00" },
       { 9, "0%" },
       { 10, "0.00%" },
       { 11, "0.00E+00" },
@@ -121,8 +121,8 @@ namespace Xceed.Workbooks.NET
         {
           BuiltinStyleType oldValue = m_builtinType;
           m_builtinType = value;
-          // Overwrites fields directly with the preset's parts, so no change event fires for them;
-          // the preset objects are assigned, not cloned, and so are shared between styles.
+          // Applies copies of the preset's parts through their setters, so no preset object is
+          // shared between styles.
           this.ApplyBuiltinStyle( m_builtinType );
 
           if( m_raiseEvents )
@@ -649,10 +649,10 @@ namespace Xceed.Workbooks.NET
     {
       this.CustomFormat = string.Empty;
       this.PredefinedNumberFormatId = Style.DefaultGeneralPredefinedFormat;
-      this.Alignment = Style.DefaultAlignment;
-      this.Font = Style.DefaultFont as Font;
-      this.Fill = Style.DefaultFill as Fill;
-      this.Protection = Style.DefaultProtection;
+      this.Alignment = Style.DefaultAlignment.Clone( false ) as Alignment;
+      this.Font = Style.DefaultFont?.Clone();
+      this.Fill = Style.DefaultFill?.Clone();
+      this.Protection = Style.DefaultProtection.Clone( false ) as Protection;
       this.Borders = new BorderCollection();
     }
 
@@ -732,9 +732,9 @@ namespace Xceed.Workbooks.NET
       if( !Style.IsPredefinedFormatNumberId( numberFormatID ) )
       {
         NumFormat numberFormat;
-        // The lookup uses the cell's NumFmtId even when the id came from the parent format; an
+        // The lookup uses the chosen id, whether it came from the cell or the parent format; an
         // unknown id leaves the format untouched.
-        if( numberFormats.TryGetValue( cellXFormat.NumFmtId, out numberFormat ) )
+        if( numberFormats.TryGetValue( numberFormatID.ToString( CultureInfo.InvariantCulture ), out numberFormat ) )
           this.CustomFormat = numberFormat.FormatCode;
       }
       else
@@ -750,10 +750,9 @@ namespace Xceed.Workbooks.NET
                                   !cellStyleXFormat.Alignment.Equals( Style.DefaultAlignment ) && ( cellStyleXFormat.ApplyAlignment != "0" ) ?
                                   cellStyleXFormat.Alignment : Style.DefaultAlignment;
 
-      // The chosen value is only compared against the default; what gets assigned is the cell's
-      // own alignment object.
+      // The chosen value is assigned when it differs from the default.
       if( !alignment.Equals( Style.DefaultAlignment ) )
-        this.Alignment = cellXFormat.Alignment;
+        this.Alignment = alignment;
     }
 
     private void SetFontProperties( XFormat cellXFormat, XFormat cellStyleXFormat, IList<IReadonlyFont> fonts )
@@ -792,10 +791,9 @@ namespace Xceed.Workbooks.NET
                                   !cellStyleXFormat.Protection.Equals( Style.DefaultProtection ) && ( cellStyleXFormat.ApplyProtection != "0" ) ?
                                   cellStyleXFormat.Protection : Style.DefaultProtection;
 
-      // As with alignment, the parent only decides whether to assign; the cell's own protection is
-      // the one assigned.
+      // As with alignment, the chosen value is assigned when it differs from the default.
       if( !protection.Equals( Style.DefaultProtection ) )
-        this.Protection = cellXFormat.Protection;
+        this.Protection = protection;
     }
 
     private void SetBorderProperties( XFormat cellXFormat, XFormat cellStyleXFormat, IList<BorderCollection> borders )
@@ -828,16 +826,16 @@ namespace Xceed.Workbooks.NET
         return;
 
       if( styleInfos.Alignment != null )
-        this.m_alignment = styleInfos.Alignment;
+        this.Alignment = styleInfos.Alignment.Clone( false ) as Alignment;
 
       if( styleInfos.Fill != null )
-        this.m_fill = styleInfos.Fill;
+        this.Fill = styleInfos.Fill.Clone( false ) as Fill;
 
       if( styleInfos.Font != null )
-        this.m_font = styleInfos.Font;
+        this.Font = styleInfos.Font.Clone( false ) as Font;
 
       if( styleInfos.Borders != null )
-        this.m_borders = styleInfos.Borders;
+        this.Borders = styleInfos.Borders.Clone( false ) as BorderCollection;
 
       // A preset id of 0 is treated as "no number format", so it never resets an id already set.
       if( styleInfos.PredefinedNumberFormatId != DefaultGeneralPredefinedFormat )
