@@ -198,6 +198,55 @@ namespace Xceed.Pdf.Tests
     }
 
     [Fact]
+    public void AVerticalMergeBesideAnEmptyCellIsMeasured()
+    {
+      Graphics g = PdfTestHelper.NewDocument().Pages.Add().Graphics;
+      Xceed.Pdf.Layout.Table.Table table = new Xceed.Pdf.Layout.Table.Table();
+      Xceed.Pdf.Layout.Table.Row top = table.AddRow();
+      Xceed.Pdf.Layout.Table.Cell merged = top.AddCell();
+
+      merged.VMerge = "restart";
+      merged.AddText().AddContent( "Merged", BodyStyle() );
+      top.AddCell();
+      Xceed.Pdf.Layout.Table.Row bottom = table.AddRow();
+
+      bottom.AddCell().VMerge = "continue";
+      bottom.AddCell().AddText().AddContent( "Below", BodyStyle() );
+      Place( table, g, 50, 50, 300 );
+
+      Assert.True( merged.Top + merged.Height >= bottom.Cells[ 1 ].Top + bottom.Cells[ 1 ].Height - 0.01 );
+    }
+
+    [Fact]
+    public void AMergeStartWithNothingBelowInALaterRowLaysOutAsAPlainCell()
+    {
+      Graphics g = PdfTestHelper.NewDocument().Pages.Add().Graphics;
+      Func<bool, Xceed.Pdf.Layout.Table.Table> make = restart =>
+      {
+        Xceed.Pdf.Layout.Table.Table table = new Xceed.Pdf.Layout.Table.Table();
+
+        for( int r = 0; r < 3; r++ )
+        {
+          Xceed.Pdf.Layout.Table.Row row = table.AddRow();
+
+          for( int c = 0; c < 2; c++ )
+            row.AddCell().AddText().AddContent( r == 0 ? "two\nlines" : "T" + r + c, BodyStyle() );
+        }
+        table.Rows[ 1 ].Cells[ 0 ].VMerge = restart ? "restart" : null;
+        Place( table, g, 50, 50, 300 );
+        return table;
+      };
+      Xceed.Pdf.Layout.Table.Table plain = make( false ), merged = make( true );
+
+      for( int r = 0; r < 3; r++ )
+        for( int c = 0; c < 2; c++ )
+        {
+          Assert.Equal( plain.Rows[ r ].Cells[ c ].Top, merged.Rows[ r ].Cells[ c ].Top, 2 );
+          Assert.Equal( plain.Rows[ r ].Cells[ c ].Height, merged.Rows[ r ].Cells[ c ].Height, 2 );
+        }
+    }
+
+    [Fact]
     public void AnAbsoluteRightTabBeforeTextWiderThanTheLineEndsItsLayout()
     {
       Document document = PdfTestHelper.NewDocument();
