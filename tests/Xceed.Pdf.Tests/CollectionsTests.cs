@@ -23,5 +23,14 @@ namespace Xceed.Pdf.Tests
       Assert.Same( inserted, lines[ 1 ] );
       Assert.Same( last, lines[ 2 ] );
     }
+
+    [Fact]
+    public void ACollectionMadeWithNoRoomGrows()
+    {
+      StringArray strings = new StringArray( 0 );
+
+      strings.Add( "Helvetica" );
+      Assert.Equal( 1, strings.Size );
+    }
   }
 }
