@@ -32,5 +32,19 @@ namespace Xceed.Pdf.Tests
       strings.Add( "Helvetica" );
       Assert.Equal( 1, strings.Size );
     }
+
+    [Fact]
+    public void ScanningATreeKeepsEachNodeInIt()
+    {
+      ByteTree tree = new ByteTree();
+      ByteTree.Node child = new ByteTree.Node();
+
+      tree.Root = new ByteTree.Node();
+      tree.Root.Content.Add( child );
+
+      Assert.Same( child, tree.Scan( 1 )[ 0 ] );
+      Assert.Same( tree.Root, child.Parent );
+      Assert.Same( tree, child.Tree );
+    }
   }
 }
