@@ -55,6 +55,29 @@ namespace Xceed.Pdf.Tests
         Assert.True( bits[ i ] == pbm[ header.Length + i ], "row " + ( i / rowLength ) + ", byte " + ( i % rowLength ) );
     }
 
+    [Fact]
+    public void Group4CodesKeepAChangeInARowsLastPartialByte()
+    {
+      // Rows of 20 pixels, black at pixels 17 and 18: both changes lie in the byte holding pixels 16-19.
+      byte[] bits = { 0, 0, 0x60, 0, 0, 0x60 };
+      Xceed.Pdf.Utils.Compression.CCITT.OutputStream encoded = new Xceed.Pdf.Utils.Compression.CCITT.Engine().Deflate( bits, 20, 2 );
+      byte[] data = new byte[ encoded.Size ];
+
+      Array.Copy( encoded.Buffer, data, data.Length );
+
+      string file = PdfTestHelper.TempFile( "ccitt.pdf" );
+      string prefix = PdfTestHelper.TempFile( "ccitt" );
+
+      File.WriteAllBytes( file, ImagePdf( 20, 2, data ) );
+      PdfTestHelper.Tool( "pdfimages", "\"" + file + "\" \"" + prefix + "\"" );
+
+      byte[] pbm = File.ReadAllBytes( prefix + "-000.pbm" );
+
+      // The 4 bits after pixel 19 pad the row; the decoder may fill them.
+      for( int i = 0; i < bits.Length; i++ )
+        Assert.Equal( bits[ i ], pbm[ pbm.Length - bits.Length + i ] & ( i % 3 == 2 ? 0xF0 : 0xFF ) );
+    }
+
     /// <summary>
     /// A one-page PDF (page of the image's size) drawing the encoded image at 1 point per pixel.
     /// </summary>
