@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Text.RegularExpressions;
 
 using Xceed.Drawing;
@@ -69,6 +70,55 @@ namespace Xceed.Pdf.Tests
 
       Assert.Equal( 50.0f, xMin, 1 );
       Assert.Equal( width, xMax - xMin, 0 );
+    }
+
+    [Fact]
+    public void SubsetKeepsTheComponentsOfNestedCompositeGlyphs()
+    {
+      PdfTestHelper.Pixels[] pages = new PdfTestHelper.Pixels[ 2 ];
+
+      // DejaVu Sans Bold's s with caron is made of an s and a caron that is itself a composite glyph.
+      for( int i = 0; i < 2; i++ )
+      {
+        Document document = PdfTestHelper.NewDocument();
+
+        document.Options = ( i == 0 ) ? DocumentOption.SubsetFonts : 0;
+        Graphics g = document.Pages.Add().Graphics;
+
+        g.Font = new Xceed.Drawing.Font( "DejaVu Sans", 40, FontStyle.Bold );
+        g.DrawString( 20, 20, "\u0161" );
+
+        string file = PdfTestHelper.TempFile( "subset.pdf" );
+
+        document.Generate( file );
+        pages[ i ] = PdfTestHelper.Render( file, 1 );
+      }
+      for( int y = 0; y < 80; y++ )
+        for( int x = 0; x < 80; x++ )
+        {
+          int[] whole = pages[ 1 ].At( x, y );
+
+          Assert.True( pages[ 0 ].Is( x, y, whole[ 0 ], whole[ 1 ], whole[ 2 ], 0 ), "pixel " + x + ", " + y );
+        }
+    }
+
+    [Fact]
+    public void SubsetOfEveryGlyphKeepsTheGlyphData()
+    {
+      Xceed.Pdf.Utils.TrueType.Font font = new Xceed.Pdf.Utils.TrueType.Font( "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf" );
+      uint checksum = font.FindDirectory( Xceed.Pdf.Utils.TrueType.Defs.TagGlyf ).Checksum;
+
+      // Every glyph of the font (6253) is kept, so the subset's glyf table is the font's own.
+      for( int id = 0; id < 8192; id++ )
+        font.ActiveGlyphs.Add( id, id );
+      font.Subset();
+
+      string file = PdfTestHelper.TempFile( "subset.ttf" );
+      byte[] image = new byte[ font.ImageSize ];
+
+      Array.Copy( font.Image, image, image.Length );
+      File.WriteAllBytes( file, image );
+      Assert.Equal( checksum, new Xceed.Pdf.Utils.TrueType.Font( file ).FindDirectory( Xceed.Pdf.Utils.TrueType.Defs.TagGlyf ).Checksum );
     }
   }
 }
