@@ -185,6 +185,55 @@ namespace Xceed.Workbooks.NET.Tests
       }
     }
 
+    [Theory]
+    [InlineData( "=10-2-3", 5d )]
+    [InlineData( "=A1=1", true )]
+    [InlineData( "=SUM(Sales[Qty]*2)", 14d )]
+    [InlineData( "=ROUND(2.5,0)", 3d )]
+    [InlineData( "=QUOTIENT(-7,2)", -3d )]
+    [InlineData( "=ODD(0)", 1d )]
+    [InlineData( "=ODD(1.5)", 3d )]
+    [InlineData( "=ROUND(IPMT(0.1,2,3,1000,0,1),2)", -63.44 )]
+    [InlineData( "=ROUND(PPMT(0.1,2,3,1000,0,1),2)", -302.11 )]
+    [InlineData( "=COUNTA(\"ab\",1)", 2d )]
+    [InlineData( "=\"say \"\"hi\"\"\"", "say \"hi\"" )]
+    public void Job04_Formulas_GiveTheSpreadsheetResult( string formula, object expected )
+    {
+      using( var workbook = Workbook.Create( TestHelpers.TempFile() ) )
+      {
+        var cells = workbook.Worksheets[ 0 ].Cells;
+        cells[ "A1" ].Value = 1;
+        cells[ "C1" ].Value = "Qty";
+        cells[ "C2" ].Value = 2;
+        cells[ "C3" ].Value = 5;
+        workbook.Worksheets[ 0 ].Tables.Add( "Sales", "C1", "C3", TableStyle.TableStyleMedium2 );
+        cells[ "B1" ].Formula = formula;
+        cells[ "B1" ].CalculateFormula();
+        Assert.Equal( expected, cells[ "B1" ].Value );
+      }
+    }
+
+    [Fact]
+    public void Job04_Formulas_ReadDecimalsAlikeInEveryCulture()
+    {
+      var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+      System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo( "de-DE" );
+      try
+      {
+        using( var workbook = Workbook.Create( TestHelpers.TempFile() ) )
+        {
+          var cell = workbook.Worksheets[ 0 ].Cells[ "A1" ];
+          cell.Formula = "=1.5+SUM({1.5,2.5})";
+          cell.CalculateFormula();
+          Assert.Equal( 5.5, cell.Value );
+        }
+      }
+      finally
+      {
+        System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+      }
+    }
+
     [Fact]
     public void Job05_Styles_NumberFormats_Fonts_Fills_Borders_Themes()
     {
