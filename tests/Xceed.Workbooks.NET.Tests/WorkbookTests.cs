@@ -543,6 +543,22 @@ namespace Xceed.Workbooks.NET.Tests
   
 
     [Fact]
+    public void Job09_DateValidation_StoresTheSpreadsheetSerial()
+    {
+      var path = TestHelpers.TempFile();
+      var date = new DateTime( 2024, 1, 1 );
+      using( var workbook = Workbook.Create( path ) )
+      {
+        workbook.Worksheets[ 0 ].Cells[ "A1" ].DataValidation = DataValidation.Create( ValidationType.Date, DataComparisonType.GreaterThan ).SetValue( date );
+        workbook.Save();
+      }
+
+      Assert.Equal( "45292", TestHelpers.Openpyxl( path, "print(wb.active.data_validations.dataValidation[0].formula1)" ) );
+      using( var loaded = Workbook.Load( path ) )
+        Assert.Equal( date, loaded.Worksheets[ 0 ].DataValidations[ 0 ].Value );
+    }
+
+    [Fact]
     public void Job10_Protection_PageLayout_Breaks_FreezePanes_Zoom()
     {
       var path = TestHelpers.TempFile();
