@@ -635,6 +635,19 @@ namespace Xceed.Workbooks.NET.Tests
   
 
     [Fact]
+    public void Job11_Import_ListsWithNullEntries()
+    {
+      using( var workbook = Workbook.Create( TestHelpers.TempFile() ) )
+      {
+        var worksheet = workbook.Worksheets[ 0 ];
+        Assert.Equal( 3, worksheet.ImportData( new System.Collections.ArrayList { 1, null, 3 }, new ImportOptions { DestinationTopLeftAddress = "A1" } ) );
+        Assert.Equal( 3, worksheet.ImportData( new List<string> { "a", null, "b" }, new ImportOptions { DestinationTopLeftAddress = "B1" } ) );
+        Assert.Null( worksheet.Cells[ "B2" ].Value );
+        Assert.Equal( "b", worksheet.Cells[ "B3" ].Value );
+      }
+    }
+
+    [Fact]
     public void Example_WritesXlsxFromCsv_WithSumFormula()
     {
       var path = TestHelpers.TempFile();
