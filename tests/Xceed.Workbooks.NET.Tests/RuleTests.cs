@@ -94,6 +94,130 @@ namespace Xceed.Workbooks.NET.Tests
     }
 
     [Fact]
+    public void RichTextWithAHalfPointSize_LoadsWithThatSize()
+    {
+      var path = TestHelpers.TempFile();
+      using( var workbook = Workbook.Create( path ) )
+      {
+        workbook.Worksheets[ 0 ].Cells[ "A1" ].Value = "abc";
+        workbook.Worksheets[ 0 ].Cells[ "A1" ].FormatText( new Font { Size = 10.5 }, 0, 1 );
+        workbook.Save();
+      }
+
+      using( var loaded = Workbook.Load( path ) )
+        Assert.Equal( 10.5, ( ( FormattedTextList )loaded.Worksheets[ 0 ].Cells[ "A1" ].Value )[ 0 ].Font.Size );
+    }
+
+    [Fact]
+    public void CopyingOntoAnOverlappingDestination_PastesTheOriginalValues()
+    {
+      using( var workbook = Workbook.Create( new MemoryStream() ) )
+      {
+        var cells = workbook.Worksheets[ 0 ].Cells;
+        for( int rowId = 0; rowId < 3; rowId++ )
+          cells[ rowId, 0 ].Value = rowId + 1;
+
+        cells[ "A1", "A3" ].CopyAndPasteTo( "A2" );
+
+        Assert.Equal( new[] { 1d, 1, 2, 3 }, Enumerable.Range( 0, 4 ).Select( rowId => Convert.ToDouble( cells[ rowId, 0 ].Value ) ) );
+      }
+    }
+
+    [Fact]
+    public void TransposedPaste_TurnsAColumnIntoARowAtTheTarget()
+    {
+      using( var workbook = Workbook.Create( new MemoryStream() ) )
+      {
+        var cells = workbook.Worksheets[ 0 ].Cells;
+        cells[ "A2" ].Value = "top";
+        cells[ "A3" ].Value = "bottom";
+
+        cells[ "A2", "A3" ].CopyAndPasteTo( "D5", PasteOptions.All | PasteOptions.Transpose );
+
+        Assert.Equal( "top|bottom", cells[ "D5" ].Value + "|" + cells[ "E5" ].Value );
+      }
+    }
+
+    [Fact]
+    public void ClearedStyle_IsEditedWithoutChangingTheDefaultStyle()
+    {
+      var path = TestHelpers.TempFile();
+      using( var workbook = Workbook.Create( path ) )
+      {
+        var cells = workbook.Worksheets[ 0 ].Cells;
+        cells[ "A1" ].Value = 1;
+        cells[ "A1" ].Style.Font.Bold = true;
+        cells[ "A1" ].Clear( ClearOptions.Styles );
+        cells[ "A1" ].Style.Alignment.Horizontal = HorizontalAlignment.Center;
+        cells[ "B1" ].Value = 2;
+        workbook.Save();
+      }
+
+      Assert.Equal( "center|None", TestHelpers.Openpyxl( path, "ws = wb.active\nprint(str(ws['A1'].alignment.horizontal) + '|' + str(ws['B1'].alignment.horizontal))" ) );
+    }
+
+    [Fact]
+    public void ListValidation_KeepsItsInCellDropdownShown()
+    {
+      var path = TestHelpers.TempFile();
+      using( var workbook = Workbook.Create( path ) )
+      {
+        workbook.Worksheets[ 0 ].Cells[ "A1" ].DataValidation = DataValidation.Create( ValidationType.List ).SetValue( "\"Yes,No\"" );
+        workbook.Save();
+      }
+
+      Assert.Equal( "None", TestHelpers.Openpyxl( path, "print(wb.active.data_validations.dataValidation[0].showDropDown)" ) );
+      using( var loaded = Workbook.Load( path ) )
+        Assert.True( loaded.Worksheets[ 0 ].DataValidations[ 0 ].InCellDropdown );
+    }
+
+    [Fact]
+    public void DateValidationSetFromDateTexts_IsSavedAsDateSerials()
+    {
+      var path = TestHelpers.TempFile();
+      using( var workbook = Workbook.Create( path ) )
+      {
+        workbook.Worksheets[ 0 ].Cells[ "A1", "A2" ].DataValidation = DataValidation.Create( ValidationType.Date ).SetRange( "2024-01-01", "2024-12-31" );
+        workbook.Save();
+      }
+
+      Assert.Equal( "45292|45657", TestHelpers.Openpyxl( path, "dv = wb.active.data_validations.dataValidation[0]\nprint(dv.formula1 + '|' + dv.formula2)" ) );
+    }
+
+    [Fact]
+    public void ValidationOfTwoCells_IsDroppedWhenBothCellsLoseIt()
+    {
+      using( var workbook = Workbook.Create( new MemoryStream() ) )
+      {
+        var cells = workbook.Worksheets[ 0 ].Cells;
+        var rule = DataValidation.Create( ValidationType.WholeNumber ).SetRange( 1, 10 );
+        cells[ "A1" ].DataValidation = rule;
+        cells[ "B1" ].DataValidation = rule;
+        Assert.Same( rule, cells[ "A1" ].DataValidation );
+
+        cells[ "A1" ].DataValidation = null;
+        cells[ "B1" ].DataValidation = null;
+
+        Assert.Equal( 0, workbook.Worksheets[ 0 ].DataValidations.Count() );
+      }
+    }
+
+    [Fact]
+    public void RemovingValidationsOnALargerRange_DropsTheRuleItEmpties()
+    {
+      using( var workbook = Workbook.Create( new MemoryStream() ) )
+      {
+        var worksheet = workbook.Worksheets[ 0 ];
+        worksheet.Cells[ "A1", "A3" ].DataValidation = DataValidation.Create( ValidationType.WholeNumber ).SetRange( 1, 10 );
+        Assert.True( worksheet.Cells[ "A1" ].GetValidationResult() );
+
+        worksheet.DataValidations.RemoveValidationsOnRange( "A1:A5" );
+
+        Assert.Equal( 0, worksheet.DataValidations.Count() );
+      }
+    }
+
+    [Fact]
     public void SavingTwice_RewritesTheFileFromItsLastState()
     {
       var path = TestHelpers.TempFile();
