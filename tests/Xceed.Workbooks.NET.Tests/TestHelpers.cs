@@ -44,6 +44,25 @@ namespace Xceed.Workbooks.NET.Tests
     }
 
     /// <summary>
+    /// The text of the first package part whose name starts with prefix; edit, when given, rewrites
+    /// the part with what it returns.
+    /// </summary>
+    internal static string Part( string path, string prefix, Func<string, string> edit = null )
+    {
+      using( var zip = System.IO.Compression.ZipFile.Open( path, edit == null ? System.IO.Compression.ZipArchiveMode.Read : System.IO.Compression.ZipArchiveMode.Update ) )
+      using( var stream = zip.Entries.First( entry => entry.FullName.StartsWith( prefix ) ).Open() )
+      {
+        var text = new StreamReader( stream ).ReadToEnd();
+        if( edit == null )
+          return text;
+        stream.SetLength( 0 );
+        using( var writer = new StreamWriter( stream ) )
+          writer.Write( text = edit( text ) );
+        return text;
+      }
+    }
+
+    /// <summary>
     /// Runs a python3 script with openpyxl on path; returns its standard output.
     /// </summary>
     internal static string Openpyxl( string path, string script )

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Xunit;
 using Xceed.Workbooks.NET;
 
@@ -497,6 +498,25 @@ namespace Xceed.Workbooks.NET.Tests
     }
 
     [Fact]
+    public void DeletingRows_RemovesAPictureTheyCover_AndLeavesOneAboveThemAlone()
+    {
+      var imagePath = TestHelpers.TempFile( ".png" );
+      using( var bitmap = new System.Drawing.Bitmap( 40, 20 ) )
+        bitmap.Save( imagePath, System.Drawing.Imaging.ImageFormat.Png );
+      using( var workbook = Workbook.Create( new MemoryStream() ) )
+      {
+        var worksheet = workbook.Worksheets[ 0 ];
+        var above = worksheet.Pictures.Add( imagePath, "B2", "C4" );
+        worksheet.Pictures.Add( imagePath, "B10", "C12" );
+
+        worksheet.DeleteRows( 9, 3 );
+
+        Assert.Equal( 1, worksheet.Pictures.Count );
+        Assert.Equal( "C4", above.AnchorPosition.EndingElement.Address );
+      }
+    }
+
+    [Fact]
     public void Job09_DataValidation_Notes_Comments()
     {
       var path = TestHelpers.TempFile();
@@ -539,6 +559,63 @@ namespace Xceed.Workbooks.NET.Tests
 
       TestHelpers.AssertValidOpenXml( path );
       Assert.Equal( "None|Second note|True", TestHelpers.Openpyxl( path, "ws = wb.active\nprint('|'.join(str(x) for x in [ws['B2'].comment, ws['D4'].comment.text, 'A reply' in ws['C3'].comment.text or 'First remark' in ws['C3'].comment.text]))" ) );
+    }
+
+    [Fact]
+    public void NoteAndCommentAnchors_EndPastTheirCell_AndSavingKeepsTheNoteSize()
+    {
+      var path = TestHelpers.TempFile();
+      using( var workbook = Workbook.Create( path ) )
+      {
+        var annotations = workbook.Worksheets[ 0 ].Annotations;
+        var note = annotations.AddNote( new FormattedText( "note" ), "B2", false );
+        note.Width = 150;
+        annotations.AddComment( "remark", "E6" );
+        workbook.Save();
+        Assert.Equal( 150d, note.Width, 3 );
+      }
+
+      var anchors = System.Text.RegularExpressions.Regex.Matches( TestHelpers.Part( path, "xl/drawings/vmlDrawing" ), "<x:Anchor>([^<]*)</x:Anchor>" );
+      Assert.Equal( "2, 0, 1, 0, 4, 54, 4, 19|5, 12, 5, 0, 7, 17, 9, 14 ", string.Join( "|", anchors.Cast<System.Text.RegularExpressions.Match>().Select( match => match.Groups[ 1 ].Value ) ) );
+    }
+
+    [Fact]
+    public void NoteSize_IsWrittenWithADecimalPoint_UnderACommaCulture()
+    {
+      var path = TestHelpers.TempFile();
+      var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+      System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo( "de-DE" );
+      try
+      {
+        using( var workbook = Workbook.Create( path ) )
+        {
+          workbook.Worksheets[ 0 ].Annotations.AddNote( new FormattedText( "note" ), "A1", false ).Width = 100.5;
+          workbook.Save();
+        }
+      }
+      finally
+      {
+        System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+      }
+
+      Assert.Contains( "width:100.5pt;", TestHelpers.Part( path, "xl/drawings/vmlDrawing" ) );
+    }
+
+    [Fact]
+    public void LoadedNote_TakesItsHexFillColour_BesideAComment()
+    {
+      var path = TestHelpers.TempFile();
+      using( var workbook = Workbook.Create( path ) )
+      {
+        workbook.Worksheets[ 0 ].Annotations.AddNote( new FormattedText( "note" ), "A1", false );
+        workbook.Worksheets[ 0 ].Annotations.AddComment( "remark", "B1" );
+        workbook.Save();
+      }
+      // Fill colours as Excel writes them for a coloured note and for a comment.
+      TestHelpers.Part( path, "xl/drawings/vmlDrawing", xml => xml.Replace( "infoBackground [80]", "#ffcc00" ) );
+
+      using( var loaded = Workbook.Load( path ) )
+        Assert.Equal( unchecked( ( int )0xFFFFCC00 ), ( ( Note )loaded.Worksheets[ 0 ].Annotations[ "A1" ] ).BackgroundColor.Value.ToArgb() );
     }
   
 
@@ -600,6 +677,49 @@ namespace Xceed.Workbooks.NET.Tests
         worksheet.Unprotect( "secret" );
         Assert.False( worksheet.IsProtected );
       }
+    }
+
+    [Fact]
+    public void PageBreakRow_PastRow16384_IsAccepted()
+    {
+      using( var workbook = Workbook.Create( new MemoryStream() ) )
+      {
+        var layout = workbook.Worksheets[ 0 ].PageLayout;
+        layout.InsertPageBreakRow( 20000 );
+        Assert.Contains( 20000, layout.RowBreaks );
+        Assert.Throws<InvalidDataException>( () => layout.InsertPageBreakColumn( 20000 ) );
+      }
+    }
+
+    [Fact]
+    public void LikeColumnsApart_AreWrittenApart()
+    {
+      var path = TestHelpers.TempFile();
+      using( var workbook = Workbook.Create( path ) )
+      {
+        workbook.Worksheets[ 0 ].Columns[ "A" ].Width = 20;
+        workbook.Worksheets[ 0 ].Columns[ "C" ].Width = 20;
+        workbook.Save();
+      }
+
+      Assert.Equal( "1-1|3-3", TestHelpers.Openpyxl( path, "print('|'.join('%d-%d' % (d.min, d.max) for d in wb.active.column_dimensions.values()))" ) );
+    }
+
+    [Fact]
+    public void LoadedExtLst_IsWrittenLast_AfterTheNotesDrawing()
+    {
+      var path = TestHelpers.TempFile();
+      TestHelpers.Python( path, "wb = openpyxl.Workbook(); wb.active['A1'] = 5; wb.save(sys.argv[1])" );
+      TestHelpers.Part( path, "xl/worksheets/sheet1.xml", xml => xml.Replace( "</worksheet>", "<extLst><ext uri=\"{XCEED-TEST}\"><kept/></ext></extLst></worksheet>" ) );
+
+      using( var loaded = Workbook.Load( path ) )
+      {
+        loaded.Worksheets[ 0 ].Annotations.AddNote( new FormattedText( "note" ), "C1", false );
+        loaded.Save();
+      }
+
+      TestHelpers.AssertValidOpenXml( path );
+      Assert.Contains( "{XCEED-TEST}", TestHelpers.Part( path, "xl/worksheets/sheet1.xml" ) );
     }
   
 
