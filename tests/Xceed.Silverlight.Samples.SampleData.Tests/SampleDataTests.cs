@@ -122,5 +122,26 @@ namespace Xceed.Silverlight.Samples.SampleData.Tests
       Assert.Contains( "white space", errors[ 0 ] );
       Assert.Contains( "20 characters", errors[ 1 ] );
     }
+
+    // Fixing one of a name's two messages tells the bound view, though a message remains.
+    [Fact]
+    public void RemovingOneOfTwoMessagesRaisesErrorsChanged()
+    {
+      var employee = new Employee();
+      var contact = new Contact();
+      employee.LastName = "Van Der Something Longer";
+      contact.FirstName = new string( 'x', 21 );
+      contact.FirstName = "";
+      var changed = new List<string>();
+      employee.ErrorsChanged += ( s, e ) => changed.Add( "Employee." + e.PropertyName );
+      contact.ErrorsChanged += ( s, e ) => changed.Add( "Contact." + e.PropertyName );
+
+      employee.LastName = "VanDerSomethingLonger";
+      contact.FirstName = new string( 'x', 21 );
+
+      Assert.Single( Errors( employee, "LastName" ) );
+      Assert.Single( Errors( contact, "FirstName" ) );
+      Assert.Equal( new[] { "Employee.LastName", "Contact.FirstName" }, changed );
+    }
   }
 }
