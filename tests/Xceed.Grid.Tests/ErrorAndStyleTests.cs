@@ -4,6 +4,7 @@ using System.IO;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using Xceed.Grid;
+using Xceed.Grid.Reporting;
 using Xunit;
 
 namespace Xceed.Grid.Tests
@@ -133,6 +134,19 @@ namespace Xceed.Grid.Tests
       Assert.True( loaded.IsShowFocusRectangleDefined );
       Assert.False( loaded.ShowFocusRectangle );
       Assert.False( loaded.IsClipCurrentCellSelectionDefined );
+    }
+
+    [Fact]
+    public void ClonedReportStyleKeepsItsOwnRowStyles()
+    {
+      GridReportStyle style = new GridReportStyle();
+      style.DataRows.Add( new RowReportStyle() );
+
+      GridReportStyle clone = ( GridReportStyle )style.Clone();
+      clone.DataRows.Add( new RowReportStyle() );
+
+      Assert.Equal( 1, style.DataRowCount );
+      Assert.Equal( 2, clone.DataRowCount );
     }
 
     private static int CountRed( Bitmap bitmap, Rectangle area )
