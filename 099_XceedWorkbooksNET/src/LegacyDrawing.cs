@@ -304,10 +304,9 @@ namespace Xceed.Workbooks.NET
             {
               str = "FF" + str;
             }
-            str = "#" + str;
             uint result = 0;
-            System.UInt32.TryParse( str.TrimStart( '#' ).ToUpper(), System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out result );
-            if( result != 0x00 && str.Length == 9 )
+            System.UInt32.TryParse( str.ToUpper(), System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out result );
+            if( result != 0x00 && str.Length == 8 )
             {
               shape.NotePart.BackgroundColor = ColorHelper.ToColor( fillColor );
             }

@@ -296,14 +296,8 @@ namespace Xceed.Workbooks.NET
 
       var doubleValue = doubleValues[ 0 ];
 
-      if( doubleValue % 2 == 0 )
-      {
-        // An even value is moved one step away from zero, so 4 becomes 5 and -4 becomes -5.
-        doubleValue += doubleValue >= 0 ? 1 : -1;
-      }
-
-      // Rounds the magnitude up to an odd number and puts the sign back, so 2.5 becomes 3 and
-      // -2.5 becomes -3.
+      // Rounds the magnitude up to an odd number and puts the sign back, so 2.5 becomes 3, 4
+      // becomes 5 and -2.5 becomes -3.
       var magnitude = Math.Ceiling( Math.Abs( doubleValue ) );
       if( magnitude % 2 == 0 )
       {

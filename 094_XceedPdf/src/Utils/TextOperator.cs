@@ -255,15 +255,14 @@ namespace Xceed.Pdf.Utils
                         // that Td, which works in the current matrix space, lands on the intended
                         // spot. For example, a 1.15 bold scale and dx 11.5 gives 10. A zero scale
                         // skips the division rather than dividing by zero.
-                        if (_matrix.XScale != 0f) {
-                            offsetx /= _matrix.XScale;
-                        }
-
                         if (_matrix.YScale != 0f) {
                             offsety /= _matrix.YScale;
                         }
 
-                        offsetx -= (_matrix.XScale != 0f) ? offsety * _matrix.Skew / _matrix.XScale : offsety * _matrix.Skew;
+                        offsetx -= offsety * _matrix.Skew;
+                        if (_matrix.XScale != 0f) {
+                            offsetx /= _matrix.XScale;
+                        }
                         int zx = Convert.ToInt32(offsetx * 1000f);
                         int zy = Convert.ToInt32(offsety * 1000f);
                         offsetx = zx / 1000f;

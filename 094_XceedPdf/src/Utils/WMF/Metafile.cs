@@ -739,8 +739,6 @@ internal class Metafile {
       codePage = 1253; // Windows 1253 - Greek.
       break;
     case 162 : // Turkish.
-      codePage = 1254; // Windows 1254 - Turkish.
-      break;
     case 163 : // Vietnamese.
       codePage = 1254; // Windows 1254 - Turkish.
       break;
