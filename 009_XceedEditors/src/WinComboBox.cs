@@ -1643,7 +1643,6 @@ public partial class WinComboBox : Xceed.Editors.WinTextBox, ISupportInitialize
 		{
 			GridControl grid = this.DropDownControl;       
 			
-			// Fix for issue #00162
 			DataRow activeRow = grid.CurrentRow as DataRow;
           
 			if( this.AllowFreeText == false )
