@@ -287,7 +287,6 @@ namespace Xceed.Compression.Formats
 
       m_checksumStream.Write( buffer, offset, count );
 
-      // Bug #16151
       if( count > 0 )
         m_uncompressedSize += (ulong)count;
     }
@@ -314,7 +313,6 @@ namespace Xceed.Compression.Formats
 
       if( firstByte == -1 )
       {
-        // Bug #15969
         // For example, an empty entry in a zip3 file will contain a compressed stream with
         // no data (length = 0, thus no header).
         return stream;
@@ -425,7 +423,6 @@ namespace Xceed.Compression.Formats
           throw new NotSupportedException( "An attempt was made to use an unsupported compression method (" + m_method.ToString() + ")." );
       }
 
-      // Bug #15968
       if( IsSmallHeader( m_uncompressedSize ) )
       {
         // Small header.
