@@ -542,7 +542,6 @@ namespace Xceed.Editors
             return;
          }
 
-         // SCR-11219 - ComboBox Search Mode not working
          // When one of the Search Modes has been activated.
          if( ( parentWinTextBox.SearchMode == SearchMode.None )
                || ( parentWinTextBox.AllowFreeText == true )
