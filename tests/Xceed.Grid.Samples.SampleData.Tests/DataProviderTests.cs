@@ -9,7 +9,7 @@ namespace Xceed.Grid.Samples.SampleData.Tests
 {
   public class DataProviderTests
   {
-    // The tables and columns the samples bind to or read by name (shared/gaps/samples.md §3).
+    // The tables and columns the samples bind to or read by name.
     [Theory]
     [InlineData( "Categories", "CategoryID,CategoryName,Description,Picture" )]
     [InlineData( "Products", "ProductID,ProductName,SupplierID,CategoryID,QuantityPerUnit,UnitPrice,UnitsInStock,UnitsOnOrder,ReorderLevel,Discontinued" )]
