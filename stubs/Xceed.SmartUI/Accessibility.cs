@@ -1,5 +1,5 @@
 // Stand-in (plain) for the SmartUI item framework that no folder holds: the accessible objects of items and of
-// SmartControls, which 020's accessible objects derive from (shared/gaps/smartui-docking.md §1.3).
+// SmartControls, which 020's accessible objects derive from.
 // Not the product's framework.
 using System;
 using System.Drawing;

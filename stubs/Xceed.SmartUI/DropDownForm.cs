@@ -1,6 +1,6 @@
 // Stand-in (plain) for the SmartUI item framework that no folder holds: an item's drop-down (a borderless form
 // holding a SmartControl of the item's items, made from the item's DropDownAttribute) and the real child control an
-// item may carry (shared/gaps/smartui-docking.md §1.3). Not the product's framework.
+// item may carry. Not the product's framework.
 using System;
 using System.Drawing;
 using System.Windows.Forms;

@@ -1,5 +1,5 @@
 // Stand-in (plain) for the SmartUI item framework that no folder holds: the enums, small interfaces and namespaces
-// that 020's controls name (shared/gaps/smartui-docking.md §1.3). Not the product's framework.
+// that 020's controls name. Not the product's framework.
 using System;
 using System.Windows.Forms;
 

@@ -1,6 +1,6 @@
 // Stand-in (plain) for the SmartUI item framework that no folder holds: the control that holds items, lays them out,
-// paints them through SmartPaint, routes the mouse and keys to them, runs the selection and fires item shortcuts
-// (shared/gaps/smartui-docking.md §1.3). No scrolling. Not the product's framework.
+// paints them through SmartPaint, routes the mouse and keys to them, runs the selection and fires item shortcuts.
+// No scrolling. Not the product's framework.
 using System;
 using System.Collections;
 using System.ComponentModel;

@@ -1,5 +1,5 @@
-// Stand-in (plain) for the SmartUI item framework that no folder holds: the base of every item of 020's controls
-// (shared/gaps/smartui-docking.md §1.3). It keeps the item tree, a property bag, the ideal size, the state flags and
+// Stand-in (plain) for the SmartUI item framework that no folder holds: the base of every item of 020's controls.
+// It keeps the item tree, a property bag, the ideal size, the state flags and
 // the drop-down of an item; SmartControl lays out, paints and routes mouse and keys to it. Not the product's framework.
 using System;
 using System.Collections;

@@ -1,5 +1,5 @@
 // Stand-in (plain) for the SmartUI item framework that no folder holds: the items of a control or of an item, with
-// their layout, margins, borders and the one of them whose drop-down is open (shared/gaps/smartui-docking.md §1.3).
+// their layout, margins, borders and the one of them whose drop-down is open.
 // Not the product's framework.
 using System;
 using System.Collections;

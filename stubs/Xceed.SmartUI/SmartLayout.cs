@@ -1,6 +1,6 @@
 // Stand-in (plain) for the SmartUI item framework that no folder holds: the base of 020's layouts, which place the
-// items of one collection; sub-items shown in place (an expanded node) are laid out below their item
-// (shared/gaps/smartui-docking.md §1.3). Not the product's framework.
+// items of one collection; sub-items shown in place (an expanded node) are laid out below their item.
+// Not the product's framework.
 using System;
 using System.Drawing;
 using Xceed.SmartUI.Controls;

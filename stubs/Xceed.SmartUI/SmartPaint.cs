@@ -1,5 +1,5 @@
 // Stand-in (plain) for the SmartUI item framework that no folder holds: the painter 020's items draw through, with its
-// event arguments and borders (shared/gaps/smartui-docking.md §1.3). Plain looks: system colours for the classic
+// event arguments and borders. Plain looks: system colours for the classic
 // styles, one fixed table of light blues for the Office-like ones, theme parts as flat or two-colour fills.
 // Not the product's framework.
 using System;
