@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using Xceed.SmartUI.Attributes;
 using Xceed.SmartUI.Forms;
 
-// The menu bar's items 020 names and no folder holds, modelled on MenuItem (shared/gaps/smartui-docking.md §1.4).
+// The menu bar's items 020 names and no folder holds, modelled on MenuItem.
 namespace Xceed.SmartUI.Controls.MenuBar
 {
   /// <summary>

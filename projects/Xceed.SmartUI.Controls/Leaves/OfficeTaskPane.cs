@@ -2,8 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-// The Office task pane's group 020 names and no folder holds, modelled on OutlookShortcutBar.Group
-// (shared/gaps/smartui-docking.md §1.4).
+// The Office task pane's group 020 names and no folder holds, modelled on OutlookShortcutBar.Group.
 namespace Xceed.SmartUI.Controls.OfficeTaskPane
 {
   /// <summary>A section of the task pane: a bold title over its tasks.</summary>

@@ -3,8 +3,7 @@ using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
 
-// The status bar's items 020 names and no folder holds, modelled on ScrollStatePanel and Panel
-// (shared/gaps/smartui-docking.md §1.4).
+// The status bar's items 020 names and no folder holds, modelled on ScrollStatePanel and Panel.
 namespace Xceed.SmartUI.Controls.StatusBar
 {
   /// <summary>A panel showing whether a lock key is on: its text is grayed while the key is off.</summary>

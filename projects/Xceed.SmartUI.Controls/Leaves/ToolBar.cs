@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-// The tool bar's items 020 names and no folder holds, modelled on Tool (shared/gaps/smartui-docking.md §1.4).
+// The tool bar's items 020 names and no folder holds, modelled on Tool.
 namespace Xceed.SmartUI.Controls.ToolBar
 {
   /// <summary>Text (and image) on a tool bar that does nothing when clicked.</summary>

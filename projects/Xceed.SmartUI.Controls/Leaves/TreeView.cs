@@ -3,8 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-// The tree view's node 020 names and no folder holds, modelled on OutlookShortcutBar.Group
-// (shared/gaps/smartui-docking.md §1.4).
+// The tree view's node 020 names and no folder holds, modelled on OutlookShortcutBar.Group.
 namespace Xceed.SmartUI.Controls.TreeView
 {
   /// <summary>A tree node: its items show under it, indented, while it is expanded.</summary>

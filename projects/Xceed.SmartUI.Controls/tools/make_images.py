@@ -1,4 +1,4 @@
-# Writes the two small images 020 loads (shared/gaps/smartui-docking.md §1.6); no art exists, so plain shapes:
+# Writes the two small images 020 loads; no art exists, so plain shapes:
 # Resources/CheckMark.ico  16x16, a black tick in its top-left 7x7 corner (recoloured by CreateBitmapMask)
 # Resources/DropDownArrow.png  5x3, a black down triangle
 import struct, zlib
