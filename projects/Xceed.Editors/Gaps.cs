@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 
-// Types the editors' files name and no folder holds, written from their callers (shared/gaps/editors.md §3).
+// Types the editors' files name and no folder holds, written from their callers.
 namespace Xceed.Editors
 {
   /// <summary>
