@@ -1,4 +1,4 @@
-// Ported from 009_XceedEditors/src/Decoration.cs (namespace Xceed.Grid.Editors.Expressions; grid.md §5.5).
+// Ported from 009_XceedEditors/src/Decoration.cs (namespace Xceed.Grid.Editors.Expressions).
 using System;
 
 namespace Xceed.Grid.Editors.Expressions

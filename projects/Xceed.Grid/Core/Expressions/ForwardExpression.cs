@@ -1,4 +1,4 @@
-// Ported from 009_XceedEditors/src/ForwardExpression.cs (namespace Xceed.Grid.Editors.Expressions, double instead of BigDouble; grid.md §5.5).
+// Ported from 009_XceedEditors/src/ForwardExpression.cs (namespace Xceed.Grid.Editors.Expressions, double instead of BigDouble).
 using System;
 
 namespace Xceed.Grid.Editors.Expressions

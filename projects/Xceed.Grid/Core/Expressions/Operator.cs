@@ -1,4 +1,4 @@
-// Ported from 009_XceedEditors/src/Operator.cs (namespace Xceed.Grid.Editors.Expressions, double instead of BigDouble; grid.md §5.5).
+// Ported from 009_XceedEditors/src/Operator.cs (namespace Xceed.Grid.Editors.Expressions, double instead of BigDouble).
 namespace Xceed.Grid.Editors.Expressions
 {
 	/// <summary>
