@@ -1,4 +1,4 @@
-// Ported from 009_XceedEditors/src/HorizontalScrollBarAccessibleObject.cs, first class only (namespace Xceed.Grid.Controls; grid.md §5.8).
+// Ported from 009_XceedEditors/src/HorizontalScrollBarAccessibleObject.cs, first class only (namespace Xceed.Grid.Controls).
 using System;
 using System.Windows.Forms;
 using System.Globalization;

@@ -1,4 +1,4 @@
-// Ported from 009_XceedEditors/src/WinVerticalScrollBar.cs (namespace Xceed.Grid.Controls, on the grid's WinScrollBar; grid.md §5.4).
+// Ported from 009_XceedEditors/src/WinVerticalScrollBar.cs (namespace Xceed.Grid.Controls, on the grid's WinScrollBar).
 using System;
 using System.ComponentModel;
 using System.Drawing;

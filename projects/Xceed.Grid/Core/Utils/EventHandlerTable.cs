@@ -1,4 +1,4 @@
-// Ported from 009_XceedEditors/src/Collections/EventHandlerTable.cs (namespace Xceed.Grid.Collections, grid.md §2).
+// Ported from 009_XceedEditors/src/Collections/EventHandlerTable.cs (namespace Xceed.Grid.Collections).
 using System;
 using Xceed.Utils.Collections;
 
