@@ -1,4 +1,4 @@
 using System.Runtime.CompilerServices;
 
-// The tests begin behind the licence check through internal members (grid.md §9).
+// The tests begin behind the licence check through internal members.
 [assembly: InternalsVisibleTo( "Xceed.Grid.Tests" )]
