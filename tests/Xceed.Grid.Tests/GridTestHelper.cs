@@ -11,7 +11,7 @@ namespace Xceed.Grid.Tests
 {
   /// <summary>
   /// A grid on a shown form. The tests begin behind the licence check through the grid's own
-  /// Unlock (grid.md §9).
+  /// Unlock.
   /// </summary>
   internal sealed class GridForm : IDisposable
   {
