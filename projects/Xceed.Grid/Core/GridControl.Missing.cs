@@ -8,7 +8,7 @@ using Xceed.UI;
 namespace Xceed.Grid
 {
   /// <summary>
-  /// The GridControl members both halves (042, 091) use and neither declares (grid.md §6): the
+  /// The GridControl members both halves (042, 091) use and neither declares: the
   /// property and event keys, the managers, mouse dispatch to the grid elements, drag and drop,
   /// error blinking and the row/column navigation the keyboard handlers call.
   /// </summary>
