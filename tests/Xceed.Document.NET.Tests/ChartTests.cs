@@ -45,7 +45,7 @@ namespace Xceed.Document.NET.Tests
     }
 
     [Fact]
-    public void Job1_FiveChartClasses_WithTwoSeries_WriteTheirChartParts()
+    public void FiveChartClasses_WithTwoSeries_WriteTheirChartParts()
     {
       var path = TestHelpers.TempFile();
       var document = Document.Create( path );

@@ -14,7 +14,7 @@ namespace Xceed.Document.NET.Tests
     }
 
     [Fact]
-    public void Job1_FormattedParagraphs_AreReadBackByPythonDocx_AndByLoad()
+    public void FormattedParagraphs_AreReadBackByPythonDocx_AndByLoad()
     {
       var path = TestHelpers.TempFile();
       var document = Document.Create( path );
@@ -35,7 +35,7 @@ namespace Xceed.Document.NET.Tests
     }
 
     [Fact]
-    public void Job2_TableAndList_AreReadBack()
+    public void TableAndList_AreReadBack()
     {
       var path = TestHelpers.TempFile();
       var document = Document.Create( path );
@@ -67,7 +67,7 @@ namespace Xceed.Document.NET.Tests
     }
 
     [Fact]
-    public void Job3_PictureSectionAndHeader_AreReadBack()
+    public void PictureSectionAndHeader_AreReadBack()
     {
       var path = TestHelpers.TempFile();
       var document = Document.Create( path );
@@ -89,7 +89,7 @@ namespace Xceed.Document.NET.Tests
     }
 
     [Fact]
-    public void Job7_Txt_InAndOut()
+    public void Txt_InAndOut()
     {
       var txt = TestHelpers.TempFile( ".txt" );
       File.WriteAllLines( txt, new[] { "one", "", "three" } );

@@ -12,7 +12,7 @@ namespace Xceed.Document.NET.Tests
     }
 
     [Fact]
-    public void Job2_HtmlBecomesParagraphsNumberingAndATable()
+    public void HtmlBecomesParagraphsNumberingAndATable()
     {
       // Through the example: docx <output> --html <input>.
       var path = TestHelpers.TempFile();
@@ -35,7 +35,7 @@ namespace Xceed.Document.NET.Tests
     }
 
     [Fact]
-    public void Job2_InlineTagInListItem_NestedList_AndTableAcrossTheTextWidth()
+    public void InlineTagInListItem_NestedList_AndTableAcrossTheTextWidth()
     {
       var path = TestHelpers.TempFile();
       var document = Document.Create( path );
@@ -48,7 +48,7 @@ namespace Xceed.Document.NET.Tests
     }
 
     [Fact]
-    public void Job2_DefinitionList_AndAListWithTwoListStyles_AreImported()
+    public void DefinitionList_AndAListWithTwoListStyles_AreImported()
     {
       var path = TestHelpers.TempFile();
       var document = Document.Create( path );
@@ -76,7 +76,7 @@ namespace Xceed.Document.NET.Tests
     }
 
     [Fact]
-    public void Job2_EmptyHtml_AddsNothing()
+    public void EmptyHtml_AddsNothing()
     {
       var document = Document.Create( TestHelpers.TempFile() );
       Assert.Empty( document.InsertHtml( "  " ) );
@@ -84,7 +84,7 @@ namespace Xceed.Document.NET.Tests
     }
 
     [Fact]
-    public void Job2_DocumentBecomesHtml5AndXhtml()
+    public void DocumentBecomesHtml5AndXhtml()
     {
       var document = Document.Create( TestHelpers.TempFile() );
       document.InsertParagraph( "Title" ).Heading( HeadingType.Heading1 );
@@ -117,7 +117,7 @@ namespace Xceed.Document.NET.Tests
     }
 
     [Fact]
-    public void Job2_Xhtml_WithNoBreakSpaceAndEmoji_IsWellFormedXml()
+    public void Xhtml_WithNoBreakSpaceAndEmoji_IsWellFormedXml()
     {
       var document = Document.Create( TestHelpers.TempFile() );
       document.InsertParagraph( "100\u00A0km \U0001F600" );

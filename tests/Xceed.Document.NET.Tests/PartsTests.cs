@@ -25,7 +25,7 @@ namespace Xceed.Document.NET.Tests
     }
 
     [Fact]
-    public void Job4_TextAndPictureWatermarks_AreInTheHeaders()
+    public void TextAndPictureWatermarks_AreInTheHeaders()
     {
       var path = TestHelpers.TempFile();
       var document = Document.Create( path );
@@ -101,7 +101,7 @@ namespace Xceed.Document.NET.Tests
     }
 
     [Fact]
-    public void Job5_CommentsWithRepliesLikesAndResolve_FillTheCommentsParts()
+    public void CommentsWithRepliesLikesAndResolve_FillTheCommentsParts()
     {
       var path = TestHelpers.TempFile();
       var document = Document.Create( path );
@@ -191,7 +191,7 @@ namespace Xceed.Document.NET.Tests
     }
 
     [Fact]
-    public void Job6_SignatureLine_IsAVmlShapeWithItsSigner()
+    public void SignatureLine_IsAVmlShapeWithItsSigner()
     {
       var path = TestHelpers.TempFile();
       var document = Document.Create( path );

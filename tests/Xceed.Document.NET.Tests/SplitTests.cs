@@ -26,7 +26,7 @@ namespace Xceed.Document.NET.Tests
     }
 
     [Fact]
-    public void Job3_SplitByHeading_GivesThreeDocumentsWithTheirText()
+    public void SplitByHeading_GivesThreeDocumentsWithTheirText()
     {
       var pieces = ThreeChapters().Split( new HeadingSplitOptions() );
 
@@ -43,7 +43,7 @@ namespace Xceed.Document.NET.Tests
     }
 
     [Fact]
-    public void Job3_SplitPieces_KeepTheHeaderPicturesAndLinks()
+    public void SplitPieces_KeepTheHeaderPicturesAndLinks()
     {
       // Made and split unsaved; the header, picture and link come before the numbering part.
       var document = ThreeChapters();
@@ -79,7 +79,7 @@ namespace Xceed.Document.NET.Tests
     }
 
     [Fact]
-    public void Job3_SplitPieces_NumberTheirCommentsFromZero_AndLeaveTheSourceAlone()
+    public void SplitPieces_NumberTheirCommentsFromZero_AndLeaveTheSourceAlone()
     {
       var document = ThreeChapters();
       var date = new DateTime( 2024, 5, 1, 10, 0, 0, DateTimeKind.Utc );
@@ -96,7 +96,7 @@ namespace Xceed.Document.NET.Tests
     }
 
     [Fact]
-    public void Job3_SplitWithNoMatchingHeading_GivesTheWholeDocument()
+    public void SplitWithNoMatchingHeading_GivesTheWholeDocument()
     {
       var pieces = ThreeChapters().Split( new HeadingSplitOptions { SpecificHeadingLevels = new System.Collections.Generic.List<int> { 2 } } );
 
