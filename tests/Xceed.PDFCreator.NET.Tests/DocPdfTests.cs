@@ -32,7 +32,7 @@ namespace Xceed.PDFCreator.NET.Tests
     }
 
     [Fact]
-    public void Job4_ParagraphsAndTable_AreWrittenAsPdf()
+    public void ParagraphsAndTable_AreWrittenAsPdf()
     {
       var folder = Path.Combine( Path.GetTempPath(), "pdfcreatortests_" + Guid.NewGuid().ToString( "N" ) );
       Directory.CreateDirectory( folder );
@@ -55,7 +55,7 @@ namespace Xceed.PDFCreator.NET.Tests
     }
 
     [Fact]
-    public void Job4_PdfLicenceRefused_LeavesNoFile()
+    public void PdfLicenceRefused_LeavesNoFile()
     {
       typeof( Xceed.Pdf.Licenser ).GetField( "_license", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static ).SetValue( null, null );
       var path = Path.Combine( Path.GetTempPath(), "pdfcreatortests_" + Guid.NewGuid().ToString( "N" ) + ".pdf" );
