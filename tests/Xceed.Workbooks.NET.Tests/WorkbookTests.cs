@@ -15,7 +15,7 @@ namespace Xceed.Workbooks.NET.Tests
     }
 
     [Fact]
-    public void Job01_CreateSaveLoad_FileAndStream()
+    public void CreateSaveLoad_FileAndStream()
     {
       var path = TestHelpers.TempFile();
       using( var workbook = Workbook.Create( path ) )
@@ -56,7 +56,7 @@ namespace Xceed.Workbooks.NET.Tests
     }
 
     [Fact]
-    public void Job01_SaveAs_ForwardOnlyStream_WritesTheWorkbook()
+    public void SaveAs_ForwardOnlyStream_WritesTheWorkbook()
     {
       var output = new ForwardOnlyStream();
       using( var workbook = Workbook.Create( TestHelpers.TempFile() ) )
@@ -70,7 +70,7 @@ namespace Xceed.Workbooks.NET.Tests
     }
 
     [Fact]
-    public void Job02_Worksheets_AddRenameMoveDelete()
+    public void Worksheets_AddRenameMoveDelete()
     {
       var path = TestHelpers.TempFile();
       using( var workbook = Workbook.Create( path ) )
@@ -106,7 +106,7 @@ namespace Xceed.Workbooks.NET.Tests
     }
 
     [Fact]
-    public void Job03_CellValues_EachType_AndRichText()
+    public void CellValues_EachType_AndRichText()
     {
       var path = TestHelpers.TempFile();
       var date = new DateTime( 2024, 3, 15, 10, 30, 0 );
@@ -149,7 +149,7 @@ namespace Xceed.Workbooks.NET.Tests
     }
 
     [Fact]
-    public void Job04_Formulas_SetAndEvaluate()
+    public void Formulas_SetAndEvaluate()
     {
       var path = TestHelpers.TempFile();
       using( var workbook = Workbook.Create( path ) )
@@ -198,7 +198,7 @@ namespace Xceed.Workbooks.NET.Tests
     [InlineData( "=ROUND(PPMT(0.1,2,3,1000,0,1),2)", -302.11 )]
     [InlineData( "=COUNTA(\"ab\",1)", 2d )]
     [InlineData( "=\"say \"\"hi\"\"\"", "say \"hi\"" )]
-    public void Job04_Formulas_GiveTheSpreadsheetResult( string formula, object expected )
+    public void Formulas_GiveTheSpreadsheetResult( string formula, object expected )
     {
       using( var workbook = Workbook.Create( TestHelpers.TempFile() ) )
       {
@@ -215,7 +215,7 @@ namespace Xceed.Workbooks.NET.Tests
     }
 
     [Fact]
-    public void Job04_Formulas_ReadDecimalsAlikeInEveryCulture()
+    public void Formulas_ReadDecimalsAlikeInEveryCulture()
     {
       var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
       System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo( "de-DE" );
@@ -236,7 +236,7 @@ namespace Xceed.Workbooks.NET.Tests
     }
 
     [Fact]
-    public void Job05_Styles_NumberFormats_Fonts_Fills_Borders_Themes()
+    public void Styles_NumberFormats_Fonts_Fills_Borders_Themes()
     {
       var path = TestHelpers.TempFile();
       using( var workbook = Workbook.Create( path ) )
@@ -276,7 +276,7 @@ namespace Xceed.Workbooks.NET.Tests
   
 
     [Fact]
-    public void Job06_InsertDelete_RowsColumnsRanges_AutoFit()
+    public void InsertDelete_RowsColumnsRanges_AutoFit()
     {
       var path = TestHelpers.TempFile();
       using( var workbook = Workbook.Create( path ) )
@@ -326,7 +326,7 @@ namespace Xceed.Workbooks.NET.Tests
     }
 
     [Fact]
-    public void Job07_CopyCutPaste_Clear_Merge_FindReplace()
+    public void CopyCutPaste_Clear_Merge_FindReplace()
     {
       var path = TestHelpers.TempFile();
       using( var workbook = Workbook.Create( path ) )
@@ -376,7 +376,7 @@ namespace Xceed.Workbooks.NET.Tests
   
 
     [Fact]
-    public void Job08_Tables_Pictures_Hyperlinks()
+    public void Tables_Pictures_Hyperlinks()
     {
       var path = TestHelpers.TempFile();
       var imagePath = Path.Combine( Path.GetDirectoryName( path ), "red.png" );
@@ -430,7 +430,7 @@ namespace Xceed.Workbooks.NET.Tests
   
 
     [Fact]
-    public void Job08_CustomTableStyle_StdDevTotal_AndNumberFormatsWithWords_Load()
+    public void CustomTableStyle_StdDevTotal_AndNumberFormatsWithWords_Load()
     {
       var path = TestHelpers.TempFile();
       using( var workbook = Workbook.Create( path ) )
@@ -472,7 +472,7 @@ namespace Xceed.Workbooks.NET.Tests
     }
 
     [Fact]
-    public void Job08_PicturePositions_SurviveSaveAndLoad()
+    public void PicturePositions_SurviveSaveAndLoad()
     {
       var path = TestHelpers.TempFile();
       var imagePath = Path.Combine( Path.GetDirectoryName( path ), "red.png" );
@@ -517,7 +517,7 @@ namespace Xceed.Workbooks.NET.Tests
     }
 
     [Fact]
-    public void Job09_DataValidation_Notes_Comments()
+    public void DataValidation_Notes_Comments()
     {
       var path = TestHelpers.TempFile();
       using( var workbook = Workbook.Create( path ) )
@@ -620,7 +620,7 @@ namespace Xceed.Workbooks.NET.Tests
   
 
     [Fact]
-    public void Job09_DateValidation_StoresTheSpreadsheetSerial()
+    public void DateValidation_StoresTheSpreadsheetSerial()
     {
       var path = TestHelpers.TempFile();
       var date = new DateTime( 2024, 1, 1 );
@@ -636,7 +636,7 @@ namespace Xceed.Workbooks.NET.Tests
     }
 
     [Fact]
-    public void Job10_Protection_PageLayout_Breaks_FreezePanes_Zoom()
+    public void Protection_PageLayout_Breaks_FreezePanes_Zoom()
     {
       var path = TestHelpers.TempFile();
       using( var workbook = Workbook.Create( path ) )
@@ -724,7 +724,7 @@ namespace Xceed.Workbooks.NET.Tests
   
 
     [Fact]
-    public void Job11_Import_DataTable_Collections_Arrays_Csv()
+    public void Import_DataTable_Collections_Arrays_Csv()
     {
       var path = TestHelpers.TempFile();
       var csvPath = Path.Combine( Path.GetDirectoryName( path ), "data.csv" );
@@ -755,7 +755,7 @@ namespace Xceed.Workbooks.NET.Tests
   
 
     [Fact]
-    public void Job11_Import_ListsWithNullEntries()
+    public void Import_ListsWithNullEntries()
     {
       using( var workbook = Workbook.Create( TestHelpers.TempFile() ) )
       {
