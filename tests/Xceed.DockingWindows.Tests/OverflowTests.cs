@@ -10,7 +10,7 @@ namespace Xceed.DockingWindows.Tests
   public class OverflowTests
   {
     /// <summary>
-    /// Job 3: tabs that overflow a VS2003 strip scroll with its buttons; in VS2005 style the tab
+    /// Tabs that overflow a VS2003 strip scroll with its buttons; in VS2005 style the tab
     /// list drops down from its button and picks a child; Ctrl+Tab switches to the child used last.
     /// </summary>
     [Fact]

@@ -16,7 +16,7 @@ namespace Xceed.DockingWindows.Tests
     }
 
     /// <summary>
-    /// Job 4: the strips paint in the manager's style with its TabStripAppearance: the selected
+    /// The strips paint in the manager's style with its TabStripAppearance: the selected
     /// tab and the strip's background in their colours, VS2005's tab outline in the border colour;
     /// a changed appearance reaches the strips of every group.
     /// </summary>

@@ -17,7 +17,7 @@ namespace Xceed.DockingWindows.Tests
   public class SerializerTests
   {
     /// <summary>
-    /// Job 5: a TabbedMdiManager dropped on a form in the framework's DesignSurface is written by
+    /// A TabbedMdiManager dropped on a form in the framework's DesignSurface is written by
     /// its TabbedMdiManagerSerializer: the properties set in the designer, then
     /// SubscribeToHostForm( this ) so the generated form subscribes the manager to itself. (Mono's
     /// serializer writes no content property of a plain object: TabStripAppearance's values are

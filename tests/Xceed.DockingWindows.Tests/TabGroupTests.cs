@@ -38,7 +38,7 @@ namespace Xceed.DockingWindows.Tests
     }
 
     /// <summary>
-    /// Job 2: the tab menu makes a new vertical group, moves a form to the next group, the splitter
+    /// The tab menu makes a new vertical group, moves a form to the next group, the splitter
     /// moves the edge between the groups, a tab dropped outside its strip opens the drag menu, and
     /// the group events follow.
     /// </summary>

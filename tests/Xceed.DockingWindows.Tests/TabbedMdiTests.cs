@@ -9,7 +9,7 @@ namespace Xceed.DockingWindows.Tests
   public class TabbedMdiTests
   {
     /// <summary>
-    /// Job 1: a tab per child; tabs follow opening and closing; a tab click activates its child,
+    /// A tab per child; tabs follow opening and closing; a tab click activates its child,
     /// activating a child selects its tab; the close button closes the selected child.
     /// </summary>
     [Fact]

@@ -10,7 +10,7 @@ namespace Xceed.DockingWindows.Tests
   public class ToolWindowTests
   {
     /// <summary>
-    /// Job 6 (over the docking stand-in): tool windows dock, join a group, switch by their tabs and
+    /// Over the docking stand-in: tool windows dock, join a group, switch by their tabs and
     /// by Ctrl+Tab, float, dock back, auto-hide and show from their anchor, tear off into a floating window,
     /// and the layout is saved.
     /// </summary>
