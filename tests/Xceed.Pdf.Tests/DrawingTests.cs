@@ -6,7 +6,7 @@ using Xunit;
 namespace Xceed.Pdf.Tests
 {
   /// <summary>
-  /// Job 4: lines, shapes and colours drawn on a page, checked on the page rendered by pdftoppm
+  /// Lines, shapes and colours drawn on a page, checked on the page rendered by pdftoppm
   /// (one pixel per point, origin at the top left like the Graphics coordinates).
   /// </summary>
   public class DrawingTests

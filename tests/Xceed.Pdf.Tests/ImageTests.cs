@@ -8,7 +8,7 @@ using Xunit;
 namespace Xceed.Pdf.Tests
 {
   /// <summary>
-  /// Job 6: images through each compressor (JPEG, Flate RGB, grey and black-and-white), a
+  /// Images through each compressor (JPEG, Flate RGB, grey and black-and-white), a
   /// transparent colour, the image cache, and templates placed twice.
   /// </summary>
   public class ImageTests

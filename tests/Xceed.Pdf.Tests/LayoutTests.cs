@@ -9,7 +9,7 @@ using Xunit;
 namespace Xceed.Pdf.Tests
 {
   /// <summary>
-  /// Job 7: the layout elements measured and drawn on a page: styled and rich text with
+  /// The layout elements measured and drawn on a page: styled and rich text with
   /// hyperlinks, a table, a grid with spans, lists, a shape and a bordered group.
   /// </summary>
   public class LayoutTests

@@ -9,7 +9,7 @@ using Xunit;
 namespace Xceed.Pdf.Tests
 {
   /// <summary>
-  /// Job 5: text in a standard font (not embedded) and in embedded TrueType fonts (DejaVu, Debian
+  /// Text in a standard font (not embedded) and in embedded TrueType fonts (DejaVu, Debian
   /// fonts-dejavu-core), with characters beyond ASCII; widths as measured by the Graphics.
   /// </summary>
   public class TextTests
