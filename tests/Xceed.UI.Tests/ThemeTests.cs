@@ -83,7 +83,7 @@ namespace Xceed.UI.Tests
 
   public class ThemeTests
   {
-    // Job 1: the same themed control painted with each theme the code offers.
+    // The same themed control painted with each theme the code offers.
     [Fact]
     public void ThemedControlPaintsDifferentlyWithEachTheme()
     {
@@ -107,7 +107,7 @@ namespace Xceed.UI.Tests
       }
     }
 
-    // Job 1, skins: a theme read from a skin resource file, with an image skin stretched on its
+    // Skins: a theme read from a skin resource file, with an image skin stretched on its
     // margins and a gradient skin.
     [Fact]
     public void SkinsFromResourceFilePaint()
@@ -173,7 +173,7 @@ namespace Xceed.UI.Tests
       }
     }
 
-    // Job 2: state painting of a button, a check box and a scroll bar.
+    // State painting of a button, a check box and a scroll bar.
     [Theory]
     [InlineData( "button" )]
     [InlineData( "checkbox" )]
