@@ -15,7 +15,7 @@ namespace Xceed.Zip.Tests
     }
 
     /// <summary>
-    /// Job 1: a folder copied recursively into a new zip, with a filter, a method and a level.
+    /// A folder copied recursively into a new zip, with a filter, a method and a level.
     /// </summary>
     [Fact]
     public void CreateZipFromFolderIsValidForUnzip()

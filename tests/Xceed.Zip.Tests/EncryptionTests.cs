@@ -14,7 +14,7 @@ namespace Xceed.Zip.Tests
     }
 
     /// <summary>
-    /// Job 5: ZipCrypto and AES 128/256 entries that 7z decrypts, and that read back with the
+    /// ZipCrypto and AES 128/256 entries that 7z decrypts, and that read back with the
     /// password.
     /// </summary>
     [Theory]

@@ -14,7 +14,7 @@ namespace Xceed.Zip.Tests
     }
 
     /// <summary>
-    /// Job 6: entries compressed by 7z with the other zip methods read back.
+    /// Entries compressed by 7z with the other zip methods read back.
     /// </summary>
     [Theory]
     [InlineData( "BZip2", CompressionMethod.BZip2 )]

@@ -18,7 +18,7 @@ namespace Xceed.Zip.Tests
     }
 
     /// <summary>
-    /// Job 7: a split archive in WinZip naming; every part change asks for a disk. 7z tests the
+    /// A split archive in WinZip naming; every part change asks for a disk. 7z tests the
     /// parts (Debian unzip reads no split archive, and its zip -s 0 joins of stored entries fail
     /// its own overlap check, even for splits made by Debian zip).
     /// </summary>
@@ -122,7 +122,7 @@ namespace Xceed.Zip.Tests
     }
 
     /// <summary>
-    /// Job 8: a zip in the Zip64 format (forced by Debian zip -fz) is read, updated and stays valid.
+    /// A zip in the Zip64 format (forced by Debian zip -fz) is read, updated and stays valid.
     /// </summary>
     [Fact]
     public void Zip64ArchiveReadAndUpdated()
@@ -148,7 +148,7 @@ namespace Xceed.Zip.Tests
     }
 
     /// <summary>
-    /// Job 9: a self-extracting zip with Debian unzipsfx as module (the stand-in module) extracts
+    /// A self-extracting zip with Debian unzipsfx as module (the stand-in module) extracts
     /// itself.
     /// </summary>
     [Fact]
@@ -174,7 +174,7 @@ namespace Xceed.Zip.Tests
     }
 
     /// <summary>
-    /// Job 10: Unicode names and comments, and the extended timestamp header, as Debian unzip
+    /// Unicode names and comments, and the extended timestamp header, as Debian unzip
     /// reads them.
     /// </summary>
     [Fact]
@@ -232,7 +232,7 @@ namespace Xceed.Zip.Tests
     }
 
     /// <summary>
-    /// Job 14: a zip held in a MemoryFile, written and read back.
+    /// A zip held in a MemoryFile, written and read back.
     /// </summary>
     [Fact]
     public void ZipInMemoryFile()
@@ -266,7 +266,7 @@ namespace Xceed.Zip.Tests
     }
 
     /// <summary>
-    /// Job 13: byte progression while zipping, and the item exception event on a wrong password
+    /// Byte progression while zipping, and the item exception event on a wrong password
     /// (the handler's Ignore skips the item).
     /// </summary>
     [Fact]
@@ -311,7 +311,7 @@ namespace Xceed.Zip.Tests
     }
 
     /// <summary>
-    /// Job 12: with a ZipMultiThreadManager the archive holds the same content.
+    /// With a ZipMultiThreadManager the archive holds the same content.
     /// </summary>
     [Fact]
     public void MultiThreadedCompressionGivesSameContent()

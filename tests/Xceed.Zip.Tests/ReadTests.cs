@@ -26,7 +26,7 @@ namespace Xceed.Zip.Tests
     }
 
     /// <summary>
-    /// Job 2: a zip made by Debian zip extracted to disk.
+    /// A zip made by Debian zip extracted to disk.
     /// </summary>
     [Fact]
     public void ExtractZipMadeByDebianZip()
@@ -46,7 +46,7 @@ namespace Xceed.Zip.Tests
     }
 
     /// <summary>
-    /// Job 3: names, sizes, CRC, method, dates and comments as Debian zip wrote them.
+    /// Names, sizes, CRC, method, dates and comments as Debian zip wrote them.
     /// </summary>
     [Fact]
     public void ListAndInspectEntries()

@@ -39,7 +39,7 @@ namespace Xceed.Zip.Tests
     }
 
     /// <summary>
-    /// Job 11: ZipWriter writes to a stream that cannot seek (Debian unzip checks it); ZipReader
+    /// ZipWriter writes to a stream that cannot seek (Debian unzip checks it); ZipReader
     /// reads a zip made by Debian zip from such a stream.
     /// </summary>
     [Fact]

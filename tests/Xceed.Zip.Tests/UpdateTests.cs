@@ -26,7 +26,7 @@ namespace Xceed.Zip.Tests
     }
 
     /// <summary>
-    /// Job 4: delete, rename, move and comment in one batch; the zip is rewritten once at
+    /// Delete, rename, move and comment in one batch; the zip is rewritten once at
     /// EndUpdate.
     /// </summary>
     [Fact]
