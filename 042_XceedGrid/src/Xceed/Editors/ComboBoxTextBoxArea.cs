@@ -287,7 +287,7 @@ namespace Xceed.Editors
                // remainder under 120 is ignored.
                for( ; i >= 120; i -= 120 )
                {
-                  // SCR_9062 : add null checking
+                  // Add null checking
                   if( grid.CurrentRow == null )
                   {
                      // With no current row the first sorted row becomes current instead of moving,
@@ -305,7 +305,7 @@ namespace Xceed.Editors
 
                for( ; i <= -120; i += 120 )
                {
-                  // SCR_9062 : add null checking
+                  // Add null checking
                   if( grid.CurrentRow == null )
                   {
                      grid.CurrentRow = grid.GetSortedDataRows( true )[ 0 ];
@@ -372,14 +372,14 @@ namespace Xceed.Editors
 
                   ListBoxGrid grid = combobox.DropDownControl as ListBoxGrid;
 
-                  // SCR_9062 : add null checking
+                  // Add null checking
                   if( grid.CurrentRow == null && grid.RowSelectorPane.ParentGrid.GetSortedDataRowCount( false ) > 0 )
                   {
                      grid.CurrentRow = grid.GetSortedDataRows( true )[ 0 ];
                   }
                   else
                   {
-                     // SCR_9062 : fix for Top of dropdown not showing when combo not droped
+                     // Fix for Top of dropdown not showing when combo not droped
                      if( combobox.DroppedDown && grid.SelectedRows.Count > 0 )
                      {
                         grid.CurrentRow = grid.SelectedRows[ 0 ];
@@ -416,14 +416,14 @@ namespace Xceed.Editors
 
                   ListBoxGrid grid = combobox.DropDownControl as ListBoxGrid;
 
-                  // SCR_9062 : add null checking
+                  // Add null checking
                   if( grid.CurrentRow == null && grid.RowSelectorPane.ParentGrid.GetSortedDataRowCount( false ) > 0 )
                   {
                      grid.CurrentRow = grid.GetSortedDataRows( true )[ 0 ];
                   }
                   else
                   {
-                     // SCR_9062 : fix for Top of dropdown not showing when combo not droped
+                     // Fix for Top of dropdown not showing when combo not droped
                      if( combobox.DroppedDown && grid.SelectedRows.Count > 0 )
                      {
                         grid.CurrentRow = grid.SelectedRows[ 0 ];
@@ -458,14 +458,14 @@ namespace Xceed.Editors
 
                   ListBoxGrid grid = combobox.DropDownControl as ListBoxGrid;
 
-                  // SCR_9062 : add null checking
+                  // Add null checking
                   if( grid.CurrentRow == null && grid.RowSelectorPane.ParentGrid.GetSortedDataRowCount( false ) > 0 )
                   {
                      grid.CurrentRow = grid.GetSortedDataRows( true )[ 0 ];
                   }
                   else
                   {
-                     // SCR_9062 : fix for Top of dropdown not showing when combo not droped
+                     // Fix for Top of dropdown not showing when combo not droped
                      if( combobox.DroppedDown && grid.SelectedRows.Count > 0 )
                      {
                         grid.CurrentRow = grid.SelectedRows[ 0 ];
@@ -492,14 +492,14 @@ namespace Xceed.Editors
 
                   ListBoxGrid grid = combobox.DropDownControl as ListBoxGrid;
 
-                  // SCR_9062 : add null checking
+                  // Add null checking
                   if( grid.CurrentRow == null && grid.RowSelectorPane.ParentGrid.GetSortedDataRowCount( false ) > 0 )
                   {
                      grid.CurrentRow = grid.GetSortedDataRows( true )[ 0 ];
                   }
                   else
                   {
-                     // SCR_9062 : fix for Top of dropdown not showing when combo not droped
+                     // Fix for Top of dropdown not showing when combo not droped
                      if( combobox.DroppedDown && grid.SelectedRows.Count > 0 )
                      {
                         grid.CurrentRow = grid.SelectedRows[ 0 ];
@@ -625,7 +625,7 @@ namespace Xceed.Editors
                   searchText = this.Text.Substring( 0, this.SelectionStart ) + e.KeyChar.ToString();
                }
 
-               // SCR_7748 : fix for replacing selected text crashing
+               // Fix for replacing selected text crashing
 
                this.PerformSearchFullText( searchText );
                break;
@@ -822,7 +822,7 @@ namespace Xceed.Editors
             {
                string columnName = displayFormat.Substring( indexName + 1, indexEnd - indexName - 1 );
 
-               // SCR_7403 : fix for crash when first search Name not exist
+               // Fix for crash when first search Name not exist
                try
                {
                   if( grid.Columns[ columnName ] != null )
@@ -855,7 +855,7 @@ namespace Xceed.Editors
          {
             GridControl grid = combobox.DropDownControl as GridControl;
 
-            // SCR_7418 : fix for get not replicated and sorted
+            // Fix for get not replicated and sorted
             ReadOnlyDataRowList sortedRows = grid.GetSortedDataRows( true ); // Clean list
 
             // The search starts on the row after the selected one in sorted order, wrapping to the
