@@ -1329,7 +1329,7 @@ namespace Xceed.Wpf.DataGrid
     {
       DataGridItemPropertyBase itemProperty = this.ItemProperty;
 
-      //fix for support FK in filtering when using DataGridCollectionView-201150
+      //fix for support FK in filtering when using DataGridCollectionView
       Column column = this.ParentColumn as Column;
       ForeignKeyConfiguration fkConfig = column?.ForeignKeyConfiguration;
 
