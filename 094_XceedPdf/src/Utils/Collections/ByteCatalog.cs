@@ -110,10 +110,10 @@ namespace Xceed.Pdf.Utils.Collections
     /// </summary>
     internal System.Byte Value(string key)
     {
-      System.Int32 num = FindIndex(key);
-      if (num >= 0)
+      System.Int32 index = FindIndex(key);
+      if (index >= 0)
       {
-        DataItem dataItem = ( DataItem )_buffer[num];
+        DataItem dataItem = ( DataItem )_buffer[index];
         return dataItem.Value;
       }
       return 0;
@@ -125,8 +125,8 @@ namespace Xceed.Pdf.Utils.Collections
     /// </summary>
     internal System.Int32 Add( string key, byte value)
     {
-      DataItem value2 = new DataItem(key, value);
-      _buffer.Add(value2);
+      DataItem data = new DataItem(key, value);
+      _buffer.Add(data);
       return _buffer.Size - 1;
     }
 
@@ -136,28 +136,28 @@ namespace Xceed.Pdf.Utils.Collections
     /// </summary>
     internal System.Int32 Insert( string key, byte value)
     {
-      DataItem value2 = new DataItem(key, value);
-      System.Boolean flag = false;
-      System.Int32 num = SeekIndex(key, out flag);
-      if (num >= 0)
+      DataItem data = new DataItem(key, value);
+      System.Boolean matchFound = false;
+      System.Int32 index = SeekIndex(key, out matchFound);
+      if (index >= 0)
       {
         if (_keepUnique)
         {
-          if (flag)
+          if (matchFound)
           {
-            _buffer[num] = value2;
+            _buffer[index] = data;
           }
           else
           {
-            _buffer.Insert(value2, num);
+            _buffer.Insert(data, index);
           }
         }
         else
         {
-          _buffer.Insert(value2, num);
+          _buffer.Insert(data, index);
         }
       }
-      return num;
+      return index;
     }
 
     internal void Remove( int index)
@@ -167,10 +167,10 @@ namespace Xceed.Pdf.Utils.Collections
 
     internal void Remove( string key)
     {
-      System.Int32 num = FindIndex(key);
-      if (num >= 0)
+      System.Int32 index = FindIndex(key);
+      if (index >= 0)
       {
-        _buffer.Remove( num );
+        _buffer.Remove( index );
       }
     }
 
@@ -181,8 +181,8 @@ namespace Xceed.Pdf.Utils.Collections
 
     internal System.Boolean Contains( string key)
     {
-      System.Int32 num = this.FindIndex( key );
-      return num >= 0;
+      System.Int32 index = this.FindIndex( key );
+      return index >= 0;
     }
 
     /// <summary>
@@ -190,61 +190,61 @@ namespace Xceed.Pdf.Utils.Collections
     /// </summary>
     private int FindIndex( string key)
     {
-      System.Int32 num = -1;
+      System.Int32 index = -1;
       System.Int32 size = _buffer.Size;
       if (size > 0)
       {
-        System.Int32 num2 = 0;
-        System.Int32 num3 = size - 1;
-        bool flag = false;
-        while (!flag)
+        System.Int32 first = 0;
+        System.Int32 last = size - 1;
+        bool done = false;
+        while (!done)
         {
-          num = (num2 + num3) / 2;
-          DataItem dataItem = (DataItem) _buffer[num];
-          System.Int32 num4 = key.CompareTo(dataItem.Key);
-          if (num4 < 0)
+          index = (first + last) / 2;
+          DataItem dataItem = (DataItem) _buffer[index];
+          System.Int32 comparison = key.CompareTo(dataItem.Key);
+          if (comparison < 0)
           {
-            num4 = -1;
+            comparison = -1;
           }
-          if (num4 > 0)
+          if (comparison > 0)
           {
-            num4 = 1;
+            comparison = 1;
           }
-          switch (num4)
+          switch (comparison)
           {
             case -1:
             {
-              num3 = num - 1;
+              last = index - 1;
               break;
             }
 
             case 0:
             {
-              flag = true;
+              done = true;
               break;
             }
 
             case 1:
             {
-              num2 = num + 1;
+              first = index + 1;
               break;
             }
 
             case 2:
             {
-              flag = true;
-              num = -1;
+              done = true;
+              index = -1;
               break;
             }
           }
-          if (num3 < num2)
+          if (last < first)
           {
-            flag = true;
-            num = -1;
+            done = true;
+            index = -1;
           }
         }
       }
-      return num;
+      return index;
     }
 
     /// <summary>
@@ -253,86 +253,86 @@ namespace Xceed.Pdf.Utils.Collections
     /// </summary>
     private int SeekIndex( string key, out bool matchFound)
     {
-      System.Int32 num = -1;
+      System.Int32 index = -1;
       matchFound = false;
       System.Int32 size = _buffer.Size;
       if (size > 0)
       {
-        System.Int32 num2 = 0;
-        System.Int32 num3 = size - 1;
-        bool flag = false;
-        while (!flag)
+        System.Int32 first = 0;
+        System.Int32 last = size - 1;
+        bool done = false;
+        while (!done)
         {
-          num = (num2 + num3) / 2;
-          DataItem dataItem = (DataItem) _buffer[num];
-          System.Int32 num4 = key.CompareTo(dataItem.Key);
-          if (num4 < 0)
+          index = (first + last) / 2;
+          DataItem dataItem = (DataItem) _buffer[index];
+          System.Int32 comparison = key.CompareTo(dataItem.Key);
+          if (comparison < 0)
           {
-            num4 = -1;
+            comparison = -1;
           }
-          if (num4 > 0)
+          if (comparison > 0)
           {
-            num4 = 1;
+            comparison = 1;
           }
-          switch (num4)
+          switch (comparison)
           {
             case -1:
             {
-              if (num3 != num)
+              if (last != index)
               {
-                num3 = num;
+                last = index;
               }
               else
               {
-                num3 = num - 1;
+                last = index - 1;
               }
               break;
             }
 
             case 0:
             {
-              flag = true;
+              done = true;
               matchFound = true;
               break;
             }
 
             case 1:
             {
-              if (num2 != num)
+              if (first != index)
               {
-                num2 = num;
+                first = index;
               }
               else
               {
-                num2 = num + 1;
+                first = index + 1;
               }
               // The candidate moves past the smaller item, so ending here gives the slot after it.
-              num++;
+              index++;
               break;
             }
 
             case 2:
             {
-              flag = true;
-              num = -1;
+              done = true;
+              index = -1;
               break;
             }
           }
-          if (num3 < num2)
+          if (last < first)
           {
-            flag = true;
-            if (num < 0)
+            done = true;
+            if (index < 0)
             {
-              num = 0;
+              index = 0;
             }
           }
         }
       }
       else
       {
-        num = 0;
+        index = 0;
       }
-      return num;
+      return index;
     }
   }
 }
