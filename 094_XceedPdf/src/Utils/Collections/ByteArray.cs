@@ -92,12 +92,12 @@ namespace Xceed.Pdf.Utils.Collections
     /// </summary>
     private void ShiftRight(int index, int shift)
     {
-      System.Int32 num = 0;
-      while (_size - num > index)
+      System.Int32 bufferIndex = 0;
+      while (_size - bufferIndex > index)
       {
-        num++;
-        _buffer[_size + shift - num] = _buffer[_size - num];
-        _buffer[_size - num] = 0;
+        bufferIndex++;
+        _buffer[_size + shift - bufferIndex] = _buffer[_size - bufferIndex];
+        _buffer[_size - bufferIndex] = 0;
       }
       _size += shift;
     }
@@ -108,22 +108,22 @@ namespace Xceed.Pdf.Utils.Collections
     /// </summary>
     private void ShiftLeft( int index, int shift)
     {
-      System.Int32 num = index - shift;
-      System.Int32 num2 = index;
-      System.Int32 num3 = num;
-      System.Int32 num4 = 0;
-      while (num3 < _size)
+      System.Int32 newIndex = index - shift;
+      System.Int32 oldIndex = index;
+      System.Int32 bufferIndex = newIndex;
+      System.Int32 count = 0;
+      while (bufferIndex < _size)
       {
-        if (num >= 0 && num < _size && num2 >= 0 && num2 < _size)
+        if (newIndex >= 0 && newIndex < _size && oldIndex >= 0 && oldIndex < _size)
         {
-          _buffer[num] = _buffer[num2];
-          num4++;
+          _buffer[newIndex] = _buffer[oldIndex];
+          count++;
         }
-        num++;
-        num2++;
-        num3++;
+        newIndex++;
+        oldIndex++;
+        bufferIndex++;
       }
-      _size = index - shift + num4;
+      _size = index - shift + count;
       if (_size < 0)
       {
         _size = 0;
@@ -153,21 +153,21 @@ namespace Xceed.Pdf.Utils.Collections
 
     internal void Add (byte[] buffer, int offset, int size)
     {
-      System.Int32 num = offset;
-      System.Int32 num2 = buffer.Length;
-      if (num2 > offset + size)
+      System.Int32 index = offset;
+      System.Int32 bufferLen = buffer.Length;
+      if (bufferLen > offset + size)
       {
-        num2 = offset + size;
+        bufferLen = offset + size;
       }
-      while (_size + num2 - num > _capacity)
+      while (_size + bufferLen - index > _capacity)
       {
         Grow();
       }
-      while (num < num2)
+      while (index < bufferLen)
       {
-        _buffer[_size] = buffer[num];
+        _buffer[_size] = buffer[index];
         _size++;
-        num++;
+        index++;
       }
     }
 
@@ -209,23 +209,23 @@ namespace Xceed.Pdf.Utils.Collections
       }
       else
       {
-        System.Int32 num = offset;
-        System.Int32 num2 = buffer.Length;
-        if (num2 > offset + size)
+        System.Int32 i = offset;
+        System.Int32 bufferLen = buffer.Length;
+        if (bufferLen > offset + size)
         {
-          num2 = offset + size;
+          bufferLen = offset + size;
         }
         // Capacity is grown before shifting because ShiftRight writes past the current size.
-        while (_size + num2 - num > _capacity)
+        while (_size + bufferLen - i > _capacity)
         {
           Grow();
         }
-        ShiftRight(index, num2 - num);
-        while (num < num2)
+        ShiftRight(index, bufferLen - i);
+        while (i < bufferLen)
         {
-          _buffer[index] = buffer[num];
+          _buffer[index] = buffer[i];
           index++;
-          num++;
+          i++;
         }
       }
     }
@@ -255,21 +255,21 @@ namespace Xceed.Pdf.Utils.Collections
     {
       if (_size >= 2)
       {
-        System.Boolean flag = false;
-        while (!flag)
+        System.Boolean isSorted = false;
+        while (!isSorted)
         {
-          flag = true;
+          isSorted = true;
           System.Int32 i = 0;
-          System.Int32 num = _size - 1;
-          while (i < num)
+          System.Int32 length = _size - 1;
+          while (i < length)
           {
             System.Byte value = _buffer[i];
-            System.Byte value2 = _buffer[i + 1];
-            if (value > value2)
+            System.Byte nextValue = _buffer[i + 1];
+            if (value > nextValue)
             {
-              _buffer[i] = value2;
+              _buffer[i] = nextValue;
               _buffer[i + 1] = value;
-              flag = false;
+              isSorted = false;
             }
             i++;
           }
