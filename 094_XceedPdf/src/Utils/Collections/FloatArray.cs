@@ -245,10 +245,10 @@ namespace Xceed.Pdf.Utils.Collections
         for (int index = 0, length =_size - 1; index < length; index++)
         {
           float value = _buffer[index];
-          float value2 = _buffer[index + 1];
-          if (value > value2)
+          float nextValue = _buffer[index + 1];
+          if (value > nextValue)
           {
-            _buffer[index] = value2;
+            _buffer[index] = nextValue;
             _buffer[index + 1] = value;
             isSorted = false;
           }
