@@ -107,21 +107,21 @@ namespace Xceed.Pdf.Utils.Compression.CCITT
     /// </summary>
     internal void WriteBlock( byte[] buffer, int offset, int size)
     {
-      System.Int32 num = offset;
-      System.Int32 num2 = buffer.Length;
-      if (num2 > offset + size)
+      System.Int32 index = offset;
+      System.Int32 bufferLen = buffer.Length;
+      if (bufferLen > offset + size)
       {
-        num2 = offset + size;
+        bufferLen = offset + size;
       }
-      while (_size + num2 - num > _capacity)
+      while (_size + bufferLen - index > _capacity)
       {
         Grow();
       }
-      while (num < num2)
+      while (index < bufferLen)
       {
-        _buffer[_size] = buffer[num];
+        _buffer[_size] = buffer[index];
         _size++;
-        num++;
+        index++;
       }
     }
 
