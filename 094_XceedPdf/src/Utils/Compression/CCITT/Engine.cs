@@ -23,76 +23,76 @@ namespace Xceed.Pdf.Utils.Compression.CCITT
     /// </summary>
     private int Next( int offset, int bitOffset, int maxOffset)
     {
-      int num = offset + (bitOffset >> 3);
-      int num2 = offset + ((maxOffset + 7) >> 3);
+      int byteIndex = offset + (bitOffset >> 3);
+      int endIndex = offset + ((maxOffset + 7) >> 3);
       int length = _buffer.Length;
-      if (num >= length)
+      if (byteIndex >= length)
       {
-        num = length - 1;
+        byteIndex = length - 1;
       }
-      if (num2 > length)
+      if (endIndex > length)
       {
-        num2 = length;
+        endIndex = length;
       }
-      int num3 = 0;
-      bool flag = false;
-      int num4 = bitOffset & 7;
+      int bits = 0;
+      bool found = false;
+      int startBit = bitOffset & 7;
       // A clear bit selects a search for the next set bit; otherwise the byte is inverted so the
       // same search finds the next clear bit.
-      if ((_buffer[num] & (128 >> num4)) == 0)
+      if ((_buffer[byteIndex] & (128 >> startBit)) == 0)
       {
-        // Masking with 255 >> num4 drops pixels to the left of the starting bit, e.g. bit 3 keeps
+        // Masking with 255 >> startBit drops pixels to the left of the starting bit, e.g. bit 3 keeps
         // mask 0x1F.
-        num3 = (_buffer[num] & (255 >> num4));
-        if (num3 != 0)
+        bits = (_buffer[byteIndex] & (255 >> startBit));
+        if (bits != 0)
         {
-          flag = true;
+          found = true;
         }
         else
         {
-          num++;
+          byteIndex++;
         }
-        while (!flag && num < num2)
+        while (!found && byteIndex < endIndex)
         {
-          num3 = (_buffer[num] & 255);
-          if (num3 != 0)
+          bits = (_buffer[byteIndex] & 255);
+          if (bits != 0)
           {
-            flag = true;
+            found = true;
           }
           else
           {
-            num++;
+            byteIndex++;
           }
         }
       }
       else
       {
-        num3 = (~_buffer[num] & (255 >> num4));
-        if (num3 != 0)
+        bits = (~_buffer[byteIndex] & (255 >> startBit));
+        if (bits != 0)
         {
-          flag = true;
+          found = true;
         }
         else
         {
-          num++;
+          byteIndex++;
         }
-        while (!flag && num < num2)
+        while (!found && byteIndex < endIndex)
         {
-          num3 = (~_buffer[num] & 255);
-          if (num3 != 0)
+          bits = (~_buffer[byteIndex] & 255);
+          if (bits != 0)
           {
-            flag = true;
+            found = true;
           }
           else
           {
-            num++;
+            byteIndex++;
           }
         }
       }
 
       // BitIndex maps the first byte holding a change to the position of its first set bit, so the
       // result is whole bytes skipped times 8 plus that position.
-      bitOffset = ((num - offset) * 8) + Xceed.Pdf.Utils.Compression.CCITT.Defs.BitIndex[num3];
+      bitOffset = ((byteIndex - offset) * 8) + Xceed.Pdf.Utils.Compression.CCITT.Defs.BitIndex[bits];
       if (bitOffset > maxOffset)
       {
         bitOffset = maxOffset;
@@ -107,42 +107,42 @@ namespace Xceed.Pdf.Utils.Compression.CCITT
     private void Write1DBits( int count, Color color)
     {
       Xceed.Pdf.Utils.Compression.CCITT.Defs.Code code = null;
-      Xceed.Pdf.Utils.Compression.CCITT.Defs.Code[] array = null;
-      System.Int32 num = count >> 6;
+      Xceed.Pdf.Utils.Compression.CCITT.Defs.Code[] codes = null;
+      System.Int32 makeupIndex = count >> 6;
       switch (color)
       {
         case Color.Black:
-          array = Xceed.Pdf.Utils.Compression.CCITT.Defs.MBCodes;
+          codes = Xceed.Pdf.Utils.Compression.CCITT.Defs.MBCodes;
           break;
 
         case Color.White:
-          array = Xceed.Pdf.Utils.Compression.CCITT.Defs.MWCodes;
+          codes = Xceed.Pdf.Utils.Compression.CCITT.Defs.MWCodes;
           break;
       }
-      if (num > 0)
+      if (makeupIndex > 0)
       {
         // Runs longer than the largest makeup entry are split into repeated copies of the last
         // entry.
-        for (System.Int32 num2 = array.Length - 1; num > num2; num -= num2)
+        for (System.Int32 lastMakeupIndex = codes.Length - 1; makeupIndex > lastMakeupIndex; makeupIndex -= lastMakeupIndex)
         {
-          code = array[num2];
+          code = codes[lastMakeupIndex];
           _stream.WriteBits(code.Value, code.Length);
         }
-        code = array[num];
+        code = codes[makeupIndex];
         _stream.WriteBits(code.Value, code.Length);
       }
-      System.Int32 num3 = count & 63;
+      System.Int32 terminatingIndex = count & 63;
       switch (color)
       {
         case Color.Black:
-          array = Xceed.Pdf.Utils.Compression.CCITT.Defs.TBCodes;
+          codes = Xceed.Pdf.Utils.Compression.CCITT.Defs.TBCodes;
           break;
 
         case Color.White:
-          array = Xceed.Pdf.Utils.Compression.CCITT.Defs.TWCodes;
+          codes = Xceed.Pdf.Utils.Compression.CCITT.Defs.TWCodes;
           break;
       }
-      code = array[num3];
+      code = codes[terminatingIndex];
       _stream.WriteBits(code.Value, code.Length);
     }
 
@@ -183,98 +183,98 @@ namespace Xceed.Pdf.Utils.Compression.CCITT
     {
       _stream = new Xceed.Pdf.Utils.Compression.CCITT.OutputStream();
       _buffer = buffer;
-      System.Int32 num = (width + 7) / 8;
-      System.Int32 num2 = 0;
-      System.Int32 num3 = 0;
+      System.Int32 rowSize = (width + 7) / 8;
+      System.Int32 rowOffset = 0;
+      System.Int32 referenceOffset = 0;
       // The first row has no row above it, so the reference changes are treated as lying at the
       // right edge.
-      System.Boolean flag = true;
+      System.Boolean firstRow = true;
       for (System.Int32 i = 0; i < height; i++)
       {
         Color color = Color.White;
-        System.Int32 num4 = 0;
-        System.Int32 num5 = 0;
-        System.Int32 num6 = 0;
-        System.Int32 num7 = 0;
-        System.Int32 num8 = 0;
+        System.Int32 a0 = 0;
+        System.Int32 a1 = 0;
+        System.Int32 a2 = 0;
+        System.Int32 b1 = 0;
+        System.Int32 b2 = 0;
         // A row that starts black gets its first change found by Next; a row starting white keeps
         // it at 0, since each row is coded as if preceded by a white pixel.
-        System.Int32 num9 = (_buffer[num2] & 255) >> 7 & 1;
-        if (num9 == 0)
+        System.Int32 pixel = (_buffer[rowOffset] & 255) >> 7 & 1;
+        if (pixel == 0)
         {
-          num5 = Next(num2, num4, width);
+          a1 = Next(rowOffset, a0, width);
         }
-        if (flag)
+        if (firstRow)
         {
-          num7 = width;
+          b1 = width;
         }
         else
         {
-          num9 = (_buffer[num3] & 255) >> 7 & 1;
-          if (num9 == 0)
+          pixel = (_buffer[referenceOffset] & 255) >> 7 & 1;
+          if (pixel == 0)
           {
-            num7 = Next(num3, num4, width);
+            b1 = Next(referenceOffset, a0, width);
           }
         }
         while (true)
         {
-          if (flag)
+          if (firstRow)
           {
-            num8 = width;
+            b2 = width;
           }
           else
           {
-            num8 = Next(num3, num7, width);
+            b2 = Next(referenceOffset, b1, width);
           }
           // The reference run ends before the current change, so a pass code is written and coding
           // resumes under that reference end.
-          if (num8 < num5)
+          if (b2 < a1)
           {
             Write2DBits(Mode.Pass, 0);
-            num4 = num8;
+            a0 = b2;
           }
           else
           {
             // Offsets 0 to 6 index the vertical codes for a reference change at most three pixels
             // to either side of the current change.
-            System.Int32 num10 = num7 - num5 + 3;
-            if (num10 >= 0 && num10 <= 6)
+            System.Int32 verticalIndex = b1 - a1 + 3;
+            if (verticalIndex >= 0 && verticalIndex <= 6)
             {
-              Write2DBits(Mode.Vertical, num10);
-              num4 = num5;
+              Write2DBits(Mode.Vertical, verticalIndex);
+              a0 = a1;
             }
             else
             {
-              // Otherwise both runs up to the change after num5 are written as plain run lengths
+              // Otherwise both runs up to the change after a1 are written as plain run lengths
               // behind a horizontal code.
-              num6 = Next(num2, num5, width);
+              a2 = Next(rowOffset, a1, width);
               Write2DBits(Mode.Horizontal, 0);
               switch (color)
               {
                 case Color.Black:
                   {
-                    Write1DBits(num5 - num4, Color.Black);
-                    Write1DBits(num6 - num5, Color.White);
+                    Write1DBits(a1 - a0, Color.Black);
+                    Write1DBits(a2 - a1, Color.White);
                     break;
                   }
 
                 case Color.White:
                   {
-                    Write1DBits(num5 - num4, Color.White);
-                    Write1DBits(num6 - num5, Color.Black);
+                    Write1DBits(a1 - a0, Color.White);
+                    Write1DBits(a2 - a1, Color.Black);
                     break;
                   }
               }
-              num4 = num6;
+              a0 = a2;
             }
           }
           // A row is done once the coding position reaches the width.
-          if (num4 >= width)
+          if (a0 >= width)
           {
             break;
           }
-          num9 = (_buffer[num2 + (num4 >> 3)] & 255) >> 7 - (num4 & 7) & 1;
-          if (num9 == 0)
+          pixel = (_buffer[rowOffset + (a0 >> 3)] & 255) >> 7 - (a0 & 7) & 1;
+          if (pixel == 0)
           {
             color = Color.White;
           }
@@ -282,33 +282,33 @@ namespace Xceed.Pdf.Utils.Compression.CCITT
           {
             color = Color.Black;
           }
-          num5 = Next(num2, num4, width);
-          if (flag)
+          a1 = Next(rowOffset, a0, width);
+          if (firstRow)
           {
-            num7 = width;
+            b1 = width;
           }
           else
           {
-            num7 = Next(num3, num4, width);
+            b1 = Next(referenceOffset, a0, width);
             // The reference change must be one whose new color is opposite the current color, so a
             // change of the wrong direction is skipped.
-            num9 = (_buffer[num3 + (num7 >> 3)] & 255) >> 7 - (num7 & 7) & 1;
+            pixel = (_buffer[referenceOffset + (b1 >> 3)] & 255) >> 7 - (b1 & 7) & 1;
             switch (color)
             {
               case Color.Black:
                 {
-                  if (num9 == 1)
+                  if (pixel == 1)
                   {
-                    num7 = Next(num3, num7, width);
+                    b1 = Next(referenceOffset, b1, width);
                   }
                   break;
                 }
 
               case Color.White:
                 {
-                  if (num9 == 0)
+                  if (pixel == 0)
                   {
-                    num7 = Next(num3, num7, width);
+                    b1 = Next(referenceOffset, b1, width);
                   }
                   break;
                 }
@@ -316,9 +316,9 @@ namespace Xceed.Pdf.Utils.Compression.CCITT
           }
         }
         // The row just coded becomes the reference for the next row.
-        num3 = num2;
-        num2 += num;
-        flag = false;
+        referenceOffset = rowOffset;
+        rowOffset += rowSize;
+        firstRow = false;
       }
       WriteEOFB();
       return _stream;
