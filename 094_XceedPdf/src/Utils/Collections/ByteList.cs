@@ -43,12 +43,12 @@ namespace Xceed.Pdf.Utils.Collections
             bool forward = true;
             if (_item != null)
             {
-                int delta2 = index - _index;
-                deltaH = Math.Abs(delta2);
+                int signedDelta = index - _index;
+                deltaH = Math.Abs(signedDelta);
                 delta = deltaH;
                 deltaIndex = _index;
                 dataItem = _item;
-                if (delta2 < 0)
+                if (signedDelta < 0)
                     forward = false;
 
                 // test if the distance is small
@@ -272,14 +272,14 @@ namespace Xceed.Pdf.Utils.Collections
             DataItem dataItem = InternalItem(index);
             if (dataItem != null)
             {
-                DataItem dataItem2 = dataItem.Prev;
+                DataItem prevItem = dataItem.Prev;
                 DataItem newItem = new DataItem(value);
 
-                newItem.Prev = dataItem2;
+                newItem.Prev = prevItem;
                 newItem.Next = dataItem;
 
-                if (dataItem2 != null)
-                    dataItem2.Next = newItem;
+                if (prevItem != null)
+                    prevItem.Next = newItem;
                 dataItem.Prev = newItem;
 
                 if (index == 0)
@@ -300,20 +300,20 @@ namespace Xceed.Pdf.Utils.Collections
             DataItem dataItem = InternalItem(index);
             if (dataItem != null)
             {
-                DataItem dataItem2 = dataItem.Prev;
-                DataItem dataItem3 = dataItem.Next;
+                DataItem prevItem = dataItem.Prev;
+                DataItem nextItem = dataItem.Next;
 
-                if (dataItem2 != null)
-                    dataItem2.Next = dataItem3;
-                if (dataItem3 != null)
-                    dataItem3.Prev = dataItem2;
+                if (prevItem != null)
+                    prevItem.Next = nextItem;
+                if (nextItem != null)
+                    nextItem.Prev = prevItem;
 
                 if (index == 0)
-                    _head = dataItem3;
+                    _head = nextItem;
                 // When the list has one item, both the head and the tail conditions are true here,
                 // and the reset below clears both.
                 if (index == _size - 1)
-                    _tail = dataItem2;
+                    _tail = prevItem;
 
                 _size--;
                 _item = null;
