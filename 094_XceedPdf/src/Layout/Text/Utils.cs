@@ -280,7 +280,7 @@ namespace Xceed.Pdf.Layout.Text
                 styleChanged = true;
               }
 
-              float width2 = graphics.CharWidth(charAtom.Char);
+              float charWidth = graphics.CharWidth(charAtom.Char);
 
               // Separators
               #region Separators
@@ -321,7 +321,7 @@ namespace Xceed.Pdf.Layout.Text
               {
                 hyperlink = charAtom.Hyperlink;
 
-                separator.Width = width2;
+                separator.Width = charWidth;
                 separator.Height = height;
                 separator.Ascent = ascent;
                 separator.Style = style;
@@ -362,7 +362,7 @@ namespace Xceed.Pdf.Layout.Text
               {
                 // Forces a break once the word would reach width + 1. With width 100 and a word of
                 // 95.5, a 5.5-wide character gives 101 and starts a new word.
-                if (word.Width + width2 >= width + 1)
+                if (word.Width + charWidth >= width + 1)
                 {
                   word = null;
                   brick = null;
@@ -396,8 +396,8 @@ namespace Xceed.Pdf.Layout.Text
                 word.Bricks.Add(brick);
               }
 
-              word.Width += width2;
-              brick.Width += width2;
+              word.Width += charWidth;
+              brick.Width += charWidth;
               brick.Text.Add(charAtom.Char);
 
               // A word ends after a hyphen, which lets the line break there.
@@ -766,11 +766,11 @@ namespace Xceed.Pdf.Layout.Text
                         // Calculate the unit's indent only if this is the first
                         // WrappedObjectSeparator in the line.
                         float totalWidth = buffer.Sum(x => x.Width);
-                        int count2 = buffer.Count;
+                        int unitCount = buffer.Count;
                         if (buffer.Count > 0 && buffer[buffer.Count - 1].Type == UnitType.Separator)
                         {
                           totalWidth -= buffer[buffer.Count - 1].Width;
-                          count2--;
+                          unitCount--;
                         }
 
                         float extraWidth = 0;
@@ -781,16 +781,16 @@ namespace Xceed.Pdf.Layout.Text
                           // Spreads the free space over the gaps between units; dividing by at
                           // least 1 prevents division by zero, and the result is clamped at 0
                           // below.
-                          extraWidth = (separator.X - totalWidth - firstWidth - indents.Left) / System.Math.Max(1, (count2 - 1));
+                          extraWidth = (separator.X - totalWidth - firstWidth - indents.Left) / System.Math.Max(1, (unitCount - 1));
                         }
                         else
                         {
                           // Assign the extra width to the previous block of units.
-                          extraWidth = (separator.X - (previous.X + previous.Width) - totalWidth) / System.Math.Max(1, (count2 - 1));
+                          extraWidth = (separator.X - (previous.X + previous.Width) - totalWidth) / System.Math.Max(1, (unitCount - 1));
                         }
                         
                         extraWidth = (float) System.Math.Max(0, extraWidth);
-                        for (int k = 0; k < count2 - 1; k++)
+                        for (int k = 0; k < unitCount - 1; k++)
                         {
                           buffer[k].ExtraWidth = extraWidth;
                         }
@@ -804,17 +804,17 @@ namespace Xceed.Pdf.Layout.Text
                         if (j == line.Units.Size - 1 && previous != null)
                         {
                           float totalWidth = buffer.Sum(x => x.Width);
-                          int count2 = buffer.Count;
+                          int unitCount = buffer.Count;
 
                           // Remove the last space from the total width if there is one at the end.
                           if (u.Type == UnitType.Separator)
                           {
                             totalWidth -= u.Width;
-                            count2--;
+                            unitCount--;
                           }
 
-                          float extraWidth = (lineWidth - (previous.X + previous.Width) - totalWidth) / (count2 - 1);
-                          for (int k = 0; k < count2 - 1; k++)
+                          float extraWidth = (lineWidth - (previous.X + previous.Width) - totalWidth) / (unitCount - 1);
+                          for (int k = 0; k < unitCount - 1; k++)
                           {
                             buffer[k].ExtraWidth = extraWidth;
                           }
@@ -825,15 +825,15 @@ namespace Xceed.Pdf.Layout.Text
                   else
                   {
                     // reprendre le dernier tabulator pour la largeur des derniers blocks
-                    float extraWidth2 = 0;
+                    float extraWidth = 0;
                     // Only units after the last tab are stretched, so content positioned by tab
                     // stops stays where it is.
                     int tabID = units.Buffer.Where(unit => unit != null).ToList().FindLastIndex(unit => unit is TabSeparator);
 
-                    extraWidth2 = (tabID < 0) ? (lineWidth - line.ActiveWidth) / nunit : (lineWidth - line.ActiveWidth) / (nunit - (tabID + 1));
+                    extraWidth = (tabID < 0) ? (lineWidth - line.ActiveWidth) / nunit : (lineWidth - line.ActiveWidth) / (nunit - (tabID + 1));
                     for (int j = (tabID < 0) ? 0 : tabID + 1; j < nunit; j++)
                     {
-                      units[j].ExtraWidth = extraWidth2;
+                      units[j].ExtraWidth = extraWidth;
                     }
                   }
                 }
