@@ -789,7 +789,7 @@ namespace Xceed.Pdf.Layout.Text
                           extraWidth = (separator.X - (previous.X + previous.Width) - totalWidth) / System.Math.Max(1, (unitCount - 1));
                         }
                         
-                        extraWidth = (float) System.Math.Max(0, extraWidth);
+                        extraWidth = System.Math.Max(0, extraWidth);
                         for (int k = 0; k < unitCount - 1; k++)
                         {
                           buffer[k].ExtraWidth = extraWidth;
