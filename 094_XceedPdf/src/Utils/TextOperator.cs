@@ -276,8 +276,8 @@ namespace Xceed.Pdf.Utils
                     _oldYPos = _matrix.YPos;
                     //Write text
                     bool lastWrite = false;
-                    for (int count2 = 0; count2 < size; count2++) {
-                        char ch = text[count2];
+                    for (int i = 0; i < size; i++) {
+                        char ch = text[i];
                         // A character above 255 marks the font for embedding. This happens before
                         // CharCode, so the font knows a wide glyph is needed.
                         if (ch > 255) {
