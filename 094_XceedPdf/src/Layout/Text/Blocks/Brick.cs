@@ -117,22 +117,22 @@ namespace Xceed.Pdf.Layout.Text.Blocks
     /// </summary>
     void ShiftLeft(int index, int shift)
     {
-      int i1 = index - shift;
-      int i2 = index;
+      int newIndex = index - shift;
+      int oldIndex = index;
 
-      int jj = 0;
-      for (int index2 = i1; index2 < m_size; index2++)
+      int count = 0;
+      for (int bufferIndex = newIndex; bufferIndex < m_size; bufferIndex++)
       {
-        if ((i1 >= 0) && (i1 < m_size) && (i2 >= 0) && (i2 < m_size))
+        if ((newIndex >= 0) && (newIndex < m_size) && (oldIndex >= 0) && (oldIndex < m_size))
         {
-          m_buffer[i1] = m_buffer[i2];
-          jj++;
+          m_buffer[newIndex] = m_buffer[oldIndex];
+          count++;
         }
 
-        i1++; i2++;
+        newIndex++; oldIndex++;
       }
 
-      m_size = index - shift + jj;
+      m_size = index - shift + count;
       if (m_size < 0)
         m_size = 0;
     }
