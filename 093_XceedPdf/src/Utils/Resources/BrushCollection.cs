@@ -60,7 +60,7 @@ namespace Xceed.Pdf.Utils.Resources
 			}
 			set
 			{
-				_buffer[ index ] = (Xceed.Drawing.Brush)value;
+				_buffer[ index ] = value;
 			}
 		}
 
@@ -130,7 +130,7 @@ namespace Xceed.Pdf.Utils.Resources
 		{
 			if( _size >= _capacity )
 				Grow();
-			_buffer[ _size ] = (Xceed.Drawing.Brush)value;
+			_buffer[ _size ] = value;
 			_size++;
 			return _size - 1;
 		}
@@ -162,7 +162,7 @@ namespace Xceed.Pdf.Utils.Resources
 				Grow();
 			while( i < m )
 			{
-				_buffer[ _size ] = (Xceed.Drawing.Brush)buffer[ i ];
+				_buffer[ _size ] = buffer[ i ];
 				_size++;
 				i++;
 			}
@@ -181,7 +181,7 @@ namespace Xceed.Pdf.Utils.Resources
 			if( _size >= _capacity )
 				Grow();
 			ShiftRight( index, 1 );
-			_buffer[ index ] = (Xceed.Drawing.Brush)value;
+			_buffer[ index ] = value;
 		}
 
 		// Inset buffer into BrushCollection (merge)
@@ -218,7 +218,7 @@ namespace Xceed.Pdf.Utils.Resources
 			ShiftRight( index, m - i );
 			while( i < m )
 			{
-				_buffer[ index ] = (Xceed.Drawing.Brush)buffer[ i ];
+				_buffer[ index ] = buffer[ i ];
 				index++;
 				i++;
 			}
