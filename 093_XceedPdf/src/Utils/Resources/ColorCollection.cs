@@ -62,7 +62,7 @@ namespace Xceed.Pdf.Utils.Resources
 			}
 			set
 			{
-				_buffer[ index ] = (Xceed.Drawing.Color)value;
+				_buffer[ index ] = value;
 			}
 		}
 
@@ -132,7 +132,7 @@ namespace Xceed.Pdf.Utils.Resources
 		{
 			if( _size >= _capacity )
 				Grow();
-			_buffer[ _size ] = (Xceed.Drawing.Color)value;
+			_buffer[ _size ] = value;
 			_size++;
 			return _size - 1;
 		}
@@ -164,7 +164,7 @@ namespace Xceed.Pdf.Utils.Resources
 				Grow();
 			while( i < m )
 			{
-				_buffer[ _size ] = (Xceed.Drawing.Color)buffer[ i ];
+				_buffer[ _size ] = buffer[ i ];
 				_size++;
 				i++;
 			}
@@ -183,7 +183,7 @@ namespace Xceed.Pdf.Utils.Resources
 			if( _size >= _capacity )
 				Grow();
 			ShiftRight( index, 1 );
-			_buffer[ index ] = (Xceed.Drawing.Color)value;
+			_buffer[ index ] = value;
 		}
 
 		// Inset buffer into ColorCollection (merge)
@@ -220,7 +220,7 @@ namespace Xceed.Pdf.Utils.Resources
 			ShiftRight( index, m - i );
 			while( i < m )
 			{
-				_buffer[ index ] = (Xceed.Drawing.Color)buffer[ i ];
+				_buffer[ index ] = buffer[ i ];
 				index++;
 				i++;
 			}
