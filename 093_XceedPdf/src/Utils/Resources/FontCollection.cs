@@ -60,7 +60,7 @@ namespace Xceed.Pdf.Utils.Resources
 			}
 			set
 			{
-				_buffer[ index ] = (Font)value;
+				_buffer[ index ] = value;
 			}
 		}
 
@@ -130,7 +130,7 @@ namespace Xceed.Pdf.Utils.Resources
 		{
 			if( _size >= _capacity )
 				Grow();
-			_buffer[ _size ] = (Font)value;
+			_buffer[ _size ] = value;
 			_size++;
 			return _size - 1;
 		}
@@ -162,7 +162,7 @@ namespace Xceed.Pdf.Utils.Resources
 				Grow();
 			while( i < m )
 			{
-				_buffer[ _size ] = (Font)buffer[ i ];
+				_buffer[ _size ] = buffer[ i ];
 				_size++;
 				i++;
 			}
@@ -180,7 +180,7 @@ namespace Xceed.Pdf.Utils.Resources
 			if( _size >= _capacity )
 				Grow();
 			ShiftRight( index, 1 );
-			_buffer[ index ] = (Font)value;
+			_buffer[ index ] = value;
 		}
 
 		// Inset buffer into FontCollection (merge)
@@ -217,7 +217,7 @@ namespace Xceed.Pdf.Utils.Resources
 			ShiftRight( index, m - i );
 			while( i < m )
 			{
-				_buffer[ index ] = (Font)buffer[ i ];
+				_buffer[ index ] = buffer[ i ];
 				index++;
 				i++;
 			}
