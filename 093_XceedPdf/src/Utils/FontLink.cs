@@ -108,7 +108,7 @@ namespace Xceed.Pdf.Utils {
     }
     internal FontLink this[int index] {
       get {return this._buffer[index];}
-      set {this._buffer[index] = (FontLink)value;}
+      set {this._buffer[index] = value;}
     }
     #endregion
 
@@ -409,7 +409,7 @@ namespace Xceed.Pdf.Utils {
     }
     internal ImageLink this[int index] {
       get {return this._buffer[index];}
-      set {this._buffer[index] = (ImageLink)value;}
+      set {this._buffer[index] = value;}
     }
     #endregion
 
@@ -611,7 +611,7 @@ namespace Xceed.Pdf.Utils {
     }
     internal LocalFont this[int index] {
       get {return this._buffer[index];}
-      set {this._buffer[index] = (LocalFont)value;}
+      set {this._buffer[index] = value;}
     }
     #endregion
 
