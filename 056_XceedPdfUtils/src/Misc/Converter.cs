@@ -331,9 +331,9 @@ namespace Xceed.Pdf.Utils.Misc
 
 			char ch = (char) ( 'a' + ( ( number - 1 ) % 26 ) );
 			s += ch.ToString();
-			while( number > (int)26 )
+			while( number > 26 )
 			{
-				number = number - (int)26;
+				number = number - 26;
 				s += ch.ToString();
 			}
 
