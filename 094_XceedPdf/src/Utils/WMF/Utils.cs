@@ -24,10 +24,10 @@ internal class Utils {
     }
     double angle = Math.Atan(Math.Abs(y / x));
     if (y >= 0.0F && x < 0.0F) {
-      angle = (double) Math.PI - angle;
+      angle = Math.PI - angle;
     }
     if (y < 0.0F && x < 0.0F) {
-      angle = (double) Math.PI + angle;
+      angle = Math.PI + angle;
     }
     if (y < 0.0F && x > 0.0F) {
       angle = (Math.PI * 2.0D) - angle;
