@@ -733,12 +733,12 @@ namespace Xceed.Pdf.Utils.TrueType
         output.WriteBlock( tag );
         if( Utils.Equal( tag, Defs.TagGlyf ) )
         {
-          output.WriteUnsignedInt( (uint)Utils.Checksum( glyf ) );
+          output.WriteUnsignedInt( Utils.Checksum( glyf ) );
           tableLength = glyfLength;
         }
         else if( Utils.Equal( tag, Defs.TagLoca ) )
         {
-          output.WriteUnsignedInt( (uint)Utils.Checksum( loca ) );
+          output.WriteUnsignedInt( Utils.Checksum( loca ) );
           tableLength = locaLength;
         }
         else
