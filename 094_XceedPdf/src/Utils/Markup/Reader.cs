@@ -224,7 +224,7 @@ namespace Xceed.Pdf.Utils.Markup
         {
           Scanner scanner = _escapes[i];
 
-          scanner.Process( (char)Char.ToLower( (char)( read ) ) );
+          scanner.Process( Char.ToLower( (char)( read ) ) );
 
           if( scanner.Accepted )
             return scanner.Char;
