@@ -54,7 +54,7 @@ namespace Xceed.Pdf.Atoms
         if( ch <= ' ' || ch > '~' || ch == '#' || "()<>[]{}/%".IndexOf( ch ) >= 0 )
         {
           stream.Write( "#" );
-          stream.Write( ( ( int )( ch & 0xFF ) ).ToString( "X2" ) );
+          stream.Write( ( ch & 0xFF ).ToString( "X2" ) );
         }
         else
           stream.Write( ch );
