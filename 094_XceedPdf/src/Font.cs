@@ -25,9 +25,9 @@ namespace Xceed.Pdf
 			_ascent = 0f;
 			_descent = 0f;
 			_height = 0f;
-			_style = (FontStyle)0;
-			_internalStyle = (FontStyle)0;
-			_localStyle = (FontStyle)0;
+			_style = FontStyle.Regular;
+			_internalStyle = FontStyle.Regular;
+			_localStyle = FontStyle.Regular;
 			_index = index;
 			_embeded = false;
 			// Each font owns its reference list, and ReferenceIndex -1 means no reference is
