@@ -865,7 +865,7 @@ namespace Xceed.Pdf
           return _font.Style;
         if( _localFont != null )
           return _localFont.Style;
-        return ( FontStyle )0;
+        return FontStyle.Regular;
       }
     }
 
