@@ -124,7 +124,7 @@ namespace Xceed.Pdf.Layout.List
 
 			LocalFont localFont = bulletStyle.LocalFont;
 			Xceed.Drawing.Font font = bulletStyle.Font;
-			Xceed.Drawing.FontStyle fontStyle = (Xceed.Drawing.FontStyle)0;
+			Xceed.Drawing.FontStyle fontStyle = Xceed.Drawing.FontStyle.Regular;
 
 			// A local font takes priority over the style's font for both the font and its style
 			// flags.
