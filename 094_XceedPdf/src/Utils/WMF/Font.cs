@@ -159,8 +159,7 @@ namespace Xceed.Pdf.Utils.WMF
       if( height <= 0f )
         height = 12f;
 
-      Xceed.Drawing.Font font = new Xceed.Drawing.Font( name, height, _style );
-      return font;
+      return new Xceed.Drawing.Font( name, height, _style );
     }
   }
 }
