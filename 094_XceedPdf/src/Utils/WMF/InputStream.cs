@@ -196,8 +196,7 @@ namespace Xceed.Pdf.Utils.WMF
       int blue = _buffer[ _position++ ];
       _position++;
 
-      Color color = Color.Parse( red, green, blue );
-      return color;
+      return Color.Parse( red, green, blue );
     }
   }
 }
