@@ -155,16 +155,16 @@ namespace Xceed.Pdf.Utils
 
 		public void Write( byte [] buffer, int offset, int size )
 		{
-			int limit = offset;
-			int dest = buffer.Length;
+			int readPosition = offset;
+			int length = buffer.Length;
 
-			if ( dest > ( offset + size ) )
-				dest = offset + size;
+			if ( length > ( offset + size ) )
+				length = offset + size;
 
-			while ( limit < dest )
+			while ( readPosition < length )
 			{
-				Write( buffer[ limit ] );
-				++limit;
+				Write( buffer[ readPosition ] );
+				++readPosition;
 			}
 		}
 
@@ -203,32 +203,32 @@ namespace Xceed.Pdf.Utils
 
 		public void Write( char [] text, int offset, int size )
 		{
-			int limit = offset;
-			int dest = text.Length;
+			int readPosition = offset;
+			int length = text.Length;
 
-			if ( dest > ( offset + size ) )
-				dest = offset + size;
+			if ( length > ( offset + size ) )
+				length = offset + size;
 
 			if ( _unicode == true )
 			{
-				while ( limit < dest )
+				while ( readPosition < length )
 				{
-					char ch = text[ limit ];
+					char ch = text[ readPosition ];
 
 					byte high = ( byte ) ( ch >> 8 );
 					byte low = ( byte ) ( ch );
 
 					Write( high );
 					Write( low );
-					++limit;
+					++readPosition;
 				}
 			}
 			else
 			{
-				while ( limit < dest )
+				while ( readPosition < length )
 				{
-					Write( ( byte  ) text[ limit ] );
-					++limit;
+					Write( ( byte  ) text[ readPosition ] );
+					++readPosition;
 				}
 			}
 		}
@@ -316,21 +316,21 @@ namespace Xceed.Pdf.Utils
 		/// </summary>
 		public void WriteUnchecked( byte [] buffer, int offset, int size )
 		{
-			int limit = offset;
-			int dest = buffer.Length;
+			int readPosition = offset;
+			int length = buffer.Length;
 
-			if ( dest > ( offset + size ) )
-				dest = offset + size;
+			if ( length > ( offset + size ) )
+				length = offset + size;
 
-			while( ( _size + ( dest - limit ) ) > _capacity )
+			while( ( _size + ( length - readPosition ) ) > _capacity )
 				Grow();
 
-			while ( limit < dest )
+			while ( readPosition < length )
 			{
-				_buffer[ _size ] = buffer[ limit ];
+				_buffer[ _size ] = buffer[ readPosition ];
 
 				++_size;
-				++limit;
+				++readPosition;
 			}
 		}
 
@@ -340,18 +340,18 @@ namespace Xceed.Pdf.Utils
 		public void WriteUnchecked( IOutputStream stream )
 		{
 			byte [] buffer = stream.Buffer;
-			int limit = 0;
+			int readPosition = 0;
 			int size =  stream.Size;
 
 			while( ( _size + size ) > _capacity )
 				Grow();
 
-			while ( limit < size )
+			while ( readPosition < size )
 			{
-				_buffer[ _size ] = buffer[ limit ];
+				_buffer[ _size ] = buffer[ readPosition ];
 
 				++_size;
-				++limit;
+				++readPosition;
 			}
 		}
 
