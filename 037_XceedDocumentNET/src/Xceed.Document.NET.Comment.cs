@@ -131,28 +131,28 @@ public class Comment : Container
                 base.Document.WriteComment(this);
                 return;
             }
-            XAttribute xAttribute = xml.Attribute(Document.w + "author");
+            XAttribute authorAttribute = xml.Attribute(Document.w + "author");
             // A null or authorless person drops the author and initials attributes and removes the
             // old person from the people part.
             if (value == null || string.IsNullOrEmpty(value.Author))
             {
                 base.Document.GetPeople().DeletePerson(m_person);
-                XAttribute xAttribute2 = Xml.Attribute(Document.w + "initials");
-                xAttribute2?.Remove();
-                xAttribute?.Remove();
+                XAttribute initialsAttribute = Xml.Attribute(Document.w + "initials");
+                initialsAttribute?.Remove();
+                authorAttribute?.Remove();
             }
             else
             {
                 // Initials are written only alongside a new author attribute; replacing an
                 // existing author leaves the old initials in place.
-                if (xAttribute == null)
+                if (authorAttribute == null)
                 {
                     xml.Add(new XAttribute(Document.w + "author", value.Author));
                     xml.Add(new XAttribute(Document.w + "initials", GetInitials(value.Author)));
                 }
                 else
                 {
-                    xAttribute.Value = value.Author;
+                    authorAttribute.Value = value.Author;
                 }
 
                 base.Document.GetPeople().AddPerson(value);
@@ -223,22 +223,22 @@ public class Comment : Container
                 return;
             }
 
-            XElement xml3 = commentsExtensible.Xml;
-            if (xml3 != null)
+            XElement extensibleXml = commentsExtensible.Xml;
+            if (extensibleXml != null)
             {
                 // The extension entry is found by DurableId, so its dateUtc is only kept in step
                 // when the comment has one.
-                XElement xElement = xml3.Elements(Document.w16cex + "commentExtensible")?.FirstOrDefault((XElement c) => c.Attribute(Document.w16cex + "durableId")?.Value == DurableId);
-                if (xElement != null)
+                XElement commentExtensible = extensibleXml.Elements(Document.w16cex + "commentExtensible")?.FirstOrDefault((XElement c) => c.Attribute(Document.w16cex + "durableId")?.Value == DurableId);
+                if (commentExtensible != null)
                 {
-                    XAttribute xAttribute = xElement.Attribute(Document.w16cex + "dateUtc");
-                    if (xAttribute != null)
+                    XAttribute dateUtcAttribute = commentExtensible.Attribute(Document.w16cex + "dateUtc");
+                    if (dateUtcAttribute != null)
                     {
-                        xAttribute.SetValue(m_date.ToString("yyyy-MM-ddTHH:mm:ssZ"));
+                        dateUtcAttribute.SetValue(m_date.ToString("yyyy-MM-ddTHH:mm:ssZ"));
                         return;
                     }
 
-                    xElement.Add(new XAttribute(Document.w16cex + "dateUtc", m_date.ToString("yyyy-MM-ddTHH:mm:ssZ")));
+                    commentExtensible.Add(new XAttribute(Document.w16cex + "dateUtc", m_date.ToString("yyyy-MM-ddTHH:mm:ssZ")));
                 }
             }
         }
@@ -256,9 +256,9 @@ public class Comment : Container
         }
 
         XAttribute xAttribute = xml?.Attribute(Document.w + "id");
-        if (xAttribute != null && int.TryParse(xAttribute.Value, out var result))
+        if (xAttribute != null && int.TryParse(xAttribute.Value, out var id))
         {
-            Id = result;
+            Id = id;
         }
 
         base.Xml = xml;
@@ -270,17 +270,17 @@ public class Comment : Container
             DurableId = base.Document.GetCommentsIds()?.Xml?.Elements()?.FirstOrDefault((XElement c) => c.Attribute(Document.w16cid + "paraId")?.Value == ParaId)?.Attribute(Document.w16cid + "durableId")?.Value;
         }
 
-        string value = xml.Attribute(Document.w + "author")?.Value;
-        string text = null;
+        string author = xml.Attribute(Document.w + "author")?.Value;
+        string email = null;
         if (base.Document.GetPeople() != null)
         {
-            string text2 = base.Document.GetPeople().Xml?.Elements(Document.w15 + "person")?.FirstOrDefault((XElement p) => p.Attribute(Document.w15 + "author")?.Value == value)?.Element(Document.w15 + "presenceInfo")?.Attribute(Document.w15 + "userId")?.Value;
+            string personUserId = base.Document.GetPeople().Xml?.Elements(Document.w15 + "person")?.FirstOrDefault((XElement p) => p.Attribute(Document.w15 + "author")?.Value == author)?.Element(Document.w15 + "presenceInfo")?.Attribute(Document.w15 + "userId")?.Value;
             // Only the second non-empty ':'-separated piece of the matching person's userId is
             // kept, e.g. "x:y" gives "y"; a single piece gives no second value.
-            string[] array = ((text2 != null) ? text2.Split(new char[1] { ':' })?.Where((string v) => v.Length > 0).ToArray() : null);
-            if (array != null && array.Length > 1)
+            string[] personUserIdParts = ((personUserId != null) ? personUserId.Split(new char[1] { ':' })?.Where((string v) => v.Length > 0).ToArray() : null);
+            if (personUserIdParts != null && personUserIdParts.Length > 1)
             {
-                text = array[1];
+                email = personUserIdParts[1];
             }
         }
 
@@ -288,73 +288,73 @@ public class Comment : Container
         {
             // This lambda reads the paraId attribute without a null check, so a commentEx entry
             // lacking paraId throws here.
-            XElement xElement = base.Document.GetCommentsExtended()?.Xml?.Elements(Document.w15 + "commentEx")?.FirstOrDefault((XElement c) => c.Attribute(Document.w15 + "paraId").Value == ParaId);
-            if (xElement != null)
+            XElement commentEx = base.Document.GetCommentsExtended()?.Xml?.Elements(Document.w15 + "commentEx")?.FirstOrDefault((XElement c) => c.Attribute(Document.w15 + "paraId").Value == ParaId);
+            if (commentEx != null)
             {
                 // Resolved is set through the field and not the property, so loading never writes
                 // back to the extended part.
-                m_resolved = xElement.Attribute(Document.w15 + "done")?.Value == "1";
-                ParentParaId = xElement.Attribute(Document.w15 + "paraIdParent")?.Value;
+                m_resolved = commentEx.Attribute(Document.w15 + "done")?.Value == "1";
+                ParentParaId = commentEx.Attribute(Document.w15 + "paraIdParent")?.Value;
             }
         }
 
         if (base.Document.GetCommentsExtensible() != null)
         {
-            XElement xElement2 = base.Document.GetCommentsExtensible().Xml.Elements(Document.w16cex + "commentExtensible").FirstOrDefault((XElement c) => c.Attribute(Document.w16cex + "durableId")?.Value == DurableId);
-            if (xElement2 != null)
+            XElement commentExtensible = base.Document.GetCommentsExtensible().Xml.Elements(Document.w16cex + "commentExtensible").FirstOrDefault((XElement c) => c.Attribute(Document.w16cex + "durableId")?.Value == DurableId);
+            if (commentExtensible != null)
             {
-                foreach (XElement item in xElement2.Descendants(Document.cr + "reaction"))
+                foreach (XElement reactionElement in commentExtensible.Descendants(Document.cr + "reaction"))
                 {
-                    IEnumerable<XElement> enumerable = item.Elements(Document.cr + "reactionInfo");
+                    IEnumerable<XElement> reactionInfos = reactionElement.Elements(Document.cr + "reactionInfo");
                     // A missing or non-numeric reactionType falls back to 1, the same type Like
                     // writes.
-                    if (!int.TryParse(item.Attribute("reactionType")?.Value, out var result2))
+                    if (!int.TryParse(reactionElement.Attribute("reactionType")?.Value, out var reactionType))
                     {
-                        result2 = 1;
+                        reactionType = 1;
                     }
 
-                    foreach (XElement item2 in enumerable)
+                    foreach (XElement reactionInfo in reactionInfos)
                     {
-                        string text3 = item2.Element(Document.cr + "user")?.Attribute("userId")?.Value;
+                        string userId = reactionInfo.Element(Document.cr + "user")?.Attribute("userId")?.Value;
                         // The user id is split on ':' with empty pieces dropped, so "a:b:c" yields
                         // the email from piece 1 and the Id from piece 2; fewer pieces leave those
                         // null.
-                        string[] array2 = ((text3 != null) ? text3.Split(new char[1] { ':' })?.Where((string s) => s.Length > 0).ToArray() : null);
+                        string[] userIdParts = ((userId != null) ? userId.Split(new char[1] { ':' })?.Where((string s) => s.Length > 0).ToArray() : null);
                         // An unreadable reaction date is replaced by the load time, so it can
                         // differ on each load.
-                        if (!DateTime.TryParse(item2.Attribute("dateUtc")?.Value, out var result3))
+                        if (!DateTime.TryParse(reactionInfo.Attribute("dateUtc")?.Value, out var dateUtc))
                         {
-                            result3 = DateTime.UtcNow;
+                            dateUtc = DateTime.UtcNow;
                         }
 
-                        Reaction item3 = new Reaction
+                        Reaction reaction = new Reaction
                         {
                             Parent = this,
-                            ReactionType = result2,
-                            DateUtc = result3,
+                            ReactionType = reactionType,
+                            DateUtc = dateUtc,
                             Person = new Person
                             {
-                                Author = item2.Element(Document.cr + "user")?.Attribute("userName")?.Value,
-                                Email = ((array2 != null && array2.Length > 1) ? array2[1] : null),
-                                Id = ((array2 != null && array2.Length > 2) ? array2[2] : null),
-                                UserId = text3,
-                                ProviderId = item2.Element(Document.cr + "user")?.Attribute("userProvider")?.Value
+                                Author = reactionInfo.Element(Document.cr + "user")?.Attribute("userName")?.Value,
+                                Email = ((userIdParts != null && userIdParts.Length > 1) ? userIdParts[1] : null),
+                                Id = ((userIdParts != null && userIdParts.Length > 2) ? userIdParts[2] : null),
+                                UserId = userId,
+                                ProviderId = reactionInfo.Element(Document.cr + "user")?.Attribute("userProvider")?.Value
                             }
                         };
-                        m_reactions.Add(item3);
+                        m_reactions.Add(reaction);
                     }
                 }
             }
         }
 
-        m_person = new Person(value, text);
+        m_person = new Person(author, email);
         // Only the first text node is taken, so a comment spread over several runs loads with just
         // its first piece of text.
         m_text = xml.Descendants(Document.w + "t")?.FirstOrDefault()?.Value ?? string.Empty;
         // A missing or unparsable date attribute leaves m_date at its default.
-        if (DateTime.TryParse(xml.Attribute(Document.w + "date")?.Value, out var result4))
+        if (DateTime.TryParse(xml.Attribute(Document.w + "date")?.Value, out var date))
         {
-            m_date = result4;
+            m_date = date;
         }
     }
 
@@ -635,36 +635,36 @@ public class Comment : Container
             return;
         }
 
-        int num = replyComment.Id;
-        XElement xElement = new XElement(XName.Get("commentRangeStart", Document.w.NamespaceName), new XAttribute(XName.Get("id", Document.w.NamespaceName), num));
-        XElement xElement2 = new XElement(XName.Get("commentRangeEnd", Document.w.NamespaceName), new XAttribute(XName.Get("id", Document.w.NamespaceName), num));
-        XElement content = new XElement(XName.Get("commentReference", Document.w.NamespaceName), new XAttribute(XName.Get("id", Document.w.NamespaceName), num));
-        XElement xElement3 = new XElement(XName.Get("rPr", Document.w.NamespaceName));
-        xElement3.Add(new XElement(XName.Get("rStyle", Document.w.NamespaceName), new XAttribute(XName.Get("val", Document.w.NamespaceName), "CommentReference")));
-        XElement xElement4 = new XElement(XName.Get("r", Document.w.NamespaceName));
-        xElement4.Add(new XAttribute(XName.Get("rsidR", Document.w.NamespaceName), replyComment.Rsid));
-        xElement4.Add(xElement3);
-        xElement4.Add(content);
+        int id = replyComment.Id;
+        XElement rangeStart = new XElement(XName.Get("commentRangeStart", Document.w.NamespaceName), new XAttribute(XName.Get("id", Document.w.NamespaceName), id));
+        XElement rangeEnd = new XElement(XName.Get("commentRangeEnd", Document.w.NamespaceName), new XAttribute(XName.Get("id", Document.w.NamespaceName), id));
+        XElement reference = new XElement(XName.Get("commentReference", Document.w.NamespaceName), new XAttribute(XName.Get("id", Document.w.NamespaceName), id));
+        XElement runProperties = new XElement(XName.Get("rPr", Document.w.NamespaceName));
+        runProperties.Add(new XElement(XName.Get("rStyle", Document.w.NamespaceName), new XAttribute(XName.Get("val", Document.w.NamespaceName), "CommentReference")));
+        XElement referenceRun = new XElement(XName.Get("r", Document.w.NamespaceName));
+        referenceRun.Add(new XAttribute(XName.Get("rsidR", Document.w.NamespaceName), replyComment.Rsid));
+        referenceRun.Add(runProperties);
+        referenceRun.Add(reference);
         // The reply's range start goes after the last range start already in the paragraph, and
         // nothing is inserted if there is none.
-        XElement xElement5 = parentParagraph.Xml.Elements(XName.Get("commentRangeStart", Document.w.NamespaceName))?.LastOrDefault();
-        if (xElement5 != null)
+        XElement lastRangeStart = parentParagraph.Xml.Elements(XName.Get("commentRangeStart", Document.w.NamespaceName))?.LastOrDefault();
+        if (lastRangeStart != null)
         {
-            xElement5.AddAfterSelf(xElement);
+            lastRangeStart.AddAfterSelf(rangeStart);
         }
 
         if (parentParagraph.Xml.Elements(XName.Get("commentRangeEnd", Document.w.NamespaceName)).LastOrDefault() != null)
         {
-            XElement xElement6 = parentParagraph.Xml.Descendants(XName.Get("commentReference", Document.w.NamespaceName))?.LastOrDefault();
-            if (xElement6 != null)
+            XElement lastReference = parentParagraph.Xml.Descendants(XName.Get("commentReference", Document.w.NamespaceName))?.LastOrDefault();
+            if (lastReference != null)
             {
-                XElement parent = xElement6.Parent;
+                XElement parent = lastReference.Parent;
                 if (parent != null)
                 {
                     // Both inserts go right after the same run, so the range end lands before the
                     // reference run.
-                    parent.AddAfterSelf(xElement4);
-                    parent.AddAfterSelf(xElement2);
+                    parent.AddAfterSelf(referenceRun);
+                    parent.AddAfterSelf(rangeEnd);
                     // ParentParagraph is set only on this path, not when the markers are appended
                     // at the paragraph end.
                     replyComment.ParentParagraph = parentParagraph;
@@ -672,14 +672,14 @@ public class Comment : Container
             }
             else
             {
-                parentParagraph.Xml.Add(xElement2);
-                parentParagraph.Xml.Add(xElement4);
+                parentParagraph.Xml.Add(rangeEnd);
+                parentParagraph.Xml.Add(referenceRun);
             }
         }
         else
         {
-            parentParagraph.Xml.Add(xElement2);
-            parentParagraph.Xml.Add(xElement4);
+            parentParagraph.Xml.Add(rangeEnd);
+            parentParagraph.Xml.Add(referenceRun);
         }
     }
 
