@@ -36,7 +36,7 @@ namespace Xceed.Document.NET
 			}
 			set
 			{
-				XElement element = _numCacheX.Element(XName.Get("formatCode", Document.c.NamespaceName));
+				XElement oldFormatCode = _numCacheX.Element(XName.Get("formatCode", Document.c.NamespaceName));
 				// The old formatCode is read before the cache is cleared so it survives the
 				// rewrite. "General" is used only when none existed.
 				_numCacheX.RemoveAll();
@@ -49,27 +49,27 @@ namespace Xceed.Document.NET
 					return;
 				}
 
-				XElement formatPtCount = element
+				XElement formatCode = oldFormatCode
 					?? new XElement(XName.Get("formatCode", Document.c.NamespaceName), "General");
 
-				_numCacheX.Add(formatPtCount);
+				_numCacheX.Add(formatCode);
 				_numCacheX.Add(
 						new XElement(XName.Get("ptCount", Document.c.NamespaceName), new XAttribute(XName.Get("val"), value.Count))
 					);
-				int num = 0;
+				int index = 0;
 				foreach (object item in value)
 				{
 					// Each item must be convertible to double or the setter throws partway, after
 					// the old points are already removed. The idx values run 0 to Count - 1 in
 					// enumeration order.
-					double value2 = Convert.ToDouble(item, CultureInfo.InvariantCulture);
-					XElement content = new XElement(
+					double number = Convert.ToDouble(item, CultureInfo.InvariantCulture);
+					XElement point = new XElement(
 								XName.Get("pt", Document.c.NamespaceName),
-								new XAttribute(XName.Get("idx"), num),
-								new XElement(XName.Get("v", Document.c.NamespaceName), value2)
+								new XAttribute(XName.Get("idx"), index),
+								new XElement(XName.Get("v", Document.c.NamespaceName), number)
 							);
-					_numCacheX.Add(content);
-					num++;
+					_numCacheX.Add(point);
+					index++;
 				}
 
 				_bubblePoints = null;
@@ -96,7 +96,7 @@ namespace Xceed.Document.NET
 			}
 			set
 			{
-				XElement element = _numCacheY.Element(XName.Get("formatCode", Document.c.NamespaceName));
+				XElement oldFormatCode = _numCacheY.Element(XName.Get("formatCode", Document.c.NamespaceName));
 				_numCacheY.RemoveAll();
 				if (value == null)
 				{
@@ -104,24 +104,24 @@ namespace Xceed.Document.NET
 					return;
 				}
 
-				XElement formatPtCount = element
+				XElement formatCode = oldFormatCode
 					?? new XElement(XName.Get("formatCode", Document.c.NamespaceName), "General");
 
-				_numCacheY.Add(formatPtCount);
+				_numCacheY.Add(formatCode);
 				_numCacheY.Add(
 						new XElement(XName.Get("ptCount", Document.c.NamespaceName), new XAttribute(
 							XName.Get("val"), value.Count))
 					);
-				int num = 0;
+				int index = 0;
 				foreach (object item in value)
 				{
-					double value2 = Convert.ToDouble(item, CultureInfo.InvariantCulture);
-					XElement content = new XElement(XName.Get("pt", Document.c.NamespaceName),
-							new XAttribute(XName.Get("idx"), num),
-							new XElement(XName.Get("v", Document.c.NamespaceName), value2)
+					double number = Convert.ToDouble(item, CultureInfo.InvariantCulture);
+					XElement point = new XElement(XName.Get("pt", Document.c.NamespaceName),
+							new XAttribute(XName.Get("idx"), index),
+							new XElement(XName.Get("v", Document.c.NamespaceName), number)
 						);
-					_numCacheY.Add(content);
-					num++;
+					_numCacheY.Add(point);
+					index++;
 				}
 
 				_bubblePoints = null;
@@ -148,7 +148,7 @@ namespace Xceed.Document.NET
 			}
 			set
 			{
-				XElement element = _numCacheBubbleSize.Element(XName.Get("formatCode", Document.c.NamespaceName));
+				XElement oldFormatCode = _numCacheBubbleSize.Element(XName.Get("formatCode", Document.c.NamespaceName));
 				_numCacheBubbleSize.RemoveAll();
 				if (value == null)
 				{
@@ -156,24 +156,24 @@ namespace Xceed.Document.NET
 					return;
 				}
 
-				XElement formatPtCount = element
+				XElement formatCode = oldFormatCode
 					?? new XElement(XName.Get("formatCode", Document.c.NamespaceName), "General");
 
-				_numCacheBubbleSize.Add(formatPtCount);
+				_numCacheBubbleSize.Add(formatCode);
 				_numCacheBubbleSize.Add(
 						new XElement(XName.Get("ptCount", Document.c.NamespaceName), new XAttribute(
 							XName.Get("val"), value.Count))
 					);
-				int num = 0;
+				int index = 0;
 				foreach (object item in value)
 				{
-					double value2 = Convert.ToDouble(item, CultureInfo.InvariantCulture);
-					XElement content = new XElement(XName.Get("pt", Document.c.NamespaceName),
-							new XAttribute(XName.Get("idx"), num),
-							new XElement(XName.Get("v", Document.c.NamespaceName), value2)
+					double number = Convert.ToDouble(item, CultureInfo.InvariantCulture);
+					XElement point = new XElement(XName.Get("pt", Document.c.NamespaceName),
+							new XAttribute(XName.Get("idx"), index),
+							new XElement(XName.Get("v", Document.c.NamespaceName), number)
 						);
-					_numCacheBubbleSize.Add(content);
-					num++;
+					_numCacheBubbleSize.Add(point);
+					index++;
 				}
 
 				_bubblePoints = null;
@@ -186,7 +186,7 @@ namespace Xceed.Document.NET
 			{
 				// Only a val of exactly "1" reads as true. A missing element or attribute, or no
 				// Xml, gives false.
-				bool flag = false;
+				bool view3D = false;
 				if (Xml != null)
 				{
 					XElement xElement = Xml.Element(XName.Get("bubble3D", Document.c.NamespaceName));
@@ -195,12 +195,12 @@ namespace Xceed.Document.NET
 						XAttribute xAttribute = xElement.Attribute(XName.Get("val"));
 						if (xAttribute != null)
 						{
-							flag = xAttribute != null && xAttribute.Value == "1";
+							view3D = xAttribute != null && xAttribute.Value == "1";
 						}
 					}
 				}
 
-				return flag;
+				return view3D;
 			}
 			set
 			{
@@ -230,19 +230,19 @@ namespace Xceed.Document.NET
 				if (_bubblePoints == null)
 				{
 					_bubblePoints = new List<BubbleDataPoint>();
-					List<XElement> list = Xml.Element(
+					List<XElement> xPoints = Xml.Element(
 						XName.Get("xVal", Document.c.NamespaceName))
 						?.Element(XName.Get("numRef", Document.c.NamespaceName))
 						?.Element(XName.Get("numCache", Document.c.NamespaceName))
 						?.Elements(XName.Get("pt", Document.c.NamespaceName))
 						?.ToList();
-					List<XElement> list2 = Xml.Element(
+					List<XElement> yPoints = Xml.Element(
 						XName.Get("yVal", Document.c.NamespaceName))
 						?.Element(XName.Get("numRef", Document.c.NamespaceName))
 						?.Element(XName.Get("numCache", Document.c.NamespaceName))
 						?.Elements(XName.Get("pt", Document.c.NamespaceName))
 						?.ToList();
-					List<XElement> list3 = Xml.Element(XName.Get("bubbleSize", Document.c.NamespaceName))
+					List<XElement> sizePoints = Xml.Element(XName.Get("bubbleSize", Document.c.NamespaceName))
 						?.Element(XName.Get("numRef", Document.c.NamespaceName))
 						?.Element(XName.Get("numCache", Document.c.NamespaceName))
 						?.Elements(XName.Get("pt", Document.c.NamespaceName))
@@ -251,41 +251,41 @@ namespace Xceed.Document.NET
 					// All three caches must exist, be non-empty and hold the same number of
 					// points. Otherwise the whole read throws rather than returning a partial
 					// series.
-					if (list == null || list2 == null || list3 == null || list.Count == 0 || list2.Count == 0 || list3.Count == 0 || list.Count != list2.Count || list.Count != list3.Count)
+					if (xPoints == null || yPoints == null || sizePoints == null || xPoints.Count == 0 || yPoints.Count == 0 || sizePoints.Count == 0 || xPoints.Count != yPoints.Count || xPoints.Count != sizePoints.Count)
 					{
 						throw new Exception("Inconsistent or missing data point bindings for bubble chart.");
 					}
 
-					for (int i = 0; i < list.Count; i++)
+					for (int i = 0; i < xPoints.Count; i++)
 					{
 						// A point is added only if all three values and the X point's idx parse.
 						// Any failure drops that point silently, so the list can be shorter than
 						// the caches. The index always comes from the X cache.
-						if (double.TryParse(list[i].Element(XName.Get("v", Document.c.NamespaceName))?.Value, NumberStyles.Any, CultureInfo.InvariantCulture, out var x) && double.TryParse(list2[i].Element(XName.Get("v", Document.c.NamespaceName))?.Value, NumberStyles.Any, CultureInfo.InvariantCulture, out var y) && double.TryParse(list3[i].Element(XName.Get("v", Document.c.NamespaceName))?.Value, NumberStyles.Any, CultureInfo.InvariantCulture, out var result) && int.TryParse(list[i].Attribute(XName.Get("idx"))?.Value, NumberStyles.Any, CultureInfo.InvariantCulture, out var result2))
+						if (double.TryParse(xPoints[i].Element(XName.Get("v", Document.c.NamespaceName))?.Value, NumberStyles.Any, CultureInfo.InvariantCulture, out var x) && double.TryParse(yPoints[i].Element(XName.Get("v", Document.c.NamespaceName))?.Value, NumberStyles.Any, CultureInfo.InvariantCulture, out var y) && double.TryParse(sizePoints[i].Element(XName.Get("v", Document.c.NamespaceName))?.Value, NumberStyles.Any, CultureInfo.InvariantCulture, out var size) && int.TryParse(xPoints[i].Attribute(XName.Get("idx"))?.Value, NumberStyles.Any, CultureInfo.InvariantCulture, out var idx))
 						{
-							BubbleDataPoint bubbleDataPoint = new BubbleDataPoint(result2, x, y, result);
+							BubbleDataPoint bubbleDataPoint = new BubbleDataPoint(idx, x, y, size);
 							bubbleDataPoint.PackagePart = PackagePart;
 							_bubblePoints.Add(bubbleDataPoint);
 						}
 					}
 
-					List<XElement> list4 = Xml.Elements(XName.Get("dPt", Document.c.NamespaceName))
+					List<XElement> dPts = Xml.Elements(XName.Get("dPt", Document.c.NamespaceName))
 						.ToList();
 					// Elements(...).ToList() never returns null, so this check always passes.
-					if (list4 != null)
+					if (dPts != null)
 					{
-						foreach (XElement item in list4)
+						foreach (XElement dPt in dPts)
 						{
 							// Each existing dPt is attached to the point with the same idx, so its
 							// styling is kept. A dPt with no matching point is left in the XML but
 							// ignored.
-							if (int.TryParse(item.Element(XName.Get("idx", Document.c.NamespaceName))?.Attribute(XName.Get("val"))?.Value, out var index))
+							if (int.TryParse(dPt.Element(XName.Get("idx", Document.c.NamespaceName))?.Attribute(XName.Get("val"))?.Value, out var index))
 							{
-								BubbleDataPoint bubbleDataPoint2 = _bubblePoints.FirstOrDefault((BubbleDataPoint bp) => bp.Idx == index);
-								if (bubbleDataPoint2 != null)
+								BubbleDataPoint matchingPoint = _bubblePoints.FirstOrDefault((BubbleDataPoint bp) => bp.Idx == index);
+								if (matchingPoint != null)
 								{
-									bubbleDataPoint2.Xml = item;
-									bubbleDataPoint2.MarkerXml();
+									matchingPoint.Xml = dPt;
+									matchingPoint.MarkerXml();
 								}
 							}
 						}
@@ -341,31 +341,31 @@ namespace Xceed.Document.NET
 		{
 			SetXml(xml);
 			// Any cache whose xVal, yVal or bubbleSize path is absent stays null.
-			XElement xElement = xml.Element(XName.Get("xVal", Document.c.NamespaceName));
-			if (xElement != null)
+			XElement values = xml.Element(XName.Get("xVal", Document.c.NamespaceName));
+			if (values != null)
 			{
-				XElement xElement2 = xElement.Descendants(XName.Get("numRef", Document.c.NamespaceName)).FirstOrDefault();
-				if (xElement2 != null)
+				XElement numRef = values.Descendants(XName.Get("numRef", Document.c.NamespaceName)).FirstOrDefault();
+				if (numRef != null)
 				{
-					_numCacheX = xElement2.Descendants(XName.Get("numCache", Document.c.NamespaceName)).FirstOrDefault();
+					_numCacheX = numRef.Descendants(XName.Get("numCache", Document.c.NamespaceName)).FirstOrDefault();
 				}
 			}
-			xElement = xml.Element(XName.Get("yVal", Document.c.NamespaceName));
-			if (xElement != null)
+			values = xml.Element(XName.Get("yVal", Document.c.NamespaceName));
+			if (values != null)
 			{
-				XElement xElement3 = xElement.Descendants(XName.Get("numRef", Document.c.NamespaceName)).FirstOrDefault();
-				if (xElement3 != null)
+				XElement numRef = values.Descendants(XName.Get("numRef", Document.c.NamespaceName)).FirstOrDefault();
+				if (numRef != null)
 				{
-					_numCacheY = xElement3.Descendants(XName.Get("numCache", Document.c.NamespaceName)).FirstOrDefault();
+					_numCacheY = numRef.Descendants(XName.Get("numCache", Document.c.NamespaceName)).FirstOrDefault();
 				}
 			}
-			xElement = xml.Element(XName.Get("bubbleSize", Document.c.NamespaceName));
-			if (xElement != null)
+			values = xml.Element(XName.Get("bubbleSize", Document.c.NamespaceName));
+			if (values != null)
 			{
-				XElement xElement4 = xElement.Descendants(XName.Get("numRef", Document.c.NamespaceName)).FirstOrDefault();
-				if (xElement4 != null)
+				XElement numRef = values.Descendants(XName.Get("numRef", Document.c.NamespaceName)).FirstOrDefault();
+				if (numRef != null)
 				{
-					_numCacheBubbleSize = xElement4.Descendants(XName.Get("numCache", Document.c.NamespaceName)).FirstOrDefault();
+					_numCacheBubbleSize = numRef.Descendants(XName.Get("numCache", Document.c.NamespaceName)).FirstOrDefault();
 				}
 			}
 			MarkerXml();
@@ -373,46 +373,46 @@ namespace Xceed.Document.NET
 
 		public void Bind(ICollection list, string xValuePropertyName, string yValuePropertyName, string bubbleSizePropertyName)
 		{
-			XElement content = new XElement(XName.Get("ptCount", Document.c.NamespaceName), new XAttribute(XName.Get("val"), list.Count));
-			XElement content2 = new XElement(XName.Get("formatCode", Document.c.NamespaceName), "General");
+			XElement ptCount = new XElement(XName.Get("ptCount", Document.c.NamespaceName), new XAttribute(XName.Get("val"), list.Count));
+			XElement formatCode = new XElement(XName.Get("formatCode", Document.c.NamespaceName), "General");
 			_numCacheX.RemoveAll();
 			_numCacheY.RemoveAll();
 			_numCacheBubbleSize.RemoveAll();
 			// The same ptCount and formatCode elements are added to three caches. LINQ to XML
 			// copies an element that already has a parent, so each cache gets its own copy.
-			_numCacheX.Add(content2);
-			_numCacheX.Add(content);
-			_numCacheY.Add(content2);
-			_numCacheY.Add(content);
-			_numCacheBubbleSize.Add(content2);
-			_numCacheBubbleSize.Add(content);
+			_numCacheX.Add(formatCode);
+			_numCacheX.Add(ptCount);
+			_numCacheY.Add(formatCode);
+			_numCacheY.Add(ptCount);
+			_numCacheBubbleSize.Add(formatCode);
+			_numCacheBubbleSize.Add(ptCount);
 			// The point list is reset and filled directly from the bound objects. DataPoints
 			// therefore skips parsing the XML until a setter clears it again.
 			InitializeDataPoint();
-			int num = 0;
+			int index = 0;
 			foreach (object item in list)
 			{
-				double num2 = Convert.ToDouble(item.GetType().GetProperty(xValuePropertyName).GetValue(item, null));
-				XElement content3 = new XElement(XName.Get("pt", Document.c.NamespaceName),
-						new XAttribute(XName.Get("idx"), num),
-						new XElement(XName.Get("v", Document.c.NamespaceName), num2)
+				double x = Convert.ToDouble(item.GetType().GetProperty(xValuePropertyName).GetValue(item, null));
+				XElement point = new XElement(XName.Get("pt", Document.c.NamespaceName),
+						new XAttribute(XName.Get("idx"), index),
+						new XElement(XName.Get("v", Document.c.NamespaceName), x)
 					);
-				_numCacheX.Add(content3);
-				double num3 = Convert.ToDouble(item.GetType().GetProperty(yValuePropertyName).GetValue(item, null));
-				content3 = new XElement(XName.Get("pt", Document.c.NamespaceName),
-						new XAttribute(XName.Get("idx"), num),
-						new XElement(XName.Get("v", Document.c.NamespaceName), num3)
+				_numCacheX.Add(point);
+				double y = Convert.ToDouble(item.GetType().GetProperty(yValuePropertyName).GetValue(item, null));
+				point = new XElement(XName.Get("pt", Document.c.NamespaceName),
+						new XAttribute(XName.Get("idx"), index),
+						new XElement(XName.Get("v", Document.c.NamespaceName), y)
 					);
-				_numCacheY.Add(content3);
-				double num4 = Convert.ToDouble(item.GetType().GetProperty(bubbleSizePropertyName).GetValue(item, null));
-				content3 = new XElement(XName.Get("pt", Document.c.NamespaceName),
-						new XAttribute(XName.Get("idx"), num),
-						new XElement(XName.Get("v", Document.c.NamespaceName), num4)
+				_numCacheY.Add(point);
+				double size = Convert.ToDouble(item.GetType().GetProperty(bubbleSizePropertyName).GetValue(item, null));
+				point = new XElement(XName.Get("pt", Document.c.NamespaceName),
+						new XAttribute(XName.Get("idx"), index),
+						new XElement(XName.Get("v", Document.c.NamespaceName), size)
 					);
 
-				_numCacheBubbleSize.Add(content3);
-				InsertDataPoint(new BubbleDataPoint(num, num2, num3, num4));
-				num++;
+				_numCacheBubbleSize.Add(point);
+				InsertDataPoint(new BubbleDataPoint(index, x, y, size));
+				index++;
 			}
 		}
 
