@@ -420,14 +420,12 @@ namespace Xceed.Document.NET
 		{
 			// The given colorData goes first, followed by a line with no fill. widthValue is not
 			// used.
-			XElement xElement = new XElement(XName.Get("spPr", Document.c.NamespaceName),
+			return new XElement(XName.Get("spPr", Document.c.NamespaceName),
 				colorData,
 				new XElement(XName.Get("ln", Document.a.NamespaceName),
 					new XElement(XName.Get("noFill", Document.a.NamespaceName))
 				),
 				new XElement(XName.Get("effectLst", Document.a.NamespaceName)));
-
-			return xElement;
 		}
 
 		internal override void DataPointsPicture(BaseChart chart)
