@@ -1443,10 +1443,10 @@ namespace Xceed.Document.NET
       {
         // A missing hanging indent counts as zero, so it neither widens the gap nor wins the Max
         // below.
-        double num = this.HangingPt ?? 0.0;
+        double hanging = this.HangingPt ?? 0.0;
         // A missing left indent counts as zero, which places the label start at minus the hanging
         // indent.
-        double num2 = this.IndentPt ?? 0.0;
+        double indent = this.IndentPt ?? 0.0;
         // An empty or missing suffix is treated the same as "tab"; only then can the tab stop
         // affect the gap. Any other suffix skips straight to the hanging-indent fallback.
         if (string.IsNullOrEmpty(this.SuffixType) || this.SuffixType == "tab")
@@ -1457,20 +1457,20 @@ namespace Xceed.Document.NET
           {
             // The label starts at the left indent minus the hanging indent. Example: indent 36,
             // hanging 18 gives a label start of 18.
-            double num3 = num2 - num;
+            double labelStart = indent - hanging;
             // Distance from the label start to the tab stop. Example: tab stop 54 with a label
             // start of 18 gives 36.
-            double num4 = this.TabStopPt.Value - num3;
+            double toTabStop = this.TabStopPt.Value - labelStart;
             // The gap is never narrower than the hanging indent, even when the tab stop sits left
             // of the text start. Example: tab 27, indent 36, hanging 18 gives 27 - 18 = 9, so 18
             // is returned. Tab 54 with the same indents returns 36.
-            return System.Math.Max(num, num4);
+            return System.Math.Max(hanging, toTabStop);
           }
         }
         // A zero or negative hanging indent is not used as a gap; it falls through to the fixed
         // default.
-        if (num > 0.0)
-          return num;
+        if (hanging > 0.0)
+          return hanging;
         // Default gap when nothing else gives a positive width, so callers always get a value
         // above zero.
         return 18.0;
