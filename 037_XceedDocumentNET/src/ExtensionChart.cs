@@ -82,22 +82,22 @@ namespace Xceed.Document.NET
             PackageRelationshipCollection relationships = mainDocumentPart.GetRelationships();
             if (relationships == null || relationships.Count<PackageRelationship>() <= 0)
                 return;
-            Uri source = new Uri("/word/settings.xml", UriKind.Relative);
-            Uri uri2 = new Uri("/word/webSettings.xml", UriKind.Relative);
+            Uri settingsUri = new Uri("/word/settings.xml", UriKind.Relative);
+            Uri webSettingsUri = new Uri("/word/webSettings.xml", UriKind.Relative);
             // The Id values for the two new relationships are the Ids that the main document part
             // uses for settings.xml and webSettings.xml, when both are found.
-            string relationshipIdByTargetUri1 = GetRelationshipIdByTargetUri(relationships, source);
-            string relationshipIdByTargetUri2 = GetRelationshipIdByTargetUri(relationships, uri2);
+            string settingsId = GetRelationshipIdByTargetUri(relationships, settingsUri);
+            string webSettingsId = GetRelationshipIdByTargetUri(relationships, webSettingsUri);
             // An empty Id from either lookup makes both Ids fall back to local values, because a
             // Relationship element needs a non-empty Id.
-            if (string.IsNullOrEmpty(relationshipIdByTargetUri1) || string.IsNullOrEmpty(relationshipIdByTargetUri2))
+            if (string.IsNullOrEmpty(settingsId) || string.IsNullOrEmpty(webSettingsId))
             {
-                relationshipIdByTargetUri1 = "rId1";
-                relationshipIdByTargetUri2 = "rId2";
+                settingsId = "rId1";
+                webSettingsId = "rId2";
             }
             // Placeholders {0} and {2} take the Ids, and {1} and {3} take the chart index. Index 3
             // gives the targets "colors3.xml" and "style3.xml".
-            string content = string.Format("<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"?>\r\n                                            <Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\">\r\n                                                <Relationship Id=\"{0}\" Type=\"http://schemas.microsoft.com/office/2011/relationships/chartColorStyle\" Target=\"colors{1}.xml\"/>\r\n                                                <Relationship Id=\"{2}\" Type=\"http://schemas.microsoft.com/office/2011/relationships/chartStyle\" Target=\"style{3}.xml\"/>\r\n                                            </Relationships>", (object)relationshipIdByTargetUri1, (object)chartIndex, (object)relationshipIdByTargetUri2, (object)chartIndex);
+            string content = string.Format("<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"?>\r\n                                            <Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\">\r\n                                                <Relationship Id=\"{0}\" Type=\"http://schemas.microsoft.com/office/2011/relationships/chartColorStyle\" Target=\"colors{1}.xml\"/>\r\n                                                <Relationship Id=\"{2}\" Type=\"http://schemas.microsoft.com/office/2011/relationships/chartStyle\" Target=\"style{3}.xml\"/>\r\n                                            </Relationships>", (object)settingsId, (object)chartIndex, (object)webSettingsId, (object)chartIndex);
             PackagePart part = this.Document._package.CreatePart(uri, "application/vnd.openxmlformats-package.relationships+xml", CompressionOption.Normal);
             using (StreamWriter streamWriter = new StreamWriter((Stream)new PackagePartStream(part.GetStream())))
                 streamWriter.Write(content);
@@ -149,17 +149,17 @@ namespace Xceed.Document.NET
             XElement targetSeriesElement = this.GetTargetSeriesElement();
             if (targetSeriesElement == null)
                 return (XElement)null;
-            XElement xelement1 = targetSeriesElement.Element(XName.Get("dataLabels", ExtensionChart.CxNs));
-            if (xelement1 == null)
+            XElement dataLabels = targetSeriesElement.Element(XName.Get("dataLabels", ExtensionChart.CxNs));
+            if (dataLabels == null)
             {
-                xelement1 = new XElement(XName.Get("dataLabels", ExtensionChart.CxNs));
-                XElement xelement2 = targetSeriesElement.Element(XName.Get("dataId", ExtensionChart.CxNs));
-                if (xelement2 != null)
-                    xelement2.AddBeforeSelf((object)xelement1);
+                dataLabels = new XElement(XName.Get("dataLabels", ExtensionChart.CxNs));
+                XElement dataId = targetSeriesElement.Element(XName.Get("dataId", ExtensionChart.CxNs));
+                if (dataId != null)
+                    dataId.AddBeforeSelf((object)dataLabels);
                 else
-                    targetSeriesElement.Add((object)xelement1);
+                    targetSeriesElement.Add((object)dataLabels);
             }
-            return xelement1;
+            return dataLabels;
         }
 
         /// <summary>
@@ -177,23 +177,23 @@ namespace Xceed.Document.NET
         /// </summary>
         private void SetDataLabelVisibility(string attributeName, bool visible)
         {
-            XElement xelement1 = this.EnsureDataLabels();
-            if (xelement1 == null)
+            XElement dataLabels = this.EnsureDataLabels();
+            if (dataLabels == null)
                 return;
-            XElement xelement2 = xelement1.Element(XName.Get("visibility", ExtensionChart.CxNs));
-            if (xelement2 == null)
+            XElement visibility = dataLabels.Element(XName.Get("visibility", ExtensionChart.CxNs));
+            if (visibility == null)
             {
-                xelement2 = new XElement(XName.Get("visibility", ExtensionChart.CxNs));
+                visibility = new XElement(XName.Get("visibility", ExtensionChart.CxNs));
                 // A new visibility element is placed before separator so that separator stays
                 // after it.
-                XElement xelement3 = xelement1.Element(XName.Get("separator", ExtensionChart.CxNs));
-                if (xelement3 != null)
-                    xelement3.AddBeforeSelf((object)xelement2);
+                XElement separator = dataLabels.Element(XName.Get("separator", ExtensionChart.CxNs));
+                if (separator != null)
+                    separator.AddBeforeSelf((object)visibility);
                 else
-                    xelement1.Add((object)xelement2);
+                    dataLabels.Add((object)visibility);
             }
             // Always written as "1" or "0", never "true" or "false".
-            xelement2.SetAttributeValue((XName)attributeName, (object)(visible ? "1" : "0"));
+            visibility.SetAttributeValue((XName)attributeName, (object)(visible ? "1" : "0"));
         }
 
         /// <summary>
@@ -247,8 +247,8 @@ namespace Xceed.Document.NET
         {
             get
             {
-                XElement xelement = this.GetCxChartElement()?.Element(XName.Get("title", ExtensionChart.CxNs))?.Element(XName.Get("tx", ExtensionChart.CxNs));
-                return xelement == null ? (ExtensionChartTitle)null : new ExtensionChartTitle(xelement);
+                XElement tx = this.GetCxChartElement()?.Element(XName.Get("title", ExtensionChart.CxNs))?.Element(XName.Get("tx", ExtensionChart.CxNs));
+                return tx == null ? (ExtensionChartTitle)null : new ExtensionChartTitle(tx);
             }
             set
             {
@@ -257,27 +257,27 @@ namespace Xceed.Document.NET
                 XElement cxChartElement = this.GetCxChartElement();
                 if (cxChartElement == null)
                     return;
-                XElement xelement1 = cxChartElement.Element(XName.Get("title", ExtensionChart.CxNs));
-                if (xelement1 == null)
+                XElement title = cxChartElement.Element(XName.Get("title", ExtensionChart.CxNs));
+                if (title == null)
                 {
-                    xelement1 = new XElement(XName.Get("title", ExtensionChart.CxNs), new object[3]
+                    title = new XElement(XName.Get("title", ExtensionChart.CxNs), new object[3]
                     {
             (object) new XAttribute((XName) "pos", (object) "t"),
             (object) new XAttribute((XName) "align", (object) "ctr"),
             (object) new XAttribute((XName) "overlay", (object) "0")
                     });
-                    XElement xelement2 = cxChartElement.Element(XName.Get("plotArea", ExtensionChart.CxNs));
-                    if (xelement2 != null)
-                        xelement2.AddBeforeSelf((object)xelement1);
+                    XElement plotArea = cxChartElement.Element(XName.Get("plotArea", ExtensionChart.CxNs));
+                    if (plotArea != null)
+                        plotArea.AddBeforeSelf((object)title);
                     else
-                        cxChartElement.AddFirst((object)xelement1);
+                        cxChartElement.AddFirst((object)title);
                 }
                 // The old tx is removed before the null check. Assigning null, or a title whose
                 // Xml is null, therefore keeps an empty title element in place.
-                xelement1.Element(XName.Get("tx", ExtensionChart.CxNs))?.Remove();
+                title.Element(XName.Get("tx", ExtensionChart.CxNs))?.Remove();
                 if (value == null || value.Xml == null)
                     return;
-                xelement1.Add((object)value.Xml);
+                title.Add((object)value.Xml);
             }
         }
 
@@ -289,68 +289,68 @@ namespace Xceed.Document.NET
         {
             get
             {
-                XElement xelement = this.GetCxChartElement()?.Element(XName.Get("title", ExtensionChart.CxNs));
-                return xelement == null ? null : xelement.Element(XName.Get("tx", ExtensionChart.CxNs))?.Element(XName.Get("txData", ExtensionChart.CxNs))?.Element(XName.Get("v", ExtensionChart.CxNs))?.Value;
+                XElement title = this.GetCxChartElement()?.Element(XName.Get("title", ExtensionChart.CxNs));
+                return title == null ? null : title.Element(XName.Get("tx", ExtensionChart.CxNs))?.Element(XName.Get("txData", ExtensionChart.CxNs))?.Element(XName.Get("v", ExtensionChart.CxNs))?.Value;
             }
             set
             {
                 XElement cxChartElement = this.GetCxChartElement();
                 if (cxChartElement == null)
                     return;
-                XElement xelement = cxChartElement.Element(XName.Get("title", ExtensionChart.CxNs));
+                XElement title = cxChartElement.Element(XName.Get("title", ExtensionChart.CxNs));
                 // Null removes the entire title element, together with its pos, align and overlay
                 // settings. The ExtensionChartTitle setter differs, because it keeps the title
                 // element.
                 if (value == null)
                 {
-                    xelement?.Remove();
+                    title?.Remove();
                 }
                 else
                 {
-                    if (xelement == null)
+                    if (title == null)
                     {
-                        xelement = new XElement(XName.Get("title", ExtensionChart.CxNs), new object[3]
+                        title = new XElement(XName.Get("title", ExtensionChart.CxNs), new object[3]
                         {
               (object) new XAttribute((XName) "pos", (object) "t"),
               (object) new XAttribute((XName) "align", (object) "ctr"),
               (object) new XAttribute((XName) "overlay", (object) "0")
                         });
-                        XElement xelement1 = cxChartElement.Element(XName.Get("plotArea", ExtensionChart.CxNs));
-                        if (xelement1 != null)
-                            xelement1.AddBeforeSelf((object)xelement);
+                        XElement plotArea = cxChartElement.Element(XName.Get("plotArea", ExtensionChart.CxNs));
+                        if (plotArea != null)
+                            plotArea.AddBeforeSelf((object)title);
                         else
-                            cxChartElement.AddFirst((object)xelement);
+                            cxChartElement.AddFirst((object)title);
                     }
                     else
                     {
                         // When an existing title is reused, only missing attributes are filled
                         // with defaults. Values already present are kept.
-                        if (xelement.Attribute((XName)"pos") == null)
-                            xelement.Add((object)new XAttribute((XName) "pos", (object) "t"));
-                        if (xelement.Attribute((XName) "align") == null)
-                            xelement.Add((object)new XAttribute((XName) "align", (object) "ctr"));
-                        if (xelement.Attribute((XName)"overlay") == null)
-                            xelement.Add((object)new XAttribute((XName) "overlay", (object) "0"));
+                        if (title.Attribute((XName)"pos") == null)
+                            title.Add((object)new XAttribute((XName) "pos", (object) "t"));
+                        if (title.Attribute((XName) "align") == null)
+                            title.Add((object)new XAttribute((XName) "align", (object) "ctr"));
+                        if (title.Attribute((XName)"overlay") == null)
+                            title.Add((object)new XAttribute((XName) "overlay", (object) "0"));
                     }
-                    XElement xelement2 = xelement.Element(XName.Get("tx", ExtensionChart.CxNs));
-                    if (xelement2 == null)
+                    XElement tx = title.Element(XName.Get("tx", ExtensionChart.CxNs));
+                    if (tx == null)
                     {
-                        xelement2 = new XElement(XName.Get("tx", ExtensionChart.CxNs));
+                        tx = new XElement(XName.Get("tx", ExtensionChart.CxNs));
                         // tx is placed first inside title, ahead of any other children.
-                        xelement.AddFirst((object)xelement2);
+                        title.AddFirst((object)tx);
                     }
-                    XElement xelement3 = xelement2.Element(XName.Get("txData", ExtensionChart.CxNs));
-                    if (xelement3 == null)
+                    XElement txData = tx.Element(XName.Get("txData", ExtensionChart.CxNs));
+                    if (txData == null)
                     {
-                        xelement3 = new XElement(XName.Get("txData", ExtensionChart.CxNs));
-                        xelement2.Add((object)xelement3);
+                        txData = new XElement(XName.Get("txData", ExtensionChart.CxNs));
+                        tx.Add((object)txData);
                     }
-                    XElement content = xelement3.Element(XName.Get("v", ExtensionChart.CxNs));
+                    XElement v = txData.Element(XName.Get("v", ExtensionChart.CxNs));
                     // An empty string is stored as an empty v element, not removed.
-                    if (content == null)
-                        xelement3.Add((object)new XElement(XName.Get("v", ExtensionChart.CxNs), (object)value));
+                    if (v == null)
+                        txData.Add((object)new XElement(XName.Get("v", ExtensionChart.CxNs), (object)value));
                     else
-                        content.Value = value;
+                        v.Value = value;
                 }
             }
         }
@@ -372,11 +372,11 @@ namespace Xceed.Document.NET
             set
             {
                 // Does not create a title. Without one, the assigned position is dropped.
-                XElement xelement = this.GetCxChartElement()?.Element(XName.Get("title", ExtensionChart.CxNs));
-                if (xelement == null)
+                XElement title = this.GetCxChartElement()?.Element(XName.Get("title", ExtensionChart.CxNs));
+                if (title == null)
                     return;
                 string str = ExtensionChart.SidePosToString((int)value);
-                xelement.SetAttributeValue((XName) "pos", (object) str);
+                title.SetAttributeValue((XName) "pos", (object) str);
             }
         }
 
@@ -386,10 +386,10 @@ namespace Xceed.Document.NET
             get => ExtensionChart.ParsePosAlign(this.GetCxChartElement()?.Element(XName.Get("title", ExtensionChart.CxNs))?.Attribute((XName) "align")?.Value, ElementAlignment.Center);
             set
             {
-                XElement xelement = this.GetCxChartElement()?.Element(XName.Get("title", ExtensionChart.CxNs));
-                if (xelement == null)
+                XElement title = this.GetCxChartElement()?.Element(XName.Get("title", ExtensionChart.CxNs));
+                if (title == null)
                     return;
-                xelement.SetAttributeValue((XName)"align", (object) ExtensionChart.PosAlignToString(value));
+                title.SetAttributeValue((XName)"align", (object) ExtensionChart.PosAlignToString(value));
             }
         }
 
@@ -404,10 +404,10 @@ namespace Xceed.Document.NET
             }
             set
             {
-                XElement xelement = this.GetCxChartElement()?.Element(XName.Get("title", ExtensionChart.CxNs));
-                if (xelement == null)
+                XElement title = this.GetCxChartElement()?.Element(XName.Get("title", ExtensionChart.CxNs));
+                if (title == null)
                     return;
-                xelement.SetAttributeValue((XName)"overlay", (object)(value ? "1" : "0"));
+                title.SetAttributeValue((XName)"overlay", (object)(value ? "1" : "0"));
             }
         }
 
@@ -420,12 +420,12 @@ namespace Xceed.Document.NET
                 XElement cxChartElement = this.GetCxChartElement();
                 if (cxChartElement == null)
                     return;
-                XElement content = cxChartElement.Element(XName.Get("legend", ExtensionChart.CxNs));
+                XElement legend = cxChartElement.Element(XName.Get("legend", ExtensionChart.CxNs));
                 if (value)
                 {
                     // An existing legend is left untouched, so its current pos, align and overlay
                     // survive.
-                    if (content != null)
+                    if (legend != null)
                         return;
                     // A new legend is appended as the last child of chart, with pos r, align ctr
                     // and overlay 0.
@@ -438,7 +438,7 @@ namespace Xceed.Document.NET
                 }
                 else
                 {
-                    content?.Remove();
+                    legend?.Remove();
                 }
             }
         }
@@ -460,13 +460,13 @@ namespace Xceed.Document.NET
             set
             {
                 this.EnsureLegend();
-                XElement xelement = this.GetCxChartElement()?.Element(XName.Get("legend", ExtensionChart.CxNs));
+                XElement legend = this.GetCxChartElement()?.Element(XName.Get("legend", ExtensionChart.CxNs));
                 // This check only applies when there is no chart element, because EnsureLegend has
                 // just added the legend.
-                if (xelement == null)
+                if (legend == null)
                     return;
                 string str = ExtensionChart.SidePosToString((int)value);
-                xelement.SetAttributeValue((XName) "pos", (object) str);
+                legend.SetAttributeValue((XName) "pos", (object) str);
             }
         }
 
@@ -476,10 +476,10 @@ namespace Xceed.Document.NET
             set
             {
                 this.EnsureLegend();
-                XElement xelement = this.GetCxChartElement()?.Element(XName.Get("legend", ExtensionChart.CxNs));
-                if (xelement == null)
+                XElement legend = this.GetCxChartElement()?.Element(XName.Get("legend", ExtensionChart.CxNs));
+                if (legend == null)
                     return;
-                xelement.SetAttributeValue((XName)"align", (object) ExtensionChart.PosAlignToString(value));
+                legend.SetAttributeValue((XName)"align", (object) ExtensionChart.PosAlignToString(value));
             }
         }
 
@@ -493,10 +493,10 @@ namespace Xceed.Document.NET
             set
             {
                 this.EnsureLegend();
-                XElement xelement = this.GetCxChartElement()?.Element(XName.Get("legend", ExtensionChart.CxNs));
-                if (xelement == null)
+                XElement legend = this.GetCxChartElement()?.Element(XName.Get("legend", ExtensionChart.CxNs));
+                if (legend == null)
                     return;
-                xelement.SetAttributeValue((XName)"overlay", (object)(value ? "1" : "0"));
+                legend.SetAttributeValue((XName)"overlay", (object)(value ? "1" : "0"));
             }
         }
 
@@ -516,24 +516,24 @@ namespace Xceed.Document.NET
                 XElement targetSeriesElement = this.GetTargetSeriesElement();
                 if (targetSeriesElement == null)
                     return;
-                XElement xelement1 = targetSeriesElement.Element(XName.Get("layoutPr", ExtensionChart.CxNs));
-                if (xelement1 == null)
+                XElement layoutPr = targetSeriesElement.Element(XName.Get("layoutPr", ExtensionChart.CxNs));
+                if (layoutPr == null)
                 {
                     // A new layoutPr goes after dataId, or at the end of the series when there is
                     // no dataId.
-                    xelement1 = new XElement(XName.Get("layoutPr", ExtensionChart.CxNs));
-                    XElement xelement2 = targetSeriesElement.Element(XName.Get("dataId", ExtensionChart.CxNs));
-                    if (xelement2 != null)
-                        xelement2.AddAfterSelf((object)xelement1);
+                    layoutPr = new XElement(XName.Get("layoutPr", ExtensionChart.CxNs));
+                    XElement dataId = targetSeriesElement.Element(XName.Get("dataId", ExtensionChart.CxNs));
+                    if (dataId != null)
+                        dataId.AddAfterSelf((object)layoutPr);
                     else
-                        targetSeriesElement.Add((object)xelement1);
+                        targetSeriesElement.Add((object)layoutPr);
                 }
-                XElement xelement3 = xelement1.Element(XName.Get("parentLabelLayout", ExtensionChart.CxNs));
-                if (xelement3 == null)
+                XElement parentLabelLayout = layoutPr.Element(XName.Get("parentLabelLayout", ExtensionChart.CxNs));
+                if (parentLabelLayout == null)
                 {
-                    xelement3 = new XElement(XName.Get("parentLabelLayout", ExtensionChart.CxNs));
+                    parentLabelLayout = new XElement(XName.Get("parentLabelLayout", ExtensionChart.CxNs));
                     // parentLabelLayout is placed first inside layoutPr.
-                    xelement1.AddFirst((object)xelement3);
+                    layoutPr.AddFirst((object)parentLabelLayout);
                 }
                 string str;
                 switch (value)
@@ -549,7 +549,7 @@ namespace Xceed.Document.NET
                         str = "banner";
                         break;
                 }
-                xelement3.SetAttributeValue((XName)"val", (object)str);
+                parentLabelLayout.SetAttributeValue((XName)"val", (object)str);
             }
         }
 
@@ -577,25 +577,25 @@ namespace Xceed.Document.NET
             get => this.GetTargetSeriesElement()?.Element(XName.Get("dataLabels", ExtensionChart.CxNs))?.Element(XName.Get("numFmt", ExtensionChart.CxNs))?.Attribute((XName) "formatCode")?.Value;
             set
             {
-                XElement xelement1 = this.EnsureDataLabels();
-                if (xelement1 == null)
+                XElement dataLabels = this.EnsureDataLabels();
+                if (dataLabels == null)
                     return;
-                XElement xelement2 = xelement1.Element(XName.Get("numFmt", ExtensionChart.CxNs));
+                XElement numFmt = dataLabels.Element(XName.Get("numFmt", ExtensionChart.CxNs));
                 // Null or empty removes the numFmt element, which also drops its sourceLinked
                 // attribute.
                 if (string.IsNullOrEmpty(value))
                 {
-                    xelement2?.Remove();
+                    numFmt?.Remove();
                 }
                 else
                 {
-                    if (xelement2 == null)
+                    if (numFmt == null)
                     {
-                        xelement2 = new XElement(XName.Get("numFmt", ExtensionChart.CxNs));
+                        numFmt = new XElement(XName.Get("numFmt", ExtensionChart.CxNs));
                         // numFmt is placed first inside dataLabels.
-                        xelement1.AddFirst((object)xelement2);
+                        dataLabels.AddFirst((object)numFmt);
                     }
-                    xelement2.SetAttributeValue((XName) "formatCode", (object) value);
+                    numFmt.SetAttributeValue((XName) "formatCode", (object) value);
                 }
             }
         }
@@ -611,18 +611,18 @@ namespace Xceed.Document.NET
             }
             set
             {
-                XElement xelement1 = this.EnsureDataLabels();
-                if (xelement1 == null)
+                XElement dataLabels = this.EnsureDataLabels();
+                if (dataLabels == null)
                     return;
-                XElement xelement2 = xelement1.Element(XName.Get("numFmt", ExtensionChart.CxNs));
-                if (xelement2 == null)
+                XElement numFmt = dataLabels.Element(XName.Get("numFmt", ExtensionChart.CxNs));
+                if (numFmt == null)
                 {
                     // numFmt cannot be created without a format code, so a new one gets formatCode
                     // "General" to carry sourceLinked.
-                    xelement2 = new XElement(XName.Get("numFmt", ExtensionChart.CxNs), (object)new XAttribute((XName) "formatCode", (object) "General"));
-                    xelement1.AddFirst((object)xelement2);
+                    numFmt = new XElement(XName.Get("numFmt", ExtensionChart.CxNs), (object)new XAttribute((XName) "formatCode", (object) "General"));
+                    dataLabels.AddFirst((object)numFmt);
                 }
-                xelement2.SetAttributeValue((XName)"sourceLinked", (object)(value ? "1" : "0"));
+                numFmt.SetAttributeValue((XName)"sourceLinked", (object)(value ? "1" : "0"));
             }
         }
 
@@ -632,25 +632,25 @@ namespace Xceed.Document.NET
             get => this.GetTargetSeriesElement()?.Element(XName.Get("dataLabels", ExtensionChart.CxNs))?.Element(XName.Get("separator", ExtensionChart.CxNs))?.Value ?? ", ";
             set
             {
-                XElement xelement1 = this.EnsureDataLabels();
-                if (xelement1 == null)
+                XElement dataLabels = this.EnsureDataLabels();
+                if (dataLabels == null)
                     return;
-                XElement content = xelement1.Element(XName.Get("separator", ExtensionChart.CxNs));
+                XElement separator = dataLabels.Element(XName.Get("separator", ExtensionChart.CxNs));
                 // Null or empty removes the element. A later read then returns ", ", not the empty
                 // string.
                 if (string.IsNullOrEmpty(value))
                 {
-                    content?.Remove();
+                    separator?.Remove();
                 }
                 else
                 {
-                    if (content == null)
+                    if (separator == null)
                     {
-                        content = new XElement(XName.Get("separator", ExtensionChart.CxNs));
+                        separator = new XElement(XName.Get("separator", ExtensionChart.CxNs));
                         // separator is appended last, after visibility and any other children.
-                        xelement1.Add((object)content);
+                        dataLabels.Add((object)separator);
                     }
-                    content.Value = value;
+                    separator.Value = value;
                 }
             }
         }
@@ -681,26 +681,26 @@ namespace Xceed.Document.NET
                 XElement regionElement = this.GetPlotAreaRegionElement();
                 if (regionElement == null)
                     return;
-                XElement xelement1 = regionElement.Element(XName.Get("plotSurface", ExtensionChart.CxNs));
-                if (xelement1 == null)
+                XElement plotSurface = regionElement.Element(XName.Get("plotSurface", ExtensionChart.CxNs));
+                if (plotSurface == null)
                 {
                     // A new plotSurface goes before the first series, or first in the region when
                     // there is no series.
-                    xelement1 = new XElement(XName.Get("plotSurface", ExtensionChart.CxNs));
-                    XElement xelement2 = regionElement.Element(XName.Get("series", ExtensionChart.CxNs));
-                    if (xelement2 != null)
-                        xelement2.AddBeforeSelf((object)xelement1);
+                    plotSurface = new XElement(XName.Get("plotSurface", ExtensionChart.CxNs));
+                    XElement series = regionElement.Element(XName.Get("series", ExtensionChart.CxNs));
+                    if (series != null)
+                        series.AddBeforeSelf((object)plotSurface);
                     else
-                        regionElement.AddFirst((object)xelement1);
+                        regionElement.AddFirst((object)plotSurface);
                 }
                 XName name = XName.Get("spPr", "http://schemas.openxmlformats.org/drawingml/2006/main");
                 // The old spPr is removed before the new XML is parsed. Malformed XML makes
                 // XElement.Parse throw after that removal, leaving no spPr in place.
-                xelement1.Element(name)?.Remove();
+                plotSurface.Element(name)?.Remove();
                 // Null or whitespace-only input simply clears the spPr.
                 if (string.IsNullOrWhiteSpace(value))
                     return;
-                xelement1.Add((object)XElement.Parse(value));
+                plotSurface.Add((object)XElement.Parse(value));
             }
         }
 
@@ -716,14 +716,14 @@ namespace Xceed.Document.NET
                 this.ExternalXml.Element(name)?.Remove();
                 if (string.IsNullOrWhiteSpace(value))
                     return;
-                XElement xelement = XElement.Parse(value);
+                XElement spPr = XElement.Parse(value);
                 // The new spPr is placed right after cx:chart, or at the end of the root when
                 // there is no cx:chart.
                 XElement cxChartElement = this.ExternalXml.Element(XName.Get("chart", ExtensionChart.CxNs));
                 if (cxChartElement != null)
-                    cxChartElement.AddAfterSelf((object)xelement);
+                    cxChartElement.AddAfterSelf((object)spPr);
                 else
-                    this.ExternalXml.Add((object)xelement);
+                    this.ExternalXml.Add((object)spPr);
             }
         }
 
@@ -741,14 +741,14 @@ namespace Xceed.Document.NET
                 targetSeriesElement.Element(name)?.Remove();
                 if (string.IsNullOrWhiteSpace(value))
                     return;
-                XElement xelement = XElement.Parse(value);
+                XElement spPr = XElement.Parse(value);
                 // The new spPr goes right after the series tx, or first in the series when there
                 // is no tx.
-                XElement xelement2 = targetSeriesElement.Element(XName.Get("tx", ExtensionChart.CxNs));
-                if (xelement2 != null)
-                    xelement2.AddAfterSelf((object)xelement);
+                XElement tx = targetSeriesElement.Element(XName.Get("tx", ExtensionChart.CxNs));
+                if (tx != null)
+                    tx.AddAfterSelf((object)spPr);
                 else
-                    targetSeriesElement.AddFirst((object)xelement);
+                    targetSeriesElement.AddFirst((object)spPr);
             }
         }
 
@@ -762,28 +762,28 @@ namespace Xceed.Document.NET
             XElement targetSeriesElement = this.GetTargetSeriesElement();
             if (targetSeriesElement == null)
                 return;
-            XElement content = targetSeriesElement.Elements(XName.Get("dataPt", ExtensionChart.CxNs)).FirstOrDefault<XElement>((Func<XElement, bool>)(e => (string)e.Attribute((XName) "idx") == pointIndex.ToString()));
+            XElement dataPt = targetSeriesElement.Elements(XName.Get("dataPt", ExtensionChart.CxNs)).FirstOrDefault<XElement>((Func<XElement, bool>)(e => (string)e.Attribute((XName) "idx") == pointIndex.ToString()));
             if (string.IsNullOrWhiteSpace(spPrXml))
             {
-                content?.Remove();
+                dataPt?.Remove();
             }
             else
             {
-                if (content == null)
+                if (dataPt == null)
                 {
-                    content = new XElement(XName.Get("dataPt", ExtensionChart.CxNs), (object)new XAttribute((XName) "idx", (object) pointIndex));
+                    dataPt = new XElement(XName.Get("dataPt", ExtensionChart.CxNs), (object)new XAttribute((XName) "idx", (object) pointIndex));
                     // A new dataPt goes before dataLabels, or else before dataId. With neither
                     // present, it goes before the last existing dataPt, so points are not kept
                     // sorted by idx. It is appended only when the series has none of these.
-                    if ((targetSeriesElement.Element(XName.Get("dataLabels", ExtensionChart.CxNs)) ?? targetSeriesElement.Element(XName.Get("dataId", ExtensionChart.CxNs)) ?? targetSeriesElement.Elements(XName.Get("dataPt", ExtensionChart.CxNs)).LastOrDefault<XElement>()) is XElement xelement)
-                        xelement.AddBeforeSelf((object)content);
+                    if ((targetSeriesElement.Element(XName.Get("dataLabels", ExtensionChart.CxNs)) ?? targetSeriesElement.Element(XName.Get("dataId", ExtensionChart.CxNs)) ?? targetSeriesElement.Elements(XName.Get("dataPt", ExtensionChart.CxNs)).LastOrDefault<XElement>()) is XElement anchor)
+                        anchor.AddBeforeSelf((object)dataPt);
                     else
-                        targetSeriesElement.Add((object)content);
+                        targetSeriesElement.Add((object)dataPt);
                 }
                 XName name = XName.Get("spPr", "http://schemas.openxmlformats.org/drawingml/2006/main");
                 // Only spPr is replaced. Other children of an existing dataPt are kept.
-                content.Element(name)?.Remove();
-                content.Add((object)XElement.Parse(spPrXml));
+                dataPt.Element(name)?.Remove();
+                dataPt.Add((object)XElement.Parse(spPrXml));
             }
         }
 
