@@ -56,14 +56,14 @@ namespace Xceed.Document.NET
         private void AddChartColorXml()
         {
             Uri uri = new Uri(string.Format("/word/charts/colors{0}.xml", (object)this._chartIndex), UriKind.Relative);
-            using (StreamWriter streamWriter = new StreamWriter((Stream)new PackagePartStream(this.Document._package.CreatePart(uri, "application/vnd.ms-office.chartcolorstyle+xml", CompressionOption.Normal).GetStream())))
+            using (StreamWriter streamWriter = new StreamWriter(new PackagePartStream(this.Document._package.CreatePart(uri, "application/vnd.ms-office.chartcolorstyle+xml", CompressionOption.Normal).GetStream())))
                 streamWriter.Write(ExtensionChart.ColorXml);
         }
 
         private void AddChartStyleXml()
         {
             Uri uri = new Uri(string.Format("/word/charts/style{0}.xml", (object)this._chartIndex), UriKind.Relative);
-            using (StreamWriter streamWriter = new StreamWriter((Stream)new PackagePartStream(this.Document._package.CreatePart(uri, "application/vnd.ms-office.chartstyle+xml", CompressionOption.Normal).GetStream())))
+            using (StreamWriter streamWriter = new StreamWriter(new PackagePartStream(this.Document._package.CreatePart(uri, "application/vnd.ms-office.chartstyle+xml", CompressionOption.Normal).GetStream())))
                 streamWriter.Write(ExtensionChart.StyleXml);
         }
 
@@ -99,7 +99,7 @@ namespace Xceed.Document.NET
             // gives the targets "colors3.xml" and "style3.xml".
             string content = string.Format("<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"?>\r\n                                            <Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\">\r\n                                                <Relationship Id=\"{0}\" Type=\"http://schemas.microsoft.com/office/2011/relationships/chartColorStyle\" Target=\"colors{1}.xml\"/>\r\n                                                <Relationship Id=\"{2}\" Type=\"http://schemas.microsoft.com/office/2011/relationships/chartStyle\" Target=\"style{3}.xml\"/>\r\n                                            </Relationships>", (object)settingsId, (object)chartIndex, (object)webSettingsId, (object)chartIndex);
             PackagePart part = this.Document._package.CreatePart(uri, "application/vnd.openxmlformats-package.relationships+xml", CompressionOption.Normal);
-            using (StreamWriter streamWriter = new StreamWriter((Stream)new PackagePartStream(part.GetStream())))
+            using (StreamWriter streamWriter = new StreamWriter(new PackagePartStream(part.GetStream())))
                 streamWriter.Write(content);
         }
 
@@ -119,7 +119,7 @@ namespace Xceed.Document.NET
         protected XElement GetPlotAreaRegionElement()
         {
             XElement externalXml = this.ExternalXml;
-            return externalXml == null ? (XElement)null : externalXml.Descendants(XName.Get("plotAreaRegion", ExtensionChart.CxNs)).FirstOrDefault<XElement>();
+            return externalXml == null ? null : externalXml.Descendants(XName.Get("plotAreaRegion", ExtensionChart.CxNs)).FirstOrDefault<XElement>();
         }
 
         /// <summary>
@@ -148,16 +148,16 @@ namespace Xceed.Document.NET
         {
             XElement targetSeriesElement = this.GetTargetSeriesElement();
             if (targetSeriesElement == null)
-                return (XElement)null;
+                return null;
             XElement dataLabels = targetSeriesElement.Element(XName.Get("dataLabels", ExtensionChart.CxNs));
             if (dataLabels == null)
             {
                 dataLabels = new XElement(XName.Get("dataLabels", ExtensionChart.CxNs));
                 XElement dataId = targetSeriesElement.Element(XName.Get("dataId", ExtensionChart.CxNs));
                 if (dataId != null)
-                    dataId.AddBeforeSelf((object)dataLabels);
+                    dataId.AddBeforeSelf(dataLabels);
                 else
-                    targetSeriesElement.Add((object)dataLabels);
+                    targetSeriesElement.Add(dataLabels);
             }
             return dataLabels;
         }
@@ -168,7 +168,7 @@ namespace Xceed.Document.NET
         /// </summary>
         private bool GetDataLabelVisibility(string attributeName)
         {
-            string str = this.GetTargetSeriesElement()?.Element(XName.Get("dataLabels", ExtensionChart.CxNs))?.Element(XName.Get("visibility", ExtensionChart.CxNs))?.Attribute((XName)attributeName)?.Value;
+            string str = this.GetTargetSeriesElement()?.Element(XName.Get("dataLabels", ExtensionChart.CxNs))?.Element(XName.Get("visibility", ExtensionChart.CxNs))?.Attribute(attributeName)?.Value;
             return str == "1" || string.Equals(str, "true", StringComparison.OrdinalIgnoreCase);
         }
 
@@ -188,12 +188,12 @@ namespace Xceed.Document.NET
                 // after it.
                 XElement separator = dataLabels.Element(XName.Get("separator", ExtensionChart.CxNs));
                 if (separator != null)
-                    separator.AddBeforeSelf((object)visibility);
+                    separator.AddBeforeSelf(visibility);
                 else
-                    dataLabels.Add((object)visibility);
+                    dataLabels.Add(visibility);
             }
             // Always written as "1" or "0", never "true" or "false".
-            visibility.SetAttributeValue((XName)attributeName, (object)(visible ? "1" : "0"));
+            visibility.SetAttributeValue(attributeName, visible ? "1" : "0");
         }
 
         /// <summary>
@@ -248,7 +248,7 @@ namespace Xceed.Document.NET
             get
             {
                 XElement tx = this.GetCxChartElement()?.Element(XName.Get("title", ExtensionChart.CxNs))?.Element(XName.Get("tx", ExtensionChart.CxNs));
-                return tx == null ? (ExtensionChartTitle)null : new ExtensionChartTitle(tx);
+                return tx == null ? null : new ExtensionChartTitle(tx);
             }
             set
             {
@@ -262,22 +262,22 @@ namespace Xceed.Document.NET
                 {
                     title = new XElement(XName.Get("title", ExtensionChart.CxNs), new object[3]
                     {
-            (object) new XAttribute((XName) "pos", (object) "t"),
-            (object) new XAttribute((XName) "align", (object) "ctr"),
-            (object) new XAttribute((XName) "overlay", (object) "0")
+            new XAttribute("pos", "t"),
+            new XAttribute("align", "ctr"),
+            new XAttribute("overlay", "0")
                     });
                     XElement plotArea = cxChartElement.Element(XName.Get("plotArea", ExtensionChart.CxNs));
                     if (plotArea != null)
-                        plotArea.AddBeforeSelf((object)title);
+                        plotArea.AddBeforeSelf(title);
                     else
-                        cxChartElement.AddFirst((object)title);
+                        cxChartElement.AddFirst(title);
                 }
                 // The old tx is removed before the null check. Assigning null, or a title whose
                 // Xml is null, therefore keeps an empty title element in place.
                 title.Element(XName.Get("tx", ExtensionChart.CxNs))?.Remove();
                 if (value == null || value.Xml == null)
                     return;
-                title.Add((object)value.Xml);
+                title.Add(value.Xml);
             }
         }
 
@@ -311,44 +311,44 @@ namespace Xceed.Document.NET
                     {
                         title = new XElement(XName.Get("title", ExtensionChart.CxNs), new object[3]
                         {
-              (object) new XAttribute((XName) "pos", (object) "t"),
-              (object) new XAttribute((XName) "align", (object) "ctr"),
-              (object) new XAttribute((XName) "overlay", (object) "0")
+              new XAttribute("pos", "t"),
+              new XAttribute("align", "ctr"),
+              new XAttribute("overlay", "0")
                         });
                         XElement plotArea = cxChartElement.Element(XName.Get("plotArea", ExtensionChart.CxNs));
                         if (plotArea != null)
-                            plotArea.AddBeforeSelf((object)title);
+                            plotArea.AddBeforeSelf(title);
                         else
-                            cxChartElement.AddFirst((object)title);
+                            cxChartElement.AddFirst(title);
                     }
                     else
                     {
                         // When an existing title is reused, only missing attributes are filled
                         // with defaults. Values already present are kept.
-                        if (title.Attribute((XName)"pos") == null)
-                            title.Add((object)new XAttribute((XName) "pos", (object) "t"));
-                        if (title.Attribute((XName) "align") == null)
-                            title.Add((object)new XAttribute((XName) "align", (object) "ctr"));
-                        if (title.Attribute((XName)"overlay") == null)
-                            title.Add((object)new XAttribute((XName) "overlay", (object) "0"));
+                        if (title.Attribute("pos") == null)
+                            title.Add(new XAttribute("pos", "t"));
+                        if (title.Attribute("align") == null)
+                            title.Add(new XAttribute("align", "ctr"));
+                        if (title.Attribute("overlay") == null)
+                            title.Add(new XAttribute("overlay", "0"));
                     }
                     XElement tx = title.Element(XName.Get("tx", ExtensionChart.CxNs));
                     if (tx == null)
                     {
                         tx = new XElement(XName.Get("tx", ExtensionChart.CxNs));
                         // tx is placed first inside title, ahead of any other children.
-                        title.AddFirst((object)tx);
+                        title.AddFirst(tx);
                     }
                     XElement txData = tx.Element(XName.Get("txData", ExtensionChart.CxNs));
                     if (txData == null)
                     {
                         txData = new XElement(XName.Get("txData", ExtensionChart.CxNs));
-                        tx.Add((object)txData);
+                        tx.Add(txData);
                     }
                     XElement v = txData.Element(XName.Get("v", ExtensionChart.CxNs));
                     // An empty string is stored as an empty v element, not removed.
                     if (v == null)
-                        txData.Add((object)new XElement(XName.Get("v", ExtensionChart.CxNs), (object)value));
+                        txData.Add(new XElement(XName.Get("v", ExtensionChart.CxNs), value));
                     else
                         v.Value = value;
                 }
@@ -360,7 +360,7 @@ namespace Xceed.Document.NET
             get
             {
                 // A missing title or an unknown pos reads as Top.
-                return (this.GetCxChartElement()?.Element(XName.Get("title", ExtensionChart.CxNs))?.Attribute((XName) "pos")?.Value) switch
+                return (this.GetCxChartElement()?.Element(XName.Get("title", ExtensionChart.CxNs))?.Attribute("pos")?.Value) switch
                 {
                     "l" => TitlePosition.Left,
                     "t" => TitlePosition.Top,
@@ -376,20 +376,20 @@ namespace Xceed.Document.NET
                 if (title == null)
                     return;
                 string str = ExtensionChart.SidePosToString((int)value);
-                title.SetAttributeValue((XName) "pos", (object) str);
+                title.SetAttributeValue("pos", str);
             }
         }
 
         public ElementAlignment TitleAlignment
         {
             // A missing title or an unrecognised align reads as Center.
-            get => ExtensionChart.ParsePosAlign(this.GetCxChartElement()?.Element(XName.Get("title", ExtensionChart.CxNs))?.Attribute((XName) "align")?.Value, ElementAlignment.Center);
+            get => ExtensionChart.ParsePosAlign(this.GetCxChartElement()?.Element(XName.Get("title", ExtensionChart.CxNs))?.Attribute("align")?.Value, ElementAlignment.Center);
             set
             {
                 XElement title = this.GetCxChartElement()?.Element(XName.Get("title", ExtensionChart.CxNs));
                 if (title == null)
                     return;
-                title.SetAttributeValue((XName)"align", (object) ExtensionChart.PosAlignToString(value));
+                title.SetAttributeValue("align", ExtensionChart.PosAlignToString(value));
             }
         }
 
@@ -397,7 +397,7 @@ namespace Xceed.Document.NET
         {
             get
             {
-                string str = this.GetCxChartElement()?.Element(XName.Get("title", ExtensionChart.CxNs))?.Attribute((XName) "overlay")?.Value;
+                string str = this.GetCxChartElement()?.Element(XName.Get("title", ExtensionChart.CxNs))?.Attribute("overlay")?.Value;
                 // True only for "1" or a case-insensitive "true". A missing title or attribute
                 // reads as false.
                 return str == "1" || string.Equals(str, "true", StringComparison.OrdinalIgnoreCase);
@@ -407,7 +407,7 @@ namespace Xceed.Document.NET
                 XElement title = this.GetCxChartElement()?.Element(XName.Get("title", ExtensionChart.CxNs));
                 if (title == null)
                     return;
-                title.SetAttributeValue((XName)"overlay", (object)(value ? "1" : "0"));
+                title.SetAttributeValue("overlay", value ? "1" : "0");
             }
         }
 
@@ -429,11 +429,11 @@ namespace Xceed.Document.NET
                         return;
                     // A new legend is appended as the last child of chart, with pos r, align ctr
                     // and overlay 0.
-                    cxChartElement.Add((object)new XElement(XName.Get("legend", ExtensionChart.CxNs), new object[3]
+                    cxChartElement.Add(new XElement(XName.Get("legend", ExtensionChart.CxNs), new object[3]
                     {
-            (object) new XAttribute((XName) "pos", (object) "r"),
-            (object) new XAttribute((XName) "align", (object) "ctr"),
-            (object) new XAttribute((XName) "overlay", (object) "0")
+            new XAttribute("pos", "r"),
+            new XAttribute("align", "ctr"),
+            new XAttribute("overlay", "0")
                     }));
                 }
                 else
@@ -449,7 +449,7 @@ namespace Xceed.Document.NET
             {
                 // Anything other than l, t or b reads as Right, which matches the default pos of a
                 // new legend. Both a missing legend and pos "r" read as Right.
-                return (this.GetCxChartElement()?.Element(XName.Get("legend", ExtensionChart.CxNs))?.Attribute((XName) "pos")?.Value) switch
+                return (this.GetCxChartElement()?.Element(XName.Get("legend", ExtensionChart.CxNs))?.Attribute("pos")?.Value) switch
                 {
                     "l" => LegendPosition.Left,
                     "t" => LegendPosition.Top,
@@ -466,20 +466,20 @@ namespace Xceed.Document.NET
                 if (legend == null)
                     return;
                 string str = ExtensionChart.SidePosToString((int)value);
-                legend.SetAttributeValue((XName) "pos", (object) str);
+                legend.SetAttributeValue("pos", str);
             }
         }
 
         public ElementAlignment LegendAlignment
         {
-            get => ExtensionChart.ParsePosAlign(this.GetCxChartElement()?.Element(XName.Get("legend", ExtensionChart.CxNs))?.Attribute((XName) "align")?.Value, ElementAlignment.Center);
+            get => ExtensionChart.ParsePosAlign(this.GetCxChartElement()?.Element(XName.Get("legend", ExtensionChart.CxNs))?.Attribute("align")?.Value, ElementAlignment.Center);
             set
             {
                 this.EnsureLegend();
                 XElement legend = this.GetCxChartElement()?.Element(XName.Get("legend", ExtensionChart.CxNs));
                 if (legend == null)
                     return;
-                legend.SetAttributeValue((XName)"align", (object) ExtensionChart.PosAlignToString(value));
+                legend.SetAttributeValue("align", ExtensionChart.PosAlignToString(value));
             }
         }
 
@@ -487,7 +487,7 @@ namespace Xceed.Document.NET
         {
             get
             {
-                string str = this.GetCxChartElement()?.Element(XName.Get("legend", ExtensionChart.CxNs))?.Attribute((XName) "overlay")?.Value;
+                string str = this.GetCxChartElement()?.Element(XName.Get("legend", ExtensionChart.CxNs))?.Attribute("overlay")?.Value;
                 return str == "1" || string.Equals(str, "true", StringComparison.OrdinalIgnoreCase);
             }
             set
@@ -496,7 +496,7 @@ namespace Xceed.Document.NET
                 XElement legend = this.GetCxChartElement()?.Element(XName.Get("legend", ExtensionChart.CxNs));
                 if (legend == null)
                     return;
-                legend.SetAttributeValue((XName)"overlay", (object)(value ? "1" : "0"));
+                legend.SetAttributeValue("overlay", value ? "1" : "0");
             }
         }
 
@@ -506,7 +506,7 @@ namespace Xceed.Document.NET
             {
                 // A missing layoutPr, a missing parentLabelLayout, or any unknown value reads as
                 // Banner.
-                string str = this.GetTargetSeriesElement()?.Element(XName.Get("layoutPr", ExtensionChart.CxNs))?.Element(XName.Get("parentLabelLayout", ExtensionChart.CxNs))?.Attribute((XName)"val")?.Value;
+                string str = this.GetTargetSeriesElement()?.Element(XName.Get("layoutPr", ExtensionChart.CxNs))?.Element(XName.Get("parentLabelLayout", ExtensionChart.CxNs))?.Attribute("val")?.Value;
                 if (str == "none")
                     return ParentLabelLayout.None;
                 return str == "overlapping" ? ParentLabelLayout.Overlapping : ParentLabelLayout.Banner;
@@ -524,16 +524,16 @@ namespace Xceed.Document.NET
                     layoutPr = new XElement(XName.Get("layoutPr", ExtensionChart.CxNs));
                     XElement dataId = targetSeriesElement.Element(XName.Get("dataId", ExtensionChart.CxNs));
                     if (dataId != null)
-                        dataId.AddAfterSelf((object)layoutPr);
+                        dataId.AddAfterSelf(layoutPr);
                     else
-                        targetSeriesElement.Add((object)layoutPr);
+                        targetSeriesElement.Add(layoutPr);
                 }
                 XElement parentLabelLayout = layoutPr.Element(XName.Get("parentLabelLayout", ExtensionChart.CxNs));
                 if (parentLabelLayout == null)
                 {
                     parentLabelLayout = new XElement(XName.Get("parentLabelLayout", ExtensionChart.CxNs));
                     // parentLabelLayout is placed first inside layoutPr.
-                    layoutPr.AddFirst((object)parentLabelLayout);
+                    layoutPr.AddFirst(parentLabelLayout);
                 }
                 string str;
                 switch (value)
@@ -549,7 +549,7 @@ namespace Xceed.Document.NET
                         str = "banner";
                         break;
                 }
-                parentLabelLayout.SetAttributeValue((XName)"val", (object)str);
+                parentLabelLayout.SetAttributeValue("val", str);
             }
         }
 
@@ -574,7 +574,7 @@ namespace Xceed.Document.NET
         public string DataLabelsNumberFormat
         {
             // Returns null when there is no numFmt or no formatCode.
-            get => this.GetTargetSeriesElement()?.Element(XName.Get("dataLabels", ExtensionChart.CxNs))?.Element(XName.Get("numFmt", ExtensionChart.CxNs))?.Attribute((XName) "formatCode")?.Value;
+            get => this.GetTargetSeriesElement()?.Element(XName.Get("dataLabels", ExtensionChart.CxNs))?.Element(XName.Get("numFmt", ExtensionChart.CxNs))?.Attribute("formatCode")?.Value;
             set
             {
                 XElement dataLabels = this.EnsureDataLabels();
@@ -593,9 +593,9 @@ namespace Xceed.Document.NET
                     {
                         numFmt = new XElement(XName.Get("numFmt", ExtensionChart.CxNs));
                         // numFmt is placed first inside dataLabels.
-                        dataLabels.AddFirst((object)numFmt);
+                        dataLabels.AddFirst(numFmt);
                     }
-                    numFmt.SetAttributeValue((XName) "formatCode", (object) value);
+                    numFmt.SetAttributeValue("formatCode", value);
                 }
             }
         }
@@ -604,7 +604,7 @@ namespace Xceed.Document.NET
         {
             get
             {
-                string str = this.GetTargetSeriesElement()?.Element(XName.Get("dataLabels", ExtensionChart.CxNs))?.Element(XName.Get("numFmt", ExtensionChart.CxNs))?.Attribute((XName) "sourceLinked")?.Value;
+                string str = this.GetTargetSeriesElement()?.Element(XName.Get("dataLabels", ExtensionChart.CxNs))?.Element(XName.Get("numFmt", ExtensionChart.CxNs))?.Attribute("sourceLinked")?.Value;
                 // A missing sourceLinked attribute reads as linked (true). This includes the case
                 // where there is no numFmt at all.
                 return str == null || str == "1" || string.Equals(str, "true", StringComparison.OrdinalIgnoreCase);
@@ -619,10 +619,10 @@ namespace Xceed.Document.NET
                 {
                     // numFmt cannot be created without a format code, so a new one gets formatCode
                     // "General" to carry sourceLinked.
-                    numFmt = new XElement(XName.Get("numFmt", ExtensionChart.CxNs), (object)new XAttribute((XName) "formatCode", (object) "General"));
-                    dataLabels.AddFirst((object)numFmt);
+                    numFmt = new XElement(XName.Get("numFmt", ExtensionChart.CxNs), new XAttribute("formatCode", "General"));
+                    dataLabels.AddFirst(numFmt);
                 }
-                numFmt.SetAttributeValue((XName)"sourceLinked", (object)(value ? "1" : "0"));
+                numFmt.SetAttributeValue("sourceLinked", value ? "1" : "0");
             }
         }
 
@@ -648,7 +648,7 @@ namespace Xceed.Document.NET
                     {
                         separator = new XElement(XName.Get("separator", ExtensionChart.CxNs));
                         // separator is appended last, after visibility and any other children.
-                        dataLabels.Add((object)separator);
+                        dataLabels.Add(separator);
                     }
                     separator.Value = value;
                 }
@@ -660,7 +660,7 @@ namespace Xceed.Document.NET
             get
             {
                 // True only for "1" or a case-insensitive "true".
-                string str = this.GetTargetSeriesElement()?.Attribute((XName) "hidden")?.Value;
+                string str = this.GetTargetSeriesElement()?.Attribute("hidden")?.Value;
                 return str == "1" || string.Equals(str, "true", StringComparison.OrdinalIgnoreCase);
             }
             set
@@ -668,7 +668,7 @@ namespace Xceed.Document.NET
                 XElement targetSeriesElement = this.GetTargetSeriesElement();
                 if (targetSeriesElement == null)
                     return;
-                targetSeriesElement.SetAttributeValue((XName)"hidden", (object)(value ? "1" : "0"));
+                targetSeriesElement.SetAttributeValue("hidden", value ? "1" : "0");
             }
         }
 
@@ -689,9 +689,9 @@ namespace Xceed.Document.NET
                     plotSurface = new XElement(XName.Get("plotSurface", ExtensionChart.CxNs));
                     XElement series = regionElement.Element(XName.Get("series", ExtensionChart.CxNs));
                     if (series != null)
-                        series.AddBeforeSelf((object)plotSurface);
+                        series.AddBeforeSelf(plotSurface);
                     else
-                        regionElement.AddFirst((object)plotSurface);
+                        regionElement.AddFirst(plotSurface);
                 }
                 XName name = XName.Get("spPr", "http://schemas.openxmlformats.org/drawingml/2006/main");
                 // The old spPr is removed before the new XML is parsed. Malformed XML makes
@@ -700,7 +700,7 @@ namespace Xceed.Document.NET
                 // Null or whitespace-only input simply clears the spPr.
                 if (string.IsNullOrWhiteSpace(value))
                     return;
-                plotSurface.Add((object)XElement.Parse(value));
+                plotSurface.Add(XElement.Parse(value));
             }
         }
 
@@ -721,9 +721,9 @@ namespace Xceed.Document.NET
                 // there is no cx:chart.
                 XElement cxChartElement = this.ExternalXml.Element(XName.Get("chart", ExtensionChart.CxNs));
                 if (cxChartElement != null)
-                    cxChartElement.AddAfterSelf((object)spPr);
+                    cxChartElement.AddAfterSelf(spPr);
                 else
-                    this.ExternalXml.Add((object)spPr);
+                    this.ExternalXml.Add(spPr);
             }
         }
 
@@ -746,9 +746,9 @@ namespace Xceed.Document.NET
                 // is no tx.
                 XElement tx = targetSeriesElement.Element(XName.Get("tx", ExtensionChart.CxNs));
                 if (tx != null)
-                    tx.AddAfterSelf((object)spPr);
+                    tx.AddAfterSelf(spPr);
                 else
-                    targetSeriesElement.AddFirst((object)spPr);
+                    targetSeriesElement.AddFirst(spPr);
             }
         }
 
@@ -762,7 +762,7 @@ namespace Xceed.Document.NET
             XElement targetSeriesElement = this.GetTargetSeriesElement();
             if (targetSeriesElement == null)
                 return;
-            XElement dataPt = targetSeriesElement.Elements(XName.Get("dataPt", ExtensionChart.CxNs)).FirstOrDefault<XElement>((Func<XElement, bool>)(e => (string)e.Attribute((XName) "idx") == pointIndex.ToString()));
+            XElement dataPt = targetSeriesElement.Elements(XName.Get("dataPt", ExtensionChart.CxNs)).FirstOrDefault<XElement>(e => (string)e.Attribute("idx") == pointIndex.ToString());
             if (string.IsNullOrWhiteSpace(spPrXml))
             {
                 dataPt?.Remove();
@@ -771,26 +771,26 @@ namespace Xceed.Document.NET
             {
                 if (dataPt == null)
                 {
-                    dataPt = new XElement(XName.Get("dataPt", ExtensionChart.CxNs), (object)new XAttribute((XName) "idx", (object) pointIndex));
+                    dataPt = new XElement(XName.Get("dataPt", ExtensionChart.CxNs), new XAttribute("idx", (object) pointIndex));
                     // A new dataPt goes before dataLabels, or else before dataId. With neither
                     // present, it goes before the last existing dataPt, so points are not kept
                     // sorted by idx. It is appended only when the series has none of these.
                     if ((targetSeriesElement.Element(XName.Get("dataLabels", ExtensionChart.CxNs)) ?? targetSeriesElement.Element(XName.Get("dataId", ExtensionChart.CxNs)) ?? targetSeriesElement.Elements(XName.Get("dataPt", ExtensionChart.CxNs)).LastOrDefault<XElement>()) is XElement anchor)
-                        anchor.AddBeforeSelf((object)dataPt);
+                        anchor.AddBeforeSelf(dataPt);
                     else
-                        targetSeriesElement.Add((object)dataPt);
+                        targetSeriesElement.Add(dataPt);
                 }
                 XName name = XName.Get("spPr", "http://schemas.openxmlformats.org/drawingml/2006/main");
                 // Only spPr is replaced. Other children of an existing dataPt are kept.
                 dataPt.Element(name)?.Remove();
-                dataPt.Add((object)XElement.Parse(spPrXml));
+                dataPt.Add(XElement.Parse(spPrXml));
             }
         }
 
         /// <summary>
         /// Same as passing null: the whole dataPt for this index is removed.
         /// </summary>
-        public void ClearDataPointShapeProperties(uint pointIndex) => this.SetDataPointShapeProperties(pointIndex, (string)null);
+        public void ClearDataPointShapeProperties(uint pointIndex) => this.SetDataPointShapeProperties(pointIndex, null);
 
         public uint? SeriesFormatIndex
         {
@@ -798,7 +798,7 @@ namespace Xceed.Document.NET
             {
                 uint result;
                 // A missing or non-numeric formatIdx, including a negative number, reads as null.
-                return uint.TryParse(this.GetTargetSeriesElement()?.Attribute((XName) "formatIdx")?.Value, out result) ? new uint?(result) : new uint?();
+                return uint.TryParse(this.GetTargetSeriesElement()?.Attribute("formatIdx")?.Value, out result) ? new uint?(result) : new uint?();
             }
             set
             {
@@ -807,9 +807,9 @@ namespace Xceed.Document.NET
                     return;
                 // Null removes the attribute instead of writing an empty value.
                 if (value.HasValue)
-                    targetSeriesElement.SetAttributeValue((XName)"formatIdx", (object) value.Value);
+                    targetSeriesElement.SetAttributeValue("formatIdx", (object) value.Value);
                 else
-                    targetSeriesElement.Attribute((XName)"formatIdx")?.Remove();
+                    targetSeriesElement.Attribute("formatIdx")?.Remove();
             }
         }
 
