@@ -29,7 +29,7 @@ namespace Xceed.Document.NET
         return childComments.First(c => c.Id == comment.Id);
       }
 
-      this.Xml.Add((object) comment.Xml);
+      this.Xml.Add(comment.Xml);
       return comment;
     }
 

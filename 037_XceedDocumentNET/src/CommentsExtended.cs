@@ -36,7 +36,7 @@ namespace Xceed.Document.NET
 
         // New entries always start unresolved, with done set to "0".
         xElement.Add(new XAttribute(Document.w15 + "done", "0"));
-        this.Xml.Add((object) xElement);
+        this.Xml.Add(xElement);
       }
     }
 

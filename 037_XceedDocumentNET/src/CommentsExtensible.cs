@@ -178,7 +178,7 @@ namespace Xceed.Document.NET
                 ))));
         }
 
-        this.Xml.Add((object) commentElement1);
+        this.Xml.Add(commentElement1);
       }
     }
 

@@ -44,7 +44,7 @@ namespace Xceed.Document.NET
       // nothing.
       if (!(this.Xml?.Elements(Document.w16cid + "commentId").Any(e => (string)e.Attribute(Document.w16cid + "paraId") == comment.ParaId) ?? true))
       {
-        this.Xml.Add((object) new XElement(Document.w16cid + "commentId", 
+        this.Xml.Add(new XElement(Document.w16cid + "commentId", 
           new XAttribute(Document.w16cid + "paraId", comment.ParaId), 
           new XAttribute(Document.w16cid + "durableId", comment.DurableId)));
       }

@@ -33,13 +33,13 @@ namespace Xceed.Document.NET
 
       m_personList.Add(person);
 
-      this.Xml.Add((object)new XElement(Document.w15 + "person", new object[2]
+      this.Xml.Add(new XElement(Document.w15 + "person", new object[2]
         {
-              new XAttribute(Document.w15 + "author", (object) person.Author),
+              new XAttribute(Document.w15 + "author", person.Author),
               new XElement(Document.w15 + "presenceInfo", new object[2]
               {
-                      new XAttribute(Document.w15 + "providerId", (object) person.ProviderId),
-                      new XAttribute(Document.w15 + "userId", (object) person.UserId)
+                      new XAttribute(Document.w15 + "providerId", person.ProviderId),
+                      new XAttribute(Document.w15 + "userId", person.UserId)
               })
         }));
 
