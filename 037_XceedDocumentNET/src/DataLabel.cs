@@ -37,7 +37,7 @@ namespace Xceed.Document.NET
           idx = new XElement( XName.Get( "idx", _ns.NamespaceName ) );
           DataLabelsBase.PlaceInOrder( Xml, idx, DataLabelsBase.DLblOrder );
         }
-        idx.SetAttributeValue( (XName)"val", value.ToString( CultureInfo.InvariantCulture ) );
+        idx.SetAttributeValue( "val", value.ToString( CultureInfo.InvariantCulture ) );
       }
     }
 
@@ -47,7 +47,7 @@ namespace Xceed.Document.NET
       get
       {
         var del = Xml.Element( XName.Get( "delete", _ns.NamespaceName ) );
-        return del != null && (string)del.Attribute( (XName)"val" ) == "1";
+        return del != null && (string)del.Attribute( "val" ) == "1";
       }
       set
       {
@@ -62,7 +62,7 @@ namespace Xceed.Document.NET
               child.Remove();
           }
           var del2 = new XElement( XName.Get( "delete", _ns.NamespaceName ),
-              new XAttribute( (XName)"val", "1" ) );
+              new XAttribute( "val", "1" ) );
           DataLabelsBase.PlaceInOrder( Xml, del2, DataLabelsBase.DLblOrder );
         }
         else
@@ -81,7 +81,7 @@ namespace Xceed.Document.NET
             existing = DataLabelsBase.PlaceInOrder( Xml,
                 new XElement( XName.Get( "delete", _ns.NamespaceName ) ),
                 DataLabelsBase.DLblOrder );
-          existing.SetAttributeValue( (XName)"val", "0" );
+          existing.SetAttributeValue( "val", "0" );
         }
       }
     }
@@ -132,7 +132,7 @@ namespace Xceed.Document.NET
                 new XElement( XName.Get( "lstStyle", aXml ) ),
                 new XElement( XName.Get( "p", aXml ),
                     new XElement( XName.Get( "r", aXml ),
-                        new XElement( XName.Get( "rPr", aXml ), new XAttribute( (XName)"lang", "en-US" ) ),
+                        new XElement( XName.Get( "rPr", aXml ), new XAttribute( "lang", "en-US" ) ),
                         new XElement( XName.Get( "t", aXml ), value ) ) ) ) );
         DataLabelsBase.PlaceInOrder( Xml, tx, DataLabelsBase.DLblOrder );
       }
@@ -144,7 +144,7 @@ namespace Xceed.Document.NET
       get
       {
         return Xml.Element( XName.Get( "numFmt", _ns.NamespaceName ) )?
-            .Attribute( (XName)"formatCode" )?.Value;
+            .Attribute( "formatCode" )?.Value;
       }
       set
       {
@@ -156,9 +156,9 @@ namespace Xceed.Document.NET
           return;
         }
         var numFmt = EnsureGroupChild( "numFmt" );
-        numFmt.SetAttributeValue( (XName)"formatCode", value );
+        numFmt.SetAttributeValue( "formatCode", value );
         // sourceLinked "0" keeps the given code from being replaced by the source cell format.
-        numFmt.SetAttributeValue( (XName)"sourceLinked", "0" );
+        numFmt.SetAttributeValue( "sourceLinked", "0" );
       }
     }
 
@@ -226,13 +226,13 @@ namespace Xceed.Document.NET
       var layout = new XElement( XName.Get( "layout", _ns.NamespaceName ),
           new XElement( XName.Get( "manualLayout", _ns.NamespaceName ),
               new XElement( XName.Get( "xMode", _ns.NamespaceName ),
-                  new XAttribute( (XName)"val", "edge" ) ),
+                  new XAttribute( "val", "edge" ) ),
               new XElement( XName.Get( "yMode", _ns.NamespaceName ),
-                  new XAttribute( (XName)"val", "edge" ) ),
+                  new XAttribute( "val", "edge" ) ),
               new XElement( XName.Get( "x", _ns.NamespaceName ),
-                  new XAttribute( (XName)"val", x.ToString( inv ) ) ),
+                  new XAttribute( "val", x.ToString( inv ) ) ),
               new XElement( XName.Get( "y", _ns.NamespaceName ),
-                  new XAttribute( (XName)"val", y.ToString( inv ) ) ) ) );
+                  new XAttribute( "val", y.ToString( inv ) ) ) ) );
       DataLabelsBase.PlaceInOrder( Xml, layout, DataLabelsBase.DLblOrder );
     }
 
@@ -242,7 +242,7 @@ namespace Xceed.Document.NET
     internal static int ReadIndex( XElement dLbl )
     {
       if( !int.TryParse( dLbl.Element( XName.Get( "idx", dLbl.Name.NamespaceName ) )?
-              .Attribute( (XName)"val" )?.Value,
+              .Attribute( "val" )?.Value,
           NumberStyles.Integer, CultureInfo.InvariantCulture, out int idx ) )
         return -1;
       return idx;
@@ -288,12 +288,12 @@ namespace Xceed.Document.NET
     {
       var el = Xml.Element( XName.Get( elementName, _ns.NamespaceName ) );
       // A missing element reads as false, and so does any val other than "1", such as "true".
-      return el != null && (string)el.Attribute( (XName)"val" ) == "1";
+      return el != null && (string)el.Attribute( "val" ) == "1";
     }
 
     private void SetBoolValue( string elementName, bool value )
     {
-      EnsureGroupChild( elementName ).SetAttributeValue( (XName)"val", value ? "1" : "0" );
+      EnsureGroupChild( elementName ).SetAttributeValue( "val", value ? "1" : "0" );
     }
   }
 

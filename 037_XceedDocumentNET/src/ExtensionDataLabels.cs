@@ -31,7 +31,7 @@ namespace Xceed.Document.NET
       {
         if( !value.HasValue )
         {
-          Xml.Attribute( (XName)"pos" )?.Remove();
+          Xml.Attribute( "pos" )?.Remove();
           return;
         }
         XElementHelpers.SetValueFromEnum<DataLabelPositionType?>( Xml, value, "pos" );
@@ -105,7 +105,7 @@ namespace Xceed.Document.NET
       get
       {
         return Xml.Element( XName.Get( "numFmt", _ns.NamespaceName ) )?
-            .Attribute( (XName)"formatCode" )?.Value;
+            .Attribute( "formatCode" )?.Value;
       }
       set
       {
@@ -115,8 +115,8 @@ namespace Xceed.Document.NET
           return;
         }
         var numFmt = EnsureChild( "numFmt" );
-        numFmt.SetAttributeValue( (XName)"formatCode", value );
-        numFmt.SetAttributeValue( (XName)"sourceLinked", "0" );
+        numFmt.SetAttributeValue( "formatCode", value );
+        numFmt.SetAttributeValue( "sourceLinked", "0" );
       }
     }
 
@@ -174,7 +174,7 @@ namespace Xceed.Document.NET
         return;
 
       var hidden = new XElement( XName.Get( "dataLabelHidden", _ns.NamespaceName ),
-          new XAttribute( (XName)"idx", index.ToString( CultureInfo.InvariantCulture ) ) );
+          new XAttribute( "idx", index.ToString( CultureInfo.InvariantCulture ) ) );
       // append: false is passed when adding per-point entries; ordering is handled by PlaceInOrder
       // using CxDataLabelsOrder.
       PlaceInOrder( Xml, hidden, CxDataLabelsOrder, append: false );
@@ -201,7 +201,7 @@ namespace Xceed.Document.NET
         return new ExtensionDataLabel( existing, _ns );
 
       var el = new XElement( XName.Get( "dataLabel", _ns.NamespaceName ),
-          new XAttribute( (XName)"idx", index.ToString( CultureInfo.InvariantCulture ) ) );
+          new XAttribute( "idx", index.ToString( CultureInfo.InvariantCulture ) ) );
       PlaceInOrder( Xml, el, CxDataLabelsOrder, append: false );
       return new ExtensionDataLabel( el, _ns );
     }
@@ -256,7 +256,7 @@ namespace Xceed.Document.NET
     /// </summary>
     private int ReadIdxAttr( XElement element )
     {
-      if( !int.TryParse( element.Attribute( (XName)"idx" )?.Value,
+      if( !int.TryParse( element.Attribute( "idx" )?.Value,
           NumberStyles.Integer, CultureInfo.InvariantCulture, out int idx ) )
         return -1;
       return idx;
@@ -264,7 +264,7 @@ namespace Xceed.Document.NET
 
     private bool? GetBoolAttribute( XElement element, string name )
     {
-      var attr = element.Attribute( (XName)name );
+      var attr = element.Attribute( name );
       // A missing attribute yields null, meaning unset; only "1" reads as true.
       return attr == null ? (bool?)null : attr.Value == "1";
     }
@@ -274,7 +274,7 @@ namespace Xceed.Document.NET
       // Null leaves the attribute alone; along with the RemoveAttributes call before it, unset
       // flags are omitted.
       if( value.HasValue )
-        element.SetAttributeValue( (XName)name, value.Value ? "1" : "0" );
+        element.SetAttributeValue( name, value.Value ? "1" : "0" );
     }
 
     private static XElement CreateExtensionDataLabelsXml( XNamespace ns )
@@ -325,12 +325,12 @@ namespace Xceed.Document.NET
     {
       get
       {
-        if( !int.TryParse( Xml.Attribute( (XName)"idx" )?.Value,
+        if( !int.TryParse( Xml.Attribute( "idx" )?.Value,
             NumberStyles.Integer, CultureInfo.InvariantCulture, out int idx ) )
           return -1;
         return idx;
       }
-      set { Xml.SetAttributeValue( (XName)"idx", value.ToString( CultureInfo.InvariantCulture ) ); }
+      set { Xml.SetAttributeValue( "idx", value.ToString( CultureInfo.InvariantCulture ) ); }
     }
 
     /// <summary>Per-datapoint number format; null removes it.</summary>
@@ -339,7 +339,7 @@ namespace Xceed.Document.NET
       get
       {
         return Xml.Element( XName.Get( "numFmt", _ns.NamespaceName ) )?
-            .Attribute( (XName)"formatCode" )?.Value;
+            .Attribute( "formatCode" )?.Value;
       }
       set
       {
@@ -349,8 +349,8 @@ namespace Xceed.Document.NET
           return;
         }
         var numFmt = EnsureChild( "numFmt" );
-        numFmt.SetAttributeValue( (XName)"formatCode", value );
-        numFmt.SetAttributeValue( (XName)"sourceLinked", "0" );
+        numFmt.SetAttributeValue( "formatCode", value );
+        numFmt.SetAttributeValue( "sourceLinked", "0" );
       }
     }
 
@@ -387,11 +387,11 @@ namespace Xceed.Document.NET
         // object are dropped.
         vis.RemoveAttributes();
         if( value.SeriesName.HasValue )
-          vis.SetAttributeValue( (XName)"seriesName", value.SeriesName.Value ? "1" : "0" );
+          vis.SetAttributeValue( "seriesName", value.SeriesName.Value ? "1" : "0" );
         if( value.CategoryName.HasValue )
-          vis.SetAttributeValue( (XName)"categoryName", value.CategoryName.Value ? "1" : "0" );
+          vis.SetAttributeValue( "categoryName", value.CategoryName.Value ? "1" : "0" );
         if( value.Value.HasValue )
-          vis.SetAttributeValue( (XName)"value", value.Value.Value ? "1" : "0" );
+          vis.SetAttributeValue( "value", value.Value.Value ? "1" : "0" );
       }
     }
 
