@@ -28,7 +28,7 @@ namespace Xceed.Document.NET
         {
           // The attribute has no namespace, unlike the signer and instruction attributes, which
           // use the "o" namespace.
-          string value = itemToProcess.GetAttribute( (XName)"allowcomments");
+          string value = itemToProcess.GetAttribute( "allowcomments");
           if( !string.IsNullOrEmpty( value ) )
             return bool.Parse( value );
         }
@@ -44,7 +44,7 @@ namespace Xceed.Document.NET
         // If there is no signatureline element, the setter does nothing. The value is then lost,
         // and the getter still returns its default.
         if( itemToProcess != null)
-          itemToProcess.SetAttributeValue( (XName)"allowcomments", value.ToString() );
+          itemToProcess.SetAttributeValue( "allowcomments", value.ToString() );
       }
     }
 
@@ -59,7 +59,7 @@ namespace Xceed.Document.NET
 
         if( itemToProcess != null )
         {
-          string value = itemToProcess.GetAttribute( (XName)"id" );
+          string value = itemToProcess.GetAttribute( "id" );
           // The value is stored wrapped in braces. Guid.Parse accepts the braced form, so the
           // getter reads back what the setter wrote.
           if( !string.IsNullOrEmpty( value ) )
@@ -74,7 +74,7 @@ namespace Xceed.Document.NET
         var itemToProcess = Xml.Descendants( XName.Get("signatureline", Document.o.NamespaceName)).FirstOrDefault();
 
         if( itemToProcess != null )
-          itemToProcess.SetAttributeValue( (XName)"id", "{" + value.ToString() + "}" );
+          itemToProcess.SetAttributeValue( "id", "{" + value.ToString() + "}" );
       }
     }
 
@@ -138,7 +138,7 @@ namespace Xceed.Document.NET
 
         if( itemToProcess != null)
         {
-          string value = itemToProcess.GetAttribute( (XName)"showsigndate");
+          string value = itemToProcess.GetAttribute( "showsigndate");
           if( !string.IsNullOrEmpty( value ) )
             return bool.Parse( value );
         }
@@ -151,7 +151,7 @@ namespace Xceed.Document.NET
         var itemToProcess = Xml.Descendants( XName.Get( "signatureline", Document.o.NamespaceName)).FirstOrDefault();
 
         if( itemToProcess != null)
-          itemToProcess.SetAttributeValue( (XName)"showsigndate", value.ToString() );
+          itemToProcess.SetAttributeValue( "showsigndate", value.ToString() );
       }
     }
 
@@ -257,7 +257,7 @@ namespace Xceed.Document.NET
 
           // Only the "Object" child whose Id is "idOfficeObject" is searched for the SetupID.
           // Signature parts without that object are skipped.
-          var xmlElement = partDoc.Root.Elements(XName.Get("Object", Document.d.NamespaceName)).Where( obj => obj.GetAttribute( (XName)"Id") == "idOfficeObject").FirstOrDefault();
+          var xmlElement = partDoc.Root.Elements(XName.Get("Object", Document.d.NamespaceName)).Where( obj => obj.GetAttribute( "Id") == "idOfficeObject").FirstOrDefault();
 
           if( xmlElement != null )
           {

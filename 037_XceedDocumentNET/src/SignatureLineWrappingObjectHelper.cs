@@ -237,7 +237,7 @@ namespace Xceed.Document.NET
 
           // Setting the attribute to null removes wrapcoords, so an inline line keeps no polygon
           // from an earlier tight or through style.
-          cleanshape.SetAttributeValue( (XName)"wrapcoords", null );
+          cleanshape.SetAttributeValue( "wrapcoords", null );
 
           //save space in the ut by removing the eliments
           return;
@@ -256,9 +256,9 @@ namespace Xceed.Document.NET
             //if this is not done the picture will not show and text will be displayed over the picture
             this.AddToStyle( "z-index", MaxZIndex );
 
-            wrapInfo.SetAttributeValue( (XName)"type", (object)"square" );
+            wrapInfo.SetAttributeValue( "type", "square" );
             // The side value is the enum member name as written by ToString.
-            wrapInfo.SetAttributeValue( (XName)"side", (object)this.WrapTextPosition.ToString() );
+            wrapInfo.SetAttributeValue( "side", this.WrapTextPosition.ToString() );
             break;
 
           case Xceed.Document.NET.WrapStyle.WrapTopAndBottom:
@@ -266,31 +266,31 @@ namespace Xceed.Document.NET
             //if this is not done the picture will not show and text will be displayed over the picture
             this.AddToStyle( "z-index", MaxZIndex );
 
-            wrapInfo.SetAttributeValue( (XName)"type", (object)"topAndBottom" );
+            wrapInfo.SetAttributeValue( "type", "topAndBottom" );
             break;
 
           case Xceed.Document.NET.WrapStyle.WrapTight:
             //adding the z-index in back to push the picture behind the text around it
             this.AddToStyle( "z-index", MinZIndex );
 
-            wrapInfo.SetAttributeValue( (XName)"type", (object)"tight" );
+            wrapInfo.SetAttributeValue( "type", "tight" );
 
             //create the wrapping coordinate from the poly gone
-            cleanshape.SetAttributeValue( (XName)"wrapcoords", (object)this.CreateWrapPolygonString() );
+            cleanshape.SetAttributeValue( "wrapcoords", this.CreateWrapPolygonString() );
 
-            wrapInfo.SetAttributeValue( (XName)"side", (object)this.WrapTextPosition.ToString() );
+            wrapInfo.SetAttributeValue( "side", this.WrapTextPosition.ToString() );
             break;
 
           case Xceed.Document.NET.WrapStyle.WrapThrough:
             //adding the z-index in back to push the picture behind the text around it
             this.AddToStyle( "z-index", MinZIndex );
 
-            wrapInfo.SetAttributeValue( (XName)"type", (object)"through" );
+            wrapInfo.SetAttributeValue( "type", "through" );
 
             //create the wrapping coordinate from the poly gone
-            cleanshape.SetAttributeValue( (XName)"wrapcoords", (object)this.CreateWrapPolygonString() );
+            cleanshape.SetAttributeValue( "wrapcoords", this.CreateWrapPolygonString() );
 
-            wrapInfo.SetAttributeValue( (XName)"side", (object)this.WrapTextPosition.ToString() );
+            wrapInfo.SetAttributeValue( "side", this.WrapTextPosition.ToString() );
             break;
 
           case Xceed.Document.NET.WrapStyle.WrapInFrontOfText:
@@ -351,7 +351,7 @@ namespace Xceed.Document.NET
 
       if( shape != null )
       {
-        string styleValue = shape.GetAttribute( (XName)"style" );
+        string styleValue = shape.GetAttribute( "style" );
 
         //only change the style if it is not empty
         if( !string.IsNullOrEmpty( styleValue ) )
@@ -375,7 +375,7 @@ namespace Xceed.Document.NET
               styleValue = styleValue.Replace( foundTag, newTagValue );
           }
 
-          shape.SetAttributeValue( (XName)"style", (object)styleValue );
+          shape.SetAttributeValue( "style", styleValue );
         }
       }
     }
@@ -387,7 +387,7 @@ namespace Xceed.Document.NET
 
       if( shape != null )
       {
-        string styleValue = shape.GetAttribute( (XName)"style" );
+        string styleValue = shape.GetAttribute( "style" );
 
         //only do something if the string has something
         if( !string.IsNullOrEmpty( styleValue ) )
@@ -416,7 +416,7 @@ namespace Xceed.Document.NET
               styleValue = styleValue.Replace( foundTag + ";", String.Empty );
             }
 
-            shape.SetAttributeValue( (XName)"style", (object)styleValue );
+            shape.SetAttributeValue( "style", styleValue );
           }
         }
       }
