@@ -149,7 +149,7 @@ namespace Xceed.Document.NET
       var commentExElement = this.Xml?.Elements(Document.w16cex + "commentExtensible").FirstOrDefault(e => e.Attribute(Document.w16cex + "durableId")?.Value.ToString() == comment.DurableId);
       if (commentExElement is null) 
       {
-        XElement commentElement1 = new XElement(Document.w16cex + "commentExtensible", 
+        XElement commentElement = new XElement(Document.w16cex + "commentExtensible", 
           new XAttribute(Document.w16cex + "durableId", comment.DurableId), 
           new XAttribute(Document.w16cex + "dateUtc", comment.Date.ToString("yyyy-MM-ddTHH:mm:ssZ"))
           );
@@ -157,7 +157,7 @@ namespace Xceed.Document.NET
         // extLst is omitted entirely when the comment has no reactions.
         if (comment.Reactions.Count > 0)
         {
-          commentElement1.Add(
+          commentElement.Add(
             new XElement(Document.w16cex + "extLst", 
               new XElement(Document.w16 + "ext", 
                 new XAttribute(Document.w16 + "uri", "{CE6994B0-6A32-4C9F-8C6B-6E91EDA988CE}"), 
@@ -178,7 +178,7 @@ namespace Xceed.Document.NET
                 ))));
         }
 
-        this.Xml.Add(commentElement1);
+        this.Xml.Add(commentElement);
       }
     }
 
