@@ -61,9 +61,9 @@ namespace Xceed.Document.NET
             if( local != "idx" && local != "extLst" )
               child.Remove();
           }
-          var del2 = new XElement( XName.Get( "delete", _ns.NamespaceName ),
+          var del = new XElement( XName.Get( "delete", _ns.NamespaceName ),
               new XAttribute( "val", "1" ) );
-          DataLabelsBase.PlaceInOrder( Xml, del2, DataLabelsBase.DLblOrder );
+          DataLabelsBase.PlaceInOrder( Xml, del, DataLabelsBase.DLblOrder );
         }
         else
         {
