@@ -178,14 +178,14 @@ public class Comment : Container
                 return;
             }
 
-            XElement xElement = xml.Descendants(Document.w + "t")?.FirstOrDefault();
-            if (xElement == null)
+            XElement textElement = xml.Descendants(Document.w + "t")?.FirstOrDefault();
+            if (textElement == null)
             {
                 xml.Element(Document.w + "p")?.Add(new XElement(Document.w + "r", new XElement(Document.w + "t", value)));
             }
             else
             {
-                xElement.Value = value;
+                textElement.Value = value;
             }
         }
     }
@@ -255,8 +255,8 @@ public class Comment : Container
             throw new ArgumentNullException("document or paragraph or xml cannot be null.");
         }
 
-        XAttribute xAttribute = xml?.Attribute(Document.w + "id");
-        if (xAttribute != null && int.TryParse(xAttribute.Value, out var id))
+        XAttribute idAttribute = xml?.Attribute(Document.w + "id");
+        if (idAttribute != null && int.TryParse(idAttribute.Value, out var id))
         {
             Id = id;
         }
@@ -373,16 +373,16 @@ public class Comment : Container
         {
             // The new Rsid is recorded in the settings rsids list once; an existing matching entry
             // is not repeated.
-            XElement xElement = settings.Root.Element(XName.Get("rsids", Document.w.NamespaceName));
-            if (xElement == null)
+            XElement rsids = settings.Root.Element(XName.Get("rsids", Document.w.NamespaceName));
+            if (rsids == null)
             {
-                xElement = new XElement(new XElement(XName.Get("rsids", Document.w.NamespaceName)));
-                settings.Root.Add(xElement);
+                rsids = new XElement(new XElement(XName.Get("rsids", Document.w.NamespaceName)));
+                settings.Root.Add(rsids);
             }
 
-            if (!xElement.Elements(XName.Get("rsid", Document.w.NamespaceName)).Any((XElement e) => (string)e.Attribute(XName.Get("val", Document.w.NamespaceName)) == Rsid))
+            if (!rsids.Elements(XName.Get("rsid", Document.w.NamespaceName)).Any((XElement e) => (string)e.Attribute(XName.Get("val", Document.w.NamespaceName)) == Rsid))
             {
-                xElement.Add(new XElement(XName.Get("rsid", Document.w.NamespaceName), new XAttribute(XName.Get("val", Document.w.NamespaceName), Rsid)));
+                rsids.Add(new XElement(XName.Get("rsid", Document.w.NamespaceName), new XAttribute(XName.Get("val", Document.w.NamespaceName), Rsid)));
             }
         }
 
@@ -578,9 +578,9 @@ public class Comment : Container
         }
 
         EndingParagraph = endParagraph;
-        Action<XElement> splitRun = delegate(XElement xElement)
+        Action<XElement> splitRun = delegate(XElement run)
         {
-            xElement.AddBeforeSelf(new XElement(Document.w + "commentRangeEnd", new XAttribute(Document.w + "id", Id)), CreateCommentReferenceRun());
+            run.AddBeforeSelf(new XElement(Document.w + "commentRangeEnd", new XAttribute(Document.w + "id", Id)), CreateCommentReferenceRun());
         };
         // The range end and reference run are placed before the run found at the character index.
         endParagraph.SplitRuns(index, 3, splitRun, null);
@@ -622,10 +622,10 @@ public class Comment : Container
     private string GetInitials(string author)
     {
         char[] separator = new char[3] { '\\', ' ', '.' };
-        string[] array = author.Split(separator, StringSplitOptions.RemoveEmptyEntries);
+        string[] words = author.Split(separator, StringSplitOptions.RemoveEmptyEntries);
         // One uppercase letter per word, cut to at most three, e.g. "John Q. Public" gives "JQP";
         // an author made only of separators gives an empty string.
-        return string.Concat(array.Select((string p) => char.ToUpperInvariant(p[0]))).Substring(0, Math.Min(3, array.Length));
+        return string.Concat(words.Select((string p) => char.ToUpperInvariant(p[0]))).Substring(0, Math.Min(3, words.Length));
     }
 
     private void AddReplyCommentToContainerParagraph(Paragraph parentParagraph, Comment replyComment)
@@ -692,17 +692,17 @@ public class Comment : Container
         }
 
         XElement xml = commentsExtended.Xml;
-        XElement xElement = xml?.Elements(XName.Get("commentEx", Document.w15.NamespaceName))?.FirstOrDefault((XElement e) => (string)e.Attribute(XName.Get("paraId", Document.w15.NamespaceName)) == replyComment.ParaId);
-        if (xElement != null)
+        XElement commentEx = xml?.Elements(XName.Get("commentEx", Document.w15.NamespaceName))?.FirstOrDefault((XElement e) => (string)e.Attribute(XName.Get("paraId", Document.w15.NamespaceName)) == replyComment.ParaId);
+        if (commentEx != null)
         {
-            XAttribute xAttribute = xElement.Attribute(XName.Get("paraIdParent", Document.w15.NamespaceName));
-            if (xAttribute == null)
+            XAttribute paraIdParent = commentEx.Attribute(XName.Get("paraIdParent", Document.w15.NamespaceName));
+            if (paraIdParent == null)
             {
-                xElement.Add(new XAttribute(XName.Get("paraIdParent", Document.w15.NamespaceName), parentComment.ParaId));
+                commentEx.Add(new XAttribute(XName.Get("paraIdParent", Document.w15.NamespaceName), parentComment.ParaId));
             }
             else
             {
-                xAttribute.Value = parentComment.ParaId;
+                paraIdParent.Value = parentComment.ParaId;
             }
         }
     }
