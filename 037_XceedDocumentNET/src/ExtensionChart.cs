@@ -168,8 +168,8 @@ namespace Xceed.Document.NET
         /// </summary>
         private bool GetDataLabelVisibility(string attributeName)
         {
-            string str = this.GetTargetSeriesElement()?.Element(XName.Get("dataLabels", ExtensionChart.CxNs))?.Element(XName.Get("visibility", ExtensionChart.CxNs))?.Attribute(attributeName)?.Value;
-            return str == "1" || string.Equals(str, "true", StringComparison.OrdinalIgnoreCase);
+            string attributeValue = this.GetTargetSeriesElement()?.Element(XName.Get("dataLabels", ExtensionChart.CxNs))?.Element(XName.Get("visibility", ExtensionChart.CxNs))?.Attribute(attributeName)?.Value;
+            return attributeValue == "1" || string.Equals(attributeValue, "true", StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>
@@ -375,8 +375,8 @@ namespace Xceed.Document.NET
                 XElement title = this.GetCxChartElement()?.Element(XName.Get("title", ExtensionChart.CxNs));
                 if (title == null)
                     return;
-                string str = ExtensionChart.SidePosToString((int)value);
-                title.SetAttributeValue("pos", str);
+                string pos = ExtensionChart.SidePosToString((int)value);
+                title.SetAttributeValue("pos", pos);
             }
         }
 
@@ -397,10 +397,10 @@ namespace Xceed.Document.NET
         {
             get
             {
-                string str = this.GetCxChartElement()?.Element(XName.Get("title", ExtensionChart.CxNs))?.Attribute("overlay")?.Value;
+                string overlay = this.GetCxChartElement()?.Element(XName.Get("title", ExtensionChart.CxNs))?.Attribute("overlay")?.Value;
                 // True only for "1" or a case-insensitive "true". A missing title or attribute
                 // reads as false.
-                return str == "1" || string.Equals(str, "true", StringComparison.OrdinalIgnoreCase);
+                return overlay == "1" || string.Equals(overlay, "true", StringComparison.OrdinalIgnoreCase);
             }
             set
             {
@@ -465,8 +465,8 @@ namespace Xceed.Document.NET
                 // just added the legend.
                 if (legend == null)
                     return;
-                string str = ExtensionChart.SidePosToString((int)value);
-                legend.SetAttributeValue("pos", str);
+                string pos = ExtensionChart.SidePosToString((int)value);
+                legend.SetAttributeValue("pos", pos);
             }
         }
 
@@ -487,8 +487,8 @@ namespace Xceed.Document.NET
         {
             get
             {
-                string str = this.GetCxChartElement()?.Element(XName.Get("legend", ExtensionChart.CxNs))?.Attribute("overlay")?.Value;
-                return str == "1" || string.Equals(str, "true", StringComparison.OrdinalIgnoreCase);
+                string overlay = this.GetCxChartElement()?.Element(XName.Get("legend", ExtensionChart.CxNs))?.Attribute("overlay")?.Value;
+                return overlay == "1" || string.Equals(overlay, "true", StringComparison.OrdinalIgnoreCase);
             }
             set
             {
@@ -506,10 +506,10 @@ namespace Xceed.Document.NET
             {
                 // A missing layoutPr, a missing parentLabelLayout, or any unknown value reads as
                 // Banner.
-                string str = this.GetTargetSeriesElement()?.Element(XName.Get("layoutPr", ExtensionChart.CxNs))?.Element(XName.Get("parentLabelLayout", ExtensionChart.CxNs))?.Attribute("val")?.Value;
-                if (str == "none")
+                string layout = this.GetTargetSeriesElement()?.Element(XName.Get("layoutPr", ExtensionChart.CxNs))?.Element(XName.Get("parentLabelLayout", ExtensionChart.CxNs))?.Attribute("val")?.Value;
+                if (layout == "none")
                     return ParentLabelLayout.None;
-                return str == "overlapping" ? ParentLabelLayout.Overlapping : ParentLabelLayout.Banner;
+                return layout == "overlapping" ? ParentLabelLayout.Overlapping : ParentLabelLayout.Banner;
             }
             set
             {
@@ -535,21 +535,21 @@ namespace Xceed.Document.NET
                     // parentLabelLayout is placed first inside layoutPr.
                     layoutPr.AddFirst(parentLabelLayout);
                 }
-                string str;
+                string layout;
                 switch (value)
                 {
                     case ParentLabelLayout.None:
-                        str = "none";
+                        layout = "none";
                         break;
                     case ParentLabelLayout.Overlapping:
-                        str = "overlapping";
+                        layout = "overlapping";
                         break;
                     // Every value other than None and Overlapping is written as "banner".
                     default:
-                        str = "banner";
+                        layout = "banner";
                         break;
                 }
-                parentLabelLayout.SetAttributeValue("val", str);
+                parentLabelLayout.SetAttributeValue("val", layout);
             }
         }
 
@@ -604,10 +604,10 @@ namespace Xceed.Document.NET
         {
             get
             {
-                string str = this.GetTargetSeriesElement()?.Element(XName.Get("dataLabels", ExtensionChart.CxNs))?.Element(XName.Get("numFmt", ExtensionChart.CxNs))?.Attribute("sourceLinked")?.Value;
+                string sourceLinked = this.GetTargetSeriesElement()?.Element(XName.Get("dataLabels", ExtensionChart.CxNs))?.Element(XName.Get("numFmt", ExtensionChart.CxNs))?.Attribute("sourceLinked")?.Value;
                 // A missing sourceLinked attribute reads as linked (true). This includes the case
                 // where there is no numFmt at all.
-                return str == null || str == "1" || string.Equals(str, "true", StringComparison.OrdinalIgnoreCase);
+                return sourceLinked == null || sourceLinked == "1" || string.Equals(sourceLinked, "true", StringComparison.OrdinalIgnoreCase);
             }
             set
             {
@@ -660,8 +660,8 @@ namespace Xceed.Document.NET
             get
             {
                 // True only for "1" or a case-insensitive "true".
-                string str = this.GetTargetSeriesElement()?.Attribute("hidden")?.Value;
-                return str == "1" || string.Equals(str, "true", StringComparison.OrdinalIgnoreCase);
+                string hidden = this.GetTargetSeriesElement()?.Attribute("hidden")?.Value;
+                return hidden == "1" || string.Equals(hidden, "true", StringComparison.OrdinalIgnoreCase);
             }
             set
             {
