@@ -8,7 +8,7 @@ namespace Xceed.Document.NET
   internal class Comments : Container
   {
     internal Comments(Document document)
-      : base(document, (XElement) null)
+      : base(document, null)
     {
       Licenser.VerifyLicense();
     }

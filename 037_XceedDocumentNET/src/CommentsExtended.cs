@@ -8,7 +8,7 @@ namespace Xceed.Document.NET
   internal class CommentsExtended : Container
   {
     internal CommentsExtended(Document document)
-      : base(document, (XElement) null)
+      : base(document, null)
     {
       Licenser.VerifyLicense();
     }

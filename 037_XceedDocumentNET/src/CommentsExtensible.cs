@@ -8,7 +8,7 @@ namespace Xceed.Document.NET
   internal class CommentsExtensible : Container
   {
     internal CommentsExtensible(Document document)
-      : base(document, (XElement) null)
+      : base(document, null)
     {
       Licenser.VerifyLicense();
     }

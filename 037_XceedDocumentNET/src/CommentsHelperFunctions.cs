@@ -33,7 +33,7 @@ namespace Xceed.Document.NET
   internal class CommentsIds : Container
   {
     internal CommentsIds(Document document)
-      : base(document, (XElement) null)
+      : base(document, null)
     {
       Licenser.VerifyLicense();
     }

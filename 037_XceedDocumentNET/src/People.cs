@@ -9,7 +9,7 @@ namespace Xceed.Document.NET
   internal class People : Container
   {
     internal People(Document document)
-      : base(document, (XElement) null)
+      : base(document, null)
     {
       Licenser.VerifyLicense();
     }
