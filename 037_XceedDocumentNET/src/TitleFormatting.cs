@@ -58,7 +58,7 @@ namespace Xceed.Document.NET
                 // Values not on a half-point step are rounded to a whole number, so 10.5 is kept
                 // while 10.3 becomes 10. A null value gets past this check and then fails the
                 // range test below, so setting null throws.
-                if ((((double?)value * 2) - (int)((double?)value * 2)) != 0)
+                if (((value * 2) - (int)(value * 2)) != 0)
                 {
                     if(value != null)
                         value = Math.Round((double)value);
@@ -96,7 +96,7 @@ namespace Xceed.Document.NET
                 // Only multiples of 0.05 pass, since value*20 must be whole. For example, 1.5
                 // gives 30 and is accepted. A null value fails this test and throws the
                 // decimal-precision message.
-                if ((((double?) value*20) - (int) ((double?) value*20)) == 0)
+                if (((value*20) - (int) (value*20)) == 0)
                 {
                     // Values must be above 0 and below 200, so 0 itself is rejected here.
                     if (value > 0 && value < 200)
