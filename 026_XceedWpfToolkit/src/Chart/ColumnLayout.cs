@@ -87,18 +87,18 @@ namespace Xceed.Wpf.Toolkit.Chart
         if(layoutPrimitive != null)
         {
           DataPoint dataPoint = layoutPrimitive.DataPoint;
-          double num1 = dataPoint.X - sideBySideSeriesInfo.X;
-          double end1 = num1 + sideBySideSeriesInfo.Y;
+          double left = dataPoint.X - sideBySideSeriesInfo.X;
+          double right = left + sideBySideSeriesInfo.Y;
           // Columns always start at zero, so the Y range runs from 0 to the point's Y. For a
           // negative Y the end passed is below the start.
-          double end2 = 0.0;
-          double end3 = dataPoint.Y;
-          DataRange dataRange1 = new DataRange(num1, end1);
-          DataRange dataRange2 = new DataRange(end2, end3);
-          layoutPrimitive.Info.XRange = dataRange1;
-          layoutPrimitive.Info.YRange = dataRange2;
+          double yStart = 0.0;
+          double yEnd = dataPoint.Y;
+          DataRange xRange = new DataRange(left, right);
+          DataRange yRange = new DataRange(yStart, yEnd);
+          layoutPrimitive.Info.XRange = xRange;
+          layoutPrimitive.Info.YRange = yRange;
           // Each column widens the series ranges so the axes cover every column.
-          UniteWithSeriesRange(series, dataRange1, dataRange2);
+          UniteWithSeriesRange(series, xRange, yRange);
         }
       }
     }
@@ -121,15 +121,15 @@ namespace Xceed.Wpf.Toolkit.Chart
         if(primitive != null && info != null)
         {
           DataPoint dataPoint = primitive.DataPoint;
-          double num1 = dataPoint.X - sideBySideSeriesInfo.X;
-          double num2 = num1 + sideBySideSeriesInfo.Y;
-          double num3 = 0.0;
+          double left = dataPoint.X - sideBySideSeriesInfo.X;
+          double right = left + sideBySideSeriesInfo.Y;
+          double y0 = 0.0;
           double y1 = dataPoint.Y;
           // The corners in data units are (left, 0) and (right, Y). Rect accepts two opposite
           // corners in any order, so negative values and reversed axes still give a valid
           // rectangle.
-          Point location = new Point(num1, num3);
-          Point point = new Point(num2, y1);
+          Point location = new Point(left, y0);
+          Point point = new Point(right, y1);
           Point actualPoint1 = area.GetActualPoint(location);
           Point actualPoint2 = area.GetActualPoint(point);
           Rect finalRect = new Rect(actualPoint1, actualPoint2);
