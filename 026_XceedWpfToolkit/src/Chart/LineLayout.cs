@@ -149,15 +149,15 @@ namespace Xceed.Wpf.Toolkit.Chart
           if(info != null)
           {
             DataPoint dataPoint = layoutPrimitive.DataPoint;
-            double num1 = dataPoint.X - sideBySideSeriesInfo.X + sideBySideSeriesInfo.Y / 2.0;
-            double end1 = num1;
+            double x = dataPoint.X - sideBySideSeriesInfo.X + sideBySideSeriesInfo.Y / 2.0;
+            double xEnd = x;
             double y = dataPoint.Y;
-            double end2 = y;
-            DataRange dataRange1 = new DataRange(num1, end1);
-            DataRange dataRange2 = new DataRange(y, end2);
-            info.XRange = dataRange1;
-            info.YRange = dataRange2;
-            UniteWithSeriesRange(series, dataRange1, dataRange2);
+            double yEnd = y;
+            DataRange xRange = new DataRange(x, xEnd);
+            DataRange yRange = new DataRange(y, yEnd);
+            info.XRange = xRange;
+            info.YRange = yRange;
+            UniteWithSeriesRange(series, xRange, yRange);
           }
         }
       }
@@ -176,21 +176,21 @@ namespace Xceed.Wpf.Toolkit.Chart
       AxesGrid axesGrid = area.AxesGrid;
       ArrayList primitives = GetPrimitives(series);
       // Markers are arranged only when the marker template has content.
-      int num1 = series.MarkerTemplate == null || !series.MarkerTemplate.HasContent ? 0 : 1;
+      int arrangeMarkers = series.MarkerTemplate == null || !series.MarkerTemplate.HasContent ? 0 : 1;
       PointCollection pointCollection = new PointCollection();
       DataPoint sideBySideSeriesInfo = area.GetSideBySideSeriesInfo(series);
       // This shift moves a data X to the center of this series' slot. With offset 0.4 and width
       // 0.2 it is -0.3.
-      double num2 = -sideBySideSeriesInfo.X + sideBySideSeriesInfo.Y / 2.0;
+      double slotCenterShift = -sideBySideSeriesInfo.X + sideBySideSeriesInfo.Y / 2.0;
       int primitivesCount = primitives.Count;
       for(int index = 0; index < primitivesCount; ++index)
       {
         ChartPrimitive primitive = primitives[index] as ChartPrimitive;
         if(primitive != null)
         {
-          if(num1 != 0)
+          if(arrangeMarkers != 0)
             ArrangeMarker(primitive, series, sideBySideSeriesInfo);
-          double x = primitive.DataPoint.X + num2;
+          double x = primitive.DataPoint.X + slotCenterShift;
           double y = primitive.DataPoint.Y;
           // Screen points are collected in marker order and form the polyline's vertices.
           Point point = axesGrid.GetActualPoint(new DataPoint(x, y));
