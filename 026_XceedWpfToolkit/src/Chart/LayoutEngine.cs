@@ -107,25 +107,25 @@ namespace Xceed.Wpf.Toolkit.Chart
       if(series.DataPoints == null || series.DataPoints.Count == 0)
         return null;
       // Horizontal series are filtered on Y, all others on X.
-      List<DataPoint> list1 = series.DataPoints.Where( dp=>
+      List<DataPoint> pointsInRange = series.DataPoints.Where( dp=>
       {
         return isHorizontal ? dp.Y >= basedDataRange.Start && dp.Y <= basedDataRange.End : dp.X >= basedDataRange.Start && dp.X <= basedDataRange.End;
       }).ToList();
-      if(list1.Count == 0)
+      if(pointsInRange.Count == 0)
         return (List<DataPoint>)null;
       // When only one point falls in the range, its neighbours in sorted order are added, so a
       // line can still run into and out of the section. For example, with points at X 1, 2 and 3
       // and a range of 1.5 to 2.5, the result holds 2, 1 and 3.
-      if(list1.Count == 1)
+      if(pointsInRange.Count == 1)
       {
-        List<DataPoint> list2 = isHorizontal ? series.DataPoints.OrderBy(dp => dp.Y).ToList() : series.DataPoints.OrderBy(dp => dp.X).ToList();
-        int index = list2.IndexOf(list1.First());
+        List<DataPoint> sortedPoints = isHorizontal ? series.DataPoints.OrderBy(dp => dp.Y).ToList() : series.DataPoints.OrderBy(dp => dp.X).ToList();
+        int index = sortedPoints.IndexOf(pointsInRange.First());
         if(index > 0)
-          list1.Add(list2[index - 1]);
+          pointsInRange.Add(sortedPoints[index - 1]);
         if(index < series.DataPoints.Count - 1)
-          list1.Add(list2[index + 1]);
+          pointsInRange.Add(sortedPoints[index + 1]);
       }
-      return list1;
+      return pointsInRange;
     }
 
     protected static LinearGradientBrush CreateVerticalGradientBrush( Color baseColor, double darkenFactor = 0.7 )
