@@ -112,7 +112,7 @@ namespace Xceed.Wpf.Toolkit.Chart
         return isHorizontal ? dp.Y >= basedDataRange.Start && dp.Y <= basedDataRange.End : dp.X >= basedDataRange.Start && dp.X <= basedDataRange.End;
       }).ToList();
       if(pointsInRange.Count == 0)
-        return (List<DataPoint>)null;
+        return null;
       // When only one point falls in the range, its neighbours in sorted order are added, so a
       // line can still run into and out of the section. For example, with points at X 1, 2 and 3
       // and a range of 1.5 to 2.5, the result holds 2, 1 and 3.
