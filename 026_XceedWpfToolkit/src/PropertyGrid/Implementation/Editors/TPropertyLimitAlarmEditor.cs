@@ -17,23 +17,23 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid.Implementation.Editors
 
             textBlock = new TextBlock();
 
-            Binding b1;
+            Binding bLoLoEnabled;
 
             // Every path starts at the PropertyItem, so the text updates when the item's Value or
             // any nested Value changes.
-            b1 = new Binding("Value.IsLimitLoLoEnabled.Value");
-            b1.Source = propertyItem;
-            b1.ValidatesOnExceptions = true;
-            b1.Mode = BindingMode.OneWay;
+            bLoLoEnabled = new Binding("Value.IsLimitLoLoEnabled.Value");
+            bLoLoEnabled.Source = propertyItem;
+            bLoLoEnabled.ValidatesOnExceptions = true;
+            bLoLoEnabled.Mode = BindingMode.OneWay;
 
 
 
-            Binding b2;
+            Binding bLoLo;
 
-            b2 = new Binding("Value.LimitLoLo.Value");
-            b2.Source = propertyItem;
-            b2.ValidatesOnExceptions = true;
-            b2.Mode = BindingMode.OneWay;
+            bLoLo = new Binding("Value.LimitLoLo.Value");
+            bLoLo.Source = propertyItem;
+            bLoLo.ValidatesOnExceptions = true;
+            bLoLo.Mode = BindingMode.OneWay;
 
 
 
@@ -46,21 +46,21 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid.Implementation.Editors
 
 
 
-            Binding b3;
+            Binding bLo;
 
-            b3 = new Binding("Value.LimitLo.Value");
-            b3.Source = propertyItem;
-            b3.ValidatesOnExceptions = true;
-            b3.Mode = BindingMode.OneWay;
+            bLo = new Binding("Value.LimitLo.Value");
+            bLo.Source = propertyItem;
+            bLo.ValidatesOnExceptions = true;
+            bLo.Mode = BindingMode.OneWay;
 
 
 
-            Binding b4;
+            Binding bHiEnabled;
 
-            b4 = new Binding("Value.IsLimitHiEnabled.Value");
-            b4.Source = propertyItem;
-            b4.ValidatesOnExceptions = true;
-            b4.Mode = BindingMode.OneWay;
+            bHiEnabled = new Binding("Value.IsLimitHiEnabled.Value");
+            bHiEnabled.Source = propertyItem;
+            bHiEnabled.ValidatesOnExceptions = true;
+            bHiEnabled.Mode = BindingMode.OneWay;
 
 
 
@@ -73,21 +73,21 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid.Implementation.Editors
 
 
 
-            Binding b5;
+            Binding bHiHiEnabled;
 
-            b5 = new Binding("Value.IsLimitHiHiEnabled.Value");
-            b5.Source = propertyItem;
-            b5.ValidatesOnExceptions = true;
-            b5.Mode = BindingMode.OneWay;
+            bHiHiEnabled = new Binding("Value.IsLimitHiHiEnabled.Value");
+            bHiHiEnabled.Source = propertyItem;
+            bHiHiEnabled.ValidatesOnExceptions = true;
+            bHiHiEnabled.Mode = BindingMode.OneWay;
 
 
 
-            Binding b6;
+            Binding bHiHi;
 
-            b6 = new Binding("Value.LimitHiHi.Value");
-            b6.Source = propertyItem;
-            b6.ValidatesOnExceptions = true;
-            b6.Mode = BindingMode.OneWay;
+            bHiHi = new Binding("Value.LimitHiHi.Value");
+            bHiHi.Source = propertyItem;
+            bHiHi.ValidatesOnExceptions = true;
+            bHiHi.Mode = BindingMode.OneWay;
 
 
 
@@ -103,14 +103,14 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid.Implementation.Editors
             mb.Mode = BindingMode.OneWay;
             // The order added here must stay LoLo, Lo, Hi, HiHi, as flag then limit. Reordering
             // pairs the wrong limit with a flag.
-            mb.Bindings.Add(b1);
-            mb.Bindings.Add(b2);
+            mb.Bindings.Add(bLoLoEnabled);
+            mb.Bindings.Add(bLoLo);
             mb.Bindings.Add(bLoEnabled);
-            mb.Bindings.Add(b3);
-            mb.Bindings.Add(b4);
+            mb.Bindings.Add(bLo);
+            mb.Bindings.Add(bHiEnabled);
             mb.Bindings.Add(bHi);
-            mb.Bindings.Add(b5);
-            mb.Bindings.Add(b6);
+            mb.Bindings.Add(bHiHiEnabled);
+            mb.Bindings.Add(bHiHi);
 
             BindingOperations.SetBinding(textBlock, TextBlock.TextProperty, mb);
 
