@@ -284,13 +284,13 @@ namespace PropertyGridModel
                         // expandable.
                         if (item.Attributes.OfType<Microsoft.Windows.Controls.PropertyGrid.Attributes.ExpandableObjectAttribute>().ToList().Count > 0 || item.Attributes.OfType<Xceed.Wpf.Toolkit.PropertyGrid.Attributes.ExpandableObjectAttribute>().ToList().Count > 0)
                         {
-                            foreach (PropertyDescriptor item2 in TypeDescriptor.GetProperties(commonProperty.GetType(), new Attribute[] { BrowsableAttribute.Yes }))
+                            foreach (PropertyDescriptor nestedItem in TypeDescriptor.GetProperties(commonProperty.GetType(), new Attribute[] { BrowsableAttribute.Yes }))
                             {
-                                Kernel.Helpers.ICommonProperty commonProperty2 = item2.GetValue(commonProperty) as Kernel.Helpers.ICommonProperty;
-                                if (commonProperty2 != null)
+                                Kernel.Helpers.ICommonProperty nestedCommonProperty = nestedItem.GetValue(commonProperty) as Kernel.Helpers.ICommonProperty;
+                                if (nestedCommonProperty != null)
                                 {
-                                    commonProperty2.IsCommonPropertyEqual = true;
-                                    commonProperty2 = null;
+                                    nestedCommonProperty.IsCommonPropertyEqual = true;
+                                    nestedCommonProperty = null;
                                 }
                             }
                         }
