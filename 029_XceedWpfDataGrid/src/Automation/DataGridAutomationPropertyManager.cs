@@ -214,13 +214,13 @@ namespace Xceed.Wpf.DataGrid.Automation
         {
             var notifications = new List<Tuple<DataGridAutomationProperty, object, object>>();
 
-            foreach( var t in m_values )
+            foreach( var entry in m_values )
             {
-                var p = t.Key;
-                var comparer = p.Comparer;
-                var m = p.Metadata;
-                var oldValue = t.Value[ 0 ];
-                var newValue = t.Value[ 1 ];
+                var property = entry.Key;
+                var comparer = property.Comparer;
+                var metadata = property.Metadata;
+                var oldValue = entry.Value[ 0 ];
+                var newValue = entry.Value[ 1 ];
 
                 if( comparer.Equals( oldValue, newValue ) )
                 {
@@ -229,14 +229,14 @@ namespace Xceed.Wpf.DataGrid.Automation
 
                 // The value is committed even without metadata, but such a property never raises
                 // events.
-                t.Value[ 0 ] = newValue;
+                entry.Value[ 0 ] = newValue;
 
-                if( m == null )
+                if( metadata == null )
                 {
                     continue;
                 }
 
-                var options = m.Options;
+                var options = metadata.Options;
 
                 // Sets flags only, without scheduling. OnUpdate checks these flags right after
                 // this method returns.
@@ -246,24 +246,24 @@ namespace Xceed.Wpf.DataGrid.Automation
                 if( options.InvalidateChildrenCache )
                     this.InvalidateChildrenCache( false );
 
-                notifications.Add( new Tuple<DataGridAutomationProperty, object, object>( p, oldValue, newValue ) );
+                notifications.Add( new Tuple<DataGridAutomationProperty, object, object>( property, oldValue, newValue ) );
             }
 
-            foreach( var t in notifications )
+            foreach( var notification in notifications )
             {
-                var p = t.Item1;
-                var m = p.Metadata;
-                var o = m.Options.AutomationProperties;
+                var property = notification.Item1;
+                var metadata = property.Metadata;
+                var automationProperties = metadata.Options.AutomationProperties;
 
-                if( o != null )
+                if( automationProperties != null )
                 {
-                    foreach( var property in o )
+                    foreach( var automationProperty in automationProperties )
                     {
-                        m_owner.RaisePropertyChangedEvent( property, t.Item2, t.Item3 );
+                        m_owner.RaisePropertyChangedEvent( automationProperty, notification.Item2, notification.Item3 );
                     }
                 }
 
-                m.NotifyPropertyChangedCallback?.Invoke( m_owner, new DataGridAutomationPropertyChangedEventArgs( p, t.Item2, t.Item3 ) );
+                metadata.NotifyPropertyChangedCallback?.Invoke( m_owner, new DataGridAutomationPropertyChangedEventArgs( property, notification.Item2, notification.Item3 ) );
             }
         }
         /// <summary>
