@@ -87,8 +87,7 @@ namespace Xceed.Wpf.DataGrid.Print
     {
       get
       {
-        var rect = m_paginator.GetOrientedImageableArea();
-        return rect;
+        return m_paginator.GetOrientedImageableArea();
       }
     }
 
