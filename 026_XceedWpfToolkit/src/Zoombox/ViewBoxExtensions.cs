@@ -12,8 +12,7 @@ namespace Xceed.Wpf.Toolkit.Zoombox
       var firstChild = viewbox.Child as System.Windows.FrameworkElement;
       // Ratio of widths only, e.g. 400 / 200 gives 2.0; a child with zero ActualWidth yields
       // infinity or NaN.
-      var transform = viewbox.ActualWidth / firstChild.ActualWidth;
-      return transform;
+      return viewbox.ActualWidth / firstChild.ActualWidth;
     }
   }
 }
