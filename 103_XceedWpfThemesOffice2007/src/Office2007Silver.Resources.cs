@@ -749,8 +749,7 @@ namespace Xceed.Wpf.Themes.Office2007
 
       // The indexer returns null for a missing key, which casts to a null T. An entry of another
       // type throws InvalidCastException.
-      var result = (T)source[ objectKeyName ];
-      return result;
+      return (T)source[ objectKeyName ];
     }
 	}
 }
