@@ -16,8 +16,7 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid.Converters
             if (value is Drawing.Color)
             {
                 var dClr = (Drawing.Color)value;
-                var mClr = System.Windows.Media.Color.FromArgb(a: dClr.A, r: dClr.R, g: dClr.G, b: dClr.B);
-                return mClr;
+                return System.Windows.Media.Color.FromArgb(a: dClr.A, r: dClr.R, g: dClr.G, b: dClr.B);
             }
             // Anything that is not a Drawing colour, including null, shows as transparent black.
             return System.Windows.Media.Color.FromArgb(0, 0, 0, 0);//return default transparent color
