@@ -115,13 +115,13 @@ namespace Xceed.Wpf.DataGrid
           continue;
         // Fragments not yet in a rendered row are skipped.
         Row parentRow = cell.ParentRow;
-        Size row = parentRow.RenderSize;
-        if (row.IsEmpty)
+        Size rowSize = parentRow.RenderSize;
+        if (rowSize.IsEmpty)
           continue;
         Size renderSize = cell.RenderSize;
         if (renderSize.IsEmpty)
           continue;
-        Rect transformBounds = parentRow.TransformToVisual(m_canvas).TransformBounds(new Rect(row));
+        Rect transformBounds = parentRow.TransformToVisual(m_canvas).TransformBounds(new Rect(rowSize));
         // Only the rows that are visible in the canvas are taken into account.
         if (m_canvas.RenderSize.IsEmpty || !transformBounds.IntersectsWith(new Rect(m_canvas.RenderSize)))
           continue;
@@ -130,43 +130,43 @@ namespace Xceed.Wpf.DataGrid
         // coordinate space.
         if (reference == null)
           reference = parentRow;
-        Rect b2 = parentRow.TransformToDescendant(cell).TransformBounds(new Rect(row));
+        Rect rowInCell = parentRow.TransformToDescendant(cell).TransformBounds(new Rect(rowSize));
         // Spans the cell's width and its row's full height.
-        Rect header1 = new Rect(0, b2.Y, renderSize.Width, b2.Height);
-        Rect transform1 = cell.TransformToVisual(reference).TransformBounds(header1);
-        childrenArea.Union(transform1);
-        Rect header2 = cell.TransformToAncestor(cellParent).TransformBounds(header1);
+        Rect cellBounds = new Rect(0, rowInCell.Y, renderSize.Width, rowInCell.Height);
+        Rect cellBoundsInReference = cell.TransformToVisual(reference).TransformBounds(cellBounds);
+        childrenArea.Union(cellBoundsInReference);
+        Rect cellBoundsInParent = cell.TransformToAncestor(cellParent).TransformBounds(cellBounds);
         // A fragment entirely outside its parent contributes a zero-size rect.
-        if (header2.Right <= 0 || header2.Bottom <= 0 || (header2.Left >= cellParentRenderSize.Width || header2.Top >= cellParentRenderSize.Height))
+        if (cellBoundsInParent.Right <= 0 || cellBoundsInParent.Bottom <= 0 || (cellBoundsInParent.Left >= cellParentRenderSize.Width || cellBoundsInParent.Top >= cellParentRenderSize.Height))
         {
-          header2.Width = 0;
-          header2.Height = 0;
+          cellBoundsInParent.Width = 0;
+          cellBoundsInParent.Height = 0;
         }
         else
         {
           // Otherwise clamp to the parent. For example, Left -10 and Width 50 become X 0 and Width
           // 40.
-          if (header2.Left < 0)
+          if (cellBoundsInParent.Left < 0)
           {
-            header2.Width += header2.Left;
-            header2.X = 0;
+            cellBoundsInParent.Width += cellBoundsInParent.Left;
+            cellBoundsInParent.X = 0;
           }
-          if (header2.Top < 0)
+          if (cellBoundsInParent.Top < 0)
           {
-            header2.Height += header2.Top;
-            header2.Y = 0;
+            cellBoundsInParent.Height += cellBoundsInParent.Top;
+            cellBoundsInParent.Y = 0;
           }
-          if (header2.Right > cellParentRenderSize.Width)
+          if (cellBoundsInParent.Right > cellParentRenderSize.Width)
           {
-            header2.Width = cellParentRenderSize.Width - header2.Left;
+            cellBoundsInParent.Width = cellParentRenderSize.Width - cellBoundsInParent.Left;
           }
-          if (header2.Bottom > cellParentRenderSize.Height)
+          if (cellBoundsInParent.Bottom > cellParentRenderSize.Height)
           {
-            header2.Height = cellParentRenderSize.Height - header2.Top;
+            cellBoundsInParent.Height = cellParentRenderSize.Height - cellBoundsInParent.Top;
           }
         }
-        Rect transform2 = cellParent.TransformToVisual(reference).TransformBounds(header2);
-        reduceClipArea.Union(transform2);
+        Rect visibleBoundsInReference = cellParent.TransformToVisual(reference).TransformBounds(cellBoundsInParent);
+        reduceClipArea.Union(visibleBoundsInReference);
         count += 1;
       }
 
