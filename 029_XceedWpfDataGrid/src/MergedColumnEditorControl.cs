@@ -1198,16 +1198,16 @@ namespace Xceed.Wpf.DataGrid
         }
 
         {
-          Queue<MergedColumnEditorDataItem> queue2 = new Queue<MergedColumnEditorDataItem>( newUnselectedItems ?? Enumerable.Empty<MergedColumnEditorDataItem>() );
+          Queue<MergedColumnEditorDataItem> unselectionQueue = new Queue<MergedColumnEditorDataItem>( newUnselectedItems ?? Enumerable.Empty<MergedColumnEditorDataItem>() );
 
-          while( queue2.Count > 0 )
+          while( unselectionQueue.Count > 0 )
           {
-            MergedColumnEditorDataItem current2 = queue2.Dequeue();
+            MergedColumnEditorDataItem unselectionItem = unselectionQueue.Dequeue();
 
-            if( !selectedItems.Contains( current2 ) && ( unselectedItems.Add( current2 ) ) )
+            if( !selectedItems.Contains( unselectionItem ) && ( unselectedItems.Add( unselectionItem ) ) )
             {
-              foreach( MergedColumnEditorDataItem child2 in current2.Children )
-                queue2.Enqueue( child2 );
+              foreach( MergedColumnEditorDataItem unselectionChild in unselectionItem.Children )
+                unselectionQueue.Enqueue( unselectionChild );
             }
           }
 
