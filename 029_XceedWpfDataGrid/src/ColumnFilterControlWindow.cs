@@ -67,28 +67,28 @@ namespace Xceed.Wpf.DataGrid
     private void UpdatePosition()
     {
       // An empty placement rect leaves the window wherever WPF put it.
-      var rect = this.Configuration.Placement;
-      if( rect.IsEmpty == true )
+      var placement = this.Configuration.Placement;
+      if( placement.IsEmpty == true )
         return;
 
       // Measures the window in screen coordinates, so the comparison below uses the same units as
       // Placement.
-      var rect2 = new Rect(
+      var windowBounds = new Rect(
         this.PointToScreen( new Point( 0, 0 ) ),
         this.PointToScreen( new Point( this.ActualWidth, this.ActualHeight ) ) );
 
-      var newPoint = rect.TopLeft;
+      var newPoint = placement.TopLeft;
 
       // Pulls the window left or up so it ends inside the placement rect, clamped at zero; e.g.
       // Right 500 and width 300 with Left 350 gives X = 200.
-      if( newPoint.X + rect2.Width > rect.Right )
+      if( newPoint.X + windowBounds.Width > placement.Right )
       {
-        newPoint.X = Math.Max( 0, rect.Right - rect2.Width );
+        newPoint.X = Math.Max( 0, placement.Right - windowBounds.Width );
       }
 
-      if( newPoint.Y + rect2.Height > rect.Bottom )
+      if( newPoint.Y + windowBounds.Height > placement.Bottom )
       {
-        newPoint.Y = Math.Max( 0, rect.Bottom - rect2.Height );
+        newPoint.Y = Math.Max( 0, placement.Bottom - windowBounds.Height );
       }
 
       this.Left = newPoint.X;
