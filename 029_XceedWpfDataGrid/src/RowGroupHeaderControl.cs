@@ -133,20 +133,20 @@ namespace Xceed.Wpf.DataGrid
 
       // These bindings make the row's colors follow RowForeground and RowBackground. An override
       // must call this base to keep that.
-      var binding1 = new Binding()
+      var foregroundBinding = new Binding()
       {
         Path = new PropertyPath( RowForegroundProperty ),
         Source = this
       };
 
-      var binding2 = new Binding()
+      var backgroundBinding = new Binding()
       {
         Path = new PropertyPath( RowBackgroundProperty ),
         Source = this
       };
 
-      BindingOperations.SetBinding( row, Control.ForegroundProperty, binding1 );
-      BindingOperations.SetBinding( row, Control.BackgroundProperty, binding2 );
+      BindingOperations.SetBinding( row, Control.ForegroundProperty, foregroundBinding );
+      BindingOperations.SetBinding( row, Control.BackgroundProperty, backgroundBinding );
     }
 
     protected internal override void PrepareDefaultStyleKey( ViewBase view )
