@@ -41,30 +41,30 @@ namespace Xceed.Wpf.Toolkit.Core.Utilities
 
 		public void UpdateValueSource(IEnumerable sources, string path)
 		{
-			BindingBase bindingBase2;
+			BindingBase bindingBase;
 			// A null list or path clears the binding. An empty list still binds, with no child
 			// bindings.
 			if (sources != null && path != null)
 			{
-				MultiBinding bindingBase = new MultiBinding();
+				MultiBinding multiBinding = new MultiBinding();
 				// A multi-binding needs a converter to produce Value. This one returns a fresh
 				// object on every call, so Value always differs from before and each change in any
 				// source raises the callback.
-				bindingBase.Converter = new ValueChangeHelper.BlankMultiValueConverter();
+				multiBinding.Converter = new ValueChangeHelper.BlankMultiValueConverter();
 				foreach (object source in sources)
 				{
-					bindingBase.Bindings.Add(new Binding(path)
+					multiBinding.Bindings.Add(new Binding(path)
 					{
 						Source = source
 					});
 				}
-				bindingBase2 = bindingBase;
+				bindingBase = multiBinding;
 			}
 			else
 			{
-				bindingBase2 = null;
+				bindingBase = null;
 			}
-			this.UpdateBinding(bindingBase2);
+			this.UpdateBinding(bindingBase);
 		}
 
 		private void UpdateBinding(BindingBase binding)
