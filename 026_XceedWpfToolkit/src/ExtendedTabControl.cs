@@ -1002,13 +1002,13 @@ namespace Xceed.Wpf.Toolkit
           break;
 
         case CollectionChangedAction.Remove:
-          var items2 = this.Items.Cast<object>().Select( x => this.ItemContainerGenerator.ContainerFromItem( x ) as TabItem ).Where( x => x != null );
+          var remainingTabItems = this.Items.Cast<object>().Select( x => this.ItemContainerGenerator.ContainerFromItem( x ) as TabItem ).Where( x => x != null );
           if( _scrollViewer == null )
             return;
 
           // Restores the shifted window before the selection is repaired below. This acts only
           // when some items were removed.
-          ResetVisibleTabItems( items2 );
+          ResetVisibleTabItems( remainingTabItems );
 
           if( this.Items.Count < 0 )
           {
@@ -1017,29 +1017,29 @@ namespace Xceed.Wpf.Toolkit
           }
 
           UpdateSelectedTabItem();
-          SaveAndUpdateLayout( items2 );
+          SaveAndUpdateLayout( remainingTabItems );
 
           break;
 
         case CollectionChangedAction.MoveOrReplace:
 
-          IEnumerable<TabItem> items3;
+          IEnumerable<TabItem> reindexedTabItems;
           // While dragging, DragOver refreshes the indexes itself after each swap.
           if( !_isDragging )
           {
             if( _scrollViewer == null )
               return;
 
-            items3 = this.Items.Cast<object>().Select( x => this.ItemContainerGenerator.ContainerFromItem( x ) as TabItem ).Where( x => x != null );
-            items3 = ResetVisibleIndexes();
-            SaveAndUpdateLayout( items3 );
+            reindexedTabItems = this.Items.Cast<object>().Select( x => this.ItemContainerGenerator.ContainerFromItem( x ) as TabItem ).Where( x => x != null );
+            reindexedTabItems = ResetVisibleIndexes();
+            SaveAndUpdateLayout( reindexedTabItems );
           }
 
           break;
 
         default:
-          var items4 = this.Items.Cast<object>().Select( x => this.ItemContainerGenerator.ContainerFromItem( x ) as TabItem ).Where( x => x != null );
-          SaveAndUpdateLayout( items4 );
+          var tabItems = this.Items.Cast<object>().Select( x => this.ItemContainerGenerator.ContainerFromItem( x ) as TabItem ).Where( x => x != null );
+          SaveAndUpdateLayout( tabItems );
           break;
       }
 
