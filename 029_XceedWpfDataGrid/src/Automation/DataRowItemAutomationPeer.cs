@@ -426,7 +426,7 @@ namespace Xceed.Wpf.DataGrid.Automation
 		{
 			var dataGridContext = this.DataGridContext;
 			// A row spans every visible column; zero when there is no context.
-			this.ColumnSpan = ( dataGridContext != null ) ? ( int )dataGridContext.VisibleColumns.Count : 0;
+			this.ColumnSpan = ( dataGridContext != null ) ? dataGridContext.VisibleColumns.Count : 0;
 
 			base.OnVisibleColumnsChanged();
 		}
