@@ -167,10 +167,10 @@ namespace Xceed.Editors
     {
       get
       {
-        object obj = this.GetPropertyValue( DataTypePropertyKey );
+        object dataType = this.GetPropertyValue( DataTypePropertyKey );
 
-        if( obj != null )
-          return ( Type )obj;
+        if( dataType != null )
+          return ( Type )dataType;
 
         return this.DefaultDataType;
       }
@@ -303,10 +303,10 @@ namespace Xceed.Editors
     {
       get
       {
-        object obj = this.GetPropertyValue( DecimalsPropertyKey );
+        object decimals = this.GetPropertyValue( DecimalsPropertyKey );
 
-        if( obj != null )
-          return ( int )obj;
+        if( decimals != null )
+          return ( int )decimals;
 
         return this.DefaultDecimals;
       }
@@ -381,10 +381,10 @@ namespace Xceed.Editors
     {
       get
       {
-        object obj = this.GetPropertyValue( DecimalSeparatorInputCharsPropertyKey );
+        object decimalSeparatorInputChars = this.GetPropertyValue( DecimalSeparatorInputCharsPropertyKey );
 
-        if( obj != null )
-          return ( char[] )obj;
+        if( decimalSeparatorInputChars != null )
+          return ( char[] )decimalSeparatorInputChars;
 
         return this.DefaultDecimalSeparatorInputChars;
       }
@@ -468,10 +468,10 @@ namespace Xceed.Editors
     {
       get
       {
-        object obj = this.GetPropertyValue( DigitInputCharsPropertyKey );
+        object digitInputChars = this.GetPropertyValue( DigitInputCharsPropertyKey );
 
-        if( obj != null )
-          return ( char[] )obj;
+        if( digitInputChars != null )
+          return ( char[] )digitInputChars;
 
         return this.DefaultDigitInputChars;
       }
@@ -628,10 +628,10 @@ namespace Xceed.Editors
     {
       get
       {
-        object obj = this.GetPropertyValue( DisplayFormatSpecifierPropertyKey );
+        object displayFormatSpecifier = this.GetPropertyValue( DisplayFormatSpecifierPropertyKey );
 
-        if( obj != null )
-          return ( string )obj;
+        if( displayFormatSpecifier != null )
+          return ( string )displayFormatSpecifier;
 
         return string.Empty;
       }
@@ -713,10 +713,10 @@ namespace Xceed.Editors
     {
       get
       {
-        object obj = this.GetPropertyValue( DisplayNullTextPropertyKey );
+        object displayNullText = this.GetPropertyValue( DisplayNullTextPropertyKey );
 
-        if( obj != null )
-          return ( string )obj;
+        if( displayNullText != null )
+          return ( string )displayNullText;
 
         return this.DefaultDisplayNullText;
       }
@@ -912,10 +912,10 @@ namespace Xceed.Editors
     {
       get
       {
-        object obj = this.GetPropertyValue( InputModePropertyKey );
+        object inputMode = this.GetPropertyValue( InputModePropertyKey );
 
-        if( obj != null )
-          return ( NumericInputModes )obj;
+        if( inputMode != null )
+          return ( NumericInputModes )inputMode;
 
         return this.DefaultInputMode;
       }
@@ -1247,10 +1247,10 @@ namespace Xceed.Editors
     {
       get
       {
-        object obj = this.GetPropertyValue( NegativeSignInputCharsPropertyKey );
+        object negativeSignInputChars = this.GetPropertyValue( NegativeSignInputCharsPropertyKey );
 
-        if( obj != null )
-          return ( char[] )obj;
+        if( negativeSignInputChars != null )
+          return ( char[] )negativeSignInputChars;
 
         return this.DefaultNegativeSignInputChars;
       }
@@ -1337,10 +1337,10 @@ namespace Xceed.Editors
     {
       get
       {
-        object obj = this.GetPropertyValue( NullValuePropertyKey );
+        object nullValue = this.GetPropertyValue( NullValuePropertyKey );
 
-        if( obj != null )
-          return obj;
+        if( nullValue != null )
+          return nullValue;
 
         return this.DefaultNullValue;
       }
@@ -1487,10 +1487,10 @@ namespace Xceed.Editors
     {
       get
       {
-        object obj = this.GetPropertyValue( ValuePropertyKey );
+        object storedValue = this.GetPropertyValue( ValuePropertyKey );
 
-        if( obj != null )
-          return obj;
+        if( storedValue != null )
+          return storedValue;
 
         return this.DefaultValue;
       }
