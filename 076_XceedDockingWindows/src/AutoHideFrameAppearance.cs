@@ -93,10 +93,10 @@ namespace Xceed.DockingWindows
       {
         // Only explicitly set values are stored. An unset property recomputes its default on every
         // read, so defaults based on system colors or the docking style follow later changes.
-        object obj = this.GetPropertyValue( TopBottomHeightPropertyKey );
+        object topBottomHeight = this.GetPropertyValue( TopBottomHeightPropertyKey );
 
-        if( obj != null )
-          return ( int )obj;
+        if( topBottomHeight != null )
+          return ( int )topBottomHeight;
         else
           return this.DefaultTopBottomHeight;
       }
@@ -187,10 +187,10 @@ namespace Xceed.DockingWindows
     {
       get
       {
-        object obj = this.GetPropertyValue( LeftRightWidthPropertyKey );
+        object leftRightWidth = this.GetPropertyValue( LeftRightWidthPropertyKey );
 
-        if( obj != null )
-          return ( int )obj;
+        if( leftRightWidth != null )
+          return ( int )leftRightWidth;
         else
           return this.DefaultLeftRightWidth;
       }
@@ -268,10 +268,10 @@ namespace Xceed.DockingWindows
     {
       get
       {
-        object obj = this.GetPropertyValue( BackColorPropertyKey );
+        object backColor = this.GetPropertyValue( BackColorPropertyKey );
 
-        if( obj != null )
-          return ( Color )obj;
+        if( backColor != null )
+          return ( Color )backColor;
         else
           return this.DefaultBackColor;
       }
@@ -351,10 +351,10 @@ namespace Xceed.DockingWindows
     {
       get
       {
-        object obj = this.GetPropertyValue( TabBackColorPropertyKey );
+        object tabBackColor = this.GetPropertyValue( TabBackColorPropertyKey );
 
-        if( obj != null )
-          return ( Color )obj;
+        if( tabBackColor != null )
+          return ( Color )tabBackColor;
         else
           return this.DefaultTabBackColor;
       }
@@ -434,10 +434,10 @@ namespace Xceed.DockingWindows
     {
       get
       {
-        object obj = this.GetPropertyValue( TabForeColorPropertyKey );
+        object tabForeColor = this.GetPropertyValue( TabForeColorPropertyKey );
 
-        if( obj != null )
-          return ( Color )obj;
+        if( tabForeColor != null )
+          return ( Color )tabForeColor;
         else
           return this.DefaultTabForeColor;
       }
@@ -515,10 +515,10 @@ namespace Xceed.DockingWindows
     {
       get
       {
-        object obj = this.GetPropertyValue( TabBorderColorPropertyKey );
+        object tabBorderColor = this.GetPropertyValue( TabBorderColorPropertyKey );
 
-        if( obj != null )
-          return ( Color )obj;
+        if( tabBorderColor != null )
+          return ( Color )tabBorderColor;
         else
           return this.DefaultTabBorderColor;
       }
@@ -592,10 +592,10 @@ namespace Xceed.DockingWindows
     {
       get
       {
-        object obj = this.GetPropertyValue( TabFontPropertyKey );
+        object tabFont = this.GetPropertyValue( TabFontPropertyKey );
 
-        if( obj != null )
-          return ( Font )obj;
+        if( tabFont != null )
+          return ( Font )tabFont;
         else
           return this.DefaultTabFont;
       }
@@ -682,10 +682,10 @@ namespace Xceed.DockingWindows
     {
       get
       {
-        object obj = this.GetPropertyValue( SelectedTabBackColorPropertyKey );
+        object selectedTabBackColor = this.GetPropertyValue( SelectedTabBackColorPropertyKey );
 
-        if( obj != null )
-          return ( Color )obj;
+        if( selectedTabBackColor != null )
+          return ( Color )selectedTabBackColor;
         else
           return this.DefaultSelectedTabBackColor;
       }
@@ -759,10 +759,10 @@ namespace Xceed.DockingWindows
     {
       get
       {
-        object obj = this.GetPropertyValue( SelectedTabForeColorPropertyKey );
+        object selectedTabForeColor = this.GetPropertyValue( SelectedTabForeColorPropertyKey );
 
-        if( obj != null )
-          return ( Color )obj;
+        if( selectedTabForeColor != null )
+          return ( Color )selectedTabForeColor;
         else
           return this.DefaultSelectedTabForeColor;
       }
@@ -836,10 +836,10 @@ namespace Xceed.DockingWindows
     {
       get
       {
-        object obj = this.GetPropertyValue( SelectedTabFontPropertyKey );
+        object selectedTabFont = this.GetPropertyValue( SelectedTabFontPropertyKey );
 
-        if( obj != null )
-          return ( Font )obj;
+        if( selectedTabFont != null )
+          return ( Font )selectedTabFont;
         else
           return this.DefaultSelectedTabFont;
       }
@@ -919,10 +919,10 @@ namespace Xceed.DockingWindows
     {
       get
       {
-        object obj = this.GetPropertyValue( AnimationDurationPropertyKey );
+        object animationDuration = this.GetPropertyValue( AnimationDurationPropertyKey );
 
-        if( obj != null )
-          return ( int )obj;
+        if( animationDuration != null )
+          return ( int )animationDuration;
         else
           return this.DefaultAnimationDuration;
       }
@@ -1001,10 +1001,10 @@ namespace Xceed.DockingWindows
     {
       get
       {
-        object obj = this.GetPropertyValue( ShowHideDelayPropertyKey );
+        object showHideDelay = this.GetPropertyValue( ShowHideDelayPropertyKey );
 
-        if( obj != null )
-          return ( int )obj;
+        if( showHideDelay != null )
+          return ( int )showHideDelay;
         else
           return this.DefaultShowHideDelay;
       }
