@@ -591,8 +591,8 @@ namespace Xceed.UI.Adaptive
             if( Bitmap != null )
             {
               BitmapConversion conversion = new BitmapConversion();
-              Bitmap bitmap2 = null;
-              Bitmap bitmap3 = null;
+              Bitmap frameBitmap = null;
+              Bitmap glyphBitmap = null;
 
               // Without an explicit glyph, Image2 doubles as the glyph source.
               if( GlyphImage == null )
@@ -652,7 +652,7 @@ namespace Xceed.UI.Adaptive
                       newBitmap.Width,
                       newBitmap.Height,
                       GraphicsUnit.Pixel );
-                    bitmap2 = ( Bitmap )newBitmap.Clone();
+                    frameBitmap = ( Bitmap )newBitmap.Clone();
                   }
                 }
 
@@ -681,15 +681,15 @@ namespace Xceed.UI.Adaptive
                         newBitmap.Width,
                         newBitmap.Height,
                         GraphicsUnit.Pixel );
-                      bitmap3 = ( Bitmap )newBitmap.Clone();
+                      glyphBitmap = ( Bitmap )newBitmap.Clone();
                     }
                   }
                 }
               }
               else
               {
-                bitmap2 = Bitmap;
-                bitmap3 = GlyphImage;
+                frameBitmap = Bitmap;
+                glyphBitmap = GlyphImage;
               }
 
               Bitmap outBitmap = null;
@@ -739,12 +739,12 @@ namespace Xceed.UI.Adaptive
                         newBitmap.Width,
                         newBitmap.Height,
                         GraphicsUnit.Pixel );
-                      bitmap2 = ( Bitmap )newBitmap.Clone();
+                      frameBitmap = ( Bitmap )newBitmap.Clone();
                     }
                   }
                 }
                 else
-                  bitmap2 = Bitmap;
+                  frameBitmap = Bitmap;
 
                 if( Transparent )
                 {
@@ -753,20 +753,20 @@ namespace Xceed.UI.Adaptive
                   // branch below uses the same default.
                   if( transparentColor == Color.Empty )
                     transparentColor = Color.Fuchsia;
-                  bitmap2.MakeTransparent( transparentColor );
+                  frameBitmap.MakeTransparent( transparentColor );
                 }
               }
               else
-                bitmap2 = outBitmap;
+                frameBitmap = outBitmap;
 
               // The glyph is only ever cropped when ImageCount > 1. With a single-frame image
-              // bitmap3 is the glyph image itself, and it stays null only without a glyph image.
-              if( bitmap3 != null && this.GlyphTransparent )
+              // glyphBitmap is the glyph image itself, and it stays null only without a glyph image.
+              if( glyphBitmap != null && this.GlyphTransparent )
               {
                 if( TransparentColor != Color.Empty )
-                  bitmap3.MakeTransparent( TransparentColor );
+                  glyphBitmap.MakeTransparent( TransparentColor );
                 else
-                  bitmap3.MakeTransparent( Color.Fuchsia );
+                  glyphBitmap.MakeTransparent( Color.Fuchsia );
               }
 
               switch( this.SizingType )
@@ -777,7 +777,7 @@ namespace Xceed.UI.Adaptive
                   else
                   {
                     writer.AddResource( name, "StretchImageGlyphSkin" );
-                    writer.AddResource( name + ".Glyph", bitmap3 );
+                    writer.AddResource( name + ".Glyph", glyphBitmap );
                   }
                   // Margins are written in Left,Right,Top,Bottom order. Margins stores them as
                   // Left,Right,Top,Bottom, which differs from the theme's rect() order parsed in
@@ -785,7 +785,7 @@ namespace Xceed.UI.Adaptive
                   writer.AddResource( name + ".Margins", SizingMargins.Left.ToString() + "," +
                     SizingMargins.Right.ToString() + "," + SizingMargins.Top.ToString() + "," +
                     SizingMargins.Bottom.ToString() );
-                  writer.AddResource( name + ".Image", bitmap2 );
+                  writer.AddResource( name + ".Image", frameBitmap );
                   break;
                 case ImageStyle.Tile:
                   if( this.GlyphType == GlyphStyle.None )
@@ -793,17 +793,17 @@ namespace Xceed.UI.Adaptive
                   else
                   {
                     writer.AddResource( name, "TileImageGlyphSkin" );
-                    writer.AddResource( name + ".Glyph", bitmap3 );
+                    writer.AddResource( name + ".Glyph", glyphBitmap );
                   }
                   writer.AddResource( name + ".Margins", SizingMargins.Left.ToString() + "," +
                     SizingMargins.Right.ToString() + "," + SizingMargins.Top.ToString() + "," +
                     SizingMargins.Bottom.ToString() );
-                  writer.AddResource( name + ".Image", bitmap2 );
+                  writer.AddResource( name + ".Image", frameBitmap );
                   break;
                 case ImageStyle.TrueSize:
                   writer.AddResource( name, "TrueSizeImageSkin" );
                   writer.AddResource( name + ".Alignment", this.ContentAlignment );
-                  writer.AddResource( name + ".Image", bitmap2 );
+                  writer.AddResource( name + ".Image", frameBitmap );
                   break;
               }
 
