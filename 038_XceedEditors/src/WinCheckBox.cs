@@ -729,16 +729,16 @@ namespace Xceed.Editors
       bool useMnemonics, bool focused, string text, ContentAlignment textAlign, bool enabled, CheckState checkState, ContentAlignment checkAlign, FlatStyle flatStyle,
       bool rightToLeft, bool designMode, bool mouseOver, bool mouseButtonDown )
     {
-      Rectangle rect1 = Rectangle.Empty;
-      Rectangle rect2 = Rectangle.Empty;
+      Rectangle checkBoxRectangle = Rectangle.Empty;
+      Rectangle textRectangle = Rectangle.Empty;
 
       // The UI state is computed first because the theme uses it both to lay out the box and text
       // rectangles and to paint the box.
       CheckBoxUIState state = WinCheckBox.GetUIState( enabled, checkState, flatStyle, designMode, mouseOver, mouseButtonDown );
 
-      theme.CalculateCheckBoxRectangles( clientRectangle, state, checkAlign, rightToLeft, ref rect1, ref rect2 );
+      theme.CalculateCheckBoxRectangles( clientRectangle, state, checkAlign, rightToLeft, ref checkBoxRectangle, ref textRectangle );
 
-      theme.PaintCheckBox( graphics, rect1, state, foreColor, backColor, 1d );
+      theme.PaintCheckBox( graphics, checkBoxRectangle, state, foreColor, backColor, 1d );
 
       // An empty text draws no label, but the focus rectangle below is still drawn from the
       // measured text area.
@@ -751,19 +751,19 @@ namespace Xceed.Editors
           StringFormat format = ( StringFormat ) GenericDefaultStringFormat.Clone();
           format.HotkeyPrefix = HotkeyPrefix.Show;
 
-          DrawTool.DrawString( graphics, rect2, text, font, foreColor, backColor, !state.IsDisabled, textAlign, format );
+          DrawTool.DrawString( graphics, textRectangle, text, font, foreColor, backColor, !state.IsDisabled, textAlign, format );
         }
         else
         {
-          DrawTool.DrawString( graphics, rect2, text, font, foreColor, backColor, !state.IsDisabled, textAlign, GenericDefaultStringFormat );
+          DrawTool.DrawString( graphics, textRectangle, text, font, foreColor, backColor, !state.IsDisabled, textAlign, GenericDefaultStringFormat );
         }
       }
 
       if( focused )
       {
-        Rectangle rect = DrawTool.MeasureString( graphics, rect2, text, font, textAlign );
+        Rectangle focusRectangle = DrawTool.MeasureString( graphics, textRectangle, text, font, textAlign );
 
-        ControlPaint.DrawFocusRectangle( graphics, rect, foreColor, backColor );
+        ControlPaint.DrawFocusRectangle( graphics, focusRectangle, foreColor, backColor );
       }
     }
 
