@@ -206,31 +206,31 @@ namespace Xceed.Editors
         }
         else if( c == '\'' )
         {
-          int i2 = i + 1;
+          int quotedIndex = i + 1;
 
-          if( i2 == length )
+          if( quotedIndex == length )
             throw new System.ArgumentException( "Cannot find a matching quote character for the character '." );
 
           completeFormatSpecifier += "'";
 
-          char e2 = editFormatSpecifier[ i2 ];
+          char quotedChar = editFormatSpecifier[ quotedIndex ];
 
-          while( e2 != '\'' )
+          while( quotedChar != '\'' )
           {
-            mask += @"\" + e2.ToString();
-            completeFormatSpecifier += e2.ToString();
+            mask += @"\" + quotedChar.ToString();
+            completeFormatSpecifier += quotedChar.ToString();
 
-            i2++;
+            quotedIndex++;
 
-            if( i2 == length )
+            if( quotedIndex == length )
               throw new System.ArgumentException( "Cannot find a matching quote character for the character '." );
 
-            e2 = editFormatSpecifier[ i2 ];
+            quotedChar = editFormatSpecifier[ quotedIndex ];
           }
 
           completeFormatSpecifier += "'";
 
-          i = i2;
+          i = quotedIndex;
         }
         else
         {
