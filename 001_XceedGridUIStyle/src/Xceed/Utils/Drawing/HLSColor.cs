@@ -78,7 +78,7 @@ namespace Xceed.Utils.Drawing
       double saturation = m_saturation;
       double lightness = m_lightness;
 
-      double p2, p1, temp1, temp2, temp3;
+      double blue, green, temp1, temp2, red;
 
       // Calculate the magic numbers
       if( lightness <= 0.5 )
@@ -97,18 +97,18 @@ namespace Xceed.Utils.Drawing
       if( saturation == 0 )
       {
         // A gray: all three channels equal the lightness and hue is ignored.
-        temp3 = p2 = p1 = lightness;
+        red = blue = green = lightness;
       }
       else
       {
-        temp3 = this.GetColorValue( temp1, temp2, m_hue + 120 );
-        p1 = this.GetColorValue( temp1, temp2, m_hue );
-        p2 = this.GetColorValue( temp1, temp2, m_hue - 120 );
+        red = this.GetColorValue( temp1, temp2, m_hue + 120 );
+        green = this.GetColorValue( temp1, temp2, m_hue );
+        blue = this.GetColorValue( temp1, temp2, m_hue - 120 );
       }
 
       // Channels are truncated, not rounded, so a round trip can lose one step, e.g. 0.999 * 255
       // gives 254. Alpha is always 255.
-      return Color.FromArgb( ( int )( temp3 * 255 ), ( int )( p1 * 255 ), ( int )( p2 * 255 ) );
+      return Color.FromArgb( ( int )( red * 255 ), ( int )( green * 255 ), ( int )( blue * 255 ) );
     }
     /// <summary>
     /// Normalizes to [0, 1] and derives HLS; the alpha of the input is dropped.
