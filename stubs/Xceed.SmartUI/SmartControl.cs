@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Xceed.SmartUI.UIStyle;
+using Xceed.Utils.Win32;
 
 namespace Xceed.SmartUI.Controls
 {
@@ -659,10 +660,10 @@ namespace Xceed.SmartUI.Controls
     {
       public bool PreFilterMessage( ref Message m )
       {
-        if( m.Msg != 0x201 && m.Msg != 0x204 && m.Msg != 0x207 && m.Msg != 0x100 && m.Msg != 0x104 )
+        if( m.Msg != Messages.WM_LBUTTONDOWN && m.Msg != Messages.WM_RBUTTONDOWN && m.Msg != Messages.WM_MBUTTONDOWN && m.Msg != 0x100 && m.Msg != 0x104 )
           return false;
         Control target = Target( m.HWnd );
-        if( m.Msg == 0x201 || m.Msg == 0x204 || m.Msg == 0x207 )
+        if( m.Msg == Messages.WM_LBUTTONDOWN || m.Msg == Messages.WM_RBUTTONDOWN || m.Msg == Messages.WM_MBUTTONDOWN )
         {
           Xceed.SmartUI.Forms.DropDownForm.CloseOthers( target );
           return false;
