@@ -613,8 +613,8 @@ namespace Xceed.SmartUI.Controls.MenuBar
 			}
 
 			Rectangle textBounds = new Rectangle( e.Bounds.Left + imageStripWidth, e.Bounds.Top, e.Bounds.Width - imageStripWidth, e.Bounds.Height );
-			if( ( ( SmartPaint )( e.SmartPaint ) ).UIStyle == Xceed.SmartUI.UIStyle.UIStyle.Xp ||
-				( ( SmartPaint )( e.SmartPaint ) ).UIStyle == Xceed.SmartUI.UIStyle.UIStyle.OfficeXP )
+			if( e.SmartPaint.UIStyle == Xceed.SmartUI.UIStyle.UIStyle.Xp ||
+				e.SmartPaint.UIStyle == Xceed.SmartUI.UIStyle.UIStyle.OfficeXP )
 			{
 				textBounds.Offset( Margins, 0 );
 				textBounds.Width -= Margins;
@@ -624,40 +624,40 @@ namespace Xceed.SmartUI.Controls.MenuBar
 
 			if( paintSelected )
 			{
-				if( ( ( SmartPaint )( e.SmartPaint ) ).UIStyle == Xceed.SmartUI.UIStyle.UIStyle.Xp ||
-					( ( SmartPaint )( e.SmartPaint ) ).UIStyle == Xceed.SmartUI.UIStyle.UIStyle.OfficeXP )
+				if( e.SmartPaint.UIStyle == Xceed.SmartUI.UIStyle.UIStyle.Xp ||
+					e.SmartPaint.UIStyle == Xceed.SmartUI.UIStyle.UIStyle.OfficeXP )
 				{
 					officeXPSelected = true;
 
-					( ( SmartPaint )( e.SmartPaint ) ).DrawRectangle(
-						( ( SmartPaint )( e.SmartPaint ) ).GetColorFromTheme( Xceed.SmartUI.UIStyle.ThemeColor.MenuBorder ),
+					e.SmartPaint.DrawRectangle(
+						e.SmartPaint.GetColorFromTheme( Xceed.SmartUI.UIStyle.ThemeColor.MenuBorder ),
 						new Rectangle( 1, 0, e.Bounds.Width - 2, e.Bounds.Height ) );
 
 					if( this.Enabled )
 					{
-						( ( SmartPaint )( e.SmartPaint ) ).FillRectangle(
-							( ( SmartPaint )( e.SmartPaint ) ).GetColorFromTheme( Xceed.SmartUI.UIStyle.ThemeColor.MenuBack ),
+						e.SmartPaint.FillRectangle(
+							e.SmartPaint.GetColorFromTheme( Xceed.SmartUI.UIStyle.ThemeColor.MenuBack ),
 							new Rectangle( 2, 1, e.Bounds.Width - 4, e.Bounds.Height - 2 ) );
-						( ( SmartPaint )( e.SmartPaint ) ).ForeColor = ( ( SmartPaint )( e.SmartPaint ) ).GetColorFromTheme( Xceed.SmartUI.UIStyle.ThemeColor.MenuSelect );
+						e.SmartPaint.ForeColor = e.SmartPaint.GetColorFromTheme( Xceed.SmartUI.UIStyle.ThemeColor.MenuSelect );
 
 					}
 					else
 					{
-						( ( SmartPaint )( e.SmartPaint ) ).FillRectangle(
-							( ( SmartPaint )( e.SmartPaint ) ).GetColorFromTheme( Xceed.SmartUI.UIStyle.ThemeColor.GrayTextSelect ),
+						e.SmartPaint.FillRectangle(
+							e.SmartPaint.GetColorFromTheme( Xceed.SmartUI.UIStyle.ThemeColor.GrayTextSelect ),
 							new Rectangle( 2, 1, e.Bounds.Width - 4, e.Bounds.Height - 2 ) );
 					}
 
 				}
 				else
 				{
-					( ( SmartPaint )( e.SmartPaint ) ).FillRectangle(
+					e.SmartPaint.FillRectangle(
 						SystemColors.Highlight,
 						new Rectangle( 0, 0, e.Bounds.Width, e.Bounds.Height ) );
 
 					if( this.Enabled )
 					{
-						( ( SmartPaint )( e.SmartPaint ) ).ForeColor = SystemColors.HighlightText;
+						e.SmartPaint.ForeColor = SystemColors.HighlightText;
 					}
 				}
 			}
@@ -676,23 +676,23 @@ namespace Xceed.SmartUI.Controls.MenuBar
 				// back so later drawing is not faded.
 				if( paintFaded == true )
 				{
-					( ( SmartPaint )( e.SmartPaint ) ).Opacity *= 0.7;
-					( ( SmartPaint )( e.SmartPaint ) ).DrawImage( imageBounds );
-					( ( SmartPaint )( e.SmartPaint ) ).Opacity /= 0.7;
+					e.SmartPaint.Opacity *= 0.7;
+					e.SmartPaint.DrawImage( imageBounds );
+					e.SmartPaint.Opacity /= 0.7;
 				}
 				else
 				{
 					if( officeXPSelected == true )
 					{
-						int index = ( ( SmartPaint )( e.SmartPaint ) ).ImageIndex;
+						int index = e.SmartPaint.ImageIndex;
 						if( ( this.ImageList != null ) && ( index >= 0 ) )
 						{
 							if( index < ( this.ImageList.Images.Count ) )
 							{
-								using( Bitmap bmpMask = ( ( SmartPaint )( e.SmartPaint ) ).CreateBitmapMask(
-									   ( ( SmartPaint )( e.SmartPaint ) ).GetColorFromTheme( Xceed.SmartUI.UIStyle.ThemeColor.MenuImageShadow ), index ) )
+								using( Bitmap bmpMask = e.SmartPaint.CreateBitmapMask(
+									   e.SmartPaint.GetColorFromTheme( Xceed.SmartUI.UIStyle.ThemeColor.MenuImageShadow ), index ) )
 								{
-									( ( SmartPaint )( e.SmartPaint ) ).DrawBitmap( bmpMask, imageBounds.Left + 1, imageBounds.Top + 1 );
+									e.SmartPaint.DrawBitmap( bmpMask, imageBounds.Left + 1, imageBounds.Top + 1 );
 								}
 							}
 						}
@@ -703,16 +703,16 @@ namespace Xceed.SmartUI.Controls.MenuBar
 						imageBounds.Offset( -1, -1 );
 					}
 
-					( ( SmartPaint )( e.SmartPaint ) ).DrawImage( imageBounds );
+					e.SmartPaint.DrawImage( imageBounds );
 				}
 			}
 
 			// Disabled, unselected Standard items get their text drawn first one pixel down-right
 			// in a very light color for an engraved look. ForeColor is restored afterwards.
-			if( ( this.Enabled == false ) && ( paintSelected == false ) && ( ( ( SmartPaint )( e.SmartPaint ) ).UIStyle == Xceed.SmartUI.UIStyle.UIStyle.Standard ) )
+			if( ( this.Enabled == false ) && ( paintSelected == false ) && ( e.SmartPaint.UIStyle == Xceed.SmartUI.UIStyle.UIStyle.Standard ) )
 			{
 				Rectangle TextBoundsShadow = new Rectangle( ( textBounds.X + 1 ), ( textBounds.Y + 1 ), textBounds.Width, textBounds.Height );
-				Color backupColorshadow = ( ( SmartPaint )( e.SmartPaint ) ).ForeColor;
+				Color backupColorshadow = e.SmartPaint.ForeColor;
 				Color backColorShadow = this.ContainingCollection.BackColor;
 
 				if( backColorShadow.IsEmpty )
@@ -720,14 +720,14 @@ namespace Xceed.SmartUI.Controls.MenuBar
 					backColorShadow = this.ParentSmartControl.BackColor;
 				}
 
-				( ( SmartPaint )( e.SmartPaint ) ).ForeColor = ControlPaint.LightLight( backColorShadow );
+				e.SmartPaint.ForeColor = ControlPaint.LightLight( backColorShadow );
 
-				( ( SmartPaint )( e.SmartPaint ) ).DrawString( this.Text, TextBoundsShadow,
+				e.SmartPaint.DrawString( this.Text, TextBoundsShadow,
 					ContentAlignment.MiddleLeft );
 
-				( ( SmartPaint )( e.SmartPaint ) ).ForeColor = backupColorshadow;
+				e.SmartPaint.ForeColor = backupColorshadow;
 			}
-			( ( SmartPaint )( e.SmartPaint ) ).DrawString( this.Text, textBounds,
+			e.SmartPaint.DrawString( this.Text, textBounds,
 				ContentAlignment.MiddleLeft );
 
 			if( this.ShowShortcut && this.ShortcutText.Length > 0 )
@@ -736,7 +736,7 @@ namespace Xceed.SmartUI.Controls.MenuBar
 				// The shortcut is right-aligned 18 px short of the text's right edge, inside the
 				// extra width CalculateSize reserves.
 				shortcutTarget.Width -= 18;
-				( ( SmartPaint )( e.SmartPaint ) ).DrawString( this.ShortcutText, shortcutTarget,
+				e.SmartPaint.DrawString( this.ShortcutText, shortcutTarget,
 					ContentAlignment.MiddleRight );
 			}
 
@@ -744,16 +744,16 @@ namespace Xceed.SmartUI.Controls.MenuBar
 			// opacity is restored afterwards.
 			if( ( this.SmartDesignMode ) && ( this.OnlyInExtendMode ) )
 			{
-				( ( SmartPaint )( e.SmartPaint ) ).Opacity *= 0.07;
-				( ( SmartPaint )( e.SmartPaint ) ).FillRectangle( Color.Black, e.Bounds );
-				( ( SmartPaint )( e.SmartPaint ) ).Opacity /= 0.07;
+				e.SmartPaint.Opacity *= 0.07;
+				e.SmartPaint.FillRectangle( Color.Black, e.Bounds );
+				e.SmartPaint.Opacity /= 0.07;
 			}
 		}
 
 		protected void PaintBackground( SmartItemPaintEventArgs e )
 		{
-			if( ( ( SmartPaint )( e.SmartPaint ) ).UIStyle == Xceed.SmartUI.UIStyle.UIStyle.OfficeXP
-				|| ( ( SmartPaint )( e.SmartPaint ) ).UIStyle == Xceed.SmartUI.UIStyle.UIStyle.Xp )
+			if( e.SmartPaint.UIStyle == Xceed.SmartUI.UIStyle.UIStyle.OfficeXP
+				|| e.SmartPaint.UIStyle == Xceed.SmartUI.UIStyle.UIStyle.Xp )
 			{
 				// We paint the background according to if it's in extend mode or not.
 				// We don't consider the SmartDesignMode as a valid grounds for painting in Xp/OfficeXP mode
@@ -763,11 +763,11 @@ namespace Xceed.SmartUI.Controls.MenuBar
 				// items, MenuSelectUp for the others.
 				if( this.OnlyInExtendMode == true )
 				{
-					( ( SmartPaint )( e.SmartPaint ) ).DrawThemePart( ThemePart.MenuSelectDown, new Rectangle( 0, 0, imageStripWidth, e.Bounds.Height ) );
+					e.SmartPaint.DrawThemePart( ThemePart.MenuSelectDown, new Rectangle( 0, 0, imageStripWidth, e.Bounds.Height ) );
 				}
 				else
 				{
-					( ( SmartPaint )( e.SmartPaint ) ).DrawThemePart( ThemePart.MenuSelectUp, new Rectangle( 0, 0, imageStripWidth, e.Bounds.Height ) );
+					e.SmartPaint.DrawThemePart( ThemePart.MenuSelectUp, new Rectangle( 0, 0, imageStripWidth, e.Bounds.Height ) );
 				}
 			}
 			else
@@ -781,7 +781,7 @@ namespace Xceed.SmartUI.Controls.MenuBar
 
 				if( ( this.OnlyInExtendMode == true ) && ( !this.SmartDesignMode ) )
 				{
-					switch( ( ( SmartPaint )( e.SmartPaint ) ).UIStyle )
+					switch( e.SmartPaint.UIStyle )
 					{
 						case Xceed.SmartUI.UIStyle.UIStyle.Standard:
 							{
@@ -799,7 +799,7 @@ namespace Xceed.SmartUI.Controls.MenuBar
 								{
 									Color backColorAlpha = ControlPaint.Light( backColor );
 
-									( ( SmartPaint )( e.SmartPaint ) ).FillRectangle( backColorAlpha, new Rectangle( 0, 0, e.Bounds.Width, e.Bounds.Height ) );
+									e.SmartPaint.FillRectangle( backColorAlpha, new Rectangle( 0, 0, e.Bounds.Width, e.Bounds.Height ) );
 									// A dark top line is drawn only where the previous item is not
 									// extend-only, and a light bottom line only where the next one
 									// is not. A run of consecutive extend-only items is therefore
@@ -809,7 +809,7 @@ namespace Xceed.SmartUI.Controls.MenuBar
 										MenuItem pmi = ( this.ContainingCollection[ this.Index - 1 ] as MenuItem );
 										if( ( pmi == null ) || ( pmi.OnlyInExtendMode == false ) )
 										{
-											( ( SmartPaint )( e.SmartPaint ) ).DrawLine(
+											e.SmartPaint.DrawLine(
 												XceedColor.Dark( backColor, 0.31F ),
 												new Point( 0, 0 ),
 												new Point( e.Bounds.Width, 0 ) );
@@ -821,7 +821,7 @@ namespace Xceed.SmartUI.Controls.MenuBar
 										MenuItem pmi = ( this.ContainingCollection[ this.Index + 1 ] as MenuItem );
 										if( ( pmi == null ) || ( pmi.OnlyInExtendMode == false ) )
 										{
-											( ( SmartPaint )( e.SmartPaint ) ).DrawLine( 
+											e.SmartPaint.DrawLine( 
 												ControlPaint.LightLight( backColor ),
 												new Point( 0, e.Bounds.Height - 1 ),
 												new Point( e.Bounds.Width, e.Bounds.Height - 1 ) );
@@ -846,7 +846,7 @@ namespace Xceed.SmartUI.Controls.MenuBar
 
 								if( !backColor.IsEmpty )
 								{
-									( ( SmartPaint )( e.SmartPaint ) ).FillRectangle( XceedColor.Merge( backColor, 0.95F, this.ForeColor ), new Rectangle( 0, 0, e.Bounds.Width, e.Bounds.Height ) );
+									e.SmartPaint.FillRectangle( XceedColor.Merge( backColor, 0.95F, this.ForeColor ), new Rectangle( 0, 0, e.Bounds.Width, e.Bounds.Height ) );
 								}
 
 								break;
