@@ -721,14 +721,14 @@ namespace Xceed.SmartUI.Controls.ToolBar
             finally
             {
               if( arrowBitmap != null )
-                ( ( IDisposable )( arrowBitmap ) ).Dispose();
+                arrowBitmap.Dispose();
             }
           }
         }
         finally
         {
           if( dropDownArrow != null )
-            ( ( IDisposable )( dropDownArrow ) ).Dispose();
+            dropDownArrow.Dispose();
         }
 
         m_comboBoxBounds = comboBounds;
@@ -870,14 +870,14 @@ namespace Xceed.SmartUI.Controls.ToolBar
             finally
             {
               if( arrowBitmap != null )
-                ( ( IDisposable )( arrowBitmap ) ).Dispose();
+                arrowBitmap.Dispose();
             }
           }
         }
         finally
         {
           if( dropDownArrow != null )
-            ( ( IDisposable )( dropDownArrow ) ).Dispose();
+            dropDownArrow.Dispose();
         }
 
         m_comboBoxBounds = comboBounds;
@@ -974,7 +974,7 @@ namespace Xceed.SmartUI.Controls.ToolBar
           finally
           {
             if( dropDownArrow != null )
-              ( ( IDisposable )( dropDownArrow ) ).Dispose();
+              dropDownArrow.Dispose();
           }
         }
         catch
