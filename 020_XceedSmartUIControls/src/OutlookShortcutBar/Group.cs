@@ -54,7 +54,7 @@ namespace Xceed.SmartUI.Controls.OutlookShortcutBar
 			get
 			{
 				// Groups can only be selected at design time.
-				return (bool)this.SmartDesignMode;
+				return this.SmartDesignMode;
 			}
 		} //CanBeSelected
 
@@ -79,7 +79,7 @@ namespace Xceed.SmartUI.Controls.OutlookShortcutBar
 		{
 			get
 			{
-				return( TextPosition )( ( object )this
+				return( TextPosition )( this
 					.GetPropertyValue(
 						Group.TextPositionPropertyKey,
 						TextPosition.Right ) );
