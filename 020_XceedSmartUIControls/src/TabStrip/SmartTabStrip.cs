@@ -84,7 +84,7 @@ namespace Xceed.SmartUI.Controls.TabStrip
       {
         // The fallback Black must match the DefaultValue attribute above, or the designer will
         // treat the default as a change.
-        return (Color)( object )this.GetPropertyValue( BorderColorPropertyKey, Color.Black );
+        return (Color)this.GetPropertyValue( BorderColorPropertyKey, Color.Black );
       }
       set
       {
