@@ -717,7 +717,7 @@ namespace Xceed.SmartUI.Controls.MenuBar
           int count = this.InternalItems.Count;
           for( int i = count - 1; i >= 0; i-- )
           {
-            SmartItem item = this.InternalItems[ i ] as SmartItem;
+            SmartItem item = this.InternalItems[ i ];
             if( item is MDIControlButtonItem )
             {
               this.Items.Remove( item );
