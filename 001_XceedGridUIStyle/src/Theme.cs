@@ -2268,7 +2268,7 @@ namespace Xceed.UI
         // upShaft
         upShaftRectangle.X = rectangle.X;
         upShaftRectangle.Y = runningY;
-        upShaftRectangle.Height = (int)rectangle.Height - SystemInformation.VerticalScrollBarArrowHeight * 2;
+        upShaftRectangle.Height = rectangle.Height - SystemInformation.VerticalScrollBarArrowHeight * 2;
         upShaftRectangle.Width = rectangle.Width;
         runningY += position + thumbHeight + thumbPosition;
       }
@@ -2290,7 +2290,7 @@ namespace Xceed.UI
           thumbRectangle.X = rectangle.X;
           thumbRectangle.Y = runningY;
           thumbRectangle.Height = thumbHeight;
-          thumbRectangle.Width = (int)rectangle.Width;
+          thumbRectangle.Width = rectangle.Width;
           runningY += thumbHeight;
         }
         else
@@ -2641,7 +2641,7 @@ namespace Xceed.UI
         leftShaftRectangle.X = runningX;
         leftShaftRectangle.Y = rectangle.Y;
         leftShaftRectangle.Height = rectangle.Height;
-        leftShaftRectangle.Width = (int)rectangle.Width - SystemInformation.HorizontalScrollBarArrowWidth * 2;
+        leftShaftRectangle.Width = rectangle.Width - SystemInformation.HorizontalScrollBarArrowWidth * 2;
         runningX += position + thumbWidth + thumbSpaceLeft;
       }
       else
