@@ -94,8 +94,8 @@ namespace Xceed.UI.Skins
 
       // The whole bitmap is copied first so everything outside the two strips is kept.
       newGraphics.DrawImage( this.SkinBitmap, new Rectangle( new Point( 0, 0 ), this.SkinBitmap.Size ) );
-      newGraphics.DrawImage( ( Image )this.SkinBitmap.Clone( sourceRectangle, this.SkinBitmap.PixelFormat ), targetRectangle );
-      newGraphics.DrawImage( ( Image )this.SkinBitmap.Clone( destinationRectangle, this.SkinBitmap.PixelFormat ), changedDestinationRectangle );
+      newGraphics.DrawImage( this.SkinBitmap.Clone( sourceRectangle, this.SkinBitmap.PixelFormat ), targetRectangle );
+      newGraphics.DrawImage( this.SkinBitmap.Clone( destinationRectangle, this.SkinBitmap.PixelFormat ), changedDestinationRectangle );
 
       this.SkinBitmap = tmpBitmap;
 

@@ -45,7 +45,7 @@ namespace Xceed.UI.Skins
 
         if( opacity == 1.0 )
         {
-          graphics.DrawImage( ( Image )m_glyph, sourceRectangle );
+          graphics.DrawImage( m_glyph, sourceRectangle );
         }
         else
         {
@@ -65,7 +65,7 @@ namespace Xceed.UI.Skins
           try
           {
             bleedAttributes.SetColorMatrix( transformMatrix, ColorMatrixFlag.Default, ColorAdjustType.Bitmap );
-            graphics.DrawImage( ( Image )m_glyph, sourceRectangle, 0, 0, m_glyph.Width, m_glyph.Height, GraphicsUnit.Pixel, bleedAttributes );
+            graphics.DrawImage( m_glyph, sourceRectangle, 0, 0, m_glyph.Width, m_glyph.Height, GraphicsUnit.Pixel, bleedAttributes );
           }
           finally
           {
