@@ -50,7 +50,7 @@ namespace Xceed.UI.Adaptive
         {
           // The lock is on this instance, so a concurrent adjust cannot dispose a theme that
           // another thread is installing.
-          System.Threading.Monitor.Enter((object) userPreferenceTheme, ref lockTaken);
+          System.Threading.Monitor.Enter(userPreferenceTheme, ref lockTaken);
           // The theme is replaced only when its kind differs. Calling this again on an unchanged
           // system keeps the current theme and does not dispose it.
           if (!(this.ActiveTheme is UserPreferenceXPTheme))
@@ -60,13 +60,13 @@ namespace Xceed.UI.Adaptive
             System.IDisposable disposable = this.ActiveTheme as System.IDisposable;
             if (disposable != null)
               disposable.Dispose();
-            this.ActiveTheme = (Theme) new UserPreferenceXPTheme();
+            this.ActiveTheme = new UserPreferenceXPTheme();
           }
         }
         finally
         {
           if (lockTaken)
-            System.Threading.Monitor.Exit((object) userPreferenceTheme);
+            System.Threading.Monitor.Exit(userPreferenceTheme);
         }
       }
       else
@@ -75,19 +75,19 @@ namespace Xceed.UI.Adaptive
         lockTaken = false;
         try
         {
-          System.Threading.Monitor.Enter((object) userPreferenceTheme, ref lockTaken);
+          System.Threading.Monitor.Enter(userPreferenceTheme, ref lockTaken);
           if (!(this.ActiveTheme is ClassicTheme))
           {
             System.IDisposable disposable = this.ActiveTheme as System.IDisposable;
             if (disposable != null)
               disposable.Dispose();
-            this.ActiveTheme = (Theme) new ClassicTheme();
+            this.ActiveTheme = new ClassicTheme();
           }
         }
         finally
         {
           if (lockTaken)
-            System.Threading.Monitor.Exit((object) userPreferenceTheme);
+            System.Threading.Monitor.Exit(userPreferenceTheme);
         }
       }
       // The base call runs after the swap so that it acts on the newly chosen theme.
