@@ -32,7 +32,7 @@ namespace Xceed.UI.Adaptive
     public override void AdjustToSystemColors()
     {
       bool flag = false;
-      Theme theme = (Theme) null;
+      Theme theme = null;
       if (SystemInfo.HasThemes() && SystemTheme.IsAvailable)
       {
         try
@@ -51,14 +51,14 @@ namespace Xceed.UI.Adaptive
           if (flag)
           {
             ResourceSet resources = WindowsXPTheme.GetResourceSetFromSystem();
-            theme = (Theme) new WindowsXPTheme(((object) SystemTheme.GetCurrentColorScheme()).ToString(), resources, resourcesFileName);
+            theme = new WindowsXPTheme(((object) SystemTheme.GetCurrentColorScheme()).ToString(), resources, resourcesFileName);
           }
         }
         catch
         {
         }
         if (theme == null & flag)
-          theme = (Theme) new WindowsXPTheme();
+          theme = new WindowsXPTheme();
       }
       else
       {
@@ -73,7 +73,7 @@ namespace Xceed.UI.Adaptive
         else
           flag = true;
         if (flag)
-          theme = (Theme) new WindowsXPTheme();
+          theme = new WindowsXPTheme();
       }
       // The new theme is fully built outside the lock. Only the dispose-and-assign step is locked,
       // which keeps the locked section short.
