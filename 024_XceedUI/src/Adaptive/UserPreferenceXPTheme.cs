@@ -31,7 +31,7 @@ namespace Xceed.UI.Adaptive
     [EditorBrowsable(EditorBrowsableState.Never)]
     public override void AdjustToSystemColors()
     {
-      bool flag = false;
+      bool needsNewTheme = false;
       Theme theme = null;
       if (SystemInfo.HasThemes() && SystemTheme.IsAvailable)
       {
@@ -44,11 +44,11 @@ namespace Xceed.UI.Adaptive
             // A new theme is built only when the system resources file has changed, so a
             // colour-scheme switch reloads while a repeat call does nothing.
             if (activeTheme.ResourcesFileName != resourcesFileName)
-              flag = true;
+              needsNewTheme = true;
           }
           else
-            flag = true;
-          if (flag)
+            needsNewTheme = true;
+          if (needsNewTheme)
           {
             ResourceSet resources = WindowsXPTheme.GetResourceSetFromSystem();
             theme = new WindowsXPTheme(((object) SystemTheme.GetCurrentColorScheme()).ToString(), resources, resourcesFileName);
@@ -57,7 +57,7 @@ namespace Xceed.UI.Adaptive
         catch
         {
         }
-        if (theme == null & flag)
+        if (theme == null & needsNewTheme)
           theme = new WindowsXPTheme();
       }
       else
@@ -68,11 +68,11 @@ namespace Xceed.UI.Adaptive
           // Without system themes the current theme is kept only if its name matches the blue
           // scheme's name.
           if (activeTheme.Name != ((object) SystemTheme.ColorSchemes.Blue).ToString())
-            flag = true;
+            needsNewTheme = true;
         }
         else
-          flag = true;
-        if (flag)
+          needsNewTheme = true;
+        if (needsNewTheme)
           theme = new WindowsXPTheme();
       }
       // The new theme is fully built outside the lock. Only the dispose-and-assign step is locked,
