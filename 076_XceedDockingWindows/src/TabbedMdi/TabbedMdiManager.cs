@@ -1006,7 +1006,7 @@ namespace Xceed.DockingWindows.TabbedMdi
       uint style = User32.GetWindowLong(m_mdiClient.Handle, User32.GWL_EXSTYLE);
       if( ( style & Messages.WS_EX_CLIENTEDGE ) != 0 )
       {
-        style &= ~((uint) Messages.WS_EX_CLIENTEDGE);
+        style &= ~Messages.WS_EX_CLIENTEDGE;
         int test = User32.SetWindowLong(m_mdiClient.Handle, User32.GWL_EXSTYLE, style);
         // SetWindowLong returns 0 both on failure and when the previous value was 0. Only a
         // nonzero last error is treated as failure.
