@@ -1007,10 +1007,10 @@ namespace Xceed.DockingWindows.TabbedMdi
       if( ( style & Messages.WS_EX_CLIENTEDGE ) != 0 )
       {
         style &= ~Messages.WS_EX_CLIENTEDGE;
-        int test = User32.SetWindowLong(m_mdiClient.Handle, User32.GWL_EXSTYLE, style);
+        int previousStyle = User32.SetWindowLong(m_mdiClient.Handle, User32.GWL_EXSTYLE, style);
         // SetWindowLong returns 0 both on failure and when the previous value was 0. Only a
         // nonzero last error is treated as failure.
-        if( test == 0 )
+        if( previousStyle == 0 )
         {
           int errorCode = Marshal.GetLastWin32Error();
           if( errorCode != 0 )
@@ -1025,8 +1025,8 @@ namespace Xceed.DockingWindows.TabbedMdi
     {
       uint style = User32.GetWindowLong(m_mdiClient.Handle, User32.GWL_EXSTYLE);
       style |= Messages.WS_EX_CLIENTEDGE;
-      int test = User32.SetWindowLong(m_mdiClient.Handle, User32.GWL_EXSTYLE, style);
-      if( test == 0 )
+      int previousStyle = User32.SetWindowLong(m_mdiClient.Handle, User32.GWL_EXSTYLE, style);
+      if( previousStyle == 0 )
       {
         int errorCode = Marshal.GetLastWin32Error();
         if( errorCode != 0 )
