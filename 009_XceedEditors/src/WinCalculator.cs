@@ -133,9 +133,9 @@ namespace Xceed.Editors
 			m_formulaBox = new FormulaBoxAppearance( template.m_formulaBox, this );
 
 			m_buttonStyles = new CalculatorButtonStyleList();
-			for( int i = template.m_buttonStyles.Count, index2 = 0; index2 < i; index2++ )
+			for( int styleCount = template.m_buttonStyles.Count, styleIndex = 0; styleIndex < styleCount; styleIndex++ )
 			{
-				CalculatorFunctions function = (CalculatorFunctions)index2; 
+				CalculatorFunctions function = (CalculatorFunctions)styleIndex; 
 				CalculatorButtonStyle buttonStyle = template.m_buttonStyles[function];
 
 				// Each copied style is paired with the clone's button at the same panel index as
