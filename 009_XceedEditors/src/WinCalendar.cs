@@ -1010,9 +1010,9 @@ namespace Xceed.Editors
 		{
 			get
 			{
-				object obj = this.Properties[ WinCalendar.NoneButtonPropertyKey ];
-				if( obj != null )
-					return (WinButton)obj;
+				object noneButton = this.Properties[ WinCalendar.NoneButtonPropertyKey ];
+				if( noneButton != null )
+					return (WinButton)noneButton;
                   
 				return this.DefaultNoneButton;
 			}
@@ -1097,9 +1097,9 @@ namespace Xceed.Editors
 		{
 			get
 			{
-				object obj = this.Properties[ WinCalendar.TodayButtonPropertyKey ];
-				if( obj != null ) 
-					return (WinButton)obj;
+				object todayButton = this.Properties[ WinCalendar.TodayButtonPropertyKey ];
+				if( todayButton != null ) 
+					return (WinButton)todayButton;
                   
 				return this.DefaultTodayButton;
 			}
