@@ -1243,11 +1243,11 @@ namespace Xceed.Editors
     public bool CursorIsAtRightMostPosition()
     {
       int rawTextLen = m_rawText.Length;
-      int temp1;
-      int temp2;
-      m_mask.ConvertRawTextPositionToTextPosition( rawTextLen, 0, out temp1, out temp2 );
+      int editTextSelectionStart;
+      int editTextSelectionLength;
+      m_mask.ConvertRawTextPositionToTextPosition( rawTextLen, 0, out editTextSelectionStart, out editTextSelectionLength );
 
-      if( this.GetCurrentCursorPosition() < temp1 )
+      if( this.GetCurrentCursorPosition() < editTextSelectionStart )
         return false;
 
       return true;
@@ -2223,18 +2223,18 @@ namespace Xceed.Editors
       if( selectionLength <= 0 )
       {
         int rawTextLen = m_rawText.Length;
-        int temp1;
-        int temp2;
+        int rawTextSelectionStart;
+        int rawTextSelectionLength;
 
-        m_mask.ConvertTextPositionToRawTextPosition( selectionStart, selectionLength, out temp1, out temp2 );
+        m_mask.ConvertTextPositionToRawTextPosition( selectionStart, selectionLength, out rawTextSelectionStart, out rawTextSelectionLength );
 
-        if( temp1 > rawTextLen )
+        if( rawTextSelectionStart > rawTextLen )
         {
           m_mask.ConvertRawTextPositionToTextPosition( rawTextLen, 0, out selectionStart, out selectionLength );
         }
-        else if( this.Overwrite && ( temp1 < rawTextLen ) )
+        else if( this.Overwrite && ( rawTextSelectionStart < rawTextLen ) )
         {
-          m_mask.ConvertRawTextPositionToTextPosition( temp1, 1, out selectionStart, out selectionLength );
+          m_mask.ConvertRawTextPositionToTextPosition( rawTextSelectionStart, 1, out selectionStart, out selectionLength );
         }
       }
 
