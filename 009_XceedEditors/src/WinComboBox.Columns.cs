@@ -535,9 +535,7 @@ namespace Xceed.Editors
       ColumnInfo col1 = x as ColumnInfo;
       ColumnInfo col2 = y as ColumnInfo;
 
-      int order = col1.InternalSortIndex.CompareTo( col2.InternalSortIndex );
-
-      return order; 
+      return col1.InternalSortIndex.CompareTo( col2.InternalSortIndex );
     }
   }
 }
