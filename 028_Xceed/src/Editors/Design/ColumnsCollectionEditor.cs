@@ -30,16 +30,12 @@ namespace Xceed.Editors.Design
 
     public override object EditValue( ITypeDescriptorContext context, IServiceProvider provider, object value )
     {
-      object resultValue = base.EditValue( context, provider, value );
-
-      return resultValue;
+      return base.EditValue( context, provider, value );
     }
 
     protected override object[] GetItems( object editValue )
     {
-      object[] verifiedList = base.GetItems( editValue );
-
-      return verifiedList;
+      return base.GetItems( editValue );
     }
 
     protected override object SetItems( object editValue, object[] value )
