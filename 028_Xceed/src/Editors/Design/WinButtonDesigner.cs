@@ -64,9 +64,7 @@ namespace Xceed.Editors.Design
     {
       get
       {
-        ArrayList components = new ArrayList();
-
-        return components;
+        return new ArrayList();
       }
     }
 
