@@ -3238,8 +3238,8 @@ namespace Xceed.Editors
 
         case ButtonBackgroundImageType.Combo:
           {
-            Xceed.UI.Adaptive.UserPreferenceTheme theme2 = theme as Xceed.UI.Adaptive.UserPreferenceTheme;
-            if( theme2 != null && theme2.IsVisualRendered && buttonImageType == ButtonImageType.ScrollDown )
+            Xceed.UI.Adaptive.UserPreferenceTheme userPreferenceTheme = theme as Xceed.UI.Adaptive.UserPreferenceTheme;
+            if( userPreferenceTheme != null && userPreferenceTheme.IsVisualRendered && buttonImageType == ButtonImageType.ScrollDown )
             {
               theme.PaintComboBoxButton( e.Graphics, rectangle, uiState, foreColor, backColor, backgroundImage,
                 backgroundImageAlignment, backgroundImageStyle, opacity );
@@ -3253,8 +3253,8 @@ namespace Xceed.Editors
 
         case ButtonBackgroundImageType.Close:
           {
-            Xceed.UI.Adaptive.UserPreferenceTheme theme2 = theme as Xceed.UI.Adaptive.UserPreferenceTheme;
-            if( theme2 != null && theme2.IsVisualRendered && buttonImageType == ButtonImageType.Close )
+            Xceed.UI.Adaptive.UserPreferenceTheme userPreferenceTheme = theme as Xceed.UI.Adaptive.UserPreferenceTheme;
+            if( userPreferenceTheme != null && userPreferenceTheme.IsVisualRendered && buttonImageType == ButtonImageType.Close )
             {
               theme.PaintCloseButton( e.Graphics, rectangle, uiState, foreColor, backColor, backgroundImage,
                 backgroundImageAlignment, backgroundImageStyle, opacity );
@@ -3277,8 +3277,8 @@ namespace Xceed.Editors
         // restore. Other image types, and non-visual themes, get the plain caption background.
         case ButtonBackgroundImageType.Caption:
           {
-            Xceed.UI.Adaptive.UserPreferenceTheme theme2 = theme as Xceed.UI.Adaptive.UserPreferenceTheme;
-            if( theme2 != null && theme2.IsVisualRendered )
+            Xceed.UI.Adaptive.UserPreferenceTheme userPreferenceTheme = theme as Xceed.UI.Adaptive.UserPreferenceTheme;
+            if( userPreferenceTheme != null && userPreferenceTheme.IsVisualRendered )
             {
               if( buttonImageType == ButtonImageType.Minimize )
               {
@@ -3311,8 +3311,8 @@ namespace Xceed.Editors
 
         case ButtonBackgroundImageType.Help:
           {
-            Xceed.UI.Adaptive.UserPreferenceTheme theme2 = theme as Xceed.UI.Adaptive.UserPreferenceTheme;
-            if( theme2 != null && theme2.IsVisualRendered && buttonImageType == ButtonImageType.Help )
+            Xceed.UI.Adaptive.UserPreferenceTheme userPreferenceTheme = theme as Xceed.UI.Adaptive.UserPreferenceTheme;
+            if( userPreferenceTheme != null && userPreferenceTheme.IsVisualRendered && buttonImageType == ButtonImageType.Help )
             {
               theme.PaintHelpButton( e.Graphics, rectangle, uiState, foreColor, backColor, backgroundImage,
                 backgroundImageAlignment, backgroundImageStyle, opacity );
@@ -3327,8 +3327,8 @@ namespace Xceed.Editors
 
         case ButtonBackgroundImageType.SpinDown:
           {
-            Xceed.UI.Adaptive.UserPreferenceTheme theme2 = theme as Xceed.UI.Adaptive.UserPreferenceTheme;
-            if( theme2 != null && theme2.IsVisualRendered && buttonImageType == ButtonImageType.SpinDown )
+            Xceed.UI.Adaptive.UserPreferenceTheme userPreferenceTheme = theme as Xceed.UI.Adaptive.UserPreferenceTheme;
+            if( userPreferenceTheme != null && userPreferenceTheme.IsVisualRendered && buttonImageType == ButtonImageType.SpinDown )
             {
               theme.PaintSpinDownButton( e.Graphics, rectangle, uiState, foreColor, backColor, backgroundImage,
                 backgroundImageAlignment, backgroundImageStyle, opacity );
@@ -3343,8 +3343,8 @@ namespace Xceed.Editors
 
         case ButtonBackgroundImageType.SpinLeft:
           {
-            Xceed.UI.Adaptive.UserPreferenceTheme theme2 = theme as Xceed.UI.Adaptive.UserPreferenceTheme;
-            if( theme2 != null && theme2.IsVisualRendered && buttonImageType == ButtonImageType.SpinLeft )
+            Xceed.UI.Adaptive.UserPreferenceTheme userPreferenceTheme = theme as Xceed.UI.Adaptive.UserPreferenceTheme;
+            if( userPreferenceTheme != null && userPreferenceTheme.IsVisualRendered && buttonImageType == ButtonImageType.SpinLeft )
             {
               theme.PaintSpinLeftButton( e.Graphics, rectangle, uiState, foreColor, backColor, backgroundImage,
                 backgroundImageAlignment, backgroundImageStyle, opacity );
@@ -3359,8 +3359,8 @@ namespace Xceed.Editors
 
         case ButtonBackgroundImageType.SpinRight:
           {
-            Xceed.UI.Adaptive.UserPreferenceTheme theme2 = theme as Xceed.UI.Adaptive.UserPreferenceTheme;
-            if( theme2 != null && theme2.IsVisualRendered && buttonImageType == ButtonImageType.SpinRight )
+            Xceed.UI.Adaptive.UserPreferenceTheme userPreferenceTheme = theme as Xceed.UI.Adaptive.UserPreferenceTheme;
+            if( userPreferenceTheme != null && userPreferenceTheme.IsVisualRendered && buttonImageType == ButtonImageType.SpinRight )
             {
               theme.PaintSpinRightButton( e.Graphics, rectangle, uiState, foreColor, backColor, backgroundImage,
                 backgroundImageAlignment, backgroundImageStyle, opacity );
@@ -3375,8 +3375,8 @@ namespace Xceed.Editors
 
         case ButtonBackgroundImageType.SpinUp:
           {
-            Xceed.UI.Adaptive.UserPreferenceTheme theme2 = theme as Xceed.UI.Adaptive.UserPreferenceTheme;
-            if( theme2 != null && theme2.IsVisualRendered && buttonImageType == ButtonImageType.SpinUp )
+            Xceed.UI.Adaptive.UserPreferenceTheme userPreferenceTheme = theme as Xceed.UI.Adaptive.UserPreferenceTheme;
+            if( userPreferenceTheme != null && userPreferenceTheme.IsVisualRendered && buttonImageType == ButtonImageType.SpinUp )
             {
               theme.PaintSpinUpButton( e.Graphics, rectangle, uiState, foreColor, backColor, backgroundImage,
                 backgroundImageAlignment, backgroundImageStyle, opacity );
