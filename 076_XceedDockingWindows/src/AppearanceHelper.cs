@@ -46,14 +46,14 @@ namespace Xceed.DockingWindows
         double factor = 0.20;
         double invertedFactor = 1.0 - factor;
 
-        int r1 = ( int )( windowColor.R * invertedFactor + menuBarColor.R * factor );
-        int g1 = ( int )( windowColor.G * invertedFactor + menuBarColor.G * factor );
-        int b1 = ( int )( windowColor.B * invertedFactor + menuBarColor.B * factor );
+        int red = ( int )( windowColor.R * invertedFactor + menuBarColor.R * factor );
+        int green = ( int )( windowColor.G * invertedFactor + menuBarColor.G * factor );
+        int blue = ( int )( windowColor.B * invertedFactor + menuBarColor.B * factor );
 
         return Color.FromArgb(
-          Math.Min( r1, 255 ),
-          Math.Min( g1, 255 ),
-          Math.Min( b1, 255 ) );
+          Math.Min( red, 255 ),
+          Math.Min( green, 255 ),
+          Math.Min( blue, 255 ) );
       }
     }
   }
