@@ -530,11 +530,11 @@ namespace Xceed.Editors.Design
 
 			m_gridImages.TabIndex = 2;
 
-			Column col = new Column( "Image", typeof( System.Drawing.Image ) );
-			Column col2 = new Column( "Description", typeof( string ) );
+			Column imageColumn = new Column( "Image", typeof( System.Drawing.Image ) );
+			Column descriptionColumn = new Column( "Description", typeof( string ) );
 
-			m_gridImages.Columns.Add( col );
-			m_gridImages.Columns.Add( col2 );
+			m_gridImages.Columns.Add( imageColumn );
+			m_gridImages.Columns.Add( descriptionColumn );
 
 			// Rows are shown sorted by description, so display order differs from the image stream
 			// order.
@@ -648,11 +648,11 @@ namespace Xceed.Editors.Design
 
 			m_gridBackgrounds.TabIndex = 1;
 
-			Column col = new Column( "Image", typeof( System.Drawing.Image ) );
-			Column col2 = new Column( "Description", typeof( string ) );
+			Column imageColumn = new Column( "Image", typeof( System.Drawing.Image ) );
+			Column descriptionColumn = new Column( "Description", typeof( string ) );
 
-			m_gridBackgrounds.Columns.Add( col );
-			m_gridBackgrounds.Columns.Add( col2 );
+			m_gridBackgrounds.Columns.Add( imageColumn );
+			m_gridBackgrounds.Columns.Add( descriptionColumn );
 
 			m_gridBackgrounds.SortedColumns.Add( "Description", true );
 
