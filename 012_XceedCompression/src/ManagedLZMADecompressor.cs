@@ -127,12 +127,12 @@ namespace Xceed.Compression
 				{
 					// Bytes supplied but never read by the decoder trail the LZMA data. For
 					// example, 1000 bytes supplied with 960 read leaves 40 for the caller.
-					ulong num = this.m_suppliedSize - ( ( ulong )this.m_inputStream.TotalReadCount );
-					if( num > 0x7fffffff )
+					ulong trailingCount = this.m_suppliedSize - ( ( ulong )this.m_inputStream.TotalReadCount );
+					if( trailingCount > 0x7fffffff )
 					{
-						throw new OverflowException( "The remaining data after LZMA compressed data is " + num.ToString() + " bytes, which is larger than an 32-bit integer can take." );
+						throw new OverflowException( "The remaining data after LZMA compressed data is " + trailingCount.ToString() + " bytes, which is larger than an 32-bit integer can take." );
 					}
-					remaining = ( int )num;
+					remaining = ( int )trailingCount;
 				}
 				else
 				{
@@ -258,18 +258,18 @@ namespace Xceed.Compression
 		/// </summary>
 		private int Read( Stream stream, byte[] data, int offset, int length )
 		{
-			int num = 0;
-			while( num < length )
+			int totalRead = 0;
+			while( totalRead < length )
 			{
-				int num2 = stream.Read( data, offset, length - num );
-				if( num2 <= 0 )
+				int read = stream.Read( data, offset, length - totalRead );
+				if( read <= 0 )
 				{
-					return num;
+					return totalRead;
 				}
-				offset += num2;
-				num += num2;
+				offset += read;
+				totalRead += read;
 			}
-			return num;
+			return totalRead;
 		}
 
 		private long m_compressedSize;
