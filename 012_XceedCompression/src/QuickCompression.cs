@@ -53,18 +53,18 @@ namespace Xceed.Compression
 
 		public static byte[] Compress( byte[] buffer, int offset, int count, CompressionMethod method, CompressionLevel level )
 		{
-			int length;
-			byte[] buffer2 = QuickCompression.Compress( buffer, offset, count, out length, method, level );
+			int compressedSize;
+			byte[] compressed = QuickCompression.Compress( buffer, offset, count, out compressedSize, method, level );
 			// The lower-level overload may return an array longer than its payload, so it is
 			// trimmed to the reported size.
-			if( length < buffer2.Length )
+			if( compressedSize < compressed.Length )
 			{
-				byte[] destinationArray = new byte[ length ];
-				Buffer.BlockCopy( buffer2, 0, destinationArray, 0, length );
-				buffer2 = destinationArray;
+				byte[] trimmedBuffer = new byte[ compressedSize ];
+				Buffer.BlockCopy( compressed, 0, trimmedBuffer, 0, compressedSize );
+				compressed = trimmedBuffer;
 			}
 
-			return buffer2;
+			return compressed;
 		}
 
 		public static byte[] Compress( byte[] buffer, int offset, int count, out int compressedSize, CompressionMethod method, CompressionLevel level )
@@ -253,9 +253,9 @@ namespace Xceed.Compression
 							int length = decompressor.Decompress( buffer, offset, count, ref endOfData, out decompressed, out remaining );
 							if( length < decompressed.Length )
 							{
-								byte[] buffer2 = new byte[ length ];
-								Buffer.BlockCopy( decompressed, 0, buffer2, 0, length );
-								decompressed = buffer2;
+								byte[] trimmedBuffer = new byte[ length ];
+								Buffer.BlockCopy( decompressed, 0, trimmedBuffer, 0, length );
+								decompressed = trimmedBuffer;
 							}
 							return decompressed;
 						}
@@ -268,9 +268,9 @@ namespace Xceed.Compression
 							int length = decompressor.Decompress( buffer, offset, count, ref endOfData, out decompressed, out remaining );
 							if( length < decompressed.Length )
 							{
-								byte[] buffer2 = new byte[ length ];
-								Buffer.BlockCopy( decompressed, 0, buffer2, 0, length );
-								decompressed = buffer2;
+								byte[] trimmedBuffer = new byte[ length ];
+								Buffer.BlockCopy( decompressed, 0, trimmedBuffer, 0, length );
+								decompressed = trimmedBuffer;
 							}
 							return decompressed;
 						}
@@ -283,9 +283,9 @@ namespace Xceed.Compression
 							int length = decompressor.Decompress( buffer, offset, count, ref endOfData, out decompressed, out remaining );
 							if( length < decompressed.Length )
 							{
-								byte[] buffer2 = new byte[ length ];
-								Buffer.BlockCopy( decompressed, 0, buffer2, 0, length );
-								decompressed = buffer2;
+								byte[] trimmedBuffer = new byte[ length ];
+								Buffer.BlockCopy( decompressed, 0, trimmedBuffer, 0, length );
+								decompressed = trimmedBuffer;
 							}
 							return decompressed;
 						}
@@ -298,9 +298,9 @@ namespace Xceed.Compression
 							int length = decompressor.Decompress( buffer, offset, count, ref endOfData, out decompressed, out remaining );
 							if( length < decompressed.Length )
 							{
-								byte[] buffer2 = new byte[ length ];
-								Buffer.BlockCopy( decompressed, 0, buffer2, 0, length );
-								decompressed = buffer2;
+								byte[] trimmedBuffer = new byte[ length ];
+								Buffer.BlockCopy( decompressed, 0, trimmedBuffer, 0, length );
+								decompressed = trimmedBuffer;
 							}
 							return decompressed;
 						}
@@ -341,9 +341,9 @@ namespace Xceed.Compression
 							int length = decompressor.Decompress( buffer, offset, count, ref endOfData, out decompressed, out remaining );
 							if( length < decompressed.Length )
 							{
-								byte[] buffer2 = new byte[ length ];
-								Buffer.BlockCopy( decompressed, 0, buffer2, 0, length );
-								decompressed = buffer2;
+								byte[] trimmedBuffer = new byte[ length ];
+								Buffer.BlockCopy( decompressed, 0, trimmedBuffer, 0, length );
+								decompressed = trimmedBuffer;
 							}
 							return decompressed;
 						}

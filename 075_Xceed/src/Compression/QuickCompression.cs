@@ -51,9 +51,9 @@ namespace Xceed.Compression
 
       if( compressedSize < compressed.Length )
       {
-        byte[] buffer2 = new byte[ compressedSize ];
-        System.Buffer.BlockCopy( compressed, 0, buffer2, 0, compressedSize );
-        compressed = buffer2;
+        byte[] trimmedBuffer = new byte[ compressedSize ];
+        System.Buffer.BlockCopy( compressed, 0, trimmedBuffer, 0, compressedSize );
+        compressed = trimmedBuffer;
       }
 
       return compressed;
