@@ -148,8 +148,7 @@ namespace Xceed.Compression
 								}
 
 								compressedSize = ( int )length;
-								byte[] compressed = memStream.ToArray();
-								return compressed;
+								return memStream.ToArray();
 							}
 							finally
 							{
@@ -323,8 +322,7 @@ namespace Xceed.Compression
 									throw new OverflowException( "decompressed size " + length.ToString() + " > int.MaxValue" );
 								}
 
-								byte[] decompressed = memStreamOut.ToArray();
-								return decompressed;
+								return memStreamOut.ToArray();
 							}
 							finally
 							{
