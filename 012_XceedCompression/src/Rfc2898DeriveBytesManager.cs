@@ -46,12 +46,11 @@ namespace Xceed.Compression
                         else
                         {
                             int l = s1.Length;
-                            int l2 = l;
                             if( ( diff = l - s2.Length ) == 0 )
                             {
                                 if( m_saltFullCompare )
                                 {
-                                    for( var i = 0; i < l2; ++i )
+                                    for( var i = 0; i < l; ++i )
                                     {
                                         if( ( diff = s1[ i ] - s2[ i ] ) != 0 )
                                         {
