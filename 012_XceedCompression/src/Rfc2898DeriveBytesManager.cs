@@ -35,24 +35,24 @@ namespace Xceed.Compression
 
                 if( ( diff = ArraysEqual( x.Password, y.Password ) ) == 0 )
                 {
-                    var s1 = x.Salt;
-                    var s2 = y.Salt;
-                    if( s1 != null )
+                    var salt1 = x.Salt;
+                    var salt2 = y.Salt;
+                    if( salt1 != null )
                     {
-                        if( s2 == null )
+                        if( salt2 == null )
                         {
                             diff = 1;
                         }
                         else
                         {
-                            int l = s1.Length;
-                            if( ( diff = l - s2.Length ) == 0 )
+                            int salt1Length = salt1.Length;
+                            if( ( diff = salt1Length - salt2.Length ) == 0 )
                             {
                                 if( m_saltFullCompare )
                                 {
-                                    for( var i = 0; i < l; ++i )
+                                    for( var i = 0; i < salt1Length; ++i )
                                     {
-                                        if( ( diff = s1[ i ] - s2[ i ] ) != 0 )
+                                        if( ( diff = salt1[ i ] - salt2[ i ] ) != 0 )
                                         {
                                             break;
                                         }
@@ -61,7 +61,7 @@ namespace Xceed.Compression
                             }
                         }
                     }
-                    else if( s2 != null )
+                    else if( salt2 != null )
                     {
                         diff = -1;
                     }
