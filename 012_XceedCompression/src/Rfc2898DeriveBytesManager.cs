@@ -16,7 +16,7 @@ namespace Xceed.Compression
                 m_saltFullCompare = saltFullCompare;
             }
 
-            private static int ArraysEqual( byte[] a1, byte[] a2 )
+            private static int CompareArrays( byte[] a1, byte[] a2 )
             {
                 if( a1 == ( a2 ) ) return 0;
                 if( ( a1 == null ) || ( a2 == null ) ) return -1;
@@ -33,7 +33,7 @@ namespace Xceed.Compression
             {
                 int diff;
 
-                if( ( diff = ArraysEqual( x.Password, y.Password ) ) == 0 )
+                if( ( diff = CompareArrays( x.Password, y.Password ) ) == 0 )
                 {
                     var salt1 = x.Salt;
                     var salt2 = y.Salt;

@@ -38,7 +38,7 @@ public class Rfc2898DeriveBytesManager : IDisposable
 	/// Shorter arrays sort first; equal lengths compare byte by byte. Each byte difference lies in
 	/// -255..255, so it cannot overflow.
 	/// </summary>
-	private static int ArraysEqual( byte [] a1, byte [] a2 )
+	private static int CompareArrays( byte [] a1, byte [] a2 )
 
 	{
 
@@ -112,7 +112,7 @@ public class Rfc2898DeriveBytesManager : IDisposable
 
 	    // fast compare on password
 
-	    int result = ArraysEqual( x.Password, y.Password );
+	    int result = CompareArrays( x.Password, y.Password );
 
 	    if ( result == 0 )
 
