@@ -390,17 +390,17 @@ namespace Xceed.FileSystem
 				try
 				{
 					string fileName = e.Path;
-					Exception ex1 = e.Exception;
+					Exception ex = e.Exception;
 					// Only causes wrapped in an ArgumentException are corrected, which matches how
 					// the constructor wraps invalid characters and GetFullPath failures. Any other
 					// exception leaves e unchanged.
-					if( ex1 is ArgumentException )
+					if( ex is ArgumentException )
 					{
-						ex1 = ex1.InnerException;
+						ex = ex.InnerException;
 
 						// Only path problems reported through an ArgumentException
 						// are corrected here.
-						if( ex1 is NotSupportedException )
+						if( ex is NotSupportedException )
 						{
 							// Catch this one, so that we can fix the path
 							if( path.IsPathRooted( fileName ) )
@@ -426,9 +426,9 @@ namespace Xceed.FileSystem
 							if( e.Path != fileName )
 								e.Action = ItemExceptionAction.Retry;
 						}
-						else if( !( ex1 is PathTooLongException ) && !( ex1 is ArgumentException ) )
+						else if( !( ex is PathTooLongException ) && !( ex is ArgumentException ) )
 						{
-							InvalidCharacterInPathException invalidCharException = ex1 as InvalidCharacterInPathException;
+							InvalidCharacterInPathException invalidCharException = ex as InvalidCharacterInPathException;
 							if( invalidCharException != null )
 							{
 								// Replace changes every occurrence of the reported character, not
