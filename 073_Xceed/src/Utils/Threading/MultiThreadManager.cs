@@ -471,11 +471,11 @@ namespace Xceed.Utils.Threading
               if( !threadInfo.OutStreamSpec.WasUnlockEventSent() )
               {
                 IMultiThreadItem mustBeResult = threadInfo.Item;
-                System.IO.Stream stream = mustBeResult.OpenPhysicalDestination();
+                System.IO.Stream dest = mustBeResult.OpenPhysicalDestination();
                 this.leadThreadDirectWrite = true;
 
-                ISequentialWriteStream stream2 = new GenericSequentialWriteStream( stream );
-                threadInfo.OutStreamSpec.SetSeqOutStream( stream2 );
+                ISequentialWriteStream outStream = new GenericSequentialWriteStream( dest );
+                threadInfo.OutStreamSpec.SetSeqOutStream( outStream );
                 threadInfo.OutStreamSpec.SetRealStreamMode();
               }
             }
@@ -548,13 +548,13 @@ namespace Xceed.Utils.Threading
 
               IMultiThreadItem mustBeResult = threadInfo.Item;
 
-              Exception exception2 = mustBeResult.Exception;
+              Exception itemException = mustBeResult.Exception;
 
               // The lead thread's output goes straight to the destination; any data it buffered
               // before the switch is flushed first.
               if( index == 0 )
               {
-                if( exception2 == null )
+                if( itemException == null )
                   threadInfo.OutStreamSpec.WriteToRealStream();
 
                 threadInfo.OutStreamSpec.ReleaseOutStream();
@@ -563,7 +563,7 @@ namespace Xceed.Utils.Threading
                 bool requeue = false;
                 try
                 {
-                  mustBeResult.Complete( exception2 == null, exception2 );
+                  mustBeResult.Complete( itemException == null, itemException );
                 }
                 catch( Exception ex )
                 {
@@ -592,13 +592,13 @@ namespace Xceed.Utils.Threading
               {
                 // Later results are detached into a ref keyed by submission index and wait there
                 // until everything before them is written.
-                CMemBlocks2 memRef2 = new CMemBlocks2();
-                this.refs.Refs.Add( threadInfo.UpdateIndex, memRef2 );
-                threadInfo.OutStreamSpec.DetachData( memRef2 );
+                CMemBlocks2 detachedMemRef = new CMemBlocks2();
+                this.refs.Refs.Add( threadInfo.UpdateIndex, detachedMemRef );
+                threadInfo.OutStreamSpec.DetachData( detachedMemRef );
                 threadInfo.OutStreamSpec.ReleaseOutStream();
 
-                memRef2.Defined = true;
-                memRef2.Item = mustBeResult;
+                detachedMemRef.Defined = true;
+                detachedMemRef.Item = mustBeResult;
               }
             }
           }
@@ -645,8 +645,8 @@ namespace Xceed.Utils.Threading
 
         IMultiThreadItem mustBeResult = memRef.Item;
 
-        Exception exception2 = mustBeResult.Exception;
-        if( exception2 == null )
+        Exception itemException = mustBeResult.Exception;
+        if( itemException == null )
         {
           using( System.IO.Stream seqOutStream = mustBeResult.OpenPhysicalDestination() )
           {
@@ -663,7 +663,7 @@ namespace Xceed.Utils.Threading
         bool requeue = false;
         try
         {
-          mustBeResult.Complete( exception2 == null, exception2 );
+          mustBeResult.Complete( itemException == null, itemException );
         }
         catch( Exception ex )
         {
