@@ -497,8 +497,8 @@ namespace Xceed.Zip
 
       // We are prewriting the header in a MemoryStream because the entire header is needed
       // before it is written to the final stream.
-      MemoryStream stream2 = new MemoryStream();
-      BinaryWriter writer = new BinaryWriter( stream2 );
+      MemoryStream headerStream = new MemoryStream();
+      BinaryWriter writer = new BinaryWriter( headerStream );
 
       try
       {
@@ -531,12 +531,12 @@ namespace Xceed.Zip
       }
       finally
       {
-        // Closing the writer also closes stream2; MemoryStream.ToArray still works on a closed
+        // Closing the writer also closes headerStream; MemoryStream.ToArray still works on a closed
         // stream.
         writer.Close();
       }
 
-      byte [] buffer = stream2.ToArray();
+      byte [] buffer = headerStream.ToArray();
 
       size = buffer.Length;
       // The whole record goes out in a single WriteNoBreak call, which is why it is built in

@@ -224,8 +224,8 @@ namespace Xceed.Zip
 
       // We are prewriting the header in a MemoryStream because the entire header is needed
       // before it is written to the final stream.
-      MemoryStream stream2 = new MemoryStream();
-      BinaryWriter writer = new BinaryWriter( stream2 );
+      MemoryStream headerStream = new MemoryStream();
+      BinaryWriter writer = new BinaryWriter( headerStream );
 
       try
       {
@@ -252,7 +252,7 @@ namespace Xceed.Zip
         writer.Close();
       }
 
-      byte [] buffer = stream2.ToArray();
+      byte [] buffer = headerStream.ToArray();
       stream.WriteNoBreak( buffer, 0, buffer.Length );
       return ( stream.Position - buffer.Length );
     }
