@@ -909,10 +909,10 @@ namespace Xceed.FileSystem
                 if( destination != null )
                 {
                   string name = item.Name;
-                  AbstractFolder destinationFolder2 = destinationFolder.GetFolder( events, userData, name );
+                  AbstractFolder destinationSubfolder = destinationFolder.GetFolder( events, userData, name );
 
-                  if( destinationFolder2 != null )
-                    item.BuildList( session, destinationFolder2, true, true, true, includeFolders, filters );
+                  if( destinationSubfolder != null )
+                    item.BuildList( session, destinationSubfolder, true, true, true, includeFolders, filters );
                 }
                 else
                   item.BuildList( session, null, true, true, true, includeFolders, filters );
@@ -924,10 +924,10 @@ namespace Xceed.FileSystem
               if( destination != null )
               {
                 string name = item.Name;
-                AbstractFolder destinationFolder2 = destinationFolder.GetFolder( events, userData, name );
+                AbstractFolder destinationSubfolder = destinationFolder.GetFolder( events, userData, name );
 
-                if( destinationFolder2 != null )
-                  session.OnNewItemToProcess( item, destinationFolder2 );
+                if( destinationSubfolder != null )
+                  session.OnNewItemToProcess( item, destinationSubfolder );
               }
               else
                 session.OnNewItemToProcess( item, null );
@@ -946,10 +946,10 @@ namespace Xceed.FileSystem
               if( destination != null )
               {
                 string name = item.Name;
-                AbstractFolder destinationFolder2 = destinationFolder.GetFolder( events, userData, name );
+                AbstractFolder destinationSubfolder = destinationFolder.GetFolder( events, userData, name );
 
-                if( destinationFolder2 != null )
-                  item.BuildList( session, destinationFolder2, false, true, true, includeFolders, filters );
+                if( destinationSubfolder != null )
+                  item.BuildList( session, destinationSubfolder, false, true, true, includeFolders, filters );
               }
               else
                 item.BuildList( session, null, false, true, true, includeFolders, filters );
@@ -959,10 +959,10 @@ namespace Xceed.FileSystem
               if( destination != null )
               {
                 string name = item.Name;
-                AbstractFolder destinationFolder2 = destinationFolder.GetFolder( events, userData, name );
+                AbstractFolder destinationSubfolder = destinationFolder.GetFolder( events, userData, name );
 
-                if( destinationFolder2 != null )
-                  session.OnNewItemToProcess( item, destinationFolder2 );
+                if( destinationSubfolder != null )
+                  session.OnNewItemToProcess( item, destinationSubfolder );
               }
               else
                 session.OnNewItemToProcess( item, null );
