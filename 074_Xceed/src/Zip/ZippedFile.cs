@@ -71,16 +71,16 @@ namespace Xceed.Zip
 
       try
       {
-        string path2 = fileName;
+        string currentFileName = fileName;
 
         // The path is checked in a loop so that the session's path-exception handler can return a
-        // corrected name in path2 and ask for a retry; each pass starts over from path2, and any
-        // action other than Retry rethrows the original exception.
+        // corrected name in currentFileName and ask for a retry; each pass starts over from
+        // currentFileName, and any action other than Retry rethrows the original exception.
         bool retry;
         do
         {
           retry = false;
-          fileName = path2;
+          fileName = currentFileName;
 
           try
           {
@@ -116,8 +116,9 @@ namespace Xceed.Zip
           }
           catch( Exception fileNameException )
           {
-            // Retry reuses path2, which the handler may have replaced through the ref argument.
-            retry = ( session.OnPathException( fileNameException, this.GetType(), ref path2 ) == ItemExceptionAction.Retry );
+            // Retry reuses currentFileName, which the handler may have replaced through the ref
+            // argument.
+            retry = ( session.OnPathException( fileNameException, this.GetType(), ref currentFileName ) == ItemExceptionAction.Retry );
 
             if( !retry )
               throw;
