@@ -252,7 +252,7 @@ namespace Xceed.Compression
           remaining += m_pipeStream.Count;
         }
 
-        byte[] buffer2 = null;
+        byte[] outputBuffer = null;
         object lockOutputStream = m_outputStreamLock;
         bool lockOutputStreamTaken = false;
         long length;
@@ -266,7 +266,7 @@ namespace Xceed.Compression
           // again.
           if( length > 0 )
           {
-            buffer2 = m_outputStream.GetBuffer();
+            outputBuffer = m_outputStream.GetBuffer();
 
             // Output over Int32.MaxValue is capped, because the returned count is an int.
             if( length > Int32.MaxValue )
@@ -293,7 +293,7 @@ namespace Xceed.Compression
 
         if( decompressedCount > 0 )
         {
-          decompressed = buffer2;
+          decompressed = outputBuffer;
         }
       }
       catch( CompressionException )
