@@ -365,7 +365,7 @@ namespace Xceed.Utils.Threading
         {
           // complete... 
           IList<CMemBlocks2> blocks = refs.RefsList;
-          CMemBlocks2 blocks2 = null;
+          CMemBlocks2 bufferedBlocks = null;
           ulong blockIndex = 0;
 
           // Results buffered earlier are written first; the list is assumed ordered by update
@@ -373,15 +373,15 @@ namespace Xceed.Utils.Threading
           if( blocks.Count > 0
             && ( threadIndices.Count == 0 || refs.RefsIndexes[0] < threads.List[threadIndices[0]].UpdateIndex ) )
           {
-            blocks2 = blocks[0];
+            bufferedBlocks = blocks[0];
             blockIndex = refs.RefsIndexes[0];
             refs.Refs.Remove( blockIndex );
           }
 
-          if( blocks2 != null && blocks2.Defined )
+          if( bufferedBlocks != null && bufferedBlocks.Defined )
           {
             // write to parent stream and complete the item.
-            IMultiThreadItem item = blocks2.Item;
+            IMultiThreadItem item = bufferedBlocks.Item;
 
             Exception exception = item.Exception;
             if( exception == null )
@@ -389,13 +389,13 @@ namespace Xceed.Utils.Threading
               using( Stream progressSpecOutStream = item.OpenPhysicalDestination() )
               {
                 ISequentialWriteStream writerSpecOutStream = new GenericSequentialWriteStream( progressSpecOutStream );
-                if( blocks2.WriteToStream( memManager, memManager.GetBlockSize(), writerSpecOutStream ) != 0 )
+                if( bufferedBlocks.WriteToStream( memManager, memManager.GetBlockSize(), writerSpecOutStream ) != 0 )
                   throw new IOException( "Writing buffered blocks to the output stream failed." );
               }
             }
 
-            blocks2.FreeOpt( memManager );
-            blocks2.Item = null;
+            bufferedBlocks.FreeOpt( memManager );
+            bufferedBlocks.Item = null;
 
             bool shouldReset = false;
 
@@ -445,12 +445,12 @@ namespace Xceed.Utils.Threading
             int waitIndex = WaitHandle.WaitAny( compressingCompletedEvents.ToArray() );
 
             int t = waitIndex;
-            CThreadInfo thread2 = threads.List[threadIndices[t]];
-            thread2.IsFree = true;
+            CThreadInfo completedThread = threads.List[threadIndices[t]];
+            completedThread.IsFree = true;
             threadIndices.RemoveAt( t );
             compressingCompletedEvents.RemoveAt( t );
 
-            IMultiThreadItem outItem = thread2.Item;
+            IMultiThreadItem outItem = completedThread.Item;
 
             Exception exception = outItem.Exception;
 
@@ -461,10 +461,10 @@ namespace Xceed.Utils.Threading
               if( exception == null )
               {
                 // write to the stream.
-                thread2.OutStreamSpec.WriteToRealStream();
+                completedThread.OutStreamSpec.WriteToRealStream();
 
                 // release the physical stream.
-                thread2.OutStreamSpec.ReleaseOutStream();
+                completedThread.OutStreamSpec.ReleaseOutStream();
               }
 
               outItem.ProcessEnded( exception );
@@ -498,16 +498,16 @@ namespace Xceed.Utils.Threading
               outItem.ProcessEnded( exception );
 
               // add to refs and store the blocks and item for later processing...
-              CMemBlocks2 blocks3 = new CMemBlocks2();
+              CMemBlocks2 detachedBlocks = new CMemBlocks2();
 
               // Keyed by update index so buffered results are written in start order.
-              refs.Refs.Add( thread2.UpdateIndex, blocks3 );
+              refs.Refs.Add( completedThread.UpdateIndex, detachedBlocks );
 
-              thread2.OutStreamSpec.DetachData( blocks3 );
-              thread2.OutStreamSpec.ReleaseOutStream();
+              completedThread.OutStreamSpec.DetachData( detachedBlocks );
+              completedThread.OutStreamSpec.ReleaseOutStream();
 
-              blocks3.Defined = true;
-              blocks3.Item = outItem;
+              detachedBlocks.Defined = true;
+              detachedBlocks.Item = outItem;
             }
           }
         }
