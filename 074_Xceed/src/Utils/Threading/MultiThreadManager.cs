@@ -524,10 +524,10 @@ namespace Xceed.Utils.Threading
 
           lock( m_completeItemslock )
           {
-            int t2 = waitIndex - 1;
+            int index = waitIndex - 1;
             // Index 0 is the out-of-memory event: flush buffered results in order to free blocks,
             // unless temp files are off or enough blocks are already free.
-            if( t2 < 0 )
+            if( index < 0 )
             {
               // memory buffer is full. We can directly write items to stream.
               if( m_allowTempFiles == false || this.memManager.NumFreeBlocksThresholdMet )
@@ -548,15 +548,15 @@ namespace Xceed.Utils.Threading
               continue;
             }
 
-            int threadIndex = threadIndices[ t2 ];
+            int threadIndex = threadIndices[ index ];
             CThreadInfo th = threads.List[ threadIndex ];
 
             th.IsFree = true;
             lock( m_threadUsagelock )
             {
-              threadIndices.RemoveAt( t2 );
+              threadIndices.RemoveAt( index );
               // Plus 1 because the out-of-memory event takes slot 0.
-              compressingCompletedEvents.RemoveAt( t2 + 1 ); // plus 1 for out of memory events
+              compressingCompletedEvents.RemoveAt( index + 1 ); // plus 1 for out of memory events
             }
 
             Xceed.FileSystem.Threading.IMultiThreadItem item = th.Item;
@@ -564,7 +564,7 @@ namespace Xceed.Utils.Threading
 
             // The lead item was streaming directly, so only the rest still in memory needs writing
             // out before it completes.
-            if( t2 == 0 )
+            if( index == 0 )
             {
               if( ex == null )
               {
