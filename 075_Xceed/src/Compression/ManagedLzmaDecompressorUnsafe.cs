@@ -58,8 +58,8 @@ namespace Xceed.Compression
 
       Coder.CoderInputStream inputStream = this.InputStream;
       byte[] bytes;
-      byte version;
-      byte version2;
+      byte majorVersion;
+      byte minorVersion;
       UInt16 properties;
       if( m_headerType == LZMAHeaderType.Zip )
       {
@@ -68,13 +68,13 @@ namespace Xceed.Compression
         inBytes += LzmaZipHeaderSize;
 
         // Lzma version (only the first two digits, e.g. 9.2)
-        version = bytes[ 0 ];
-        version2 = bytes[ 1 ];
+        majorVersion = bytes[ 0 ];
+        minorVersion = bytes[ 1 ];
         properties = BitConverter.ToUInt16( bytes, 2 );
 
         // Only the major version is checked; any minor value is accepted.
-        if( version > 9 )
-          throw new NotSupportedException( String.Format( "LZMA version {0}.{1} is not supported.", version, version2 ) );
+        if( majorVersion > 9 )
+          throw new NotSupportedException( String.Format( "LZMA version {0}.{1} is not supported.", majorVersion, minorVersion ) );
       }
       else
       {
