@@ -61,10 +61,10 @@ namespace Xceed.Compression.CompressionEngine.Managed
         internal static void bsPutUInt32(ref BZLib.EState s, UInt32 u)
         {
             // Big-endian: the most significant byte is written first.
-            bsW(ref s, (int)8, (u >> (int)24) & 0xff);
-            bsW(ref s, (int)8, (u >> (int)16) & 0xff);
-            bsW(ref s, (int)8, (u >> (int)8) & 0xff);
-            bsW(ref s, (int)8, u & 0xff);
+            bsW(ref s, 8, (u >> 24) & 0xff);
+            bsW(ref s, 8, (u >> 16) & 0xff);
+            bsW(ref s, 8, (u >> 8) & 0xff);
+            bsW(ref s, 8, u & 0xff);
         }
 
         internal static void bsPutUChar(ref BZLib.EState s, byte c)
@@ -497,7 +497,7 @@ namespace Xceed.Compression.CompressionEngine.Managed
                 // Lengths are delta-coded: a 5-bit start, then 10 to add 1 or 11 to take 1, and a
                 // 0 to end each symbol.
                 int curr = s.len[t][0];
-                bsW(ref s, (int)5, (uint)curr);
+                bsW(ref s, 5, (uint)curr);
                 for (i = 0; i < alphaSize; i++) 
                 {
                     while (curr < s.len[t][i]) { bsW(ref s, 2, 2); curr++; /* 10 */ };
@@ -601,7 +601,7 @@ namespace Xceed.Compression.CompressionEngine.Managed
                 }
                 // A single zero bit before origPtr, which takes 24 bits.
                 bsW(ref s, 1, 0);
-                bsW(ref s, (int)24, (uint)s.origPtr);
+                bsW(ref s, 24, (uint)s.origPtr);
                 generateMTFValues(ref s);
                 sendMTFValues(ref s);
             }
