@@ -436,7 +436,7 @@ namespace Xceed.Zip
       m_nextDisk = this.CurrentDiskNumber;
       m_nextOffset = (ulong)destStream.Position;
 
-      if( ( (StorageItemState)item.State & StorageItemState.NeedUpdate ) != 0 )
+      if( ( item.State & StorageItemState.NeedUpdate ) != 0 )
         RequiresUpdate( item );
     }
 
@@ -787,7 +787,7 @@ namespace Xceed.Zip
       {
         // Items still needing initialization or an update count their whole header, data and
         // footer.
-        if( item.State == StorageItemState.NeedInitialization || ( (StorageItemState)item.State & StorageItemState.NeedUpdate ) != 0 )
+        if( item.State == StorageItemState.NeedInitialization || ( item.State & StorageItemState.NeedUpdate ) != 0 )
         {
           byteCount += item.CurrentHeaderSize;
           byteCount += item.Location.DataSize;
@@ -802,7 +802,7 @@ namespace Xceed.Zip
       foreach( StorageItem item in storage.Items )
       {
         // Only items with a non-empty header or footer count toward rewrite progress.
-        if( ( (StorageItemState)item.State & StorageItemState.NeedUpdate ) != 0 )
+        if( ( item.State & StorageItemState.NeedUpdate ) != 0 )
         {
           long size = item.Location.HeaderSize + item.Location.FooterSize;
           if( size > 0 )
