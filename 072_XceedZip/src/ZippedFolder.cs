@@ -386,7 +386,7 @@ namespace Xceed.Zip
         {
           using( ZipItemHandlerToken token = this.m_zipHandler.GetItemToken( this.m_fullName ) )
           {
-            return (long)( token.ItemHandler.Item.Location.HeaderSize );
+            return token.ItemHandler.Item.Location.HeaderSize;
           }
         }
         catch( Exception exception )
