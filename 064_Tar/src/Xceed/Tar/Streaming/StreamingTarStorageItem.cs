@@ -12,8 +12,7 @@ namespace Xceed.Tar.Streaming
     {
       // Both operands are widened to long before multiplying so large block counts cannot overflow
       // int.
-      long skippedBytes = ( long )TarStorageHandler.BlockSize * ( long )DataBlockCount;
-      return skippedBytes;
+      return ( long )TarStorageHandler.BlockSize * ( long )DataBlockCount;
     }
   }
 }
