@@ -221,7 +221,7 @@ namespace Xceed.Utils.Threading
         if (startPos > startPos1)
         {
           // An append must not run into the ring slot still holding the oldest cached byte.
-          size = (Int32)Math.Min((UInt32)size, (UInt32)(startPos - startPos1));
+          size = (Int32)Math.Min((UInt32)size, startPos - startPos1);
         }
 
         _cachedSize += (UInt32)size;
