@@ -29,7 +29,7 @@ namespace Xceed.Synchronization
 
         // 5552 is the largest block for which s2 cannot pass 2^32 - 1 before the modulo, given s1
         // and s2 start below 65521, so the checked additions never throw.
-        n = ( uint ) ( iCount < 5552 ? iCount : 5552 );
+        n = ( iCount < 5552 ? iCount : 5552 );
         iCount = checked( iCount - n );
 
         // Unrolled by 16 for speed; each pair adds one byte to s1, then the new s1 to s2.
