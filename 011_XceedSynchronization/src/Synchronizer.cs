@@ -2082,7 +2082,7 @@ namespace Xceed.Synchronization
       // Assign appropriate codes
       if( proceed == true )
       {
-        master_items_exists = ( (AbstractFile)files[ masterFileIndex ] ).Exists;
+        master_items_exists = files[ masterFileIndex ].Exists;
 
         if( master_items_exists == true )
         {
