@@ -92,13 +92,13 @@ namespace Xceed.Compression
 		/// </summary>
 		public static bool ReadPPMdZipHeader( Stream stream, out int allocatorSize, out byte modelOrder, out ModelRestorationMethod method )
 		{
-			int num = stream.ReadByte();
-			modelOrder = ( byte )( ( num & 15 ) + 1 );
-			allocatorSize = num >> 4;
-			num = stream.ReadByte();
-			allocatorSize = ( ( ( num & 15 ) << 4 ) | allocatorSize ) + 1;
-			method = ( ModelRestorationMethod )( num >> 4 );
-			return ( num >= 0 );
+			int header = stream.ReadByte();
+			modelOrder = ( byte )( ( header & 15 ) + 1 );
+			allocatorSize = header >> 4;
+			header = stream.ReadByte();
+			allocatorSize = ( ( ( header & 15 ) << 4 ) | allocatorSize ) + 1;
+			method = ( ModelRestorationMethod )( header >> 4 );
+			return ( header >= 0 );
 		}
 
 		public override int Decompress( byte[] buffer, int offset, int count, ref bool endOfData, out byte[] decompressed, out int remaining )
