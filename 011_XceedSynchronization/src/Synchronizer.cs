@@ -2453,7 +2453,7 @@ namespace Xceed.Synchronization
     public static bool IsAFolderSynchronization( IList items )
     {
       bool
-        flag = true,
+        allFolders = true,
         endResult = false;
         
       int
@@ -2474,15 +2474,15 @@ namespace Xceed.Synchronization
           endResult = true;
           if( (item is AbstractFolder) == false )
           {
-            flag = false;
+            allFolders = false;
             break;
           }
         }
       }
 
-      flag &= endResult;
+      allFolders &= endResult;
         
-      return flag;
+      return allFolders;
     }
 
     private static Xceed.FileSystem.FileSystemItem DefaultMetadataItem
