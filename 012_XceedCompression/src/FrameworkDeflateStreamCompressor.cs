@@ -99,9 +99,9 @@ namespace Xceed.Compression
           // first compressedSize bytes are meaningful.
           compressed = m_outputStream.GetBuffer();
 
-          long temp = m_outputStream.Length;
+          long outputLength = m_outputStream.Length;
 
-          if( temp > Int32.MaxValue )
+          if( outputLength > Int32.MaxValue )
           {
             if( endOfData )
               throw new CompressionException( "Output stream length is > int.MaxValue and endOfData is true." );
@@ -110,11 +110,11 @@ namespace Xceed.Compression
 
             // Int32.MaxValue is returned to mean "call again"; the stream is shortened by that
             // amount.
-            m_outputStream.SetLength( temp - Int32.MaxValue );
+            m_outputStream.SetLength( outputLength - Int32.MaxValue );
           }
           else
           {
-            compressedSize = (int)temp;
+            compressedSize = (int)outputLength;
             m_outputStream.SetLength( 0 );
           }
         }
