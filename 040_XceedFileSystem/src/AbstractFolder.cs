@@ -225,16 +225,16 @@ namespace Xceed.FileSystem
       if( relativeName == null )
         throw new ArgumentNullException( "relativeName" );
 
-      // Keeps the caller's name in temp because OnPathException may rewrite it by reference; each
-      // retry starts from the possibly corrected value.
-      string temp = relativeName;
+      // Keeps the caller's name in currentName because OnPathException may rewrite it by
+      // reference; each retry starts from the possibly corrected value.
+      string currentName = relativeName;
 
       FileSystemEventsSession session = events.CreateSession( this, userData );
       bool retry;
       do
       {
         retry = false;
-        relativeName = temp;
+        relativeName = currentName;
         try
         {
           if( relativeName.Length == 0 )
@@ -272,8 +272,8 @@ namespace Xceed.FileSystem
         catch( Exception ex )
         {
           // Validation failures and lookup errors both reach the handler; Cancel rethrows, Retry
-          // loops with temp, anything else returns null.
-          ItemExceptionAction action = session.OnPathException( ex, typeof( AbstractFile ), ref temp );
+          // loops with currentName, anything else returns null.
+          ItemExceptionAction action = session.OnPathException( ex, typeof( AbstractFile ), ref currentName );
           if( action == ItemExceptionAction.Cancel )
           {
             if( FileSystemItem.PrepareException( this, ref ex ) )
@@ -309,14 +309,14 @@ namespace Xceed.FileSystem
       if( relativeName == null )
         throw new ArgumentNullException( "relativeName" );
 
-      string temp = relativeName;
+      string currentName = relativeName;
 
       FileSystemEventsSession session = events.CreateSession( this, userData );
       bool retry;
       do
       {
         retry = false;
-        relativeName = temp;
+        relativeName = currentName;
         try
         {
           if( relativeName.Length == 0 )
@@ -346,7 +346,7 @@ namespace Xceed.FileSystem
         }
         catch( Exception ex )
         {
-          ItemExceptionAction action = session.OnPathException( ex, typeof( AbstractFolder ), ref temp );
+          ItemExceptionAction action = session.OnPathException( ex, typeof( AbstractFolder ), ref currentName );
           if( action == ItemExceptionAction.Cancel )
           {
             if( FileSystemItem.PrepareException( this, ref ex ) )
