@@ -185,8 +185,8 @@ namespace Xceed.Zip
           // Example: stored disk 2 reads as 3.
           if( this.m_isRoot )
           {
-            uint tmp = this.m_zipHandler.LastDiskNumber;
-            return ( tmp == uint.MaxValue ) ? 0 : (int)tmp + 1;
+            uint lastDiskNumber = this.m_zipHandler.LastDiskNumber;
+            return ( lastDiskNumber == uint.MaxValue ) ? 0 : (int)lastDiskNumber + 1;
           }
 
           using( ZipItemHandlerToken itemToken = this.m_zipHandler.GetItemToken( this.m_fullName ) )
