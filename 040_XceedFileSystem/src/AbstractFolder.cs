@@ -718,9 +718,7 @@ namespace Xceed.FileSystem
 
       session.OnScanningFolder( this );
 
-      AbstractFile file = this.DoGetFile( session, relativeName );
-
-      return file;
+      return this.DoGetFile( session, relativeName );
     }
 
     private AbstractFolder GetFolderFromRelativeName( FileSystemEventsSession session, string relativeName )
@@ -768,9 +766,7 @@ namespace Xceed.FileSystem
       relativeName = relativeName.TrimEnd( Paths.Path.DirectorySeparatorChar );
       session.OnScanningFolder( this );
 
-      AbstractFolder result = this.DoGetFolder( session, relativeName );
-
-      return result;
+      return this.DoGetFolder( session, relativeName );
     }
 
     protected abstract FileSystemItem[] DoGetChildItems( FileSystemEventsSession session );
