@@ -440,9 +440,7 @@ namespace Xceed.Zip.ReaderWriter
 
     public Stream GetItemDataStream()
     {
-      Stream itemDataStream = new ItemDataStreamReader( this );
-
-      return itemDataStream;
+      return new ItemDataStreamReader( this );
     }
 
     public long ReadItemData( Stream stream )
