@@ -53,8 +53,7 @@ namespace Xceed.Utils.Collections
 			// Then logical right-shift by 27.
 			// This will hash/distribute the 1 bits in the 32 possible positions (thanks to the DeBruijn sequence).
 
-			Int32 index = MultiplyDeBruijnBitPosition[unchecked( ( UInt32 )( ( bitfield & -( Int64 )bitfield ) * 0x077CB531L ) ) >> 27];
-			return index;
+			return MultiplyDeBruijnBitPosition[unchecked( ( UInt32 )( ( bitfield & -( Int64 )bitfield ) * 0x077CB531L ) ) >> 27];
 		}
 
 		/**
@@ -967,8 +966,7 @@ namespace Xceed.Utils.Collections
 			if( leaf != null )
 			{
 				size--;
-				ValueType old = leaf.value;
-				return old;
+				return leaf.value;
 			}
 			return default( ValueType );
 		}
@@ -1307,8 +1305,7 @@ namespace Xceed.Utils.Collections
 			{
 				// If stack is null we have a single leaf or no elements in the tree.
 				// null is returned in the latter case
-				var leaf = root as art_leaf;
-				return leaf;
+				return root as art_leaf;
 			}
 			while( stack.Count > 0 )
 			{
@@ -1334,8 +1331,7 @@ namespace Xceed.Utils.Collections
 					}
 					else
 					{
-						var leaf = LEAF_RAW( item );
-						return leaf;
+						return LEAF_RAW( item );
 					}
 				}
 			}

@@ -144,8 +144,7 @@ namespace Xceed.Utils.Collections
       // Isolates the lowest set bit, then multiplies by a de Bruijn constant so the top five bits
       // index the table giving that bit's position. Example: bitfield 12 (binary 1100) isolates 4
       // and yields 2. Input 0 is not meaningful; callers only pass non-zero values.
-      int result = MultiplyDeBruijnBitPosition[ ( ( uint )( ( bitfield & -bitfield ) * 0x077CB531U ) ) >> 27 ];
-      return ( result );
+      return MultiplyDeBruijnBitPosition[ ( ( uint )( ( bitfield & -bitfield ) * 0x077CB531U ) ) >> 27 ];
     }
 
     /// <summary>
@@ -392,9 +391,7 @@ namespace Xceed.Utils.Collections
     {
       // Find the child node
       childIndex = find_child_index( n, c );
-      Item childItem = ( childIndex >= 0 ) ? n.children[ childIndex ] : null;
-
-      return ( childItem );
+      return ( childIndex >= 0 ) ? n.children[ childIndex ] : null;
     }
 
     /// <summary>
@@ -599,8 +596,7 @@ namespace Xceed.Utils.Collections
 
       if( IS_LEAF( n ) )
       {
-        art_leaf l = LEAF_RAW( n );
-        return ( l );
+        return LEAF_RAW( n );
       }
 
       int idx;
@@ -1233,8 +1229,7 @@ namespace Xceed.Utils.Collections
       {
         // The count drops only when a leaf was actually found and unlinked.
         --this.size;
-        ValueType old = l.value;
-        return ( old );
+        return l.value;
       }
 
       return ( default( ValueType ) );
