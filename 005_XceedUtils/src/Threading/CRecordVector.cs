@@ -38,8 +38,7 @@ namespace Xceed.Utils.Threading
     public T Back()
     {
       // Throws on an empty list.
-      T item = m_list[checked( this.m_list.Count - 1 )];
-      return item;
+      return m_list[checked( this.m_list.Count - 1 )];
     }
 
     /// <summary>

@@ -35,8 +35,7 @@ namespace Xceed.Utils.Threading
     /// </summary>
     public T Back()
     {
-      T back = this.m_list[ this.m_list.Count - 1 ];
-      return back;
+      return this.m_list[ this.m_list.Count - 1 ];
     }
 
     public void DeleteBack()
