@@ -608,8 +608,7 @@ namespace Xceed.Utils.Threading
 
     private bool HasWork()
     {
-      bool hasWork = ( this.HasThreads() || this.HasBufferedItems() );
-      return hasWork;
+      return ( this.HasThreads() || this.HasBufferedItems() );
     }
 
     private bool HasThreads()
