@@ -890,8 +890,7 @@ namespace Xceed.Compression
       ManagedPPMdCompressor.WritePPMdZipHeader( compressedStream, modelMemoryMB, modelOrder, modelRestorationMethod );
 
       // Setup the PPMd compress with the calculated parameter
-      ManagedPPMdCompressor compressor = new ManagedPPMdCompressor( modelMemoryMB, modelOrder, modelRestorationMethod );
-      return compressor;
+      return new ManagedPPMdCompressor( modelMemoryMB, modelOrder, modelRestorationMethod );
     }
 
     // Private fields **************************************************************
