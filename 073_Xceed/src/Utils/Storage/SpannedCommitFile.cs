@@ -143,9 +143,7 @@ namespace Xceed.Utils.Storage
       // temporary file.
       m_currentStream = writingFile.OpenWrite( true, FileShare.None );
 
-      Stream stream = new StorageStream( m_session, this, m_currentStream, true );
-
-      return stream;
+      return new StorageStream( m_session, this, m_currentStream, true );
     }
 
     protected override void DoReleaseWriteReference()
