@@ -181,9 +181,7 @@ namespace Xceed.Compression.Formats
         xceedZip3Stream.Write( buffer, offset, count );
       }
 
-      byte[] compressedBytes = ms.ToArray();
-
-      return compressedBytes;
+      return ms.ToArray();
     }
     #endregion
 
