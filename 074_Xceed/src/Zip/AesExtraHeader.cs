@@ -63,7 +63,7 @@ namespace Xceed.Zip
 
       if( ( version != 1 ) && ( version != 2 ) )
         throw new FileSystemNotSupportedException( "Unknown AES extra header version.", null );
-      if( vendorId != 17729 )
+      if( vendorId != VendorID )
         throw new FileSystemNotSupportedException( "Unknown AES extra header vendor ID.", null );
       if( ( strength < 1 ) || ( strength > 3 ) )
         throw new InvalidZipStructureException( "The AES extra header contains an invalid strength value." );
@@ -99,7 +99,7 @@ namespace Xceed.Zip
       writer.Write( (short)7 ); //data size
       // Versions 1 and 2 are accepted on read, but 2 is always written.
       writer.Write( (short)2 ); //version
-      writer.Write( (short)17729 ); //vendor
+      writer.Write( VendorID ); //vendor
 
       // Inverse of the read mapping: 128 gives 1, 192 gives 2, 256 gives 3.
       int strength = ( header.EncryptionStrength - 64 ) / 64;
