@@ -1137,27 +1137,27 @@ namespace Xceed.Zip.ReaderWriter
       signatureType = ZipSignatureType.LocalHeader;
       switch( headerType )
       {
-        case 0x02014B50:   //ZipCentralHeader.HEADER_SIGNATURE:
+        case ItemHeader.CentralSignature:   //ZipCentralHeader.HEADER_SIGNATURE:
           signatureType = ZipSignatureType.CentralHeader;
           break;
 
-        case 0x08074B50:   //ZipDataDescriptorHeader.HEADER_SIGNATURE:
+        case ItemHeader.DescriptorSignature:   //ZipDataDescriptorHeader.HEADER_SIGNATURE:
           signatureType = ZipSignatureType.DataDescriptor;
           break;
 
-        case 0x04034B50:   //ZipLocalHeader.HEADER_SIGNATURE:
+        case ItemHeader.LocalSignature:   //ZipLocalHeader.HEADER_SIGNATURE:
           signatureType = ZipSignatureType.LocalHeader;
           break;
 
-        case 0x06064B50:   //Zip64HeaderDirectory:
+        case EndHeader.Zip64EndSignature:   //Zip64HeaderDirectory:
           signatureType = ZipSignatureType.Zip64EndHeader;
           break;
 
-        case 0x07064B50:   //Zip64HeaderDirectoryLocator:
+        case EndHeader.Zip64EndLocatorSignature:   //Zip64HeaderDirectoryLocator:
           signatureType = ZipSignatureType.Zip64EndHeaderLocator;
           break;
 
-        case 0x06054B50:
+        case EndHeader.EndSignature:
           signatureType = ZipSignatureType.EndHeader;
           break;
 
@@ -1354,19 +1354,19 @@ namespace Xceed.Zip.ReaderWriter
       else
       {
         //Try invoking the FindSignatureInBuffer with CentralDirSignatures
-        signatureFound = 0x02014B50; //CentralHeaderFileSignature;
+        signatureFound = ItemHeader.CentralSignature; //CentralHeaderFileSignature;
         if( ( offset = this.FindSignatureInBuffer( positionBeforeSearch, searcher, out signatureIndex, signatureFound ) ) <= -1 )
         {
           //Try invoking the FindSignatureInBuffer with Zip64EndHeaderRecordSignature
-          signatureFound = 0x06064B50; //Zip64EndHeaderRecordSignature;
+          signatureFound = EndHeader.Zip64EndSignature; //Zip64EndHeaderRecordSignature;
           if( ( offset = this.FindSignatureInBuffer( positionBeforeSearch, searcher, out signatureIndex, signatureFound ) ) <= -1 )
           {
             //Try invoking the FindSignatureInBuffer with Zip64EndHeaderLocatorSignature
-            signatureFound = 0x07064B50; //Zip64EndHeaderLocatorSignature;
+            signatureFound = EndHeader.Zip64EndLocatorSignature; //Zip64EndHeaderLocatorSignature;
             if( ( offset = this.FindSignatureInBuffer( positionBeforeSearch, searcher, out signatureIndex, signatureFound ) ) <= -1 )
             {
               //Try invoking the FindSignatureInBuffer with EndHeaderSignature
-              signatureFound = 0x06054B50; //EndHeaderSignature;
+              signatureFound = EndHeader.EndSignature; //EndHeaderSignature;
               offset = this.FindSignatureInBuffer( positionBeforeSearch, searcher, out signatureIndex, signatureFound );
             }
           }
@@ -1428,13 +1428,13 @@ namespace Xceed.Zip.ReaderWriter
       if( itemInfo.HasDescriptorHeader )
       {
         //there needs to be a data descriptor no matter what.
-        nextHeaderSignature = 0x08074B50; //ZipDataDescriptorHeader.HEADER_SIGNATURE;
+        nextHeaderSignature = ItemHeader.DescriptorSignature; //ZipDataDescriptorHeader.HEADER_SIGNATURE;
         streamOffset = this.FindSignatureInBuffer( out signatureFound, nextHeaderSignature );
       }
       else
       {
-        nextHeaderSignature = 0x04034B50; //ZipLocalHeader.HEADER_SIGNATURE;
-        streamOffset = this.FindSignatureInBuffer( out signatureFound, nextHeaderSignature, 0x02014B50 );
+        nextHeaderSignature = ItemHeader.LocalSignature; //ZipLocalHeader.HEADER_SIGNATURE;
+        streamOffset = this.FindSignatureInBuffer( out signatureFound, nextHeaderSignature, ItemHeader.CentralSignature );
       }
 
       if( streamOffset > -1 )
@@ -1449,27 +1449,27 @@ namespace Xceed.Zip.ReaderWriter
 
       switch( signatureFound )
       {
-        case 0x02014B50: //CentralHeader:
+        case ItemHeader.CentralSignature: //CentralHeader:
           m_zipReaderState = ZipReaderState.READ_CENTRAL_HEADER;
           break;
 
-        case 0x06064B50: //Zip64Header:
+        case EndHeader.Zip64EndSignature: //Zip64Header:
           m_zipReaderState = ZipReaderState.READ_ZIP64_ENDHEADER;
           break;
 
-        case 0x07064B50: //Zip64HeaderDirectoryLocator:
+        case EndHeader.Zip64EndLocatorSignature: //Zip64HeaderDirectoryLocator:
           m_zipReaderState = ZipReaderState.READ_ZIP64_ENDHEADER_LOCATOR;
           break;
 
-        case 0x06054B50: //EndHeader:
+        case EndHeader.EndSignature: //EndHeader:
           m_zipReaderState = ZipReaderState.READ_ENDHEADER;
           break;
 
-        case 0x08074B50: //DataDescriptorHeader:
+        case ItemHeader.DescriptorSignature: //DataDescriptorHeader:
           m_zipReaderState = ZipReaderState.READ_DATA_DESCRIPTOR;
           break;
 
-        case 0x04034B50: //LocalHeader:
+        case ItemHeader.LocalSignature: //LocalHeader:
           m_zipReaderState = ZipReaderState.READ_LOCAL_HEADER;
           break;
 
