@@ -804,7 +804,7 @@ namespace Xceed.Zip.ReaderWriter
         {
           // The locator has 20 bytes: signature, the disk holding the Zip64 end record (0), that
           // record's absolute offset, and the total number of disks (1).
-          writer.Write( 0x07064b50u );
+          writer.Write( EndHeader.Zip64EndLocatorSignature );
           writer.Write( 0u );
           writer.Write( zip64EndHeaderOffset );
           writer.Write( 1u );
@@ -835,7 +835,7 @@ namespace Xceed.Zip.ReaderWriter
           // signature for the locator.
           headerOffset = ( ulong )m_innerStream.Position;
 
-          writer.Write( 0x06064b50u );
+          writer.Write( EndHeader.Zip64EndSignature );
           // 44 is the size of the record after this field: 2+2+4+4+8+8+8+8.
           writer.Write( 44ul );
           // 45 is the version that covers Zip64, used both for "made by" and "needed to extract".
@@ -870,7 +870,7 @@ namespace Xceed.Zip.ReaderWriter
 
         try
         {
-          writer.Write( 0x06054b50u );
+          writer.Write( EndHeader.EndSignature );
           writer.Write( ( ushort )0 );
           writer.Write( ( ushort )0 );
           // The classic end record has only 16-bit counts and 32-bit size and offset, so the
