@@ -249,8 +249,8 @@ namespace Xceed.Zip
       byte[] diskBytes = new byte[ 4 ];
       readStream.Read( diskBytes, 0, diskBytes.Length );
       uint tSig = System.BitConverter.ToUInt32( diskBytes, 0 );
-      if( tSig != 0x04034b50 )
-        throw new InvalidZipStructureException( string.Format( "Could not find a local header where one was expected in the zip file. Expected 0x{0:x8} but got 0x{1:x8}", 0x04034b50u, tSig ), this.ZipHandler.LastZipFile );
+      if( tSig != ItemHeader.LocalSignature )
+        throw new InvalidZipStructureException( string.Format( "Could not find a local header where one was expected in the zip file. Expected 0x{0:x8} but got 0x{1:x8}", ItemHeader.LocalSignature, tSig ), this.ZipHandler.LastZipFile );
 
       using( BinaryReader localReader = new BinaryReader( new TransientStream( readStream ) ) )
       {
