@@ -1386,7 +1386,7 @@ namespace Xceed.Zip
 				StreamSearcher searcher = new StreamSearcher( stream );
 
 				// Check for the ending header.
-				if( !searcher.ReverseFind( 0x06054b50 ) )
+				if( !searcher.ReverseFind( EndHeader.EndSignature ) )
 					throw new InvalidZipStructureException( "The zip end header signature could not be found in the zip file.", this.MainFile );
 
 				m_endHeader = new EndHeader( reader );
@@ -1400,7 +1400,7 @@ namespace Xceed.Zip
 
 					// Check for the zip64 ending locator.
 					stream.Seek( m_endHeader.Offset - 4, SeekOrigin.Begin );
-					if( searcher.ReverseFind( 0x07064b50, true ) )
+					if( searcher.ReverseFind( EndHeader.Zip64EndLocatorSignature, true ) )
 					{
 						// Read the zip64 end locator.
 						m_endHeader.ReadZip64EndLocator( reader );
