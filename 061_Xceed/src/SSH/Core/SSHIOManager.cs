@@ -302,13 +302,13 @@ namespace Xceed.SSH.Core
 
         this.TraceWriterInternal.WriteLine( "SSHIOManager.ReadThread() is exiting because inputStream.Read() returned 0. End of stream has been signaled." );
       }
-      catch( ObjectDisposedException ex1 )
+      catch( ObjectDisposedException ex )
       {
         // Disposal and IO errors raised during a requested shutdown are expected and only traced.
         // At any other time they are handed to the reader and end of stream is signaled.
         if( !m_abortingReadThread )
         {
-          this.m_readThreadException = ex1;
+          this.m_readThreadException = ex;
           this.OnEndOfStream();
         }
         else
@@ -316,11 +316,11 @@ namespace Xceed.SSH.Core
           this.TraceWriterInternal.WriteLine( "SSHIOManager.ReadThread() caught a ObjectDisposedException while terminating" );
         }
       }
-      catch( System.IO.IOException ex2 )
+      catch( System.IO.IOException ex )
       {
         if( !this.m_abortingReadThread )
         {
-          this.m_readThreadException = ex2;
+          this.m_readThreadException = ex;
           this.IOProviderInternal.PrepareException( ref m_readThreadException, "SSHIOManager" );
           this.OnEndOfStream();
         }
@@ -329,27 +329,27 @@ namespace Xceed.SSH.Core
           this.TraceWriterInternal.WriteLine( "SSHIOManager.ReadThread() caught an IOException while terminating" );
         }
       }
-      catch( System.Exception ex3 )
+      catch( System.Exception ex )
       {
         // Other exceptions are stored and traced along with their inner chain, and an
         // end-of-stream marker is queued so a reader waiting on an empty queue is woken.
-        this.m_readThreadException = ex3;
+        this.m_readThreadException = ex;
         this.OnEndOfStream();
 
         string message = string.Format("-->{0}: {1}\n{2}",
-          ex3.GetType().Name, ex3.Message, ex3.StackTrace);
+          ex.GetType().Name, ex.Message, ex.StackTrace);
 
         this.TraceWriterInternal.WriteLine(message);
 
-        ex3 = ex3.InnerException;
-        while( ex3 != null )
+        ex = ex.InnerException;
+        while( ex != null )
         {
           message = string.Format("-->Inner exception: {0}: {1}\n{2}",
-            ex3.GetType().Name, ex3.Message, ex3.StackTrace);
+            ex.GetType().Name, ex.Message, ex.StackTrace);
 
           this.TraceWriterInternal.WriteLine(message);
 
-          ex3 = ex3.InnerException;
+          ex = ex.InnerException;
         }
       }
     }
