@@ -116,9 +116,9 @@ namespace Xceed.SSH.Client
             if( readCount > count )
               readCount = count;
 
-            var buffer0 = this.BufferQueueInternal.Peek( );
+            var headBuffer = this.BufferQueueInternal.Peek( );
 
-            Buffer.BlockCopy( buffer0, m_currentBufferOffset, buffer, offset, readCount );
+            Buffer.BlockCopy( headBuffer, m_currentBufferOffset, buffer, offset, readCount );
 
             m_currentBufferOffset += readCount;
             offset += readCount;
@@ -135,9 +135,9 @@ namespace Xceed.SSH.Client
               queueCount = this.BufferQueueInternal.Count;
               if( queueCount > 0 )
               {
-                buffer0 = this.BufferQueueInternal.Peek( );
+                headBuffer = this.BufferQueueInternal.Peek( );
                 m_currentBufferOffset = 0;
-                m_currentBufferCount = buffer0.Length;
+                m_currentBufferCount = headBuffer.Length;
               }
             }
           }
@@ -155,14 +155,14 @@ namespace Xceed.SSH.Client
             break;
           }
 
-          byte[] buffer0 = payload.Data;
+          byte[] receivedData = payload.Data;
           lock( m_lock )
           {
             // The queue is empty at this point because the loop above drained it, so resetting the
             // offset and count to this chunk matches the head of the queue.
-            this.BufferQueueInternal.Enqueue( buffer0 );
+            this.BufferQueueInternal.Enqueue( receivedData );
             m_currentBufferOffset = 0;
-            m_currentBufferCount = buffer0.Length;
+            m_currentBufferCount = receivedData.Length;
           }
         }
       }
