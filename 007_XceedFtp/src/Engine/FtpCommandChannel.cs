@@ -1606,20 +1606,20 @@ namespace Xceed.Ftp.Engine
         // Clients and monitors are completed outside the lock. Each one receives the stored
         // exception, which is null on a normal stop.
         int numClients = Clients.Count;
-        int index1 = -1;
-        while( ( ++index1 ) < numClients )
+        int clientIndex = -1;
+        while( ( ++clientIndex ) < numClients )
         {
-          ReceiveReplyClient client = Clients[ index1 ];
+          ReceiveReplyClient client = Clients[ clientIndex ];
           client.Exception = this.Exception;
           client.OperationCompleted();
         }
         Clients.Clear();
 
         numClients = ConnectionMonitors.Count;
-        index1 = -1;
-        while( ( ++index1 ) < numClients )
+        clientIndex = -1;
+        while( ( ++clientIndex ) < numClients )
         {
-          ConnectionMonitorClient client = ConnectionMonitors[ index1 ];
+          ConnectionMonitorClient client = ConnectionMonitors[ clientIndex ];
           client.Exception = this.Exception;
           client.OperationCompleted();
         }
