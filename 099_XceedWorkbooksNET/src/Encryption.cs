@@ -107,13 +107,13 @@ namespace Xceed.Workbooks.NET
     private static byte[] MergeArrays( byte[] array1, byte[] array2 )
     {
       // Concat does the job but copies everything
-      byte[] a3 = new byte[ array1.Length + array2.Length ];
+      byte[] merged = new byte[ array1.Length + array2.Length ];
 
       // The second array is placed first: the result is array2 followed by array1.
-      Buffer.BlockCopy( array2, 0, a3, 0, array2.Length );
-      Buffer.BlockCopy( array1, 0, a3, array2.Length, array1.Length );
+      Buffer.BlockCopy( array2, 0, merged, 0, array2.Length );
+      Buffer.BlockCopy( array1, 0, merged, array2.Length, array1.Length );
 
-      return a3;
+      return merged;
     }
 
     #endregion
