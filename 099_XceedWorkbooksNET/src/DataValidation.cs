@@ -184,17 +184,17 @@ namespace Xceed.Workbooks.NET
 
 			RangeBuilder.Add( xmlReader.GetAttribute( "sqref" ).Split( ' ' ).ToList( ) );
 
-			string value1 = null, value2 = null;
+			string formula1 = null, formula2 = null;
 
 			while( xmlReader.Read( ) )
 			{
 				if( ( xmlReader.NodeType == XmlNodeType.Element ) && ( xmlReader.Name == "formula1" ) )
 				{
-					value1 = xmlReader.ReadElementContentAsString( );
+					formula1 = xmlReader.ReadElementContentAsString( );
 				}
 				if( ( xmlReader.NodeType == XmlNodeType.Element ) && ( xmlReader.Name == "formula2" ) )
 				{
-					value2 = xmlReader.ReadElementContentAsString( );
+					formula2 = xmlReader.ReadElementContentAsString( );
 				}
 				if( ( xmlReader.NodeType == XmlNodeType.EndElement ) && ( xmlReader.Name == "dataValidation" ) )
 				{
@@ -206,11 +206,11 @@ namespace Xceed.Workbooks.NET
 			// Custom read a single formula even under Between.
 			if( ( Type == ValidationType.List ) || ( Type == ValidationType.Custom ) || ( ( ComparisonType != DataComparisonType.Between ) && ( ComparisonType != DataComparisonType.NotBetween ) ) )
 			{
-				SetValue( StringToValueObject( value1 ) );
+				SetValue( StringToValueObject( formula1 ) );
 			}
 			else
 			{
-				SetRange( StringToValueObject( value1 ), StringToValueObject( value2 ) );
+				SetRange( StringToValueObject( formula1 ), StringToValueObject( formula2 ) );
 			}
 		}
 
