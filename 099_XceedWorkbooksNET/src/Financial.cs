@@ -21,7 +21,7 @@ namespace Xceed.Workbooks.NET
       if( doubleWrapper[ 0 ] <= 0 || doubleWrapper[ 1 ] <= 0 )
         throw new System.IO.InvalidDataException( "EFFECT function nominal rate and nperys argument must be greater than 0." );
 
-      double rate = (double)doubleWrapper[ 0 ];
+      double rate = doubleWrapper[ 0 ];
       // The count is checked only after conversion, so a wrong number of values still reaches this
       // point only when there are exactly two.
       double npery = (int)doubleWrapper[ 1 ];
@@ -37,11 +37,11 @@ namespace Xceed.Workbooks.NET
       if( values.Count < 3 || values.Count > 5 )
         throw new System.IO.InvalidDataException( "FV function must have between 3 and 5 arguments. =FV(rate, nper, pmt, [pv], [type])" );
 
-      double rate = (double)doubleWrapper[ 0 ];
-      double nper = (double)doubleWrapper[ 1 ];
-      double pmt = (double)doubleWrapper[ 2 ];
-      double pv = doubleWrapper.Count > 3 ? (double)doubleWrapper[ 3 ] : 0;
-      double type = doubleWrapper.Count > 4 ? (double)doubleWrapper[ 4 ] : 0;
+      double rate = doubleWrapper[ 0 ];
+      double nper = doubleWrapper[ 1 ];
+      double pmt = doubleWrapper[ 2 ];
+      double pv = doubleWrapper.Count > 3 ? doubleWrapper[ 3 ] : 0;
+      double type = doubleWrapper.Count > 4 ? doubleWrapper[ 4 ] : 0;
       if( type != 0 && type != 1 )
         throw new System.IO.InvalidDataException( "FV function type argument must be 0 or 1.  =FV(rate, nper, pmt, [pv], [type])" );
 
@@ -72,7 +72,7 @@ namespace Xceed.Workbooks.NET
       if( values.Count < 2 )
         throw new System.IO.InvalidDataException( "FVSCHEDULE function must have at least 2 arguments. =FVSCHEDULE( principal, schedule1, schedule2 [...], )" );
 
-      double principal = (double)doubleWrapper[ 0 ];
+      double principal = doubleWrapper[ 0 ];
       // Each later value is one period's rate applied in turn; with no rates after the principal,
       // the principal is returned unchanged.
       double[] interestRates = doubleWrapper.GetRange( 1, doubleWrapper.Count - 1 ).ToArray();
@@ -95,7 +95,7 @@ namespace Xceed.Workbooks.NET
 
       doubleWrapper = MathTrig.CreateDoubleListFromValues( values, out var dummy);
 
-      double rate = (double)doubleWrapper[ 0 ];
+      double rate = doubleWrapper[ 0 ];
       double[] values2 = doubleWrapper.GetRange( 1, doubleWrapper.Count - 1 ).ToArray();
 
       double npv = 0;
@@ -118,11 +118,11 @@ namespace Xceed.Workbooks.NET
       if( values.Count < 3 || values.Count > 5 )
         throw new System.IO.InvalidDataException( "PMT function must have between 3 and 5 arguments. =PMT(rate, nper, pv, [fv], [type])" );
 
-      double rate = (double)doubleWrapper[ 0 ];
-      double nper = (double)doubleWrapper[ 1 ];
-      double pv = (double)doubleWrapper[ 2 ];
-      double fv = doubleWrapper.Count > 3 ? (double)doubleWrapper[ 3 ] : 0;
-      double type = doubleWrapper.Count > 4 ? (double)doubleWrapper[ 4 ] : 0;
+      double rate = doubleWrapper[ 0 ];
+      double nper = doubleWrapper[ 1 ];
+      double pv = doubleWrapper[ 2 ];
+      double fv = doubleWrapper.Count > 3 ? doubleWrapper[ 3 ] : 0;
+      double type = doubleWrapper.Count > 4 ? doubleWrapper[ 4 ] : 0;
 
       // With a zero rate the loan is repaid in equal parts; nper 0 then yields an infinite or
       // undefined value rather than an error.
@@ -141,12 +141,12 @@ namespace Xceed.Workbooks.NET
       if( values.Count < 4 || values.Count > 6 )
         throw new System.IO.InvalidDataException( "PPMT function must have between 4 and 6 arguments. =PPMT(rate, per, nper, pv, [fv], [type])" );
 
-      double rate = (double)doubleWrapper[ 0 ];
-      double per = (double)doubleWrapper[ 1 ];
-      double nper = (double)doubleWrapper[ 2 ];
-      double pv = (double)doubleWrapper[ 3 ];
-      double fv = doubleWrapper.Count > 4 ? (double)doubleWrapper[ 4 ] : 0;
-      double type = doubleWrapper.Count > 5 ? (double)doubleWrapper[ 5 ] : 0;
+      double rate = doubleWrapper[ 0 ];
+      double per = doubleWrapper[ 1 ];
+      double nper = doubleWrapper[ 2 ];
+      double pv = doubleWrapper[ 3 ];
+      double fv = doubleWrapper.Count > 4 ? doubleWrapper[ 4 ] : 0;
+      double type = doubleWrapper.Count > 5 ? doubleWrapper[ 5 ] : 0;
 
       if (type != 0 && type != 1)
         throw new System.IO.InvalidDataException("PPMT: 'type' must be 0 (end-of-period) or 1 (beginning-of-period). Currently: " + type.ToString());
@@ -190,12 +190,12 @@ namespace Xceed.Workbooks.NET
       if( values.Count < 4 || values.Count > 6 )
         throw new System.IO.InvalidDataException( "IPMT function must have between 4 and 6 arguments. =IPMT(rate, per, nper, pv, [fv], [type])" );
 
-      double rate = (double)doubleWrapper[ 0 ];
-      double per = (double)doubleWrapper[ 1 ];
-      double nper = (double)doubleWrapper[ 2 ];
-      double pv = (double)doubleWrapper[ 3 ];
-      double fv = doubleWrapper.Count > 4 ? (double)doubleWrapper[ 4 ] : 0;
-      double type = doubleWrapper.Count > 5 ? (double)doubleWrapper[ 5 ] : 0;
+      double rate = doubleWrapper[ 0 ];
+      double per = doubleWrapper[ 1 ];
+      double nper = doubleWrapper[ 2 ];
+      double pv = doubleWrapper[ 3 ];
+      double fv = doubleWrapper.Count > 4 ? doubleWrapper[ 4 ] : 0;
+      double type = doubleWrapper.Count > 5 ? doubleWrapper[ 5 ] : 0;
 
       if (per < 1 || per > nper)
         throw new System.IO.InvalidDataException("IPMT function : period (per) must be greater than or equal to 1 and less than or equal to nper.");
@@ -226,11 +226,11 @@ namespace Xceed.Workbooks.NET
       if( values.Count < 3 || values.Count > 5 )
         throw new System.IO.InvalidDataException( "PV function must have between 3 and 5 arguments. =PV(rate, nper, pmt, [fv], [type])" );
 
-      double rate = (double)doubleWrapper[ 0 ];
-      double nper = (double)doubleWrapper[ 1 ];
-      double pmt = (double)doubleWrapper[ 2 ];
-      double fv = doubleWrapper.Count > 3 ? (double)doubleWrapper[ 3 ] : 0;
-      double type = doubleWrapper.Count > 4 ? (double)doubleWrapper[ 4 ] : 0;
+      double rate = doubleWrapper[ 0 ];
+      double nper = doubleWrapper[ 1 ];
+      double pmt = doubleWrapper[ 2 ];
+      double fv = doubleWrapper.Count > 3 ? doubleWrapper[ 3 ] : 0;
+      double type = doubleWrapper.Count > 4 ? doubleWrapper[ 4 ] : 0;
       if( type != 0 && type != 1 )
         throw new System.IO.InvalidDataException( "PV function type argument must be 0 or 1.  =FV(rate, nper, pmt, [pv], [type])" );
 
@@ -279,14 +279,14 @@ namespace Xceed.Workbooks.NET
         throw new System.IO.InvalidDataException("PV function must have between 3 and 5 arguments. =PV(rate, nper, pmt, [fv], [type])");
 
       IList<double> doubleWrapper = MathTrig.CreateDoubleListFromValues(values, out var dummy);
-      double nper = (double)doubleWrapper[0];
-      double pmt = (double)doubleWrapper[1];
-      double pv = (double)doubleWrapper[2];
-      double fv = doubleWrapper.Count > 3 ? (double)doubleWrapper[3] : 0;
-      double type = doubleWrapper.Count > 4 ? (double)doubleWrapper[4] : 0;
+      double nper = doubleWrapper[0];
+      double pmt = doubleWrapper[1];
+      double pv = doubleWrapper[2];
+      double fv = doubleWrapper.Count > 3 ? doubleWrapper[3] : 0;
+      double type = doubleWrapper.Count > 4 ? doubleWrapper[4] : 0;
       // The argument count is capped at 5, so the guess slot is never filled and 0.10 is always
       // used.
-      double guess  = doubleWrapper.Count > 5 ? (double)doubleWrapper[5] : 0.10;
+      double guess  = doubleWrapper.Count > 5 ? doubleWrapper[5] : 0.10;
 
       return Rate(nper, pmt, pv, fv, type, guess, 1e-6, 100);
     }
@@ -299,9 +299,9 @@ namespace Xceed.Workbooks.NET
 
       IList<double> doubleWrapper = MathTrig.CreateDoubleListFromValues(values, out var dummy);
 
-      double cost = (double)doubleWrapper[0];
-      double salvage = (double)doubleWrapper[1];
-      double life = (double)doubleWrapper[2];
+      double cost = doubleWrapper[0];
+      double salvage = doubleWrapper[1];
+      double life = doubleWrapper[2];
 
       // SLN = (cost - salvage) / life
       return (cost - salvage) / life;
@@ -315,10 +315,10 @@ namespace Xceed.Workbooks.NET
 
       IList<double> doubleWrapper = MathTrig.CreateDoubleListFromValues(values, out var dummy);
       
-      double cost = (double)doubleWrapper[0];
-      double salvage = (double)doubleWrapper[1];
-      double life = (double)doubleWrapper[2];
-      double period = (double)doubleWrapper[3];
+      double cost = doubleWrapper[0];
+      double salvage = doubleWrapper[1];
+      double life = doubleWrapper[2];
+      double period = doubleWrapper[3];
 
       // SYD = (cost - salvage) * (life - period + 1) * 2 / (life * (life + 1))
       return (cost - salvage) * (life - period + 1) * 2 / (life * (life + 1));
