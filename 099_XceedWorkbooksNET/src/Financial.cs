@@ -96,14 +96,14 @@ namespace Xceed.Workbooks.NET
       doubleWrapper = MathTrig.CreateDoubleListFromValues( values, out var dummy);
 
       double rate = doubleWrapper[ 0 ];
-      double[] values2 = doubleWrapper.GetRange( 1, doubleWrapper.Count - 1 ).ToArray();
+      double[] cashFlows = doubleWrapper.GetRange( 1, doubleWrapper.Count - 1 ).ToArray();
 
       double npv = 0;
-      for( int i = 0; i < values2.Length; i++ )
+      for( int i = 0; i < cashFlows.Length; i++ )
       {
         // The first value is discounted by one full period, not zero, so cash at time zero must be
         // added outside the function.
-        npv += values2[ i ] / Math.Pow( ( 1 + rate ), ( i + 1 ) );
+        npv += cashFlows[ i ] / Math.Pow( ( 1 + rate ), ( i + 1 ) );
       }
 
       return npv;
