@@ -193,8 +193,8 @@ namespace Xceed.SSH.Protocols
 		{
 			byte[] bytes = new byte[32];
 			random.GetBytes( bytes );
-			int num = bytes.Length;
-			for( int i = 0; i < num; i++ )
+			int byteCount = bytes.Length;
+			for( int i = 0; i < byteCount; i++ )
 			{
 				if( bytes[ i ] >= maxValue[ i ] )
 				{
