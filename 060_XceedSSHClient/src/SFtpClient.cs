@@ -1258,9 +1258,7 @@ namespace Xceed.SSH.Client
         }
       }, typeof( PayloadType ) );
 
-      PayloadType retType = (PayloadType)retval;
-
-      return retType;
+      return (PayloadType)retval;
     }
 
     public SSHPacketPayload ReceiveRequestPayload( int requestID, params Type[] payloadTypes )
