@@ -1266,13 +1266,13 @@ namespace Xceed.SSH.Client
       var retval = this.PacketIOManagerInternal.ReceivePayload( delegate( SSHPacketPayload _payload )
       {
         SFtpPayload sftpPayload = _payload as SFtpPayload;
-        bool retval2 = false;
+        bool isMatch = false;
         if( ( sftpPayload != null ) && ( sftpPayload.RequestID == requestID ) )
         {
-          retval2 = true;
+          isMatch = true;
         }
 
-        return retval2;
+        return isMatch;
 
       }, payloadTypes );
 
