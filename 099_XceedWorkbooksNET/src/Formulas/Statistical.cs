@@ -20,8 +20,8 @@ namespace Xceed.Workbooks.NET.Formulas
 
 		internal static bool IsEmptyString( object val )
 		{
-			string val2 = val as string;
-			return (val2 != null && val2.Length == 0);
+			string text = val as string;
+			return (text != null && text.Length == 0);
 		}
 
 		internal static object Average( IList<object> values )
