@@ -412,15 +412,15 @@ namespace Xceed.Workbooks.NET
         {
           // Between worksheets, a matching rule that already exists on the target sheet is reused.
           // Otherwise a clone is added, so the two sheets never share one rule object.
-          var val = to.Worksheet.DataValidations.FirstOrDefault(p => p.Equals(DataValidation));
-          if(val is null && DataValidation != null)
+          var existingValidation = to.Worksheet.DataValidations.FirstOrDefault(p => p.Equals(DataValidation));
+          if(existingValidation is null && DataValidation != null)
           {
             // Send a copy to avoid any problem of the same DataValidation object could be referenced in two different worksheets
             to.Worksheet.DataValidations.AddFromCell(DataValidation.Clone(), to);
           }
           else
           {
-            to.DataValidation = val; //can be null or an existing validation rule
+            to.DataValidation = existingValidation; //can be null or an existing validation rule
           }
         }
 
