@@ -439,13 +439,13 @@ namespace Xceed.Workbooks.NET
       m_builtinType = baseStyle.BuiltinType;
       // Child objects are cloned with the same read-only flag as this style, so a read-only copy
       // shares no mutable parts with the source.
-      this.Alignment = baseStyle.Alignment != null ? baseStyle.Alignment.Clone( isReadonly ) as Alignment : null;
+      this.Alignment = baseStyle.Alignment != null ? baseStyle.Alignment.Clone( isReadonly ) : null;
       m_customFormat = baseStyle.CustomFormat ;
       m_predefinedNumberFormatId = baseStyle.PredefinedNumberFormatId;
-      this.Font = baseStyle.Font != null ? baseStyle.Font.Clone( isReadonly ) as Font : null;
-      this.Fill = baseStyle.Fill != null ? baseStyle.Fill.Clone( isReadonly ) as Fill : null;
-      this.Protection = baseStyle.Protection != null ? baseStyle.Protection.Clone( isReadonly ) as Protection : null;
-      this.Borders = baseStyle.Borders != null ? baseStyle.Borders.Clone( isReadonly ) as BorderCollection : null;
+      this.Font = baseStyle.Font != null ? baseStyle.Font.Clone( isReadonly ) : null;
+      this.Fill = baseStyle.Fill != null ? baseStyle.Fill.Clone( isReadonly ) : null;
+      this.Protection = baseStyle.Protection != null ? baseStyle.Protection.Clone( isReadonly ) : null;
+      this.Borders = baseStyle.Borders != null ? baseStyle.Borders.Clone( isReadonly ) : null;
     }
 
     internal override void SetProperty( string propertyName, object newPropertyValue )
@@ -553,7 +553,7 @@ namespace Xceed.Workbooks.NET
       if( style.Borders != null && style.Borders.Count > 0 )
       {
         if( this.Borders == null || this.Borders.Count == 0 )
-          this.Borders = style.Borders.Clone( false ) as BorderCollection;
+          this.Borders = style.Borders.Clone( false );
         else
           this.Borders.Merge( style.Borders );
       }
@@ -564,7 +564,7 @@ namespace Xceed.Workbooks.NET
       if( !style.Alignment.Equals( Style.DefaultAlignment ) )
       {
         if( this.Alignment.Equals( Style.DefaultAlignment ) )
-          this.m_alignment = style.Alignment.Clone( false ) as Alignment;
+          this.m_alignment = style.Alignment.Clone( false );
         else
           this.Alignment.Merge( style.Alignment );
       }
@@ -572,7 +572,7 @@ namespace Xceed.Workbooks.NET
       if( !style.Fill.Equals( Style.DefaultFill ) )
       {
         if( this.Fill.Equals( Style.DefaultFill ) )
-          this.m_fill = style.Fill.Clone( false ) as Fill;
+          this.m_fill = style.Fill.Clone( false );
         else
           this.Fill.Merge( style.Fill );
       }
@@ -580,7 +580,7 @@ namespace Xceed.Workbooks.NET
       if( !style.Font.Equals( Style.DefaultFont ) )
       {
         if( this.Font.Equals( Style.DefaultFont ) )
-          this.m_font = style.Font.Clone( false ) as Font;
+          this.m_font = style.Font.Clone( false );
         else
           this.Font.Merge( style.Font );
       }
@@ -588,7 +588,7 @@ namespace Xceed.Workbooks.NET
       if( !style.Protection.Equals( Style.DefaultProtection ) )
       {
         if( this.Protection.Equals( Style.DefaultProtection ) )
-          this.m_protection = style.Protection.Clone( false ) as Protection;
+          this.m_protection = style.Protection.Clone( false );
         else
           this.Protection.Merge( style.Protection );
       }
@@ -649,10 +649,10 @@ namespace Xceed.Workbooks.NET
     {
       this.CustomFormat = string.Empty;
       this.PredefinedNumberFormatId = Style.DefaultGeneralPredefinedFormat;
-      this.Alignment = Style.DefaultAlignment.Clone( false ) as Alignment;
+      this.Alignment = Style.DefaultAlignment.Clone( false );
       this.Font = Style.DefaultFont?.Clone();
       this.Fill = Style.DefaultFill?.Clone();
-      this.Protection = Style.DefaultProtection.Clone( false ) as Protection;
+      this.Protection = Style.DefaultProtection.Clone( false );
       this.Borders = new BorderCollection();
     }
 
@@ -704,11 +704,11 @@ namespace Xceed.Workbooks.NET
       this.Alignment = new Alignment();
 
       this.Fill = Style.DefaultFill != null ?
-              Style.DefaultFill.Clone() as Fill :
+              Style.DefaultFill.Clone() :
               new Fill();
 
       this.Font = Style.DefaultFont != null ?
-              Style.DefaultFont.Clone() as Font :
+              Style.DefaultFont.Clone() :
               new Font();
 
       this.Protection = new Protection();
@@ -826,16 +826,16 @@ namespace Xceed.Workbooks.NET
         return;
 
       if( styleInfos.Alignment != null )
-        this.Alignment = styleInfos.Alignment.Clone( false ) as Alignment;
+        this.Alignment = styleInfos.Alignment.Clone( false );
 
       if( styleInfos.Fill != null )
-        this.Fill = styleInfos.Fill.Clone( false ) as Fill;
+        this.Fill = styleInfos.Fill.Clone( false );
 
       if( styleInfos.Font != null )
-        this.Font = styleInfos.Font.Clone( false ) as Font;
+        this.Font = styleInfos.Font.Clone( false );
 
       if( styleInfos.Borders != null )
-        this.Borders = styleInfos.Borders.Clone( false ) as BorderCollection;
+        this.Borders = styleInfos.Borders.Clone( false );
 
       // A preset id of 0 is treated as "no number format", so it never resets an id already set.
       if( styleInfos.PredefinedNumberFormatId != DefaultGeneralPredefinedFormat )
