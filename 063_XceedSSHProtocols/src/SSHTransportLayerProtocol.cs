@@ -1239,7 +1239,7 @@ namespace Xceed.SSH.Protocols
 					int memberSize = 0;
 					nextSender.WritePacket( enumerator, compressionStream, packet, ref memberSize );
 
-					int cipherBlockSize = (int)EncryptionAlgorithmClientToServerInternal.CipherBlockSize;
+					int cipherBlockSize = EncryptionAlgorithmClientToServerInternal.CipherBlockSize;
 
 					// Calculate the amount of random padding we need to ensure the output message is a multiple of cipherBlockSize.
 					// packetLength is defined in RFC 4253 Section 6.1 as PayloadLength + PaddingLength + 1
@@ -1433,7 +1433,7 @@ namespace Xceed.SSH.Protocols
 			// Packet length does not include itself (uint length given) so account for it in
 			// computing the total length of the packet and the data we must read to
 			// completely read the entire packet.
-			int packetStreamLength = (int)( 4 + packetLength );
+			int packetStreamLength = 4 + packetLength;
 			int remainingDataToRead = packetStreamLength + hashLength;
 
 			// The buffer starts at 64 KiB at most and doubles only while data keeps arriving, so
@@ -1499,7 +1499,7 @@ namespace Xceed.SSH.Protocols
 			ISSHPacketReceiver nextReceiver = SSHPacketIOManager.GetNextPacketReceiver( enumerator );
 
 			int memberSize = 0;
-			int readPacketLength = (int)payloadLength;
+			int readPacketLength = payloadLength;
 			nextReceiver.ReadPacket( enumerator, compressionStream, ref readPacketLength, ref packet, ref memberSize );
 
 			// Increment the receive sequence/packet number.
