@@ -236,7 +236,7 @@ namespace Xceed.Ftp
 		public override string ToString()
 		{
 			int allocLength = 0;
-			object[] strings = (object[])this.Array;
+			object[] strings = this.Array;
 
 			// estimate how much space we need to allocate
 			for( int i = 0; i < this.Count; i++ )
