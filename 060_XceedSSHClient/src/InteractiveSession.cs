@@ -366,8 +366,8 @@ namespace Xceed.SSH.Client
 
 				// The handlers are removed in OnChannelClosed, so every channel opened here must
 				// eventually close or they stay registered.
-				this.PacketIOManagerInternal.AddPacketHandler( (byte)MessageCode.SSH_MSG_CHANNEL_DATA, this.OnChannelDataPacketReceived, 5 );
-				this.PacketIOManagerInternal.AddPacketHandler( (byte)MessageCode.SSH_MSG_CHANNEL_EXTENDED_DATA, this.OnChannelExtendedDataPacketReceived, 5 );
+				this.PacketIOManagerInternal.AddPacketHandler( (byte)MessageCode.SSH_MSG_CHANNEL_DATA, this.OnChannelDataPacketReceived, SSHPacketIOManager.PacketHandlerPriorityNormal );
+				this.PacketIOManagerInternal.AddPacketHandler( (byte)MessageCode.SSH_MSG_CHANNEL_EXTENDED_DATA, this.OnChannelExtendedDataPacketReceived, SSHPacketIOManager.PacketHandlerPriorityNormal );
 			}
 			catch( Exception )
 			{

@@ -328,7 +328,7 @@ namespace Xceed.SSH.Protocols
 
 			// Any packet that has no other handler
 			PacketIOManagerInternal.AddPacketHandler(
-				0, new PacketHandlerDelegate( OnUnknownPacketReceived ), 10 );
+				0, new PacketHandlerDelegate( OnUnknownPacketReceived ), SSHPacketIOManager.PacketHandlerPriorityLow );
 
 			// The packet IO manager field is replaced here after all the registrations above.
 			PacketIOManagerInternal = connectionManager.ConnectPacketIOManager();
@@ -722,7 +722,7 @@ namespace Xceed.SSH.Protocols
 				// Restore the packet handler for receiving key exchange initializations so we can
 				// perform key re-exchange.
 				PacketIOManagerInternal.AddPacketHandler(
-					20, new PacketHandlerDelegate( OnKeyReExchangeReceived ), 10 );
+					20, new PacketHandlerDelegate( OnKeyReExchangeReceived ), SSHPacketIOManager.PacketHandlerPriorityLow );
 
 				PerformingKeyExchangeInternal = false;
 
