@@ -64,16 +64,16 @@ namespace Xceed.Ftp.Engine
       {
         if( feature != null )
         {
-          string temp = feature.TrimStart( ' ' );
+          string trimmedFeature = feature.TrimStart( ' ' );
 
-          int index = temp.IndexOf( ' ' );
-          string name = ( index != -1 ) ? temp.Substring( 0, index ) : temp;
+          int index = trimmedFeature.IndexOf( ' ' );
+          string name = ( index != -1 ) ? trimmedFeature.Substring( 0, index ) : trimmedFeature;
 
           if( string.Equals( name, featureName, StringComparison.InvariantCultureIgnoreCase ) )
           {
             // When the feature has no arguments, index is -1 and Substring(0) returns the whole
             // name, not an empty string.
-            info = temp.Substring( index + 1 );
+            info = trimmedFeature.Substring( index + 1 );
             break;
           }
         }
