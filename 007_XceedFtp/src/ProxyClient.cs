@@ -116,25 +116,25 @@ namespace Xceed.Ftp
         catch
         {
           //If not, try to resolve it to an IP
-          IPHostEntry h = null;
+          IPHostEntry hostEntry = null;
           try
           {
-            h = Dns.GetHostEntry( m_hostName );
+            hostEntry = Dns.GetHostEntry( m_hostName );
           }
-          catch( SocketException e1 )
+          catch( SocketException e )
           {
-            throw new FtpIOException( "An error occurred while resolving the server hostname to a valid IP address.", e1 );
+            throw new FtpIOException( "An error occurred while resolving the server hostname to a valid IP address.", e );
           }
-          catch( Exception e2 )
+          catch( Exception e )
           {
-            throw new FtpInternalException( "An unexpected error occurred while resolving the server hostname.", e2 );
+            throw new FtpInternalException( "An unexpected error occurred while resolving the server hostname.", e );
           }
 
-          if( h.AddressList.Length == 0 )
+          if( hostEntry.AddressList.Length == 0 )
             throw new ArgumentException( "Cannot find IP address for the provided host name." );
 
           // Only the first IPv4 address is used; IPv6-only hosts are rejected below.
-          foreach( IPAddress address in h.AddressList )
+          foreach( IPAddress address in hostEntry.AddressList )
           {
             if( address.AddressFamily == AddressFamily.InterNetwork )
             {
