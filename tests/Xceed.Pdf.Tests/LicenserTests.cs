@@ -6,7 +6,7 @@ using Xunit;
 namespace Xceed.Pdf.Tests
 {
   /// <summary>
-  /// Job 8: the licence check refuses keys.
+  /// The licence check refuses keys.
   /// </summary>
   public class LicenserTests
   {

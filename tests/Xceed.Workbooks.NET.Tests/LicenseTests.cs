@@ -7,7 +7,7 @@ namespace Xceed.Workbooks.NET.Tests
   public class LicenseTests
   {
     [Fact]
-    public void Job12_LicenseKey_IsRefused()
+    public void LicenseKey_IsRefused()
     {
       var exception = Assert.Throws<LicenseException>( () => Licenser.LicenseKey = "WBN10-ABCDE-FGHIJ-KLMN" );
       Assert.Contains( "invalid", exception.Message );

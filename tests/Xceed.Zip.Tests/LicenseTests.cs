@@ -7,7 +7,7 @@ namespace Xceed.Zip.Tests
   public class LicenseTests
   {
     /// <summary>
-    /// Job 15: the licence base accepts no key.
+    /// The licence base accepts no key.
     /// </summary>
     [Fact]
     public void LicenseKeyIsRefused()
