@@ -2372,22 +2372,22 @@ namespace Xceed.Grid.Editors
         }
       }
       int totalPossitionsInMask = 0;
-      int index1 = 0;
-      int index2 = 0;
-      while( ( index1 < cleanMask.Length ) && ( index2 < ( cursorPosition + 1 ) ) )
+      int maskIndex = 0;
+      int textPosition = 0;
+      while( ( maskIndex < cleanMask.Length ) && ( textPosition < ( cursorPosition + 1 ) ) )
       {
-        if( ( Array.IndexOf( MaskChars, cleanMask[ index1 ] ) != -1 ) && ( !this.MaskCharIsLiteralAt( index1 ) ) )
+        if( ( Array.IndexOf( MaskChars, cleanMask[ maskIndex ] ) != -1 ) && ( !this.MaskCharIsLiteralAt( maskIndex ) ) )
           ++numAvailablePossitions;
 
-        if( ( cleanMask[ index1 ] != '\\' )
-          || ( ( cleanMask[ index1] == '\\' ) && this.MaskCharIsLiteralAt( index1 ) ) )
+        if( ( cleanMask[ maskIndex ] != '\\' )
+          || ( ( cleanMask[ maskIndex] == '\\' ) && this.MaskCharIsLiteralAt( maskIndex ) ) )
         {
           if( numAvailablePossitions <= RawText.Length )
             ++totalPossitionsInMask;
 
-          ++index2;
+          ++textPosition;
         }
-        ++index1;
+        ++maskIndex;
       }
 
 
@@ -2490,21 +2490,21 @@ namespace Xceed.Grid.Editors
 
       int totalPossitionsInMask = 0;
       int numAvailablePossitions = 0;
-      int index1 = 0;
+      int maskIndex = 0;
       while( ( numAvailablePossitions < RawText.Length )
         && ( totalPossitionsInMask < cursorPosition ) )
       {
-        if( index1 < cleanMask.Length )
+        if( maskIndex < cleanMask.Length )
         {
-          if( ( Array.IndexOf( MaskChars, cleanMask[ index1 ] ) != -1 ) && ( !this.MaskCharIsLiteralAt( index1 ) ) )
+          if( ( Array.IndexOf( MaskChars, cleanMask[ maskIndex ] ) != -1 ) && ( !this.MaskCharIsLiteralAt( maskIndex ) ) )
             ++numAvailablePossitions;
 
-          if( ( cleanMask[ index1 ] != '\\' )
-            || ( ( cleanMask[ index1] == '\\' ) && this.MaskCharIsLiteralAt( index1 ) ) )
+          if( ( cleanMask[ maskIndex ] != '\\' )
+            || ( ( cleanMask[ maskIndex] == '\\' ) && this.MaskCharIsLiteralAt( maskIndex ) ) )
           {
             ++totalPossitionsInMask;
           }
-          index1++;
+          maskIndex++;
         }
         else
         {
