@@ -36,10 +36,10 @@ namespace Xceed.Grid.Controls
 					// Position is reported as a whole percentage of the range; with Minimum 0,
 					// Maximum 200 and Value 50 this gives "25". An empty or inverted range reports
 					// "0" instead of dividing by zero.
-					int num = owner.Maximum - owner.Minimum;
-					if (num > 0)
+					int scrollRange = owner.Maximum - owner.Minimum;
+					if (scrollRange > 0)
 					{
-						return ((owner.Value - owner.Minimum) * 100 / num).ToString(CultureInfo.InvariantCulture);
+						return ((owner.Value - owner.Minimum) * 100 / scrollRange).ToString(CultureInfo.InvariantCulture);
 					}
 				}
 				return "0";
