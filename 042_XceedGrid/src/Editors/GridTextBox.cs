@@ -287,8 +287,7 @@ namespace Xceed.Grid.Editors
         if( !m_useCellBackColor && !m_useCellForeColor && !m_useCellFont )
           return;
 
-        var dataCell = cell;
-        var mergedVisualStyle = ( StatelessVisualGridElementStyle )dataCell.GetMergedDisplayVisualStyle();
+        var mergedVisualStyle = cell.GetMergedDisplayVisualStyle();
 
         try
         {
