@@ -116,7 +116,7 @@ namespace Xceed.Grid.Controls
         case 791: // WM_PRINTCLIENT
 
           // For this message WParam carries the device context to draw into.
-          using( Graphics graphics = Graphics.FromHdc( ( IntPtr )m.WParam ) )
+          using( Graphics graphics = Graphics.FromHdc( m.WParam ) )
           {
             this.RepaintBorders( graphics );
           }
