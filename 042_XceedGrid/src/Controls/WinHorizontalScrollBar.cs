@@ -167,7 +167,7 @@ namespace Xceed.Grid.Controls
 							{
 								// The position passed on is relative to the end of the previous
 								// arrow, as UpdateRectangleAndValueFromPosition expects.
-								this.UpdateRectangleAndValueFromPosition( (int)( newPosition - previousButton.Right ) );
+								this.UpdateRectangleAndValueFromPosition( newPosition - previousButton.Right );
 							}
 						}
 					}
