@@ -400,7 +400,7 @@ namespace Xceed.Grid
 			// constructor.
 			int location = (int)( message.LParam );
 
-			Point point = new Point( (int)location );
+			Point point = new Point( location );
 
 			switch( message.Msg )
 			{
