@@ -475,11 +475,11 @@ namespace Xceed.Grid
 
       // DRAW LEFT BORDER
       if( borders.Left > 0 )
-        paintManager.DrawVerticalGridLine( e.Graphics, ( int ) initialLeft, ( int ) top, ( bottom - top ) + 1, e.ClientPosition.Y + displayRect.Y + top );
+        paintManager.DrawVerticalGridLine( e.Graphics, initialLeft, top, ( bottom - top ) + 1, e.ClientPosition.Y + displayRect.Y + top );
 
       // DRAW RIGHT BORDER
       if( borders.Right > 0 )
-        paintManager.DrawVerticalGridLine( e.Graphics, ( int ) right, ( int ) top, ( bottom - top ) + 1, e.ClientPosition.Y + displayRect.Y + top );
+        paintManager.DrawVerticalGridLine( e.Graphics, right, top, ( bottom - top ) + 1, e.ClientPosition.Y + displayRect.Y + top );
     }
 
     protected internal override void PaintForeground( GridPaintEventArgs e )
