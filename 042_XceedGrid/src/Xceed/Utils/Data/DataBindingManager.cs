@@ -159,8 +159,8 @@ namespace Xceed.Utils.Data
                     ( ( m_bindingList != null ) &&
                     ( m_bindingList.AllowRemove ) &&
                     ( m_bindingList.SupportsChangeNotification ) &&
-                    ( ! ( ( IList )m_dataList ).IsReadOnly ) &&
-                    ( ! ( ( IList )m_dataList ).IsFixedSize ) ) );
+                    ( ! m_dataList.IsReadOnly ) &&
+                    ( ! m_dataList.IsFixedSize ) ) );
             }
         }
 
