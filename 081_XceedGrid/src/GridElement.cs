@@ -126,7 +126,7 @@ namespace Xceed.Grid
       {
         // Walks up AmbientParent until an element with an explicit value is found. Only the top of
         // the chain uses DefaultFont.
-        GridElement parent = this.AmbientParent as GridElement;
+        GridElement parent = this.AmbientParent;
 
         if( parent != null )
           return parent.Font;
@@ -257,7 +257,7 @@ namespace Xceed.Grid
     {
       get
       {
-        GridElement parent = this.AmbientParent as GridElement;
+        GridElement parent = this.AmbientParent;
 
         if( parent != null )
           return parent.ForeColor;
@@ -380,7 +380,7 @@ namespace Xceed.Grid
     {
       get
       {
-        GridElement parent = this.AmbientParent as GridElement;
+        GridElement parent = this.AmbientParent;
 
         if( parent != null )
           return parent.BackColor;
@@ -496,7 +496,7 @@ namespace Xceed.Grid
     {
       get
       {
-        GridElement parent = this.AmbientParent as GridElement;
+        GridElement parent = this.AmbientParent;
 
         if( parent != null )
           return parent.ClipPartialLine;
@@ -613,7 +613,7 @@ namespace Xceed.Grid
     {
       get
       {
-        GridElement parent = this.AmbientParent as GridElement;
+        GridElement parent = this.AmbientParent;
 
         if( parent != null )
           return parent.WordWrap;
@@ -744,7 +744,7 @@ namespace Xceed.Grid
     {
       get
       {
-        GridElement parent = this.AmbientParent as GridElement;
+        GridElement parent = this.AmbientParent;
 
         // The value of AmbientHorizontalAlignment only applies to GridElements that support
         // the HorizontalAlignment property.
@@ -871,7 +871,7 @@ namespace Xceed.Grid
     {
       get
       {
-        GridElement parent = this.AmbientParent as GridElement;
+        GridElement parent = this.AmbientParent;
 
         // The value of AmbientVerticalAlignment only applies to GridElements that support
         // the VerticalAlignment property.
@@ -1115,7 +1115,7 @@ namespace Xceed.Grid
     {
       get
       {
-        GridElement parent = this.AmbientParent as GridElement;
+        GridElement parent = this.AmbientParent;
 
         if( parent != null )
           return parent.Trimming;
@@ -1226,7 +1226,7 @@ namespace Xceed.Grid
     {
       get
       {
-        GridElement parent = this.AmbientParent as GridElement;
+        GridElement parent = this.AmbientParent;
         // ReadOnly is inherited, so a read-only parent makes unset children read-only too.
         if( parent != null )
           return parent.ReadOnly;
@@ -1483,7 +1483,7 @@ namespace Xceed.Grid
     {
 			// The root of the AmbientParent chain counts as visible. Each parent's own Visible
 			// already includes its ancestors, so one level is enough.
-			GridElement parent = this.AmbientParent as GridElement;
+			GridElement parent = this.AmbientParent;
 
 			if (parent == null)
 				return true;
@@ -1698,7 +1698,7 @@ namespace Xceed.Grid
       {
         // Inherited like the appearance properties, so an explicit value on a parent reaches every
         // child that leaves it unset.
-        GridElement parent = this.AmbientParent as GridElement;
+        GridElement parent = this.AmbientParent;
         if( parent != null )
           return parent.OverrideUIStyle;
 
@@ -1847,7 +1847,7 @@ namespace Xceed.Grid
 			if( this.GetCanBePaintableAssumingParentIsPaintable() == false )
 				return false;
 
-			GridElement gridElementParent = this.AmbientParent as GridElement;
+			GridElement gridElementParent = this.AmbientParent;
 
 			if (gridElementParent == null)
 			{
@@ -1877,7 +1877,7 @@ namespace Xceed.Grid
 			if( this.GetPaintableAssumingParentIsPaintable() == false )
 				return false;
 
-			GridElement gridElementParent = this.AmbientParent as GridElement;
+			GridElement gridElementParent = this.AmbientParent;
 
 			if (gridElementParent == null)
 			{
