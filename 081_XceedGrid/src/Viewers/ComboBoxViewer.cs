@@ -826,7 +826,7 @@ namespace Xceed.Grid.Viewers
 
       // When a control is attached its columns are listed; otherwise the field names of the bound
       // list are used.
-      WinComboBox control = this.Control as WinComboBox;
+      WinComboBox control = this.Control;
       if( control != null )
       {
         foreach( ColumnInfo columnInfo in control.Columns )
