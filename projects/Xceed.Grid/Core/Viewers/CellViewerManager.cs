@@ -136,7 +136,7 @@ namespace Xceed.Grid.Viewers
       this.RaiseEvent( CellViewerManager.QueryControlBoundsEventKey, query );
 
       if( query.Bounds == display )
-        return ( ( ICellViewer )m_controlViewer ).PaintCellValue( e, cell );
+        return m_controlViewer.PaintCellValue( e, cell );
 
       Rectangle bounds = query.Bounds;
       System.Drawing.Drawing2D.GraphicsContainer scope = e.Graphics.BeginContainer();
@@ -146,7 +146,7 @@ namespace Xceed.Grid.Viewers
         e.Graphics.TranslateTransform( bounds.X - display.X, bounds.Y - display.Y );
         GridPaintEventArgs moved = new GridPaintEventArgs( e.Graphics, e.ClientPosition, e.ClientRectangle, bounds,
           e.DisplayVisualStyle, e.BottomBorderWidth, e.Printing, e.GridControl );
-        return ( ( ICellViewer )m_controlViewer ).PaintCellValue( moved, cell );
+        return m_controlViewer.PaintCellValue( moved, cell );
       }
       finally
       {
