@@ -51,7 +51,7 @@ namespace Xceed.Grid.Design
       }
       // An index of -1 means append after the existing group templates.
       if( index == -1 )
-        index = ( int )persistedDetailGrid.GroupTemplates.Count;
+        index = persistedDetailGrid.GroupTemplates.Count;
       
       // The design templates are synchronized before insert, move or remove, so the index refers
       // to the same positions in both.
