@@ -228,7 +228,7 @@ namespace Xceed.Grid.Design
             // global template.
             if( !gridEditor.IsMasterGrid( this.ParentGrid ) )
             { //This is part of a global cell, we must select the grid wide column, not the local one.
-              DetailGrid detailGridTemplate = ( DetailGrid )gridEditor.GetGlobalIDEDetailGridTemplate( this.ParentGrid );
+              DetailGrid detailGridTemplate = gridEditor.GetGlobalIDEDetailGridTemplate( this.ParentGrid );
               column = ( ( DetailGrid )gridEditor.GetComponentOfEditor( detailGridTemplate ) ).Columns[ this.ParentColumn.FieldName ];
             }
             else
