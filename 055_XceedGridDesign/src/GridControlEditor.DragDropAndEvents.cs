@@ -657,7 +657,7 @@ namespace Xceed.Grid.Design
 
       while( ideGroup != null )
       {
-        Column ideColumn = this.IDEGridControl.Columns[ ideGroup.GroupBy ] as Column;
+        Column ideColumn = this.IDEGridControl.Columns[ ideGroup.GroupBy ];
 
         if( ideColumn != null )
         {
