@@ -731,12 +731,12 @@ namespace Xceed.Grid.Design
 					if( m_templateEditorDictionary.Contains( this.IDEGridControl.DataRowTemplate ) == true )
 					{
 						m_templateEditorDictionary[ this.IDEGridControl.DataRowTemplate ] =
-						this.PersistedGridControl.DataRowTemplate as DataRow;
+						this.PersistedGridControl.DataRowTemplate;
 					}
 					else
 					{
 						this.AddToTemplateEditorDictionary( this.IDEGridControl.DataRowTemplate,
-						this.PersistedGridControl.DataRowTemplate as DataRow );
+						this.PersistedGridControl.DataRowTemplate );
 					}
 				}
 			}
@@ -777,12 +777,12 @@ namespace Xceed.Grid.Design
 					if( m_templateEditorDictionary.Contains( newIDEDetailGrid.DataRowTemplate ) == true )
 					{
 						m_templateEditorDictionary[ newIDEDetailGrid.DataRowTemplate ] =
-						newPersistedDetailGrid.DataRowTemplate as DataRow;
+						newPersistedDetailGrid.DataRowTemplate;
 					}
 					else
 					{
 						this.AddToTemplateEditorDictionary( newIDEDetailGrid.DataRowTemplate,
-						newPersistedDetailGrid.DataRowTemplate as DataRow );
+						newPersistedDetailGrid.DataRowTemplate );
 					}
 				}
 			}
