@@ -691,7 +691,7 @@ namespace Xceed.Grid.Design
 					{
 						this.SelectComponent( persistedDetailGrid.DataRowTemplate, true );
 						this.UpdateDataRowComponent( persistedDetailGrid, ideDetailGrid, true );
-						this.SubscribeToRowEvents( (DataRow)ideDetailGrid.DataRowTemplate, true );
+						this.SubscribeToRowEvents( ideDetailGrid.DataRowTemplate, true );
 						this.Build( true );
 					}
 
