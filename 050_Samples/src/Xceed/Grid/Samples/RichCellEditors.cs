@@ -704,7 +704,7 @@ namespace Xceed.Grid.Samples
       cellViewerControl.Name = "GridControlViewer";
 
       // The viewer's rows must not become current.
-      DataRow dataRowTemplateGridViewer = (( DataRow ) cellViewerControl.DataRowTemplate );
+      DataRow dataRowTemplateGridViewer = cellViewerControl.DataRowTemplate;
       // The viewer's rows cannot become current.
       dataRowTemplateGridViewer.CanBeCurrent = false;
       
