@@ -792,7 +792,7 @@ namespace Xceed.Grid.Samples
 			grdArkanoid.DataRowTemplate = new BlockRow( false, new GrabPaddleMethod( GrabPaddle ), new ReleasePaddleMethod( ReleasePaddle ), null );
 			grdArkanoid.DataRowTemplate.CanBeCurrent = false;
 			grdArkanoid.DataRowTemplate.CanBeSelected = false;
-			grdArkanoid.BackColor = Color.FromArgb( ( int )30, ( int )51, ( int )139 );
+			grdArkanoid.BackColor = Color.FromArgb( 30, 51, 139 );
 			grdArkanoid.BorderStyle = BorderStyle.None;
 			grdArkanoid.Height = 436;
 			grdArkanoid.Left = 10;
