@@ -31,7 +31,7 @@ namespace Xceed.Grid.Samples
       if( lastDeath == 0 )
         return;
 
-      CellRow row = ( CellRow )periodCell.ParentRow;
+      CellRow row = periodCell.ParentRow;
 
       if( row.Cells[ "BirthYear" ].Value == null || object.Equals( row.Cells[ "BirthYear" ].Value, 0 ) )
         row.Cells[ "BirthYear" ].Value = firstBirth;
