@@ -851,7 +851,7 @@ namespace Xceed.Grid.Samples
 
 			// This gives 165 * 24 / 30 = 132 specks, each 0 to 2 px wide and high, since
 			// gridMaxSide / 50 = 165 / 50 = 3 and Next's upper bound is exclusive.
-			for (int i = 0; i < (int)((rect.Width * rect.Height) / (30)); i++)
+			for (int i = 0; i < ((rect.Width * rect.Height) / (30)); i++)
 			{
 				int x = m_random.Next(rect.Width);
 				int y = m_random.Next(rect.Height);
