@@ -26,7 +26,7 @@ namespace Xceed.Grid.Reporting
 
       // The left indentation spacer is built once; when the side margin width is zero or less, no
       // row is ever indented.
-      int sideMarginWidth = ( int )Report.GroupReportStyleDefaults.SideMarginWidth;
+      int sideMarginWidth = Report.GroupReportStyleDefaults.SideMarginWidth;
 
       if( m_properties.BodyRow.Contains( PropertyManager.SideMarginWidth ) )
       {
