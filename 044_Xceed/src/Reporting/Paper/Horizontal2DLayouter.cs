@@ -131,7 +131,7 @@ internal class Horizontal2DLayouter : VerticalLayouter, I2DLayouter
 			{
 				// A reset resumes after the last row already built, because rows kept in Groups
 				// are walked again before any new row is made.
-				Row lastRow = (Row) this.Groups.LastRow;
+				Row lastRow = this.Groups.LastRow;
 				LastSubListInternal = (SubList) lastRow.GroupArea.Layoutables;
 			}
 			else
