@@ -99,7 +99,7 @@ namespace Xceed.Reporting.Paper.Render
       IList renderingRendererList = this.RenderingRendererList;
       RendererCollection renderedRendererList = this.RenderedRendererList;
 
-      ( (IList)renderingRendererList ).Clear();
+      renderingRendererList.Clear();
       ( (IList)renderedRendererList ).Clear();
 
       foreach( IRenderer child in activeRendererList )
