@@ -79,8 +79,7 @@ namespace Xceed.Grid.Samples
     // Loads the first level.
     public LevelData LoadLevel( string levelPath )
     {
-      LevelData m_levelData = LevelData.LoadLevel( levelPath );
-      return m_levelData;
+      return LevelData.LoadLevel( levelPath );
     }
 
     // Loads the next level.
