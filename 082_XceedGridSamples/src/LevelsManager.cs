@@ -87,10 +87,10 @@ namespace Xceed.Grid.Samples
     {
       // Loads the entry at the current index and then advances it; once the index reaches MaxLevel
       // the array access throws IndexOutOfRangeException, so callers must stop there.
-      LevelData m_levelData = LevelData.LoadLevel( levelsDefinition[m_currentLevel].LevelFilePath +
+      LevelData levelData = LevelData.LoadLevel( levelsDefinition[m_currentLevel].LevelFilePath +
         levelsDefinition[m_currentLevel].LevelFileName );
       m_currentLevel++;
-      return m_levelData;
+      return levelData;
     }
 
     // Saves the levels to include in the game.
