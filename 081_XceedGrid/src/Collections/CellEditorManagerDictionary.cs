@@ -166,8 +166,7 @@ namespace Xceed.Grid.Collections
           type = CellEditorManagerCore.NullType;
 
         // A missing key gives null, not an exception.
-        CellEditorManager cellEditorManager = base[ type ] as CellEditorManager;
-        return cellEditorManager;
+        return base[ type ] as CellEditorManager;
       }
 
       set

@@ -158,8 +158,7 @@ namespace Xceed.Grid.Collections
           type = CellViewerManagerCore.NullType;
 
         // A missing key gives null, not an exception.
-        CellViewerManager cellViewerManager = base[ type ] as CellViewerManager;
-        return cellViewerManager;
+        return base[ type ] as CellViewerManager;
       }
 
       set
