@@ -24,8 +24,7 @@ namespace Xceed.Grid.Samples
         public static Control GetDemoControl(DataSet northWindDataSet)
         {
             // Unified Look
-            Control control = new ValidationControl();
-            return control;
+            return new ValidationControl();
         }
     }
 }
