@@ -113,7 +113,7 @@ namespace Xceed.Grid.Controls
 
           break;
 
-        case 791: // WM_PRINTCLIENT
+        case Xceed.Utils.Win32.Messages.WM_PRINT:
 
           // For this message WParam carries the device context to draw into.
           using( Graphics graphics = Graphics.FromHdc( m.WParam ) )
