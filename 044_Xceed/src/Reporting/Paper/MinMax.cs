@@ -585,25 +585,23 @@ namespace Xceed.Reporting.Paper
     /// </summary>
     public void ValidateIntegrity()
     {
-      MinMax cmd = this;
-
       // MinSize < (MaxSize,DefaultSize)
-      if( cmd.MinSize.Width > cmd.MaxSize.Width )
-        cmd.MaxSize.Width = cmd.MinSize.Width;
-      if( cmd.MinSize.Height > cmd.MaxSize.Height )
-        cmd.MaxSize.Height = cmd.MinSize.Height;
+      if( this.MinSize.Width > this.MaxSize.Width )
+        this.MaxSize.Width = this.MinSize.Width;
+      if( this.MinSize.Height > this.MaxSize.Height )
+        this.MaxSize.Height = this.MinSize.Height;
 
       // DefaultSize > (MinSize,MaxSize)
-      if( cmd.DefaultSize.Width < cmd.MinSize.Width )
-        cmd.DefaultSize.Width = cmd.MinSize.Width;
-      if( cmd.DefaultSize.Height < cmd.MinSize.Height )
-        cmd.DefaultSize.Height = cmd.MinSize.Height;
+      if( this.DefaultSize.Width < this.MinSize.Width )
+        this.DefaultSize.Width = this.MinSize.Width;
+      if( this.DefaultSize.Height < this.MinSize.Height )
+        this.DefaultSize.Height = this.MinSize.Height;
 
       // DefaultSize < (MinSize,MaxSize)
-      if( cmd.DefaultSize.Width > cmd.MaxSize.Width )
-        cmd.DefaultSize.Width = cmd.MaxSize.Width;
-      if( cmd.DefaultSize.Height > cmd.MaxSize.Height )
-        cmd.DefaultSize.Height = cmd.MaxSize.Height;
+      if( this.DefaultSize.Width > this.MaxSize.Width )
+        this.DefaultSize.Width = this.MaxSize.Width;
+      if( this.DefaultSize.Height > this.MaxSize.Height )
+        this.DefaultSize.Height = this.MaxSize.Height;
     }
     
 
@@ -747,25 +745,23 @@ namespace Xceed.Reporting.Paper
     /// </summary>
     public void ReplaceValue( double value, MinMax newValue )
     {
-      MinMax cmd = this;
+      if( this.MinSize.Width.Equals( value ) )
+        this.MinSize.Width = newValue.MinSize.Width;
 
-      if( cmd.MinSize.Width.Equals( value ) )
-        cmd.MinSize.Width = newValue.MinSize.Width;
+      if( this.MinSize.Height.Equals( value ) )
+        this.MinSize.Height = newValue.MinSize.Height;
 
-      if( cmd.MinSize.Height.Equals( value ) )
-        cmd.MinSize.Height = newValue.MinSize.Height;
+      if( this.MaxSize.Width.Equals( value ) )
+        this.MaxSize.Width = newValue.MaxSize.Width;
 
-      if( cmd.MaxSize.Width.Equals( value ) )
-        cmd.MaxSize.Width = newValue.MaxSize.Width;
+      if( this.MaxSize.Height.Equals( value ) )
+        this.MaxSize.Height = newValue.MaxSize.Height;
 
-      if( cmd.MaxSize.Height.Equals( value ) )
-        cmd.MaxSize.Height = newValue.MaxSize.Height;
+      if( this.DefaultSize.Width.Equals( value ) )
+        this.DefaultSize.Width = newValue.DefaultSize.Width;
 
-      if( cmd.DefaultSize.Width.Equals( value ) )
-        cmd.DefaultSize.Width = newValue.DefaultSize.Width;
-
-      if( cmd.DefaultSize.Height.Equals( value ) )
-        cmd.DefaultSize.Height = newValue.DefaultSize.Height;
+      if( this.DefaultSize.Height.Equals( value ) )
+        this.DefaultSize.Height = newValue.DefaultSize.Height;
     }
 
     public static SizeD ReplaceValue( SizeD size, double value, double newValue )
