@@ -777,15 +777,15 @@ namespace Xceed.Reporting.Paper
     /// </summary>
     public static SizeD ReplaceValue( SizeD size, double value, SizeD newValue )
     {
-      SizeD cmd = size;
+      SizeD result = size;
 
       if( size.Width.Equals( value ) )
-        cmd.Width = newValue.Width;
+        result.Width = newValue.Width;
 
       if( size.Height.Equals( value ) )
-        cmd.Height = newValue.Height;
+        result.Height = newValue.Height;
 
-      return( cmd );
+      return( result );
     }
 
 
