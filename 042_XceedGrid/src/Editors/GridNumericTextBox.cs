@@ -1068,13 +1068,13 @@ namespace Xceed.Grid.Editors
 
     private bool IsEmpty( string text )
     {
-      string tmp = text.Trim();
+      string trimmedText = text.Trim();
       // Both the untrimmed and trimmed text are compared, so surrounding spaces do not make a lone
       // sign or separator count as a number.
       return ( text == this.NegativeSign ) || ( text == this.DecimalSeparator ) ||
         ( text == this.NegativeSign + this.DecimalSeparator )
-        || ( tmp == string.Empty ) || ( tmp == this.NegativeSign ) || ( tmp == this.DecimalSeparator ) ||
-        ( tmp == this.NegativeSign + this.DecimalSeparator );
+        || ( trimmedText == string.Empty ) || ( trimmedText == this.NegativeSign ) || ( trimmedText == this.DecimalSeparator ) ||
+        ( trimmedText == this.NegativeSign + this.DecimalSeparator );
     }
 
     internal bool InternalIsInputKey( Keys keyData )
