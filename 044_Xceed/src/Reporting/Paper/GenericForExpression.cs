@@ -56,14 +56,14 @@ namespace Xceed.Reporting.Paper
     {
       // Deep copy of the expressions so a clone's evaluation state does not share expression
       // objects; the events are not involved here.
-      GenericForExpression tmp = ( GenericForExpression )this.MemberwiseClone();
+      GenericForExpression clone = ( GenericForExpression )this.MemberwiseClone();
       if( m_initializer != null )
-        tmp.m_initializer = m_initializer.Clone();
+        clone.m_initializer = m_initializer.Clone();
       if( m_condition != null )
-        tmp.m_condition = ( BooleanExpression )( m_condition.Clone() );
+        clone.m_condition = ( BooleanExpression )( m_condition.Clone() );
       if( m_iterator != null )
-        tmp.m_iterator = m_iterator.Clone();
-      return tmp;
+        clone.m_iterator = m_iterator.Clone();
+      return clone;
     }
 
     #endregion
