@@ -23,10 +23,10 @@ namespace Xceed.Reporting.Paper.Render
 		{
 			bool hasMoreContent;
 
-			Page temp = this.Page;
+			Page page = this.Page;
 			RendererFactory factory = environment.RendererFactory;
-			SynchronizerCollection synchronizers = temp.Synchronizers;
-			PageBorderCollection borders = temp.Borders;
+			SynchronizerCollection synchronizers = page.Synchronizers;
+			PageBorderCollection borders = page.Borders;
 
 			// Cleared first so that a page without borders does not keep a borders renderer from
 			// an earlier setup.
@@ -37,11 +37,11 @@ namespace Xceed.Reporting.Paper.Render
 			this.SynchronizedInternal = false;
 
 			// A page without a root element renderer has no content, and setup reports false.
-			this.PageRootElementRendererInternal = factory.CreateElementRenderer( temp.RootElement );
+			this.PageRootElementRendererInternal = factory.CreateElementRenderer( page.RootElement );
 
 			if( ( hasMoreContent = ( this.PageRootElementRendererInternal != null ) ) )
 			{
-				borders = temp.TriggerCreatingBorderRenderers( this, environment );
+				borders = page.TriggerCreatingBorderRenderers( this, environment );
 				if( borders != null && borders.Count > 0 )
 				{
 					// Borders are stacked in layers over the root and may split across pages.
@@ -52,7 +52,7 @@ namespace Xceed.Reporting.Paper.Render
 					this.PageBordersRendererInternal.GroupArea.FavorPhysicalSize = true;
 
 					this.RendererInternal = factory.CreateBorderRenderers( borders, this.PageBordersRendererInternal );
-					this.RendererInternal = temp.TriggerBorderRenderersCreated( this, this.RendererInternal, environment );
+					this.RendererInternal = page.TriggerBorderRenderersCreated( this, this.RendererInternal, environment );
 				}
 				else
 				{
