@@ -70,9 +70,9 @@ namespace Xceed.Reporting.Paper
     {
       double negativeDelta;
       double positiveDelta;
-      int foo;
+      int stepRuleUsedIndex;
 
-      return this.Snap( ref value, out negativeDelta, out positiveDelta, out foo, min, max );
+      return this.Snap( ref value, out negativeDelta, out positiveDelta, out stepRuleUsedIndex, min, max );
     }
 
     public double Snap( ref double value, out int stepRuleUsedIndex, double min, double max )
