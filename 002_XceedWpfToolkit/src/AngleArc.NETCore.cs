@@ -39,7 +39,7 @@ namespace Xceed.Wpf.Toolkit
 
       set
       {
-        SetValue( StartAngleProperty, ( double )value );
+        SetValue( StartAngleProperty, value );
       }
     }
 
@@ -70,7 +70,7 @@ namespace Xceed.Wpf.Toolkit
 
       set
       {
-        SetValue( EndAngleProperty, ( double )value );
+        SetValue( EndAngleProperty, value );
       }
     }
 
@@ -102,7 +102,7 @@ namespace Xceed.Wpf.Toolkit
 
       set
       {
-        SetValue( ThicknessProperty, ( double )value );
+        SetValue( ThicknessProperty, value );
       }
     }
 
