@@ -81,7 +81,7 @@ namespace Xceed.Wpf.Toolkit
         {
             get
             {
-                return ( object )GetValue( OwnerProperty );
+                return GetValue( OwnerProperty );
             }
             private set
             {
