@@ -166,7 +166,7 @@ namespace Xceed.Wpf.Toolkit
 
           // The current brush may be frozen or shared, so a clone is set first; animating Color on
           // a frozen brush would throw.
-          _thumb.SetCurrentValue( Control.BackgroundProperty, ( ( Control )_thumb ).Background.Clone() );
+          _thumb.SetCurrentValue( Control.BackgroundProperty, _thumb.Background.Clone() );
 
           ColorAnimation colorAnim = new ColorAnimation( resultColor, TimeSpan.FromMilliseconds( animationDuration ) );
           Storyboard.SetTarget( colorAnim, _thumb );
