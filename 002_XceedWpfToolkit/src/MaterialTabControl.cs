@@ -395,13 +395,13 @@ namespace Xceed.Wpf.Toolkit
             if( SelectedIndex > lastSelectedIndex )
             {
                 NextItem = null;
-                PreviousItem = lastSelectedTabItem as MaterialTabItem;
+                PreviousItem = lastSelectedTabItem;
                 startPoint = isHorizontal ? ActualWidth : ActualHeight;
             }
             else
             {
                 PreviousItem = null;
-                NextItem = lastSelectedTabItem as MaterialTabItem;
+                NextItem = lastSelectedTabItem;
                 startPoint = isHorizontal ? -ActualWidth : -ActualHeight;
             }
 
