@@ -75,7 +75,7 @@ namespace Xceed.Wpf.Toolkit
     {
       get
       {
-        return ( object ) GetValue( WatermarkProperty );
+        return GetValue( WatermarkProperty );
       }
       set
       {
