@@ -32,7 +32,7 @@ namespace Xceed.Wpf.Toolkit
         {
           // Detaches the toast from any existing parent first, because AddVisualChild fails on an
           // element that already has a visual parent.
-          var parent = ( (FrameworkElement)_toast ).Parent;
+          var parent = _toast.Parent;
           if( parent != null )
           {
             //We need to remove the toast from the parent because a control 
