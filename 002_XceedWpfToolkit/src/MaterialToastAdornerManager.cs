@@ -54,12 +54,12 @@ namespace Xceed.Wpf.Toolkit
       }
       else
       {
-        var layer = AdornerLayer.GetAdornerLayer( (UIElement)toast.GetOwner() );
+        var layer = AdornerLayer.GetAdornerLayer( toast.GetOwner() );
         if( layer == null )
         {
           return;
         }
-        ( (UIElement)toast.GetOwner() ).Clip = new RectangleGeometry( new Rect( 0, 0, toast.GetOwner().ActualWidth, toast.GetOwner().ActualHeight ) );
+        toast.GetOwner().Clip = new RectangleGeometry( new Rect( 0, 0, toast.GetOwner().ActualWidth, toast.GetOwner().ActualHeight ) );
 
         adorner = new MaterialToastAdorner( toast.GetOwner() )
         {
