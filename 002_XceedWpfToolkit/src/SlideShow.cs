@@ -135,7 +135,7 @@ namespace Xceed.Wpf.Toolkit
         "CurrentIndex",
         typeof( int ),
         typeof( SlideShow ),
-        new FrameworkPropertyMetadata( ( int )0, new PropertyChangedCallback( OnCurrentIndexChanged ), new CoerceValueCallback( CoerceCurrentIndex ) ) );
+        new FrameworkPropertyMetadata( 0, new PropertyChangedCallback( OnCurrentIndexChanged ), new CoerceValueCallback( CoerceCurrentIndex ) ) );
 
     public int CurrentIndex
     {
@@ -160,7 +160,7 @@ namespace Xceed.Wpf.Toolkit
         "TimeInterval",
         typeof( int ),
         typeof( SlideShow ),
-        new FrameworkPropertyMetadata( ( int )1000, new PropertyChangedCallback( OnIntervalChanged ) ) );
+        new FrameworkPropertyMetadata( 1000, new PropertyChangedCallback( OnIntervalChanged ) ) );
 
     public int TimeInterval
     {
