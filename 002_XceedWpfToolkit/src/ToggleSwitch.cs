@@ -206,7 +206,7 @@ namespace Xceed.Wpf.Toolkit
     {
       get
       {
-        return ( object )( this.GetValue( ToggleSwitch.CheckedContentProperty ) );
+        return this.GetValue( ToggleSwitch.CheckedContentProperty );
       }
       set
       {
@@ -286,7 +286,7 @@ namespace Xceed.Wpf.Toolkit
     {
       get
       {
-        return ( object )( this.GetValue( ToggleSwitch.UncheckedContentProperty ) );
+        return this.GetValue( ToggleSwitch.UncheckedContentProperty );
       }
       set
       {
@@ -453,7 +453,7 @@ namespace Xceed.Wpf.Toolkit
     {
       get
       {
-        return ( object )( this.GetValue( ToggleSwitch.ThumbLeftContentProperty ) );
+        return this.GetValue( ToggleSwitch.ThumbLeftContentProperty );
       }
       set
       {
@@ -473,7 +473,7 @@ namespace Xceed.Wpf.Toolkit
     {
       get
       {
-        return ( object )( this.GetValue( ToggleSwitch.ThumbRightContentProperty ) );
+        return this.GetValue( ToggleSwitch.ThumbRightContentProperty );
       }
       set
       {
