@@ -629,8 +629,8 @@ namespace Xceed.Wpf.Controls
       }
       maxDay = cal.GetDaysInMonth( this.SelectedYear.Value, this.SelectedMonth.Value );
 
-      if( this.SelectedDay > ( int )maxDay )
-        this.SelectedDay = ( int )maxDay;
+      if( this.SelectedDay > maxDay )
+        this.SelectedDay = maxDay;
     }
 
     private void OnNextDay( object sender, ExecutedRoutedEventArgs e )
