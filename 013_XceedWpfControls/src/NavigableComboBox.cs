@@ -80,7 +80,7 @@ namespace Xceed.Wpf.Controls
       {
         e.Handled = true;
 
-        var newEventArg = new MouseWheelEventArgs( e.MouseDevice, ( int )e.Timestamp, e.Delta ) { RoutedEvent = Mouse.MouseWheelEvent };
+        var newEventArg = new MouseWheelEventArgs( e.MouseDevice, e.Timestamp, e.Delta ) { RoutedEvent = Mouse.MouseWheelEvent };
         ( this.VisualParent as UIElement )?.RaiseEvent( newEventArg );
       }
     }
