@@ -283,7 +283,7 @@ namespace Xceed.Wpf.ListBox.PositioningFunction
         {
             // Lengths are measured after fitting, in viewport pixels, so they change with viewport
             // size and Stretch. The list needs at least one point.
-            var previous = ( (GeneralTransform)fitToViewport ).Transform( this.m_pointsOnFlattenedPath[ 0 ] );
+            var previous = fitToViewport.Transform( this.m_pointsOnFlattenedPath[ 0 ] );
             int pathPointsCount = this.m_pointsOnFlattenedPath.Count;
             var current = previous;
 
@@ -294,7 +294,7 @@ namespace Xceed.Wpf.ListBox.PositioningFunction
                 //Loop through all the points of the flattened path
                 for( int i = 1; i < pathPointsCount; i++ )
                 {
-                    Point nextPoint = ( (GeneralTransform)fitToViewport ).Transform( this.m_pointsOnFlattenedPath[ i ] );
+                    Point nextPoint = fitToViewport.Transform( this.m_pointsOnFlattenedPath[ i ] );
 
                     // Repeated points add no length.
                     if( nextPoint == current )
@@ -327,7 +327,7 @@ namespace Xceed.Wpf.ListBox.PositioningFunction
             double totalLengthViewPortCoordinates = 0d;
             double distanceFromCoordinateRef = 0d;
 
-            var viewportPreviousPoint = ( (GeneralTransform)fitToViewport ).Transform( this.m_pointsOnFlattenedPath[ 0 ] );
+            var viewportPreviousPoint = fitToViewport.Transform( this.m_pointsOnFlattenedPath[ 0 ] );
             int pathPointsCount = this.m_pointsOnFlattenedPath.Count;
             var viewportCurrentPoint = viewportPreviousPoint;
 
@@ -342,7 +342,7 @@ namespace Xceed.Wpf.ListBox.PositioningFunction
             //Loop through all the points of the flattened path
             for( int i = 1; i < pathPointsCount; i++ )
             {
-                var viewportNextPoint = ( (GeneralTransform)fitToViewport ).Transform( this.m_pointsOnFlattenedPath[ i ] );
+                var viewportNextPoint = fitToViewport.Transform( this.m_pointsOnFlattenedPath[ i ] );
 
                 // Path may have contain 2 point at the same position,
                 // it is allow, but in our case, it is not usefull.
