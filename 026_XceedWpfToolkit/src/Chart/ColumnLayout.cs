@@ -33,7 +33,7 @@ namespace Xceed.Wpf.Toolkit.Chart
       get
       {
         if(m_defaultTemplate == null)
-          m_defaultTemplate = (DataTemplate)DefaultResources[(object)"NativeColumnTemplate"];
+          m_defaultTemplate = (DataTemplate)DefaultResources["NativeColumnTemplate"];
         return m_defaultTemplate;
       }
     }
@@ -59,7 +59,7 @@ namespace Xceed.Wpf.Toolkit.Chart
       new ArrayList();
       foreach(DataPoint sortedPoint in series.GetSortedPoints())
       {
-        ChartPrimitive chartPrimitive = new ChartPrimitive((PrimitiveInfoBase)new ColumnPrimitiveInfo());
+        ChartPrimitive chartPrimitive = new ChartPrimitive(new ColumnPrimitiveInfo());
         chartPrimitive.DataPoint = sortedPoint;
         lstVisuals.Add(chartPrimitive);
       }
@@ -146,7 +146,7 @@ namespace Xceed.Wpf.Toolkit.Chart
           info.W = finalRect.Width;
           info.H = finalRect.Height;
           primitive.ContentTemplate = series.Template;
-          primitive.Content = (object)primitive.Info;
+          primitive.Content = primitive.Info;
           info.UseAnimations = series.UseAnimations;
           if(series.ShowHintLabels)
           {
@@ -196,7 +196,7 @@ namespace Xceed.Wpf.Toolkit.Chart
           info.H = series.Area.LayoutBounds.Height;
           info.W = series.Area.LayoutBounds.Width;
           linePrimitive.ContentTemplate = series.HintLineTemplate;
-          linePrimitive.Content = (object)info;
+          linePrimitive.Content = info;
         }
       }
       if(labelPrimitive == null)
@@ -211,7 +211,7 @@ namespace Xceed.Wpf.Toolkit.Chart
       else
         point.Y -= series.HintLineLength + labelPrimitive.ActualHeight / 2.0;
       labelPrimitive.ContentTemplate = series.HintLabelTemplate;
-      labelPrimitive.Content = (object)labelPrimitive.Info;
+      labelPrimitive.Content = labelPrimitive.Info;
       labelPrimitive.CenterLocation = point;
       labelPrimitive.PerformLayout();
     }
@@ -231,7 +231,7 @@ namespace Xceed.Wpf.Toolkit.Chart
       new ArrayList();
       foreach(DataPoint sortedPoint in series.GetSortedPoints())
       {
-        ChartPrimitive chartPrimitive = new ChartPrimitive((PrimitiveInfoBase)new LineElementInfo());
+        ChartPrimitive chartPrimitive = new ChartPrimitive(new LineElementInfo());
         BaseTitleLabel baseTitleLabel = new BaseTitleLabel();
         chartPrimitive.DataPoint = sortedPoint;
         // The hint line is white in high-contrast mode and black otherwise.
@@ -244,7 +244,7 @@ namespace Xceed.Wpf.Toolkit.Chart
         baseTitleLabel.Info.DataPoint = sortedPoint;
         baseTitleLabel.Info.Content = sortedPoint.Content;
         lstVisuals.Add(chartPrimitive);
-        lstVisuals.Add((ChartPrimitive)baseTitleLabel);
+        lstVisuals.Add(baseTitleLabel);
       }
     }
 
