@@ -33,7 +33,7 @@ namespace Xceed.Wpf.Toolkit.Chart
       get
       {
         if(m_defaultTemplate == null)
-          m_defaultTemplate = (DataTemplate)DefaultResources[(object)"NativeLineTemplate"];
+          m_defaultTemplate = (DataTemplate)DefaultResources["NativeLineTemplate"];
         return m_defaultTemplate;
       }
     }
@@ -78,7 +78,7 @@ namespace Xceed.Wpf.Toolkit.Chart
         marker.Info.DataPoint = dataPoint;
         marker.Arrange(finalRect);
         marker.ContentTemplate = series.MarkerTemplate;
-        marker.Content = (object)marker.Info;
+        marker.Content = marker.Info;
       }
     }
 
@@ -90,7 +90,7 @@ namespace Xceed.Wpf.Toolkit.Chart
       ArrayList arrayList = new ArrayList();
       int primitivesCount = series.LayoutPrimitives.Count;
       for(int i = primitivesCount > 1 ? 1 : 0; i < primitivesCount; ++i)
-        arrayList.Add((object)series.LayoutPrimitives[i]);
+        arrayList.Add(series.LayoutPrimitives[i]);
       return arrayList;
     }
 
@@ -118,12 +118,12 @@ namespace Xceed.Wpf.Toolkit.Chart
       // PerformLayout expect it.
       if(length > 1)
       {
-        ChartPrimitive chartPrimitive = new ChartPrimitive((PrimitiveInfoBase)new LineElementInfo());
+        ChartPrimitive chartPrimitive = new ChartPrimitive(new LineElementInfo());
         lstVisuals.Add(chartPrimitive);
       }
       for(int index = 0; index < length; ++index)
       {
-        ChartPrimitive chartPrimitive = new ChartPrimitive((PrimitiveInfoBase)new LineElementInfo());
+        ChartPrimitive chartPrimitive = new ChartPrimitive(new LineElementInfo());
         chartPrimitive.DataPoint = sortedPoints[index];
         lstVisuals.Add(chartPrimitive);
       }
@@ -221,7 +221,7 @@ namespace Xceed.Wpf.Toolkit.Chart
       info.W = layoutBounds.Width;
       info.H = layoutBounds.Height;
       layoutPrimitive.ContentTemplate = series.Template;
-      layoutPrimitive.Content = (object)layoutPrimitive.Info;
+      layoutPrimitive.Content = layoutPrimitive.Info;
       info.IsSmooth = series.IsSmooth;
       info.UseAnimations = series.UseAnimations;
     }
@@ -264,11 +264,11 @@ namespace Xceed.Wpf.Toolkit.Chart
       linePrimitive.Arrange(series.Area.AxesGrid.LayoutBounds);
       info.H = series.Area.AxesGrid.LayoutBounds.Height;
       info.W = series.Area.AxesGrid.LayoutBounds.Width;
-      linePrimitive.Content = (object)info;
+      linePrimitive.Content = info;
       linePrimitive.ContentTemplate = series.HintLineTemplate;
       labelPrimitive.CenterLocation = point2;
       labelPrimitive.ContentTemplate = series.HintLabelTemplate;
-      labelPrimitive.Content = (object)labelPrimitive.Info;
+      labelPrimitive.Content = labelPrimitive.Info;
       labelPrimitive.PerformLayout();
     }
 
@@ -283,7 +283,7 @@ namespace Xceed.Wpf.Toolkit.Chart
       new ArrayList();
       foreach(DataPoint sortedPoint in series.GetSortedPoints())
       {
-        ChartPrimitive chartPrimitive = new ChartPrimitive((PrimitiveInfoBase)new LineElementInfo());
+        ChartPrimitive chartPrimitive = new ChartPrimitive(new LineElementInfo());
         BaseTitleLabel baseTitleLabel = new BaseTitleLabel();
         chartPrimitive.DataPoint = sortedPoint;
         chartPrimitive.Info.Interior = !SystemParameters.HighContrast ? (Brush)Brushes.Black : (Brush)Brushes.White;
@@ -295,7 +295,7 @@ namespace Xceed.Wpf.Toolkit.Chart
         baseTitleLabel.Info.DataPoint = sortedPoint;
         baseTitleLabel.Info.Content = sortedPoint.Content;
         lstVisuals.Add(chartPrimitive);
-        lstVisuals.Add((ChartPrimitive)baseTitleLabel);
+        lstVisuals.Add(baseTitleLabel);
       }
     }
 
