@@ -70,9 +70,9 @@ namespace Xceed.Wpf.Toolkit.Chart
     {
       if(series == null)
         throw new ArgumentException("series");
-      if(xRange != (DataRange)null)
+      if(xRange != null)
         series.XRange += xRange;
-      if(!(yRange != (DataRange)null))
+      if(!(yRange != null))
         return;
       series.YRange += yRange;
     }
@@ -102,7 +102,7 @@ namespace Xceed.Wpf.Toolkit.Chart
     {
       if(series == null)
         throw new ArgumentException("series");
-      if(basedDataRange == (DataRange)null)
+      if(basedDataRange == null)
         throw new ArgumentException("basedDataRange");
       if(series.DataPoints == null || series.DataPoints.Count == 0)
         return null;
