@@ -106,7 +106,7 @@ namespace Xceed.Wpf.Toolkit
     {
       get
       {
-        return ( object )GetValue( InputWatermarkProperty );
+        return GetValue( InputWatermarkProperty );
       }
       set
       {
@@ -118,7 +118,7 @@ namespace Xceed.Wpf.Toolkit
     {
       get
       {
-        return ( object )GetValue( SendButtonContentProperty );
+        return GetValue( SendButtonContentProperty );
       }
       set
       {
@@ -230,7 +230,7 @@ namespace Xceed.Wpf.Toolkit
           // becomes "a\r\nb" and the caret moves to 3.
           m_inputTextBox.CaretIndex = caretIndex + Environment.NewLine.Length;
 
-          ( e as RoutedEventArgs ).Handled = true;
+          e.Handled = true;
         }
         else if( Keyboard.Modifiers == ModifierKeys.None )
         {
@@ -242,7 +242,7 @@ namespace Xceed.Wpf.Toolkit
             ChatControlCommands.SendMessage.Execute( null, this );
           }
 
-          ( e as RoutedEventArgs ).Handled = true;
+          e.Handled = true;
         }
       }
     }
