@@ -1435,7 +1435,7 @@ namespace Xceed.Wpf.Toolkit
 
         case NotifyCollectionChangedAction.Replace:
         case NotifyCollectionChangedAction.Move:
-          var newItems = e.NewItems as IList;
+          var newItems = e.NewItems;
           if( newItems == null || newItems.Contains( null ) || newItems.Contains( string.Empty ) )
             return;
           _collectionChangedAction = CollectionChangedAction.MoveOrReplace;
