@@ -31,7 +31,7 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid.Editors
             // editor. Context may be null, which is passed to the converter as it is.
             this.TextBox = new TextBox()
             {
-                Text = this.TypeConverter.ConvertToString(context: (ITypeDescriptorContext)Context, propertyItem.Value)
+                Text = this.TypeConverter.ConvertToString(context: Context, propertyItem.Value)
             };
             this.TextBox.TextChanged += TextBox_TextChanged;
             return this.TextBox;
