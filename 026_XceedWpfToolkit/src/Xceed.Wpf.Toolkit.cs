@@ -390,7 +390,7 @@ namespace Xceed.Wpf.Toolkit
         return;
 
       InsertTable(AssociatedRichTextBox, RichTextBoxTableHelper.NewTable(
-       ((InsertTableCommandParameter)parameter).RowsCount, ((InsertTableCommandParameter)parameter).ColumnsCount, AssociatedRichTextBox as RichTextBox));
+       ((InsertTableCommandParameter)parameter).RowsCount, ((InsertTableCommandParameter)parameter).ColumnsCount, AssociatedRichTextBox));
     }
 
     public bool CanExecute(object parameter)
