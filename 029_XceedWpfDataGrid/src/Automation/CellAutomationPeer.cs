@@ -187,7 +187,7 @@ namespace Xceed.Wpf.DataGrid.Automation
     {
       if( oldValue != null )
       {
-        PropertyChangedEventManager.RemoveListener( ( INotifyPropertyChanged )oldValue, this, ColumnBase.TitleProperty.Name );
+        PropertyChangedEventManager.RemoveListener( oldValue, this, ColumnBase.TitleProperty.Name );
       }
 
       this.RefreshAutomationId();
@@ -196,7 +196,7 @@ namespace Xceed.Wpf.DataGrid.Automation
 
       if( newValue != null )
       {
-        PropertyChangedEventManager.AddListener( ( INotifyPropertyChanged )newValue, this, ColumnBase.TitleProperty.Name );
+        PropertyChangedEventManager.AddListener( newValue, this, ColumnBase.TitleProperty.Name );
       }
     }
 
@@ -298,7 +298,7 @@ namespace Xceed.Wpf.DataGrid.Automation
     /// </summary>
     protected sealed override string GetNameOverride()
     {
-      string name = AutomationProperties.GetName( this.Owner as DependencyObject );
+      string name = AutomationProperties.GetName( this.Owner );
 
       if( !string.IsNullOrEmpty( name ) )
       {
