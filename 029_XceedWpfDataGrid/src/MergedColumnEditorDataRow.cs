@@ -34,7 +34,7 @@ namespace Xceed.Wpf.DataGrid
 			if( cell == null )
 				return;
 
-			( ( UIElement )cell ).Focus();
+			cell.Focus();
 		}
 	}
 }
