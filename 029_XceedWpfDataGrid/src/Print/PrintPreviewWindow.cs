@@ -73,7 +73,7 @@ namespace Xceed.Wpf.DataGrid.Print
 
     protected override void OnClosed( EventArgs e )
     {
-      ((IDisposable)this).Dispose();
+      this.Dispose();
       base.OnClosed( e );
     }
 
