@@ -50,7 +50,7 @@ namespace Xceed.Wpf.DataGrid
       if( (object)x == null )
         return ( (object)y == null );
 
-      return x.Equals( (object)y );
+      return x.Equals( y );
     }
 
     public static bool operator !=( RowLevel x, RowLevel y )
