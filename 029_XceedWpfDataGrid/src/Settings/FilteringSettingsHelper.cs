@@ -77,7 +77,7 @@ namespace Xceed.Wpf.DataGrid.Settings
 				foreach (var item in itemPropertiesCollections.Dequeue())
 				{
 					// Add Next Level
-					properties = item.ItemPropertiesInternal as DataGridItemPropertyCollection;
+					properties = item.ItemPropertiesInternal;
 					if (properties != null)
 						itemPropertiesCollections.Enqueue(properties);
 
