@@ -153,7 +153,7 @@ namespace Xceed.Wpf.DataGrid.Views
     {
       get
       {
-        return ( object )this.GetValue( PrintViewBase.ProgressWindowDescriptionProperty );
+        return this.GetValue( PrintViewBase.ProgressWindowDescriptionProperty );
       }
       set
       {
