@@ -132,7 +132,7 @@ namespace Solribex.Desktop.Controls
 
                     foreach (Tuple<object, string> item in oItemDistincted)
                     {
-                        CheckedListItem oCheckedListItem = new CheckedListItem(oDataGridPopupFilter.SelectedModelInfo, oDataGridPopupFilter.ColumnHeader, (object)item.Item1, item.Item2, false);
+                        CheckedListItem oCheckedListItem = new CheckedListItem(oDataGridPopupFilter.SelectedModelInfo, oDataGridPopupFilter.ColumnHeader, item.Item1, item.Item2, false);
                         oCheckedListItem.RegisterOnPropertyChanged(oDataGridPopupFilter.PopupFilter_PropertyChanged);
                         if (!oItemObj.Contains(oCheckedListItem, new CheckedListItemEqualityComparer()))
                         {
