@@ -378,7 +378,7 @@ namespace Solribex.Desktop.ViewModel
 			// The wrapper type is looked up by name in a separate assembly, built from the wrapper
 			// interface's namespace plus ".GIC" and the model name. If that type cannot be found,
 			// or SelectedModelInfo is not set yet, the generic EditableItemWrapper is used instead.
-			Type desiredType = SelectedModelInfo == null ? null : Type.GetType(string.Format("{0}.GIC.{1}ItemWrapper, {0}.GIC", typeof(Solribex.Controller.IEditableItemWrapper).Namespace, ((Controller.ModelInfo<TModel, TModelKey>)SelectedModelInfo).ModelName));
+			Type desiredType = SelectedModelInfo == null ? null : Type.GetType(string.Format("{0}.GIC.{1}ItemWrapper, {0}.GIC", typeof(Solribex.Controller.IEditableItemWrapper).Namespace, SelectedModelInfo.ModelName));
 			if (desiredType == null)
 				SelectedModel = new Controller.EditableItemWrapper<TModel>(selectedModel ?? new TModel());
 			else
@@ -387,7 +387,7 @@ namespace Solribex.Desktop.ViewModel
 
 		protected virtual void CreateItemWrapper(TModel selectedModel, bool isNew, bool isEdit)
 		{
-			Type desiredType = SelectedModelInfo == null ? null : Type.GetType(string.Format("{0}.GIC.{1}ItemWrapper, {0}.GIC", typeof(Solribex.Controller.IEditableItemWrapper).Namespace, ((Controller.ModelInfo<TModel, TModelKey>)SelectedModelInfo).ModelName));
+			Type desiredType = SelectedModelInfo == null ? null : Type.GetType(string.Format("{0}.GIC.{1}ItemWrapper, {0}.GIC", typeof(Solribex.Controller.IEditableItemWrapper).Namespace, SelectedModelInfo.ModelName));
 			if (desiredType == null)
 				SelectedModel = new Controller.EditableItemWrapper<TModel>(selectedModel ?? new TModel());
 			else
