@@ -334,7 +334,7 @@ namespace Solribex.Desktop.ViewModel
                         // other column can be edited only in edit mode.
                         oIsEnabled = new Binding() 
                         {
-                            Path = new PropertyPath((oModelPropertyColumn.Attribute as ColumnAttribute).PrimaryKey ? "IsNew" : "IsEdit")
+                            Path = new PropertyPath(oModelPropertyColumn.Attribute.PrimaryKey ? "IsNew" : "IsEdit")
                         };
 
                         AssociationAttribute                oAssociationPropertyColumn  = AttributeExplorer.QueryFirstOrNullByTarget<AssociationAttribute>(SelectedModelInfo.ModelType.GetProperty(oModelProperty.Property.Name), ModelInfo.DeviceTarget);
@@ -463,19 +463,19 @@ namespace Solribex.Desktop.ViewModel
                         if (oModelPropertyColumn == null)
                             oComboBox = new TitledStringTextBox();
                         else
-                            if ((oModelPropertyColumn.Attribute as ColumnAttribute).EnforceNotNull)
+                            if (oModelPropertyColumn.Attribute.EnforceNotNull)
                             {
-                                if ((oModelPropertyColumn.Attribute as ColumnAttribute).DbType == System.Data.DbType.Boolean)
+                                if (oModelPropertyColumn.Attribute.DbType == System.Data.DbType.Boolean)
                                     oComboBox = new TitledBoolCheckBox();
-                                else if ((oModelPropertyColumn.Attribute as ColumnAttribute).DbType == System.Data.DbType.Binary)
+                                else if (oModelPropertyColumn.Attribute.DbType == System.Data.DbType.Binary)
                                     oComboBox = new TitledBinaryTextBox();
-                                else if ((oModelPropertyColumn.Attribute as ColumnAttribute).DbType == System.Data.DbType.Date)
+                                else if (oModelPropertyColumn.Attribute.DbType == System.Data.DbType.Date)
                                     oComboBox = new TitledDatePicker();
-                                else if ((oModelPropertyColumn.Attribute as ColumnAttribute).DbType == System.Data.DbType.DateTime)
+                                else if (oModelPropertyColumn.Attribute.DbType == System.Data.DbType.DateTime)
                                     oComboBox = new TitledDateTimePicker();
-                                else if ((oModelPropertyColumn.Attribute as ColumnAttribute).DbType == System.Data.DbType.Double)
+                                else if (oModelPropertyColumn.Attribute.DbType == System.Data.DbType.Double)
                                     oComboBox = new TitledDoubleTextBox();
-                                else if ((oModelPropertyColumn.Attribute as ColumnAttribute).DbType == System.Data.DbType.Int32)
+                                else if (oModelPropertyColumn.Attribute.DbType == System.Data.DbType.Int32)
                                     oComboBox = new TitledIntTextBox();
                                 else
                                     oComboBox = new TitledStringTextBox();
@@ -505,17 +505,17 @@ namespace Solribex.Desktop.ViewModel
                             }
                             else
                             {
-                                if ((oModelPropertyColumn.Attribute as ColumnAttribute).DbType == System.Data.DbType.Boolean)
+                                if (oModelPropertyColumn.Attribute.DbType == System.Data.DbType.Boolean)
                                     oComboBox = new TitledNullableBoolCheckBox();
-                                else if ((oModelPropertyColumn.Attribute as ColumnAttribute).DbType == System.Data.DbType.Binary)
+                                else if (oModelPropertyColumn.Attribute.DbType == System.Data.DbType.Binary)
                                     oComboBox = new TitledBinaryTextBox();
-                                else if ((oModelPropertyColumn.Attribute as ColumnAttribute).DbType == System.Data.DbType.Date)
+                                else if (oModelPropertyColumn.Attribute.DbType == System.Data.DbType.Date)
                                     oComboBox = new TitledNullableDatePicker();
-                                else if ((oModelPropertyColumn.Attribute as ColumnAttribute).DbType == System.Data.DbType.DateTime)
+                                else if (oModelPropertyColumn.Attribute.DbType == System.Data.DbType.DateTime)
                                     oComboBox = new TitledNullableDateTimePicker();
-                                else if ((oModelPropertyColumn.Attribute as ColumnAttribute).DbType == System.Data.DbType.Double)
+                                else if (oModelPropertyColumn.Attribute.DbType == System.Data.DbType.Double)
                                     oComboBox = new TitledNullableDoubleTextBox();
-                                else if ((oModelPropertyColumn.Attribute as ColumnAttribute).DbType == System.Data.DbType.Int32)
+                                else if (oModelPropertyColumn.Attribute.DbType == System.Data.DbType.Int32)
                                     oComboBox = new TitledNullableIntTextBox();
                                 else
                                     oComboBox = new TitledStringTextBox();
