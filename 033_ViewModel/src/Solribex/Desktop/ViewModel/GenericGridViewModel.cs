@@ -391,9 +391,9 @@ namespace Solribex.Desktop.ViewModel
                         if (oImage != null)
                         {
                             if (oPopupFilterContent.ModelsFilters.HasFilter(oPopupFilterContent.ColumnHeader))
-                                oImage.Source = (ImageSource)oFilterSelectedBitmapSource;
+                                oImage.Source = oFilterSelectedBitmapSource;
                             else
-                                oImage.Source = (ImageSource)oFilterBitmapSource;
+                                oImage.Source = oFilterBitmapSource;
                         }
                     }
                 }
