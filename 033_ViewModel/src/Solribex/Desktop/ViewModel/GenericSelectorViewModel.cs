@@ -270,7 +270,7 @@ namespace Solribex.Desktop.ViewModel
                 {
                     // SelectedModelInfo is cast to ModelInfo here, so reading VirtualItems before
                     // a model info is assigned fails.
-                    _lVirtualItems = new AsyncVirtualizingCollection<EditableItemWrapper<TModel>>(((ModelInfo)SelectedModelInfo).GetItemsProvider());
+                    _lVirtualItems = new AsyncVirtualizingCollection<EditableItemWrapper<TModel>>(SelectedModelInfo.GetItemsProvider());
                     // Any change in the loaded rows re-raises the VirtualItems notification so
                     // bindings re-read the collection.
                     _lVirtualItems.CollectionChanged += _lVirtualItems_CollectionChanged;
