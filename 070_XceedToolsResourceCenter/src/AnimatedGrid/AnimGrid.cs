@@ -29,7 +29,7 @@ namespace AnimatedGrid
 
     // Using a DependencyProperty as the backing store for AccelerationRatio.  This enables animation, styling, binding, etc...
     static public DependencyProperty AccelerationRatioProperty =
-        DependencyProperty.Register( "AccelerationRatio", typeof( Double ), typeof( AnimGrid ), new FrameworkPropertyMetadata( ( double )0.0 ) );
+        DependencyProperty.Register( "AccelerationRatio", typeof( Double ), typeof( AnimGrid ), new FrameworkPropertyMetadata( 0.0 ) );
 
     public double AccelerationRatio
     {
@@ -39,7 +39,7 @@ namespace AnimatedGrid
 
     // Using a DependencyProperty as the backing store for DecelerationRatio.  This enables animation, styling, binding, etc...
     static public DependencyProperty DecelerationRatioProperty =
-        DependencyProperty.Register( "DecelerationRatio", typeof( Double ), typeof( AnimGrid ), new FrameworkPropertyMetadata( ( double )0.0 ) );
+        DependencyProperty.Register( "DecelerationRatio", typeof( Double ), typeof( AnimGrid ), new FrameworkPropertyMetadata( 0.0 ) );
 
     public double DecelerationRatio
     {
