@@ -204,8 +204,7 @@ namespace Xceed.Wpf.Toolkit
         PathFigureCollection myPathFigureCollection = new PathFigureCollection();
         myPathFigureCollection.Add( myPathFigure );
 
-        PathGeometry myPathGeometry = new PathGeometry( myPathFigureCollection );
-        return myPathGeometry;
+        return new PathGeometry( myPathFigureCollection );
       }
     }
 
