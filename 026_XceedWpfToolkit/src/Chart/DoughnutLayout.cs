@@ -306,8 +306,7 @@ namespace Xceed.Wpf.Toolkit.Chart
 
             figure.IsClosed = true;
 
-            PathGeometry geometry = new PathGeometry( new PathFigure[] { figure } );
-            return geometry;
+            return new PathGeometry( new PathFigure[] { figure } );
         }
 
         /// <summary>
