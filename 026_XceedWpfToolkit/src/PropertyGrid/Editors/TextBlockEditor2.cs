@@ -28,8 +28,7 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid.Editors
             {
                 strVal = TypeConverter.ConvertToString(propertyItem.Value);
             }
-            TextBlock textBlock = new TextBlock() { Text = strVal };
-            return textBlock;
+            return new TextBlock() { Text = strVal };
         }
     }
 }
