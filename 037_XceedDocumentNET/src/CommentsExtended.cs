@@ -70,7 +70,7 @@ namespace Xceed.Document.NET
     internal void Save()
     {
       // FileMode.Create truncates the part, so the saved XML replaces all earlier content.
-      using (TextWriter textWriter = (TextWriter) new StreamWriter(this.PackagePart.GetStream(FileMode.Create, FileAccess.Write)))
+      using (TextWriter textWriter = new StreamWriter(this.PackagePart.GetStream(FileMode.Create, FileAccess.Write)))
         this.Xml.Save(textWriter, SaveOptions.None);
     }
   }

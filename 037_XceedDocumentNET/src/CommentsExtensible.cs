@@ -185,7 +185,7 @@ namespace Xceed.Document.NET
     internal void Save()
     {
       using (StreamWriter streamWriter = new StreamWriter(this.PackagePart.GetStream(FileMode.Create, FileAccess.Write)))
-        this.Xml.Save((TextWriter) streamWriter, SaveOptions.None);
+        this.Xml.Save(streamWriter, SaveOptions.None);
     }
   }
 }

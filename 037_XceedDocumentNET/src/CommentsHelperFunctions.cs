@@ -52,7 +52,7 @@ namespace Xceed.Document.NET
 
     internal void Save()
     {
-      using (TextWriter textWriter = (TextWriter) new StreamWriter(this.PackagePart.GetStream(FileMode.Create, FileAccess.Write)))
+      using (TextWriter textWriter = new StreamWriter(this.PackagePart.GetStream(FileMode.Create, FileAccess.Write)))
         this.Xml.Save(textWriter, SaveOptions.None);
     }
   }
