@@ -178,7 +178,7 @@ namespace Xceed.Utils.Threading
         if( OutStream == null )
           throw new ArgumentNullException( "OutStream" );
 
-        return ( ( ISeekStream )OutStream ).Seek( offset, seekOrigin );
+        return OutStream.Seek( offset, seekOrigin );
       }
 
       // In memory only a zero offset is supported: report the position, or rewind to the start.
@@ -208,7 +208,7 @@ namespace Xceed.Utils.Threading
         if (OutStream == null)
           throw new ArgumentNullException("OutStream");
 
-        ((ISeekStream)OutStream).SetSize( newSize );
+        OutStream.SetSize( newSize );
       }
 
       Blocks.TotalSize = (UInt64)newSize;
