@@ -87,7 +87,7 @@ namespace Xceed.Zip
           source.Seek( endHeader.CentralDirectoryOffset, SeekOrigin.Begin );
           // Unnamed files are placed under a folder named from the archive's last write time, for
           // example "/noname20240101120000/noname1".
-          zipReadItemsSession.NonameFolder = Xceed.Utils.Paths.Path.DirectorySeparatorString + "noname" + ( (FileSystemItem)this.StorageFile ).LastWriteDateTime.ToString( "yyyyMMddHHmmss" );
+          zipReadItemsSession.NonameFolder = Xceed.Utils.Paths.Path.DirectorySeparatorString + "noname" + this.StorageFile.LastWriteDateTime.ToString( "yyyyMMddHHmmss" );
           zipReadItemsSession.NonameIndex = 1;
         }
 
