@@ -42,7 +42,7 @@ namespace Xceed.Wpf.Toolkit
         // Sweep is the angular distance travelled in the chosen direction, wrapping through 360.
         // Clockwise from 300 to 60 gives (360 - 300) + 60 = 120.
         if (SweepDirection == SweepDirection.Clockwise)
-        { sweepAngle = EndAngle < StartAngle ? (360 - StartAngle) + EndAngle : EndAngle - StartAngle; }
+        { sweepAngle = EndAngle <= StartAngle ? (360 - StartAngle) + EndAngle : EndAngle - StartAngle; }
         else
         { sweepAngle = EndAngle < StartAngle ? StartAngle - EndAngle : (360 - EndAngle) + StartAngle; }
 
