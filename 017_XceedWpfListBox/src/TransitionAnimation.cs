@@ -425,8 +425,8 @@ namespace Xceed.Wpf.ListBox
     }
 
     /// <summary>
-    /// Unhooks the rendering handler only if it was hooked, raises Completed with the state passed
-    /// to Initialize, then allows a new Initialize.
+    /// Unhooks the rendering handler only if it was hooked, allows a new Initialize, then raises
+    /// Completed with the state passed to Initialize.
     /// </summary>
     private void OnCompleted()
     {
@@ -437,13 +437,12 @@ namespace Xceed.Wpf.ListBox
       }
 
       this.HasCompleted = true;
+      m_initialized = false;
 
       if( this.Completed != null )
       {
         this.Completed( this, new TransitionAnimationEventArgs( m_state ) );
       }
-
-      m_initialized = false;
     }
 
     private struct ElementLayoutInfo
