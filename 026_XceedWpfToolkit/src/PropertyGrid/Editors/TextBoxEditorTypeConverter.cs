@@ -38,8 +38,8 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid.Editors
         }
 
         /// <summary>
-        /// Each text change is parsed at once. Text the converter cannot parse raises its exception
-        /// from this handler.
+        /// Each text change is parsed at once. Text the converter cannot parse yet leaves the value
+        /// as it was.
         /// </summary>
         private void TextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
@@ -47,7 +47,13 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid.Editors
             // conversion.
             var ctext = new MyTypeDescriptorContext() { Instance = this.PropertyItem.Instance, PropertyDescriptor = this.PropertyItem.PropertyDescriptor };
 
-            this.PropertyItem.Value = this.TypeConverter.ConvertFromString(context: ctext, this.TextBox.Text);
+            try
+            {
+                this.PropertyItem.Value = this.TypeConverter.ConvertFromString(context: ctext, this.TextBox.Text);
+            }
+            catch (Exception)
+            {
+            }
         }
 
         /// <summary>
