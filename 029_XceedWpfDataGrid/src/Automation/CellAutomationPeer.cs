@@ -97,10 +97,10 @@ namespace Xceed.Wpf.DataGrid.Automation
         {
           ColumnsLayoutChangedEventManager.AddListener( newColumnManager, this );
         }
-
-        this.RefreshArea();
-        this.RefreshColumnHeaderItems();
       }
+
+      this.RefreshArea();
+      this.RefreshColumnHeaderItems();
     }
 
     private static void OnDataGridContextChanged( AutomationPeer sender, DataGridAutomationPropertyChangedEventArgs e )
