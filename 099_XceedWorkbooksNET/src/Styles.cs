@@ -45,11 +45,11 @@ namespace Xceed.Workbooks.NET
 		/// </summary>
 		internal static Style MergeStyles( Style originalStyle, Style newStyle )
 		{
-			if( originalStyle.CustomFormat == string.Empty )
+			if( originalStyle.CustomFormat == string.Empty && originalStyle.PredefinedNumberFormatId == Style.DefaultGeneralPredefinedFormat )
 				originalStyle.CustomFormat = newStyle.CustomFormat;
 			if( originalStyle.Alignment.Equals( Style.DefaultAlignment ) )
 				originalStyle.Alignment = newStyle.Alignment;
-			if( originalStyle.PredefinedNumberFormatId == Style.DefaultGeneralPredefinedFormat )
+			if( originalStyle.PredefinedNumberFormatId == Style.DefaultGeneralPredefinedFormat && originalStyle.CustomFormat == string.Empty )
 				originalStyle.PredefinedNumberFormatId = newStyle.PredefinedNumberFormatId;
 			if( originalStyle.Font.Equals( Style.DefaultFont ) )
 				originalStyle.Font = newStyle.Font;

@@ -781,5 +781,17 @@ namespace Xceed.Workbooks.NET.Tests
         "wb2 = openpyxl.load_workbook(sys.argv[1], data_only=True)\nprint(str(wb2.active['B4'].value) + '|' + str(wb2.active['C4'].value))" );
       Assert.Equal( "name|10|32|=SUM(B1:B3)|=SUM(C1:C3)\n42|3.75", output );
     }
+
+    [Fact]
+    public void MergeStyles_KeepsTheOriginalsPredefinedFormat()
+    {
+      var original = new Style { PredefinedNumberFormatId = 14 };
+      var other = new Style { CustomFormat = "0.00" };
+
+      Styles.MergeStyles( original, other );
+
+      Assert.Equal( 14, original.PredefinedNumberFormatId );
+      Assert.Equal( string.Empty, original.CustomFormat );
+    }
   }
 }
