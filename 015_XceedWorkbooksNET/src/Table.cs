@@ -101,10 +101,12 @@ namespace Xceed.Workbooks.NET
         {
           throw new InvalidDataException( "table name " + value + " cannot contain a space or character that isn't allowed." );
         }
-        // Names are checked only against this worksheet's Tables collection.
+        // Names are unique in the workbook, so they are checked against the tables of every
+        // worksheet in it. A worksheet being copied is not in the workbook yet: its tables start with
+        // their source's names until TableCollection.Add(Table) renames them.
         if( m_name != value )
         {
-          if( Worksheet.Tables.Contains( value ) )
+          if( Worksheet.Tables.Contains( value ) || Workbook.Worksheets.Contains( Worksheet.Name ) && Workbook.Worksheets.Any( worksheet => worksheet.Tables.Contains( value ) ) )
           {
             throw new InvalidDataException( "table name " + value + " already exists. Name should be unique." );
           }

@@ -412,7 +412,7 @@ namespace Xceed.Workbooks.NET
       string baseName = "Table";
       string tableName = baseName + this.Workbook.TableCounter;
 
-      while( this.Contains( tableName ) )
+      while( this.Contains( tableName ) || this.Workbook.Worksheets.Any( worksheet => worksheet.Tables.Contains( tableName ) ) )
         tableName = baseName + ++this.Workbook.TableCounter;
 
       return tableName;

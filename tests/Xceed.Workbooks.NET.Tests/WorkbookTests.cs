@@ -793,5 +793,18 @@ namespace Xceed.Workbooks.NET.Tests
       Assert.Equal( 14, original.PredefinedNumberFormatId );
       Assert.Equal( string.Empty, original.CustomFormat );
     }
+
+    [Fact]
+    public void TableNames_AreUniqueInTheWorkbook()
+    {
+      using( var workbook = Workbook.Create( TestHelpers.TempFile() ) )
+      {
+        var second = workbook.Worksheets.Add( "Second" );
+        workbook.Worksheets[ 0 ].Tables.Add( "Sales", "A1", "B3" );
+
+        Assert.Throws<InvalidDataException>( () => second.Tables.Add( "Sales", "A1", "B3" ) );
+        Assert.NotEqual( "Sales", workbook.Worksheets.Copy( workbook.Worksheets[ 0 ].Name ).Tables[ 0 ].Name );
+      }
+    }
   }
 }
