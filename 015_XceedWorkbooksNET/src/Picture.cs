@@ -157,6 +157,15 @@ namespace Xceed.Workbooks.NET
       private set;
     }
 
+    /// <summary>
+    /// The id of the chart relationship that the graphic frame read from a drawing part refers to.
+    /// </summary>
+    internal string ChartRelationshipId
+    {
+      get;
+      private set;
+    }
+
     // § MS-XLSX : Part 4 : 5.7.2.2 
     // This object store all the client data for the drawing.
     public DrawingClientData DrawingClientData
@@ -528,10 +537,13 @@ namespace Xceed.Workbooks.NET
         if( xmlReader.LocalName == "graphicFrame" )
         {
           this.HasGraphicFrame = true;
-          // The frame's contents are skipped so that any blip or cNvPr inside it is not taken for
-          // the picture.
+          // The frame's contents are skipped, all but its chart's relationship id, so that any blip
+          // or cNvPr inside it is not taken for the picture.
           while( xmlReader.Read() )
           {
+            if( xmlReader.LocalName == "chart" && ( xmlReader.NodeType == XmlNodeType.Element ) )
+              this.ChartRelationshipId = xmlReader.GetAttribute( "id", Workbook.r.NamespaceName );
+
             if( xmlReader.LocalName == "graphicFrame" && ( xmlReader.NodeType == XmlNodeType.EndElement ) )
               break;
           }

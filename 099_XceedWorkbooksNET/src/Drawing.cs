@@ -127,10 +127,9 @@ namespace Xceed.Workbooks.NET
               chartPartLookup = drawingPackagePart.GetRelationshipsByType( "http://schemas.openxmlformats.org/officeDocument/2006/relationships/chart" ).ToDictionary( x => x.Id );
             }
 
-            // Every chart relationship of the part is added using the same Picture instance, so a
-            // drawing with several charts adds one object several times and keeps the last target
-            // Uri.
-            foreach( KeyValuePair<string, System.IO.Packaging.PackageRelationship> currentRelationship in chartPartLookup )
+            // Only the chart relationship that the anchor's own frame refers to is taken; a frame
+            // that refers to no chart of the part is dropped.
+            foreach( KeyValuePair<string, System.IO.Packaging.PackageRelationship> currentRelationship in chartPartLookup.Where( relationship => relationship.Key == newPicture.ChartRelationshipId ) )
             {
               newPicture.UriString = currentRelationship.Value.TargetUri.OriginalString;
               newPicture.SetNameAndId();

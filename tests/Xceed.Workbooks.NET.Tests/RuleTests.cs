@@ -274,6 +274,23 @@ namespace Xceed.Workbooks.NET.Tests
     }
 
     [Fact]
+    public void TwoChartsOfALoadedFile_AreWrittenBackOnceEach()
+    {
+      var path = TestHelpers.TempFile();
+      TestHelpers.Python( path, "from openpyxl.chart import BarChart, LineChart, Reference\nwb = openpyxl.Workbook(); ws = wb.active\n" +
+        "for i in range(1, 5): ws.cell(i, 1, i * 2)\nfor chart, anchor in ((BarChart(), 'C2'), (LineChart(), 'C20')):\n  chart.add_data(Reference(ws, min_col=1, min_row=1, max_row=4)); ws.add_chart(chart, anchor)\nwb.save(sys.argv[1])" );
+
+      using( var workbook = Workbook.Load( path ) )
+      {
+        Assert.Equal( 2, workbook.Worksheets[ 0 ].Pictures.Count );
+        workbook.Save();
+      }
+
+      TestHelpers.AssertValidOpenXml( path );
+      Assert.Equal( "BarChart,LineChart", TestHelpers.Openpyxl( path, "print(','.join(sorted(type(c).__name__ for c in wb.active._charts)))" ) );
+    }
+
+    [Fact]
     public void WorkbookWithoutUnlock_IsRefusedByTheLicenceCheck()
     {
       // A fresh application domain has its own Licenser, not unlocked.
