@@ -40,8 +40,8 @@ namespace Xceed.Document.NET
             // radarStyle "marker" draws each point with a marker; varyColors is on.
             XElement externalChartXml = XElement.Parse(
                 @"<c:radarChart xmlns:c=""http://schemas.openxmlformats.org/drawingml/2006/chart"">
-                <c:varyColors val=""1""/>
                 <c:radarStyle val=""marker""/>
+                <c:varyColors val=""1""/>
               </c:radarChart>");
 
             return externalChartXml;

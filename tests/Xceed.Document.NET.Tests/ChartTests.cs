@@ -126,5 +126,19 @@ namespace Xceed.Document.NET.Tests
       Assert.Equal( "b", ( string )chartXml.Element( C + "legend" ).Element( C + "legendPos" ).Attribute( "val" ) );
       Assert.Equal( "FF0000", ( string )chartXml.Descendants( C + "valAx" ).First().Element( C + "majorGridlines" ).Descendants( a + "srgbClr" ).Single().Attribute( "val" ) );
     }
+
+    [Fact]
+    public void RadarChart_WritesItsStyleBeforeVaryColors()
+    {
+      var path = TestHelpers.TempFile();
+      var document = Document.Create( path );
+      var chart = document.AddChart<RadarChart>();
+      chart.AddSeries( MakeSeries( chart, "first", 1 ) );
+      document.InsertChart( chart );
+      document.Save();
+
+      var radarChart = TestHelpers.Part( path, "word/charts/chart1.xml" ).Root.Descendants( C + "radarChart" ).Single();
+      Assert.Equal( new[] { "radarStyle", "varyColors", "ser" }, radarChart.Elements().Take( 3 ).Select( e => e.Name.LocalName ) );
+    }
   }
 }
