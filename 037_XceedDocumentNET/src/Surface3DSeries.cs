@@ -39,14 +39,11 @@ namespace Xceed.Document.NET
             }
             set
             {
-                var formatCode = _strCache?.Element(XName.Get("formatCode", Document.c.NamespaceName));
-
-                // RemoveAll drops children and attributes, so the existing formatCode is captured
-                // first and re-added; a null value leaves the cache empty.
+                // RemoveAll drops children and attributes; a null value leaves the cache empty. A
+                // string cache holds no formatCode.
                 _strCache?.RemoveAll();
                 if (value != null && _strCache != null)
                 {
-                    _strCache.Add(formatCode ?? new XElement(XName.Get("formatCode", Document.c.NamespaceName), "General"));
                     // ptCount is taken from value.Count before enumeration, so it matches the
                     // number of pt elements written below.
                     _strCache.Add(new XElement(XName.Get("ptCount", Document.c.NamespaceName), new XAttribute(XName.Get("val"), value.Count)));

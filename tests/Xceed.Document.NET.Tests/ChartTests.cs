@@ -140,5 +140,14 @@ namespace Xceed.Document.NET.Tests
       var radarChart = TestHelpers.Part( path, "word/charts/chart1.xml" ).Root.Descendants( C + "radarChart" ).Single();
       Assert.Equal( new[] { "radarStyle", "varyColors", "ser" }, radarChart.Elements().Take( 3 ).Select( e => e.Name.LocalName ) );
     }
+
+    [Fact]
+    public void Surface3DSeries_Categories_WriteAStringCacheWithoutFormatCode()
+    {
+      var series = new Surface3DSeries( "first" ) { Categories = new[] { "a", "b" } };
+
+      var strCache = series.Xml.Element( C + "cat" ).Descendants( C + "strCache" ).Single();
+      Assert.Equal( new[] { "ptCount", "pt", "pt" }, strCache.Elements().Select( e => e.Name.LocalName ) );
+    }
   }
 }
