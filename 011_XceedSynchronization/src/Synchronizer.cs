@@ -1414,6 +1414,8 @@ namespace Xceed.Synchronization
             masterItemIndex = -1;
             master_item_changed = true;
           }
+          else if( i < masterItemIndex )
+            masterItemIndex--;
         }
       }
 
@@ -1513,6 +1515,10 @@ namespace Xceed.Synchronization
                   masterItemIndex = -1;
                   master_item_changed = true;
                 }
+                else if( i < masterItemIndex )
+                  masterItemIndex--;
+                if( i < item_index )
+                  item_index--;
                 RemoveItemFromWorkList( i, items, irrelevantItemIndexes );
               }
             }

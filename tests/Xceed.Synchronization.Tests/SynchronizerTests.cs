@@ -120,5 +120,22 @@ namespace Xceed.Synchronization.Tests
         Assert.Equal( File.GetLastWriteTime( temp.Combine( "one.txt" ) ), File.GetLastWriteTime( temp.Combine( "two.txt" ) ) );
       }
     }
+
+    [Fact]
+    public void AnAssignedMasterIsKeptWhenAnItemBeforeItIsLeftOut()
+    {
+      using( TempFolder temp = new TempFolder() )
+      {
+        DateTime day = DateTime.Now.Date.AddDays( -5 );
+        Write( temp, "one.txt", "older", day );
+        Write( temp, "two.txt", "master", day.AddDays( 1 ) );
+        DiskFile one = new DiskFile( temp.Combine( "one.txt" ) );
+        DiskFile two = new DiskFile( temp.Combine( "two.txt" ) );
+
+        // the null item at index 0 is left out: index 2 is two.txt, now at index 1
+        Synchronizer.Synchronize( new Filter[ 0 ], 2, null, one, two );
+        Assert.Equal( "master", Read( temp, "one.txt" ) );
+      }
+    }
   }
 }
