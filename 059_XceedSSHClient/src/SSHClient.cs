@@ -73,6 +73,10 @@ namespace Xceed.SSH.Client
 			// server-to-client one, so edits made through DataIntegrityAlgorithmList reach the
 			// connection manager's directional lists.
 			DataIntegrityAlgorithmListInternal = new SSHAlgorithmList( dataIntegrityClientToServerAlgorithmList, dataIntegrityClientToServerAlgorithmList, dataIntegrityClientToServerAlgorithmList, dataIntegrityServerToClientAlgorithmList );
+
+			SSHAlgorithmList compressionClientToServerAlgorithmList = ConnectionManagerInternal.CompressionAlgorithmListClientToServer;
+			SSHAlgorithmList compressionServerToClientAlgorithmList = ConnectionManagerInternal.CompressionAlgorithmListServerToClient;
+			CompressionAlgorithmListInternal = new SSHAlgorithmList( compressionClientToServerAlgorithmList, compressionClientToServerAlgorithmList, compressionClientToServerAlgorithmList, compressionServerToClientAlgorithmList );
 		}
 
 		/// <summary>

@@ -62,6 +62,10 @@ namespace Xceed.SSH.Client
       clientToServer = this.ConnectionManagerInternal.DataIntegrityAlgorithmListClientToServer;
       serverToClient = this.ConnectionManagerInternal.DataIntegrityAlgorithmListServerToClient;
       this.DataIntegrityAlgorithmListInternal = new SSHAlgorithmList( clientToServer, clientToServer, new SSHAlgorithmList[] { clientToServer, serverToClient } );
+
+      clientToServer = this.ConnectionManagerInternal.CompressionAlgorithmListClientToServer;
+      serverToClient = this.ConnectionManagerInternal.CompressionAlgorithmListServerToClient;
+      this.CompressionAlgorithmListInternal = new SSHAlgorithmList( clientToServer, clientToServer, new SSHAlgorithmList[] { clientToServer, serverToClient } );
     }
 
     /// <summary>

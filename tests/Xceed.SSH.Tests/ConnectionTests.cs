@@ -169,6 +169,15 @@ namespace Xceed.SSH.Tests
       }
     }
 
+    [Fact]
+    public void TheCompressionListHoldsTheDefaultMethods()
+    {
+      using( SSHClient ssh = new SSHClient() )
+      {
+        Assert.Equal( new[] { SSHCompressionMethods.NoCompression }, ssh.CompressionAlgorithmList.ToArray() );
+      }
+    }
+
     private static void Set( SSHAlgorithmList list, string algorithm )
     {
       list.Clear();
