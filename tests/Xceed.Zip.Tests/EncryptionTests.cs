@@ -54,6 +54,28 @@ namespace Xceed.Zip.Tests
     }
 
     /// <summary>
+    /// OpenWrite with a method and a password writes the entry with them.
+    /// </summary>
+    [Fact]
+    public void OpenWriteTakesMethodAndPassword()
+    {
+      using( TempDir dir = new TempDir() )
+      {
+        string zipPath = dir.Combine( "ow.zip" );
+        ZipArchive zip = new ZipArchive( new DiskFile( zipPath ) );
+        ZippedFile file = ( ZippedFile )zip.GetFile( "a.txt" );
+        file.Create();
+        using( Stream stream = file.OpenWrite( true, CompressionMethod.BZip2, CompressionLevel.Normal, "p4ss" ) )
+          stream.Write( new byte[] { 65, 66, 67 }, 0, 3 );
+
+        ZippedFile read = ( ZippedFile )new ZipArchive( new DiskFile( zipPath ) ).GetFile( "a.txt" );
+        Assert.True( read.Encrypted );
+        Assert.Equal( CompressionMethod.BZip2, read.CompressionMethod );
+        Assert.Equal( "ABC", Tool.Run( "unzip", "-p -P p4ss " + Tool.Quote( zipPath ) + " a.txt" ) );
+      }
+    }
+
+    /// <summary>
     /// Reading an encrypted entry with a wrong password fails with the password exception.
     /// </summary>
     [Fact]

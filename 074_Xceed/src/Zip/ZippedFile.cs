@@ -1253,8 +1253,9 @@ namespace Xceed.Zip
       if( share != FileShare.None )
         throw new FileSystemNotSupportedException( "ZippedFile objects can only be opened with FileShare.None for writing.", this );
 
+      ZipItemHandler zipItemHandler = ( ZipItemHandler )m_zipHandler.GetItem( m_fullName, false );
       return this.DoOpenWrite( session, overwrite, share, sourceFileHint, openPhysicalStreamOnly, outputStream,
-        m_zipHandler.DefaultCompressionMethod, m_zipHandler.DefaultCompressionLevel, m_zipHandler.DefaultEncryptionPassword, m_zipHandler.DefaultEncryptionMethod, m_zipHandler.DefaultEncryptionStrength );
+        zipItemHandler.EffectiveCompressionMethod, m_zipHandler.DefaultCompressionLevel, zipItemHandler.EffectiveEncryptionPassword, m_zipHandler.DefaultEncryptionMethod, m_zipHandler.DefaultEncryptionStrength );
     }
 
     protected Stream DoOpenWrite( FileSystemEventsSession session, bool overwrite, FileShare share, CompressionMethod compressionMethod, CompressionLevel compressionLevel, string encryptionPassword )
@@ -1271,9 +1272,7 @@ namespace Xceed.Zip
     }
 
     /// <summary>
-    /// The compression, encryption and password arguments are overwritten inside the try block
-    /// before use, so values passed in by any overload never reach OpenWrite. The item's effective
-    /// method and password and the handler's defaults are what the entry is written with.
+    /// The entry is written with the compression, encryption and password arguments passed in.
     /// </summary>
     protected virtual Stream DoOpenWrite( FileSystemEventsSession session, bool overwrite, FileShare share, AbstractFile sourceFileHint, bool openPhysicalStreamOnly, Stream outputStream,
       CompressionMethod compressionMethod, CompressionLevel compressionLevel, string encryptionPassword,
@@ -1287,13 +1286,6 @@ namespace Xceed.Zip
 
       try
       {
-        // These assignments replace the caller's arguments, including those from the public
-        // OpenWrite overloads.
-        compressionMethod = zipItemHandler.EffectiveCompressionMethod;
-        compressionLevel = m_zipHandler.DefaultCompressionLevel;
-        encryptionPassword = zipItemHandler.EffectiveEncryptionPassword;
-        encryptionMethod = m_zipHandler.DefaultEncryptionMethod;
-        encryptionStrength = m_zipHandler.DefaultEncryptionStrength;
         TextEncoding textEncoding = m_zipHandler.DefaultTextEncoding;
         UnicodeUsagePolicy unicodeUsagePolicy = m_zipHandler.DefaultDefaultUnicodeUsagePolicy;
         bool useUnsafeCompressionMethodVersions = m_zipHandler.UseUnsafeCompressionMethodVersions;
