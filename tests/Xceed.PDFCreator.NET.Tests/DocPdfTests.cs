@@ -55,6 +55,20 @@ namespace Xceed.PDFCreator.NET.Tests
     }
 
     [Fact]
+    public void Copy_IsAPdfDocumentOfItsOwn()
+    {
+      var document = DocPDF.Create( Path.Combine( Path.GetTempPath(), "pdfcreatortests_copy.pdf" ) );
+      document.InsertParagraph( "Original" );
+
+      var copy = document.Copy();
+      copy.InsertParagraph( "Only in the copy" );
+
+      Assert.IsType<DocPDF>( copy );
+      Assert.Single( document.Paragraphs );
+      Assert.Equal( 2, copy.Paragraphs.Count );
+    }
+
+    [Fact]
     public void PdfLicenceRefused_LeavesNoFile()
     {
       typeof( Xceed.Pdf.Licenser ).GetField( "_license", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static ).SetValue( null, null );

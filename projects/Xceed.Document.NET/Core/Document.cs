@@ -289,7 +289,7 @@ namespace Xceed.Document.NET
     }
 
     /// <summary>Copies the stream into memory, opens it as a package and reads its parts.</summary>
-    private void Open( Stream stream )
+    internal void Open( Stream stream )
     {
       var memory = new MemoryStream();
       if( stream.CanSeek )
@@ -338,7 +338,7 @@ namespace Xceed.Document.NET
     }
 
     /// <summary>Writes every XDocument back to its part and flushes the package into memory.</summary>
-    private void Flush()
+    internal void Flush()
     {
       WritePart( this.PackagePart, _mainDoc );
       if( _stylesPart != null && _styles != null ) WritePart( _stylesPart, _styles );

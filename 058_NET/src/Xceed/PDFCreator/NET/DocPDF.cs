@@ -24,11 +24,17 @@ namespace Xceed.PDFCreator.NET
     }
 
     /// <summary>
-    /// Returns this same instance, so changes to the result also change the original.
+    /// Returns a new DocPDF holding a copy of this document, so changes to the result leave the
+    /// original as it is.
     /// </summary>
     public override Xceed.Document.NET.Document Copy()
     {
-      return this;
+      this.Flush();
+      Xceed.Document.NET.Document copy = new DocPDF( null, null );
+      copy.Open( new System.IO.MemoryStream( _memoryStream.ToArray() ) );
+      copy._filename = _filename;
+      copy._stream = _stream;
+      return copy;
     }
 
     /// <summary>
