@@ -89,5 +89,19 @@ namespace Xceed.Pdf.Tests
       Assert.True( page.Is( 325, 525, 255, 0, 0 ) );         // clipped rectangle, inside the clip
       Assert.True( page.Is( 375, 525, 255, 255, 255 ) );     // outside the clip
     }
+
+    [Fact]
+    public void AMetafileSolidBrushKeepsItsColour()
+    {
+      // A CREATEBRUSHINDIRECT record's log brush: solid style, red COLORREF, hatch.
+      Utils.WMF.InputStream stream = new Utils.WMF.InputStream();
+      stream.Buffer = new byte[] { 0, 0, 255, 0, 0, 0, 0, 0 };
+
+      Utils.WMF.Brush brush = new Utils.WMF.Brush();
+      brush.Load( stream );
+
+      Assert.Equal( Red, brush.Color );
+      Assert.Null( brush.Bitmap );
+    }
   }
 }

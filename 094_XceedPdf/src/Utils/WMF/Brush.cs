@@ -57,8 +57,8 @@ namespace Xceed.Pdf.Utils.WMF
     }
 
     /// <summary>
-    /// Hatched, indexed and unknown styles return right after the style; the other styles go on to
-    /// read a bitmap.
+    /// A solid style reads its colour; null, hatched, indexed and unknown styles return right after
+    /// the style; the pattern styles go on to read a bitmap.
     /// </summary>
     internal override void Load( InputStream stream )
     {
@@ -68,12 +68,13 @@ namespace Xceed.Pdf.Utils.WMF
       {
         case 0: // solid
           {
-            break;
+            _color = stream.ReadColor();
+            return;
           }
 
         case 1: // null
           {
-            break;
+            return;
           }
 
         case 2: // hatched
