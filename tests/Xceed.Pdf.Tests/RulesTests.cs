@@ -24,6 +24,19 @@ namespace Xceed.Pdf.Tests
     }
 
     [Fact]
+    public void UncheckedBytesAreNotEncodedAgain()
+    {
+      Utils.OutputStream stream = new Utils.OutputStream();
+
+      stream.Format = Utils.StreamFormat.Hex;
+      stream.WriteUnchecked( new byte[] { ( byte )'4', ( byte )'1' } );
+      stream.Format = Utils.StreamFormat.Escape;
+      stream.WriteUnchecked( new byte[] { ( byte )'\\', ( byte )')' }, 2 );
+
+      Assert.Equal( "41\\)", System.Text.Encoding.ASCII.GetString( stream.Buffer, 0, stream.Size ) );
+    }
+
+    [Fact]
     public void TextDelimitersAreEscaped()
     {
       Document document = PdfTestHelper.NewDocument();

@@ -335,17 +335,16 @@ namespace Xceed.Pdf.Utils
     	}
 
     	/// <summary>
-    	/// Despite the name, these two overloads go through Write and so still apply the current
-    	/// format.
+    	/// Like the overload with an offset, these two overloads copy bytes with no formatting.
     	/// </summary>
     	public void WriteUnchecked( byte[] buffer )
     	{
-      		Write( buffer, 0, buffer.Length );
+      		WriteUnchecked( buffer, 0, buffer.Length );
     	}
 
     	public void WriteUnchecked( byte[] buffer, int size )
     	{
-      		Write( buffer, 0, size );
+      		WriteUnchecked( buffer, 0, size );
     	}
 
     	/// <summary>

@@ -297,17 +297,17 @@ namespace Xceed.Pdf.Utils
 		}
 
 		/// <summary>
-		/// Unlike WriteUnchecked with an offset, these two overloads go through Write and so still
-		/// apply the Hex or Escape format.
+		/// Like WriteUnchecked with an offset, these two overloads copy raw bytes and so skip the Hex
+		/// or Escape format.
 		/// </summary>
 		public void WriteUnchecked( byte [] buffer )
 		{			  
-			Write( buffer, 0, buffer.Length );
+			WriteUnchecked( buffer, 0, buffer.Length );
 		}
 
 		public void WriteUnchecked( byte [] buffer, int size )
 		{
-			Write( buffer, 0, size );
+			WriteUnchecked( buffer, 0, size );
 		}
 
 		/// <summary>
