@@ -1482,7 +1482,7 @@ namespace Xceed.Editors
 			int panelX = 0;
 			int panelY = 0;
 
-			if( m_formulaBox.Position == FormulaBoxPositions.Top )
+			if( m_formulaBox.Position == FormulaBoxPositions.Bottom )
 			{
 				panelY = m_borderThickness;
 				formulaBoxY = panelY + panelHeight + formulaBoxMarginSize;

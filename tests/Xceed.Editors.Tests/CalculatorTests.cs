@@ -79,6 +79,24 @@ namespace Xceed.Editors.Tests
     }
 
     [Fact]
+    public void E6_FormulaBoxIsLaidOutOnTheSideItsPositionNames()
+    {
+      Harness.Unlock();
+      WinCalculator calculator = new WinCalculator();
+      calculator.FormulaBox.Position = FormulaBoxPositions.Top;
+
+      using( Form form = Harness.Show( calculator ) )
+      {
+        Control formula = calculator.FormulaTextBox;
+        Control panel = calculator.Controls[ 0 ] == formula ? calculator.Controls[ 1 ] : calculator.Controls[ 0 ];
+        Assert.True( formula.Bottom <= panel.Top, "Top: formula box " + formula.Bounds + ", buttons " + panel.Bounds );
+
+        calculator.FormulaBox.Position = FormulaBoxPositions.Bottom;
+        Assert.True( panel.Bottom <= formula.Top, "Bottom: formula box " + formula.Bounds + ", buttons " + panel.Bounds );
+      }
+    }
+
+    [Fact]
     public void E6_BigNumbersSubtractAndParseATrailingSign()
     {
       System.Globalization.CultureInfo invariant = System.Globalization.CultureInfo.InvariantCulture;
