@@ -38,14 +38,6 @@ namespace Xceed.Editors.Design
           // The dialog's own DialogResult is read because the result of ShowDialog is not kept.
           if(DialogResult.OK == selectorForm.DialogResult)
           {
-						#region Reset the previous mask/text
-						// Mask, raw text and text are cleared first so the old content is not
-						// carried over into the new mask.
-						m_instance.Mask = string.Empty;
-						m_instance.RawText = string.Empty;
-						m_instance.Text = string.Empty;
-						#endregion
-
 						#region Handling the changes before setting the value
 						IComponentChangeService componentChangeService = context.GetService( typeof( IComponentChangeService ) ) as IComponentChangeService;
 
@@ -56,6 +48,14 @@ namespace Xceed.Editors.Design
 						// Notify the designer about the beginning of change.
 						componentChangeService.OnComponentChanging( m_instance.Parent,
 							changingPropDescriptor );
+						#endregion
+
+						#region Reset the previous mask/text
+						// Mask, raw text and text are cleared first so the old content is not
+						// carried over into the new mask.
+						m_instance.Mask = string.Empty;
+						m_instance.RawText = string.Empty;
+						m_instance.Text = string.Empty;
 						#endregion
 
             // Setting through the property descriptor rather than the field lets the designer see

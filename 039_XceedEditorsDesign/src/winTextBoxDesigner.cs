@@ -340,13 +340,12 @@ namespace Xceed.Editors.Design
 
         if( DialogResult.OK == dialog.DialogResult )
         {
-          box.Mask = string.Empty;
-          box.RawText = string.Empty;
-          box.Text = string.Empty;
-
           IComponentChangeService changeService = this.GetService( typeof( IComponentChangeService ) ) as IComponentChangeService;
           PropertyDescriptor propertyToChange = TypeDescriptor.GetProperties( this.Component )[ "TextBoxArea" ];
           changeService.OnComponentChanging( this.Component, propertyToChange );
+          box.Mask = string.Empty;
+          box.RawText = string.Empty;
+          box.Text = string.Empty;
           TypeDescriptor.GetProperties( box )[ "Mask" ].SetValue( box, dialog.ChosenMask );
           changeService.OnComponentChanged( this.Component, propertyToChange, null, null );
         }
