@@ -10,8 +10,8 @@ using Xunit;
 namespace Xceed.Editors.Tests
 {
   /// <summary>
-  /// D1: the combo box's and the side button's designers, on the framework's design surface, with their modal
-  /// dialogs answered from a timer as a user would.
+  /// D1: the combo box's, the text box's and the side button's designers, on the framework's design surface, with
+  /// their modal dialogs answered from a timer as a user would.
   /// </summary>
   public class DesignerTests
   {
@@ -135,6 +135,73 @@ namespace Xceed.Editors.Tests
         Assert.Equal( new ButtonType( ButtonBackgroundImageType.Combo, ButtonImageType.Check ), button.ButtonType );
         Assert.Contains( "ButtonType", changed.ToArray() );
       }
+    }
+
+    /// <summary>
+    /// "Set mask..." and the Mask property's editor: the change is reported while the old mask and text still stand, so
+    /// an undo snapshot keeps them.
+    /// </summary>
+    [Fact]
+    public void D1_SetMaskVerbReportsTheChangeBeforeClearingTheOldMask()
+    {
+      using( DesignSurface surface = NewSurface() )
+      {
+        IDesignerHost host = ( IDesignerHost )surface.GetService( typeof( IDesignerHost ) );
+        WinTextBox box = ( WinTextBox )host.CreateComponent( typeof( WinTextBox ) );
+        ArrayList snapshots = Snapshots( surface, box.TextBoxArea );
+
+        Answer( ChooseMask, () => Verb( ( ( ComponentDesigner )host.GetDesigner( box ) ).Verbs, "Set mask..." ).Invoke() );
+
+        Assert.Equal( new object[] { "999 123" }, snapshots.ToArray() );
+        Assert.Equal( "(999) 999-9999", box.TextBoxArea.Mask );
+      }
+    }
+
+    [Fact]
+    public void D1_MaskEditorReportsTheChangeBeforeClearingTheOldMask()
+    {
+      using( DesignSurface surface = NewSurface() )
+      {
+        IDesignerHost host = ( IDesignerHost )surface.GetService( typeof( IDesignerHost ) );
+        WinComboBox combo = ( WinComboBox )host.CreateComponent( typeof( WinComboBox ) );
+        ArrayList snapshots = Snapshots( surface, combo.TextBoxArea );
+        PropertyDescriptor mask = TypeDescriptor.GetProperties( combo.TextBoxArea )[ "Mask" ];
+        IServiceProvider services = ( IServiceProvider )host.GetDesigner( combo );
+
+        object result = null;
+        Answer( ChooseMask, () => result = ( ( UITypeEditor )mask.GetEditor( typeof( UITypeEditor ) ) ).EditValue(
+          new Context( combo.TextBoxArea, mask ) { Services = services }, services, "999" ) );
+
+        Assert.Equal( new object[] { "999 123" }, snapshots.ToArray() );
+        Assert.Equal( "(999) 999-9999", result );
+        Assert.Equal( "(999) 999-9999", combo.TextBoxArea.Mask );
+      }
+    }
+
+    /// <summary>
+    /// Gives the area the mask "999" and the text "123", and notes them at each change reported.
+    /// </summary>
+    private static ArrayList Snapshots( DesignSurface surface, TextBoxArea area )
+    {
+      area.Mask = "999";
+      area.RawText = "123";
+      ArrayList snapshots = new ArrayList();
+      IComponentChangeService changes = ( IComponentChangeService )surface.GetService( typeof( IComponentChangeService ) );
+      changes.ComponentChanging += delegate { snapshots.Add( area.Mask + " " + area.RawText ); };
+      return snapshots;
+    }
+
+    /// <summary>
+    /// In the mask dialog: types a new mask in its mask box, as a user, then OK.
+    /// </summary>
+    private static bool ChooseMask( Form dialog )
+    {
+      if( !( dialog is MaskSelector ) )
+        return false;
+
+      ( ( WinTextBox )Find( dialog, control => control.Name == "tbxMaskText" ) ).TextBoxArea.Text = "(999) 999-9999";
+      dialog.DialogResult = DialogResult.OK;
+      return true;
     }
 
     private static void Select( Control dialog, string description )
@@ -310,9 +377,11 @@ namespace Xceed.Editors.Tests
         return true;
       }
 
+      public IServiceProvider Services { get; set; }
+
       public object GetService( Type serviceType )
       {
-        return null;
+        return ( this.Services == null ) ? null : this.Services.GetService( serviceType );
       }
     }
   }
