@@ -180,5 +180,27 @@ namespace Xceed.Grid.Tests
         Assert.Equal( new DateTime( 2022, 7, 7 ), received.Value );
       }
     }
+
+    [Fact]
+    public void ValidatingHandlerReceivesTheFailedControlValidation()
+    {
+      using( GridForm form = new GridForm( 600, 300 ) )
+      {
+        GridControl grid = form.Grid;
+        grid.DataSource = GridForm.CreateProducts();
+        Cell name = grid.DataRows[ 0 ].Cells[ "ProductName" ];
+        bool received = true;
+        name.CellEditorManager.Validating += ( sender, e ) => received = e.Valid;
+        name.EnterEdit();
+        Control control = EditorControl( grid );
+        control.Validating += ( sender, e ) => e.Cancel = true;
+        control.Text = "Bad";
+
+        // The control refuses its value and the handler leaves the answer as it is: the cell keeps its value.
+        Assert.Throws<GridValidationException>( () => name.LeaveEdit( true ) );
+        Assert.False( received );
+        Assert.Equal( "Chai", name.Value );
+      }
+    }
 }
 }

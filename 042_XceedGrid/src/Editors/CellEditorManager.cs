@@ -901,9 +901,8 @@ namespace Xceed.Grid.Editors
       Delegate handler = GetEventHandler( ValidatingEditorEventKey );
       if( handler != null )
       {
-        // Handlers always receive true as the initial value, not ValidateCore's result, so a
-        // handler's answer replaces the built-in validation.
-        ValidatingEditorEventArgs e = new ValidatingEditorEventArgs( control, cell, true );
+        // Handlers receive ValidateCore's result as the initial value, and their answer replaces it.
+        ValidatingEditorEventArgs e = new ValidatingEditorEventArgs( control, cell, isValid );
         RaiseEvent( handler, e );
         isValid = e.Valid;
       }
