@@ -622,5 +622,15 @@ namespace Xceed.Grid.Reporting.Tests
       Assert.Contains( "width:20px;height:10px;", markup );
       Assert.True( File.Exists( Path.Combine( Path.GetDirectoryName( html ), "elements_files", "image001.png" ) ) );
     }
+
+    [Fact]
+    public void KeepsStepRulesInAscendingOrder()
+    {
+      StepRuleCollection rules = new StepRuleCollection( new StepRule( 10, 20, 5 ) );
+
+      Assert.Equal( 0, rules.Add( 0, 10, 2 ) );
+      Assert.Equal( 0, rules[ 0 ].From );
+      Assert.Equal( 10, rules[ 1 ].From );
+    }
   }
 }

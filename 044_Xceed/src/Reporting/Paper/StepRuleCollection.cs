@@ -308,7 +308,10 @@ namespace Xceed.Reporting.Paper
         {
           index = 0;
         }
-        ++index;
+        else
+        {
+          ++index;
+        }
         if( index > count )
         {
           index = count;
