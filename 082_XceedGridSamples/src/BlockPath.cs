@@ -67,7 +67,7 @@ namespace Xceed.Grid.Samples
     {
       GraphicsPath GpDetectHit = new GraphicsPath();
 
-      for( int i = 0; i < m_path.PathData.Points.Length - 1; i++ )
+      for( int i = 0, count = m_path.PathData.Points.Length - 1; i < count; i++ )
       {
         GpDetectHit.Reset();
         GpDetectHit.AddLine( m_path.PathData.Points[ i ], m_path.PathData.Points[ i + 1 ] );

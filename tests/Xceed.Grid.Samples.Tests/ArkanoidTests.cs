@@ -50,5 +50,17 @@ namespace Xceed.Grid.Samples.Tests
         Harness.Input( "mouseup", 1 );
       }
     }
+
+    [Fact]
+    public void MakesABlockPath()
+    {
+      Arkanoid::Xceed.Grid.Samples.BlockPath block = null;
+      System.Threading.Thread thread = new System.Threading.Thread( () => block = new Arkanoid::Xceed.Grid.Samples.BlockPath( new Point( 100, 50 ) ) );
+      thread.IsBackground = true;
+      thread.Start();
+
+      Assert.True( thread.Join( 10000 ), "the block's path is never made" );
+      Assert.Equal( new Point( 100, 50 ), block.ReferencePoint );
+    }
   }
 }
