@@ -38,8 +38,8 @@ namespace Xceed.Grid.Samples
       PathGradientBrush PgbHit = null;
       HitPointSideEnum hitPointSide = HitPointSideEnum.Up;
       Point hitPointReferencePoint = Point.Round( m_path.PathData.Points[ 0 ] );
-      Point hitPointMidPoint = Point.Round( new PointF( m_path.PathData.Points[ 0 ].X + ( m_path.PathData.Points[ 2 ].X / 2 ),
-        m_path.PathData.Points[ 0 ].Y + ( m_path.PathData.Points[ 2 ].Y / 2 ) ) );
+      Point hitPointMidPoint = Point.Round( new PointF( ( m_path.PathData.Points[ 0 ].X + m_path.PathData.Points[ 2 ].X ) / 2,
+        ( m_path.PathData.Points[ 0 ].Y + m_path.PathData.Points[ 2 ].Y ) / 2 ) );
 
       // Each pass tests the triangle from the previous corner to corner i and the mid point; the
       // first containing triangle picks the side, and with no match the side stays Up.

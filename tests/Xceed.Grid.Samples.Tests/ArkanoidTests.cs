@@ -61,6 +61,7 @@ namespace Xceed.Grid.Samples.Tests
 
       Assert.True( thread.Join( 10000 ), "the block's path is never made" );
       Assert.Equal( new Point( 100, 50 ), block.ReferencePoint );
+      Assert.Equal( Arkanoid::Xceed.Grid.Samples.HitPointSideEnum.Right, block.Hit( new Point( 138, 60 ) ) );
     }
   }
 }
