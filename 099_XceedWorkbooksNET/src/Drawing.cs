@@ -129,9 +129,10 @@ namespace Xceed.Workbooks.NET
 
             // Only the chart relationship that the anchor's own frame refers to is taken; a frame
             // that refers to no chart of the part is dropped.
-            foreach( KeyValuePair<string, System.IO.Packaging.PackageRelationship> currentRelationship in chartPartLookup.Where( relationship => relationship.Key == newPicture.ChartRelationshipId ) )
+            System.IO.Packaging.PackageRelationship currentRelationship;
+            if( ( newPicture.ChartRelationshipId != null ) && chartPartLookup.TryGetValue( newPicture.ChartRelationshipId, out currentRelationship ) )
             {
-              newPicture.UriString = currentRelationship.Value.TargetUri.OriginalString;
+              newPicture.UriString = currentRelationship.TargetUri.OriginalString;
               newPicture.SetNameAndId();
               this.Worksheet.Pictures.Add( newPicture );
             }
