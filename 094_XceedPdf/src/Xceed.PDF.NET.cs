@@ -1462,16 +1462,25 @@ namespace Xceed.Pdf
         return;
       }
 
+      bool seekable = false;
+
       try {
         // Reading Length probes whether the stream is seekable; non-seekable streams throw here
         // and fall back to building the whole file in memory and copying it.
         long test = stream.Length;
 
+        seekable = true;
         OutputStream2 ostream = new OutputStream2(stream);
 
         Generate(ostream);
       }
       catch {
+        // A failure once generation has started is passed on: the document is partly written
+        // and partly consumed, so it cannot be generated again.
+        if (seekable) {
+          throw;
+        }
+
         MemoryStream str = new MemoryStream();
         OutputStream2 ostream = new OutputStream2(str);
 

@@ -70,6 +70,14 @@ namespace Xceed.Pdf.Tests
     }
 
     [Fact]
+    public void FailedWriteToSeekableStreamIsReported()
+    {
+      // Before, the error was swallowed and the document generated a second time after the
+      // part already written.
+      Assert.Throws<IOException>( () => TwoPages().Generate( new FailOnceStream() ) );
+    }
+
+    [Fact]
     public void OptionsCompressEncodeEmbedSubsetAndUnicodeMap()
     {
       Document document = PdfTestHelper.NewDocument();
@@ -215,6 +223,27 @@ namespace Xceed.Pdf.Tests
       public override void Write( byte[] buffer, int offset, int count ) { _target.Write( buffer, offset, count ); }
 
       private System.IO.Stream _target;
+    }
+
+    /// <summary>
+    /// A seekable stream whose first write past the header fails, as a disk that fills and then
+    /// frees up would.
+    /// </summary>
+    private class FailOnceStream : MemoryStream
+    {
+      public override void WriteByte( byte value ) { Fail(); base.WriteByte( value ); }
+      public override void Write( byte[] buffer, int offset, int count ) { Fail(); base.Write( buffer, offset, count ); }
+
+      private void Fail()
+      {
+        if( !_failed && Length > 20 )
+        {
+          _failed = true;
+          throw new IOException( "Write failed" );
+        }
+      }
+
+      private bool _failed;
     }
   }
 }

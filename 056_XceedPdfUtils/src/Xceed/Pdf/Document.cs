@@ -1097,16 +1097,22 @@ namespace Xceed.Pdf
 			if (stream == null)
 				return;
 
+			bool seekable = false;
 			try
 			{
 				// Reading Length throws on streams that cannot report a size. In that case the
 				// output is first built in memory and then copied into the stream in one write.
 				stream.Length.ToString();
+				seekable = true;
 				OutputStream2 strm = new OutputStream2(stream);
 				this.Generate(strm);
 			}
 			catch
 			{
+				// A failure once generation has started is passed on: the document is partly
+				// written and partly consumed, so it cannot be generated again.
+				if (seekable)
+					throw;
 				MemoryStream mem = new MemoryStream();
 				OutputStream2 strm = new OutputStream2(mem);
 				this.Generate(strm);
