@@ -390,8 +390,9 @@ namespace Xceed.Pdf.Layout.Text
 
 						body.ActiveHeight += line.Height;
 
-						if (index < (count - 1))
-							body.ActiveHeight += interval;
+						// The unit that overflowed opens the next line, so the interval always
+						// follows this one.
+						body.ActiveHeight += interval;
 
 						lines.Add(line);
 

@@ -307,11 +307,9 @@ namespace Xceed.Pdf.Layout.Text
 							return false;
 						}
 						body.ActiveHeight += line.Height;
-						// Line spacing goes only between lines, never after the last unit.
-						if (i < (size - 1))
-						{
-							body.ActiveHeight += interval;
-						}
+						// Line spacing goes only between lines; the unit that overflowed opens the
+						// next line, so one always follows here.
+						body.ActiveHeight += interval;
 						lines.Add(line);
 						line = new Line();
 						line.Width = unit.Width;
