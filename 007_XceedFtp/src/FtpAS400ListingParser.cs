@@ -162,12 +162,21 @@ namespace Xceed.Ftp
 
               m_lastEntry.Name = name;
             }
+            else
+            {
+              // Otherwise the line is an entry of its own, read as with nothing held; the finally
+              // block holds it in turn while the last entry is returned.
+              FtpItemInfo lastEntry = m_lastEntry;
+              m_lastEntry = null;
+              newItem = this.ParseLine( line );
+              return lastEntry;
+            }
 
             return m_lastEntry;
           }
           finally
           {
-            m_lastEntry = null;
+            m_lastEntry = newItem;
           }
         }
       }
@@ -190,7 +199,8 @@ namespace Xceed.Ftp
     private const string expression = @"^(\S+)?\s+((?<size>\d+)\s+(?<month>\d{1,2})/(?<day>\d{1,2})/(?<year>\d{2}|\d{4})\s+(?<time>\d{1,2}:\d{2}(:\d{2})?)\s+)?\*(?<type>[A-Za-z0-9]+)\s+(?<name>.+)$";
 
     /// <summary>
-    /// The held entry from the last dated line; the parser therefore keeps state and one instance
+    /// The held entry from the last dated line, or from an undated line that did not continue the
+    /// entry held before it; the parser therefore keeps state and one instance
     /// must read one listing in order.
     /// </summary>
     private FtpItemInfo m_lastEntry = null;

@@ -100,6 +100,21 @@ namespace Xceed.Ftp.Tests
     }
 
     [Fact]
+    public void KeepsAnUndatedAS400EntryThatFollowsAHeldOne()
+    {
+      FtpListingParserList as400 = NewList( new FtpAS400ListingParser() );
+      FtpItemInfo[] items = as400.ParseListing( new[]
+      {
+        "J8D9I023  454  9/25/08 10:29:08 *STMF    OS400_DEPOSIT/CM0058080915A.072",
+        "FLR                               *FLR     D9R0022",
+        "DSPF                74  9/22/08 16:51:57 *FILE    D9R0022/PMTEMLT",
+      } ).Cast<FtpItemInfo>().ToArray();
+
+      Assert.Equal( new[] { "OS400_DEPOSIT/CM0058080915A.072", "D9R0022", "D9R0022/PMTEMLT" }, items.Select( i => i.Name ).ToArray() );
+      Assert.Equal( FtpItemType.Folder, items[ 1 ].Type );
+    }
+
+    [Fact]
     public void ListingEventCanRejectOrAcceptLines()
     {
       FtpListingParserList parsers = NewList( new FtpUnixListingParser() );
