@@ -311,7 +311,7 @@ namespace Xceed.Editors
 				{
 					this.Invalidate( clientDay.DayRectangle, false );
 
-					if( !clientDay.RenderStyle.UIState.IsVisible )
+					if( clientDay.RenderStyle.UIState.IsPreviewDay )
 					{
 						this.Month = clientDay.Value;
 					}

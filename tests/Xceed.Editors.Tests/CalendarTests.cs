@@ -75,5 +75,25 @@ namespace Xceed.Editors.Tests
         Assert.Equal( 1, ups );
       }
     }
+
+    [Fact]
+    public void E5_ClickOnANextMonthPreviewDayShowsItsMonth()
+    {
+      Harness.Unlock();
+      WinCalendar calendar = new WinCalendar( true, true );
+      calendar.Size = new Size( 110, 200 );
+      calendar.FirstMonth = new DateTime( 2024, 3, 1 );
+
+      using( Form form = Harness.Show( calendar ) )
+      {
+        // April 1 is shown one row below March 25.
+        Rectangle day = calendar.GetDayRectangle( new DateTime( 2024, 3, 25 ) );
+        Point point = calendar.PointToScreen( new Point( day.X + ( day.Width / 2 ), day.Bottom + ( day.Height / 2 ) ) );
+        Harness.Mouse( "mousemove", point.X, point.Y, "click", 1 );
+
+        Assert.Equal( new DateTime( 2024, 4, 1 ), calendar.SelectedDate );
+        Assert.Equal( new DateTime( 2024, 4, 1 ), calendar.FirstMonth );
+      }
+    }
   }
 }
