@@ -893,7 +893,7 @@ namespace Xceed.Synchronization
 
       var folderProgresion = session.FolderSynchronizationProgressionArgs;
 
-      for( int i = 0; i < count; ++i )
+      for( int i = 0; i < count && !abort; ++i )
       {
         var file = files[ i ];
 
@@ -956,7 +956,7 @@ namespace Xceed.Synchronization
       // after the folder has been processed, go up one level to make sure 
       // to have already processed an empty folder.
 
-      if( folderToProcessPath.Length > 0 )
+      if( folderToProcessPath.Length > 0 && !abort )
       {
         // An empty subfolder must still be created or deleted on the other sides, so this flag
         // forces the folder analysis to run.

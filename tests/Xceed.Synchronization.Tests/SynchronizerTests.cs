@@ -137,5 +137,25 @@ namespace Xceed.Synchronization.Tests
         Assert.Equal( "master", Read( temp, "one.txt" ) );
       }
     }
+
+    [Fact]
+    public void AnAbortForOneFileStopsTheFolderPass()
+    {
+      using( TempFolder temp = new TempFolder() )
+      {
+        temp.Write( "A/a.txt", "one" );
+        temp.Write( "A/b.txt", "two" );
+        Directory.CreateDirectory( temp.Combine( "B" ) );
+
+        SynchronizationEvents events = new SynchronizationEvents();
+        int calls = 0;
+        // the first file aborts the run
+        events.FolderSynchronizationProgression += ( sender, e ) => e.Abort = calls++ == 0;
+
+        SynchronizationResult result = Synchronizer.EasySynchronize( new DiskFolder( temp.Combine( "A" ) ), new DiskFolder( temp.Combine( "B" ) ), events );
+        Assert.True( ( result & SynchronizationResult.Canceled ) != 0, result.ToString() );
+        Assert.Empty( Directory.GetFiles( temp.Combine( "B" ) ) );
+      }
+    }
   }
 }
