@@ -822,6 +822,9 @@ namespace Xceed.Synchronization
               subFolders[ i ], files, 
               processedContent, 
               out abort );          
+
+            if( abort )
+              return;
           }
         }
         

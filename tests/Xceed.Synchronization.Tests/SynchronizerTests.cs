@@ -157,5 +157,23 @@ namespace Xceed.Synchronization.Tests
         Assert.Empty( Directory.GetFiles( temp.Combine( "B" ) ) );
       }
     }
+
+    [Fact]
+    public void AnAbortInASubfolderStopsTheWholeRun()
+    {
+      using( TempFolder temp = new TempFolder() )
+      {
+        temp.Write( "A/a.txt", "one" );
+        temp.Write( "A/sub/b.txt", "bee" );
+        Directory.CreateDirectory( temp.Combine( "B" ) );
+
+        SynchronizationEvents events = new SynchronizationEvents();
+        events.FolderSynchronizationProgression += ( sender, e ) => e.Abort = e.CurrentItem.Name == "b.txt";
+
+        SynchronizationResult result = Synchronizer.EasySynchronize( new DiskFolder( temp.Combine( "A" ) ), new DiskFolder( temp.Combine( "B" ) ), events );
+        Assert.True( ( result & SynchronizationResult.Canceled ) != 0, result.ToString() );
+        Assert.False( File.Exists( temp.Combine( "B", "a.txt" ) ) );
+      }
+    }
   }
 }
