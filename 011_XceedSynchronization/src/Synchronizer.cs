@@ -612,6 +612,8 @@ namespace Xceed.Synchronization
         bool[] dataEqualToMaster = new bool[count];
         
         bool retry = false;
+        // The master the conflict resolution was last given.
+        int triedMasterIndex = masterItemIndex;
         
         do
         {
@@ -640,9 +642,12 @@ namespace Xceed.Synchronization
             dataEqualToMaster,
             out proceed, out retry );
 
-          // An Analysis handler that chose another master has the analysis redone with it.
-          if( retry )
-            masterItemIndex = session.AnalysisArgs.MasterFileIndex;
+          // An Analysis handler that chose another master has the analysis redone with it, unless
+          // the conflict resolution was last given that master: it would give the same again.
+          if( retry && session.AnalysisArgs.MasterFileIndex != triedMasterIndex )
+            masterItemIndex = triedMasterIndex = session.AnalysisArgs.MasterFileIndex;
+          else
+            retry = false;
         }
         while( cancel == false && retry == true );
       

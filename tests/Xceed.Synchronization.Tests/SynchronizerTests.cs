@@ -175,5 +175,30 @@ namespace Xceed.Synchronization.Tests
         Assert.False( File.Exists( temp.Combine( "B", "a.txt" ) ) );
       }
     }
+
+    [Fact]
+    public void AMasterChosenAgainInTheAnalysisEndsIt()
+    {
+      using( TempFolder temp = new TempFolder() )
+      {
+        DateTime day = DateTime.Now.Date.AddDays( -5 );
+        Write( temp, "one.txt", "same", day );
+        Write( temp, "two.txt", "same", day );
+
+        SynchronizationEvents events = new SynchronizationEvents();
+        int calls = 0;
+        // equal files get no master; the handler asks for one.txt each time (ten times at most here)
+        events.Analysis += ( sender, e ) =>
+        {
+          if( ++calls <= 10 )
+            e.MasterFileIndex = 0;
+        };
+
+        SynchronizationResult result = Synchronizer.Synchronize( FileSystemEvents.Empty, null, events, null, new Filter[ 0 ],
+          new DiskFile( temp.Combine( "one.txt" ) ), new DiskFile( temp.Combine( "two.txt" ) ) );
+        Assert.Equal( 2, calls );
+        Assert.True( ( result & SynchronizationResult.AllFilesEqual ) != 0, result.ToString() );
+      }
+    }
   }
 }
