@@ -223,9 +223,11 @@ namespace Xceed.Compression
         m_headerWritten = true;
       }
 
-      // Encryption runs in place, so the caller's buffer holds ciphertext after Write returns.
-      m_zcrypt.Crypt( buffer, offset, count );
-      m_innerStream.Write( buffer, offset, count );
+      // Encryption runs on a copy, so the caller's buffer keeps its data after Write returns.
+      byte[] cipher = new byte[ count ];
+      Buffer.BlockCopy( buffer, offset, cipher, 0, count );
+      m_zcrypt.Crypt( cipher, 0, count );
+      m_innerStream.Write( cipher, 0, count );
     }
 
     #endregion

@@ -5,8 +5,8 @@ using System.Text;
 namespace Xceed.Compression
 {
   /// <summary>
-  /// Stream wrapper that encrypts on Write and decrypts on Read in place, in the caller's buffer.
-  /// Seeking and length go straight to the inner stream.
+  /// Stream wrapper that encrypts on Write into a copy of the caller's data and decrypts on Read
+  /// in place, in the caller's buffer. Seeking and length go straight to the inner stream.
   /// </summary>
   public class ZCryptStream : Stream
   {
@@ -222,10 +222,11 @@ namespace Xceed.Compression
         m_headerWritten = true;
       }
 
-      // Crypt rewrites the caller's buffer in place, so after Write returns the caller holds
-      // ciphertext, not its original data.
-      m_zcrypt.Crypt(buffer, offset, count);
-      m_innerStream.Write(buffer, offset, count);
+      // Crypt runs on a copy, so after Write returns the caller still holds its original data.
+      byte[] cipher = new byte[count];
+      Buffer.BlockCopy(buffer, offset, cipher, 0, count);
+      m_zcrypt.Crypt(cipher, 0, count);
+      m_innerStream.Write(cipher, 0, count);
     }
 
     #endregion Base Stream Overrides

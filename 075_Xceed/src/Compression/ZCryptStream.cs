@@ -240,8 +240,10 @@ namespace Xceed.Compression
 				this.m_headerWritten = true;
 			}
 
-			this.m_zcrypt.Crypt( buffer, offset, count );
-			this.m_innerStream.Write( buffer, offset, count );
+			byte[] cipher = new byte[ count ];
+			Buffer.BlockCopy( buffer, offset, cipher, 0, count );
+			this.m_zcrypt.Crypt( cipher, 0, count );
+			this.m_innerStream.Write( cipher, 0, count );
 		}
 
 
