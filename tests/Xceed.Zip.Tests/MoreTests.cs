@@ -377,5 +377,25 @@ namespace Xceed.Zip.Tests
       Assert.False( tree.ContainsKey( "zero" ) );
       Assert.False( tree.Remove( "zero" ) );
     }
+
+    /// <summary>
+    /// A prefix that differs from a node's shared bytes before its own end matches no key below.
+    /// </summary>
+    [Fact]
+    public void StringTreePrefixSearchStopsAtAMismatch()
+    {
+      Xceed.Utils.Collections.AdaptiveRadixTreeString<int> art = new Xceed.Utils.Collections.AdaptiveRadixTreeString<int>( StringComparer.OrdinalIgnoreCase );
+      IDictionary<string, int> tree = art;
+      tree.Add( "abcxa1", 1 );
+      tree.Add( "abcxa2", 2 );
+      tree.Add( "abcy", 3 );
+
+      List<string> found = new List<string>();
+      art.art_iter_prefix( "aqcxa", 5, ( userData, key, value ) => { found.Add( key ); return 0; }, null );
+      Assert.Empty( found );
+
+      art.art_iter_prefix( "ABCXA", 5, ( userData, key, value ) => { found.Add( key ); return 0; }, null );
+      Assert.Equal( new[] { "abcxa1", "abcxa2" }, found );
+    }
   }
 }

@@ -1405,8 +1405,8 @@ namespace Xceed.Utils.Collections
 					// leaf, so it is capped at this node's prefix length.
 					if( prefix_len > curNode.partial_len )
 						prefix_len = curNode.partial_len;
-					// If there is no match, search is terminated
-					if( prefix_len == 0 )
+					// If there is no match before the end of the requested prefix, search is terminated
+					if( ( prefix_len < curNode.partial_len ) && ( depth + prefix_len < key_len * 2 ) )
 						return 0;
 
 					// If we've matched the prefix, iterate on this node

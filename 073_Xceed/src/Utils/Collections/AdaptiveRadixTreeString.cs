@@ -1452,8 +1452,8 @@ namespace Xceed.Utils.Collections
             prefix_diff = an.partial_len;
           }
 
-          // No match, this node does not contain the prefix
-          if( prefix_diff == 0 )
+          // No match before the end of the requested prefix, this node does not contain the prefix
+          if( ( prefix_diff < an.partial_len ) && ( ( depth + prefix_diff ) < key_len * 2 ) )
             return ( 0 );
 
           // if we have compared the full key, then we know that any child will match
