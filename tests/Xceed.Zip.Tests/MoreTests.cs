@@ -397,5 +397,31 @@ namespace Xceed.Zip.Tests
       art.art_iter_prefix( "ABCXA", 5, ( userData, key, value ) => { found.Add( key ); return 0; }, null );
       Assert.Equal( new[] { "abcxa1", "abcxa2" }, found );
     }
+
+    /// <summary>
+    /// A key and the same key followed by a full-width letter, whose high byte is 0xFF like the
+    /// byte after a key's last character, are both found, whichever comes first.
+    /// </summary>
+    [Fact]
+    public void StringTreeTellsAKeyFromItsFullWidthExtension()
+    {
+      string[] keys = { "A", "A\uFF21", "B\uFF21x", "B\uFF21y", "B", "cdefghZ", "cdefghZx", "cdefghBz" };
+      Xceed.Utils.Collections.AdaptiveRadixTreeString<int> art = new Xceed.Utils.Collections.AdaptiveRadixTreeString<int>( StringComparer.OrdinalIgnoreCase );
+      IDictionary<string, int> tree = art;
+
+      for( int i = 0; i < keys.Length; i++ )
+        tree.Add( keys[ i ], i );
+
+      for( int i = 0; i < keys.Length; i++ )
+        Assert.Equal( i, tree[ keys[ i ] ] );
+      Assert.False( tree.ContainsKey( "cdefgi" ) );
+
+      int count = 0;
+      art.art_iter_prefix( "b", 1, ( userData, key, value ) => { count++; return 0; }, null );
+      Assert.Equal( 3, count );
+
+      Assert.True( tree.Remove( "A" ) );
+      Assert.Equal( 1, tree[ "A\uFF21" ] );
+    }
   }
 }

@@ -77,8 +77,8 @@ namespace Xceed.Utils.Collections
 
 		/// <summary>
 		/// Compares raw key bytes from depth onward and returns how many of them match. Leaves keep
-		/// their whole key, so no bytes are ever missing here. The 0xFF end byte is not included in
-		/// the comparison range.
+		/// their whole key, so no bytes are ever missing here. The shorter key's first end byte, 0xFF,
+		/// is included in the comparison range.
 		/// </summary>
 		int longest_common_prefix( art_leaf l1, art_leaf l2, int depth )
 		{
@@ -547,9 +547,10 @@ namespace Xceed.Utils.Collections
 
 		private static int ComputeKeyByteLength( string key )
 		{
-			// Two bytes per character. The checked multiply throws OverflowException rather than
-			// wrapping when a string is over int.MaxValue / 2 characters long.
-			return checked( key.Length * 2 );
+			// Two bytes per character, plus the first end byte. The checked arithmetic throws
+			// OverflowException rather than wrapping when a string is over int.MaxValue / 2
+			// characters long.
+			return checked( key.Length * 2 + 1 );
 		}
 
 		// We need to uppercase the key because we want case-insensitive keys
@@ -570,8 +571,10 @@ namespace Xceed.Utils.Collections
 					else
 						result = unchecked( ( byte )c );
 				}
+				// Past the end come 0xFF and 0x5A, as for the lower-case full-width 'z' (U+FF5A), which
+				// the up-casing never leaves in a key.
 				else if( stringIndex == key.Length )
-					result = 0xFF;
+					result = ( ( index % 2 ) == 0 ) ? ( byte )0xFF : ( byte )0x5A;
 				else
 					throw new ArgumentOutOfRangeException( "stringIndex", stringIndex, "Key byte index" );
 			}
@@ -924,9 +927,10 @@ namespace Xceed.Utils.Collections
 				if( nbRemaining != Math.Min( MAX_PREFIX_LEN, n.partial_len ) )
 					return null;
 				depth = depth + n.partial_len;
-				if( depth > ComputeKeyByteLength( key ) )
-					return null;
 			}
+
+			if( depth > ComputeKeyByteLength( key ) )
+				return null;
 
 			// Find child node
 			byte c = GetKeyByte( key, depth );
@@ -1237,9 +1241,10 @@ namespace Xceed.Utils.Collections
 					if( prefix_len != Math.Min( MAX_PREFIX_LEN, curNode.partial_len ) )
 						return null;
 					depth += curNode.partial_len;
-					if( depth > ComputeKeyByteLength( key ) )
-						return null;
 				}
+
+				if( depth > ComputeKeyByteLength( key ) )
+					return null;
 
 				// Recursively search
 				byte nodeKey = GetKeyByte( key, depth );
@@ -1410,7 +1415,7 @@ namespace Xceed.Utils.Collections
 						return 0;
 
 					// If we've matched the prefix, iterate on this node
-					else if( depth + prefix_len == key_len * 2 )
+					else if( depth + prefix_len >= key_len * 2 )
 						return recursive_iter( curNode, cb, userData );
 					depth += curNode.partial_len;
 				}

@@ -198,8 +198,8 @@ namespace Xceed.Utils.Collections
     /// </remarks>
     private static int ComputeKeyByteLength( string key )
     {
-      // if the key is 10 chars, we require 20 bytes to build the full key.
-      return ( ( key.Length ) * 2 );
+      // if the key is 10 chars, we require 20 bytes plus the first end byte to build the full key.
+      return ( ( key.Length ) * 2 + 1 );
 
     }
 
@@ -221,7 +221,8 @@ namespace Xceed.Utils.Collections
     /// 
     /// In addition, we compare with a case-insensitive string. To achieve this, we up-case each char before we split it into the high and low bytes.
     /// 
-    /// Past the end of the string, the byte 0xff is returned.
+    /// Past the end of the string, the bytes 0xff and 0x5a are returned, as for the lower-case
+    /// full-width 'z' (U+FF5A), which the up-casing never leaves in a key.
     /// </remarks>
     /// <param name="key">The string to be used for building the tree.</param>
     /// <param name="index">The index of the desired character in the string. Odd indexes retrieve the low byte, even inexes retrieve the high byte.</param>
@@ -245,14 +246,15 @@ namespace Xceed.Utils.Collections
       }
       else if( stringIndex == key.Length )
       {
-        // At the end of the string, we add a single byte with a high value.
-        // This allows the key to end at an inner node and still be searched in a case-insensitive fashion.
-        keyByte = ( byte )0xff;
+        // At the end of the string, we add a high byte with a high value and a low byte that no
+        // up-cased char has after it. This allows the key to end at an inner node and still be
+        // searched in a case-insensitive fashion.
+        keyByte = ( ( index & 0x01 ) == 0 ) ? ( byte )0xff : ( byte )0x5a;
       }
       else
       {
-        // Indexes beyond the single end byte are invalid; a 3-char key accepts byte indexes 0..6,
-        // where 6 is the end byte.
+        // Indexes beyond the two end bytes are invalid; a 3-char key accepts byte indexes 0..7,
+        // where 6 and 7 are the end bytes.
         throw new System.ArgumentOutOfRangeException( "stringIndex", stringIndex, "Key byte index" );
       }
 
@@ -468,8 +470,7 @@ namespace Xceed.Utils.Collections
     // Returns the number of prefix characters shared between the key and node.
     private int check_prefix( art_node n, string key, int depth )
     {
-      // Compares at most the stored part of the prefix and never past the key's character bytes,
-      // so the 0xff end byte is never reached here.
+      // Compares at most the stored part of the prefix and never past the key's first end byte.
       int max_cmp = Math.Min( Math.Min( n.partial_len, MAX_PREFIX_LEN ), ( ComputeKeyByteLength( key ) - depth ) );
 
       for( int idx = 0; idx < max_cmp; idx++ )
@@ -539,9 +540,10 @@ namespace Xceed.Utils.Collections
           // Depth advances by the full prefix length, including bytes that were not checked,
           // because the node represents all of them.
           depth += an.partial_len;
-          if( depth > ComputeKeyByteLength( key ) )
-            return ( null );
         }
+
+        if( depth > ComputeKeyByteLength( key ) )
+          return ( null );
 
         // Recursively search if found
         byte b = this.GetKeyByte( key, depth );
@@ -648,8 +650,8 @@ namespace Xceed.Utils.Collections
 
     private int longest_common_prefix( art_leaf l1, art_leaf l2, int depth )
     {
-      // The limit covers character bytes only; the 0xff end byte at index Length*2 is never
-      // compared here, so for "AB" against "ABC" this returns 4 - depth.
+      // The limit covers character bytes and the shorter key's first end byte at index Length*2,
+      // so for "AB" against "ABC" this returns 4 - depth.
       int max_cmp = Math.Min( ComputeKeyByteLength( l1.key ), ComputeKeyByteLength( l2.key ) ) - depth;
       int idx;
 
@@ -1190,9 +1192,10 @@ namespace Xceed.Utils.Collections
         if( prefix_len != Math.Min( MAX_PREFIX_LEN, n.partial_len ) )
           return ( null );
         depth += n.partial_len;
-        if( depth > ComputeKeyByteLength( key ) )
-          return ( null );
       }
+
+      if( depth > ComputeKeyByteLength( key ) )
+        return ( null );
 
       // Find child node
       byte c = GetKeyByte( key, depth );
@@ -1458,7 +1461,7 @@ namespace Xceed.Utils.Collections
 
           // if we have compared the full key, then we know that any child will match
           // this is since normally a nodes prefix contains those characters, but in the case of sprouting nodes, there are no prefix chars
-          if( ( depth + prefix_diff ) == key_len * 2 )
+          if( ( depth + prefix_diff ) >= key_len * 2 )
             return recursive_iter( an, cb, userData );
 
           // so we are not full matched yet, skip ahead past the prefix
