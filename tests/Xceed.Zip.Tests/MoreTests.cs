@@ -333,6 +333,31 @@ namespace Xceed.Zip.Tests
     }
   }
 
+  public class CacheStreamTests
+  {
+    private class FailingStream : Xceed.Utils.Threading.IWriteStream
+    {
+      public int Write( byte[] buffer, int offset, int count ) { return 0; }
+      public long Seek( long offset, SeekOrigin seekOrigin ) { return 0; }
+      public void SetSize( long newSize ) { }
+      public void Dispose() { }
+    }
+
+    /// <summary>
+    /// Cached data that cannot be written out when the cache is disposed is reported.
+    /// </summary>
+    [Fact]
+    public void CacheStreamReportsAFailedFlushOnDispose()
+    {
+      Xceed.Utils.Threading.CCacheOutStream cache = new Xceed.Utils.Threading.CCacheOutStream();
+      cache.Allocate();
+      cache.Init( new FailingStream() );
+
+      Assert.Equal( 3, cache.Write( new byte[] { 1, 2, 3 }, 0, 3 ) );
+      Assert.Throws<IOException>( () => cache.Dispose() );
+    }
+  }
+
   public class RadixTreeTests
   {
     /// <summary>

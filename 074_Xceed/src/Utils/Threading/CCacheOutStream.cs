@@ -112,7 +112,7 @@ namespace Xceed.Utils.Threading
 
     /// <summary>
     /// On explicit disposal the cache is flushed, then the stream is trimmed or extended to the
-    /// virtual size and left at the virtual position.
+    /// virtual size and left at the virtual position. A failed flush throws and keeps the cache.
     /// </summary>
     protected virtual void Dispose(bool disposing)
     {
@@ -120,7 +120,7 @@ namespace Xceed.Utils.Threading
       {
         if (disposing)
         {
-          FlushCache();
+          CheckError(FlushCache());
 
           if (_virtSize != _phySize)
           {
