@@ -161,6 +161,7 @@ namespace Xceed.Utils.Storage
         OnSpannedCommitMovingWritingFiles( m_session, m_storage, m_matchingFiles );
 
         uint diskNumber = m_firstCommitDiskNumber;
+        CommitFileException firstMoveFailure = null;
 
         // Pairs are in disk order, so the counter starting at the first commit disk and rising by
         // one per pair gives each temporary file the disk it replaces.
@@ -186,14 +187,20 @@ namespace Xceed.Utils.Storage
 
             pair.WritingFile.MoveTo( events, autoRetry, pair.MatchingFile, true );
           }
-          catch( CommitFileException )
+          catch( CommitFileException exception )
           {
+            // Kept so the commit fails once every other segment has been moved.
+            if( firstMoveFailure == null )
+              firstMoveFailure = exception;
           }
 
           // Advanced even when a move fails with CommitFileException, so later pairs still line up
           // with their own disks.
           ++diskNumber;
         }
+
+        if( firstMoveFailure != null )
+          throw firstMoveFailure;
 
         OnSpannedCommitMoveWritingFilesCompleted( m_session, m_storage, m_matchingFiles );
       }
