@@ -424,7 +424,7 @@ namespace Xceed.Zip
     } // CannotSetLastModifiedDateTime
 
     /// <summary>
-    /// This changes the time without calling RequiresUpdate, unlike the other setters.
+    /// This changes the time and calls RequiresUpdate, as the other setters do.
     /// </summary>
     public void SetLastModifiedDateTimeCore( DateTime value )
     {
@@ -433,6 +433,8 @@ namespace Xceed.Zip
         m_header.LastModifiedDateTime = value;
         if( this.IsFolder )
           this.FolderPersistent = true;
+
+        RequiresUpdate( );
       }
     }
 
