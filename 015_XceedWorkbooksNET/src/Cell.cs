@@ -137,6 +137,8 @@ namespace Xceed.Workbooks.NET
                         ReadFormula(xmlReader);
                     if(xmlReader.Name == "v")
                         ReadValue(xmlReader);
+                    if(xmlReader.Name == "is")
+                        ReadInlineString(xmlReader);
                 }
                 if(xmlReader.NodeType == XmlNodeType.EndElement)
                 {
@@ -191,6 +193,12 @@ namespace Xceed.Workbooks.NET
                     case "str":
                         DataType = Workbooks.NET.DataType.FormulaString;
                         return;
+                    case "inlineStr":
+                        DataType = Workbooks.NET.DataType.Text;
+                        return;
+                    case "d":
+                        DataType = Workbooks.NET.DataType.DateTime;
+                        return;
                     case "n":
                         DataType = Workbooks.NET.DataType.Number;
                         break;
@@ -223,9 +231,11 @@ namespace Xceed.Workbooks.NET
                     break;
                 case Workbooks.NET.DataType.DateTime:
                     {
-                        double valueDouble = xmlReader.ReadElementContentAsDouble();
                         // Stored as an OLE automation date: 1.5 reads back as 31 Dec 1899 12:00.
-                        m_value = DateTime.FromOADate(valueDouble);
+                        // A "d" cell holds an ISO 8601 date instead.
+                        string dateText = xmlReader.ReadElementContentAsString();
+                        double valueDouble;
+                        m_value = double.TryParse(dateText, NumberStyles.Float, CultureInfo.InvariantCulture, out valueDouble) ? DateTime.FromOADate(valueDouble) : XmlConvert.ToDateTime(dateText, XmlDateTimeSerializationMode.Unspecified);
                         break;
                     }
                 case Workbooks.NET.DataType.TimeSpan:
@@ -247,6 +257,27 @@ namespace Xceed.Workbooks.NET
                     m_value = xmlReader.ReadElementContentAsDouble();
                     break;
             }
+        }
+
+        /// <summary>
+        /// The inline text joins the shared strings as Value adds it, since a Text cell is written
+        /// back with its shared string id. Rich runs are read as one plain text.
+        /// </summary>
+        private void ReadInlineString(XmlReader xmlReader)
+        {
+            string valueString;
+            using(var inlineStringReader = xmlReader.ReadSubtree())
+                valueString = System.Xml.Linq.XElement.Load(inlineStringReader).Value;
+
+            SharedStrings sharedStringsCache = Workbook.SharedStringsCache;
+            StringItem stringItem;
+            if(!sharedStringsCache.StringItems.TryGetValue(valueString, out stringItem))
+            {
+                stringItem = new StringItem(valueString, sharedStringsCache.StringItems.Count);
+                sharedStringsCache.StringItems.Add(valueString, stringItem);
+            }
+            SharedStringId = stringItem.Id;
+            m_value = valueString;
         }
 
         private void WriteType(XmlWriter xmlWriter)

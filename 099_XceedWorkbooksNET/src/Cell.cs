@@ -520,6 +520,9 @@ namespace Xceed.Workbooks.NET
 
           if(xmlReader.Name == "v")
             ReadValue(xmlReader);
+
+          if(xmlReader.Name == "is")
+            ReadInlineString(xmlReader);
         }
 
         if(xmlReader.NodeType != XmlNodeType.EndElement)
@@ -938,6 +941,12 @@ namespace Xceed.Workbooks.NET
           case "str":
             DataType = DataType.FormulaString;
             return;
+          case "inlineStr":
+            DataType = DataType.Text;
+            return;
+          case "d":
+            DataType = DataType.DateTime;
+            return;
           case "n":
             DataType = DataType.Number;
             break;
@@ -979,8 +988,10 @@ namespace Xceed.Workbooks.NET
           return;
 
         case DataType.DateTime:
-          double doubleValue = xmlReader.ReadElementContentAsDouble();
-          m_value = DateTime.FromOADate(doubleValue);
+          // A "d" cell holds an ISO 8601 date, any other date cell a serial number.
+          string dateText = xmlReader.ReadElementContentAsString();
+          double doubleValue;
+          m_value = double.TryParse(dateText, NumberStyles.Float, CultureInfo.InvariantCulture, out doubleValue) ? DateTime.FromOADate(doubleValue) : XmlConvert.ToDateTime(dateText, XmlDateTimeSerializationMode.Unspecified);
           return;
 
         case DataType.TimeSpan:
@@ -1013,6 +1024,22 @@ namespace Xceed.Workbooks.NET
           }
           return;
       }
+    }
+
+    /// <summary>
+    /// The inline text joins the shared strings, since a Text cell is written back with its shared
+    /// string id. Rich runs are read as one plain text.
+    /// </summary>
+    private void ReadInlineString(XmlReader xmlReader)
+    {
+      using(var inlineStringReader = xmlReader.ReadSubtree())
+        m_value = System.Xml.Linq.XElement.Load(inlineStringReader).Value;
+
+      var formattedTextList = new FormattedTextList() { new FormattedText(m_value as string, null) };
+      var sharedStrings = this.Workbook.SharedStrings;
+      if(sharedStrings.IndexOf(formattedTextList) < 0)
+        sharedStrings.Add(formattedTextList);
+      SharedStringId = (uint)sharedStrings.IndexOf(formattedTextList);
     }
 
     private void WriteType(XmlWriter xmlWriter)

@@ -795,6 +795,31 @@ namespace Xceed.Workbooks.NET.Tests
     }
 
     [Fact]
+    public void InlineStringAndIsoDateCells_Load()
+    {
+      var path = TestHelpers.TempFile();
+      using( var workbook = Workbook.Create( path ) )
+      {
+        workbook.Worksheets[ 0 ].Cells[ "A1" ].Value = "x";
+        workbook.Save();
+      }
+      TestHelpers.Part( path, "xl/worksheets/sheet1.xml", xml => xml.Replace( "</sheetData>",
+        "<row r=\"2\"><c r=\"A2\" t=\"inlineStr\"><is><t>Inline</t></is></c><c r=\"B2\" t=\"d\"><v>2024-01-15T12:00:00</v></c></row></sheetData>" ) );
+
+      var saved = new MemoryStream();
+      using( var loaded = Workbook.Load( path ) )
+      {
+        Assert.Equal( "Inline", loaded.Worksheets[ 0 ].Cells[ "A2" ].Value );
+        Assert.Equal( new DateTime( 2024, 1, 15, 12, 0, 0 ), loaded.Worksheets[ 0 ].Cells[ "B2" ].Value );
+        loaded.SaveAs( saved );
+      }
+
+      saved.Position = 0;
+      using( var reloaded = Workbook.Load( saved ) )
+        Assert.Equal( "Inline", reloaded.Worksheets[ 0 ].Cells[ "A2" ].Value );
+    }
+
+    [Fact]
     public void TableNames_AreUniqueInTheWorkbook()
     {
       using( var workbook = Workbook.Create( TestHelpers.TempFile() ) )
