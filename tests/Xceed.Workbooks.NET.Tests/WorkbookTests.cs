@@ -820,6 +820,24 @@ namespace Xceed.Workbooks.NET.Tests
     }
 
     [Fact]
+    public void FormulaEngine_TableColumn_TakesEveryDataRow()
+    {
+      using( var workbook = Workbook.Create( TestHelpers.TempFile() ) )
+      {
+        var cells = workbook.Worksheets[ 0 ].Cells;
+        cells[ "C1" ].Value = "Qty";
+        cells[ "C2" ].Value = 2;
+        cells[ "C3" ].Value = 5;
+        var table = workbook.Worksheets[ 0 ].Tables.Add( "Sales", "C1", "C3", TableStyle.TableStyleMedium2 );
+        var engine = new Formulas.FormulaEngine( workbook );
+
+        Assert.Equal( 7d, engine.Evaluate( workbook.Worksheets[ 0 ], "=SUM(Sales[Qty])" ) );
+        table.ShowTotalRow = true;
+        Assert.Equal( 7d, engine.Evaluate( workbook.Worksheets[ 0 ], "=SUM(Sales[Qty])" ) );
+      }
+    }
+
+    [Fact]
     public void TableNames_AreUniqueInTheWorkbook()
     {
       using( var workbook = Workbook.Create( TestHelpers.TempFile() ) )

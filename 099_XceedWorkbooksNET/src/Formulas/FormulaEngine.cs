@@ -377,8 +377,8 @@ namespace Xceed.Workbooks.NET.Formulas
 		}
 
 		/// <summary>
-		/// Adds the column's data rows: the header row and the last row are skipped, and each value
-		/// is converted to a double.
+		/// Adds the column's data rows: the header row and the totals row are skipped, and each
+		/// value is converted to a double.
 		/// </summary>
 		List<object> UpdateTableColumnArguments( List<object> args, string currentToken )
 		{
@@ -415,7 +415,7 @@ namespace Xceed.Workbooks.NET.Formulas
 				throw new InvalidDataException( "TableColumn with header " + columnHeader + " can not be found in Table " + tableName + "." );
 
 			var parentCells = table.Worksheet.Columns[ column.StartCell.ColumnId ].Cells;
-			for ( int i = column.StartCell.RowId + 1; i < column.EndCell.RowId; i++ )
+			for ( int i = column.StartCell.RowId + 1; i <= column.EndCell.RowId - ( table.ShowTotalRow ? 1 : 0 ); i++ )
 			{
 				// This is conservative since we assume if the table column accepts the value, then it is a number. Otherwise we should
 				// check that coloumn has a numVals < 3.
