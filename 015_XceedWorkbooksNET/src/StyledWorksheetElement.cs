@@ -158,9 +158,8 @@ namespace Xceed.Workbooks.NET
     }
 
     /// <summary>
-    /// The key is built by plain concatenation with no separators, so distinct id combinations can
-    /// produce the same key. For example, fontId "1" with fillId "10" gives the same text as "11"
-    /// with "0".
+    /// The key joins the ids with separators, so fontId "1" with fillId "10" and "11" with "0" give
+    /// different keys.
     /// </summary>
     string CreateXFormatKey( string numFmtId )
     {
