@@ -537,8 +537,17 @@ namespace Solribex.Desktop.Controls
                             CheckedListItem oCheckedListItem = (CheckedListItem)oCheckBox.DataContext;
                             Boolean needRefreshItems = false;
                             // A null (indeterminate) checkbox state counts as unchecked and
-                            // removes the criterion.
-                            UpdateFilters(new MatchCriteria(oCheckedListItem.ColumnHeader, oCheckedListItem.OriginalHeader, MatchOperator.Equal), oCheckBox.IsChecked.HasValue ? oCheckBox.IsChecked.Value : false, ref needRefreshItems);
+                            // removes the criterion. The placeholder header maps to the same
+                            // empty-string Equal and IsNull pair that ExecuteFilter uses.
+                            if ((oCheckedListItem.OriginalHeader == null || oCheckedListItem.OriginalHeader.GetType() == typeof(string)) && oCheckedListItem.FilterHeader.Contains("<Empty>"))
+                            {
+                                UpdateFilters(new MatchCriteria(oCheckedListItem.ColumnHeader, "", MatchOperator.Equal), oCheckBox.IsChecked.HasValue ? oCheckBox.IsChecked.Value : false, ref needRefreshItems);
+                                UpdateFilters(new MatchCriteria(oCheckedListItem.ColumnHeader, null, MatchOperator.IsNull), oCheckBox.IsChecked.HasValue ? oCheckBox.IsChecked.Value : false, ref needRefreshItems);
+                            }
+                            else
+                            {
+                                UpdateFilters(new MatchCriteria(oCheckedListItem.ColumnHeader, oCheckedListItem.OriginalHeader, MatchOperator.Equal), oCheckBox.IsChecked.HasValue ? oCheckBox.IsChecked.Value : false, ref needRefreshItems);
+                            }
                             if (needRefreshItems)
                             {
                                 VirtualItems.Reload();
