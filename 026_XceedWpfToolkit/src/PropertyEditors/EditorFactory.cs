@@ -66,7 +66,7 @@ namespace PropertyEditors
             else if ((propertyType == typeof(UInt16) || propertyType == typeof(Nullable<UInt16>)))
                 editor = new UnsignedShortEditor();
             else if ((propertyType == typeof(UInt32) || propertyType == typeof(Nullable<UInt32>)))
-                editor = new FallbackEditor();
+                editor = new UnsignedIntegerEditor();
             else if ((propertyType == typeof(UInt64) || propertyType == typeof(Nullable<UInt64>)))
                 editor = new UnsignedLongEditor();
             else if ((propertyType == typeof(DateTime) || propertyType == typeof(Nullable<DateTime>)))
