@@ -632,5 +632,22 @@ namespace Xceed.Grid.Reporting.Tests
       Assert.Equal( 0, rules[ 0 ].From );
       Assert.Equal( 10, rules[ 1 ].From );
     }
+
+    [Fact]
+    public void RestoresARepeatedSequenceFromOnePositionTwice()
+    {
+      RepeatedSequence sequence = new RepeatedSequence( new System.Collections.ArrayList { "a", "b", "c" }, 1 );
+      IPositionedEnumerator enumerator = sequence.GetEnumerator( null );
+      enumerator.MoveNext();
+      IListPosition position = enumerator.GetCurrentPosition();
+
+      // Each enumerator restored from the saved position starts after "a".
+      for( int i = 0; i < 2; i++ )
+      {
+        IPositionedEnumerator restored = sequence.GetEnumerator( position );
+        Assert.True( restored.MoveNext() );
+        Assert.Equal( "b", restored.Current );
+      }
+    }
   }
 }

@@ -200,9 +200,9 @@ namespace Xceed.Reporting.Paper
         PositionedEnumerator.Position posObj = position as PositionedEnumerator.Position;
         if( posObj == null )
           throw new InvalidCastException();
-        // Uses the given position object directly, so advancing this enumerator changes that
-        // object too.
-        m_data = posObj;
+        // Works on a copy of the given position, so advancing this enumerator leaves that object
+        // as it was saved.
+        m_data = new PositionedEnumerator.Position( posObj );
       }
 
       #endregion CONSTRUCTORS
