@@ -30,7 +30,7 @@ namespace Xceed.DockingWindows.TabStrip
       m_nextScrollButton.Size = ButtonSize;
       m_nextScrollButton.Visible = false;
       m_nextScrollButton.Style = this.Style;
-      m_previousScrollButton.PreviousScrollButtonDirection = true;
+      m_nextScrollButton.PreviousScrollButtonDirection = false;
       m_nextScrollButton.Parent = this;
       m_nextScrollButton.MouseUp += new MouseEventHandler( this.m_nextScrollButton_MouseUp );
 
