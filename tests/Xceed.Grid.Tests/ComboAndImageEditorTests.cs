@@ -162,6 +162,35 @@ namespace Xceed.Grid.Tests
     }
 
     [Fact]
+    public void ComboViewerKeepsTheFirstOfRowsSharingAValue()
+    {
+      using( GridForm form = new GridForm( 600, 300 ) )
+      {
+        GridControl grid = form.Grid;
+        DataTable table = new DataTable( "Products" );
+        table.Columns.Add( "CategoryID", typeof( int ) );
+        table.Rows.Add( 2 );
+        table.Rows.Add( 4 );
+        grid.DataSource = table;
+
+        DataTable categories = CreateCategories();
+        ComboBoxViewer viewer = new ComboBoxViewer( categories, string.Empty, "CategoryID", "Picture", ImageArea.Left, new Size( 16, 16 ), "%CategoryName%" );
+        grid.Columns[ "CategoryID" ].CellViewerManager = viewer;
+
+        // Items added after a second item with the value 2 and two items without a value are
+        // still found.
+        categories.Rows.Add( 2, "Seafood", null );
+        categories.Rows.Add( null, "None", null );
+        categories.Rows.Add( null, "Nothing", null );
+        categories.Rows.Add( 4, "Grains", null );
+        Cell first = grid.DataRows[ 0 ].Cells[ "CategoryID" ];
+        Assert.Equal( "Condiments", viewer.GetText( first.Value, first ) );
+        Cell second = grid.DataRows[ 1 ].Cells[ "CategoryID" ];
+        Assert.Equal( "Grains", viewer.GetText( second.Value, second ) );
+      }
+    }
+
+    [Fact]
     public void ImageCellsHaveTheImageViewerAndNoTextEditor()
     {
       using( GridForm form = new GridForm( 400, 300 ) )

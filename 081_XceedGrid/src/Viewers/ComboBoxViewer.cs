@@ -1010,10 +1010,10 @@ namespace Xceed.Grid.Viewers
         if( value == null )
           value = NullKey;
 
-        // Hashtable.Add throws ArgumentException when two rows hold the same value in the value
-        // field, so the value field must be unique across the list, counting null rows as one
-        // shared key.
-        m_indexDictionary.Add( value, dataRow );
+        // When several rows hold the same value in the value field (null rows sharing one key),
+        // the first of them is kept, as a combo box selects the first matching row.
+        if( !m_indexDictionary.Contains( value ) )
+          m_indexDictionary.Add( value, dataRow );
       }
     }
 
