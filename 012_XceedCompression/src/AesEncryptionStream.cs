@@ -358,6 +358,11 @@ namespace Xceed.Compression
                     m_header = null;
                 }
 
+                // Encryption runs on a copy, so the caller's buffer keeps its data.
+                byte[] cipher = new byte[ count ];
+                Buffer.BlockCopy( buffer, offset, cipher, 0, count );
+                buffer = cipher;
+                offset = 0;
                 m_rijndael.Encrypt( buffer, offset, count );
 
                 if( m_computeAuthenticationCode == true )

@@ -78,8 +78,8 @@ namespace Xceed.Compression.Tests
       using( AesEncryptionStream stream = new AesEncryptionStream( encrypted, "secret", strength, true ) )
       {
         stream.Transient = true;
-        // The stream encrypts the written buffer in place.
-        stream.Write( ( byte[] )data.Clone(), 0, data.Length );
+        // The written buffer keeps its data.
+        stream.Write( data, 0, data.Length );
       }
 
       byte[] cipher = encrypted.ToArray();
