@@ -54,6 +54,26 @@ namespace Xceed.Zip.Tests
     }
 
     /// <summary>
+    /// A stored ZipCrypto entry keeps the CRC of its plain data.
+    /// </summary>
+    [Fact]
+    public void StoredCompatibleEntryKeepsItsCrc()
+    {
+      using( TempDir dir = new TempDir() )
+      {
+        string source = dir.Write( "s.txt", TestText.Make( 10000, 12 ) );
+        string zipPath = dir.Combine( "stored.zip" );
+        ZipArchive zip = new ZipArchive( new DiskFile( zipPath ) );
+        zip.DefaultEncryptionPassword = "p4ss";
+        zip.DefaultEncryptionMethod = EncryptionMethod.Compatible;
+        zip.DefaultCompressionMethod = CompressionMethod.Stored;
+        new DiskFile( source ).CopyTo( zip, true );
+
+        Assert.Contains( "No errors detected", Tool.Run( "unzip", "-t -P p4ss " + Tool.Quote( zipPath ) ) );
+      }
+    }
+
+    /// <summary>
     /// OpenWrite with a method and a password writes the entry with them.
     /// </summary>
     [Fact]
