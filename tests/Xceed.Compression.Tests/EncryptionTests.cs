@@ -28,7 +28,8 @@ namespace Xceed.Compression.Tests
       using( ZCryptStream stream = new ZCryptStream( encrypted, "secret", userSeed, true ) )
       {
         stream.Transient = true;
-        stream.Write( ( byte[] )data.Clone(), 0, data.Length );
+        // The written buffer keeps its data.
+        stream.Write( data, 0, data.Length );
       }
 
       byte[] cipher = encrypted.ToArray();
@@ -51,20 +52,6 @@ namespace Xceed.Compression.Tests
 
       Assert.Equal( data, decrypted );
       Assert.Throws<ZCryptException>( () => new ZCryptStream( new MemoryStream( cipher ), "wrong", userSeed, false ) );
-    }
-
-    [Fact]
-    public void ZCryptStreamLeavesTheWrittenBufferAsItIs()
-    {
-      byte[] data = TestData.Text( 100 );
-      byte[] buffer = ( byte[] )data.Clone();
-      MemoryStream encrypted = new MemoryStream();
-
-      using( ZCryptStream stream = new ZCryptStream( encrypted, "secret", 0, true ) )
-        stream.Write( buffer, 0, buffer.Length );
-
-      Assert.Equal( data, buffer );
-      Assert.NotEqual( data, Slice( encrypted.ToArray(), 12, data.Length ) );
     }
 
     [Theory]
