@@ -185,6 +185,7 @@ namespace Xceed.Workbooks.NET
                         DataType = Workbooks.NET.DataType.Boolean;
                         return;
                     case "s":
+                    case "inlineStr":
                         DataType = Workbooks.NET.DataType.Text;
                         return;
                     case "e":
@@ -192,9 +193,6 @@ namespace Xceed.Workbooks.NET
                         return;
                     case "str":
                         DataType = Workbooks.NET.DataType.FormulaString;
-                        return;
-                    case "inlineStr":
-                        DataType = Workbooks.NET.DataType.Text;
                         return;
                     case "d":
                         DataType = Workbooks.NET.DataType.DateTime;

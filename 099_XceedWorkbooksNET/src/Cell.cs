@@ -933,6 +933,7 @@ namespace Xceed.Workbooks.NET
             // type from the number format.
             return;
           case "s":
+          case "inlineStr":
             DataType = DataType.Text;
             return;
           case "e":
@@ -940,9 +941,6 @@ namespace Xceed.Workbooks.NET
             return;
           case "str":
             DataType = DataType.FormulaString;
-            return;
-          case "inlineStr":
-            DataType = DataType.Text;
             return;
           case "d":
             DataType = DataType.DateTime;
