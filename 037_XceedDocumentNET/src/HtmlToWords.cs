@@ -588,9 +588,9 @@ namespace Xceed.Document.NET
         {
             if (!string.IsNullOrEmpty(html))
             {
-                // Entities are decoded before tokenizing, so decoded "<" and ">" characters in
-                // text are seen as markup by everything that follows.
-                string cleanHtml = WebUtility.HtmlDecode(html);
+                // Entities stay encoded here: text is decoded as it is added to a paragraph and
+                // attribute values as they are read, so an escaped "<" or ">" is never markup.
+                string cleanHtml = html;
                 var preTagMatches = PRE_Tag_Regex.Value.Matches(cleanHtml);
 
                 if (preTagMatches != null && preTagMatches.Count > 0)
@@ -1077,7 +1077,7 @@ namespace Xceed.Document.NET
                         var key = match.Groups[1]?.Value?.ToLower();
                         // Quoted values come from group 2 and unquoted ones from group 3. Both are
                         // lower-cased, except href and src values, which keep their case.
-                        var value = match.Groups[2].Success && !string.IsNullOrEmpty(match.Groups[2].Value) ? match.Groups[2].Value : match.Groups[3].Value;
+                        var value = WebUtility.HtmlDecode(match.Groups[2].Success && !string.IsNullOrEmpty(match.Groups[2].Value) ? match.Groups[2].Value : match.Groups[3].Value);
                         if (key != "href" && key != "src")
                         {
                             value = value.ToLower();

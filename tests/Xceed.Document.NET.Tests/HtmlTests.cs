@@ -61,17 +61,18 @@ namespace Xceed.Document.NET.Tests
     }
 
     [Fact]
-    public void LooseText_SeveralPreBlocks_AndALinkWithCapitals_AreImportedAsWritten()
+    public void LooseText_SeveralPreBlocks_EscapedBrackets_AndALinkWithCapitals_AreImportedAsWritten()
     {
       var path = TestHelpers.TempFile();
       var document = Document.Create( path );
       document.InsertHtml( "<p>one</p>loose text<p>two</p>" );
       document.InsertHtml( "<pre>first  pre</pre>\n<pre>second  pre</pre>" );
-      document.InsertHtml( "<p><a href=\"https://example.com/Docs/Report.PDF\">report</a></p>" );
+      document.InsertHtml( "<p>Use &lt;b&gt; &amp; &lt;/b&gt;, not &amp;lt;b&amp;gt;</p>" );
+      document.InsertHtml( "<p><a href=\"https://example.com/Docs/Report.PDF?a=1&amp;b=2\">report</a></p>" );
       document.Save();
 
-      Assert.Equal( "one|loose text|two|first  pre|second  pre|report", string.Join( "|", document.Paragraphs.Select( p => p.Text ) ) );
-      Assert.Equal( "https://example.com/Docs/Report.PDF", TestHelpers.Docx( path,
+      Assert.Equal( "one|loose text|two|first  pre|second  pre|Use <b> & </b>, not &lt;b&gt;|report", string.Join( "|", document.Paragraphs.Select( p => p.Text ) ) );
+      Assert.Equal( "https://example.com/Docs/Report.PDF?a=1&b=2", TestHelpers.Docx( path,
         "print(doc.part.rels[doc.paragraphs[-1]._p.xpath('.//w:hyperlink/@r:id')[0]].target_ref)" ) );
     }
 
