@@ -3,8 +3,6 @@ using System.Reflection;
 using System.Security;
 
 [assembly:AssemblyInformationalVersion( "3.8.8516.10220, Sample Vendor Corp." )]
-[assembly:AssemblyCompany( "Sample Vendor Corp." )]
-[assembly:AssemblyProduct( "Xceed Grid for .NET" )]
 
 internal class _XceedVersionInfo
 {
